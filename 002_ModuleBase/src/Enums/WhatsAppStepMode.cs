@@ -1,0 +1,18 @@
+namespace Module.Base.Enums
+{
+    /// <summary>
+    /// 步骤枚举
+    /// </summary>
+    public enum WhatsAppStepMode
+    {
+        /// <summary>
+        /// Later steps number by position, so UNINSTALL_ENHANCED is 5.
+        /// </summary>
+        BACKUP = 0,
+        INSTALL_ENHANCED,
+        OPEN_PERMISSION,
+        SIGN_RESTORE,
+        INSTALL_OFFCIAL,
+        UNINSTALL_ENHANCED,
+    }
+}

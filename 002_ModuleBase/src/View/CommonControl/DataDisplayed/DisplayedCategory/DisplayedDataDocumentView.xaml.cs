@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace Module.Base.View.CommonControl.DataDisplayed.DisplayedCategory
+{
+    /// <summary>
+    ///     DisplayedDataDocumentView.xaml 的交互逻辑
+    /// </summary>
+    public partial class DisplayedDataDocumentView : UserControl
+    {
+        /// <summary>
+        /// Only loads the XAML layout; no logic lives in code-behind.
+        /// </summary>
+        public DisplayedDataDocumentView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Module.Base.ViewModel.CommonControl.DataDisplayed.DisplayedCategory
+{
+    /// <summary>
+    /// Adds no behavior; display and sync logic come from DisplayedCategoryBase.
+    /// </summary>
+    public class DisplayedContactViewModel : DisplayedCategoryBase
+    {
+        public DisplayedContactViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Module.Base.ViewModel.CommonControl.DataDisplayed.DisplayedCategory
+{
+    /// <summary>
+    /// Adds nothing to DisplayedDocumentViewModel, so changes there apply here too.
+    /// </summary>
+    public class DisplayedDataDocumentViewModel : DisplayedDocumentViewModel
+    {
+        public DisplayedDataDocumentViewModel()
+        {
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using Module.Base.BindingModel;
+using Module.Base.View.CommonControl.DataDisplayed.DisplayedCategory;
+using Project.Enums.Control;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Module.DeviceManager.View.DeviceManager.Window
+{
+    /// <summary>
+    /// FilesItemManageView.xaml 的交互逻辑
+    /// </summary>
+    public partial class FilesItemManageView : UserControl
+    {
+        public FilesItemManageView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The control's own Height follows the stack panel, so the panel sizes to its content and
+        /// each change in the panel's size changes the control's height.
+        /// </summary>
+        private void StackPanel_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            this.Height = e.NewSize.Height;
+        }
+    }
+}

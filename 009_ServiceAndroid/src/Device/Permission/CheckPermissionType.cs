@@ -1,0 +1,43 @@
+namespace Service.Android.Device.Permission
+{
+    /// <summary>
+    ///     系统权限类型
+    /// </summary>
+    public enum CheckPermissionType
+    {
+        /// <summary>
+        ///     普通权限 正常备份应用，不能恢复或见到应用与数据
+        /// </summary>
+        Normal = 0,
+
+        /// <summary>
+        ///     Root 权限，可以Root应用，备份文件，恢复文件
+        /// </summary>
+        Root = 1,
+
+        /// <summary>
+        ///     普通权限同意后再Root
+        /// </summary>
+        NormalRoot,
+
+        /// <summary>
+        ///     替换系统应用权限
+        /// </summary>
+        ReplaceSystemApp,
+
+        /// <summary>
+        ///     恢复系统应用权限
+        /// </summary>
+        ResetSystemApp,
+
+        /// <summary>
+        ///     同意普通权限后，替换系统应用
+        /// </summary>
+        NormalReplaceSystemApp,
+
+        /// <summary>
+        ///     同意普通权限后，恢复系统应用
+        /// </summary>
+        NormalResetSystemApp,
+    }
+}

@@ -1,0 +1,25 @@
+using Module.Base.ViewModel.DialogWindow;
+using Prism.Commands;
+using Prism.Ioc;
+using Prism.Interactivity.InteractionRequest;
+
+namespace Module.FeedBack.ViewModels
+{
+    public class FeedBackBetaViewModel : DialogWindowBase
+    {
+        public DelegateCommand CloseCommand { get; }
+
+        public FeedBackBetaViewModel()
+        {
+            CloseCommand = new DelegateCommand(OnCloseExecute);
+        }
+
+        /// <summary>
+        /// Closes the hosting dialog through the base class, passing true and no extra result data.
+        /// </summary>
+        private void OnCloseExecute()
+        {
+            CloseDialog(true, null);
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using Module.Base.ViewModel.CommonControl.Guide;
+using Prism.Commands;
+using Prism.Regions;
+using Project.Enums.Control;
+using Project.UI;
+using Utilities.Enum;
+
+namespace Module.Extract.ViewModel.GoogleBackup
+{
+    /// <summary>
+    /// View model for the signed-in account page; sign-out and going back both return to the
+    /// function switch view, while checking files moves on to the file check view.
+    /// </summary>
+    public class GoogleUserinfoViewModel: GuideViewModelBase
+    {
+
+        private Model.ExtractModuleParameter extract;
+        private string _name;
+        private string storyge;
+        public string Name
+        {
+            get { return _name; }
+            set { SetProperty(ref _name, value); }
+        }
+
+        public string MyProperty
+        {
+            get { return storyge; }
+            set { SetProperty(ref storyge, value); }
+        }
+
+        public DelegateCommand SignOutCommand { get; set; }
+
+        public DelegateCommand CheckFileCommand { get; set; }
+        public GoogleUserinfoViewModel()
+            :base()
+        {
+            SignOutCommand = new DelegateCommand(OnSignOut);
+            CheckFileCommand = new DelegateCommand(OnCheckFile);
+
+        }
+
+        private void OnSignOut()
+        {
+            RequestNavigate(
+
+                ViewName.Extract_SwitchFunction,
+
+                NavigationName.ExtractGoogleUserViewToSwitchFunction);
+        }
+
+
+        private void OnCheckFile()
+        {
+            RequestNavigate(
+
+                 ViewName.Extract_SwitchFunction,
+                 NavigationName.ExtractGoogleUserViewToFileCheckViewView);
+        }
+
+
+        /// <summary>
+        /// Turns the navigation bar back button on and makes it usable, since the import page hides
+        /// it.
+        /// </summary>
+        public override void OnNavigatedTo(NavigationContext navigationContext)
+        {
+            base.OnNavigatedTo(navigationContext);
+
+            // extract is never assigned in this class, so this line depends on it being set before
+            // navigation arrives here.
+            extract.NavigationBarVM.IsBackButtonEnabled = true;
+            extract.NavigationBarVM.IsShowBackButton = true;
+        }
+
+
+        public override void OnGoBackEvent()
+        {
+            base.OnGoBackEvent();
+            RequestNavigate(
+                ViewName.Extract_SwitchFunction,
+                NavigationName.ExtractGoogleUserViewToSwitchFunction);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Service.Apple.Enums
+{
+    /// <summary>
+    /// Backup device type
+    /// </summary>
+    public enum BackupDeviceType
+    {
+        /// <summary>
+        /// backup all
+        /// </summary>
+        All = 0,
+
+        /// <summary>
+        /// backup whatsapp only
+        /// </summary>
+        WhatsApp = 1,
+    }
+}

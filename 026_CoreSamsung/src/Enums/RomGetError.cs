@@ -1,0 +1,14 @@
+namespace Core.Samsung.Enums
+{
+    /// <summary>
+    /// Reasons given to ErrorEvent subscribers.
+    /// </summary>
+    public enum RomGetError
+    {
+        /// <summary>
+        /// No firmware matched the requested base version.
+        /// </summary>
+        matchError,
+        downloadError
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Module.Repair
+{
+    public partial class App : Application
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace GarviVo.CommonEnum
+{
+    /// <summary>
+    /// An unset value reads as OkCancel, the zero member.
+    /// </summary>
+    public enum ConfirmButtonType
+    { 
+        OkCancel=0,
+        Ok=1,
+        None=2
+    }
+}

@@ -1,0 +1,17 @@
+using GarviVo.Parsers.Information.Interface;
+using GarviVo.Parsers.Information.Sqlite;
+using GarviVo.Parsers.Information.Backup;
+using GarviVo.Parsers.Information.Service;
+using GarviVo.Parsers.Backup.Decryption;
+
+namespace GarviVo.Parsers.Information.Factory
+{
+    /// <summary>
+    /// Backup is the zero default value; Service is 1.
+    /// </summary>
+    public enum FactoryType
+    { 
+        Backup,
+        Service
+    }
+}

@@ -1,0 +1,14 @@
+using GarviVo.Parsers.Information.Sqlite;
+using GarviVo.Parsers.Information.Model;
+
+namespace GarviVo.Parsers.Information.Interface
+{
+    /// <summary>
+    /// Holds iosVersion beside the path, unlike the other backup readers here.
+    /// </summary>
+    public interface IBackupCalendar:ICalendarBase
+    {
+        string databasePath { get; set; }
+        string iosVersion { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using GarviVo.Parsers.Information.Sqlite;
+using GarviVo.Parsers.Information.Model;
+
+namespace GarviVo.Parsers.Information.Interface
+{
+    /// <summary>
+    /// Adds the database path; the query's flag picks the source per call.
+    /// </summary>
+    public interface IBackupSafariHistory:ISafariHistoryBase
+    {
+        string databasePath { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+namespace Service.Export.Model.SocailModel
+{
+    /// <summary>
+    /// Kinds of chat message content; each Remark member is the captioned form of the member before
+    /// it.
+    /// </summary>
+    public enum MsgTypeEnum
+    {
+        Text,
+        Image,
+        ImageRemark,
+        Video,
+        VideoRemark,
+        Gif,
+        GifRemark,
+        Audio,
+        Voice,
+        System,
+        Location,
+        RealTimeLocation,
+        Contact,
+        Contacts,
+        File,
+        Call,
+        Document,
+        /// <summary>
+        /// Shared web link.
+        /// </summary>
+        Link,//分享链接
+        Vote,
+        CircleVideo,
+    }
+}

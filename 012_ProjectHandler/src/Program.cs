@@ -56,6 +56,9 @@ namespace Project.Handler
         /// <param name="keyValue"></param>
         private static void ExcuteCommandHelp(System.Collections.Generic.KeyValuePair<EnumArg, string> keyValue)
         {
+            Log.WriteLine("-d \"<dir1>;<dir2>\"  delete the folders");
+            Log.WriteLine("-log <dir>          write the log to <dir>\\log_YYYYMM.txt");
+            Log.WriteLine("? or -h <any>       show this help");
         }
 
         /// <summary>

@@ -23,6 +23,13 @@ namespace Core.Tracing.GA4
         /// </summary>
         internal const string _webClientID = "dk_Windwos";
 
+        /// <summary>
+        /// The Measurement Protocol endpoint; the id and secret go in the query string, not the
+        /// body. The app setting "GA4CollectUrl" points it at another server.
+        /// </summary>
+        public static string CollectUrl { get; set; } = System.Configuration.ConfigurationManager.AppSettings["GA4CollectUrl"]
+            ?? $"https://www.google-analytics.com/mp/collect?measurement_id={_measurementId}&api_secret={_appKey}";
+
         static GA4Service _instance;
         static object _lockInit = new object();
 

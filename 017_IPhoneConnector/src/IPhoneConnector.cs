@@ -96,6 +96,7 @@ namespace IPhoneConnector
         // Summary:
         //     Only Applications.
         ApplicationOnly,
+        CompressArchiveType_NoDocument = ApplicationOnly,
         //
         //
         // Summary:
@@ -111,8 +112,10 @@ namespace IPhoneConnector
     public enum ConnetTypeEnum : int
     {
         Unknown = -1,
+        NULL = 0,
         USBConnect = 1,
-        WifiConnect = 2
+        WifiConnect = 2,
+        Wifi = WifiConnect
     }
 
     #endregion
@@ -144,7 +147,8 @@ namespace IPhoneConnector
         //
         // Summary:
         //     Only folders.
-        Folders
+        Folders,
+        FilesAndDirectories = All
     }
 
     public enum NotificationMessage

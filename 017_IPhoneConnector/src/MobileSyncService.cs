@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ToolsHelper.Plist;
+using Core.MobileBackup.Utilities;
 using ToolsHelper.SysLog;
 
 namespace IPhoneConnector
@@ -107,8 +108,6 @@ namespace IPhoneConnector
             {
                 this.MobileSyncStatus = false;
             }
-
-            this.MobileSyncStatus = true;
         }
         /// <summary>
         /// 停止MobileSync服务

@@ -21,7 +21,7 @@ namespace Service.DllResSvrLibrary
 {
     public class RegisterService: IRegisterService
     {
-        public event Action<VerifyResult> ErrorEvent;
+        public event Action<Resister.VerifyResult> ErrorEvent;
         private const int defaultCount = 3;
 
         public RegisterService()
@@ -260,7 +260,7 @@ namespace Service.DllResSvrLibrary
             }
 
             RegisterManager activation = new RegisterManager();
-            activation.ErrorEvent += new Action<VerifyResult>(arg => ErrorEvent?.Invoke(arg));
+            activation.ErrorEvent += new Action<Resister.VerifyResult>(arg => ErrorEvent?.Invoke(arg));
 
             if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(orderid))
             {
@@ -531,7 +531,7 @@ namespace Service.DllResSvrLibrary
             productid = productID;
             List<ProductConifginfo> productConifginfos = new List<ProductConifginfo>();
             RegisterManager activation = new RegisterManager();
-            activation.ErrorEvent += new Action<VerifyResult>(RegisterManager_ErrorEvent);
+            activation.ErrorEvent += new Action<Resister.VerifyResult>(RegisterManager_ErrorEvent);
             List<ProductInfo> products = activation.BindAccount(email, orderid, productid);
             productid.Clear();
             products.ForEach(j => { productid.Add(j.id); });
@@ -566,7 +566,7 @@ namespace Service.DllResSvrLibrary
             return productConifginfos;
         }
 
-        private void RegisterManager_ErrorEvent(VerifyResult obj)
+        private void RegisterManager_ErrorEvent(Resister.VerifyResult obj)
         {
             ErrorEvent?.Invoke(obj);
         }

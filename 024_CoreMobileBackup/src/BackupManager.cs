@@ -377,9 +377,9 @@ namespace Core.MobileBackup
                     // description the key bag loader uses.
                     model.IsUseNewDescription = dicData.ContainsKey("BackupKeyBag");
                 }
-                await Utilities.KeyBagManager.Instance.GetKeyBag(model);
+                Decryption.Keybag keyBag = await Utilities.KeyBagManager.Instance.GetKeyBag(model);
 
-                return false;
+                return keyBag != null && keyBag.UnlockBackupKeybagWithPasscode(password);
             });
 
             return b;
@@ -450,7 +450,7 @@ namespace Core.MobileBackup
                 return null;
             }
 
-            return Utilities.PListReadWrite.readPlist(backupPath) as Dictionary<string, object>;
+            return Utilities.PListReadWrite.readPlist(Path.Combine(backupPath, manifestPlistName)) as Dictionary<string, object>;
         }
 
         #endregion

@@ -14,11 +14,11 @@ namespace GarviVo
     using GarviVo.Parsers.Purchases;
     using GarviVo.Parsers.Recordings;
     using GarviVo.Parsers.SyncPlaylist;
-    using GarviVo.ToolsHelper;
-    using GarviVo.ToolsHelper.Plist;
-    using GarviVo.ToolsHelper.RegisterInfo;
-    using GarviVo.ToolsHelper.SysLog;
-    using GarviVo.ToolsHelper.Tool;
+    using ToolsHelper;
+    using ToolsHelper.Plist;
+    using ToolsHelper.RegisterInfo;
+    using ToolsHelper.SysLog;
+    using ToolsHelper.Tool;
     using GarviVo.Transfer.Entity;
     using GarviVo.Transfer.MediaTrans;
     using GarviVo.Transfer.Util;

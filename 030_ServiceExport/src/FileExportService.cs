@@ -4,7 +4,6 @@ using System.Linq;
 using System.IO;
 using Service.Export.Interface;
 using Utilities.ThreadOperation;
-using Service.Export.Model.Interface;
 using Service.Export.Model;
 using Core.Downloader.Business;
 using Utilities.AppTool;

@@ -97,7 +97,7 @@ namespace Service.Export
             XFont font = null;
             foreach (FontFamily family in fontCollection.Families)
             {
-                font = new XFont(family, size, XFontStyle.Regular, options);
+                font = new XFont(family.Name, size, XFontStyleEx.Regular, options);
                 if (font.IsSupport(text))
                 {
                     return font;
@@ -130,7 +130,7 @@ namespace Service.Export
 
                 try
                 {
-                    font = new XFont(family, size, XFontStyle.Regular, options);
+                    font = new XFont(family.Name, size, XFontStyleEx.Regular, options);
                     if (font.IsSupport(text))
                     {
                         return font;

@@ -1,6 +1,5 @@
 using ToolsHelper.Plist;
 using ToolsHelper.SysLog;
-using ToolsHelper.Tools;
 using Core.MobileBackup.Model;
 using SqliteDAO.Interface;
 using SqliteDAO.Utility;
@@ -12,7 +11,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using libtool;
+using IPhoneConnector;
 using System.Runtime.InteropServices;
 using System;
 

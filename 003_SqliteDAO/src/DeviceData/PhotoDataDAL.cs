@@ -59,7 +59,7 @@ namespace SqliteDAO.DeviceData
         {
             version = iOSVersion;
             ManifestBase Manifestcontext = ManifestDBManager.Instance.GetManifestDBContext(backupPath, null);
-            var result = Manifestcontext?.Read<MBFileRecord, ManifestFileItem>(ent => ent.domain.Contains("CameraRollDomain"));
+            var result = Manifestcontext?.Read(ent => ent.domain.Contains("CameraRollDomain"));
             Manifestcontext?.Dispose();
             // If there is no manifest, the constructor returns early: _manifestDatas stays null
             // and _backupPath stays empty. The AssetTable switch for version 14 and later is also

@@ -70,15 +70,4 @@ namespace Resource.Utilities
         /// </summary>
         tr
     }
-    /// <summary>
-    /// 支持的皮肤
-    /// </summary>
-    public enum SkinType
-    {
-        /// <summary>
-        /// This is the only skin. Its underlying value is 0, which is also the default for an unset
-        /// SkinType.
-        /// </summary>
-        White,
-    }
 }

@@ -13,7 +13,6 @@ using Utilities.Config;
 using Resource.Properties;
 using Microsoft.Win32;
 using Utilities.Extensions;
-using DroidKit.Enum;
 using Utilities.WPF.Photo;
 using Core.Tracing;
 

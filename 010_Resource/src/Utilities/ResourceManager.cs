@@ -6,9 +6,6 @@ using System.Reflection;
 using System.Windows.Media.Imaging;
 using Resource.Properties;
 using Microsoft.Win32;
-using Utilities.Config;
-using Utilities.Extensions;
-using Core.Tracing;
 using System.Diagnostics;
 
 namespace Resource.Utilities

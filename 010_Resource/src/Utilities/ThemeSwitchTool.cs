@@ -13,11 +13,13 @@ using System.Diagnostics;
 namespace Resource.Utilities
 {
     /// <summary>
-    /// The first value is 0, so a value that is not set means White.
+    /// 支持的皮肤
+    /// The first value is 0, so a value that is not set means White; Normal is another name for it.
     /// </summary>
     public enum SkinType
     {
         White = 0,
+        Normal = White,
         GitHre,
         Dark,
         Jet,

@@ -12,12 +12,6 @@ namespace Core.Tracing.GA4.Utilities
 {
     internal class GA4Core
     {
-        /// <summary>
-        /// The Measurement Protocol endpoint; the id and secret go in the query string, not the
-        /// body.
-        /// </summary>
-        private string url = $"https://www.google-analytics.com/mp/collect?measurement_id={GA4Service._measurementId}&api_secret={GA4Service._appKey}";
-
         private Assembly _json;
 
         internal bool IsCanSubmitGA { get; set; }
@@ -145,7 +139,7 @@ namespace Core.Tracing.GA4.Utilities
             if (string.IsNullOrEmpty(postData))
                 return;
 
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(GA4Service.CollectUrl);
             request.Method = "POST";
             request.ContentType = "application/json";
             try

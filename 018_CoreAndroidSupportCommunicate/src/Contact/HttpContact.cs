@@ -1,4 +1,3 @@
-using Core.Android.Message;
 using Core.AndroidSupport.Model;
 using Core.AndroidSupport.Model.RequestModel;
 using Core.AndroidSupport.Utility;

@@ -443,7 +443,7 @@ namespace Core.AndroidSupport.Communicate.Photo
                 Trace.TraceInformation(string.Format("argument error albumId:{0} == start{1} == count{2}", albumId, start, count));
                 return null;
             }
-            string requestData = SerializerHelper.SerializerObject(new RequestModel.AlbumRequestTrack() { albumId = albumId, start = start, count = count });
+            string requestData = SerializerHelper.SerializerObject(new Core.AndroidSupport.Model.RequestModel.AlbumRequestTrack() { albumId = albumId, start = start, count = count });
             if (string.IsNullOrEmpty(requestData))
             {
                 Trace.TraceInformation(string.Format("requestData is NULL"));

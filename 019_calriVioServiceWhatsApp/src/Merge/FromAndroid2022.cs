@@ -7,9 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Utilities.WPF.Photo;
-using calriVio.DB.WhatsApp;
-using calriVio.DB.WhatsApp.AndroidWA;
-using calriVio.DB.WhatsApp.AndroidEntity;
 
 using Project.DB.WhatsApp;
 using AndroidEntity = Project.DB.WhatsApp.AndroidEntity;

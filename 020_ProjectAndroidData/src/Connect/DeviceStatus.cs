@@ -12,6 +12,9 @@ namespace Project.AndroidData.Connect
         Disconnected,
         UnHandle,
         GetInfoFailed,
-        Cancel
+        Cancel,
+        Removed,
+        ConnectFailed,
+        NotSupport
     }
 }

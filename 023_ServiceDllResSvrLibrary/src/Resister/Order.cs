@@ -1,5 +1,4 @@
 using System;
-using Core.Json;
 using System.Collections.Generic;
 
 namespace Service.DllResSvrLibrary.Resister

@@ -24,7 +24,10 @@ namespace Service.DllResSvrLibrary.Resister
     {
         #region Fields
 
-        internal static readonly string Host = "https://anytrans.example/";
+        /// <summary>
+        /// The registration server; the app setting "RegisterHost" points it at another one.
+        /// </summary>
+        public static string Host = System.Configuration.ConfigurationManager.AppSettings["RegisterHost"] ?? "https://anytrans.example/";
 
         internal static readonly string conifgpath = ApplicationTool.GetAppConfigSaveFolderPath() + "Record";
         #endregion

@@ -499,6 +499,11 @@ namespace Core.MobileBackup.Manifest {
     }
 
     internal class ManifestMBDB : ManifestBase {
+        /// <summary>
+        /// The first six bytes of a Manifest.mbdb ("mbdb", 5, 0) as BitConverter.ToString gives them.
+        /// </summary>
+        private const string _mbdbHead = "6D-62-64-62-05-00";
+
         public ManifestMBDB(string dbPath) : base(dbPath) {
         }
 
@@ -508,7 +513,7 @@ namespace Core.MobileBackup.Manifest {
             byte[] flag = new byte[6];
             fileStream.Read(flag, 0, 6);
             string str_flag = BitConverter.ToString(flag);
-            if (!str_flag.Equals("_mbdbHead", StringComparison.OrdinalIgnoreCase)) {
+            if (!str_flag.Equals(_mbdbHead, StringComparison.OrdinalIgnoreCase)) {
                 Log.WriteWarning($"file <{this.DBPath}> is damaged");
                 fileStream.Close();
                 fileStream.Dispose();
@@ -700,6 +705,13 @@ namespace Core.MobileBackup.Extention {
                 if (dic[key] is TType) {
                     value = (TType)dic[key];
                     success = true;
+                } else if (dic[key] is IConvertible && typeof(TType).IsPrimitive) {
+                    // Numbers are read as one type (long) and asked for as int, uint, ushort, ...
+                    try {
+                        value = (TType)Convert.ChangeType(dic[key], typeof(TType));
+                        success = true;
+                    } catch (Exception) {
+                    }
                 }
             }
             return success;

@@ -8,7 +8,7 @@ namespace Core.MobileBackup.Utilities
     /// Reads big-endian values from a byte array. On little-endian hosts the bytes are first copied
     /// reversed into a new array, so the source array is never modified.
     /// </summary>
-    internal class BigEndianBitConverter
+    public class BigEndianBitConverter
     {
 
         #region 方法

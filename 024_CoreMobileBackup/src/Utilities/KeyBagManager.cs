@@ -95,7 +95,8 @@ namespace Core.MobileBackup.Utilities
             {
                 return new Keybag(backupMode.ManifestPlistData);
             });
-            
+            this.keyBags.TryAdd(backupMode.Key, keyBag);
+
             return keyBag;
         }
 

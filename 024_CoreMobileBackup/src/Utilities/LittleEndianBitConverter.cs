@@ -8,7 +8,7 @@ namespace Core.MobileBackup.Utilities
     /// Reads little-endian values. On little-endian hosts BitConverter reads the bytes in place;
     /// they are reversed into a copy only on big-endian hosts.
     /// </summary>
-    internal class LittleEndianBitConverter
+    public class LittleEndianBitConverter
     {
         #region 方法
 

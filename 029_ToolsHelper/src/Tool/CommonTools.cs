@@ -42,6 +42,14 @@ namespace ToolsHelper.Tool
             ProgramFolder,
             AppSupportFolder,
             DeviceSupportFolder,
+            /// <summary>
+            /// The iTunes program folder (iTunes.dll), as ProgramFolder.
+            /// </summary>
+            APP_PATH = ProgramFolder,
+            /// <summary>
+            /// The iTunes user data folder (iTunes Music Library.xml), as MusicFolder.
+            /// </summary>
+            USER_DATA = MusicFolder,
         }
 
         public static Version ConverStringToVersion(string version)

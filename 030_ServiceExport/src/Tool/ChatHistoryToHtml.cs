@@ -1,7 +1,5 @@
-using DroidKit.Enum;
 using Project.DB.WhatsApp.Model;
 using Project.Enums.Data;
-using Project.Enums.MobileDevice;
 using Project.Enums.SocialApp;
 using Resource.Utilities;
 using Service.Export.ExportService;
@@ -19,8 +17,6 @@ using System.Windows.Media.Animation;
 using Utilities;
 using Utilities.AppTool;
 using Utilities.Extensions;
-using Utilities.Log;
-using Utilities.Text;
 using Utilities.UnitConversion;
 
 namespace Service.Export.Tool

@@ -39,7 +39,7 @@ namespace Module.Base.Model.Parameter
         public Action GoBackEvent;
 
         public event Func<bool> RequestCanGoHomeEvent;
-        public void OnGoBackEvent()
+        public override void OnGoBackEvent()
         {
             GoBackEvent?.Invoke();
         }

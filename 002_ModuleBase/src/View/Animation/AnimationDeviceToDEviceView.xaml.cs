@@ -15,7 +15,7 @@ namespace Module.Base.View.Animation
         /// set, otherwise the WhatsApp set is used. Source, moving and target images always come
         /// from the same set.
         /// </summary>
-        public AnimationDeviceToDeviceView(bool SourceIsiOS,bool IsAndroidMover)
+        public AnimationDeviceToDeviceView(bool SourceIsiOS,bool IsAndroidMover = false)
         {
             InitializeComponent();
             if (SourceIsiOS)

@@ -1,73 +1,34 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Diagnostics;
-using System.Windows;
 using System.Reflection;
-using System.Net.Sockets;
-using System.Timers;
-using System.IO.Ports;
-using System.Management;
-using System.ComponentModel;
 using System.IO;
-using System.Windows.Threading;
 
 using Prism.Events;
-using Prism.Modularity;
 using Prism.Regions;
 
 using Utilities.AppTool;
-using Utilities.Win32;
-using Utilities.Net;
-using Utilities.Web;
 using Utilities.TWeb;
 using Utilities.ThreadInvoke;
-using Utilities.UI;
 
 using Service.Android.Connection;
-using Service.Android.BusinessProcessing;
 
 using Project.AndroidData.Connect;
-using Project.Language.Lib.Interface;
-using Project.Language.Lib.Manager;
-using Project.Language.Lib;
 using Project.Enums.Control;
-using Project.Enums.Android;
-using Project.Events.Control;
-using Project.Enums.Control.DialogWindow;
 using Project.Enums.Control.ConfirmWindow;
-using Project.Events.DialogWindow;
-using Project.Enums.Android.StatusInfo;
-using Project.Enums.Android.UIAcion;
-using Project.Enums.Android.FileTransfer.PropertyMonitor;
-using Project.Enums.Android.Method;
-using Project.Enums.Android.FileTransfer.DataTransfer;
-using Project.Enums.Android.FileTransfer.FileManager;
 
 using Utilities.Extensions;
 using Module.Base.Model.Parameter;
-using Utilities;
-using Utilities.Tools;
 
-using Utilities.Message;
 using Module.Base.Activity.Model;
-using Project.AndroidData.Info;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using ResourcesBridge;
 
-using Project.Notifications;
-using Project.AndroidData.Proc;
 using Service.DllResSvrLibrary;
-using Utilities.File.Select;
-using DB.WhatsApp.Service;
-using System.Windows.Controls;
 using Module.Base.Utilities;
 using Core.Tracing;
 using Core.Tracing.Enum;
 using Project.Events;
 using Module.Base.Activity.Enum;
-using Module.Base.Window.Dialog.Data;
 
 namespace Module.Base.ViewModel.Module
 {
@@ -793,7 +754,7 @@ namespace Module.Base.ViewModel.Module
         /// The base GetEvent is hidden so events go through the aggregator resolved in the
         /// constructor.
         /// </summary>
-        public new T GetEvent<T>() where T : EventBase, new()
+        public new T GetEvent<T>() where T : Prism.Events.EventBase, new()
         {
             return EventAggregator.GetEvent<T>();
         }

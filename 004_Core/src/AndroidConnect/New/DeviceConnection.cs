@@ -1,7 +1,6 @@
 using Core.AndroidConnect.New.Enums;
 using Core.AndroidConnect.New.Monitor;
 using Core.Connection.Android;
-using Core.Connection.Android.Model;
 using Core.Connection.Android.Model.Args;
 using Core.Json;
 using Core.Samsung.Service;
@@ -244,7 +243,7 @@ namespace Core.AndroidConnect.New
                     return true;
 
                 case ConnectingType.InstallApp:
-                    type = ConnectMessageType.InstallApp;
+                    type = ConnectMessageType.InstallingApk;
                     break;
 
                 case ConnectingType.StartupApp:
@@ -256,7 +255,7 @@ namespace Core.AndroidConnect.New
                     break;
 
                 case ConnectingType.InstallADBDriverSuccess:
-                    type = ConnectMessageType.InstallADBDriverSuccess;
+                    type = ConnectMessageType.InstallADBDriverSuccessfully;
                     break;
 
                 case ConnectingType.Arrived:
@@ -269,24 +268,24 @@ namespace Core.AndroidConnect.New
 
         private bool Cs_EventConnectFailed(ArgsConnectFailed arg)
         {
-            BrandType brandType = BrandType.Unknown;
+            BrandType brandType = BrandType.MORE;
             // The cast throws InvalidCastException if arg.Device is not a UsbDevice. A null device
-            // or an unparseable Brand yields BrandType.Unknown.
-            if (!Enum.TryParse(((UsbDevice)arg.Device)?.Brand, out brandType)) brandType = BrandType.Unknown;
+            // or an unparseable Brand yields BrandType.MORE.
+            if (!Enum.TryParse(((UsbDevice)arg.Device)?.Brand, out brandType)) brandType = BrandType.MORE;
 
             ConnectErrorType errorType = ConnectErrorType.Offline;
             switch (arg.Type)
             {
                 case ConnectFailedType.OpenUSBDebug:
-                    errorType = ConnectErrorType.NoUsbDebug;
+                    errorType = ConnectErrorType.OpenUSBDebug;
                     break;
 
                 case ConnectFailedType.OpenMTP:
-                    errorType = ConnectErrorType.NoMTP;
+                    errorType = ConnectErrorType.OpenMTP;
                     break;
 
                 case ConnectFailedType.InstallApkFailed:
-                    errorType = ConnectErrorType.InstallApkFailed;
+                    errorType = ConnectErrorType.InstallAPKFailed;
                     break;
 
                 case ConnectFailedType.StartupAppFailed:
@@ -294,7 +293,7 @@ namespace Core.AndroidConnect.New
                     break;
 
                 case ConnectFailedType.Untrusted:
-                    errorType = ConnectErrorType.Untrusted;
+                    errorType = ConnectErrorType.USBUnauthorized;
                     break;
 
                 case ConnectFailedType.OffLine:

@@ -155,7 +155,7 @@ namespace Core.Connection.Android
                         case Project.AndroidData.Connect.DeviceStatus.Connected:
                             return true;
                         case Project.AndroidData.Connect.DeviceStatus.NotSupport:
-                        case Project.AndroidData.Connect.DeviceStatus.Disconected:
+                        case Project.AndroidData.Connect.DeviceStatus.Disconnected:
                         case Project.AndroidData.Connect.DeviceStatus.ConnectFailed:
                         case Project.AndroidData.Connect.DeviceStatus.GetInfoFailed:
                         case Project.AndroidData.Connect.DeviceStatus.Cancel:
@@ -186,7 +186,7 @@ namespace Core.Connection.Android
                         break;
 
                     case Project.AndroidData.Connect.DeviceStatus.NotSupport:
-                    case Project.AndroidData.Connect.DeviceStatus.Disconected:
+                    case Project.AndroidData.Connect.DeviceStatus.Disconnected:
                     case Project.AndroidData.Connect.DeviceStatus.ConnectFailed:
                     case Project.AndroidData.Connect.DeviceStatus.GetInfoFailed:
                     case Project.AndroidData.Connect.DeviceStatus.Cancel:
@@ -241,14 +241,15 @@ namespace Core.Connection.Android
         }
 
         /// <summary>
-        /// Takes the shared port counter, advances it past each candidate tried, and stops at the
+        /// Takes the shared port counter, advances it past each candidate tried, and returns the
         /// first free one.
         /// </summary>
         internal static int GetNextAvailableLocalPort()
         {
+            int port;
             do
             {
-                int port = Core.AndroidConnect.New.Info.DeviceConfig.port;
+                port = Core.AndroidConnect.New.Info.DeviceConfig.port;
                 Core.AndroidConnect.New.Info.DeviceConfig.port = port + 1;
 
                 if (IsPortAbailable(port))
@@ -257,9 +258,7 @@ namespace Core.Connection.Android
                 }
             } while (true);
 
-            // The counter was already advanced, so this returns the found port plus one, not the
-            // port that passed the check; e.g. counter 5000 and 5000 free gives 5001.
-            return Core.AndroidConnect.New.Info.DeviceConfig.port;
+            return port;
         }
 
         /// <summary>
@@ -407,7 +406,7 @@ namespace Core.Connection.Android
         /// </summary>
         internal async static Task PublishDisconnectedMessageEventAsync(ArgsDisconnected args)
         {
-            args.Device.Status = Project.AndroidData.Connect.DeviceStatus.Disconected;
+            args.Device.Status = Project.AndroidData.Connect.DeviceStatus.Disconnected;
             ((dynamic)args.Device.WebSocket)?.Close();
             await Task.Run(() => { Instance.EventDisconnected?.Invoke(args); });
         }

@@ -3,7 +3,6 @@ using System.Linq;
 using System.IO;
 using GarviVo.CommonEnum;
 using ToolsHelper.Tool;
-using ToolsHelper.Device;
 using ToolsHelper.SysLog;
 using GarviVo.Converter.MediaEntity;
 
@@ -44,7 +43,7 @@ namespace GarviVo.Converter.ConvertTools
         {
             // Both lists are semicolon-separated patterns such as "*.mp3"; they stay null when the
             // lookup returns nothing.
-            string S = CommonTools.GetSupportFile(_nodes.ToString(), ref supportVideo, ref supportAudio, true, false);
+            string S = CommonTools.GetSupportFile(_nodes.ToString(), out supportVideo, out supportAudio, true, false);
             if (!string.IsNullOrEmpty(S))
             {
                 _deviceSupprtExt = S.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);

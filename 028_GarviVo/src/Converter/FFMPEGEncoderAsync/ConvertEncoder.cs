@@ -1,5 +1,4 @@
 using GarviVo.Converter.MediaEntity;
-using GarviVo.Converter.MediaHelper;
 using System;
 using System.Diagnostics;
 using System.IO;

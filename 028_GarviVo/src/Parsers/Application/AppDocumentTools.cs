@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using symeVex.Connector.IPhone;
 
 namespace GarviVo.Parsers.Application
 {
@@ -388,7 +387,7 @@ namespace GarviVo.Parsers.Application
             byte[] lenByte = BitConverter.GetBytes(xmlLen);
             // BitConverter uses host byte order, so the bytes are reversed to give big-endian on a
             // little-endian host.
-            lenByte = IPhoneConnector.BigEndianBitConverter.ReverseBytes(lenByte, 0, 4);
+            lenByte = Core.MobileBackup.Utilities.BigEndianBitConverter.ReverseBytes(lenByte, 0, 4);
 
             if (IPhoneConnector.AppleMobileDeviceAPI.AMDServiceConnectionSend(_socket_fd, lenByte, 4) == 4)
             {

@@ -1,4 +1,3 @@
-using GarviVo.Parsers.Generic;
 
 namespace GarviVo.Parsers.Artwork
 {

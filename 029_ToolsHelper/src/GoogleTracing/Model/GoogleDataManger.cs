@@ -1,4 +1,3 @@
-using newSensors;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,6 +18,12 @@ namespace ToolsHelper.GoogleTracing.Model
         private static volatile GoogleDataManger _instance = null;
         private static readonly object lockHelper = new object();
         private static string seriPath = "";
+
+        /// <summary>
+        /// Address the hits go to (the analytics collect endpoint); a setting, pointing at this machine
+        /// until the program sets it.
+        /// </summary>
+        public static string CollectUrl = "http://localhost/collect?";
 
         private const int msgLimit = 10;
 
@@ -204,7 +209,7 @@ namespace ToolsHelper.GoogleTracing.Model
                 return;
             }
             StringBuilder builder = new StringBuilder();
-            builder.Append("https://www.google-analytics.com/collect?");
+            builder.Append(CollectUrl);
             CommonInfo info = CommonInfo.GetInstance();
             string eventAlias = "event";
             string time = "1";

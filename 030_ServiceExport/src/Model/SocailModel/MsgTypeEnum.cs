@@ -22,6 +22,7 @@ namespace Service.Export.Model.SocailModel
         Contacts,
         File,
         Call,
+        VideoCall,
         Document,
         /// <summary>
         /// Shared web link.

@@ -75,7 +75,7 @@ namespace Service.Export.Model.SocailModel
         {
             get
             {
-                return isChecked = true;
+                return isChecked;
             }
             set
             {

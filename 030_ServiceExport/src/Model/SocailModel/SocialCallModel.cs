@@ -3,7 +3,6 @@ using Project.Enums.SocialApp;
 using calriVio.DB.Line.Model;
 using System;
 using Utilities.TimeStamp;
-using Project.DB.ADB.Model.WhatsApp;
 using Utilities.WPF.Photo;
 
 namespace Service.Export.Model.SocailModel

@@ -440,7 +440,7 @@ namespace Service.Export.Model.SocailModel
                     }
                     else
                     {
-                        model.Duration = p.Media.MediaDuration;
+                        model.Duration = (int)p.Media.MediaDuration;
                         model.AttachUri = p.Media.MediaLocalPath;
                         model.AttachFileName = p.Media.MediaLocalPath.TryGetFileName();
                     }

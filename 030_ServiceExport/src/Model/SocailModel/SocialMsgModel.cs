@@ -1,10 +1,5 @@
-using Core.Downloader.Business.Models;
-using iMobiemsg;
 using Project.DB.WhatsApp.Model;
-using Project.Resource.Combox;
-using Service.Export.AS;
 using Service.Export.ExportService.Android;
-using Service.Export.Helper;
 using System;
 using Project.Enums.SocialApp;
 using System.Collections.Generic;
@@ -13,16 +8,11 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using symeVex.Business;
-using symeVex.OperationEvents;
 using Resource.Utilities;
 using Utilities;
 using Utilities.Extensions;
 using Utilities.ThreadInvoke;
 using Utilities.WPF.Photo;
-using Utilities.WPF.UsualHelper;
-using Service.Export.Language;
-using DroidKit.Event;
 
 
 namespace Service.Export.Model.SocailModel

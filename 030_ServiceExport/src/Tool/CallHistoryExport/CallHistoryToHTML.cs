@@ -10,7 +10,6 @@ using Project.Enums.Data;
 using Project.Enums.SocialApp;
 using Service.Export.Model.SocailModel;
 using Service.Export.Style;
-using Service.Export.Tool.Resource;
 using ExportBase = Service.Export.ExportService.ExportBase;
 
 namespace Service.Export.Tool.CallHistoryExport

@@ -6,7 +6,6 @@ using System.Windows.Resources;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using Project.Enums.SocialApp;
-using Project.Resources.Tool;
 using Service.Export.Model.SocailModel;
 using System.Windows.Forms;
 using System.Drawing.Printing;

@@ -23,6 +23,19 @@ namespace Prism.Mvvm
             return true;
         }
 
+        /// <summary>
+        /// As above, then runs onChanged when the value changed.
+        /// </summary>
+        protected virtual bool SetProperty<T>(ref T storage, T value, System.Action onChanged, [CallerMemberName] string propertyName = null)
+        {
+            if (!SetProperty(ref storage, value, propertyName))
+            {
+                return false;
+            }
+            onChanged?.Invoke();
+            return true;
+        }
+
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             OnPropertyChanged(propertyName);

@@ -131,7 +131,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                     PreNavigationName = GuideParameter.PreViewName,
                     PreRegionName = GuideParameter.PreRegionName
                 });
-            RequestNavigate(RecoeryContent, NavigationName.GuideFlashSubControl);
+            RequestNavigate(RecoeryContent, NavigationName.GuideStepView);
         }
 
         /// <summary>

@@ -120,7 +120,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                 stepGuideParameter.IsExtractModule = false;
             }
             AddNavigateParameter(NavigationParameter.GuideParameter, stepGuideParameter);
-            RequestNavigate(FlashContent, NavigationName.GuideFlashSubControl);
+            RequestNavigate(FlashContent, NavigationName.GuideStepView);
 
         }
 

@@ -51,7 +51,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                     GuideEnum = GuideEnum.Wipe,
                     BrandEnum = brandEnum
                 });
-            RequestNavigate("Guide_Wipe_Content", NavigationName.GuideFlashSubControl);
+            RequestNavigate("Guide_Wipe_Content", NavigationName.GuideStepView);
         }
 
         private void OnNext()

@@ -42,7 +42,7 @@ namespace Core.AndroidConnect.New.Monitor
             }
             return false;
         }
-        private void Websocket_DataReceived(object sender, DataReceivedEventArgs e)
+        private void Websocket_DataReceived(object sender, WebSocket4Net.DataReceivedEventArgs e)
         {
         }
         private void Websocket_MessageReceived(object sender, MessageReceivedEventArgs e)

@@ -1,5 +1,6 @@
 using ICSharpCode.SharpZipLib.Zip.Compression;
 using GarviVo.Parsers.Backup.Decryption;
+using Core.MobileBackup.Utilities;
 using iOS9iCloud.Encryp;
 using iOS9iCloud.Encryp.AES;
 using iOS9iCloud.Encryp.cure;
@@ -433,7 +434,7 @@ namespace GarviVo.Parsers.Backup.Decryption
         /// </summary>
         private byte[] AESUnwrap(byte[] kek, byte[] wrapped)
         {
-            return AES_KeyWrap.UnwrapKey(kek, wrapped);
+            return AESWrap.Unwrap(kek, wrapped);
         }
 
     }

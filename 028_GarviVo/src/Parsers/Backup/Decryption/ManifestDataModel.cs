@@ -1,3 +1,5 @@
+using Core.MobileBackup.Model;
+
 namespace GarviVo.Parsers.Backup.Decryption
 {
     /// <summary>

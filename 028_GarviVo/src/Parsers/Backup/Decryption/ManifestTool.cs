@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Core.MobileBackup.Model;
 
 using System.Xml.XPath;
 namespace GarviVo.Parsers.Backup.Decryption

@@ -6,8 +6,8 @@ using System.Text;
 using System.IO;
 using GarviVo.Parsers.Information.Interface;
 using GarviVo.Parsers.Information.Model;
-using GarviVo.ToolsHelper.Tool;
-using GarviVo.ToolsHelper.SysLog;
+using ToolsHelper.Tool;
+using ToolsHelper.SysLog;
 
 namespace GarviVo.Parsers.Information.Backup
 {

@@ -1,7 +1,5 @@
 using GarviVo.Parsers.Information.Interface;
-using GarviVo.Parsers.Information.Sqlite;
 using GarviVo.Parsers.Information.Backup;
-using GarviVo.Parsers.Information.Service;
 using GarviVo.Parsers.Backup.Decryption;
 
 namespace GarviVo.Parsers.Information.Factory

@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using GarviVo.ToolsHelper.SysLog;
+using ToolsHelper.SysLog;
 using GarviVo.Parsers.Information.Interface;
 
 namespace GarviVo.Parsers.Information.Factory

@@ -1,4 +1,3 @@
-using GarviVo.Parsers.Information.Sqlite;
 using GarviVo.Parsers.Information.Model;
 
 namespace GarviVo.Parsers.Information.Interface

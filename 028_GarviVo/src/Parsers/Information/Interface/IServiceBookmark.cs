@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GarviVo.Parsers.Information.Sqlite;
 using GarviVo.Parsers.Information.Model;
 
 namespace GarviVo.Parsers.Information.Interface

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GarviVo.Parsers.Information.Model;
-using GarviVo.Parsers.Information.Sqlite;
 
 namespace GarviVo.Parsers.Information.Interface
 {

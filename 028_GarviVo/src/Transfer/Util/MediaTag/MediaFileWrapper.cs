@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.IO;
+using ByteVector = TagLib.ByteVector;
 
 namespace GarviVo.Transfer.Util.MediaTag
 {

@@ -8,7 +8,6 @@ using System.Text.RegularExpressions;
 using System.Diagnostics;
 using System.Drawing;
 
-using DroidKit.Enum;
 using Service.Export.Model;
 using Mozilla.CharDet;
 using System.Text;

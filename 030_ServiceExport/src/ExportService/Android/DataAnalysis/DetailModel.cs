@@ -1,4 +1,3 @@
-using DroidKit.Enum;
 
 namespace Service.Export.ExportService.Android.DataAnalysis
 {

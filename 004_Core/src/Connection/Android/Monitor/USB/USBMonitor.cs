@@ -79,7 +79,7 @@ namespace Core.Connection.Android.Monitor.USB
                 Trace.TraceWarning("apk <" + apkFile + "> is not exists");
                 PublishMonitorErrorEventAsync(new ArgsMonitor
                 {
-                    Type = MonitorErrorType.LocalApkNotExists
+                    Type = MonitorErrorType.Apk_NotExists
                 });
                 return;
             }
@@ -428,7 +428,7 @@ namespace Core.Connection.Android.Monitor.USB
                                 PID = pid,
                                 SerialNumber = serialNumber,
                                 Brand = AndroidBrandTool.GetBrand(vid),
-                                Status = DeviceStatus.Listening
+                                Status = DeviceStatus.Waitting
                             };
                             Trace.TraceInformation("analysis device: Vid<" + vid + ">, Pid<" + pid + ">, SerialNumber<" + serialNumber + ">, Brand<" + device.Brand + ">");
                             break;
@@ -522,7 +522,7 @@ namespace Core.Connection.Android.Monitor.USB
                         {
                             // Only a device still in Listening state starts the loop, which stops
                             // a device that is already connecting from being queued again.
-                            if (device.Status == DeviceStatus.Listening)
+                            if (device.Status == DeviceStatus.Waitting)
                             {
                                 PublishConnectingEventAsync(new ArgsConnecting
                                 {
@@ -1360,7 +1360,7 @@ namespace Core.Connection.Android.Monitor.USB
                 Trace.TraceWarning("regist usb connectoin event error:" + ex.Message);
                 PublishMonitorErrorEventAsync(new ArgsMonitor
                 {
-                    Type = MonitorErrorType.USBConnection
+                    Type = MonitorErrorType.USB_RegistConnectionFailed
                 });
             }
 

@@ -1,0 +1,17 @@
+namespace Module.Base.Model.Parameter.Dialog.Permission
+{
+    /// <summary>
+    /// Handed to the Android permission dialogs: the phone, and which permission to check
+    /// (0 app, 1 secure folder, 2 USB debugging, 3 superuser app, 4 stay awake, 5 install,
+    /// 6 unknown sources).
+    /// </summary>
+    public class AndroidPermissionParameter : DialogWindowParameterBase
+    {
+        /// <summary>
+        /// Serial number of the phone.
+        /// </summary>
+        public string deviceNumber;
+
+        public int checkPermissionType;
+    }
+}

@@ -1,0 +1,10 @@
+namespace SqliteDAO.Interface
+{
+    /// <summary>
+    /// The kind of data a backup database holds.
+    /// </summary>
+    public enum DBTypeEnum
+    {
+        Photo
+    }
+}

@@ -1,0 +1,7 @@
+namespace Core.AndroidSupport.Model
+{
+    public class CreatePhotoAlbumTrack
+    {
+        public string albumName { get; set; }
+    }
+}

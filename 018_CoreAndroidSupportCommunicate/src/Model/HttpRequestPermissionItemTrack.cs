@@ -1,0 +1,7 @@
+namespace Core.AndroidSupport.Model
+{
+    public class HttpRequestPermissionItemTrack
+    {
+        public string id { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using GarviVo.Parsers.Information.Model;
+
+namespace GarviVo.Parsers.Information.Interface
+{
+    /// <summary>
+    /// The voicemail query every voicemail reader supplies.
+    /// </summary>
+    public interface IVoiceMailBase
+    {
+        List<VoiceMail> QueryVoicemail();
+    }
+}

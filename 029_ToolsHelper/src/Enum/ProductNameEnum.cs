@@ -1,0 +1,10 @@
+namespace ToolsHelper.Enum
+{
+    /// <summary>
+    /// Product name of a licence (LicenseInfoEntity.ProductName).
+    /// </summary>
+    public enum ProductNameEnum
+    {
+        None
+    }
+}

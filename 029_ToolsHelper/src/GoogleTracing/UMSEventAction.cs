@@ -1,0 +1,10 @@
+namespace ToolsHelper.GoogleTracing
+{
+    /// <summary>
+    /// Analytics action of the user manager server category.
+    /// </summary>
+    public enum UMSEventAction
+    {
+        Register
+    }
+}

@@ -1,0 +1,30 @@
+using Service.Export.ExportFormat.ExportExcel;
+using Service.Export.ExportFormat.ExportHtml;
+using Utilities.Config;
+
+namespace Service.Export.ExportFormat
+{
+    /// <summary>
+    /// Picks the writer for a data category in the chosen format; null where no writer exists
+    /// for the pair (callers then export nothing for it).
+    /// </summary>
+    public static class EFormatService
+    {
+        public static EFormatBase CreateExportService(ExportCategoryType category, ExportFormatType format)
+        {
+            var isSheet = format == ExportFormatType.CSV || format == ExportFormatType.EXCEL || format == ExportFormatType.XLSX;
+            switch (category)
+            {
+                case ExportCategoryType.Contact:
+                    return isSheet ? new EExcelContact() : null;
+                case ExportCategoryType.Calendar:
+                    return isSheet ? new EExcelCalendar() : null;
+                case ExportCategoryType.Wifi:
+                    return isSheet ? new EExcelWiFi() : null;
+                case ExportCategoryType.Chat:
+                    return format == ExportFormatType.HTML ? new EHtmlChat() : null;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+namespace Project.Enums.Control
+{
+    /// <summary>
+    /// Keys of the values handed on with a navigation (the name is the key).
+    /// </summary>
+    public enum NavigationParameter
+    {
+        AndroidMover,
+        DataDisplayedVM,
+        DeviceConnectType,
+        DeviceToDevice_Model,
+        Extract,
+        Guide,
+        Guide_Back_To_Home,
+        GuideParameter,
+        Identifying,
+        MainView,
+        MainViewModel,
+        ModuleParamater,
+        ModuleParameter,
+        NavigationIndex,
+        Param,
+        PARAMETER_DATA,
+        RecoverModuleParameter,
+        RecoverSwitchFunction,
+        RootView,
+        SelectFunctionIndex,
+        TransmissionResult,
+        UpdateNavigation
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Utilities.ThreadOperation
+{
+    /// <summary>
+    /// Runs queued actions on the thread pool, at most maxParallel at a time. Once skipped,
+    /// actions that have not started yet are dropped.
+    /// </summary>
+    public class SemaphoreTool : ThreadControl
+    {
+        private readonly SemaphoreSlim _semaphore;
+
+        /// <summary>
+        /// taskCount: how many actions the caller means to queue (0 when not known).
+        /// </summary>
+        public SemaphoreTool(int taskCount, int maxParallel)
+        {
+            TaskCount = taskCount;
+            _semaphore = new SemaphoreSlim(maxParallel, maxParallel);
+        }
+
+        public int TaskCount { get; }
+
+        public Task InvokeByTask(Action<object> action, object parameter)
+        {
+            return Task.Run(() =>
+            {
+                _semaphore.Wait();
+                try
+                {
+                    CheckThread();
+                    if (!IsSkip)
+                    {
+                        action(parameter);
+                    }
+                }
+                finally
+                {
+                    _semaphore.Release();
+                }
+            });
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+namespace Utilities.ThreadOperation
+{
+    /// <summary>
+    /// One request to stop work: every ThreadControl paused while the request is open is resumed
+    /// together when it closes, whether the stop was confirmed or not.
+    /// </summary>
+    public class ThreadHandle
+    {
+        private readonly List<ThreadControl> _paused = new List<ThreadControl>();
+
+        internal void AddPaused(ThreadControl control)
+        {
+            lock (_paused)
+            {
+                if (!_paused.Contains(control))
+                {
+                    _paused.Add(control);
+                }
+            }
+        }
+
+        internal void ResumeAll()
+        {
+            lock (_paused)
+            {
+                _paused.ForEach(p => p.ResumeThread());
+                _paused.Clear();
+            }
+        }
+    }
+}

@@ -1,0 +1,615 @@
+// Stands in for an Android phone on USB with the program's helper app: adb's answers (through
+// the cmd.exe stand-in, Program) and the helper app's HTTP service on the ports adb forwards.
+// What it answers comes from the folder the test lays out:
+//   deviceinfo.json  - the app's /deviceinfo answer
+//   contacts.json    - JSON array of contacts; contacts/<id>.jpg a contact's picture
+//   calllog.json     - JSON array of call log entries
+//   video/<album>/*  - the videos, one folder an album
+// The helper app's web socket (phone port 9999) takes the program's frames into SocketLog;
+// SendToPc sends it a text frame.
+// An apk file given to "adb install" holds the package name on its first line and the version
+// name on its second.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json.Linq;
+
+namespace AndroidPhone
+{
+    public class EmulatedPhone : IDisposable
+    {
+        /// <summary>
+        /// The port the helper app listens on inside the phone.
+        /// </summary>
+        public const int AppPort = 9928;
+
+        /// <summary>
+        /// The port the helper app's web socket listens on inside the phone.
+        /// </summary>
+        public const int SocketPort = 9999;
+
+        private readonly Dictionary<int, TcpListener> _socketListeners = new Dictionary<int, TcpListener>();
+        private readonly List<NetworkStream> _sockets = new List<NetworkStream>();
+
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly Dictionary<string, string> _installed = new Dictionary<string, string>();
+        private readonly Dictionary<int, int> _forwards = new Dictionary<int, int>();
+        private readonly object _lock = new object();
+        private int _controlPort;
+        private string _runningPackage;
+
+        public EmulatedPhone(string folder, string serialNumber)
+        {
+            Folder = folder;
+            SerialNumber = serialNumber;
+        }
+
+        public string Folder { get; }
+
+        public string SerialNumber { get; }
+
+        /// <summary>
+        /// The state "adb devices" shows: device, unauthorized or offline.
+        /// </summary>
+        public string State { get; set; } = "device";
+
+        public bool IsPlugged { get; set; } = true;
+
+        /// <summary>
+        /// Every adb command received, one line each.
+        /// </summary>
+        public List<string> AdbLog { get; } = new List<string>();
+
+        /// <summary>
+        /// Every text frame the program sent over the web socket.
+        /// </summary>
+        public List<string> SocketLog { get; } = new List<string>();
+
+        public string RunningPackage
+        {
+            get { lock (_lock) { return _runningPackage; } }
+        }
+
+        /// <summary>
+        /// Starts listening, puts the cmd.exe stand-in first on PATH and points it, in this process
+        /// and its children, at this phone.
+        /// </summary>
+        public void Start()
+        {
+            string cmd = typeof(Program).Assembly.Location;
+            string path = Environment.GetEnvironmentVariable("PATH") ?? "";
+            if (!path.StartsWith(Path.GetDirectoryName(cmd) + Path.PathSeparator))
+            {
+                Environment.SetEnvironmentVariable("PATH", Path.GetDirectoryName(cmd) + Path.PathSeparator + path);
+            }
+            if (Path.DirectorySeparatorChar == '/')
+            {
+                // Found on PATH only when it may be executed; mono runs it as a managed program.
+                System.Diagnostics.Process.Start("chmod", "+x \"" + cmd + "\"").WaitForExit();
+            }
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            _controlPort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            _listener.Prefixes.Add("http://127.0.0.1:" + _controlPort + "/");
+            _listener.Start();
+            new Thread(Listen) { IsBackground = true, Name = "EmulatedPhone" }.Start();
+            Environment.SetEnvironmentVariable(Program.PhoneVariable, "127.0.0.1:" + _controlPort);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable(Program.PhoneVariable, null);
+            _listener.Close();
+            lock (_lock)
+            {
+                foreach (var listener in _socketListeners.Values)
+                {
+                    listener.Stop();
+                }
+                _sockets.ForEach(p => p.Close());
+            }
+        }
+
+        private void Listen()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try
+                {
+                    context = _listener.GetContext();
+                }
+                catch (Exception)
+                {
+                    return;
+                }
+                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+            }
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            try
+            {
+                int port = context.Request.Url.Port;
+                int phonePort;
+                lock (_lock)
+                {
+                    _forwards.TryGetValue(port, out phonePort);
+                }
+                if (port == _controlPort && context.Request.Url.AbsolutePath == "/adb")
+                {
+                    string[] lines;
+                    using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                    {
+                        lines = reader.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    }
+                    Reply(context, 200, Encoding.UTF8.GetBytes(Adb(lines[0], lines.Skip(1).ToList())));
+                }
+                else if (phonePort == AppPort && IsPlugged && RunningPackage != null)
+                {
+                    ServeApp(context);
+                }
+                else
+                {
+                    // Nothing listens there on the phone: the connection is dropped.
+                    context.Response.Abort();
+                }
+            }
+            catch (Exception)
+            {
+                context.Response.Abort();
+            }
+        }
+
+        #region adb
+        /// <summary>
+        /// What adb prints when no phone is attached.
+        /// </summary>
+        public static string NoDeviceAnswer(List<string> args)
+        {
+            if (args.Count > 0 && args[0] == "devices")
+            {
+                return "List of devices attached\r\n\r\n";
+            }
+            if (args.Count > 1 && args[0] == "-s")
+            {
+                return "error: device '" + args[1] + "' not found\r\n";
+            }
+            return "error: no devices/emulators found\r\n";
+        }
+
+        private string Adb(string workingFolder, List<string> args)
+        {
+            lock (_lock)
+            {
+                AdbLog.Add(string.Join(" ", args));
+            }
+            if (args.Count == 0)
+            {
+                return "adb: usage: no command\r\n";
+            }
+            if (args[0] == "devices")
+            {
+                return "List of devices attached\r\n" + (IsPlugged ? SerialNumber + "\t" + State + "\r\n" : "") + "\r\n";
+            }
+            if (args[0] == "kill-server")
+            {
+                return "";
+            }
+            if (args[0] == "start-server")
+            {
+                return "* daemon started successfully\r\n";
+            }
+            if (args[0] != "-s" || args.Count < 3)
+            {
+                return "adb: unknown command " + args[0] + "\r\n";
+            }
+            if (!IsPlugged || !args[1].Equals(SerialNumber, StringComparison.OrdinalIgnoreCase))
+            {
+                return NoDeviceAnswer(args);
+            }
+            if (State != "device")
+            {
+                return "error: device " + State + "\r\n";
+            }
+            var command = args.Skip(2).ToList();
+            lock (_lock)
+            {
+                switch (command[0])
+                {
+                    case "install":
+                        return Install(Path.Combine(workingFolder, command.Last()));
+                    case "uninstall":
+                        return _installed.Remove(command.Last()) ? "Success\r\n" : "Failure [DELETE_FAILED_INTERNAL_ERROR]\r\n";
+                    case "forward":
+                        return Forward(command);
+                    case "reboot":
+                        return "";
+                    case "shell":
+                        return Shell(command.Skip(1).ToList());
+                }
+            }
+            return "adb: unknown command " + command[0] + "\r\n";
+        }
+
+        private string Install(string apkPath)
+        {
+            if (!File.Exists(apkPath))
+            {
+                return "adb: failed to stat " + apkPath + ": No such file or directory\r\n";
+            }
+            var lines = File.ReadAllLines(apkPath);
+            if (lines.Length == 0 || string.IsNullOrWhiteSpace(lines[0]))
+            {
+                return "Performing Streamed Install\r\nadb: failed to install " + apkPath + ": Failure [INSTALL_PARSE_FAILED_NOT_APK]\r\n";
+            }
+            _installed[lines[0].Trim()] = lines.Length > 1 ? lines[1].Trim() : "";
+            return "Performing Streamed Install\r\nSuccess\r\n";
+        }
+
+        private string Forward(List<string> command)
+        {
+            if (command.Count == 2 && command[1] == "--remove-all")
+            {
+                foreach (var port in _forwards.Keys.ToList())
+                {
+                    RemoveForward(port);
+                }
+                return "";
+            }
+            if (command.Count == 3 && command[1] == "--remove")
+            {
+                return RemoveForward(TcpPort(command[2])) ? "" : "adb: error: listener '" + command[2] + "' not found\r\n";
+            }
+            if (command.Count == 3 && command[1].StartsWith("tcp:") && command[2].StartsWith("tcp:"))
+            {
+                int local = TcpPort(command[1]);
+                int remote = TcpPort(command[2]);
+                RemoveForward(local);
+                _forwards[local] = remote;
+                if (remote == AppPort)
+                {
+                    _listener.Prefixes.Add("http://127.0.0.1:" + local + "/");
+                }
+                else if (remote == SocketPort)
+                {
+                    var listener = new TcpListener(IPAddress.Loopback, local);
+                    listener.Start();
+                    _socketListeners[local] = listener;
+                    new Thread(() => AcceptSockets(listener)) { IsBackground = true, Name = "EmulatedPhoneSocket" }.Start();
+                }
+                return "";
+            }
+            return "adb: usage: adb forward --remove LOCAL\r\n";
+        }
+
+        private bool RemoveForward(int port)
+        {
+            int remote;
+            if (!_forwards.TryGetValue(port, out remote))
+            {
+                return false;
+            }
+            _forwards.Remove(port);
+            if (remote == AppPort)
+            {
+                _listener.Prefixes.Remove("http://127.0.0.1:" + port + "/");
+            }
+            TcpListener socketListener;
+            if (_socketListeners.TryGetValue(port, out socketListener))
+            {
+                socketListener.Stop();
+                _socketListeners.Remove(port);
+            }
+            return true;
+        }
+
+        private static int TcpPort(string spec)
+        {
+            int port;
+            return spec.StartsWith("tcp:") && int.TryParse(spec.Substring(4), out port) ? port : -1;
+        }
+
+        private string Shell(List<string> command)
+        {
+            string line = string.Join(" ", command);
+            if (line.StartsWith("pm list packages"))
+            {
+                string filter = command.Count > 3 ? command[3] : "";
+                return string.Concat(_installed.Keys.Where(p => p.Contains(filter)).Select(p => "package:" + p + "\r\n"));
+            }
+            if (line.StartsWith("pm clear ") || line.StartsWith("am force-stop "))
+            {
+                if (_runningPackage == command.Last())
+                {
+                    _runningPackage = null;
+                }
+                return line.StartsWith("pm clear ") ? "Success\r\n" : "";
+            }
+            if (line.StartsWith("am start "))
+            {
+                string component = command.Last();
+                string package = component.Split('/')[0];
+                if (!_installed.ContainsKey(package))
+                {
+                    return "Error: Activity class {" + component + "} does not exist.\r\n";
+                }
+                _runningPackage = package;
+                return "Starting: Intent { act=android.intent.action.MAIN cat=[android.intent.category.LAUNCHER] cmp=" + component + " }\r\n";
+            }
+            if (line.StartsWith("dumpsys package "))
+            {
+                string version;
+                if (!_installed.TryGetValue(command.Last(), out version))
+                {
+                    return "Unable to find package: " + command.Last() + "\r\n";
+                }
+                return "Activity Resolver Table:\r\n\r\nPackages:\r\n  Package [" + command.Last() + "]:\r\n    versionName=" + version + "\r\n";
+            }
+            if (line.StartsWith("input keyevent"))
+            {
+                return "";
+            }
+            return "/system/bin/sh: " + command[0] + ": not found\r\n";
+        }
+        #endregion
+
+        #region helper app web socket
+        /// <summary>
+        /// Sends a text frame to every program connected to the helper app's web socket.
+        /// </summary>
+        public void SendToPc(string text)
+        {
+            byte[] payload = Encoding.UTF8.GetBytes(text);
+            var frame = new List<byte> { 0x81 };
+            if (payload.Length < 126)
+            {
+                frame.Add((byte)payload.Length);
+            }
+            else
+            {
+                frame.Add(126);
+                frame.Add((byte)(payload.Length >> 8));
+                frame.Add((byte)payload.Length);
+            }
+            frame.AddRange(payload);
+            lock (_lock)
+            {
+                foreach (var socket in _sockets)
+                {
+                    socket.Write(frame.ToArray(), 0, frame.Count);
+                }
+            }
+        }
+
+        private void AcceptSockets(TcpListener listener)
+        {
+            try
+            {
+                while (true)
+                {
+                    var client = listener.AcceptTcpClient();
+                    new Thread(() => ServeSocket(client)) { IsBackground = true }.Start();
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Answers the web socket handshake while the app runs, then reads the program's frames
+        /// (masked, as clients send them) until it closes.
+        /// </summary>
+        private void ServeSocket(TcpClient client)
+        {
+            var stream = client.GetStream();
+            try
+            {
+                string request = "";
+                while (!request.EndsWith("\r\n\r\n"))
+                {
+                    int b = stream.ReadByte();
+                    if (b < 0)
+                    {
+                        return;
+                    }
+                    request += (char)b;
+                }
+                var key = request.Split(new[] { "\r\n" }, StringSplitOptions.None)
+                    .FirstOrDefault(l => l.StartsWith("Sec-WebSocket-Key:", StringComparison.OrdinalIgnoreCase));
+                if (key == null || RunningPackage == null)
+                {
+                    client.Close();
+                    return;
+                }
+                string accept;
+                using (var sha1 = System.Security.Cryptography.SHA1.Create())
+                {
+                    accept = Convert.ToBase64String(sha1.ComputeHash(Encoding.ASCII.GetBytes(key.Substring(18).Trim() + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
+                }
+                byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n\r\n");
+                stream.Write(answer, 0, answer.Length);
+                lock (_lock)
+                {
+                    _sockets.Add(stream);
+                }
+                while (true)
+                {
+                    int opcode = stream.ReadByte() & 0x0F;
+                    int length = stream.ReadByte() & 0x7F;
+                    if (length == 126)
+                    {
+                        length = (stream.ReadByte() << 8) | stream.ReadByte();
+                    }
+                    var mask = ReadBytes(stream, 4);
+                    var payload = ReadBytes(stream, length);
+                    for (int i = 0; i < payload.Length; i++)
+                    {
+                        payload[i] ^= mask[i % 4];
+                    }
+                    if (opcode == 8)
+                    {
+                        break;
+                    }
+                    if (opcode == 1)
+                    {
+                        lock (_lock)
+                        {
+                            SocketLog.Add(Encoding.UTF8.GetString(payload));
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+            finally
+            {
+                lock (_lock)
+                {
+                    _sockets.Remove(stream);
+                }
+                client.Close();
+            }
+        }
+
+        private static byte[] ReadBytes(Stream stream, int count)
+        {
+            var data = new byte[count];
+            int read = 0;
+            while (read < count)
+            {
+                int n = stream.Read(data, read, count - read);
+                if (n <= 0)
+                {
+                    throw new EndOfStreamException();
+                }
+                read += n;
+            }
+            return data;
+        }
+        #endregion
+
+        #region helper app
+        private void ServeApp(HttpListenerContext context)
+        {
+            string body;
+            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+            {
+                body = reader.ReadToEnd();
+            }
+            switch (context.Request.Url.AbsolutePath)
+            {
+                case "/deviceinfo":
+                    ReplyFile(context, "deviceinfo.json");
+                    return;
+                case "/contact/list":
+                    ReplyPage(context, "contacts.json", body);
+                    return;
+                case "/callog/list":
+                    ReplyPage(context, "calllog.json", body);
+                    return;
+                case "/contact/head/img":
+                    ReplyFile(context, Path.Combine("contacts", context.Request.QueryString["key"] + ".jpg"));
+                    return;
+                case "/video/album":
+                    ReplyAlbums(context, "video");
+                    return;
+                case "/video/list":
+                    ReplyAlbumFiles(context, "video", body);
+                    return;
+                case "/download":
+                    ReplyFile(context, context.Request.QueryString["key"]);
+                    return;
+            }
+            Reply(context, 404, new byte[0]);
+        }
+
+        private void ReplyAlbums(HttpListenerContext context, string kind)
+        {
+            var folder = new DirectoryInfo(Path.Combine(Folder, kind));
+            var albums = new JArray();
+            if (folder.Exists)
+            {
+                foreach (var album in folder.GetDirectories().OrderBy(d => d.Name))
+                {
+                    albums.Add(new JObject { ["id"] = album.Name, ["name"] = album.Name, ["count"] = album.GetFiles().Length });
+                }
+            }
+            Reply(context, 200, Encoding.UTF8.GetBytes(albums.ToString()));
+        }
+
+        /// <summary>
+        /// Answers an {albumId, start, count} request with {list}; each file's downloadUrl is its
+        /// path in the phone folder.
+        /// </summary>
+        private void ReplyAlbumFiles(HttpListenerContext context, string kind, string body)
+        {
+            var request = JObject.Parse(body);
+            var album = new DirectoryInfo(Path.Combine(Folder, kind, (string)request["albumId"]));
+            var list = new JArray();
+            if (album.Exists)
+            {
+                foreach (var file in album.GetFiles().OrderBy(f => f.Name).Skip((int)request["start"]).Take((int)request["count"]))
+                {
+                    string key = kind + "/" + album.Name + "/" + file.Name;
+                    list.Add(new JObject { ["id"] = key, ["name"] = file.Name, ["size"] = file.Length, ["downloadUrl"] = key });
+                }
+            }
+            Reply(context, 200, Encoding.UTF8.GetBytes(new JObject { ["list"] = list }.ToString()));
+        }
+
+        private void ReplyFile(HttpListenerContext context, string name)
+        {
+            string path = Path.GetFullPath(Path.Combine(Folder, name ?? ""));
+            if (!path.StartsWith(Path.GetFullPath(Folder)))
+            {
+                Reply(context, 404, new byte[0]);
+                return;
+            }
+            Reply(context, File.Exists(path) ? 200 : 404, File.Exists(path) ? File.ReadAllBytes(path) : new byte[0]);
+        }
+
+        /// <summary>
+        /// Answers a {start, count} request with {start, list}: start is where the next page
+        /// begins, -1 after the last.
+        /// </summary>
+        private void ReplyPage(HttpListenerContext context, string name, string body)
+        {
+            string path = Path.Combine(Folder, name);
+            if (!File.Exists(path))
+            {
+                Reply(context, 404, new byte[0]);
+                return;
+            }
+            var request = JObject.Parse(body);
+            int start = (int)request["start"];
+            int count = (int)request["count"];
+            var all = JArray.Parse(File.ReadAllText(path));
+            int next = start + count < all.Count ? start + count : -1;
+            var page = new JObject
+            {
+                ["start"] = next,
+                ["list"] = new JArray(all.Skip(start).Take(count))
+            };
+            Reply(context, 200, Encoding.UTF8.GetBytes(page.ToString()));
+        }
+
+        private static void Reply(HttpListenerContext context, int status, byte[] data)
+        {
+            context.Response.StatusCode = status;
+            context.Response.ContentLength64 = data.Length;
+            context.Response.OutputStream.Write(data, 0, data.Length);
+            context.Response.Close();
+        }
+        #endregion
+    }
+}

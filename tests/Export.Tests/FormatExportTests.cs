@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Service.Export.ExportFormat;
+using Service.Export.Model;
+using Utilities.Config;
+using Xunit;
+
+namespace Export.Tests
+{
+    /// <summary>
+    /// The sheet writers that EFormatService hands out, written to a folder and read back.
+    /// </summary>
+    public class FormatExportTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "export-tests-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_folder))
+            {
+                Directory.Delete(_folder, true);
+            }
+        }
+
+        [Fact]
+        public void ContactsAreWrittenAsCsvRows()
+        {
+            var contacts = new List<EContactModel>
+            {
+                new EContactModel { FullName = "Ann Lee", Note = "says \"hi\", often" },
+                new EContactModel { FullName = "Bo" },
+            };
+            contacts[0].PhoneNumber.Add(new KeyValue { Key = "Mobile", Value = "555 0100" });
+            contacts[0].PhoneNumber.Add(new KeyValue { Key = "Work", Value = "555 0199" });
+
+            var export = EFormatService.CreateExportService(ExportCategoryType.Contact, ExportFormatType.CSV);
+            var progress = new List<double>();
+            export.ExportProgressEvent += progress.Add;
+            export.StartExport(contacts, _folder);
+
+            var text = File.ReadAllText(Path.Combine(_folder, "Contact.csv"), Encoding.UTF8);
+            Assert.Contains("\"Ann Lee\",", text);
+            Assert.Contains("\"says \"\"hi\"\", often\"", text);
+            Assert.Contains("Mobile      555 0100 \r\nWork      555 0199 \r\n", text);
+            Assert.Contains("\"Bo\",", text);
+            Assert.Equal(2, export.SuccessCount);
+            Assert.Equal(new double[] { 50, 100 }, progress);
+        }
+
+        [Fact]
+        public void CalendarAndWiFiSheetsHoldOneRowAnItem()
+        {
+            var calendar = EFormatService.CreateExportService(ExportCategoryType.Calendar, ExportFormatType.XLSX);
+            calendar.StartExport(new List<ECalendarModel>
+            {
+                new ECalendarModel { Title = "Dentist", Place = "Main St", StartDateTime = new DateTime(2021, 3, 7, 14, 5, 0) },
+            }, _folder);
+            var wifi = EFormatService.CreateExportService(ExportCategoryType.Wifi, ExportFormatType.CSV);
+            wifi.StartExport(new List<EWiFiModel> { new EWiFiModel { WifiName = "home", Password = "pa,ss" } }, _folder);
+
+            var calendarLines = File.ReadAllLines(Directory.GetFiles(_folder, "*.csv").Single(p => !p.EndsWith("WiFi.csv")));
+            Assert.Equal("\"Dentist\",,\"03-07-2021 14:05:00\",,\"Main St\"", calendarLines[1]);
+            Assert.Equal("\"home\",\"pa,ss\"", File.ReadAllLines(Path.Combine(_folder, "WiFi.csv"))[1]);
+            Assert.Null(EFormatService.CreateExportService(ExportCategoryType.CallLog, ExportFormatType.CSV));
+        }
+
+        [Fact]
+        public void UnwritableTargetReportsEveryItemFailed()
+        {
+            // A folder standing where Contact.csv would go makes the file impossible to create.
+            Directory.CreateDirectory(Path.Combine(_folder, "Contact.csv"));
+            var contacts = new List<EContactModel> { new EContactModel { FullName = "Ann" }, new EContactModel { FullName = "Bo" } };
+            var failed = new List<object>();
+
+            var export = EFormatService.CreateExportService(ExportCategoryType.Contact, ExportFormatType.EXCEL);
+            export.ExportSignleFailedEvent += failed.Add;
+            export.StartExport(contacts, _folder);
+
+            Assert.Equal(contacts, failed);
+            Assert.Equal(0, export.SuccessCount);
+        }
+    }
+}

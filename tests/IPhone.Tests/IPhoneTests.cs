@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IPhoneConnector;
+using Xunit;
+
+namespace IPhone.Tests
+{
+    [Collection("EmulatedIPhone")]
+    public class IPhoneTests
+    {
+        [Fact]
+        public void DeviceFilesAreListedAndCopiedAsWritten()
+        {
+            using (TempFolder device = new TempFolder())
+            using (TempFolder pc = new TempFolder())
+            {
+                device.File("Books/a.epub", "book one");
+                device.File("Books/Sub/b.pdf", "book two");
+                IPhoneConnector.IPhone phone = device.Attach("12.4");
+
+                Assert.True(phone.IsConnected);
+                Assert.Equal("TESTSERIAL01", phone.SerialNumber);
+                List<string> paths = new List<string>();
+                phone.GetItemPaths("/Books", ref paths);
+                Assert.Equal(new[] { "/Books/Sub/b.pdf", "/Books/a.epub" }, paths.OrderBy(p => p, System.StringComparer.Ordinal));
+                Assert.Equal(FileType.Folder, phone.GetFileInfo("/Books/Sub").Type);
+
+                string local = Path.Combine(pc.Path, "a.epub");
+                Assert.True(phone.CopyFileFromDevice("/Books/a.epub", local));
+                Assert.Equal("book one", File.ReadAllText(local));
+
+                Assert.False(phone.CopyFileFromDevice("/Books/missing.epub", Path.Combine(pc.Path, "x")));
+                Assert.Null(phone.GetFileInfo("/Books/missing.epub"));
+            }
+        }
+
+        [Fact]
+        public void MobileSyncIsOffWhenTheDeviceRefusesTheService()
+        {
+            using (TempFolder device = new TempFolder())
+            {
+                IPhoneConnector.IPhone phone = device.Attach("12.4");
+                MobileSyncService sync = new MobileSyncService();
+                sync.InitSyncService(phone);
+
+                sync.StartMobileSyncService();
+
+                Assert.False(sync.MobileSyncStatus);
+                Assert.Null(sync.StartQuerySessionWithDomain("com.apple.Contacts"));
+            }
+        }
+    }
+}

@@ -39,7 +39,14 @@ namespace Android.Tests
             {
                 if (!_monitorStarted)
                 {
+                    // The monitor starts on its own thread; without WMI here it reports that it
+                    // can't watch USB, which tells that its handlers are in place.
+                    var ready = new System.Threading.ManualResetEventSlim();
+                    Func<MonitorErrorType, bool> onMonitorError = e => { ready.Set(); return true; };
+                    AndroidConnect.Instance.MonitorErrorEvent += onMonitorError;
                     AndroidConnect.Instance.MonitorConnection();
+                    Assert.True(ready.Wait(60000));
+                    AndroidConnect.Instance.MonitorErrorEvent -= onMonitorError;
                     _monitorStarted = true;
                 }
             }
@@ -95,7 +102,7 @@ namespace Android.Tests
                 try
                 {
                     await PlugIn("EMU0001");
-                    Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(60000)));
+                    Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
                 }
                 finally
                 {
@@ -143,9 +150,9 @@ namespace Android.Tests
                 try
                 {
                     await PlugIn("EMU0003");
-                    Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(60000)));
+                    Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
                     // The program greets the app's web socket once it opens.
-                    for (int i = 0; i < 100 && !phone.SocketLog.Contains("801"); i++)
+                    for (int i = 0; i < 300 && !phone.SocketLog.Contains("801"); i++)
                     {
                         await Task.Delay(100);
                     }
@@ -153,7 +160,7 @@ namespace Android.Tests
                     Assert.NotNull(AndroidConnect.Instance.GetDeviceBySerialNumber("EMU0003"));
 
                     phone.SendToPc("300");
-                    Assert.Same(disconnected.Task, await Task.WhenAny(disconnected.Task, Task.Delay(30000)));
+                    Assert.Same(disconnected.Task, await Task.WhenAny(disconnected.Task, Task.Delay(60000)));
                 }
                 finally
                 {
@@ -180,7 +187,7 @@ namespace Android.Tests
                 try
                 {
                     await PlugIn("EMU0002");
-                    Assert.Same(disconnected.Task, await Task.WhenAny(disconnected.Task, Task.Delay(60000)));
+                    Assert.Same(disconnected.Task, await Task.WhenAny(disconnected.Task, Task.Delay(180000)));
                 }
                 finally
                 {

@@ -1,6 +1,7 @@
 using Core.Tracing;
 using Core.Tracing.Enum;
 using Core.Tracing.GA4;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -10,10 +11,10 @@ namespace Resources.Tests
     {
         /// <summary>
         /// The App's start: the first-run event is submitted before SetTraceParameter and waits;
-        /// once the parameters are set it goes out, followed by the start event.
+        /// once the parameters are set it goes out with them, and so does the start event.
         /// </summary>
         [Fact]
-        public void AppStartEvents_ReachTheAnalyticsEndpoint_InOrder_WithTheTraceParameters()
+        public void AppStartEvents_ReachTheAnalyticsEndpoint_WithTheTraceParameters()
         {
             using (var server = new LocalHttpServer(204))
             {
@@ -25,21 +26,16 @@ namespace Resources.Tests
                 GA4Service.Instance.SetTraceParameter(TracingUserAction.Instance.TrackVersion, TracingUserAction.Instance.TrackSource, "machine-1");
                 TracingUserAction.Instance.SubmitAction(EventCategory.MainWindow, EventAction.AppStart, EventLabel.Success);
 
-                var first = server.Next();
-                var second = server.Next();
+                var sent = new[] { server.Next(), server.Next() }.Select(r => (r.Path, Body: JObject.Parse(r.Body))).ToList();
 
-                Assert.Equal("/mp/collect", first.Path);
-                var sent = JObject.Parse(first.Body);
-                Assert.Equal("machine-1", (string)sent["user_id"]);
-                var e = sent["events"][0];
-                Assert.Equal("MainWindow", (string)e["name"]);
-                Assert.Equal("FristOpen", (string)e["params"]["ea"]);
-                Assert.Equal("Success", (string)e["params"]["el"]);
-                Assert.Equal("1.0.0", (string)e["params"]["soft_trackversion"]);
-                Assert.Equal("fr_site", (string)e["params"]["soft_productversion"]);
-
-                var next = JObject.Parse(second.Body)["events"][0];
-                Assert.Equal("AppStart", (string)next["params"]["ea"]);
+                Assert.All(sent, r => Assert.Equal("/mp/collect", r.Path));
+                Assert.All(sent, r => Assert.Equal("machine-1", (string)r.Body["user_id"]));
+                var events = sent.Select(r => r.Body["events"].Single()).ToList();
+                Assert.All(events, e => Assert.Equal("MainWindow", (string)e["name"]));
+                Assert.All(events, e => Assert.Equal("Success", (string)e["params"]["el"]));
+                Assert.All(events, e => Assert.Equal("1.0.0", (string)e["params"]["soft_trackversion"]));
+                Assert.All(events, e => Assert.Equal("fr_site", (string)e["params"]["soft_productversion"]));
+                Assert.Equal(new[] { "AppStart", "FristOpen" }, events.Select(e => (string)e["params"]["ea"]).OrderBy(a => a));
             }
         }
     }

@@ -52,6 +52,21 @@ namespace WhatsApp.Tests
             return file;
         }
 
+        /// <summary>
+        /// The file a Windows-style path ("folder\\a\\b") names, made reachable for SQLite as
+        /// IOSFile does.
+        /// </summary>
+        public static string WindowsPath(string windowsPath)
+        {
+            string file = windowsPath.Replace('\\', Path.DirectorySeparatorChar);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            if (Path.DirectorySeparatorChar == '/')
+            {
+                symlink(file, windowsPath);
+            }
+            return file;
+        }
+
         public static string BackupKey(string domainAndPath)
         {
             using (var sha1 = SHA1.Create())

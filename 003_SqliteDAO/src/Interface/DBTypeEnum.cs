@@ -5,6 +5,8 @@ namespace SqliteDAO.Interface
     /// </summary>
     public enum DBTypeEnum
     {
-        Photo
+        Photo,
+        CallHistory,
+        Message
     }
 }

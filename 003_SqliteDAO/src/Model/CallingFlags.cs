@@ -14,5 +14,9 @@ namespace SqliteDAO.Model
     IncomingFaceTime,
     OutgoingFaceTime,
     CanceledFacetime,
+    // The same kinds under the names the export code reads.
+    MISSED = MissedCall,
+    INCOMING = IncomingCall,
+    OUTGOING = OutgoingCall,
   }
 }

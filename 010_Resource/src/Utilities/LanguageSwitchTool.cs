@@ -361,7 +361,7 @@ namespace Resource.Utilities
                 length += stream.Read(content, length, content.Length);
             } while (length < content.Length);
 
-            languageModel.LImageSource = ImageHelper.GetBitmapSource(content);
+            languageModel.LImageSource = ImageHelper.GetBitMapSource(content);
         }
 
         private void ReadLanguageResource(LanguageModel languageModel, string xamlPath)

@@ -13,7 +13,6 @@ using Microsoft.Win32;
 using Utilities.Extensions;
 using Utilities.EncryptAndDecrypt;
 using Utilities.Config;
-using Utilities.Exceptions;
 
 namespace Service.DllResSvrLibrary.Resister
 {

@@ -89,7 +89,7 @@ namespace Utilities.Config
 
         /// <summary>
         /// The file format chosen for the export setting key (stored as ".NAME" or "NAME");
-        /// without a choice, the format the key is named after (HTML_PC gives HTML), else CSV.
+        /// without a choice, the format named in the key (HTML_PC and SOCIAL_HTML_PC give HTML), else CSV.
         /// </summary>
         public ExportFormatType GetExportFormat(CSecondNodeKey key)
         {
@@ -98,9 +98,16 @@ namespace Utilities.Config
             {
                 value = GetValueOfSecondNode<string>(CRootKey.ExportFormatSetting, key);
             }
-            if (TryParseFormat(value, out ExportFormatType format) || TryParseFormat(key.ToString().Split('_')[0], out format))
+            if (TryParseFormat(value, out ExportFormatType format))
             {
                 return format;
+            }
+            foreach (var part in key.ToString().Split('_'))
+            {
+                if (TryParseFormat(part, out format))
+                {
+                    return format;
+                }
             }
             return ExportFormatType.CSV;
         }

@@ -50,7 +50,7 @@ namespace Utilities.EncryptAndDecrypt
                     return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(data, 0, data.Length));
                 }
             }
-            catch (Exception ex) when (ex is FormatException || ex is CryptographicException)
+            catch (Exception ex) when (ex is FormatException || ex is CryptographicException || ex is ArgumentException)
             {
                 Trace.TraceWarning("decrypt failed: " + ex.Message);
                 return "";

@@ -35,6 +35,19 @@ namespace Utilities.Extensions
             return string.IsNullOrEmpty(value);
         }
 
+        /// <summary>
+        /// Path.GetFileName / Path.GetExtension of the path (null for null).
+        /// </summary>
+        public static string GetFileName(this string path)
+        {
+            return Path.GetFileName(path);
+        }
+
+        public static string GetExtension(this string path)
+        {
+            return Path.GetExtension(path);
+        }
+
         public static bool EqualsIgnoreCase(this string value, string other)
         {
             return string.Equals(value, other, StringComparison.OrdinalIgnoreCase);

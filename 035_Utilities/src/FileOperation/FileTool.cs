@@ -85,7 +85,7 @@ namespace Utilities.FileOperation
         /// <summary>
         /// The name with the characters a file name may not hold replaced.
         /// </summary>
-        public static string GetAvailableFileName(string fileName)
+        public static string GetAvailableFileName(this string fileName)
         {
             return CorrectStringTool.CorrectFileName(fileName);
         }

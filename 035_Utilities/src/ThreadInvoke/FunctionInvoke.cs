@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Threading;
@@ -68,8 +69,18 @@ namespace Utilities.ThreadInvoke
             }
             else
             {
-                dispatcher.Invoke(work);
+                InvokeOn(dispatcher, work);
             }
+        }
+
+        /// <summary>
+        /// Kept apart so that InvokeByMainThread also compiles where WindowsBase lacks this
+        /// member (Mono), since it is only reached with a running WPF application.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void InvokeOn(Dispatcher dispatcher, Action work)
+        {
+            dispatcher.Invoke(work);
         }
 
         private static void Run(Action action, string name, Action<string> errorEvent, Action<bool> finalEvent)

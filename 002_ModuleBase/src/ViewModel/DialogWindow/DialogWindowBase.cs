@@ -8,12 +8,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Module.Base.ViewModel;
-using Resource.Languages;
 using Prism.Commands;
-using Utilities.EnumExt;
-using Module.Base.View.WindowView;
 using Utilities;
-using Module.Base.View.UserContorl.CustomControl;
 
 namespace Module.Base.ViewModel.DialogWindow
 {

@@ -88,5 +88,69 @@ namespace Utilities.WPF.Photo
         {
             return GetBitMapSource(GetPhotoThumbnailData(photoPath));
         }
+        /// <summary>
+        /// The picture file, decoded once (frozen); null when it is missing or no picture.
+        /// </summary>
+        public static BitmapSource GetBitmapSource(string path)
+        {
+            return GetThumbnailFromFile(path, 0, 0);
+        }
+
+        /// <summary>
+        /// As GetBitMapSource: the picture held in bytes.
+        /// </summary>
+        public static BitmapSource GetBitmapSource(byte[] bytes)
+        {
+            return GetBitMapSource(bytes);
+        }
+
+        /// <summary>
+        /// The picture file decoded at the given size (0 keeps the file's own size for that
+        /// side; one side alone keeps the proportions); null when it is missing or no picture.
+        /// </summary>
+        public static BitmapSource GetThumbnailFromFile(string path, int width, int height)
+        {
+            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            {
+                return null;
+            }
+            try
+            {
+                var image = new BitmapImage();
+                image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
+                image.DecodePixelWidth = Math.Max(0, width);
+                image.DecodePixelHeight = Math.Max(0, height);
+                image.UriSource = new Uri(Path.GetFullPath(path));
+                image.EndInit();
+                image.Freeze();
+                return image;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// The picture in bytes scaled to width x height, as JPEG bytes; the bytes as they were
+        /// when they are no picture.
+        /// </summary>
+        public static byte[] GetScalingImageData(byte[] bytes, int width, int height)
+        {
+            var source = GetBitMapSource(bytes);
+            if (source == null || source.PixelWidth == 0 || source.PixelHeight == 0)
+            {
+                return bytes;
+            }
+            var scaled = new TransformedBitmap(source, new System.Windows.Media.ScaleTransform((double)width / source.PixelWidth, (double)height / source.PixelHeight));
+            var encoder = new JpegBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(scaled));
+            using (var stream = new MemoryStream())
+            {
+                encoder.Save(stream);
+                return stream.ToArray();
+            }
+        }
     }
 }

@@ -1,5 +1,5 @@
 using Module.Base.Enums;
-using Module.Base.Model.Parameter.Navigate;
+using Module.Base.Model.Parameter;
 using Project.Enums.Control;
 
 namespace Module.Base.Model.Other.EntityModel

@@ -1,18 +1,12 @@
 using Module.Base.Enums;
 using Module.Base.Model.Other.EntityModel;
-using Module.Base.Model.Other.FunctionModel;
 using Module.Base.Model.Parameter;
-using Module.Base.Utility;
 using Module.Base.ViewModel.Module;
 using Project.Enums.Control;
-using Project.Enums.Control.NavigationParameter;
 using Prism.Regions;
 using Prism.Commands;
-using Utilities.UI.CommonControl.ViewModel;
 using Service.Android.Connection;
 using Service.Android;
-using Service.Export.Controller.Flash;
-using Service.Export.GeneratedCode;
 using Project.AndroidData.Connect;
 
 namespace Module.Base.ViewModel.CommonControl.Guide

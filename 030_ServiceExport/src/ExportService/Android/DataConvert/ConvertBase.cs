@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using GarviVo.Backup.Model;
 using GarviVo.Parsers.Information.Model;
 
 namespace Service.Export.ExportService.Android.DataConvert

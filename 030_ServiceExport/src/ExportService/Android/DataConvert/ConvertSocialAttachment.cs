@@ -1,4 +1,3 @@
-using DroidKit.Enum;
 using Service.Export.ExportService.Android.DataAnalysis;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,6 +23,14 @@ namespace Service.Export.ExportService.Android.DataConvert
                     DownloadUrl=path });
             }
             return attachments.OfType<object>().ToList();
+        }
+
+        /// <summary>
+        /// Attachments go to a device as the same download items as to the PC.
+        /// </summary>
+        internal override List<object> ConvertToExportToDeviceModel(List<object> list)
+        {
+            return ConvertToExportToPCModel(list);
         }
     }
 }

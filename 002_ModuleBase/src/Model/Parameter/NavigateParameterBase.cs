@@ -3,7 +3,7 @@ using Core.Tracing.Enum;
 using System.Collections.Generic;
 using System.Text;
 
-namespace Module.Base.Model.Parameter.Navigate
+namespace Module.Base.Model.Parameter
 {
     /// <summary>
     /// Base of the parameters handed from page to page: the tracking category of the flow and the

@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Utilities.Converts;
+using Utilities.CorrectString;
+using Utilities.EncryptAndDecrypt;
+using Utilities.Plist;
+using Utilities.TimeStamp;
+using Utilities.UnitConversion;
+using Xunit;
+
+namespace Foundations.Tests
+{
+    public class ConversionTests
+    {
+        [Fact]
+        public void SizesAreShownInTheLargestUnit()
+        {
+            Assert.Equal("1.5 KB", UnitTool.GetFileSizeString(1536));
+            Assert.Equal("0 B", UnitTool.GetFileSizeString(-5));
+            Assert.Equal("1 GB", UnitTool.GetFileSizeString(1 * 1024 * 1024 * 1024L));
+
+            // A 500 MB phone asked for in GB stays in GB; 128 GB asked for in MB moves up to GB.
+            UnitType unit = UnitType.GB;
+            Assert.Equal(0.49, UnitTool.GetStorageStandard(500 * 1024 * 1024L, ref unit));
+            Assert.Equal(UnitType.GB, unit);
+            unit = UnitType.MB;
+            Assert.Equal(128, UnitTool.GetStorageStandard(128L * 1024 * 1024 * 1024, ref unit));
+            Assert.Equal(UnitType.GB, unit);
+        }
+
+        [Fact]
+        public void TimeStampsOfBothEpochsAndUnitsGiveTheSameTime()
+        {
+            var utc = new DateTime(2024, 5, 1, 12, 0, 0, DateTimeKind.Utc);
+            long milliseconds = TimeStampConverter.GetTimeStamp1970(utc);
+
+            Assert.Equal(1714564800000L, milliseconds);
+            Assert.Equal(utc.ToLocalTime(), TimeStampConverter.GetDateTimeFromTimeStamp1970(milliseconds));
+            Assert.Equal(utc.ToLocalTime(), TimeStampConverter.GetDateTimeFromTimeStamp1970(milliseconds / 1000));
+            Assert.Equal(utc.ToLocalTime(), TimeStampConverter.GetDateTimeFromTimeStamp2001(736257600));
+            Assert.Equal(utc.ToLocalTime(), milliseconds.ConvertDateTimeAuto());
+            Assert.Equal(utc.ToLocalTime(), "736257600".ConvertDateTimeAuto(2001));
+            Assert.Equal(milliseconds, TimeStampConverter.ConvertLowToHightTimeSeconds(milliseconds / 1000));
+        }
+
+        [Fact]
+        public void NamesFromThePhoneBecomeSafeFileNames()
+        {
+            Assert.Equal("a_b_c_.txt", CorrectStringTool.CorrectFileName("a:b/c?.txt"));
+            Assert.Equal(".jpg", CorrectStringTool.TryGetExtension("/sdcard/DCIM/IMG:1.jpg"));
+            Assert.Equal("IMG:1", CorrectStringTool.TryGetFileNameWithoutExtension("/sdcard/DCIM/IMG:1.jpg"));
+            Assert.Equal("", CorrectStringTool.TryGetExtension("README"));
+        }
+
+        [Fact]
+        public void PropertyListsRoundTripInBothFormats()
+        {
+            var value = new Dictionary<string, object>
+            {
+                { "Count", 3 },
+                { "Enabled", true },
+                { "Name", "iPhone" },
+                { "Items", new List<object> { "a", 2L } },
+                { "Data", new byte[] { 1, 2, 3 } }
+            };
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".plist");
+            try
+            {
+                PListReadWrite.writeBinary(value, path);
+                var binary = (Dictionary<string, object>)PListReadWrite.readPlist(path);
+                var xml = (Dictionary<string, object>)PListReadWrite.readPlist(System.Text.Encoding.UTF8.GetBytes(PListReadWrite.writeXml(value)));
+
+                foreach (var read in new[] { binary, xml })
+                {
+                    Assert.Equal(3L, (long)read["Count"]);
+                    Assert.True((bool)read["Enabled"]);
+                    Assert.Equal("iPhone", read["Name"]);
+                    Assert.Equal(new List<object> { "a", 2L }, (List<object>)read["Items"]);
+                    Assert.Equal(new byte[] { 1, 2, 3 }, (byte[])read["Data"]);
+                }
+                Assert.Null(PListReadWrite.readPlist(path + ".missing"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void AccountValuesDecryptToWhatWasEncrypted()
+        {
+            string cipher = "user@example.com".AESEncrypt();
+
+            Assert.Equal(cipher, AESManage.AESEncrypt("user@example.com", false));
+            Assert.Equal("user@example.com", cipher.AESDecrypt());
+            Assert.Equal("", "not encrypted".AESDecrypt());
+        }
+    }
+}

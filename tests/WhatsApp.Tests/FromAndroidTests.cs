@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using calriVio.Service.WhatsApp;
+using calriVio.Service.WhatsApp.Merge;
+using Project.DB.WhatsApp;
+using Project.DB.WhatsApp.AndroidEntity;
+using Project.DB.WhatsApp.Model;
+using Xunit;
+
+namespace WhatsApp.Tests
+{
+    public class FromAndroidTests
+    {
+        private const string Me = "491700000000";
+        private const string Carl = "491703333333@s.whatsapp.net";
+        private const string Dora = "491704444444@s.whatsapp.net";
+        private const string Group = "120363000000000002@g.us";
+
+        /// <summary>
+        /// An Android WhatsApp backup (2022 layout): a chat with Carl (a text and a picture with its
+        /// file), a group with Carl (admin) and Dora, wa.db naming Carl, the account file.
+        /// </summary>
+        private static string WriteAndroidBackup(ChatDatabases dbs)
+        {
+            string backup = Path.Combine(dbs.Root, "androidbackup");
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            string msgstore = ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(backup, WhatsAppDataBaseType.Message));
+            using (var android = ChatDatabases.Open(msgstore))
+            {
+                ChatDatabases.CreateTable<jid>(android, "_id");
+                ChatDatabases.CreateTable<chat>(android, "_id");
+                ChatDatabases.CreateTable<message>(android, "_id");
+                ChatDatabases.CreateTable<messages>(android, "_id");
+                ChatDatabases.CreateTable<message_media>(android, "message_row_id");
+                ChatDatabases.CreateTable<message_location>(android, "message_row_id");
+                ChatDatabases.CreateTable<message_vcard>(android, "_id");
+                ChatDatabases.CreateTable<message_thumbnail>(android, "message_row_id");
+                ChatDatabases.CreateTable<message_link>(android, "_id");
+                ChatDatabases.CreateTable<message_text>(android, "message_row_id");
+                ChatDatabases.CreateTable<message_poll_option>(android, "_id");
+                ChatDatabases.CreateTable<call_log>(android, "_id");
+                ChatDatabases.CreateTable<group_participant_user>(android, "_id");
+                ChatDatabases.CreateTable<group_participants>(android, "_id");
+                ChatDatabases.CreateTable<frequent>(android, "_id");
+                ChatDatabases.CreateTable<frequents>(android, "_id");
+                ChatDatabases.CreateTable<receipts>(android, "_id");
+                ChatDatabases.Execute(android, "INSERT INTO jid (_id, user, server, type, raw_string) VALUES (1, '491703333333', 's.whatsapp.net', 0, @p0)", Carl);
+                ChatDatabases.Execute(android, "INSERT INTO jid (_id, user, server, type, raw_string) VALUES (2, '120363000000000002', 'g.us', 1, @p0)", Group);
+                ChatDatabases.Execute(android, "INSERT INTO jid (_id, user, server, type, raw_string) VALUES (3, '491704444444', 's.whatsapp.net', 0, @p0)", Dora);
+                ChatDatabases.Execute(android, "INSERT INTO chat (_id, jid_row_id, subject, created_timestamp, archived) VALUES (1, 1, NULL, @p0, 0)", now - 100000);
+                ChatDatabases.Execute(android, "INSERT INTO chat (_id, jid_row_id, subject, created_timestamp, archived) VALUES (2, 2, 'Club', @p0, 0)", now - 100000);
+                ChatDatabases.Execute(android, "INSERT INTO message (_id, chat_row_id, from_me, key_id, sender_jid_row_id, status, timestamp, received_timestamp, receipt_server_timestamp, message_type, text_data, origin, sort_id) VALUES (1, -1, 0, '-1', 0, 0, 0, 0, -1, 0, NULL, 0, 1)");
+                ChatDatabases.Execute(android, "INSERT INTO message (_id, chat_row_id, from_me, key_id, sender_jid_row_id, status, timestamp, received_timestamp, receipt_server_timestamp, message_type, text_data, origin, sort_id) VALUES (2, 1, 0, 'C1', 0, 0, @p0, @p0, @p0, 0, 'Hi Carl', 0, 2)", now - 5000);
+                ChatDatabases.Execute(android, "INSERT INTO message (_id, chat_row_id, from_me, key_id, sender_jid_row_id, status, timestamp, received_timestamp, receipt_server_timestamp, message_type, text_data, origin, sort_id) VALUES (3, 1, 1, 'C2', 0, 13, @p0, @p0, @p0, 1, NULL, 0, 3)", now - 4000);
+                ChatDatabases.Execute(android, "INSERT INTO message (_id, chat_row_id, from_me, key_id, sender_jid_row_id, status, timestamp, received_timestamp, receipt_server_timestamp, message_type, text_data, origin, sort_id) VALUES (4, 2, 0, 'G1', 3, 0, @p0, @p0, @p0, 0, 'Hello club', 0, 4)", now - 3000);
+                ChatDatabases.Execute(android, "INSERT INTO message_media (message_row_id, chat_row_id, file_path, file_size, mime_type, media_name, media_key, media_duration, width, height) VALUES (3, 1, 'Media/WhatsApp Images/Sent/IMG-2.jpg', 3, 'image/jpeg', 'IMG-2.jpg', @p0, 0, 640, 480)", new byte[] { 5 });
+                ChatDatabases.Execute(android, "INSERT INTO group_participant_user (_id, group_jid_row_id, user_jid_row_id, rank, pending) VALUES (1, 2, 1, 2, 0)");
+                ChatDatabases.Execute(android, "INSERT INTO group_participant_user (_id, group_jid_row_id, user_jid_row_id, rank, pending) VALUES (2, 2, 3, 0, 0)");
+            }
+            using (var wa = ChatDatabases.Open(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(backup, WhatsAppDataBaseType.Contact))))
+            {
+                ChatDatabases.CreateTable<wa_contacts>(wa, "_id");
+                ChatDatabases.Execute(wa, "INSERT INTO wa_contacts (jid, display_name) VALUES (@p0, 'Carl C.')", Carl);
+            }
+            File.WriteAllText(WhatsAppBackupNameConfig.GetDataBaseFullPath(backup, WhatsAppDataBaseType.Account).Replace('\\', Path.DirectorySeparatorChar),
+                "<map><string name=\"registration_jid\">" + Me + "</string></map>");
+            string image = Path.Combine(backup, "WhatsApp", "Media", "WhatsApp Images", "Sent", "IMG-2.jpg");
+            Directory.CreateDirectory(Path.GetDirectoryName(image));
+            File.WriteAllBytes(image, new byte[] { 1, 2, 3 });
+            return backup;
+        }
+
+        [Fact]
+        public void AnAndroidMessageStoreIsReadAndMergedIntoAnotherPhone()
+        {
+            using (var dbs = new ChatDatabases())
+            {
+                string backup = WriteAndroidBackup(dbs);
+
+                List<WAChat> chats = new FromAndroid2022(backup).GetWAChats();
+
+                Assert.Equal(2, chats.Count);
+                WAChat carl = chats.Single(c => c.ChatAccount == Carl);
+                Assert.Equal("Carl C.", carl.ChatName);
+                Assert.Null(carl.GroupMembers);
+                Assert.Equal(new[] { "C1", "C2" }, carl.Messages.Select(m => m.StanzaID).ToArray());
+                WAMessage hi = carl.Messages[0];
+                Assert.Equal("Hi Carl", hi.Text);
+                Assert.Equal(Carl, hi.FromAccount);
+                Assert.Equal(Me + "@s.whatsapp.net", hi.ToAccount);
+                WAMessage picture = carl.Messages[1];
+                Assert.True(picture.FromMe);
+                Assert.Equal(MessageType.Photo, picture.MessageType);
+                Assert.Equal("image/jpeg", picture.Media.MimeType);
+                Assert.Equal("Media/WhatsApp Images/Sent/IMG-2.jpg", picture.Media.AndroidToAndroidPath);
+
+                WAChat club = chats.Single(c => c.ChatAccount == Group);
+                Assert.Equal("Club", club.ChatName);
+                Assert.Equal(new[] { Carl, Dora }, club.GroupMembers.Select(m => m.MemberJID).ToArray());
+                Assert.True(club.GroupMembers[0].IsAdmin);
+                Assert.Equal(Dora, club.Messages.Single().FromAccount);
+
+                // ... and written to the other phone's message store as the same rows.
+                string target = Path.Combine(dbs.Root, "target");
+                string msgstore = Path.Combine(target, "WhatsApp", "Databases", "db", "msgstore.db");
+                using (var store = ChatDatabases.Open(msgstore))
+                {
+                    ChatDatabases.CreateTable<jid>(store, "_id");
+                    ChatDatabases.CreateTable<chat>(store, "_id");
+                    ChatDatabases.CreateTable<message>(store, "_id");
+                    ChatDatabases.CreateTable<message_media>(store, "message_row_id");
+                    ChatDatabases.CreateTable<message_location>(store, "message_row_id");
+                    ChatDatabases.CreateTable<message_vcard>(store, "_id");
+                    ChatDatabases.CreateTable<message_thumbnail>(store, "message_row_id");
+                    ChatDatabases.CreateTable<call_log>(store, "_id");
+                    ChatDatabases.CreateTable<group_participant_user>(store, "_id");
+                    ChatDatabases.CreateTable<frequent>(store, "_id");
+                    ChatDatabases.CreateTable<frequents>(store, "_id");
+                    ChatDatabases.Execute(store, "INSERT INTO message (_id, chat_row_id, from_me, key_id, sort_id) VALUES (1, -1, 0, '-1', 1)");
+                }
+                Assert.True(new ToAndroid2023(chats, null, target).InsertDb());
+                using (var android = new AndroidWhatsApp2022Db(msgstore))
+                {
+                    List<message> messages = android.GetMessage();
+                    Assert.Equal(new[] { "-1", "C1", "C2", "G1" }, messages.Select(m => m.key_id).ToArray());
+                    message copied = messages.Single(m => m.key_id == "C2");
+                    Assert.Equal(1, copied.message_type);
+                    Assert.Equal(13L, copied.status);
+                    message_media media = Assert.Single(android.GetMessage_Medias());
+                    Assert.Equal(copied._id, media.message_row_id);
+                    Assert.Equal(copied.chat_row_id, media.chat_row_id);
+                    Assert.Equal("Media/WhatsApp Images/Sent/IMG-2.jpg", media.file_path);
+                    chat carlChat = android.GetChats().Single(c => c._id == copied.chat_row_id);
+                    Assert.Equal(android.GetJids().Single(j => j.raw_string == Carl)._id, carlChat.jid_row_id);
+                    Assert.Equal(copied._id, carlChat.last_message_row_id);
+                }
+            }
+        }
+    }
+}

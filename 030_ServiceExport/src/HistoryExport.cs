@@ -31,6 +31,15 @@ namespace Service.Export
 
         public SocialDetailModel socialDetailModel { get; set; }
 
+        static HistoryExport()
+        {
+            // The fonts BulidFont looks through, for PDFsharp to draw with.
+            if (PdfSharp.Fonts.GlobalFontSettings.FontResolver == null)
+            {
+                PdfSharp.Fonts.GlobalFontSettings.FontResolver = new FontFileResolver(Application.StartupPath, Environment.GetFolderPath(Environment.SpecialFolder.Fonts));
+            }
+        }
+
         public string _savePath { get; set; }
 
         public virtual void HistoryToExport()

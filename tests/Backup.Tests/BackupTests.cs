@@ -60,6 +60,61 @@ namespace Backup.Tests
         }
 
         [Fact]
+        public void MessagesAndCallsOfABackupAreRead()
+        {
+            using (var backup = new BackupFolder())
+            {
+                byte[] picture = { 0xFF, 0xD8, 9 };
+                string attachment = "Library/SMS/Attachments/ab/11/ID-1/IMG_0009.jpeg";
+                backup.WriteManifestDb(("HomeDomain", "Library/SMS/sms.db", null), ("MediaDomain", attachment, picture),
+                    ("HomeDomain", "Library/CallHistoryDB/CallHistory.storedata", null));
+                Assert.Equal(BackupManager.FN_Message, BackupFolder.Key("HomeDomain", "Library/SMS/sms.db"));
+                using (var smsDb = BackupFolder.Open(backup.StoredFile(BackupManager.FN_Message)))
+                {
+                    BackupFolder.Execute(smsDb, "CREATE TABLE chat (ROWID INTEGER PRIMARY KEY, chat_identifier TEXT, style INTEGER, display_name TEXT)");
+                    BackupFolder.Execute(smsDb, "CREATE TABLE message (ROWID INTEGER PRIMARY KEY, text TEXT, subject TEXT, date INTEGER, is_from_me INTEGER, is_sent INTEGER, cache_has_attachments INTEGER)");
+                    BackupFolder.Execute(smsDb, "CREATE TABLE chat_message_join (chat_id INTEGER, message_id INTEGER)");
+                    BackupFolder.Execute(smsDb, "CREATE TABLE attachment (ROWID INTEGER PRIMARY KEY, filename TEXT, mime_type TEXT, created_date INTEGER, transfer_name TEXT)");
+                    BackupFolder.Execute(smsDb, "CREATE TABLE message_attachment_join (message_id INTEGER, attachment_id INTEGER)");
+                    BackupFolder.Execute(smsDb, "INSERT INTO chat VALUES (1, '+491701111111', 45, ''), (2, 'chat123', 43, 'Team')");
+                    BackupFolder.Execute(smsDb, "INSERT INTO message VALUES (1, 'Hi', NULL, 600000000000000000, 0, 0, 0), (2, NULL, NULL, 600000100000000000, 1, 1, 1), (3, 'Team news', NULL, 600000050000000000, 0, 0, 0)");
+                    BackupFolder.Execute(smsDb, "INSERT INTO chat_message_join VALUES (1, 2), (1, 1), (2, 3)");
+                    BackupFolder.Execute(smsDb, "INSERT INTO attachment VALUES (1, @p0, 'image/jpeg', 600000100, 'IMG_0009.jpeg')", "~/" + attachment);
+                    BackupFolder.Execute(smsDb, "INSERT INTO message_attachment_join VALUES (2, 1)");
+                }
+                using (var callDb = BackupFolder.Open(backup.StoredFile(BackupManager.FN_Callhistory8)))
+                {
+                    BackupFolder.Execute(callDb, "CREATE TABLE ZCALLRECORD (Z_PK INTEGER PRIMARY KEY, ZADDRESS TEXT, ZDATE REAL, ZDURATION REAL, ZORIGINATED INTEGER, ZANSWERED INTEGER, ZCALLTYPE INTEGER)");
+                    BackupFolder.Execute(callDb, "INSERT INTO ZCALLRECORD VALUES (1, '+491701111111', 600000000, 61.5, 1, 1, 1), (2, '+491702222222', 600000100, 0, 0, 0, 1), (3, 'a@b.c', 600000200, 30, 0, 1, 8)");
+                }
+
+                var sms = new SMSDataDAL(new Version(15, 0), backup.Path);
+                Assert.True(sms.InitNormalDataBase(backup.Path));
+                Assert.True(sms.QueryDataBaseData());
+                SMSChatModel person = sms.SMSItemList.Single(c => c.ChatId == 1);
+                Assert.Equal("+491701111111", person.ContactName);
+                Assert.Equal(new[] { 1, 2 }, person.MsgModelList.Select(m => m.RowId).ToArray());
+                Assert.Equal(600000100000000000, person.LastMsgDate);
+                SMSMessageModel sent = person.MsgModelList[1];
+                Assert.Equal(1, sent.IsFromMe);
+                SMSAttachmentModel jpeg = Assert.Single(sent.AttachmentList);
+                Assert.Equal("image/jpeg", jpeg.MimeType);
+                Assert.Equal(picture, File.ReadAllBytes(Assert.Single(jpeg.AttachDetailList).AttachFilePath));
+                Assert.Equal("Team", sms.SMSItemList.Single(c => c.ChatId == 2).ContactName);
+
+                var calls = new CallHistoryDataDAL(new Version(15, 0));
+                Assert.True(calls.InitNormalDataBase(backup.Path));
+                Assert.True(calls.QueryDataBaseData());
+                Assert.Equal(new[] { CallingFlags.OutgoingCall, CallingFlags.MissedCall, CallingFlags.IncomingFaceTime }, calls.CallHistoryList.Select(c => c.CallingType).ToArray());
+                Assert.Equal(61.5, calls.CallHistoryList[0].Duration);
+                Assert.Equal(new DateTime(2020, 1, 6, 10, 40, 0, DateTimeKind.Utc), calls.CallHistoryList[0].Date.ToUniversalTime());
+
+                // A backup without them: nothing to read.
+                Assert.False(new CallHistoryDataDAL(new Version(7, 0)).InitNormalDataBase(backup.Path));
+            }
+        }
+
+        [Fact]
         public async Task AnUnencryptedBackupIsRegisteredAndTakesAnyPassword()
         {
             using (var backup = new BackupFolder())

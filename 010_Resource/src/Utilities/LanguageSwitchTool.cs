@@ -361,7 +361,7 @@ namespace Resource.Utilities
                 length += stream.Read(content, length, content.Length);
             } while (length < content.Length);
 
-            languageModel.LImageSource = ImageHelper.GetBitMapSource(content);
+            languageModel.LImageSource = ImageHelper.GetBitmapSource(content);
         }
 
         private void ReadLanguageResource(LanguageModel languageModel, string xamlPath)

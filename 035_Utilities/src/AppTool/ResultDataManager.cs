@@ -49,5 +49,44 @@ namespace Utilities.AppTool
                 ResultList.Add(new ResultModel { TransmissionType = type, FailedType = result, TransferItem = transferItem });
             }
         }
+        /// <summary>
+        /// How many items the running transfer handles.
+        /// </summary>
+        public double TotalCount { get; private set; }
+
+        /// <summary>
+        /// How many items were recorded as not transferred.
+        /// </summary>
+        public double FailedCount
+        {
+            get
+            {
+                lock (_lock)
+                {
+                    return ResultList.Count;
+                }
+            }
+        }
+
+        public void AddTotalCount(double count)
+        {
+            lock (_lock)
+            {
+                TotalCount += count;
+            }
+        }
+
+        /// <summary>
+        /// Forgets the last transfer's results and counts, before a new one starts.
+        /// </summary>
+        public static void ClearRecord()
+        {
+            lock (_instance._lock)
+            {
+                _instance.ResultList.Clear();
+                _instance.SuccessCount = 0;
+                _instance.TotalCount = 0;
+            }
+        }
     }
 }

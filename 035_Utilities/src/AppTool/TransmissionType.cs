@@ -10,6 +10,16 @@ namespace Utilities.AppTool
         Calendar,
         Export,
         EXPORT,
-        Request
+        Request,
+        Category,
+        Files,
+        PhoneToPhone,
+        DeviceToDevice,
+        CategoryExport,
+        Import,
+        WhatsAppAttachmentToDevice,
+        PhoneToComputer,
+        WhatsAppToDevice,
+        File
     }
 }

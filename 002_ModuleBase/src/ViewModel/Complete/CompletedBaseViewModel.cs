@@ -1,4 +1,3 @@
-using Module.Base.Interface;
 using Module.Base.Utilities;
 using Module.Base.View.Animation;
 using Module.Base.ViewModel.Module;

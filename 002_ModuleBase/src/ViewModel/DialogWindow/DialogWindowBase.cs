@@ -138,6 +138,14 @@ namespace Module.Base.ViewModel.DialogWindow
         {
         }
 
+        /// <summary>
+        /// Closes the dialog without a result (the opener reads it as cancelled).
+        /// </summary>
+        public void CloseDialog()
+        {
+            CloseDialog(false);
+        }
+
         public void CloseDialog(bool result, object data = null)
         {
             // Invoke is synchronous and marshals to the UI thread, so this can be called from

@@ -8,7 +8,6 @@ using Core.Extensions;
 using Google.Protobuf;
 using GarviVo.Parsers.Information;
 using GarviVo.Parsers.Information.Model;
-using PhoneFormat.PhoneNumbers;
 using Project.Enums.BackupRestore;
 using Project.Enums.Data;
 using Project.Enums.Global;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Media;
 using DB.AndroidDataBase.Model.InfomationModel;
-using Module.Base.Extensions;
 using Project.Enums.Data;
 using Resource.Utilities;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using DB.AndroidDataBase.Model.InfomationModel;
-using Module.Base.Extensions;
 using Module.Base.Model.DataDisplayed;
 using Project.Enums.Data;
 using Resource.Utilities;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DB.AndroidDataBase.Model.InfomationModel;
 using IMBCalendarAccount = Content.Export.IMBCalendarAccount;
-using Module.Base.Extensions;
 
 namespace Module.Base.Model.DataDisplayed.Data
 {

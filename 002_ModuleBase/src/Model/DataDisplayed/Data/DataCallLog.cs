@@ -1,6 +1,5 @@
 using System.Linq;
 using DB.AndroidDataBase.Model.InfomationModel;
-using Module.Base.Extensions;
 using Project.Enums.Data;
 using Project.Enums.SocialApp;
 using Resource.Utilities;

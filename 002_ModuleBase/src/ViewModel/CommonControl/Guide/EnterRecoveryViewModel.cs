@@ -4,7 +4,6 @@ using Module.Base.Model.Parameter;
 using Module.Base.ViewModel.Module;
 using Project.CommonResources.StyleCommon;
 using Project.Enums.Control;
-using Project.Enums.Control.NavigationParameter;
 using Prism.Commands;
 using Prism.Regions;
 using Service.WhatsApp;

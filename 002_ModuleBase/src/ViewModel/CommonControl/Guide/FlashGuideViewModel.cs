@@ -3,8 +3,6 @@ using Core.Tracing;
 using Core.Tracing.Enum;
 using Module.Base.Model.Parameter;
 using Project.Enums.Control.ConfirmWindow;
-using Project.Enums.Control.NavigationBar;
-using Project.Enums.Control.NavigationParameter;
 using Project.Enums.Source;
 using Module.Base.Enums;
 using Module.Base.ViewModel.Module;
@@ -14,12 +12,8 @@ using Project.Enums.Control;
 using Service.Android;
 using Service.Android.Connection;
 using Utilities;
-using Utilities.UI.CommonControl.ViewModel;
 using Module.Base.Enums;
 using Module.Base.Model.Other.EntityModel;
-using Module.Base.Utility;
-using Service.Export.Controller.Flash;
-using Service.Export.GeneratedCode;
 using Project.AndroidData.Connect;
 
 namespace Module.Base.ViewModel.CommonControl.Guide

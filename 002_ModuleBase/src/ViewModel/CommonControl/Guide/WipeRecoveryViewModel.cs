@@ -1,4 +1,3 @@
-using Module.Base.Utility;
 using Module.Base.Enums;
 using Module.Base.Model.Other.EntityModel;
 using Module.Base.ViewModel.Module;
@@ -6,12 +5,9 @@ using Project.Enums.Control;
 using Prism.Regions;
 using Service.Android.Connection;
 using Service.Android;
-using Service.Export.Controller.Flash;
-using Service.Export.GeneratedCode;
 using Project.AndroidData.Connect;
 using Project.Enums.Control.ConfirmWindow;
 using Module.Base.Model.Parameter;
-using Project.Enums.Control.NavigationParameter;
 using Prism.Commands;
 
 namespace Module.Base.ViewModel.CommonControl.Guide

@@ -22,7 +22,7 @@ namespace Module.Base.ViewModel.DialogWindow.Permission.Android
     /// </summary>
     public class CheckPermissionViewModel : DialogWindowBase
     {
-        private Module.Base.Model.Parameter.Dialog.Permission.AndroidPermissionParameter permissionParameter;
+        private global::Module.Base.Model.Parameter.Dialog.Permission.AndroidPermissionParameter permissionParameter;
 
         public override void DialogOpened(IDialogParameters parameters)
         {

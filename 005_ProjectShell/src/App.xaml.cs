@@ -1,4 +1,3 @@
-using Core.Downloader.Busines.Enum;
 using Core.Tracing;
 using Core.Tracing.Enum;
 using Core.Tracing.GA4;
@@ -20,18 +19,12 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Utilities.Config;
-using Utilities.Converter;
-using Utilities.HttpHelper;
-using Utilities.Log;
 using Utilities.ProcessOperation;
-using Utilities.Python;
-using Utilities.Web;
 using Utilities.Win32;
 using Utilities.ThreadInvoke;
 using Resource.Utilities;
 using Utilities;
 using Utilities.AppTool;
-using PartitionScan.Utilities;
 
 namespace Project.Shell
 {

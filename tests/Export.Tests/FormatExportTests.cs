@@ -51,6 +51,32 @@ namespace Export.Tests
         }
 
         [Fact]
+        public void ContactsAreWrittenAsVcardsThatParseBack()
+        {
+            var contacts = new List<EContactModel>
+            {
+                new EContactModel { FullName = "Ann Lee", LastName = "Lee", Note = "line one\nline two" },
+                new EContactModel { FullName = "Bo", LastName = "Bo" },
+            };
+            contacts[0].PhoneNumber.Add(new KeyValue { Key = "Mobile", Value = "555 0100" });
+            contacts[0].Email.Add(new KeyValue { Key = "Work", Value = "ann@example.org" });
+            contacts[1].PhoneNumber.Add(new KeyValue { Key = "Home", Value = "555 0200" });
+
+            var export = EFormatService.CreateExportService(ExportCategoryType.Contact, ExportFormatType.VCF);
+            export.StartExport(contacts, _folder);
+
+            var path = Path.Combine(_folder, "Contact.vcf");
+            Assert.Contains("FN:Ann Lee\r\n", File.ReadAllText(path));
+            var parsed = new Service.Export.ExportService.Android.DataAnalysis.AnalysisVCF().AnalysisFile(path);
+            Assert.Equal(new[] { "Lee", "Bo" }, parsed.Select(p => p.LastName.Trim()));
+            Assert.Equal("line one\nline two", parsed[0].Note);
+            Assert.Equal("555 0100", Assert.Single(parsed[0].PhoneNumber).Value);
+            Assert.Equal("ann@example.org", Assert.Single(parsed[0].Email).Value);
+            Assert.Equal("555 0200", Assert.Single(parsed[1].PhoneNumber).Value);
+            Assert.Equal(2, export.SuccessCount);
+        }
+
+        [Fact]
         public void CalendarAndWiFiSheetsHoldOneRowAnItem()
         {
             var calendar = EFormatService.CreateExportService(ExportCategoryType.Calendar, ExportFormatType.XLSX);

@@ -7,7 +7,8 @@ using Xunit;
 namespace Export.Tests
 {
     /// <summary>
-    /// AnalysisVCF, as ConvertContact calls it, on files written here.
+    /// AnalysisVCF, as ConvertContact calls it, on a card file in a legacy charset (the two-card
+    /// round trip is in FormatExportTests).
     /// </summary>
     public class VcfParseTests : IDisposable
     {
@@ -21,26 +22,6 @@ namespace Export.Tests
         public void Dispose()
         {
             Directory.Delete(_folder, true);
-        }
-
-        [Fact]
-        public void TwoCardsGiveTwoContactsWithTheirPhonesAndMails()
-        {
-            var path = Path.Combine(_folder, "two.vcf");
-            File.WriteAllText(path,
-                "BEGIN:VCARD\r\nVERSION:3.0\r\nN:Lee\r\nTEL;TYPE=CELL:555 0100\r\nEMAIL;TYPE=WORK:ann@example.org\r\nNOTE:first\r\nEND:VCARD\r\n" +
-                "BEGIN:VCARD\r\nVERSION:3.0\r\nN:Bo\r\nTEL;TYPE=HOME:555 0200\r\nTEL;TYPE=WORK:555 0300\r\nEND:VCARD\r\n",
-                new UTF8Encoding(false));
-
-            var contacts = new AnalysisVCF().AnalysisFile(path);
-
-            Assert.Equal(2, contacts.Count);
-            Assert.Equal("Lee", contacts[0].LastName);
-            Assert.Equal("first", contacts[0].Note);
-            Assert.Equal("555 0100", Assert.Single(contacts[0].PhoneNumber).Value);
-            Assert.Equal("ann@example.org", Assert.Single(contacts[0].Email).Value);
-            Assert.Equal(new[] { "555 0200", "555 0300" }, contacts[1].PhoneNumber.ConvertAll(p => p.Value));
-            Assert.Empty(contacts[1].Email);
         }
 
         [Fact]

@@ -1,10 +1,8 @@
-using Model.Screen;
 using Module.Base.Model.DataDisplayed;
 using Project.AndroidData.Connect;
 using Project.Enums.Data;
 using Service.Android;
 using Service.Android.Connection;
-using SQLite3DB.Data;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

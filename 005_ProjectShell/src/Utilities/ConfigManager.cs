@@ -6,7 +6,7 @@ using System.Threading;
 using Resource.Utilities;
 using Utilities.Exceptions;
 using Utilities.FileOperation;
-using Utilities.Plist.PListReadWrite;
+using Utilities.Plist;
 
 namespace Project.Shell.Utilities
 {

@@ -1,5 +1,6 @@
 using Service.Export.ExportFormat.ExportExcel;
 using Service.Export.ExportFormat.ExportHtml;
+using Service.Export.ExportFormat.ExportVcf;
 using Utilities.Config;
 
 namespace Service.Export.ExportFormat
@@ -16,7 +17,7 @@ namespace Service.Export.ExportFormat
             switch (category)
             {
                 case ExportCategoryType.Contact:
-                    return isSheet ? new EExcelContact() : null;
+                    return isSheet ? new EExcelContact() : format == ExportFormatType.VCF ? new EVcfContact() : null;
                 case ExportCategoryType.Calendar:
                     return isSheet ? new EExcelCalendar() : null;
                 case ExportCategoryType.Wifi:

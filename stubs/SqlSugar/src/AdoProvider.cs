@@ -2,8 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 
-// Stands in for SqlSugar's Ado: SQL run as it is on the client's connection (System.Data.SQLite),
-// and the transaction around it.
+// Stands in for SqlSugar's Ado: SQL run as it is on the client's connection (System.Data.SQLite).
 namespace SqlSugar
 {
     public class AdoProvider
@@ -15,31 +14,11 @@ namespace SqlSugar
             _client = client;
         }
 
-        internal bool IsInTransaction { get; private set; }
-
         /// <summary>
         /// A connection the caller opened (e.g. with its own transaction): when set, every command
         /// runs on it and it is left open.
         /// </summary>
         public SQLiteConnection Connection { get; set; }
-
-        public void BeginTran()
-        {
-            ExecuteCommand("BEGIN");
-            IsInTransaction = true;
-        }
-
-        public void CommitTran()
-        {
-            IsInTransaction = false;
-            ExecuteCommand("COMMIT");
-        }
-
-        public void RollbackTran()
-        {
-            IsInTransaction = false;
-            ExecuteCommand("ROLLBACK");
-        }
 
         public int ExecuteCommand(string sql)
         {

@@ -76,7 +76,7 @@ namespace SqlSugar
 
         internal void AfterCommand()
         {
-            if (_config.IsAutoCloseConnection && !Ado.IsInTransaction)
+            if (_config.IsAutoCloseConnection)
             {
                 Close();
             }

@@ -1,7 +1,6 @@
 using Module.Base.Model.Activation.Preferences;
 using Module.Base.ViewModel.DialogWindow;
 using Project.Enums.Control;
-using Project.Enums.Language;
 using Prism.Commands;
 using Service.DllResSvrLibrary;
 using System;

@@ -10,8 +10,6 @@ using Project.Events.EnableChanged;
 using Utilities;
 using Utilities.AppTool;
 using Utilities.TWeb;
-using Utilities.UI;
-using Utilities.UI.Value;
 using Utilities.WPF.UI;
 
 namespace Module.Base.ViewModel.Complete

@@ -1,4 +1,3 @@
-using calriVio.Service.WhatsAppTransfer.BuildData;
 using Module.Base.Model.Parameter.Dialog.Permission;
 using Module.Base.ViewModel;
 using Prism.Commands;
@@ -8,10 +7,8 @@ using Prism.Services.Dialogs;
 using Project.AndroidData.Connect;
 using Project.AndroidData.Connect.Enums;
 using Project.Enums.Control;
-using Resource.Languages;
 using Service.Android.Connection;
 using Service.Android.Device;
-using Service.Google.Model;
 using System;
 using System.Linq;
 using System.Windows;

@@ -10,7 +10,7 @@ using Utilities.AppTool;
 using Utilities.Config;
 using Utilities.Extensions;
 using Utilities.FileOperation;
-using Utilities.Plist.PListReadWrite;
+using Utilities.Plist;
 using Utilities.ThreadInvoke;
 
 namespace Project.Shell.Utilities.UpdateConfig

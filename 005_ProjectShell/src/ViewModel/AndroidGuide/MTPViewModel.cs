@@ -1,6 +1,5 @@
 using Core.Tracing;
 using Core.Tracing.Enum;
-using Core.Tracing.Helper;
 using Module.Base.ViewModel.DialogWindow;
 using Project.Enums.Control;
 using Prism.Commands;

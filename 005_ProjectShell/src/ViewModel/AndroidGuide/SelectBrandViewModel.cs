@@ -1,7 +1,6 @@
 using Core.Tracing;
 using Core.Tracing.Enum;
 using Module.Base.Model;
-using Module.Base.Other;
 using Module.Base.ViewModel.DialogWindow;
 using Prism.Commands;
 using Prism.Services.Dialogs;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Core.Connection.Android;
-using Core.Connection.Model;
 using Core.Tracing;
 using Core.Tracing.Enum;
 using Module.Base.Model;

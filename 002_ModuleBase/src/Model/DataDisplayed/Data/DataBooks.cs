@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Media;
-using DB.AndroidDataBase.Model.InfomationModel;
 using Project.Enums.Data;
 using Resource.Utilities;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DB.AndroidDataBase.Model.InfomationModel;
 using Module.Base.Model.DataDisplayed;
 using Project.Enums.Data;
 using Resource.Utilities;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using DB.AndroidDataBase.Model.InfomationModel;
 using IMBCalendarAccount = Content.Export.IMBCalendarAccount;
 
 namespace Module.Base.Model.DataDisplayed.Data

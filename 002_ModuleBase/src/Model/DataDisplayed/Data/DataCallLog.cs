@@ -1,9 +1,7 @@
 using System.Linq;
-using DB.AndroidDataBase.Model.InfomationModel;
 using Project.Enums.Data;
 using Project.Enums.SocialApp;
 using Resource.Utilities;
-using Content.Export;
 using Module.Base.Model.DataDisplayed;
 using System;
 using System.Windows.Media;

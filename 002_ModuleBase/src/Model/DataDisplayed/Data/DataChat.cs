@@ -1,14 +1,11 @@
-using DB.AndroidDataBase.Model.InfomationModel;
 using Project.DB.WhatsApp.Model;
 using Project.Enums.Data;
 using Project.Enums.SocialApp;
-using Project.Extend.SocailApp;
 using Resource.Utilities;
 using Service.Android;
 using Service.Apple;
 using Service.Export;
 using Service.Export.Model.SocailModel;
-using Service.WhatsApp;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using CustomControls.Controls;
-using CustomControls.Controls.IElement;
-using CustomControls.Enum;
 using Utilities.WPF.UI;
 
 namespace Module.Base.View.CommonControl.DataDisplayed

@@ -1,4 +1,3 @@
-using CustomControls.Controls.IElement;
 using System;
 using System.Windows;
 using System.Windows.Controls;

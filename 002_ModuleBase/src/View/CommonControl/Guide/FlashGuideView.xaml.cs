@@ -1,4 +1,3 @@
-using CustomControls.Controls.IElement;
 using Prism.Events;
 using System;
 using System.Windows;

@@ -7,9 +7,6 @@ using Prism.Commands;
 using Prism.Regions;
 using Project.Enums.Control;
 using Project.Enums.Data;
-using Project.Events.FilePanel;
-using Project.Events.ProjectBase;
-using Service.Export.DataManger;
 using Service.Export.Model.SocailModel;
 using System;
 using System.Collections.Concurrent;
@@ -38,9 +35,6 @@ using Project.Enums;
 using Resource.Utilities;
 using Utilities.ThreadInvoke;
 using Project.AndroidData.Connect;
-using Utilities.Directories;
-using Project.Attribution.Model;
-using Module.Base.Model.DataDisplayFilter;
 
 namespace Module.Base.ViewModel.CommonControl.DataDisplayed
 {

@@ -5,7 +5,6 @@ using Core.Tracing.Enum;
 using Project.AndroidData.Connect;
 using Project.AndroidData.Connect.Enums;
 using Project.AndroidData.Model;
-using Project.ControlBase;
 using Project.Enums.Control;
 using Project.Enums.Control.ConfirmWindow;
 using Module.Base.Utilities;

@@ -1,6 +1,5 @@
 using Prism.Commands;
 using Guide = Module.Base.ViewModel.CommonControl.Guide;
-using DroidKit.AndroidInterface;
 using Project.Enums.Control;
 using Service.Android.Connection;
 using Service.Android.Device;
@@ -28,7 +27,6 @@ using Utilities.TWeb;
 using System.Diagnostics;
 using Core.Tracing.Enum;
 using Core.Tracing;
-using Utilities.PCInfo;
 using Utilities.FileFolderDialog;
 
 namespace Module.Base.ViewModel.CommonControl.Guide

@@ -2,11 +2,9 @@ using Module.Base.Enums;
 using Module.Base.Model.Other.EntityModel;
 using Module.Base.Model.Parameter;
 using Module.Base.ViewModel.Module;
-using Project.CommonResources.StyleCommon;
 using Project.Enums.Control;
 using Prism.Commands;
 using Prism.Regions;
-using Service.WhatsApp;
 
 namespace Module.Base.ViewModel.CommonControl.Guide
 {

@@ -3,7 +3,6 @@ using Core.Tracing;
 using Core.Tracing.Enum;
 using Module.Base.Model.Parameter;
 using Project.Enums.Control.ConfirmWindow;
-using Project.Enums.Source;
 using Module.Base.Enums;
 using Module.Base.ViewModel.Module;
 using Prism.Commands;

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Core.Connection.Model;
 using Core.Tracing;
 using Module.Base.ViewModel.DialogWindow;
 using Project.Enums.Control;

@@ -1,5 +1,3 @@
-using CustomControls.Controls.IElement;
-using Module.Base.Model.DataDisplayed.Category;
 using Module.Base.Model.DataDisplayed.Data;
 using Module.Base.ViewModel.CommonControl.DataDisplayed.DisplayedCategory;
 using System;

@@ -4,8 +4,6 @@ using Prism.Services.Dialogs;
 using Module.Base.Model.Parameter.Dialog.Permission;
 using Module.Base.ViewModel;
 using Project.Enums.Control;
-using Resource.Languages;
-using DroidKit.Enum;
 using Resource.Utilities;
 using System.Windows.Media;
 

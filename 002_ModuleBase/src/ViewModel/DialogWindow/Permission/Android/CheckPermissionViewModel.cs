@@ -1,4 +1,3 @@
-using DroidKit.Base;
 using Module.Base.Utilities;
 using Prism.Commands;
 using Prism.Services.Dialogs;
@@ -12,7 +11,6 @@ namespace Module.Base.ViewModel.DialogWindow.Permission.Android
 {
     using System;
     using Project.Enums;
-    using Project.Enums.Android;
     using Project.Enums.Control;
     using Model.Parameter.Dialog.Permission;
 

@@ -1,4 +1,3 @@
-using DroidKit.Base;
 using Project.Enums.Control;
 using Prism.Commands;
 using Prism.Services.Dialogs;

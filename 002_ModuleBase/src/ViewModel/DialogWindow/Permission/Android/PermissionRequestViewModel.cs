@@ -1,4 +1,3 @@
-using DroidKit.Base;
 using Prism.Commands;
 using Prism.Services.Dialogs;
 using Project.AndroidData.Connect;

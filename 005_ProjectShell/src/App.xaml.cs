@@ -19,6 +19,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Utilities.Config;
+using Utilities.Log;
 using Utilities.ProcessOperation;
 using Utilities.Win32;
 using Utilities.ThreadInvoke;

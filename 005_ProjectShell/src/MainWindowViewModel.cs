@@ -252,7 +252,7 @@ internal class MainWindowViewModel : ModuleBase
         if (showActivity)
         {
             AddDialogWindowParameter(DialogWindowParameter.ActivityModel, obj);
-            OpenDialogWindow(DialogWindowName.ActivityWindow);
+            OpenDialogWindow(DialogWindowName.ActivityView);
         }
     }
 
@@ -264,10 +264,10 @@ internal class MainWindowViewModel : ModuleBase
     {
         switch (obj.ChangedType)
         {
-            case EnableChangedType.SwitchLanguageEnabled:
+            case EnableChangedType.SwitchLanguage:
                 IsSwitchLanguageEnable = obj.IsEnable;
                 break;
-            case EnableChangedType.ActivationPreferenceEnabled:
+            case EnableChangedType.ActivationPreference:
                 IsActivationPreferenceEnabled = obj.IsEnable;
                 break;
             default:
@@ -304,36 +304,36 @@ internal class MainWindowViewModel : ModuleBase
         string buyNowPageNameTag = "HP";
         switch (CurrentModuleName)
         {
-            case NavigationName.Recover:
-                pageType = PageType.BuyNowRecover;
+            case NavigationName.RecoverView:
+                pageType = PageType.BuyNow_Recovery;
                 buyNowPageNameTag = "HP-Recover";
                 break;
-            case NavigationName.Manage:
-                pageType = PageType.BuyNowManage;
+            case NavigationName.ExtractView:
+                pageType = PageType.BuyNow_Extract;
                 buyNowPageNameTag = "HP-Extract";
                 break;
-            case NavigationName.Repair:
-                pageType = PageType.BuyNowRepair;
+            case NavigationName.FixView:
+                pageType = PageType.BuyNow_Repair;
                 buyNowPageNameTag = "HP-Repair";
                 break;
-            case NavigationName.RemoveApp:
-                pageType = PageType.BuyNowReinstall;
+            case NavigationName.ReinstallOSView:
+                pageType = PageType.BuyNow_Reinstall;
                 buyNowPageNameTag = "HP-Reinstall";
                 break;
-            case NavigationName.ScreenUnlock:
-                pageType = PageType.BuyUnlock;
+            case NavigationName.RemoveView:
+                pageType = PageType.BuyNow_Unlock;
                 buyNowPageNameTag = "HP-Unlock";
                 break;
-            case NavigationName.FRP:
-                pageType = PageType.BuyBypass;
+            case NavigationName.ByPassView:
+                pageType = PageType.BuyNow_Bypass;
                 buyNowPageNameTag = "HP-Bypass";
                 break;
-            case NavigationName.Clean:
-                pageType = PageType.BuyClean;
+            case NavigationName.CleanSystemView:
+                pageType = PageType.BuyNow_Clean;
                 buyNowPageNameTag = "HP-Clean";
                 break;
-            case NavigationName.WhatsAppTransfer:
-                pageType = PageType.BuyTransfer;
+            case NavigationName.DeviceManageView:
+                pageType = PageType.BuyNow_Manager;
                 buyNowPageNameTag = "HP-Manage";
                 break;
             default:
@@ -348,48 +348,48 @@ internal class MainWindowViewModel : ModuleBase
     {
         // An unlisted module falls back to BuyNow with the Recover function.
         PageType pageType = PageType.BuyNow;
-        FunctionModel functionModel = FunctionModel.Recover;
+        FunctionModel functionModel = FunctionModel.Recover_Lost_Data;
         switch (CurrentModuleName)
         {
-            case NavigationName.Recover:
-                pageType = PageType.Recover;
-                functionModel = FunctionModel.Recover;
+            case NavigationName.RecoverView:
+                pageType = PageType.Activate_Recovery;
+                functionModel = FunctionModel.Recover_Lost_Data;
                 break;
-            case NavigationName.Manage:
+            case NavigationName.ExtractView:
             case NavigationName.TransferVideo:
             case NavigationName.BackUp:
             case NavigationName.RestoreBackup:
-                pageType = PageType.FeatureArrangement;
-                functionModel = FunctionModel.Manage;
+                pageType = PageType.Activate_Extract;
+                functionModel = FunctionModel.Extract_Importtant_Data;
                 break;
-            case NavigationName.Repair:
-                pageType = PageType.ActivateRepair;
-                functionModel = FunctionModel.Repair;
+            case NavigationName.FixView:
+                pageType = PageType.Activate_Fix;
+                functionModel = FunctionModel.Repair_System_Problem;
                 break;
-            case NavigationName.RemoveApp:
-                pageType = PageType.ActivateUninstall;
-                functionModel = FunctionModel.Reinstall;
+            case NavigationName.ReinstallOSView:
+                pageType = PageType.Activate_Reinstall;
+                functionModel = FunctionModel.Upgrade_OS;
                 break;
-            case NavigationName.ScreenUnlock:
-                pageType = PageType.ScreenLock;
-                functionModel = FunctionModel.Unlock;
+            case NavigationName.RemoveView:
+                pageType = PageType.Activate_Remove;
+                functionModel = FunctionModel.Remove_FRP_Lock;
                 break;
-            case NavigationName.FRP:
-                pageType = PageType.FRP;
-                functionModel = FunctionModel.Bypass;
+            case NavigationName.ByPassView:
+                pageType = PageType.Activate_Bypass;
+                functionModel = FunctionModel.Bypass_FRP_Lock;
                 break;
-            case NavigationName.Clean:
-                pageType = PageType.Clean;
-                functionModel = FunctionModel.Clean;
+            case NavigationName.CleanSystemView:
+                pageType = PageType.Activate_Clean;
+                functionModel = FunctionModel.Clear_System_Cache;
                 break;
-            case NavigationName.WhatsAppTransfer:
-                pageType = PageType.WhatsAppTransfer;
-                functionModel = FunctionModel.Manage;
+            case NavigationName.DeviceManageView:
+                pageType = PageType.Activate_Manager;
+                functionModel = FunctionModel.Manage_Device_Data;
                 break;
             default:
                 break;
         }
-        AddDialogWindowParameter(DialogWindowParameter.LimitPageMode, new LimitPageMode { FromPage = pageType, OpenFrom = OpenFrom.OldActivate, FunctionModel = functionModel });
+        AddDialogWindowParameter(DialogWindowParameter.LimitPageMode, new LimitPageMode { FromPage = pageType, OpenFrom = OpenFrom.MainActivate, FunctionModel = functionModel });
         // The buy URL is set before the dialog opens, so the dialog can use the URL for this page.
         URLManager.Instance.SetBuyURL(pageType);
         OpenDialogWindowNew(DialogWindowName.LimitView);
@@ -401,12 +401,12 @@ internal class MainWindowViewModel : ModuleBase
         IsExcuteSupportAnimation = false;
         // On the Recover activation page the open request is published as an event instead of
         // opening the dialog.
-        if (CurrentModuleName == NavigationName.Recover && CurrentNavigationName == NavigationName.Activation)
+        if (CurrentModuleName == NavigationName.RecoverView && CurrentNavigationName == NavigationName.Activation)
         {
             GetEvent<EventOpenSupport>().Publish(true);
             return;
         }
-        OpenSupportDialogWindow();
+        OpenSupportDialogWindow(0, true);
     }
 
     private void OnLoaded()
@@ -433,7 +433,7 @@ internal class MainWindowViewModel : ModuleBase
             dir.Add("IsCloseTitle", true);
             dir.Add("IsOver", true);
             AddDialogWindowParameter(DialogWindowParameter.DownloadPromptWindow, dir);
-            OpenDialogWindowNew(DialogWindowName.NewVersionPrompt, canDragMove: false);
+            OpenDialogWindowNew(DialogWindowName.ActiveView);
         }
         else
         {
@@ -442,7 +442,7 @@ internal class MainWindowViewModel : ModuleBase
                 dir.Add("IsCloseTitle", true);
                 dir.Add("IsOver", false);
                 AddDialogWindowParameter(DialogWindowParameter.DownloadPromptWindow, dir);
-                OpenDialogWindowNew(DialogWindowName.NewVersionPrompt, canDragMove: false);
+                OpenDialogWindowNew(DialogWindowName.ActiveView);
             }
         }
         if (ApplicationTool.IsFristOpen)
@@ -470,28 +470,28 @@ internal class MainWindowViewModel : ModuleBase
                 // absent, and an unlisted module leaves it true.
                 switch (CurrentModuleName)
                 {
-                    case NavigationName.Recover:
+                    case NavigationName.RecoverView:
                         isActivated = !info.Features.Contains("35-004");
                         break;
-                    case NavigationName.Manage:
+                    case NavigationName.ExtractView:
                         isActivated = !info.Features.Contains("35-005");
                         break;
-                    case NavigationName.Repair:
+                    case NavigationName.FixView:
                         isActivated = !info.Features.Contains("35-002");
                         break;
-                    case NavigationName.RemoveApp:
+                    case NavigationName.ReinstallOSView:
                         isActivated = !info.Features.Contains("35-006");
                         break;
-                    case NavigationName.ScreenUnlock:
+                    case NavigationName.RemoveView:
                         isActivated = !info.Features.Contains("35-001");
                         break;
-                    case NavigationName.FRP:
+                    case NavigationName.ByPassView:
                         isActivated = !info.Features.Contains("35-003");
                         break;
-                    case NavigationName.Clean:
+                    case NavigationName.CleanSystemView:
                         isActivated = !info.Features.Contains("35-007");
                         break;
-                    case NavigationName.WhatsAppTransfer:
+                    case NavigationName.DeviceManageView:
                         isActivated = !info.Features.Contains("35-008");
                         break;
                     default:
@@ -598,9 +598,9 @@ internal class MainWindowViewModel : ModuleBase
     {
         FunctionInvoke.InvokeByTaskFactory(() =>
         {
-            // With isShowPromptIfNoNeebUpdate true, the query is asked to prompt even when no
-            // update exists. The dialog below opens only when one does.
-            UpdateInfo updateInfo = AutoUpdate.Instance.QuerySoftwareUpate(isShowPromptIfNoNeebUpdate: true);
+            // An automatic check: a special version set in the config may also skip the update.
+            // The dialog below opens only when an update exists.
+            UpdateInfo updateInfo = AutoUpdate.Instance.QuerySoftwareUpate(isAutoCheck: true);
             if (updateInfo.IsHasUpdate)
             {
                 AddDialogWindowParameter(DialogWindowParameter.UpdateInfo, updateInfo);
@@ -618,7 +618,7 @@ internal class MainWindowViewModel : ModuleBase
                 OpenDialogWindow(DialogWindowName.AboutView);
                 break;
             case "Language":
-                OpenDialogWindow(DialogWindowName.LanguageSetView);
+                OpenDialogWindow(DialogWindowName.SwitchLanguageView);
                 break;
             case "CheckUpdate":
                 OpenDialogWindow(DialogWindowName.UpdateView);

@@ -5,6 +5,10 @@
 //   contacts.json    - JSON array of contacts; contacts/<id>.jpg a contact's picture
 //   calllog.json     - JSON array of call log entries
 //   video/<album>/*  - the videos, one folder an album
+//   sdcard/*         - the shared storage (/sdcard/...): the clean socket (phone port 2487) scans it
+//                      for junk and large files, /backup/apk lists its .apk files, /clean/file deletes
+//   apps.json        - JSON array of the installed apps, {packageName, name, version}
+// Processes holds the running processes that "adb shell ps" shows.
 // The helper app's web socket (phone port 9999) takes the program's frames into SocketLog;
 // SendToPc sends it a text frame.
 // An apk file given to "adb install" holds the package name on its first line and the version
@@ -32,6 +36,11 @@ namespace AndroidPhone
         /// The port the helper app's web socket listens on inside the phone.
         /// </summary>
         public const int SocketPort = 9999;
+
+        /// <summary>
+        /// The port the helper app's clean socket listens on inside the phone.
+        /// </summary>
+        public const int CleanSocketPort = 2487;
 
         private readonly Dictionary<int, TcpListener> _socketListeners = new Dictionary<int, TcpListener>();
         private readonly List<NetworkStream> _sockets = new List<NetworkStream>();
@@ -69,6 +78,11 @@ namespace AndroidPhone
         /// Every text frame the program sent over the web socket.
         /// </summary>
         public List<string> SocketLog { get; } = new List<string>();
+
+        /// <summary>
+        /// The running processes: process name (a package, or "package:service") and its RSS in KB.
+        /// </summary>
+        public Dictionary<string, long> Processes { get; } = new Dictionary<string, long>();
 
         public string RunningPackage
         {
@@ -278,12 +292,12 @@ namespace AndroidPhone
                 {
                     _listener.Prefixes.Add("http://127.0.0.1:" + local + "/");
                 }
-                else if (remote == SocketPort)
+                else if (remote == SocketPort || remote == CleanSocketPort)
                 {
                     var listener = new TcpListener(IPAddress.Loopback, local);
                     listener.Start();
                     _socketListeners[local] = listener;
-                    new Thread(() => AcceptSockets(listener)) { IsBackground = true, Name = "EmulatedPhoneSocket" }.Start();
+                    new Thread(() => AcceptSockets(listener, remote)) { IsBackground = true, Name = "EmulatedPhoneSocket" }.Start();
                 }
                 return "";
             }
@@ -331,6 +345,10 @@ namespace AndroidPhone
                 {
                     _runningPackage = null;
                 }
+                foreach (var name in Processes.Keys.Where(p => p.Split(':')[0] == command.Last()).ToList())
+                {
+                    Processes.Remove(name);
+                }
                 return line.StartsWith("pm clear ") ? "Success\r\n" : "";
             }
             if (line.StartsWith("am start "))
@@ -352,6 +370,10 @@ namespace AndroidPhone
                     return "Unable to find package: " + command.Last() + "\r\n";
                 }
                 return "Activity Resolver Table:\r\n\r\nPackages:\r\n  Package [" + command.Last() + "]:\r\n    versionName=" + version + "\r\n";
+            }
+            if (line == "ps -A -o RSS,NAME")
+            {
+                return "     RSS NAME\r\n" + string.Concat(Processes.Select(p => p.Value.ToString().PadLeft(8) + " " + p.Key + "\r\n"));
             }
             if (line.StartsWith("input keyevent"))
             {
@@ -389,13 +411,18 @@ namespace AndroidPhone
             }
         }
 
-        private void AcceptSockets(TcpListener listener)
+        private void AcceptSockets(TcpListener listener, int phonePort)
         {
             try
             {
                 while (true)
                 {
                     var client = listener.AcceptTcpClient();
+                    if (phonePort == CleanSocketPort)
+                    {
+                        new Thread(() => ServeCleanSocket(client)) { IsBackground = true }.Start();
+                        continue;
+                    }
                     new Thread(() => ServeSocket(client)) { IsBackground = true }.Start();
                 }
             }
@@ -481,6 +508,52 @@ namespace AndroidPhone
             }
         }
 
+        /// <summary>
+        /// Answers one scan request line, {scan: "trash", fileTypes} or {scan: "bigfile", minSize},
+        /// with one line {path, size, fileType} for each file of the shared storage that matches,
+        /// then closes.
+        /// </summary>
+        private void ServeCleanSocket(TcpClient client)
+        {
+            using (client)
+            {
+                try
+                {
+                    var stream = client.GetStream();
+                    var request = JObject.Parse(new StreamReader(stream, Encoding.UTF8).ReadLine());
+                    var writer = new StreamWriter(stream, new UTF8Encoding(false));
+                    bool trash = (string)request["scan"] == "trash";
+                    var types = trash ? request["fileTypes"].Select(t => ((string)t).ToLowerInvariant()).ToList() : new List<string>();
+                    foreach (var file in SharedFiles())
+                    {
+                        var parts = SharedPath(file).ToLowerInvariant().Split('/');
+                        bool match = trash
+                            ? types.Contains(file.Extension.TrimStart('.').ToLowerInvariant()) || parts.Take(parts.Length - 1).Any(types.Contains)
+                            : file.Length >= (long)request["minSize"];
+                        if (match)
+                        {
+                            writer.WriteLine(new JObject { ["path"] = SharedPath(file), ["size"] = file.Length, ["fileType"] = trash ? "2" : "1" }.ToString(Newtonsoft.Json.Formatting.None));
+                        }
+                    }
+                    writer.Flush();
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        private IEnumerable<FileInfo> SharedFiles()
+        {
+            var folder = new DirectoryInfo(Path.Combine(Folder, "sdcard"));
+            return folder.Exists ? folder.GetFiles("*", SearchOption.AllDirectories).OrderBy(f => f.FullName) : Enumerable.Empty<FileInfo>();
+        }
+
+        private string SharedPath(FileInfo file)
+        {
+            return "/sdcard/" + file.FullName.Substring(Path.Combine(Folder, "sdcard").Length + 1).Replace('\\', '/');
+        }
+
         private static byte[] ReadBytes(Stream stream, int count)
         {
             var data = new byte[count];
@@ -529,8 +602,94 @@ namespace AndroidPhone
                 case "/download":
                     ReplyFile(context, context.Request.QueryString["key"]);
                     return;
+                case "/backup/app":
+                    ReplyApps(context, body);
+                    return;
+                case "/backup/apk":
+                    ReplyApks(context);
+                    return;
+                case "/clean/file":
+                    string path = (string)JObject.Parse(body)["path"];
+                    var file = SharedFiles().FirstOrDefault(f => SharedPath(f) == path);
+                    file?.Delete();
+                    Reply(context, 200, Encoding.UTF8.GetBytes(file != null ? "true" : "false"));
+                    return;
             }
             Reply(context, 404, new byte[0]);
+        }
+
+        /// <summary>
+        /// Answers a JSON array of package names with an IMBDevice message (protobuf) holding the
+        /// installed apps among them: app = 1 {aPackageName = 1, aName = 2, aVersion = 3}.
+        /// </summary>
+        private void ReplyApps(HttpListenerContext context, string body)
+        {
+            string path = Path.Combine(Folder, "apps.json");
+            var wanted = JArray.Parse(body).Select(p => (string)p).ToList();
+            var device = new List<byte>();
+            foreach (var app in File.Exists(path) ? JArray.Parse(File.ReadAllText(path)) : new JArray())
+            {
+                if (wanted.Contains((string)app["packageName"]))
+                {
+                    var message = new List<byte>();
+                    ProtoField(message, 1, (string)app["packageName"]);
+                    ProtoField(message, 2, (string)app["name"]);
+                    ProtoField(message, 3, (string)app["version"]);
+                    ProtoField(device, 1, message.ToArray());
+                }
+            }
+            Reply(context, 200, device.ToArray());
+        }
+
+        /// <summary>
+        /// Answers with an IMBDevice message listing the .apk files of the shared storage: apk = 2
+        /// {dName = 1, dFilePath = 2, dFileSize = 3, dCreateTime = 4, dPackageName = 5, dVersion = 6};
+        /// package and version are an apk's first two lines, as for "adb install".
+        /// </summary>
+        private void ReplyApks(HttpListenerContext context)
+        {
+            var device = new List<byte>();
+            foreach (var file in SharedFiles().Where(f => f.Extension.Equals(".apk", StringComparison.OrdinalIgnoreCase)))
+            {
+                var lines = File.ReadAllLines(file.FullName);
+                var message = new List<byte>();
+                ProtoField(message, 1, file.Name);
+                ProtoField(message, 2, SharedPath(file));
+                ProtoField(message, 3, file.Length);
+                ProtoField(message, 4, (long)(file.LastWriteTimeUtc - new DateTime(1970, 1, 1)).TotalMilliseconds);
+                ProtoField(message, 5, lines.Length > 0 ? lines[0].Trim() : "");
+                ProtoField(message, 6, lines.Length > 1 ? lines[1].Trim() : "");
+                ProtoField(device, 2, message.ToArray());
+            }
+            Reply(context, 200, device.ToArray());
+        }
+
+        private static void ProtoField(List<byte> buffer, int field, string value)
+        {
+            ProtoField(buffer, field, Encoding.UTF8.GetBytes(value ?? ""));
+        }
+
+        private static void ProtoField(List<byte> buffer, int field, byte[] value)
+        {
+            ProtoVarint(buffer, (ulong)(field << 3 | 2));
+            ProtoVarint(buffer, (ulong)value.Length);
+            buffer.AddRange(value);
+        }
+
+        private static void ProtoField(List<byte> buffer, int field, long value)
+        {
+            ProtoVarint(buffer, (ulong)(field << 3));
+            ProtoVarint(buffer, (ulong)value);
+        }
+
+        private static void ProtoVarint(List<byte> buffer, ulong value)
+        {
+            while (value >= 0x80)
+            {
+                buffer.Add((byte)(value | 0x80));
+                value >>= 7;
+            }
+            buffer.Add((byte)value);
         }
 
         private void ReplyAlbums(HttpListenerContext context, string kind)

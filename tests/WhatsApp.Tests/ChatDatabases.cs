@@ -125,7 +125,7 @@ namespace WhatsApp.Tests
             GC.WaitForPendingFinalizers();
             try
             {
-                if (Environment.GetEnvironmentVariable("KEEP") == null) Directory.Delete(Root, true);
+                Directory.Delete(Root, true);
             }
             catch (IOException)
             {

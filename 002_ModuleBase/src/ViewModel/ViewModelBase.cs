@@ -127,35 +127,44 @@ namespace Module.Base.ViewModel
         /// <summary>
         /// Opens the dialog with the gathered parameters and returns its result and parameters.
         /// </summary>
-        public DialogWindowResult OpenDialogWindowNew(DialogWindowName windowName, string guid = "", bool isShowDialog = true)
+        /// <param name="canDragMove">false hands the window the parameter "CanDragMove" = false</param>
+        public DialogWindowResult OpenDialogWindowNew(DialogWindowName windowName, string guid = "", bool isModel = true, bool canDragMove = true)
         {
+            if (!canDragMove)
+            {
+                if (DialogParameter == null)
+                {
+                    DialogParameter = new DialogParameters();
+                }
+                DialogParameter.Add("CanDragMove", false);
+            }
             DialogParameters parameters = DialogParameter;
             DialogParameter = null;
-            return DialogWindowTool.Instance.OpenDialogWindow(windowName, parameters, guid, isShowDialog);
+            return DialogWindowTool.Instance.OpenDialogWindow(windowName, parameters, guid, isModel);
         }
 
         /// <summary>
         /// Opens the dialog with the gathered parameters; true when it closed with OK.
         /// </summary>
-        public bool OpenDialogWindow(DialogWindowName windowName, string guid = "", bool isShowDialog = true)
+        public bool OpenDialogWindow(DialogWindowName windowName, string guid = "", bool isModel = true)
         {
-            return OpenDialogWindowNew(windowName, guid, isShowDialog).Result;
+            return OpenDialogWindowNew(windowName, guid, isModel).Result;
         }
 
         /// <summary>
         /// Opens the dialog with the given parameters and returns its result and parameters.
         /// </summary>
-        public DialogWindowResult OpenDialogWindowNew(DialogWindowName windowName, DialogParameters parameters, string guid = "", bool isShowDialog = true)
+        public DialogWindowResult OpenDialogWindowNew(DialogWindowName windowName, DialogParameters parameters, string guid = "", bool isModel = true)
         {
-            return DialogWindowTool.Instance.OpenDialogWindow(windowName, parameters, guid, isShowDialog);
+            return DialogWindowTool.Instance.OpenDialogWindow(windowName, parameters, guid, isModel);
         }
 
         /// <summary>
         /// Opens the dialog with the given parameters; true when it closed with OK.
         /// </summary>
-        public bool OpenDialogWindow(DialogWindowName windowName, DialogParameters parameters, string guid = "", bool isShowDialog = true)
+        public bool OpenDialogWindow(DialogWindowName windowName, DialogParameters parameters, string guid = "", bool isModel = true)
         {
-            return OpenDialogWindowNew(windowName, parameters, guid, isShowDialog).Result;
+            return OpenDialogWindowNew(windowName, parameters, guid, isModel).Result;
         }
 
         /// <summary>

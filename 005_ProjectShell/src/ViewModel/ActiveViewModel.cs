@@ -131,9 +131,9 @@ namespace Project.Shell.ViewModel {
             // is kept.
             var current = RegisterTools.GetInstence().GetHttpWebDate() ?? DateTime.Now;
             current = current.Date;
-            // The nested parameters come under the ButtonToPosition key and must carry an IsOver
+            // The nested parameters come under the DownloadPromptWindow key and must carry an IsOver
             // flag; a missing set throws here.
-            dialogParameters = parameters.GetValue<DialogParameters>(DialogParameter.ButtonToPosition.ToString());
+            dialogParameters = parameters.GetValue<DialogParameters>(Project.Enums.Control.DialogWindowParameter.DownloadPromptWindow.ToString());
             isEnd = dialogParameters.GetValue<bool>("IsOver");
             if (isEnd) {
                 BlackFriImage = Application.Current.FindResource("IMG_Christmas_Sale_End") as ImageSource;

@@ -5,9 +5,7 @@ using Core.Trash.Clear.Models;
 using Newtonsoft.Json;
 using Project.AndroidData.Connect;
 using Project.Enums.Data;
-using Service.Android.Adb.Models;
 using Service.Android.Connection;
-using Service.Android.Calrivio.DeviceManagers;
 using Service.Android.Model.Clean;
 using System;
 using System.Collections.Generic;
@@ -218,9 +216,9 @@ namespace Service.Android.Clean
         public List<ApkModel> ScanApkFiles()
         {
             List<ApkModel> apks = new List<ApkModel>();
-            // Category 111 is the query used for package files; a null reply yields an empty list
+            // APP is the query for package files (/backup/apk); a null reply yields an empty list
             // rather than an error.
-            var result = new HttpBackup(connectModel.IP).Query((DataCategory)111, false);
+            var result = new HttpBackup(connectModel.IP).Query(DataCategory.APP, false);
             if (result == null) return apks;
             var packs = IMBDevice.Parser.ParseFrom(result);
             foreach (var item in packs.Apk)

@@ -9,6 +9,9 @@ namespace Core.Samsung.Enums
         /// No firmware matched the requested base version.
         /// </summary>
         matchError,
-        downloadError
+        downloadError,
+        // Names the pages use for matchError.
+        NoFound = matchError,
+        Nomal = matchError
     }
 }

@@ -5,7 +5,20 @@ namespace Core.Samsung.Model
         Extract,
         ExtractAP,
         BaleAP,
-        FlashRom
+        FlashRom,
+        // Names the repair and reinstall pages use for the same four stages, in order.
+        Downloading = Extract,
+        FlashBegin = ExtractAP,
+        FlashCompleting = BaleAP,
+        FlashTomato = FlashRom,
+        Erase = Extract,
+        CompatibleCheck = ExtractAP,
+        Pit = BaleAP,
+        Flash = FlashRom,
+        FlashUsBoot = Extract,
+        FlashUsPit = ExtractAP,
+        FlashUsModem = BaleAP,
+        FlashSystem = FlashRom
     }
 
     /// <summary>
@@ -18,6 +31,10 @@ namespace Core.Samsung.Model
         /// <summary>
         /// Set while the downloaded archive is being checked.
         /// </summary>
-        decrypt
+        decrypt,
+        // Names the pages use for the download step.
+        Step1 = download,
+        ReadInfo = download,
+        DownLoadRom = download
     }
 }

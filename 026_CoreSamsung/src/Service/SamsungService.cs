@@ -701,7 +701,7 @@ namespace Core.Samsung.Service
             // helper, so the task can still write result later.
             if (Task.Run(() =>
             {
-                var url = string.Format("https://samfw.com/firmware/{0}/{1}/{2}", model, region, pda);
+                var url = string.Format("{0}/{1}/{2}/{3}", SamsungHosts.FirmwareSiteUrl.TrimEnd('/'), model, region, pda);
                 var redults = SyncCmdExcuteSamfw("samfw " + url);
                 var tempstr = redults.Split('\n');
                 if (tempstr.Count()> 0)

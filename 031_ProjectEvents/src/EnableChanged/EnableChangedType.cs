@@ -14,6 +14,11 @@ namespace Project.Events.EnableChanged
         /// <summary>
         /// 激活
         /// </summary>
-        ActivationPreference
+        ActivationPreference,
+
+        /// <summary>
+        /// The navigation bar (published by the complete pages when they show).
+        /// </summary>
+        NavigationbarEvent
     }
 }

@@ -28,6 +28,12 @@ namespace Module.Base.Model.Parameter
         /// </summary>
         public ExtendParameter ExtendParameter { get; set; }
         /// <summary>
+        /// Set when the flow went from its home page straight to the "not connected" page, so
+        /// that page knows where it came from.
+        /// </summary>
+        public bool IsHomeToUnConnectView { get; set; }
+
+        /// <summary>
         /// 功能页面，提供给统计模块
         /// </summary>
         public string Feature { get; set; }

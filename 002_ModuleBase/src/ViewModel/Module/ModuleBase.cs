@@ -119,7 +119,7 @@ namespace Module.Base.ViewModel.Module
             return true;
         }
 
-        public void OpenSupportDialogWindow(int checkType, bool IsShowOnlineSupport, string el = "")
+        public void OpenSupportDialogWindow(int checkType = 0, bool IsShowOnlineSupport = true, string el = "")
         {
             PageType pageType = PageType.Activate;
             string pageName = "";

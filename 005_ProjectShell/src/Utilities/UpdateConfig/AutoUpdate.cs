@@ -11,6 +11,7 @@ using Utilities.Config;
 using Utilities.Extensions;
 using Utilities.FileOperation;
 using Utilities.Plist;
+using Core.Downloader.Business;
 using Utilities.ThreadInvoke;
 
 namespace Project.Shell.Utilities.UpdateConfig
@@ -19,7 +20,7 @@ namespace Project.Shell.Utilities.UpdateConfig
     {
         private static AutoUpdate _autoUpdate;
         public Dictionary<string, object> _rootDict;
-        private String _configUrl = "https://download.example/config/droidkit.xml";        
+        private String _configUrl = System.Configuration.ConfigurationManager.AppSettings["UpdateConfigUrl"] ?? "https://download.example/config/droidkit.xml";        
         public Dictionary<string,string> _ComponentsDict;
 
         public static AutoUpdate Instance
@@ -273,7 +274,7 @@ namespace Project.Shell.Utilities.UpdateConfig
         }
 
 
-        private static string _imobieconfigUrl = "https://download.example/config/common-soft-config.plist";
+        private static string _imobieconfigUrl = System.Configuration.ConfigurationManager.AppSettings["CommonSoftConfigUrl"] ?? "https://download.example/config/common-soft-config.plist";
 
         /// <summary>
         /// 获取App下载URL

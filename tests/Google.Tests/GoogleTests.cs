@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Core.Google;
+using Core.Google.AndroidBackup;
+using Core.Google.Data.Login;
+using Core.Google.Data.Models.user;
+using Core.Google.Data.QueryData;
+using GoogleServer;
+using Service.Google.Enums;
+using Service.Google.Model;
+using Service.Google.Service;
+using Xunit;
+
+namespace Google.Tests
+{
+    /// <summary>
+    /// The Google account jobs against the Google stand-in, serving what each test lays in a folder.
+    /// </summary>
+    public class GoogleTests : IDisposable
+    {
+        private const string Account = "tester@gmail.com";
+        private const string Password = "secret";
+        private readonly string _cloud = Path.Combine(Path.GetTempPath(), "google-" + Guid.NewGuid().ToString("N"));
+        private readonly GoogleStandIn _server;
+
+        public GoogleTests()
+        {
+            Directory.CreateDirectory(_cloud);
+            _server = new GoogleStandIn(_cloud, Account, Password);
+            GoogleHosts.AuthUrl = _server.BaseUrl + "/auth";
+            GoogleHosts.OAuthUrl = _server.BaseUrl + "/oauth";
+            GoogleHosts.AndroidBackupUrl = _server.BaseUrl + "/android";
+            GoogleHosts.WhatsAppBackupUrl = _server.BaseUrl + "/whatsapp";
+            GoogleHosts.ContactsUrl = _server.BaseUrl + "/contacts";
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            Directory.Delete(_cloud, true);
+        }
+
+        private void Lay(string path, string content)
+        {
+            string file = Path.Combine(_cloud, path);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, content);
+        }
+
+        [Fact]
+        public void AndroidBackup_SignIn_ListsTheDevices_AndReadsTheirBackup()
+        {
+            Lay("android/pixel7/device.json", "{\"DeviceName\":\"Pixel 7\"}");
+            Lay("android/pixel7/calls.json", "[{\"number\":\"+15550001\",\"type\":5,\"duration\":0,\"date\":1700000000000}]");
+            Lay("android/pixel7/messages.json", "[{\"recipients\":[\"+15550002\"],\"body\":\"hello\",\"type\":2}]");
+            var service = new GoogleMobileService(Account, Password);
+
+            Assert.True(service.InitService());
+            var device = Assert.Single(service.GetListDevicesModel());
+            Assert.Equal("pixel7", device.DeviceID);
+            Assert.Equal("Pixel 7", device.DeviceName);
+            var call = Assert.Single(service.GetCalls(device.DeviceID));
+            Assert.Equal("+15550001", call.number);
+            Assert.Equal(5, call.type);
+            Assert.True(service.InitMessageService());
+            Assert.Equal("hello", Assert.Single(service.GetMessages(device.DeviceID)).body);
+            Assert.Empty(service.GetWifiConfig(device.DeviceID));
+        }
+
+        [Fact]
+        public void WhatsAppBackup_SignIn_ListsTheBackup_AndDownloadsItsFiles()
+        {
+            Lay("whatsapp/15551234567/info.json", "{\"Messages\":\"12\",\"size\":\"3 MB\",\"version\":\"2.24\"}");
+            Lay("whatsapp/15551234567/files/Databases/msgstore.db.crypt14", "database bytes");
+            Lay("whatsapp/15551234567/files/Media/photo 1.jpg", "photo bytes");
+            var client = new WhatsAppGoogleBackupClient();
+            var account = new WhatsAppAccount { Email = Account, Password = Password };
+            List<InfoModel> listed = null;
+            client.InfoResultEvent += infos => listed = infos;
+            client.ErrorResultEvent += (code, message) => throw new Exception(code + " " + message);
+
+            client.GetInfo(account);
+            var info = Assert.Single(listed);
+            Assert.Equal("15551234567", info.name);
+            Assert.Equal("12", info.Messages);
+            Assert.Equal(Account, info.GoogleAccount);
+
+            string target = Path.Combine(_cloud, "..", "download-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                Assert.True(client.Download(account, info, target));
+                Assert.Equal(target, info.BackupPath);
+                Assert.Equal("database bytes", File.ReadAllText(Path.Combine(target, "files", "Databases", "msgstore.db.crypt14")));
+                Assert.Equal("photo bytes", File.ReadAllText(Path.Combine(target, "files", "Media", "photo 1.jpg")));
+                Assert.Equal(3, Directory.GetFiles(target, "*", SearchOption.AllDirectories).Length);
+            }
+            finally
+            {
+                if (Directory.Exists(target)) Directory.Delete(target, true);
+            }
+        }
+
+        [Fact]
+        public void RefusedSignIn_GivesNoSession_AndTellsLoginFailed()
+        {
+            Lay("android/pixel7/calls.json", "[]");
+            Assert.False(new GoogleMobileService(Account, "wrong").InitService());
+
+            var client = new WhatsAppGoogleBackupClient();
+            var errors = new List<WhatsAppResultCodeEnum>();
+            bool listed = false;
+            client.ErrorResultEvent += (code, message) => errors.Add(code);
+            client.InfoResultEvent += infos => listed = true;
+            client.GetInfo(new WhatsAppAccount { Email = Account, Password = "wrong" });
+
+            Assert.Equal(WhatsAppResultCodeEnum.LoginFailed, Assert.Single(errors));
+            Assert.False(listed);
+        }
+
+        [Fact]
+        public void MissingBackup_TellsNoBackup_AndDownloadsNothing()
+        {
+            var client = new WhatsAppGoogleBackupClient();
+            var account = new WhatsAppAccount { Email = Account, Password = Password };
+            var errors = new List<WhatsAppResultCodeEnum>();
+            client.ErrorResultEvent += (code, message) => errors.Add(code);
+
+            client.GetInfo(account);
+            string target = Path.Combine(_cloud, "download");
+            Assert.False(client.Download(account, new InfoModel { name = "15550000000" }, target));
+
+            Assert.Equal(2, errors.Count);
+            Assert.All(errors, code => Assert.Equal(WhatsAppResultCodeEnum.NoBackup, code));
+            Assert.False(Directory.Exists(target));
+        }
+
+        [Fact]
+        public void BrowserSignIn_GivesTheAccount_WhoseContactsLoad()
+        {
+            Lay("contacts.json", "{\"feed\":{\"entry\":[{\"contactName\":{\"fullName\":{\"name\":\"Ann Lee\"}},\"phoneNumber\":[{\"label\":\"mobile\",\"phoneNumber\":\"+15550003\"}]}]}}");
+            var login = LoginAccount.Getinstance();
+            // A browser opens the page and returns at once, as Process.Start does.
+            login.OpenBrowser = url => System.Threading.Tasks.Task.Run(() => new WebClient().DownloadString(url));
+            CloudLoginInfoModel signedIn = null;
+            var done = new ManualResetEventSlim();
+            Action<bool, CloudLoginInfoModel> result = (ok, info) => { signedIn = ok ? info : null; done.Set(); };
+            login.LoginResult += result;
+            try
+            {
+                login.LoginGoogle();
+                Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
+            }
+            finally
+            {
+                login.LoginResult -= result;
+            }
+            Assert.Equal(Account, signedIn.Email);
+
+            var contacts = new GoogleAllContact(signedIn.GoogleID);
+            contacts.InitData();
+            Assert.True(contacts.IsLoadComplete);
+            var entry = Assert.Single(contacts.Contact.feed.entry);
+            Assert.Equal("Ann Lee", entry.contactName.fullName.name);
+            Assert.Equal("+15550003", entry.phoneNumber.Single().phoneNumber);
+        }
+    }
+}

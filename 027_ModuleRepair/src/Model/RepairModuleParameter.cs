@@ -1,12 +1,7 @@
-using Core.Connection.Model;
 using Project.AndroidData.Connect;
-using Project.Data;
-using Project.Enums.Connector;
 using Module.Base.Model.Parameter;
 using Module.Base.ViewModel.CommonControl;
 using Project.Enums.Control;
-using Project.Tracking;
-using Module.Base.Model.Connect.DownloadRom;
 using Core.Tracing.Enum;
 using Service.Android.Rom.Model;
 

@@ -1,4 +1,3 @@
-using Core.Connection.Model.Android;
 using Core.Tracing.Enum;
 using Microsoft.Win32;
 using Module.Base.Model.Parameter;
@@ -12,7 +11,6 @@ using Prism.Regions;
 using Project.AndroidData.Connect;
 using Project.Enums.Control;
 using Project.Enums.Control.ConfirmWindow;
-using Project.Enums.Phone;
 using Service.Android;
 using Service.Android.Connection;
 using Service.Android.Rom.Model;

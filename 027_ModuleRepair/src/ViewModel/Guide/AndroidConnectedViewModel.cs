@@ -1,9 +1,5 @@
-using Core.Connection.Model.Android;
-using Core.Samsung.Commond;
-using Core.Samsung.Data;
 using Core.Samsung.Interface;
 using Core.Samsung.Model;
-using Core.Samsung.View;
 using Core.Tracing.Enum;
 using Module.Base.Model.Parameter;
 using Module.Base.Utilities;

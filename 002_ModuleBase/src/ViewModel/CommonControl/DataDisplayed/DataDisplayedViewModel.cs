@@ -287,7 +287,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
         protected void SetToolButtonVisibile(ToolButtonType visibilityButtonType)
         {
             // ToolButtons is bound to the view, so it is rebuilt on the main thread.
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
             {
                 ToolButtons.Clear();
                 List<ToolButton> list = new List<ToolButton>();
@@ -395,7 +395,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
         /// </summary>
         protected void LoadDataFinished()
         {
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
             {
                 // Unregistering first keeps repeated calls from attaching the same handlers twice.
                 UnregistCategorySelectionChangeEvent();
@@ -423,7 +423,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
             DataCategoryBase selected = CategoryItems.FirstOrDefault(p => p.IsSelected);
             if (selected != null)
             {
-                Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+                global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
                 {
                     OnSelectCategoryChanged(selected);
                 });
@@ -434,7 +434,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                 IsShowSearch = CategoryItems.First().ItemCount > 0;
             }
 
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
             {
                 SetSelectionTip();
             });
@@ -578,7 +578,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
         }
         protected void RegistCategorySelectionChangeEvent()
         {
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
             {
                 // Safe to call more than once, because existing handlers are removed before they
                 // are added again.
@@ -609,7 +609,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
         /// </summary>
         private void Item_CheckBoxClickedEvent(DataItemBase obj)
         {
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
             {
                 SetSelectionTip();
             });
@@ -644,7 +644,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                 }
             }
 
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
             {
                 SelectedCategory = category;
                 SearchText = SelectedCategory?.SearchText;
@@ -892,7 +892,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
             }
 
             // The TextBlock is a UI element, so it is created on the main thread.
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
             {
                 SelectionTip = UITool.CreateClickTextBlock(tipMessage, GetBrushValue("Brush_Foreground_Explian"), "XXXX", buttonText, command, "StyleFontButton", default(Thickness));
             });
@@ -965,7 +965,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
             bool isCancel = true;
             // When the ConfirmSaveToTrash setting is true, no dialog is opened and true is
             // returned. Otherwise the result of the setting dialog is returned.
-            if (!Utilities.Config.ConfigTool.Instance.GetValueOfSecondNode<bool>(Utilities.Config.CRootKey.AppBase, Utilities.Config.CSecondNodeKey.ConfirmSaveToTrash))
+            if (!global::Utilities.Config.ConfigTool.Instance.GetValueOfSecondNode<bool>(global::Utilities.Config.CRootKey.AppBase, global::Utilities.Config.CSecondNodeKey.ConfirmSaveToTrash))
             {
                 isCancel = OpenDialogWindow(DialogWindowName.Setting, "", true);
             }
@@ -1280,7 +1280,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                 case MsgTypeEnum.Rejected:
                 case MsgTypeEnum.Animation:
                     // The thumbnail is built on the main thread.
-                    Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+                    global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
                     {
                         img = GetThumbnail(social.AttachUri);
                     });
@@ -1385,7 +1385,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
         public void LoadAttachment(DataChat chat)
         {
             ImageSource image = null;
-            Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+            global::Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
             {
                 switch (chat.MsgType)
                 {

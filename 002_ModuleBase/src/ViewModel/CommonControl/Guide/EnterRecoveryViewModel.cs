@@ -105,9 +105,9 @@ namespace Module.Base.ViewModel.CommonControl.Guide
         /// </summary>
         private void OnGuideChange(string obj)
         {
-            var operateEnum = obj == "WithoutHomeButton" ? OperateEnum.Without_Home :
-                              obj == "WithBixbyHomeButton" ? OperateEnum.With_BixbyHome :
-                                                             OperateEnum.With_Home;
+            var operateEnum = obj == "WithoutHomeButton" ? OperateEnum.Samsung_Without_Home :
+                              obj == "WithBixbyHomeButton" ? OperateEnum.Samsung_With_Bixby_Home :
+                                                             OperateEnum.Samsung_With_Home;
             GoToGuideStep(operateEnum);
         }
 

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using AndroidPhone;
+using Core.AndroidConnect.New;
+using Core.AndroidConnect.New.Info;
+using Project.AndroidData.Connect;
+using Project.AndroidData.Connect.Enums;
+using Service.Android.Clean;
+using Service.Android.Connection;
+using Service.Android.Model.Clean;
+using Xunit;
+
+namespace Clean.Tests
+{
+    /// <summary>
+    /// The clean service against the emulated phone, connected the way the program connects it:
+    /// what each scan finds and what each clean removes.
+    /// </summary>
+    public class CleanServiceTests : IDisposable
+    {
+        private static readonly object _monitorLock = new object();
+        private static bool _monitorStarted;
+
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "clean-" + Guid.NewGuid().ToString("N"));
+        private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
+
+        public CleanServiceTests()
+        {
+            Directory.CreateDirectory(_folder);
+            File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
+            lock (_monitorLock)
+            {
+                if (!_monitorStarted)
+                {
+                    var ready = new ManualResetEventSlim();
+                    Func<MonitorErrorType, bool> onMonitorError = e => { ready.Set(); return true; };
+                    AndroidConnect.Instance.MonitorErrorEvent += onMonitorError;
+                    AndroidConnect.Instance.MonitorConnection();
+                    Assert.True(ready.Wait(60000));
+                    AndroidConnect.Instance.MonitorErrorEvent -= onMonitorError;
+                    _monitorStarted = true;
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            File.Delete(_apk);
+            Directory.Delete(_folder, true);
+        }
+
+        private void Write(string path, string text)
+        {
+            path = Path.Combine(_folder, path);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+        }
+
+        /// <summary>
+        /// Windows reports the phone's arrival through WMI, which this machine lacks: the test hands
+        /// the USB monitor the device that the WMI event would have described.
+        /// </summary>
+        private static async Task<AdbDevice> Connect(string serialNumber)
+        {
+            var connected = new TaskCompletionSource<AdbDevice>();
+            Action<AdbDevice> onConnected = d => { if (d.SerialNumber == serialNumber) connected.TrySetResult(d); };
+            AndroidConnect.Instance.DeviceConnectedEvent += onConnected;
+            try
+            {
+                var serviceType = typeof(DeviceConnection).Assembly.GetType("Core.Connection.Android.ConnectionService");
+                var service = serviceType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
+                var monitor = serviceType.GetField("_usbMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+                var onDeviceChanged = monitor.GetType().GetMethod("OnDeviceChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+                var device = new AdbDevice { VID = "VID_18D1", PID = "PID_4EE2", SerialNumber = serialNumber, Brand = "GOOGLE", Status = DeviceStatus.Waitting };
+                await (Task)onDeviceChanged.Invoke(monitor, new object[] { device, false });
+                Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
+            }
+            finally
+            {
+                AndroidConnect.Instance.DeviceConnectedEvent -= onConnected;
+            }
+            return AndroidConnect.Instance.GetDeviceBySerialNumber(serialNumber);
+        }
+
+        /// <summary>
+        /// Runs a scan and gathers what its progress event hands out until its complete event.
+        /// </summary>
+        private static List<T> Gather<T>(IClean clean, Action<IClean, Action<T>> subscribe, Action<IClean, Action> onComplete, Action<IClean> scan)
+        {
+            var items = new List<T>();
+            var done = new ManualResetEventSlim();
+            subscribe(clean, t => { lock (items) items.Add(t); });
+            onComplete(clean, () => done.Set());
+            scan(clean);
+            Assert.True(done.Wait(60000));
+            return items;
+        }
+
+        [Fact]
+        public async Task ScansAndCleansJunkAppsAndPackages()
+        {
+            Write("deviceinfo.json", "{\"deviceName\":\"Clean Pixel\"}");
+            Write("apps.json", "[{\"packageName\":\"com.example.game\",\"name\":\"Game\",\"version\":\"2.0\"},{\"packageName\":\"" + DeviceConfig.packageName + "\",\"name\":\"Helper\",\"version\":\"1.0.0\"}]");
+            Write("sdcard/logs/a.log", new string('l', 100));
+            Write("sdcard/Android/data/com.example.game/cache/img.bin", new string('c', 50));
+            Write("sdcard/Movies/big.mp4", new string('m', 5000));
+            Write("sdcard/Download/game.apk", "com.example.game\n2.0\n");
+
+            using (var phone = new EmulatedPhone(_folder, "EMUCLEAN1"))
+            {
+                phone.Start();
+                phone.Processes["com.example.game"] = 2048;
+                phone.Processes["com.example.game:push"] = 1024;
+                phone.Processes["com.example.notes"] = 512;
+                phone.Processes[DeviceConfig.packageName] = 4096;
+                phone.Processes["system_server"] = 9000;
+                phone.Processes["/system/bin/surfaceflinger"] = 7000;
+                var device = await Connect("EMUCLEAN1");
+
+                IClean clean = new CleanService();
+                clean.InitCleanService(device);
+
+                // Junk: files with a listed extension or under a listed folder.
+                var junk = Gather<CacheModel>(clean, (c, h) => c.CleanCacheFilesEvent += h, (c, h) => c.CleanCacheFilesCompleteEvent += h, c => c.ScanCacheFiles(new[] { "log", "cache" }));
+                Assert.Equal(new[] { "/sdcard/Android/data/com.example.game/cache/img.bin", "/sdcard/logs/a.log" }, junk.Select(j => j.Path).OrderBy(p => p, StringComparer.Ordinal));
+                Assert.Equal(new long[] { 50, 100 }, junk.OrderBy(j => j.Size).Select(j => j.Size));
+                Assert.All(junk, j => Assert.Equal("2", j.FileType));
+
+                var large = Gather<CacheModel>(clean, (c, h) => c.CleanLargeFilesEvent += h, (c, h) => c.CleanLargeFilesCompleteEvent += h, c => c.ScanLargeFiles(1000));
+                Assert.Equal("/sdcard/Movies/big.mp4", large.Single().Path);
+
+                // Running apps: one entry a package, its service processes added, memory in bytes;
+                // only the apps the helper app knows are kept.
+                var running = Gather<RuningAppModel>(clean, (c, h) => c.CleanRuningAppEvent += h, (c, h) => c.CleanRuningAppCompleteEvent += h, c => c.ScanProcess());
+                Assert.Equal((2048 + 1024) * 1024L, running.Single(r => r.PackageName == "com.example.game").MemorySize);
+                var apps = clean.GetRuningApp(running);
+                Assert.Equal(new[] { DeviceConfig.packageName, "com.example.game" }, apps.Select(a => a.PackageName).OrderBy(p => p));
+                Assert.Equal("Game", apps.Single(a => a.PackageName == "com.example.game").AppName);
+
+                // The helper app itself is never stopped; another app is, with its services.
+                Assert.False(clean.CleanRuningApp(DeviceConfig.packageName));
+                Assert.True(clean.CleanRuningApp("com.example.game"));
+                Assert.DoesNotContain(phone.Processes.Keys, k => k.StartsWith("com.example.game"));
+                Assert.True(phone.Processes.ContainsKey("com.example.notes"));
+
+                var apk = clean.ScanApkFiles().Single();
+                Assert.Equal("/sdcard/Download/game.apk", apk.Path);
+                Assert.Equal("com.example.game", apk.PackageName);
+                Assert.Equal("2.0", apk.Version);
+
+                Assert.True(clean.CleanCacheFile("/sdcard/logs/a.log"));
+                Assert.False(File.Exists(Path.Combine(_folder, "sdcard", "logs", "a.log")));
+                Assert.False(clean.CleanCacheFile("/sdcard/logs/a.log"));
+            }
+        }
+    }
+}

@@ -44,41 +44,55 @@ namespace Module.Recover
             // region navigation.
             RegisterDialog<SDCardNotSupportView, SDCardNotSupportViewModel>(DialogWindowName.Recover_SDCardNotSupport);
 
-            // Each navigation name must be registered exactly once here, or RequestNavigate with
-            // that name finds no view to create.
+            // Each name a page navigates to must be registered here, or RequestNavigate with that
+            // name finds no view to create; a page reached under several names is registered
+            // under each.
             RegisterForNavigation<MainView, MainViewModel>(NavigationName.Recover_MainView);
-            RegisterForNavigation<AndroidNotConnectView, AndroidNotConnectViewModel>(NavigationName.Recover_Guide_AndroidNotConnect);
-            RegisterForNavigation<AndroidConnectedView, AndroidConnectedViewModel>(NavigationName.Recover_Guide_AndroidConnected);
-            RegisterForNavigation<WhatsAppDataDisPlayView, WhatsAppDataDisPlayViewModel>(NavigationName.Recover_WhatsApp_DataDisPlay);
-            RegisterForNavigation<WhatsAppDataImportView, WhatsAppDataImportViewModel>(NavigationName.Recover_WhatsApp_DataImport);
+            RegisterForNavigation<AndroidNotConnectView, AndroidNotConnectViewModel>(NavigationName.USBConnect);
+            RegisterForNavigation<AndroidNotConnectView>(NavigationName.RecoverConnectView);
+            RegisterForNavigation<AndroidConnectedView, AndroidConnectedViewModel>(NavigationName.SwitchMain);
+            RegisterForNavigation<WhatsAppDataDisPlayView, WhatsAppDataDisPlayViewModel>(NavigationName.WRAnalysis);
+            RegisterForNavigation<WhatsAppDataDisPlayView>(NavigationName.cWhatsAppSelectData);
+            RegisterForNavigation<WhatsAppDataImportView, WhatsAppDataImportViewModel>(NavigationName.RecoverWhatsApp);
             RegisterForNavigation<SelectionFunctionView, SelectionFunctionViewModel>(NavigationName.Recover_SelectionFunction);
 
             // Deep, quick, SD card and chat app modes each have their own main view, followed by
             // the pages of that flow; the deep flow adds the root check, rooting and root failure
             // pages.
-            RegisterForNavigation<WRMainView, WRMainViewModel>(NavigationName.Recover_WhatsApp_MainView);
-            RegisterForNavigation<DRMainView, DRMainViewModel>(NavigationName.Recover_Deep_MainView);
-            RegisterForNavigation<DRCheckRootView, DRCheckRootViewModel>(NavigationName.Recover_Deep_Root_CheckRoot);
-            RegisterForNavigation<DRNotRootView, DRNotRootViewModel>(NavigationName.Recover_Deep_Root_NotRoot);
+            RegisterForNavigation<WRMainView, WRMainViewModel>(NavigationName.cWhatsApp);
+            RegisterForNavigation<WRMainView>(NavigationName.WhatsApp_Main);
+            RegisterForNavigation<WRMainView>(NavigationName.RecoverMain);
+            RegisterForNavigation<WRMainView>(NavigationName.RecoverStepPage);
+            RegisterForNavigation<DRMainView, DRMainViewModel>(NavigationName.cDeepRecover);
+            RegisterForNavigation<DRMainView>(NavigationName.DR_Main);
+            RegisterForNavigation<DRMainView>(NavigationName.DR_Option);
+            RegisterForNavigation<DRCheckRootView, DRCheckRootViewModel>(NavigationName.DR_CheckRoot);
+            RegisterForNavigation<DRNotRootView, DRNotRootViewModel>(NavigationName.DR_DoRooted);
             RegisterForNavigation<DRRootingView, DRRootingViewModel>(NavigationName.Recover_Deep_Root_Rooting);
             RegisterForNavigation<DRRootFailedView, DRRootFailedViewModel>(NavigationName.Recover_Deep_Root_RootFailed);
 
-            RegisterForNavigation<QRMainView, QRMainViewModel>(NavigationName.Recover_Quick_MainView);
-            RegisterForNavigation<QRDataDisplayedView, QRDataDisplayedViewModel>(NavigationName.Recover_Quick_DataDisplayed);
+            RegisterForNavigation<QRMainView, QRMainViewModel>(NavigationName.cQuickRecover);
+            RegisterForNavigation<QRMainView>(NavigationName.QR_Main);
+            RegisterForNavigation<QRMainView>(NavigationName.QR_Option);
+            RegisterForNavigation<QRDataDisplayedView, QRDataDisplayedViewModel>(NavigationName.BackUpRecord_DC);
+            RegisterForNavigation<QRDataDisplayedView>(NavigationName.cSelectData);
 
-            RegisterForNavigation<SRMainView, SRMainViewModel>(NavigationName.Recover_SDCard_MainView);
-            RegisterForNavigation<SRNotConnectView, SRNotConnectViewModel>(NavigationName.Recover_SDCard_Guide_NotConnect);
-            RegisterForNavigation<SRConnectedView, SRConnectedViewModel>(NavigationName.Recover_SDCard_Guide_Connected);
-            RegisterForNavigation<SRDataDisplayedView, SRDataDisplayedViewModel>(NavigationName.Recover_SDCard_DataDisplayed);
+            RegisterForNavigation<SRMainView, SRMainViewModel>(NavigationName.cSDCard);
+            RegisterForNavigation<SRMainView>(NavigationName.SD_Card_RecoverView);
+            RegisterForNavigation<SRNotConnectView, SRNotConnectViewModel>(NavigationName.SD_Card_RecoverView_NotConnected);
+            RegisterForNavigation<SRConnectedView, SRConnectedViewModel>(NavigationName.SD_Card_RecoverView_Connected);
+            RegisterForNavigation<SRDataDisplayedView, SRDataDisplayedViewModel>(NavigationName.cSDCardSelectData);
             // Registered without a view model, so this view supplies or inherits its own data
             // context.
             RegisterForNavigation<AllCategoryView>(NavigationName.Recover_SDCard_AllCategory);
 
             // Transfer, completion and the chat app guide are shared across modes and registered
             // last.
-            RegisterForNavigation<RecoverTransmissionView, RecoverTransmissionViewModel>(NavigationName.Recover_Transmission);
-            RegisterForNavigation<RecoverCompleteView, RecoverCompleteViewModel>(NavigationName.Recover_Complete);
-            RegisterForNavigation<RecoverWhatsAppGuiderView, RecoverWhatsAppGuiderViewModel>(NavigationName.Recover_RecoverWhatsAppGuider);
+            RegisterForNavigation<RecoverTransmissionView, RecoverTransmissionViewModel>(NavigationName.QP_DataTransfer);
+            RegisterForNavigation<RecoverTransmissionView>(NavigationName.ExtractPage);
+            RegisterForNavigation<RecoverCompleteView, RecoverCompleteViewModel>(NavigationName.Frame_NavigationStartMenu);
+            RegisterForNavigation<RecoverWhatsAppGuiderView, RecoverWhatsAppGuiderViewModel>(NavigationName.CounterfeitingDetection);
+            RegisterForNavigation<RecoverWhatsAppGuiderView>(NavigationName.WhatsApp_BackStep1);
         }
     }
 }

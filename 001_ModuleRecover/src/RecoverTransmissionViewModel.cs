@@ -1,15 +1,10 @@
 using Module.Base.ViewModel.Module;
 using Prism.Mvvm;
-using ResourcesBridge;
 using Utilities.ThreadInvoke;
 using Module.Base.ViewModel.Transmisstion;
 using Project.Enums.Control;
 using Prism.Regions;
 using Module.Recover.Model;
-using Device.Manage.LocalDevice;
-using Service.WhatsApp.Whatsapp.Native;
-using Project.Enums.Cable.Android;
-using Project.Enums.WhatsApp;
 using Module.Recover.ViewModel.Transmission;
 
 namespace Module.Recover

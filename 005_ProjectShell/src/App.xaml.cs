@@ -26,6 +26,7 @@ using Utilities.ThreadInvoke;
 using Resource.Utilities;
 using Utilities;
 using Utilities.AppTool;
+using PartitionScan.Utilities;
 
 namespace Project.Shell
 {

@@ -42,6 +42,19 @@ namespace Project.Shell
             });
         }
 
+        /// <summary>
+        /// The view model's start (home page, update and registration checks) runs once the window is shown.
+        /// </summary>
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as MainWindowViewModel)?.LoadedCommand.Execute(null);
+        }
+
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            (DataContext as MainWindowViewModel)?.ClosingCommand.Execute(null);
+        }
+
         void MenuBtn_Click(object sender, RoutedEventArgs e)
         {
             var item = sender as Button;

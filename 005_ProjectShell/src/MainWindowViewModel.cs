@@ -251,7 +251,7 @@ internal class MainWindowViewModel : ModuleBase
         Console.WriteLine($"显示活动：{showActivity}");
         if (showActivity)
         {
-            AddDialogWindowParameter(DialogWindowParameter.ActivityModel, obj);
+            AddDialogWindowParameter(DialogWindowParameter.ActivityContent, obj);
             OpenDialogWindow(DialogWindowName.ActivityView);
         }
     }
@@ -389,10 +389,10 @@ internal class MainWindowViewModel : ModuleBase
             default:
                 break;
         }
-        AddDialogWindowParameter(DialogWindowParameter.LimitPageMode, new LimitPageMode { FromPage = pageType, OpenFrom = OpenFrom.MainActivate, FunctionModel = functionModel });
+        AddDialogWindowParameter(DialogWindowParameter.LimitParam, new LimitPageMode { FromPage = pageType, OpenFrom = OpenFrom.MainActivate, FunctionModel = functionModel });
         // The buy URL is set before the dialog opens, so the dialog can use the URL for this page.
         URLManager.Instance.SetBuyURL(pageType);
-        OpenDialogWindowNew(DialogWindowName.LimitView);
+        OpenDialogWindowNew(DialogWindowName.MainLimitView);
     }
 
     private void OnFeedBack()
@@ -540,8 +540,8 @@ internal class MainWindowViewModel : ModuleBase
                            // refresh below runs in both cases.
                            if (expiredFeatures != null && expiredFeatures.Any())
                            {
-                               AddDialogWindowParameter(DialogWindowParameter.RegisterModel, expiredFeatures);
-                               OpenDialogWindow(DialogWindowName.RegisterActTmpView);
+                               AddDialogWindowParameter(DialogWindowParameter.Parameter1, expiredFeatures);
+                               OpenDialogWindow(DialogWindowName.ExpiredFeatureView);
                            }
                            UpdateActivatedStutas();
                            UpdateBigActivateBtnStutas();
@@ -627,7 +627,7 @@ internal class MainWindowViewModel : ModuleBase
                 var parameters = new DialogParameters();
                 // The flag is passed as the string "true", not a bool.
                 parameters.Add("IsMenuConfig", "true");
-                OpenDialogWindow(DialogWindowName.Configuration, parameters);
+                OpenDialogWindow(DialogWindowName.ExportFomatView, parameters);
 
                 break;
             case "CancelActivate":
@@ -646,7 +646,7 @@ internal class MainWindowViewModel : ModuleBase
                 WebTool.OpenWebPage(GetResourceValue("URL_OnlineGuide"));
                 break;
             case "CancelActivation_PreferencesActivate":
-                OpenDialogWindow(DialogWindowName.ActivationDialogView);
+                OpenDialogWindow(DialogWindowName.PrefernecesView);
                 break;
             case "Facebook":
                 WebTool.OpenWebPage(GetResourceValue("URL_Facebook"));

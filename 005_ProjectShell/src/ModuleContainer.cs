@@ -134,7 +134,7 @@ namespace Project.Shell
 
             // From here on, views are registered for region navigation rather than as dialogs, and
             // are opened by NavigationName keys.
-            RegisterForNavigation<MainView, MainViewModel>(NavigationName.MainView);
+            RegisterForNavigation<MainView, MainViewModel>(NavigationName.Home);
 
             RegisterForNavigation<FlashGuideView, FlashGuideViewModel>(NavigationName.FlashGuideView);
             RegisterForNavigation<WipeRecoveryView, WipeRecoveryViewModel>(NavigationName.WipeRecoveryView);

@@ -1,5 +1,4 @@
 using Core.Tracing.Enum;
-using Module.Base.Helpers;
 using Module.Base.Model.Parameter;
 using Module.Base.ViewModel.CommonControl;
 using Module.DeviceManager.Model;

@@ -22,7 +22,7 @@ namespace Module.FeedBack
             //反馈
             RegisterDialog<FeedBackView, FeedBackViewModel>(DialogWindowName.FeedBackView);
             //客服
-            RegisterDialog<SupportView, SupportViewModel>(DialogWindowName.SupportView);
+            RegisterDialog<SupportView, SupportViewModel>(DialogWindowName.SupportDialogWindow);
             //自服务
             RegisterDialog<SelfServiceView, SelfServiceViewModel>(DialogWindowName.SelfServiceView);
         }

@@ -540,6 +540,9 @@ namespace Core.Tracing.Enum
         WhatsApp_Backup_Password_Error_Show_1,
         WhatsApp_Backup_RunOldVersionPermission_1,
         WhatsAppToDevice_Source_BackUpEncryption,
-        WindowsConnectionGuideOpen
+        WindowsConnectionGuideOpen,
+        Push_Facebook,
+        Push_Twitter,
+        Tap_Button
     }
 }

@@ -106,6 +106,7 @@ namespace Core.Tracing.Enum
         WAppTransfer,
         WhatsApp,
         WhatsAppBackupToDevice,
-        Work
+        Work,
+        Push
     }
 }

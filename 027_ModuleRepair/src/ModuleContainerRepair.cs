@@ -6,6 +6,7 @@ using Module.Base;
 using Module.Base.Utilities;
 using Module.Repair.Model;
 using Module.Repair.View;
+using Module.Repair.View.Guide;
 using Module.Repair.ViewModel;
 using Module.Repair.ViewModel.Guide;
 using Project.AndroidData.Connect;

@@ -1,6 +1,4 @@
-using Core.Connection.Model;
 using Core.Tracing.Enum;
-using DroidKit.Enum.AdbCommand.Model;
 using Module.Base.Model;
 using Module.Base.Model.Parameter;
 using Module.Base.Utilities;
@@ -9,7 +7,6 @@ using Module.Clean.Model;
 using Project.Enums.Control;
 using Prism.Regions;
 using Service.Android.Connection;
-using Service.Android.Model.Apps.ExtensionMethod;
 using Utilities.ThreadInvoke;
 
 
@@ -27,8 +24,9 @@ namespace Module.Clean
         protected override void OnCommandLoaded()
         {
             base.OnCommandLoaded();
-            // The parameter is passed along so every child page shares the same object.
-            AddNavigateParameter(NavigationParameter.PARAMETER_DATA, ModuleParameter);
+            // The parameter is passed along, under the key the pages read it by, so every child page
+            // shares the same object.
+            AddNavigateParameter(NavigationParameter.Param, ModuleParameter);
             RequestNavigate("Clean_MainView", NavigationName.Clean_Home);
            
         }

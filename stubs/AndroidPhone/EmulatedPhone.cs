@@ -5,6 +5,9 @@
 //   contacts.json    - JSON array of contacts; contacts/<id>.jpg a contact's picture
 //   calllog.json     - JSON array of call log entries
 //   video/<album>/*  - the videos, one folder an album
+//   getprop.txt      - the system properties, one "key=value" a line ("adb shell getprop")
+// In download mode (InDownloadMode) adb sees no phone and the flash tool (Flash.Shell) writes the
+// image files it is given, each one's name and size kept in FlashedFiles.
 //   sdcard/*         - the shared storage (/sdcard/...): the clean socket (phone port 2487) scans it
 //                      for junk and large files, /backup/apk lists its .apk files, /clean/file deletes
 //   apps.json        - JSON array of the installed apps, {packageName, name, version}
@@ -68,6 +71,16 @@ namespace AndroidPhone
         public string State { get; set; } = "device";
 
         public bool IsPlugged { get; set; } = true;
+
+        /// <summary>
+        /// The phone is in download (flash) mode: adb sees nothing, the flash tool can write it.
+        /// </summary>
+        public bool InDownloadMode { get; set; }
+
+        /// <summary>
+        /// Every image file the flash tool wrote, as "name size".
+        /// </summary>
+        public List<string> FlashedFiles { get; } = new List<string>();
 
         /// <summary>
         /// Every adb command received, one line each.
@@ -166,6 +179,15 @@ namespace AndroidPhone
                     }
                     Reply(context, 200, Encoding.UTF8.GetBytes(Adb(lines[0], lines.Skip(1).ToList())));
                 }
+                else if (port == _controlPort && context.Request.Url.AbsolutePath == "/flash")
+                {
+                    string[] lines;
+                    using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                    {
+                        lines = reader.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    }
+                    Reply(context, 200, Encoding.UTF8.GetBytes(Flash(lines[0], lines.Skip(1).ToList())));
+                }
                 else if (phonePort == AppPort && IsPlugged && RunningPackage != null)
                 {
                     ServeApp(context);
@@ -209,9 +231,10 @@ namespace AndroidPhone
             {
                 return "adb: usage: no command\r\n";
             }
+            bool seen = IsPlugged && !InDownloadMode;
             if (args[0] == "devices")
             {
-                return "List of devices attached\r\n" + (IsPlugged ? SerialNumber + "\t" + State + "\r\n" : "") + "\r\n";
+                return "List of devices attached\r\n" + (seen ? SerialNumber + "\t" + State + "\r\n" : "") + "\r\n";
             }
             if (args[0] == "kill-server")
             {
@@ -225,7 +248,7 @@ namespace AndroidPhone
             {
                 return "adb: unknown command " + args[0] + "\r\n";
             }
-            if (!IsPlugged || !args[1].Equals(SerialNumber, StringComparison.OrdinalIgnoreCase))
+            if (!seen || !args[1].Equals(SerialNumber, StringComparison.OrdinalIgnoreCase))
             {
                 return NoDeviceAnswer(args);
             }
@@ -379,7 +402,51 @@ namespace AndroidPhone
             {
                 return "";
             }
+            if (command[0] == "getprop")
+            {
+                string file = Path.Combine(Folder, "getprop.txt");
+                var props = (File.Exists(file) ? File.ReadAllLines(file) : new string[0])
+                    .Where(p => p.Contains("=")).Select(p => p.Split(new[] { '=' }, 2)).ToList();
+                if (command.Count > 1)
+                {
+                    return (props.FirstOrDefault(p => p[0] == command[1])?[1] ?? "") + "\r\n";
+                }
+                return string.Concat(props.Select(p => "[" + p[0] + "]: [" + p[1] + "]\r\n"));
+            }
             return "/system/bin/sh: " + command[0] + ": not found\r\n";
+        }
+        #endregion
+
+        #region flash tool
+        /// <summary>
+        /// Writes the image files in order and answers as the flash tool prints: the total size
+        /// ("MaxSize->"), then the size written after each part ("CurrentSize->").
+        /// </summary>
+        private string Flash(string workingFolder, List<string> files)
+        {
+            if (!IsPlugged || !InDownloadMode)
+            {
+                return "No device in download mode.\r\n";
+            }
+            var paths = files.Select(f => Path.Combine(workingFolder, f.Replace('\\', Path.DirectorySeparatorChar))).ToList();
+            var missing = paths.FirstOrDefault(p => !File.Exists(p));
+            if (missing != null)
+            {
+                return "Can't open " + missing + "\r\n";
+            }
+            long total = paths.Sum(p => new FileInfo(p).Length);
+            var answer = new StringBuilder("MaxSize->" + total + "\r\n");
+            long written = 0;
+            foreach (string path in paths)
+            {
+                written += new FileInfo(path).Length;
+                lock (_lock)
+                {
+                    FlashedFiles.Add(Path.GetFileName(path) + " " + new FileInfo(path).Length);
+                }
+                answer.Append("CurrentSize->" + written + "\r\n");
+            }
+            return answer.ToString();
         }
         #endregion
 

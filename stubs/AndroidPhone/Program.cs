@@ -1,6 +1,6 @@
 // Stands in for Windows cmd.exe with adb on its PATH: each line read from standard input (or the
-// command after /c) is run; adb and adb.exe commands go to the emulated phone, anything else is
-// not recognized. A trailing "&exit" ends the shell after the command, as in cmd.exe.
+// command after /c) is run; adb and adb.exe commands, and the flash tool's (Flash.Shell with the
+// image files to write), go to the emulated phone, anything else is not recognized. A trailing "&exit" ends the shell after the command, as in cmd.exe.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -52,6 +52,11 @@ namespace AndroidPhone
                 return "";
             }
             string program = Path.GetFileName(words[0].Trim('"')).ToLowerInvariant();
+            if (program == "flash.shell" || program == "flash.shell.exe")
+            {
+                words.RemoveAt(0);
+                return Send("/flash", words, "No device in download mode.\r\n");
+            }
             if (program != "adb" && program != "adb.exe")
             {
                 return "'" + words[0] + "' is not recognized as an internal or external command,\r\noperable program or batch file.\r\n";
@@ -66,6 +71,15 @@ namespace AndroidPhone
         /// </summary>
         private static string RunAdb(List<string> words)
         {
+            return Send("/adb", words, EmulatedPhone.NoDeviceAnswer(words));
+        }
+
+        /// <summary>
+        /// Sends the words (and this shell's folder, which relative paths refer to) to the phone's
+        /// control path; with no phone reachable, the answer is noPhone.
+        /// </summary>
+        private static string Send(string path, List<string> words, string noPhone)
+        {
             string phone = Environment.GetEnvironmentVariable(PhoneVariable);
             if (!string.IsNullOrEmpty(phone))
             {
@@ -75,14 +89,14 @@ namespace AndroidPhone
                     {
                         var body = new StringBuilder(Environment.CurrentDirectory).Append('\n');
                         words.ForEach(w => body.Append(w).Append('\n'));
-                        return client.UploadString("http://" + phone + "/adb", body.ToString());
+                        return client.UploadString("http://" + phone + path, body.ToString());
                     }
                 }
                 catch (WebException)
                 {
                 }
             }
-            return EmulatedPhone.NoDeviceAnswer(words);
+            return noPhone;
         }
 
         private static List<string> Split(string line)

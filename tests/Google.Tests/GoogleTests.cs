@@ -12,6 +12,7 @@ using Core.Google.Data.QueryData;
 using GoogleServer;
 using Service.Google.Enums;
 using Service.Google.Model;
+using Service.Google.Record;
 using Service.Google.Service;
 using Xunit;
 
@@ -36,12 +37,14 @@ namespace Google.Tests
             GoogleHosts.AndroidBackupUrl = _server.BaseUrl + "/android";
             GoogleHosts.WhatsAppBackupUrl = _server.BaseUrl + "/whatsapp";
             GoogleHosts.ContactsUrl = _server.BaseUrl + "/contacts";
+            BackupRecordService.Instance.RecordPath = Path.Combine(_cloud, "..", Path.GetFileName(_cloud) + "-record.json");
         }
 
         public void Dispose()
         {
             _server.Dispose();
             Directory.Delete(_cloud, true);
+            File.Delete(BackupRecordService.Instance.RecordPath);
         }
 
         private void Lay(string path, string content)
@@ -97,6 +100,9 @@ namespace Google.Tests
                 Assert.Equal("database bytes", File.ReadAllText(Path.Combine(target, "files", "Databases", "msgstore.db.crypt14")));
                 Assert.Equal("photo bytes", File.ReadAllText(Path.Combine(target, "files", "Media", "photo 1.jpg")));
                 Assert.Equal(3, Directory.GetFiles(target, "*", SearchOption.AllDirectories).Length);
+                var record = Assert.Single(BackupRecordService.Instance.GetGoogleBackups());
+                Assert.Equal(target, record.BackupPath);
+                Assert.Equal("15551234567", record.name);
             }
             finally
             {
@@ -136,6 +142,7 @@ namespace Google.Tests
             Assert.Equal(2, errors.Count);
             Assert.All(errors, code => Assert.Equal(WhatsAppResultCodeEnum.NoBackup, code));
             Assert.False(Directory.Exists(target));
+            Assert.Empty(BackupRecordService.Instance.GetGoogleBackups());
         }
 
         [Fact]

@@ -16,5 +16,11 @@ namespace Module.Base.Enums
         Sony = 8,
         LG = 9,
         Motorola = 10,
+        Realme = 11,
+        /// <summary>
+        /// Other spellings used by callers for the same brands.
+        /// </summary>
+        SAMSUNG = Samsung,
+        Oppo = OPPO,
     }
 }

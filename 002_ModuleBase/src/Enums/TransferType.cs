@@ -6,6 +6,12 @@ namespace Module.Base.Enums
     public enum TransferType
     {
         Device,
-        PC
+        PC,
+        // The extract module's names: to a phone (Transfer, ToDevice) or to the computer
+        // (ExtractTransfer, ToPC).
+        Transfer = Device,
+        ToDevice = Device,
+        ExtractTransfer = PC,
+        ToPC = PC
     }
 }

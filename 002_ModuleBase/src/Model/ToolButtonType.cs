@@ -20,5 +20,13 @@ namespace Module.Base.Model
         /// None is a bit of its own, not 0; an empty combination is 0.
         /// </summary>
         None = 0x800,
+        Message = 0x1000,
+        Create = 0x2000,
+        CatchData = 0x4000,
+        ExportCategory = 0x8000,
+        Import = 0x10000,
+        SelectDevice = 0x20000,
+        Transfer = 0x40000,
+        TransferToDevice = 0x80000,
     }
 }

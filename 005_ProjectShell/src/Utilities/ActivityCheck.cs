@@ -13,7 +13,7 @@ namespace Project.Shell.Utilities
 {
     public class ActivityCheck
     {
-        private const string _configUrl = "https://downloads.example/Activity/config/config-dk.plist";
+        private static readonly string _configUrl = System.Configuration.ConfigurationManager.AppSettings["ActivityConfigUrl"] ?? "https://downloads.example/Activity/config/config-dk.plist";
         private const string _configName = "acconfig.plist";
         private const string _tempDirectoryName = "{50008145-5AFF-4DA4-A8CD-6C31D2FEB274}";
         private const string _configSettingName = "activity.plist";

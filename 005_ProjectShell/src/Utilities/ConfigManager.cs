@@ -17,7 +17,7 @@ namespace Project.Shell.Utilities
         private string _tempPath = "";
         private bool isSkip;
 
-        private string defaultConfigUrl = "https://resource.example/product/config/dk-new-config.xml";
+        private string defaultConfigUrl = System.Configuration.ConfigurationManager.AppSettings["UpdatePackageConfigUrl"] ?? "https://resource.example/product/config/dk-new-config.xml";
 
         private string defaultUrl64 = "https://download.example/droidkit64.7z";
 

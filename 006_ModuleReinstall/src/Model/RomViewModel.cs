@@ -1,5 +1,4 @@
 using Core.Connection.Android.Model;
-using Core.Connection.Android.Service;
 using Core.Samsung.Enums;
 using Core.Samsung.Interface;
 using Core.Samsung.Model;

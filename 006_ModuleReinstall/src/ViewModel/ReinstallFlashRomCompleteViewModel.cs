@@ -7,7 +7,6 @@ using Module.Reinstall.Model;
 using Project.Enums.Control;
 using Prism.Regions;
 using Service.DllResSvrLibrary;
-using Core.Connection.Model;
 using CommonServiceLocator;
 
 namespace Module.Reinstall.ViewModel
@@ -88,20 +87,20 @@ namespace Module.Reinstall.ViewModel
         {
             var SerialNumber = (ModuleParameter as ReinstallModuleParameter).SerialNumber;
             var DeviceName = (ModuleParameter as ReinstallModuleParameter).DeviceName;
-            CommitDevice(PageType.ReinstallOS, SerialNumber, DeviceName);
+            CommitDevice(PageType.ReinstallOS_Reinstall, SerialNumber, DeviceName);
         }
 
         protected override void OnCommandFacebookShare()
         {
             base.OnCommandFacebookShare();
-            ModuleParameter.SubmitAction(EventCategory.Share, EventAction.FacebookShare, TrackingLableType.ModuleName,
+            ModuleParameter.SubmitAction(EventCategory.Share, EventAction.FacebookShare, TrackingLableType.Type,
                 "Reinstall OS");
         }
 
         protected override void OnCommandTwitterShare()
         {
             base.OnCommandTwitterShare();
-            ModuleParameter.SubmitAction(EventCategory.Share, EventAction.TwitterShare, TrackingLableType.ModuleName,
+            ModuleParameter.SubmitAction(EventCategory.Share, EventAction.TwitterShare, TrackingLableType.Type,
                "Reinstall OS");
         }
     }

@@ -10,9 +10,9 @@ using Prism.Regions;
 using System;
 using Utilities.ThreadInvoke;
 using Project.Events;
-using Core.Connection.Model;
 using Utilities.Extensions;
 using Utilities.Config;
+using Module.Base.Model.Parameter;
 
 namespace Module.Reinstall.ViewModel
 {
@@ -87,7 +87,7 @@ namespace Module.Reinstall.ViewModel
             {
                 ModuleParameter.IsTransferSuccess = obj;
             }
-            ModuleParameter.SubmitAction(EventAction.ProcessCompleted, TrackingLableType.ProcessStatus,
+            ModuleParameter.SubmitAction(EventAction.ProcessCompleted, TrackingLableType.Result,
                 (ModuleParameter.IsTransferSuccess ? "Successfully" : "Failure") as object);
             RequestNavigate("Reinstall_MainView", NavigationName.Reinstall_FlashRomCompleteView);
         }

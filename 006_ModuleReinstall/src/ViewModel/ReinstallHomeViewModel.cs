@@ -9,7 +9,6 @@ using Prism.Commands;
 using Prism.Regions;
 using Service.Android.Connection;
 using Utilities.Config;
-using Core.Tracing.Utilities;
 using Prism.Mvvm;
 using Core.AndroidConnect.New;
 
@@ -42,7 +41,7 @@ namespace Module.Reinstall.ViewModel
                 return;
             }
 
-            ModuleParameter.SubmitAction(EventAction.ClickNext, TrackingLableType.ButtonClick, "Click" as object);
+            ModuleParameter.SubmitAction(EventAction.ClickNext, TrackingLableType.By, "Click" as object);
             if (AndroidConnect.Instance.IsHasSamsungDevice)
             {
                 //热插拔检测

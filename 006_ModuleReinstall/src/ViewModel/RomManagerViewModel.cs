@@ -6,18 +6,13 @@ using Core.Samsung.Interface;
 using Core.Samsung.Model;
 using Core.Samsung.Service;
 using Core.Tracing.Enum;
-using Module.Base.Interface;
-using Module.Base.Model.Message;
 using Module.Base.Model.Parameter;
-using Module.Base.Module;
 using Module.Base.Utilities;
 using Module.Base.ViewModel.Module;
 using Module.Reinstall.Model;
 using Project.AndroidData.Connect;
-using Project.Containers;
 using Project.Enums.Control;
 using Project.Events;
-using Project.Utilities;
 using Service.Android;
 using Service.Android.Connection;
 using Service.Android.Rom.Model;
@@ -34,8 +29,9 @@ using Utilities.FileFolderDialog;
 using Utilities.ThreadInvoke;
 using Utilities.TWeb;
 using Utilities.UnitConversion;
-using Utilities.VersionCompare;
 using Utilities.WPF.UI;
+using Service.Android.Rom;
+using ConfirmWindow = Project.Enums.Control.ConfirmWindow;
 
 namespace Module.Reinstall.ViewModel
 {
@@ -184,7 +180,7 @@ namespace Module.Reinstall.ViewModel
             // prompt keeps both the page and the download.
             if (!this._isDownloading)
             {
-                OnBack(NavigationName.View_Main.ToString());
+                OnBack(NavigationName.Reinstall_HomeView.ToString());
                 this.ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
                 return;
             }
@@ -193,7 +189,7 @@ namespace Module.Reinstall.ViewModel
                 this._samsungService?.Stop();
                 this._isDownloading = false;
                 this.ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
-                OnBack(NavigationName.View_Main.ToString());
+                OnBack(NavigationName.Reinstall_HomeView.ToString());
             }
         }
 
@@ -430,7 +426,7 @@ namespace Module.Reinstall.ViewModel
 
         private void Model_DownloadEvent(bool obj)
         {
-            this.ModuleParameter.SubmitAction(EventAction.Stage_DataMigrationInstallRomView_Action, TrackingLableType.Label, new object[]
+            this.ModuleParameter.SubmitAction(EventAction.Stage_DataMigrationInstallRomView_Action, TrackingLableType.By, new object[]
             {
                 "Click"
             });
@@ -487,12 +483,12 @@ namespace Module.Reinstall.ViewModel
             {
                 var reachNum = (this.ModuleParameter as ReinstallModuleParameter).SerialNumber;
                 if (!base.CheckIsRegisted(
-                    (ModuleParameter as ReinstallModuleParameter).op == Operation.Reinstall ? PageType.Page_Slot_Download_And_Repair_RegisterPage : PageType.Page_Slot_Download_And_Upgrade_RegisterPage, reachNum))
+                    (ModuleParameter as ReinstallModuleParameter).op == Operation.Reinstall ? PageType.ReinstallOS_Reinstall : PageType.ReinstallOS_Upgrade, reachNum))
                 {
                     return;
                 }
             }
-            this.ModuleParameter.SubmitAction(EventAction.Stage_DataMigrationInstallRomView_Next, TrackingLableType.TrackingInfo, new object[]
+            this.ModuleParameter.SubmitAction(EventAction.Stage_DataMigrationInstallRomView_Next, TrackingLableType.Type, new object[]
             {
                 "Reinstall"
             });
@@ -508,12 +504,12 @@ namespace Module.Reinstall.ViewModel
             GuideParameter guideParameter = new GuideParameter
             {
                 PreRegionName = "Reinstall_MainView",
-                PreViewName = NavigationName.View_Reinstall_RomManager,
+                PreViewName = NavigationName.Reinstall_RomManagerView,
                 NextRegionName = "Reinstall_MainView",
-                NextViewName = NavigationName.OnlineUpgradeUninstallView
+                NextViewName = NavigationName.Reinstall_FlashRomView
             };
             this.AddNavigateParameter(NavigationParameter.GuideParameter, guideParameter);
-            this.RequestNavigate("Reinstall_MainView", NavigationName.View_Guide);
+            this.RequestNavigate("Reinstall_MainView", NavigationName.FlashGuideView);
         }
 
         /// <summary>
@@ -575,7 +571,7 @@ namespace Module.Reinstall.ViewModel
                     string pdaVersion = _samRomModel.PDAVersion;
                     url = $"https://samfw.com/firmware/{model}/{region}/{pdaVersion}";
                 }
-                this.ModuleParameter.SubmitAction(EventAction.Stage_DataMigrationInstallRomView_Samfw, TrackingLableType.Description, new object[]
+                this.ModuleParameter.SubmitAction(EventAction.Stage_DataMigrationInstallRomView_Samfw, TrackingLableType.ByUrl, new object[]
                 {
                     "Click",
                     url

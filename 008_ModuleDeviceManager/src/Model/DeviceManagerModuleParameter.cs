@@ -3,6 +3,7 @@ using Module.Base.Model;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.Parameter;
 using Project.Enums.Data;
+using TransmissionType = Utilities.AppTool.TransmissionType;
 
 namespace Module.DeviceManager.Model
 {

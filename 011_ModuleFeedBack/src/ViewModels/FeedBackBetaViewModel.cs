@@ -1,7 +1,6 @@
 using Module.Base.ViewModel.DialogWindow;
 using Prism.Commands;
 using Prism.Ioc;
-using Prism.Interactivity.InteractionRequest;
 
 namespace Module.FeedBack.ViewModels
 {

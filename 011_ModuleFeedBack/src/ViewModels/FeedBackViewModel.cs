@@ -35,6 +35,7 @@ using Resource.Utilities;
 using Utilities.Config;
 using ConfirmWindow = Project.Enums.Control.ConfirmWindow;
 using Button = System.Windows.Controls.Button;
+using DialogResult = System.Windows.Forms.DialogResult;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 
 namespace Module.FeedBack.ViewModels

@@ -7,9 +7,12 @@ using Core.Google;
 using Core.Google.Data.Tool.BaseTool;
 using Service.Google.Enums;
 using Service.Google.Model;
+using Service.Google.Record;
 
 namespace Service.Google.Service
 {
+    // Stands in for the client of Google's WhatsApp backup store: it reads the backups as folders
+    // of GoogleHosts.WhatsAppBackupUrl (the Google stand-in in tests, stubs/GoogleServer).
     /// <summary>
     /// Reads the WhatsApp backups of a Google account (GoogleHosts.WhatsAppBackupUrl, one folder a
     /// phone number with its info.json and the backup's files) and downloads one to this computer.
@@ -60,8 +63,9 @@ namespace Service.Google.Service
         }
 
         /// <summary>
-        /// Downloads the backup info names into savePath, keeping its folders, and sets
-        /// info.BackupPath; false (and ErrorResultEvent) when it can't.
+        /// Downloads the backup info names into savePath, keeping its folders, sets
+        /// info.BackupPath and records it (BackupRecordService); false (and ErrorResultEvent) when
+        /// it can't.
         /// </summary>
         public bool Download(WhatsAppAccount account, InfoModel info, string savePath)
         {
@@ -87,6 +91,7 @@ namespace Service.Google.Service
                     DownloadProgressEvent?.Invoke((i + 1) * 100.0 / files.Count);
                 }
                 info.BackupPath = savePath;
+                BackupRecordService.Instance.AddGoogleBackupRecord(info);
                 return true;
             }
             catch (WebException e)

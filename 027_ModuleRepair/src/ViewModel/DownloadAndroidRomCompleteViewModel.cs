@@ -50,11 +50,11 @@ namespace Module.Repair.ViewModel
             ModuleParameter.SubmitAction(EventAction.Click, TrackingLableType.Click, "Click");
             // If the guide page is registered it is navigated to here and the direct flash
             // navigation below is skipped.
-            if (!CheckIsRegisted(PageType.Guide, isRequestNavigate: true))
+            if (!CheckIsRegisted(PageType.Fix_Feature))
             {
                 return;
             }
-            RequestNavigate("Repair_MainView", NavigationName.RepairEntryFlash);
+            RequestNavigate("Repair_MainView", NavigationName.FlashGuideView);
         }
 
         public override void OnCommandRightButton()

@@ -21,6 +21,8 @@ using System.Runtime.ExceptionServices;
 using Core.Samsung.Model;
 using Core.Samsung.Enums;
 using Newtonsoft.Json.Linq;
+using ThreadInvoke = Utilities.ThreadInvoke;
+using UnitConversion = Utilities.UnitConversion;
 
 namespace Module.Repair.ViewModel
 {
@@ -67,7 +69,7 @@ namespace Module.Repair.ViewModel
                     return;
                 }
                 result = !_romGetError;
-                ModuleParameter.SubmitAction(EventAction.Transfer, TrackingLableType.Result, result ? "Successfully" : "Failure");
+                ModuleParameter.SubmitAction(EventAction.DownloadRom, TrackingLableType.Result, result ? "Successfully" : "Failure");
                 ModuleParameter.IsTransferSuccess = result;
                 // A rom error goes back to the web download page rather than to the result page.
                 if (_romGetError)
@@ -265,7 +267,7 @@ namespace Module.Repair.ViewModel
                 _samsungService.ProgressEvent -= _samsungService_ProgressEvent;
                 _samsungService.ErrorEvent -= _samsungService_ErrorEvent; ;
             }
-            ModuleParameter.SubmitAction(EventAction.Transfer, TrackingLableType.Result, "Stop");
+            ModuleParameter.SubmitAction(EventAction.DownloadRom, TrackingLableType.Result, "Stop");
             OnBack();
         }
     }

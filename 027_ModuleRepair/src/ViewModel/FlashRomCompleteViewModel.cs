@@ -19,7 +19,7 @@ namespace Module.Repair.ViewModel
         /// </summary>
         public override void OnCommandLeftButton()
         {
-            base.RequestNavigate("Repair_MainView", NavigationName.MainControl);
+            base.RequestNavigate("Repair_MainView", NavigationName.RepairHome);
         }
 
         public override void OnCommandRightButton()
@@ -70,13 +70,13 @@ namespace Module.Repair.ViewModel
             base.OnCommandFacebookShare();
             // The tracking label argument is a literal and is not localised, so reports group
             // under the same value in every UI language.
-            base.ModuleParameter.SubmitAction(EventCategory.EC_Module_Operation, EventAction.EA_Repair_CompleteShare1, TrackingLableType.TLT_Repair_Share, new object[] { "Fix OS" });
+            base.ModuleParameter.SubmitAction(EventCategory.EC_Module_Operation, EventAction.EA_Repair_CompleteShare1, TrackingLableType.Type, new object[] { "Fix OS" });
         }
 
         protected override void OnCommandTwitterShare()
         {
             base.OnCommandTwitterShare();
-            base.ModuleParameter.SubmitAction(EventCategory.EC_Module_Operation, EventAction.EA_Repair_CompleteShare2, TrackingLableType.TLT_Repair_Share, new object[] { "Fix OS" });
+            base.ModuleParameter.SubmitAction(EventCategory.EC_Module_Operation, EventAction.EA_Repair_CompleteShare2, TrackingLableType.Type, new object[] { "Fix OS" });
         }
     }
 }

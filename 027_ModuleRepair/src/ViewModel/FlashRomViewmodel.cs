@@ -53,7 +53,7 @@ namespace Module.Repair.ViewModel
             {
                 base.ModuleParameter.IsTransferSuccess = false;
                 this._flashRomService.Stop();
-                base.RequestNavigate("Repair_MainView", NavigationName.CompleteControl);
+                base.RequestNavigate("Repair_MainView", NavigationName.RepairFlashAndroidRomComplete);
             }
         }
 
@@ -97,9 +97,9 @@ namespace Module.Repair.ViewModel
             {
                 base.ModuleParameter.IsTransferSuccess = obj;
             }
-            base.ModuleParameter.SubmitAction(EventAction.EA_Repair_FlashSuccessed, TrackingLableType.TLT_Repair_Result, new object[] { (base.ModuleParameter.IsTransferSuccess ? "Successfully" : "Failure") });
+            base.ModuleParameter.SubmitAction(EventAction.EA_Repair_FlashSuccessed, TrackingLableType.Result, new object[] { (base.ModuleParameter.IsTransferSuccess ? "Successfully" : "Failure") });
             this._flashRomService.Stop();
-            base.RequestNavigate("Repair_MainView", NavigationName.CompleteControl);
+            base.RequestNavigate("Repair_MainView", NavigationName.RepairFlashAndroidRomComplete);
             // Set after navigating so a later disconnect inside the 60 to 98 window does not
             // navigate a second time.
             this._alreayJump = true;

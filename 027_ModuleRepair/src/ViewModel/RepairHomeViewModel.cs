@@ -37,7 +37,7 @@ namespace Module.Repair.ViewModel
             // Cleared on every click so a device left over from an earlier run is never carried
             // into this one.
             moduleParameter.adbDevice = null;
-            moduleParameter.SubmitAction(EventAction.EA_Repair_StartRepairClick1, TrackingLableType.TLT_Repair, new object[] { "Click" });
+            moduleParameter.SubmitAction(EventAction.EA_Repair_StartRepairClick1, TrackingLableType.By, new object[] { "Click" });
             // An ADB-visible Samsung device goes straight to the device-code screen, but only when
             // exactly one ADB device is connected.
             if (AndroidConnect.Instance.IsHasSamsungDevice)
@@ -47,7 +47,7 @@ namespace Module.Repair.ViewModel
                     return;
                 }
                 moduleParameter.adbDevice = AndroidConnect.Instance.GetSamsungDevice;
-                base.RequestNavigate("Repair_MainView", NavigationName.DeviceCodeControl);
+                base.RequestNavigate("Repair_MainView", NavigationName.RepairAndroid);
             }
             else
             {
@@ -76,18 +76,18 @@ namespace Module.Repair.ViewModel
                             {
                                 moduleParameter.usbDevice = Service.Android.Connection.AndroidConnect.Instance.GetSamsungUsbDevice;
                                 moduleParameter.SamRomModel = this.samRomModel;
-                                base.RequestNavigate("Repair_MainView", NavigationName.DeviceCodeControl);
+                                base.RequestNavigate("Repair_MainView", NavigationName.RepairAndroid);
                             }
                             else
                             {
                                 GuideParameter navigationParameter = new GuideParameter
                                 {
                                     PreRegionName = "Repair_MainView",
-                                    PreViewName = NavigationName.MainControl,
-                                    BrandEnum = Base.Enums.BrandEnum.SAMSUNG
+                                    PreViewName = NavigationName.RepairHome,
+                                    BrandEnum = Base.Enums.BrandEnum.Samsung
                                 };
-                                base.AddNavigateParameter(NavigationParameter.Guide_Back_To_Home, navigationParameter);
-                                base.RequestNavigate("Repair_MainView", NavigationName.GuideIndex);
+                                base.AddNavigateParameter(NavigationParameter.GuideParameter, navigationParameter);
+                                base.RequestNavigate("Repair_MainView", NavigationName.RepairRecoveryGuide);
                             }
                         });
                     });
@@ -101,7 +101,7 @@ namespace Module.Repair.ViewModel
                     // With no device at all, the connection instructions are opened and the guide
                     // is shown as well.
                     base.OpenDialogWindow(DialogWindowName.ConnectingInstructionsDialog, "", true);
-                    moduleParameter.SubmitAction(EventAction.EA_Repair_Method_CableConnection_Select1, TrackingLableType.TLT_Repair, new object[] { "Click" });
+                    moduleParameter.SubmitAction(EventAction.EA_Repair_Method_CableConnection_Select1, TrackingLableType.By, new object[] { "Click" });
                     this.OnNext();
                 }
             }
@@ -112,11 +112,11 @@ namespace Module.Repair.ViewModel
             GuideParameter navigationParameter = new GuideParameter
             {
                 PreRegionName = "Repair_MainView",
-                PreViewName = NavigationName.MainControl,
-                BrandEnum = Base.Enums.BrandEnum.SAMSUNG
+                PreViewName = NavigationName.RepairHome,
+                BrandEnum = Base.Enums.BrandEnum.Samsung
             };
-            base.AddNavigateParameter(NavigationParameter.Guide_Back_To_Home, navigationParameter);
-            base.RequestNavigate("Repair_MainView", NavigationName.GuideIndex);
+            base.AddNavigateParameter(NavigationParameter.GuideParameter, navigationParameter);
+            base.RequestNavigate("Repair_MainView", NavigationName.RepairRecoveryGuide);
         }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)

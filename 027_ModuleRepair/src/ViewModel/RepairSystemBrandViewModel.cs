@@ -87,7 +87,7 @@ namespace Module.Repair.ViewModel
 
         public override void OnGoBackEvent()
         {
-            base.RequestNavigate("Repair_MainView", NavigationName.MainControl);
+            base.RequestNavigate("Repair_MainView", NavigationName.RepairHome);
         }
 
         private bool CheckCondition()
@@ -105,7 +105,7 @@ namespace Module.Repair.ViewModel
 
         private void OnCommandNext()
         {
-            base.ModuleParameter.SubmitAction(EventAction.EA_Repair_VersionExit_Next, TrackingLableType.TLT_Repair, new object[] { "Click" });
+            base.ModuleParameter.SubmitAction(EventAction.EA_Repair_VersionExit_Next, TrackingLableType.By, new object[] { "Click" });
             if (this.CheckCondition())
             {
                 this.IsLoading = true;
@@ -121,13 +121,13 @@ namespace Module.Repair.ViewModel
         {
             // With no internet connection the flow goes straight to the repair complete screen
             // marked as a failure.
-            if (!Win32API.VerifyInternetConnected())
+            if (!Service.DllResSvrLibrary.Resister.RegisterTools.GetInstence().VerifyInternetConnected())
             {
                 FunctionInvoke.InvokeByMainThread(delegate
                 {
                     System.Diagnostics.Trace.TraceInformation("download rom failed,not internet");
                     (base.ModuleParameter as RepairModuleParameter).IsTransferSuccess = false;
-                    base.RequestNavigate("Repair_MainView", NavigationName.RepairCompleteControl);
+                    base.RequestNavigate("Repair_MainView", NavigationName.RepairDownloadAndroidRomComplete);
                 });
             }
             else
@@ -150,7 +150,7 @@ namespace Module.Repair.ViewModel
                     {
                         this.IsLoading = false;
                         (base.ModuleParameter as RepairModuleParameter).WebPhoneModel = "SM-" + this.AndroidSystemVersion.Substring(0, this.AndroidSystemVersion.Length - 8);
-                        base.RequestNavigate("Repair_MainView", NavigationName.DeviceModelUnCheckControl);
+                        base.RequestNavigate("Repair_MainView", NavigationName.RepairWebDownloadAndroidRom);
                     }
                     else
                     {
@@ -162,7 +162,7 @@ namespace Module.Repair.ViewModel
                             (base.ModuleParameter as RepairModuleParameter).WebSamRomModel.MODEMVersion = webExistRomInfo.ModemCP;
                             (base.ModuleParameter as RepairModuleParameter).WebSamRomModel.Region = webExistRomInfo.Region;
                             (base.ModuleParameter as RepairModuleParameter).WebSamRomModel.Model = webExistRomInfo.Model;
-                            base.RequestNavigate("Repair_MainView", NavigationName.DeviceModelUnCheckControl);
+                            base.RequestNavigate("Repair_MainView", NavigationName.RepairWebDownloadAndroidRom);
                         });
                     }
                 }
@@ -180,7 +180,7 @@ namespace Module.Repair.ViewModel
                     // is moved to the main thread.
                     FunctionInvoke.InvokeByMainThread(delegate
                     {
-                        base.RequestNavigate("Repair_MainView", NavigationName.DownloadingControl);
+                        base.RequestNavigate("Repair_MainView", NavigationName.RepairDownloadAndroidRom);
                     });
                 }
             }

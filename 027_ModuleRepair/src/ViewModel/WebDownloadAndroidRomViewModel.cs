@@ -62,7 +62,7 @@ namespace Module.Repair.ViewModel
 
         private void OnCommandAdd()
         {
-            ModuleParameter.SubmitAction(EventAction.Action_Guide, TrackingLableType.None, "Add");
+            ModuleParameter.SubmitAction(EventAction.Action_Guide, TrackingLableType.By, "Add");
             // The filter only narrows what the dialog offers, so the extension is checked again
             // below; only the first selected file is used.
             var fileList = ChooseDialogTool.OpenSelectFileDialog("(*.zip)|*.zip");
@@ -117,21 +117,21 @@ namespace Module.Repair.ViewModel
                             GuideParameter guideParameter = new GuideParameter
                             {
                                 PreRegionName = "Repair_MainView",
-                                PreViewName = NavigationName.Repair_Web_Download_Rom,
+                                PreViewName = NavigationName.RepairWebDownloadAndroidRom,
                                 NextRegionName = "Repair_MainView",
-                                NextViewName = NavigationName.Repair_Search_Rom_Local,
+                                NextViewName = NavigationName.RepairFlashAndroidRom,
                             };
-                            AddNavigateParameter(NavigationParameter.Guide, guideParameter);
-                            ModuleParameter.SubmitAction(EventAction.Btn_Click, TrackingLableType.None, "Click");
+                            AddNavigateParameter(NavigationParameter.GuideParameter, guideParameter);
+                            ModuleParameter.SubmitAction(EventAction.Btn_Click, TrackingLableType.By, "Click");
                             // An unregistered user stops here, after romPath has already been
                             // stored.
-                            if (!CheckIsRegisted(PageType.Pepair_Search_Rom_Local, "", true, false))
+                            if (!CheckIsRegisted(PageType.Fix_Feature, "", true, false))
                             {
                                 return;
                             }
-                            // The guide parameter added above makes the main view continue to the
-                            // local ROM search page.
-                            RequestNavigate("Repair_MainView", NavigationName.Repair_MainView);
+                            // The flash guide continues to the flash page with the guide parameter
+                            // added above.
+                            RequestNavigate("Repair_MainView", NavigationName.FlashGuideView);
                         });
                     });
                 }
@@ -145,13 +145,13 @@ namespace Module.Repair.ViewModel
 
         private void OnCommandBack()
         {
-            ModuleParameter.SubmitAction(EventAction.Action_Guide, TrackingLableType.None, "Back");
+            ModuleParameter.SubmitAction(EventAction.Action_Guide, TrackingLableType.By, "Back");
             OnGoBackEvent();
         }
 
         public override void OnGoBackEvent()
         {
-            RequestNavigate("Repair_MainView", NavigationName.Repair_Guide_DeviceConnect);
+            RequestNavigate("Repair_MainView", NavigationName.RepairHome);
         }
 
         public void CreateClickText()
@@ -173,7 +173,7 @@ namespace Module.Repair.ViewModel
                         var pdaVersion = (ModuleParameter as RepairModuleParameter).WebSamRomModel.PDAVersion;
                         url = string.Format("https://samfw.com/firmware/{0}/{1}/{2}", model, region, pdaVersion);
                     }
-                    ModuleParameter.SubmitAction(EventAction.Btn_Next, TrackingLableType.Button, "Click", url);
+                    ModuleParameter.SubmitAction(EventAction.Btn_Next, TrackingLableType.ByUrl, "Click", url);
                     Utilities.TWeb.WebTool.OpenWebPage(url);
                 }), "StyleFontButton");
             SamfwUrl.FontSize = 14;

@@ -1,26 +1,20 @@
 using CommonServiceLocator;
-using Core.Connection.Model;
 using Core.Tracing.Enum;
-using DroidKit.Enum.AdbCommand.Model;
 using Module.Base.Model;
 using Module.Base.Model.Parameter;
-using Module.Base.Model.Transmission;
 using Module.Base.Utilities;
 using Module.Base.View;
 using Module.Base.ViewModel.Complete;
 using Module.Base.ViewModel.Transmisstion;
 using Module.Clean.Model;
 using Prism.Regions;
+using Project.Enums.Control;
 using Project.AndroidData.Connect;
 using Service.Android.Clean;
 using Service.Android.Connection;
 using Service.DllResSvrLibrary;
-using Service.RSL.AdsManager;
 using Utilities.AppTool;
-using Utilities.DataStructure;
 using Utilities.Extensions;
-using Utilities.FeedBackHelper;
-using Utilities.LogHelper;
 using Utilities.ThreadInvoke;
 using Utilities.UnitConversion;
 

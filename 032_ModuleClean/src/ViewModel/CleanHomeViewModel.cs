@@ -1,4 +1,3 @@
-using DroidKit.Enum.AdbCommand.Model;
 using Module.Base.Model;
 using Module.Base.Model.Parameter;
 using Module.Base.Utilities;
@@ -6,11 +5,11 @@ using Module.Base.ViewModel.Module;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Regions;
+using Project.Enums.Control;
 using Service.Android.Clean;
 using Service.Android.Connection;
 using Service.Android.Model.Clean;
 using System;
-using Service.Android.Model.Apps;
 
 namespace Module.Clean.ViewModel
 {

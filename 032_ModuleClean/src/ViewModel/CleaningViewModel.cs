@@ -1,5 +1,3 @@
-using DroidKit.Enum.AdbCommand.Model;
-using Module.Base.Model.Transmission;
 using Module.Base.Model.Parameter;
 using Module.Base.View.Animation;
 using Module.Base.ViewModel.Transmisstion;
@@ -13,16 +11,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using Utilities.AppTool;
 using Prism.Regions;
+using Project.Enums.Control;
 using Utilities.ThreadInvoke;
 using Utilities.Extensions;
 using Project.AndroidData.Connect;
 using Module.Base.Model;
 using Module.Base.Model.DataDisplayed;
-using Service.Android.Model.Apps;
-using Service.Android.Model.SDCardRecover;
-using Utilities.LogHelper;
-using Service.Android.Model.Apps.ExtensionMethod;
-using Service.Android.Model.FileDataConvert;
 using Core.Tracing.Enum;
 
 namespace Module.Clean.ViewModel

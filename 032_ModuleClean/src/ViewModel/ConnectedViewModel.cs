@@ -1,4 +1,3 @@
-using DroidKit.Enum.AdbCommand.Model;
 using Module.Base.ViewModel.Module;
 using Module.Base.ViewModel.Transmisstion;
 using Prism.Commands;

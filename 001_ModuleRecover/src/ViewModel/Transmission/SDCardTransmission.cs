@@ -1,7 +1,6 @@
 using Module.Base.Model.Parameter;
 using Module.Base.ViewModel.Transmisstion;
 using Module.Recover.Model;
-using PartitionScan.Driver;
 using PartitionScan.Model.PartitionData;
 using PartitionScan.Model.Recover;
 using PartitionScan.Utilities;

@@ -1,6 +1,5 @@
 using Module.Base.ViewModel.DialogWindow;
 using Prism.Commands;
-using UI.Controls.UIHelper;
 using Utilities.Extensions;
 
 namespace Module.Recover.ViewModel.Windows

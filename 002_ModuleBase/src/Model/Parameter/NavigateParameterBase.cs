@@ -40,10 +40,16 @@ namespace Module.Base.Model.Parameter
 
         /// <summary>
         /// Pairs each word of the label type with the value at its place: ByWay with ("Click",
-        /// "PC") gives "By: Click; Way: PC;". Words without a value are left out.
+        /// "PC") gives "By: Click; Way: PC;". Words without a value are left out. Label types
+        /// that are not made of such words (None, Custom, event names) give the values joined by
+        /// "; ".
         /// </summary>
         public static string GetLable(TrackingLableType lableType, params object[] values)
         {
+            if (lableType > TrackingLableType.WayToOperate)
+            {
+                return values == null ? "" : string.Join("; ", values);
+            }
             List<string> words = new List<string>();
             StringBuilder word = new StringBuilder();
             foreach (char c in lableType.ToString())

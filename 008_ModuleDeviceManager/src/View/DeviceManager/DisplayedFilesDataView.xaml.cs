@@ -1,10 +1,7 @@
-using Module.Base.BindingModel;
 using Module.Base.Enums;
-using Module.Base.Helper;
 using Module.Base.View.CommonControl.DataDisplayed.DisplayedCategory;
 using System.Windows;
 using System.Windows.Controls;
-using static Core.Partition.APFS_Helper;
 
 namespace Module.DeviceManager.View.DeviceManager
 {

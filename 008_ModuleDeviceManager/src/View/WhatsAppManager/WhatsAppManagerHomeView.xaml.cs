@@ -1,4 +1,3 @@
-using CustomControls.Controls.IElement;
 using Module.DeviceManager.ViewModel.WhatsAppManager;
 using System.Windows;
 using System.Windows.Controls;

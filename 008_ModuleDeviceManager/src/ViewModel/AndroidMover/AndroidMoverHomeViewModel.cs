@@ -1,14 +1,12 @@
 using Core.Tracing;
 using Core.Tracing.Enum;
-using Module.Base.Constant;
 using Module.Base.ViewModel.CommonControl;
-using Module.DeviceManager.Constant;
 using Module.DeviceManager.Model;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
 using Project.Enums.Control;
-using Project.Events.Control;
+using ConfirmWindow = Project.Enums.Control.ConfirmWindow;
 using Project.Events.FunctionButton;
 using Service.Apple;
 using System.Windows;
@@ -57,7 +55,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
             // An iOS source is refused when Apple device connection is not supported; the user is
             // told, and function buttons stay enabled because the return comes before they are
             // disabled.
-            if (transferType == EnumTransferType.FromIOSToAndroid && !AppleConnection.IsSupportAppleConnection)
+            if (transferType == EnumTransferType.IOS_TO_Android && !AppleConnection.IsSupportAppleConnection)
             {
                 string notSupport = GetResourceValue("PromptWindow_NotSupportAppleDevice");
                 OpenConfirmationWindow(notSupport, ConfirmWindow.ConfirmWindowButtonType.YesOnly);
@@ -71,7 +69,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
             // The tracing label is set after navigation starts, so code run by the next page
             // during navigation does not see it yet.
             RequestNavigate("DataManager_SwitchFunction", NavigationName.AndroidScaningDevice);
-            ((AndroidMoverParameter)ModuleParameter).TracingTransferType = transferType == EnumTransferType.FromIOSToAndroid ? "From: iOS to Android" : "From: Android to Android";
+            ((AndroidMoverParameter)ModuleParameter).TracingTransferType = transferType == EnumTransferType.IOS_TO_Android ? "From: iOS to Android" : "From: Android to Android";
             TracingUserAction.Instance.SubmitAction(EventCategory.AndroidMover, EventAction.AndroidMoverMigrate, ((AndroidMoverParameter)ModuleParameter).TracingTransferType);
         }
 

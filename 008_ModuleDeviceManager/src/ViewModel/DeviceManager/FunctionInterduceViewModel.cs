@@ -6,7 +6,6 @@ using Prism.Commands;
 using Prism.Regions;
 using Project.Enums.Control;
 using Project.Events.FunctionButton;
-using Project.Main.Manager;
 using System.Collections.Generic;
 
 namespace Module.DeviceManager.ViewModel.DeviceManager

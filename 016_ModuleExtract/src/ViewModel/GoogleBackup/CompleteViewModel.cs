@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Core.Tracing.Enum;
 using Module.Base.Enums;
 using Module.Base.Model.Parameter;
 using Module.Base.Model.Parameter.Dialog;
@@ -11,19 +12,17 @@ using Module.Base.ViewModel.Complete;
 using Module.Extract.Model;
 using Prism.Commands;
 using Prism.Events;
-using Project.Config.Trace;
 using Project.Enums.Control;
 using Project.Enums.Data;
 using Project.Events.FunctionButton;
 using Service.Google.Enums;
 using Utilities.AppTool;
 using Utilities.Common;
+using Key = Utilities.Common.Key;
 using Utilities.Config;
 using Utilities.WPF;
 using Utilities.WPF.UI;
 using Utilities.Extensions;
-using Clipboard = Utilities.WPF.Clipboard;
-using Key = Project.Config.Trace.Key;
 using Module.Extract.Enums;
 using System;
 
@@ -250,7 +249,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
                     name = NavigationName.WebPage_ExtractSocialDataFolder;
                     break;
             }
-            RequestNavigate(Config.Region.Extract_SwitchFunction.ToString(), name);
+            RequestNavigate(RegionNames.Extract_SwitchFunction, name);
         }
 
         void CreateResultPage()

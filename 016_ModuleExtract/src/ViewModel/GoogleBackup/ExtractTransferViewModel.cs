@@ -6,14 +6,10 @@ using Project.Events;
 using Project.Events.FunctionButton;
 using System;
 using Project.Enums.Data;
-using Project.Events.TransferProgressEvent;
-using Project.Events.BusinessCommon;
-using Project.Config.Trace;
 using Module.Extract.Model;
 using Prism.Events;
 using Service.Google;
 using Utilities.Common;
-using Project.Enums.Message;
 using Utilities.Extensions;
 using Utilities.AppTool;
 
@@ -112,7 +108,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
             _goolgeRetore.ProgressValueEvent -= _goolgeRetore_ProgressValueEvent1;
             _goolgeRetore.CompleteEvent -= _goolgeRetore_CompleteEvent;
             extract.IsTransferSuccess = msg;
-            RequestNavigate(Config.Region.Extract_SwitchFunction.ToString(), NavigationName.WebPage_ExtractGoogleBackupComplete);
+            RequestNavigate(RegionNames.Extract_SwitchFunction, NavigationName.WebPage_ExtractGoogleBackupComplete);
         }
     }
 }

@@ -2,8 +2,6 @@ using Module.Base.ViewModel.CommonControl.Guide;
 using Prism.Commands;
 using Prism.Regions;
 using Project.Enums.Control;
-using Project.UI;
-using Utilities.Enum;
 
 namespace Module.Extract.ViewModel.GoogleBackup
 {
@@ -44,7 +42,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
         {
             RequestNavigate(
 
-                ViewName.Extract_SwitchFunction,
+                RegionNames.Extract_SwitchFunction,
 
                 NavigationName.ExtractGoogleUserViewToSwitchFunction);
         }
@@ -54,7 +52,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
         {
             RequestNavigate(
 
-                 ViewName.Extract_SwitchFunction,
+                 RegionNames.Extract_SwitchFunction,
                  NavigationName.ExtractGoogleUserViewToFileCheckViewView);
         }
 
@@ -78,7 +76,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
         {
             base.OnGoBackEvent();
             RequestNavigate(
-                ViewName.Extract_SwitchFunction,
+                RegionNames.Extract_SwitchFunction,
                 NavigationName.ExtractGoogleUserViewToSwitchFunction);
         }
     }

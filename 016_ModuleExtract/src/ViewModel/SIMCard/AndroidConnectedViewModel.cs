@@ -3,12 +3,10 @@ using Module.Base.Model.Parameter;
 using Module.Base.ViewModel.CommonControl.Guide;
 using Project.AndroidData.Connect;
 using Project.Enums.Control;
-using Project.Events.CommonEvent;
 using Prism.Regions;
 using Service.Android.Connection;
 using System;
 using Utilities.AppTool;
-using Utilities.AppTool.Rom;
 using Utilities.ThreadInvoke;
 
 namespace Module.Extract.ViewModel.SIMCard
@@ -41,12 +39,12 @@ namespace Module.Extract.ViewModel.SIMCard
         {
             // The ADB SIM query runs on a task; image and text updates go back to the main thread
             // because they are bound to the UI.
-            ThreadInvoke.FunctionInvoke.InvokeByTaskFactory(delegate
+            FunctionInvoke.InvokeByTaskFactory(delegate
             {
                 string devodeinfo = _currentDevice.SerialNumber;
                 (this.ModuleParameter as Model.ExtractModuleParameter).sIMParameter.DeviceNumber = devodeinfo;
                 bool findSimcard = Core.AndroidSupport.AdbTool.AdbHelper.IsHasSimcard(devodeinfo);
-                ThreadInvoke.FunctionInvoke.InvokeByMainThread(delegate
+                FunctionInvoke.InvokeByMainThread(delegate
                 {
                     if (findSimcard)
                     {

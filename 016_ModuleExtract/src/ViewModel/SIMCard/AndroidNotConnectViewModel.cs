@@ -2,12 +2,8 @@ using Module.Base.Enums;
 using Module.Base.ViewModel.CommonControl.Guide;
 using Prism.Regions;
 using Project.AndroidData.Connect;
-using Project.Enums.Config;
 using Project.Enums.Control;
 using Service.Android.Connection;
-using Service.Android.Screen.Android;
-using Service.Android.Screen.Android.Milkround;
-using Service.Android.Screen.Multimedia;
 
 namespace Module.Extract.ViewModel.SIMCard
 {

@@ -7,9 +7,6 @@ using Prism.Events;
 using Prism.Regions;
 using Project.Enums.Control;
 using Service.Android.Connection;
-using Service.Android.Screen.Android;
-using Service.Android.Screen.Android.Milkround;
-using Service.Android.Screen.Multimedia;
 
 namespace Module.Extract.ViewModel.SIMCard
 {

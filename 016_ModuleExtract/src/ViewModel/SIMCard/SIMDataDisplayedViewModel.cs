@@ -1,5 +1,4 @@
 using Core.Tracing.Enum;
-using Module.Base.Interface;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
 using Module.Base.Model.Parameter;
@@ -19,7 +18,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Utilities.AppTool;
-using Utilities.AppTool.Rom;
 using Utilities.ThreadInvoke;
 
 namespace Module.Extract.ViewModel.SIMCard
@@ -114,7 +112,7 @@ namespace Module.Extract.ViewModel.SIMCard
             CategoryItems.Add(buff);
             // The query uses AndroidConnect's current device id, not sIMParameter.DeviceNumber.
             string deviceNumber = AndroidConnect.Instance.GetDeviceId;
-            ThreadInvoke.FunctionInvoke.InvokeByThread(() =>
+            FunctionInvoke.InvokeByThread(() =>
             {
                 // Runs on a worker thread; if QueryContact throws, the error is only traced and
                 // the category stays in its loading state, but LoadDataFinished still runs on the
@@ -134,7 +132,7 @@ namespace Module.Extract.ViewModel.SIMCard
                 System.Diagnostics.Trace.TraceError("Load contact from sim card error:" + error);
             }, result =>
             {
-                ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+                FunctionInvoke.InvokeByMainThread(() =>
                 {
                     LoadDataFinished();
                 });

@@ -1,32 +1,26 @@
 using System.Windows;
 using Core.Tracing;
-using DroidKit.Enum;
+using Core.Tracing.Enum;
 using Module.Base.Model.Parameter.Dialog;
 using Module.Base.Utilities;
 using Module.Base.ViewModel.Complete;
-using Project.Config.Trace;
 using Project.Enums.Control;
 using Prism.Commands;
+using Prism.Regions;
 using Utilities;
 using Utilities.AppTool;
 using Utilities.Common;
-using Core.Google.Enums;
-using Core.Google.Model.B.BackupReader;
+using Key = Utilities.Common.Key;
 using Module.Extract.Model;
 using Module.Extract.Enums;
 using Prism.Events;
-using Utilities.Progress;
-using Key = Project.Config.Trace.Key;
 using Module.Base.Model.Parameter;
 using Utilities.WPF.UI;
 using Utilities.WPF;
-using Module.Extract.Tool;
 using Prism.Modularity;
 using Project.Events;
-using Utilities.Update;
 using Service.Export;
 using Module.Base.Enums;
-using Module.Base.Model.Window;
 
 namespace Module.Extract.ViewModel.SIMCard
 {
@@ -59,7 +53,7 @@ namespace Module.Extract.ViewModel.SIMCard
             }
             // Success ("Done") and failure ("Try") both lead to the same page; only the recorded
             // key differs.
-            RequestNavigate(Config.Region.Extract_SwitchFunction.ToString(), NavigationName.WebPage_ExtractFunction);
+            RequestNavigate(RegionNames.Extract_SwitchFunction, NavigationName.WebPage_ExtractFunction);
         }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)
@@ -143,7 +137,7 @@ namespace Module.Extract.ViewModel.SIMCard
         {
            // Back always returns to the function list and, unlike the right button, does not set
            // IsBack.
-           RequestNavigate(Config.Region.Extract_SwitchFunction.ToString(), NavigationName.WebPage_ExtractFunction);
+           RequestNavigate(RegionNames.Extract_SwitchFunction, NavigationName.WebPage_ExtractFunction);
         }
         #endregion
     }

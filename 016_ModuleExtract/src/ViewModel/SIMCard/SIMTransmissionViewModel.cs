@@ -4,23 +4,16 @@ using Module.Base.Utilities;
 using Module.Base.ViewModel.Transmisstion;
 using Prism.Events;
 using Prism.Mvvm;
-using Project.Config.Trace;
 using Project.Enums.Control;
 using Project.Events;
-using Core.Connection.Model.MobileDevice.Android;
 using Module.Base.Model.Parameter.Dialog;
-using Key = Project.Config.Trace.Key;
-using Utilities.Progress;
 using Module.Extract.Model;
 using Utilities.ThreadOperation;
-using Module.Base.Utilities.Android;
 using Utilities.ThreadInvoke;
 using Module.Extract.Enums;
 using Project.Enums.Data;
 using Core.Samsung.Enums;
-using Service.Export.Analyser;
 using Utilities.Common;
-using Utilities.Language;
 using Service.Export.ExportService;
 using Service.Export.ExportService.Android;
 
@@ -60,7 +53,7 @@ namespace Module.Extract.ViewModel.SIMCard
             _extractParameter = (ExtractModuleParameter)(object)ModuleParameter;
             // The export runs on a worker thread so the UI thread stays responsive; the event
             // handlers below are therefore raised off the UI thread.
-            ThreadInvoke.FunctionInvoke.InvokeByThread(() =>
+            FunctionInvoke.InvokeByThread(() =>
             {
                 StartTransfer();
             }, "Extract_SIM_Data");
@@ -121,7 +114,7 @@ namespace Module.Extract.ViewModel.SIMCard
             // The parameter carrying IsTransferSuccess must be registered before navigating so the
             // result screen receives it.
             AddNavigateParameter(NavigationParameter.ModuleParamater, ModuleParameter);
-            RequestNavigate(Config.Region.Extract_SwitchFunction.ToString(), NavigationName.WebPage_ExtractTransferComplete);
+            RequestNavigate(RegionNames.Extract_SwitchFunction, NavigationName.WebPage_ExtractTransferComplete);
         }
     }
 }

@@ -11,7 +11,6 @@ using Utilities.ThreadInvoke;
 using Utilities.UnitConversion;
 using System.IO;
 using Utilities.FileOperation;
-using Core.Samsung.Model.Device;
 using Core.Samsung.Enums;
 using Core.Tracing.Enum;
 using Module.Base.Model.Parameter;
@@ -47,7 +46,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
             // The download blocks, so it runs off the UI thread. Navigation is then marshalled
             // back to the main thread.
-            ThreadInvoke.FunctionInvoke.InvokeByThread(() =>
+            FunctionInvoke.InvokeByThread(() =>
             {
                 StartTransfer();
             }, "Repair_Download_Rom", (error) =>
@@ -69,14 +68,14 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 if (_romGetError)
                 {
                     ModuleParameter.IsTransferSuccess = !_romGetError;
-                    ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+                    FunctionInvoke.InvokeByMainThread(() =>
                     {
                         RequestNavigate("Extract_SwitchFunction", NavigationName.PhoneNoNetworkView);
                     });
                 }
                 else
                 {
-                    ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+                    FunctionInvoke.InvokeByMainThread(() =>
                     {
                         RequestNavigate("Extract_SwitchFunction", NavigationName.DownloadRomCompletedView);
                     });

@@ -41,7 +41,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             ModuleParameter.SubmitAction(Core.Tracing.Enum.EventAction.FlashRomComplete, Base.Model.Parameter.TrackingLableType.FunEntrance, "Click", (ModuleParameter as ExtractModuleParameter).SelectedTypeString);
 
             LeftLoading = true;
-            ThreadInvoke.FunctionInvoke.InvokeByThread(() =>
+            FunctionInvoke.InvokeByThread(() =>
             {
                 // The loop stops early once a device is found. Afterwards IsHasDevice alone
                 // decides the target page, so the retry count is not checked.
@@ -55,7 +55,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             {
             }, (r) =>
             {
-                ThreadInvoke.FunctionInvoke.InvokeByMainThread(() =>
+                FunctionInvoke.InvokeByMainThread(() =>
                 {
                     LeftLoading = false;
                     if (AndroidConnect.Instance.IsHasDevice)

@@ -8,7 +8,6 @@ using Project.Enums.Control.ConfirmWindow;
 using Project.Events;
 using Utilities.Extensions;
 using Utilities.ThreadInvoke;
-using Core.Samsung.Model.Device;
 using Core.Samsung.Enums;
 using Core.Samsung.Model;
 using Module.Base.View.Animation;
@@ -63,7 +62,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             _flashRomService.ProgressEvent += _flashRomService_ProgressEvent;
             _flashRomService.CompleteEvent += _flashRomService_CompleteEvent;
 
-            ThreadInvoke.FunctionInvoke.InvokeByThread(() =>
+            FunctionInvoke.InvokeByThread(() =>
             {
                 StartTransfer();
             }, "Flash_Rom_Thread", (error) =>

@@ -6,7 +6,6 @@ using Module.Base.ViewModel.Module;
 using Module.Extract.Model;
 using Project.Enums.Control;
 using Project.Events.FunctionButton;
-using Project.ExceptionEx.RegisterEx;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
@@ -111,7 +110,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             IsLoading = true;
             // The lookup runs off the UI thread; IsLoading is cleared in the completion callback
             // whatever the outcome, since the error handler does nothing.
-            ThreadInvoke.FunctionInvoke.InvokeByThread(btnOneSearch, "Check_Version_Vailable_Thread", error => { }, result =>
+            FunctionInvoke.InvokeByThread(btnOneSearch, "Check_Version_Vailable_Thread", error => { }, result =>
             {
                 IsLoading = false;
             });
@@ -123,9 +122,9 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
         private void btnOneSearch()
         {
             //No Internet
-            if (!Win32API.VerifyInternetConnected())
+            if (!Service.DllResSvrLibrary.Resister.RegisterTools.GetInstence().VerifyInternetConnected())
             {
-                ThreadInvoke.FunctionInvoke.InvokeByMainThread(delegate
+                FunctionInvoke.InvokeByMainThread(delegate
                 {
                     // failed得跳转
                     Trace.TraceInformation("download rom failed,not internet");
@@ -159,7 +158,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
                 // A web match exists, so its details go into WebSamRomModel, which the download
                 // page uses to build the firmware link and folder name.
-                ThreadInvoke.FunctionInvoke.InvokeByMainThread(delegate
+                FunctionInvoke.InvokeByMainThread(delegate
                 {
                     (ModuleParameter as ExtractModuleParameter).phoneParameter.WebSamRomModel = new Service.Android.Rom.Model.SamRomModel();
                     (ModuleParameter as ExtractModuleParameter).phoneParameter.WebSamRomModel.PDAVersion = webExistRomInfo.PDA;
@@ -181,7 +180,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             phoneParameter.SamRomModel.Region = romInfo.Region;
             phoneParameter.SamRomModel.Model = romInfo.Model;
 
-            ThreadInvoke.FunctionInvoke.InvokeByMainThread(delegate
+            FunctionInvoke.InvokeByMainThread(delegate
             {
                 RequestNavigate(RegionNames.Extract_SwitchFunction, NavigationName.DownloadConfirm);
             });

@@ -72,7 +72,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 if (fileInfo.Name.ToLower().StartsWith("samfw.com_") && fileInfo.Name.EndsWith(".zip"))
                 {
                     Loading = true;
-                    ThreadInvoke.FunctionInvoke.InvokeByThread(delegate
+                    FunctionInvoke.InvokeByThread(delegate
                     {
                         // Fills WebSamRomModel when it is missing: it copies model, region and PDA
                         // from the local lookup, or uses placeholder values when there was no
@@ -113,7 +113,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                     {
                         // The completion callback runs whether or not the copy succeeded, so
                         // romPath can hold the source path if copying failed.
-                        ThreadInvoke.FunctionInvoke.InvokeByMainThread(delegate
+                        FunctionInvoke.InvokeByMainThread(delegate
                         {
                             Loading = false;
                             (ModuleParameter as ExtractModuleParameter).phoneParameter.romPath = fileInfo.FullName;

@@ -72,7 +72,7 @@ namespace Module.Repair.ViewModel.Guide
                             _samsungRomModel.Region = romInfo.Region;
                             (ModuleParameter as RepairModuleParameter).SamRomModel = _samsungRomModel;
                             (ModuleParameter as RepairModuleParameter).IsRetry = false;
-                            RequestNavigate("Repair_MainView", NavigationName.Repair_Guide_WelcomePage);
+                            RequestNavigate("Repair_MainView", NavigationName.RepairDownloadAndroidRom);
                     }
                     else
                     {
@@ -90,7 +90,7 @@ namespace Module.Repair.ViewModel.Guide
                                 (ModuleParameter as RepairModuleParameter).WebSamRomModel.MODEMVersion = _samsungRomModel.MODEMVersion;
                                 (ModuleParameter as RepairModuleParameter).WebSamRomModel.Region = _samsungRomModel.Region;
                                 (ModuleParameter as RepairModuleParameter).WebSamRomModel.Model = _samsungRomModel.Model;
-                                RequestNavigate("Repair_MainView", NavigationName.Repair_Web_Download_Rom);
+                                RequestNavigate("Repair_MainView", NavigationName.RepairWebDownloadAndroidRom);
                             }
                             else
                             {
@@ -101,7 +101,7 @@ namespace Module.Repair.ViewModel.Guide
                                 (ModuleParameter as RepairModuleParameter).WebSamRomModel.Region = webExistRomInfo.Region;
                                 (ModuleParameter as RepairModuleParameter).WebSamRomModel.Model = webExistRomInfo.Model;
                                 // IsLoading is not cleared on this branch.
-                                RequestNavigate("Repair_MainView", NavigationName.Repair_Web_Download_Rom);
+                                RequestNavigate("Repair_MainView", NavigationName.RepairWebDownloadAndroidRom);
                             }
                         });
                     }
@@ -122,7 +122,7 @@ namespace Module.Repair.ViewModel.Guide
             AdbDevice currentDevice = (ModuleParameter as RepairModuleParameter).adbDevice;
             // Only a usable ADB device is read directly; a device seen only over USB relies on
             // SamRomModel set earlier.
-            if (currentDevice != null && currentDevice.Status == DeviceStatus.CanUsed)
+            if (currentDevice != null && currentDevice.Status == DeviceStatus.Connected)
             {
                 IsLoading = true;
                 FunctionInvoke.InvokeByThread(() =>
@@ -183,7 +183,7 @@ namespace Module.Repair.ViewModel.Guide
         }
         public override void OnGoBackEvent()
         {
-            RequestNavigate("Repair_MainView", NavigationName.Repair_Guide_DeviceConnect);
+            RequestNavigate("Repair_MainView", NavigationName.RepairHome);
         }
         private bool isLoading;
 

@@ -14,7 +14,7 @@ namespace Module.Repair.ViewModel.Guide
     {
         public override void NextPage(Module.Base.Enums.OperateEnum operateEnum)
         {
-            RequestNavigate("Repair_MainView", NavigationName.Repair_Guide_NoticePage);
+            RequestNavigate("Repair_MainView", NavigationName.RepairSystemBrand);
         }
         public override string SetRecoveryGuideStep()
         {

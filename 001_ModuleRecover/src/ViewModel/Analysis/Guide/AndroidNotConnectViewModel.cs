@@ -1,32 +1,19 @@
 using Module.Recover.Model;
-using Module.Base.Model.Async;
-using Module.Base.Model.EventBase;
 using Module.Base.Model.Parameter;
 using Module.Base.Properties;
 using Module.Base.Utilities;
 using Module.Base.ViewModel.CommonControl.Guide;
 using Module.Base.ViewModel.Module;
 using Module.Recover.Enums;
-using Module.Recover.ViewControl.Analysis.Guide;
 using Prism.Events;
 using Prism.Regions;
 using Project.AndroidData.Connect;
-using Project.Debug;
 using Project.Enums.Control;
-using Project.EnumType;
-using Project.Enums.CustomerEvent;
-using Project.Enums.Init;
 using Project.Events;
-using Project.Kit.Rooted.OneKeyRooted;
-using Project.PC;
-using ResourcesBridge;
 using Service.Android.Connection;
 using Service.Android.Device;
-using Service.PhoneService.InitModler;
-using Service.PhoneService.Service;
 using System;
 using System.Windows;
-using Utilities.UI;
 
 namespace Module.Recover.ViewModel.Analysis.Guide
 {

@@ -1,8 +1,6 @@
 using Module.Base.Model.DataDisplayed;
 using Module.Recover.Model;
 using Module.Recover.Model.Device;
-using Module.Base.Model.Async;
-using Module.Base.Model.EventBase;
 using Module.Base.Model.Parameter;
 using Module.Recover.Enums;
 using System.Collections.Generic;

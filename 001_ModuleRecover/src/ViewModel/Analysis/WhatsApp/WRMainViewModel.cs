@@ -10,10 +10,7 @@ using Project.Enums.Control;
 using System.Windows;
 using Core.Tracing.Enum;
 using Service.Android.Connection;
-using Module.Base.Model.Module.Navigation;
-using Project.Resources;
 using Project.Events.FunctionButton;
-using Service.WhatsApp.Backup;
 
 namespace Module.Recover.ViewModel.Analysis.WhatsApp
 {

@@ -1,4 +1,3 @@
-using Module.Base.BindingModel;
 using Module.Base.View.CommonControl.DataDisplayed.DisplayedCategory;
 using Project.Enums.Control;
 using System.Windows;

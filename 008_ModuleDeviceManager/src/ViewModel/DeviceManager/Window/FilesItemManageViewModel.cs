@@ -4,7 +4,6 @@ using System;
 using Utilities;
 using Utilities.CorrectString;
 using Utilities.Extensions;
-using Utilities.FileHelper;
 using Utilities.WPF.UI;
 
 namespace Module.DeviceManager.ViewModel.DeviceManager.Window

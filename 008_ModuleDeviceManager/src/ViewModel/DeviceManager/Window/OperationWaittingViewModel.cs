@@ -1,4 +1,3 @@
-using Module.Base.Model.Result;
 using Module.Base.ViewModel.DialogWindow;
 using Prism.Commands;
 using Prism.Services.Dialogs;

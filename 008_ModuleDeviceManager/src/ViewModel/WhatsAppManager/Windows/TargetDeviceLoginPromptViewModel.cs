@@ -1,4 +1,3 @@
-using Module.Base.Event;
 using Module.Base.Tool;
 using Module.Base.ViewModel.DialogWindow;
 using Prism.Commands;

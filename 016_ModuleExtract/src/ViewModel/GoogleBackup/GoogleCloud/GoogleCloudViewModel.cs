@@ -1,7 +1,6 @@
 using CommonServiceLocator;
 using Core.Google.Data;
 using Core.Google.Data.Models.user;
-using Core.Partition.Window;
 using Core.Tracing;
 using Core.Tracing.Enum;
 using Module.Base.Model.Parameter;

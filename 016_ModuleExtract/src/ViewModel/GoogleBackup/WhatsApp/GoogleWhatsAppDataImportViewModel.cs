@@ -2,7 +2,6 @@ using Module.Base.Tool;
 using Module.Base.View.Animation;
 using Module.Base.ViewModel.Transmisstion;
 using Prism.Regions;
-using Project.UI;
 using Service.Export.Model;
 using Utilities.Extensions;
 using Utilities.ThreadInvoke;

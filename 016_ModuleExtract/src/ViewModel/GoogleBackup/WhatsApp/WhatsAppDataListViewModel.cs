@@ -3,11 +3,8 @@ using Module.Base.ViewModel.Module;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
-using Project.BackupRecord.Model;
 using Project.Enums.Control;
 using Project.Events.FunctionButton;
-using Project.Events.NavigationBar;
-using Project.UI;
 using Service.Android.Connection;
 using Service.Google.Model;
 using Service.Google.Record;
@@ -149,7 +146,7 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
 
             this.RequestNavigate(
 
-                 ViewName.Extract_SwitchFunction,
+                 RegionNames.Extract_SwitchFunction,
 
                  Project.Enums.Control.NavigationName.ExtractGoogleWhatsAppListViewToGoogleDataListView);
 
@@ -195,7 +192,7 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
         {
             extract.googleParameter.isBack = false;
             RequestNavigate(
-                ViewName.Extract_SwitchFunction,
+                RegionNames.Extract_SwitchFunction,
                  NavigationName.ExtractGoogleWhatsAppListViewToGoogleUserListView);
             base.OnGoBackEvent();
         }
@@ -387,7 +384,7 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
 
                         extract.googleParameter.CurrentGoogleBackup = info;
                         this.RequestNavigate(
-                            ViewName.Extract_SwitchFunction,
+                            RegionNames.Extract_SwitchFunction,
                             NavigationName.ExtractGoogleWhatsAppListViewToGoogleDataListView);
 
                     }, DeleteItem)
@@ -434,7 +431,7 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
                 extract.googleParameter.CurrentGoogleBackup = info;
                 extract.googleParameter.isBack = false;
                 this.RequestNavigate(
-                    ViewName.Extract_SwitchFunction,
+                    RegionNames.Extract_SwitchFunction,
                     NavigationName.ExtractGoogleWhatsAppListViewToGoogleDataListView);
 
             });

@@ -8,6 +8,8 @@ using Newtonsoft.Json;
 
 namespace Core.Google.Data.Tool.BaseTool
 {
+    // Stands in for Google's sign-in and storage clients: account and password are posted to
+    // GoogleHosts.AuthUrl, and the account's data is read with the token it gives.
     /// <summary>
     /// The HTTP calls every Google service here makes: the account sign-in, JSON answers, folder
     /// listings and file downloads, each with the account's token.

@@ -1,15 +1,11 @@
-using Module.Base.Model.Async;
-using Module.Base.Model.EventBase;
 using Module.Base.Model.Parameter;
 using Module.Base.Properties;
 using Module.Recover.Model;
-using Module.Recover.ViewControl.Analysis.Guide;
 using Prism.Regions;
 using Project.AndroidData.Connect;
 using Project.Enums.Control;
 using Project.Events;
 using Project.Events.FunctionButton;
-using Service.Google.Model.InnerModel;
 using System;
 using Action = System.Action;
 

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Module.DeviceManager.View.DeviceManager
+{
+    /// <summary>
+    /// Shows the phone's data by category.
+    /// </summary>
+    public partial class DisplayedView : UserControl
+    {
+        public DisplayedView()
+        {
+            InitializeComponent();
+        }
+    }
+}

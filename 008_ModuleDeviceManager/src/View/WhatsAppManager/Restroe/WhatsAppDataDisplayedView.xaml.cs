@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Module.DeviceManager.View.WhatsAppManager.Restroe
+{
+    /// <summary>
+    /// Shows a WhatsApp backup's data.
+    /// </summary>
+    public partial class WhatsAppDataDisplayedView : UserControl
+    {
+        public WhatsAppDataDisplayedView()
+        {
+            InitializeComponent();
+        }
+    }
+}

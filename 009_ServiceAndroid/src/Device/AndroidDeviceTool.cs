@@ -1,0 +1,87 @@
+using Project.AndroidData.Connect;
+using Service.Android.Connection;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+
+namespace Service.Android.Device
+{
+    /// <summary>
+    /// Looks up the connected Android phones by serial number and asks a phone about itself
+    /// through adb (run by cmd.exe).
+    /// </summary>
+    public class AndroidDeviceTool
+    {
+        public static AndroidDeviceTool Instance { get; } = new AndroidDeviceTool();
+
+        /// <summary>
+        /// The phones connected now.
+        /// </summary>
+        public List<AdbDevice> GetAllAdbDevice()
+        {
+            return AndroidConnect.Instance.GetAllDevices().ToList();
+        }
+
+        /// <summary>
+        /// The connected phone with this serial number (case ignored), or null.
+        /// </summary>
+        public AdbDevice GetDeviceFromSerialNumber(string serialNumber)
+        {
+            return GetAllAdbDevice().FirstOrDefault(p => string.Equals(p.SerialNumber, serialNumber, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// The address of the phone's helper app, or null when the phone is not connected.
+        /// </summary>
+        public string GetDeviceIpAddressBySerialNumber(string serialNumber)
+        {
+            return GetDeviceFromSerialNumber(serialNumber)?.IP;
+        }
+
+        /// <summary>
+        /// The phone's name, or "" when it is not connected.
+        /// </summary>
+        public string GetDeviceNameBySerialNumber(string serialNumber)
+        {
+            return GetDeviceFromSerialNumber(serialNumber)?.DeviceInfo?.deviceName ?? "";
+        }
+
+        /// <summary>
+        /// True while the phone is connected and its connection has finished.
+        /// </summary>
+        public bool IsDeviceAvailable(string serialNumber)
+        {
+            return GetDeviceFromSerialNumber(serialNumber)?.Status == DeviceStatus.Connected;
+        }
+
+        /// <summary>
+        /// True when the phone's shell can become root: "su -c id" answers uid=0.
+        /// </summary>
+        public bool CheckIsRoot(string serialNumber)
+        {
+            string output = ExecuteCmd(string.Format("adb.exe -s \"{0}\" shell su -c id", (serialNumber ?? "").Replace("\"", "")));
+            return output.Contains("uid=0(");
+        }
+
+        private static string ExecuteCmd(string cmd)
+        {
+            using (Process p = new Process())
+            {
+                p.StartInfo.FileName = "cmd.exe";
+                p.StartInfo.UseShellExecute = false;
+                p.StartInfo.RedirectStandardInput = true;
+                p.StartInfo.RedirectStandardOutput = true;
+                p.StartInfo.RedirectStandardError = true;
+                p.StartInfo.CreateNoWindow = true;
+                p.Start();
+                // The appended "&exit" ends the shell after the command, so ReadToEnd returns.
+                p.StandardInput.WriteLine(cmd + "&exit");
+                p.StandardInput.Flush();
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output;
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Windows.Controls;
+
+namespace Module.Repair.View
+{
+    /// <summary>
+    /// Navigation bar of the repair module and the region its pages are shown in.
+    /// </summary>
+    public partial class MainView : UserControl
+    {
+        public MainView()
+        {
+            InitializeComponent();
+            // The navigation bar's view model starts the module's first page once the view is shown.
+            Loaded += (sender, e) =>
+            {
+                if (DataContext is Module.Base.ViewModel.CommonControl.NavigationBarViewModel viewModel)
+                {
+                    ((System.Windows.Input.ICommand)viewModel.CommandLoaded).Execute(null);
+                }
+            };
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace PartitionScan.Model.Recover
+{
+    public enum RecoverResultType
+    {
+        /// <summary>
+        /// Every file was recovered.
+        /// </summary>
+        Success,
+        /// <summary>
+        /// Some files were recovered.
+        /// </summary>
+        Partial,
+        /// <summary>
+        /// No file was recovered.
+        /// </summary>
+        Nofile
+    }
+}

@@ -1,0 +1,285 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AndroidPhone;
+using Core.Samsung;
+using Core.Samsung.Enums;
+using Core.Samsung.Model;
+using Core.Samsung.Service;
+using Core.Tracing.Enum;
+using Core.Tracing.GA4;
+using ICSharpCode.SharpZipLib.Tar;
+using ICSharpCode.SharpZipLib.Zip;
+using Service.Android.Rom;
+using Xunit;
+
+namespace Repair.Tests
+{
+    /// <summary>
+    /// The services under the repair and reinstall pages, run as the pages run them, against a
+    /// firmware server on this machine and the emulated phone.
+    /// </summary>
+    public class FirmwareTests : IDisposable
+    {
+        // Firmware builds of one model as the firmware list gives them; "G960FXXU2BRH1" is the phone's.
+        private const string RomList = @"[
+            { ""PhoneName"": ""Galaxy S9"", ""Model"": ""SM-G960F"", ""Region"": ""BTU"", ""PDA"": ""G960FXXU1ARCC"", ""CSC"": ""G960FOXM1ARCC"", ""ModemCP"": ""G960FXXU1ARC5"", ""OSVersion"": ""8.0"", ""BuildTime"": ""2018-03-01"" },
+            { ""PhoneName"": ""Galaxy S9"", ""Model"": ""SM-G960F"", ""Region"": ""BTU"", ""PDA"": ""G960FXXU2BRH1"", ""CSC"": ""G960FOXM2BRH1"", ""ModemCP"": ""G960FXXU2BRH1"", ""OSVersion"": ""8.0"", ""BuildTime"": ""2018-08-01"" },
+            { ""PhoneName"": ""Galaxy S9"", ""Model"": ""SM-G960F"", ""Region"": ""BTU"", ""PDA"": ""G960FXXU9FVA1"", ""CSC"": ""G960FOXM9FVA1"", ""ModemCP"": ""G960FXXU9FVA1"", ""OSVersion"": ""10"", ""BuildTime"": ""2022-01-01"" },
+            { ""PhoneName"": ""Galaxy S9"", ""Model"": ""SM-G960F"", ""Region"": ""DBT"", ""PDA"": ""G960FXXU9FVB2"", ""CSC"": ""G960FOXM9FVB2"", ""ModemCP"": ""G960FXXU9FVB2"", ""OSVersion"": ""10"", ""BuildTime"": ""2022-02-01"" }
+        ]";
+
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "repair_" + Guid.NewGuid().ToString("N"));
+        private readonly FirmwareServer _server = new FirmwareServer();
+
+        public FirmwareTests()
+        {
+            Directory.CreateDirectory(_folder);
+            _server.Put("/roms/SM-G960F.json", RomList);
+            SamsungHosts.RomListUrl = _server.Url + "/roms";
+            SamsungHosts.FirmwareSiteUrl = _server.Url + "/firmware";
+            GA4Service.CollectUrl = _server.Url + "/collect";
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        private static byte[] Zip(params (string name, byte[] data)[] entries)
+        {
+            using (var memory = new MemoryStream())
+            {
+                using (var zip = new ZipOutputStream(memory))
+                {
+                    foreach (var entry in entries)
+                    {
+                        zip.PutNextEntry(new ZipEntry(entry.name));
+                        zip.Write(entry.data, 0, entry.data.Length);
+                    }
+                }
+                return memory.ToArray();
+            }
+        }
+
+        private static byte[] Tar(params (string name, byte[] data)[] entries)
+        {
+            using (var memory = new MemoryStream())
+            {
+                using (var tar = new TarOutputStream(memory, null))
+                {
+                    foreach (var entry in entries)
+                    {
+                        var header = TarEntry.CreateTarEntry(entry.name);
+                        header.Size = entry.data.Length;
+                        tar.PutNextEntry(header);
+                        tar.Write(entry.data, 0, entry.data.Length);
+                        tar.CloseEntry();
+                    }
+                }
+                return memory.ToArray();
+            }
+        }
+
+        private static byte[] Bytes(int count, byte value) => Enumerable.Repeat(value, count).ToArray();
+
+        /// <summary>
+        /// The phone's build is found on the firmware server (device code page), then its package is
+        /// fetched through the firmware site's page and checked (download page).
+        /// </summary>
+        [Fact]
+        public void RepairDownload_FindsThePhonesBuildAndFetchesItsPackage()
+        {
+            byte[] package = Zip(("AP_G960FXXU2BRH1.tar", Bytes(3000, 1)), ("BL_G960FXXU2BRH1.tar", Bytes(100, 2)));
+            _server.Put("/firmware/SM-G960F/BTU/G960FXXU2BRH1", "<html><a href=\"/files/SM-G960F_BTU.zip\">Download</a></html>");
+            _server.Put("/files/SM-G960F_BTU.zip", package);
+            var service = new SamsungService();
+            var progress = new List<long>();
+            service.ProgressEvent += (step, current, total) => progress.Add(current);
+
+            var info = new RomInfo { PDA = "G960FXXU2BRH1" };
+            var webExistRomInfo = new RomInfo();
+            Assert.True(service.CheckVersionAvailable(null, ref info, ref webExistRomInfo));
+            Assert.Equal(("SM-G960F", "BTU", "G960FOXM2BRH1", "G960FXXU2BRH1"), (info.Model, info.Region, info.CSC, info.ModemCP));
+
+            string romFile = service.StartDownload(EventCategory.Work, info, _folder);
+
+            Assert.NotNull(romFile);
+            Assert.Equal(package, File.ReadAllBytes(romFile));
+            Assert.StartsWith(_folder, romFile);
+            Assert.NotEmpty(progress);
+        }
+
+        /// <summary>
+        /// A build the server doesn't list is not available; the model's newest build is offered
+        /// for the manual download page, and the page is told no build matched.
+        /// </summary>
+        [Fact]
+        public void CheckVersion_UnlistedBuild_OffersNewestOfTheModel()
+        {
+            var service = new SamsungService();
+            var errors = new List<RomGetError>();
+            service.ErrorEvent += errors.Add;
+            var info = new RomInfo { PDA = "G960FXXU3CSA1" };
+            var webExistRomInfo = new RomInfo();
+
+            Assert.False(service.CheckVersionAvailable(null, ref info, ref webExistRomInfo));
+            Assert.Equal(("G960FXXU9FVB2", "DBT"), (webExistRomInfo.PDA, webExistRomInfo.Region));
+            Assert.Equal(RomGetError.NoFound, Assert.Single(errors));
+        }
+
+        /// <summary>
+        /// A package that fails the archive check is not handed on: the download gives no file.
+        /// </summary>
+        [Fact]
+        public void RepairDownload_BrokenPackage_GivesNoFile()
+        {
+            _server.Put("/firmware/SM-G960F/BTU/G960FXXU2BRH1", "<a href=\"/files/broken.zip\">Download</a>");
+            _server.Put("/files/broken.zip", new byte[] { 0x50, 0x4B, 3, 4, 1, 2, 3 });
+            var service = new SamsungService();
+            int attempts = 0;
+            service.ProgressEvent += (step, current, total) =>
+            {
+                // The service downloads again after a failed check; the second attempt is stopped.
+                if (current == 0 || ++attempts > 1) { service.Stop(); }
+            };
+            var info = new RomInfo { PDA = "G960FXXU2BRH1", Model = "SM-G960F", Region = "BTU" };
+
+            Assert.Null(service.StartDownload(EventCategory.Work, info, _folder));
+        }
+
+        /// <summary>
+        /// The reinstall ROM list of a phone: its region's builds, newest first, its own one marked.
+        /// </summary>
+        [Fact]
+        public void RomList_ForPhone_RegionBuildsNewestFirst()
+        {
+            var current = new RomInfo();
+            var roms = new DowngradeService().GetRomInfos("BTU", "G960FXXU2BRH1", ref current);
+
+            Assert.Equal(new[] { "G960FXXU9FVA1", "G960FXXU2BRH1", "G960FXXU1ARCC" }, roms.Select(p => p.PDA));
+            Assert.Equal("G960FXXU2BRH1", roms.Single(p => p.CurrentRom).PDA);
+            Assert.Equal(new Version(10, 0), roms[0].OSVersion);
+        }
+
+        /// <summary>
+        /// The phone's firmware is read over adb from its system properties.
+        /// </summary>
+        [Fact]
+        public void GetRomInfo_ReadsThePhonesFirmware()
+        {
+            File.WriteAllLines(Path.Combine(_folder, "getprop.txt"), new[]
+            {
+                "ro.product.model=SM-G960F", "ro.csc.sales_code=BTU", "ro.build.PDA=G960FXXU2BRH1",
+                "ril.official_cscver=G960FOXM2BRH1", "gsm.version.baseband=G960FXXU2BRH1,G960FXXU2BRH1",
+            });
+            using (var phone = new EmulatedPhone(_folder, "R58M1234"))
+            {
+                phone.Start();
+                var rom = new GetRomInfo("R58M1234").GetSamsungRomModel();
+
+                Assert.Equal(("SM-G960F", "BTU", "G960FXXU2BRH1", "G960FOXM2BRH1", "G960FXXU2BRH1"),
+                    (rom.Model, rom.Region, rom.PDAVersion, rom.CSCVersion, rom.MODEMVersion));
+                Assert.Null(new GetRomInfo("OTHER").GetSamsungRomModel());
+            }
+        }
+
+        private string LayPackage(bool withUserdata)
+        {
+            var ap = new List<(string, byte[])> { ("boot.img", Bytes(500, 3)), ("system.img", Bytes(1500, 4)) };
+            if (withUserdata)
+            {
+                ap.Add(("userdata.img", Bytes(700, 5)));
+            }
+            string zip = Path.Combine(_folder, "SAMFW_G960F_fac.zip");
+            File.WriteAllBytes(zip, Zip(("AP_G960F.tar", Tar(ap.ToArray())), ("BL_G960F.tar", Tar(("sboot.bin", Bytes(10, 6)))),
+                ("CP_G960F.tar", Tar(("modem.bin", Bytes(20, 7)))), ("CSC_G960F.tar", Tar(("cache.img", Bytes(30, 8))))));
+            return zip;
+        }
+
+        /// <summary>
+        /// Repair flashes the system again and keeps the user's data: the firmware is unpacked and
+        /// its AP image rebuilt without userdata, then written to the phone in download mode.
+        /// </summary>
+        [Fact]
+        public void RepairFlash_WritesSystemWithoutUserdata()
+        {
+            string zip = LayPackage(true);
+            using (var phone = new EmulatedPhone(_folder, "R58M1234") { InDownloadMode = true })
+            {
+                phone.Start();
+                var flash = new FlashService();
+                var results = new List<bool>();
+                double flashed = 0, total = -1;
+                flash.CompleteEvent += results.Add;
+                flash.ProgressEvent += (step, all, done) =>
+                {
+                    if (step == FlashStep.FlashTomato) { total = all; flashed = done; }
+                };
+                flash.Init();
+
+                flash.StartFlash(flash.ExtractRom(zip), true);
+
+                Assert.Equal(new[] { true }, results);
+                Assert.Equal(new[] { "AP.tar" }, phone.FlashedFiles.Select(p => p.Split(' ')[0]));
+                Assert.Equal(total, flashed);
+                string apTar = Path.Combine(Utilities.AppTool.ApplicationTool.GetApplicationCachePath(), "TempAP", "AP.tar");
+                using (var tar = new TarInputStream(File.OpenRead(apTar), null))
+                {
+                    var names = new List<string>();
+                    for (var entry = tar.GetNextEntry(); entry != null; entry = tar.GetNextEntry()) { names.Add(entry.Name); }
+                    Assert.Equal(new[] { "boot.img", "system.img" }, names.OrderBy(p => p));
+                }
+            }
+        }
+
+        /// <summary>
+        /// A package without user data can't be told apart from a broken one: repair refuses it and
+        /// writes nothing.
+        /// </summary>
+        [Fact]
+        public void RepairFlash_PackageWithoutUserdata_Fails()
+        {
+            string zip = LayPackage(false);
+            using (var phone = new EmulatedPhone(_folder, "R58M1234") { InDownloadMode = true })
+            {
+                phone.Start();
+                var flash = new FlashService();
+                var results = new List<bool>();
+                flash.CompleteEvent += results.Add;
+
+                flash.StartFlash(flash.ExtractRom(zip), true);
+
+                Assert.Equal(new[] { false }, results);
+                Assert.Empty(phone.FlashedFiles);
+            }
+        }
+
+        /// <summary>
+        /// Reinstall writes the whole firmware (AP, BL, modem, CSC) to the phone in download mode.
+        /// </summary>
+        [Fact]
+        public void ReinstallFlash_WritesEveryPart()
+        {
+            string zip = LayPackage(true);
+            using (var phone = new EmulatedPhone(_folder, "R58M1234") { InDownloadMode = true })
+            {
+                phone.Start();
+                var flash = new FlashService();
+                var results = new List<bool>();
+                flash.CompleteEvent += results.Add;
+
+                flash.StartFlash(flash.ExtractRom(zip), false);
+
+                Assert.Equal(new[] { true }, results);
+                var flashed = phone.FlashedFiles.Select(p => p.Split(' ')[0]).ToList();
+                Assert.Equal(4, flashed.Count);
+                // The modem slot takes the package's first file (the shipped rule), so only AP, BL
+                // and CSC are sure to be there by name.
+                Assert.Superset(new HashSet<string> { "AP_G960F.tar", "BL_G960F.tar", "CSC_G960F.tar" }, new HashSet<string>(flashed));
+            }
+        }
+    }
+}

@@ -16,7 +16,7 @@ namespace Module.Recover
         {
             base.OnCommandLoaded();
 
-            AddNavigateParameter(NavigationParameter.ModuleParameter, ModuleParameter);
+            AddNavigateParameter(NavigationParameter.Param, ModuleParameter);
             // Loads the mode selection page into the main region first, so the module parameter
             // must already be attached as a navigation parameter.
             RequestNavigate("Recover_MainView", NavigationName.Recover_SelectionFunction);

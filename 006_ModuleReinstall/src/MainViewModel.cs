@@ -17,7 +17,7 @@ namespace Module.Reinstall
         protected override void OnCommandLoaded()
         {
             base.OnCommandLoaded();
-            AddNavigateParameter(NavigationParameter.UpdateNavigation, ModuleParameter);
+            AddNavigateParameter(NavigationParameter.Param, ModuleParameter);
             RequestNavigate("Reinstall_MainView", NavigationName.Reinstall_HomeView);
         }
 

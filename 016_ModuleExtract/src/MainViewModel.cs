@@ -15,7 +15,7 @@ namespace Module.Extract
         protected override void OnCommandLoaded()
         {
             base.OnCommandLoaded();
-            AddNavigateParameter(NavigationParameter.ModuleParameter, ModuleParameter);
+            AddNavigateParameter(NavigationParameter.Param, ModuleParameter);
             RequestNavigate("Extract_MainView", NavigationName.DataExtraction_Main);
         }
 

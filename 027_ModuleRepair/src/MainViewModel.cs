@@ -17,7 +17,7 @@ namespace Module.Repair
         protected override void OnCommandLoaded()
         {
             base.OnCommandLoaded();
-            AddNavigateParameter(NavigationParameter.ModuleParameter, ModuleParameter);
+            AddNavigateParameter(NavigationParameter.Param, ModuleParameter);
             RequestNavigate("Repair_MainView", NavigationName.RepairHome);
         }
 

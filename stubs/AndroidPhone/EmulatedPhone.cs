@@ -3,6 +3,7 @@
 // What it answers comes from the folder the test lays out:
 //   deviceinfo.json  - the app's /deviceinfo answer
 //   contacts.json    - JSON array of contacts; contacts/<id>.jpg a contact's picture
+//   sim.json         - JSON array of the SIM card's contacts (/sim/contact answers it whole)
 //   calllog.json     - JSON array of call log entries
 //   video/<album>/*  - the videos, one folder an album
 //   getprop.txt      - the system properties, one "key=value" a line ("adb shell getprop")
@@ -11,6 +12,8 @@
 //   sdcard/*         - the shared storage (/sdcard/...): the clean socket (phone port 2487) scans it
 //                      for junk and large files, /backup/apk lists its .apk files, /clean/file deletes
 //   apps.json        - JSON array of the installed apps, {packageName, name, version}
+//   wifi.json        - the Wi-Fi networks added (/wifi/insert), {name, password}
+//   data/...         - the phone's app data; uploads (/file/upload) write there or under sdcard
 // Processes holds the running processes that "adb shell ps" shows.
 // The helper app's web socket (phone port 9999) takes the program's frames into SocketLog;
 // SendToPc sends it a text frame.
@@ -96,6 +99,22 @@ namespace AndroidPhone
         /// The running processes: process name (a package, or "package:service") and its RSS in KB.
         /// </summary>
         public Dictionary<string, long> Processes { get; } = new Dictionary<string, long>();
+
+        /// <summary>
+        /// The data folder of the WhatsApp the helper app backs up and restores (/whats/appbackup).
+        /// </summary>
+        public const string WhatsAppData = "/data/data/com.fwhatsapp";
+
+        /// <summary>
+        /// Bytes the phone can still store: a larger upload is refused.
+        /// </summary>
+        public long FreeSpace { get; set; } = long.MaxValue;
+
+        /// <summary>
+        /// Each category's data handed to the helper app to insert (/restore/info): category and
+        /// the IMBDevice message as it arrived.
+        /// </summary>
+        public List<KeyValuePair<string, byte[]>> RestoredData { get; } = new List<KeyValuePair<string, byte[]>>();
 
         public string RunningPackage
         {
@@ -641,13 +660,43 @@ namespace AndroidPhone
         #region helper app
         private void ServeApp(HttpListenerContext context)
         {
-            string body;
-            using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+            byte[] data;
+            using (var content = new MemoryStream())
             {
-                body = reader.ReadToEnd();
+                context.Request.InputStream.CopyTo(content);
+                data = content.ToArray();
             }
+            string body = Encoding.UTF8.GetString(data);
             switch (context.Request.Url.AbsolutePath)
             {
+                case "/file/upload":
+                    Reply(context, 200, Encoding.UTF8.GetBytes(Store(context.Request.QueryString["path"], data)));
+                    return;
+                case "/restore/info":
+                    string answer = data.Length > FreeSpace ? "0002" : "0000";
+                    if (answer == "0000")
+                    {
+                        lock (_lock)
+                        {
+                            RestoredData.Add(new KeyValuePair<string, byte[]>(context.Request.QueryString["category"], data));
+                        }
+                    }
+                    Reply(context, 200, Encoding.UTF8.GetBytes(answer));
+                    return;
+                case "/wifi/insert":
+                    lock (_lock)
+                    {
+                        string wifiFile = Path.Combine(Folder, "wifi.json");
+                        var networks = File.Exists(wifiFile) ? JArray.Parse(File.ReadAllText(wifiFile)) : new JArray();
+                        networks.Add(JObject.Parse(body));
+                        File.WriteAllText(wifiFile, networks.ToString());
+                    }
+                    Reply(context, 200, Encoding.UTF8.GetBytes("0000"));
+                    return;
+                case "/whats/appbackup":
+                    string backupFile = StoragePath(WhatsAppData + context.Request.QueryString["path"]);
+                    Reply(context, backupFile != null && File.Exists(backupFile) ? 200 : 404, backupFile != null && File.Exists(backupFile) ? File.ReadAllBytes(backupFile) : new byte[0]);
+                    return;
                 case "/deviceinfo":
                     ReplyFile(context, "deviceinfo.json");
                     return;
@@ -657,6 +706,9 @@ namespace AndroidPhone
                 case "/callog/list":
                     ReplyPage(context, "calllog.json", body);
                     return;
+                case "/sim/contact":
+                    ReplyFile(context, "sim.json");
+                    break;
                 case "/contact/head/img":
                     ReplyFile(context, Path.Combine("contacts", context.Request.QueryString["key"] + ".jpg"));
                     return;
@@ -683,6 +735,52 @@ namespace AndroidPhone
                     return;
             }
             Reply(context, 404, new byte[0]);
+        }
+
+        /// <summary>
+        /// Writes an uploaded file at its phone path: "0000", or "0002" when it does not fit in
+        /// FreeSpace, "0003" for a path outside the phone's storage.
+        /// </summary>
+        private string Store(string phonePath, byte[] data)
+        {
+            string path = StoragePath(phonePath);
+            if (path == null)
+            {
+                return "0003";
+            }
+            if (data.Length > FreeSpace)
+            {
+                return "0002";
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, data);
+            return "0000";
+        }
+
+        /// <summary>
+        /// The file in the phone folder for a phone path: /data/... as it is, shared storage
+        /// (/sdcard/..., /storage/emulated/0/... or a relative path) under sdcard; null outside.
+        /// </summary>
+        public string StoragePath(string phonePath)
+        {
+            if (string.IsNullOrEmpty(phonePath))
+            {
+                return null;
+            }
+            string path = phonePath.Replace('\\', '/');
+            foreach (var shared in new[] { "/storage/emulated/0/", "/sdcard/" })
+            {
+                if (path.StartsWith(shared))
+                {
+                    path = path.Substring(shared.Length);
+                }
+            }
+            if (!path.StartsWith("/data/"))
+            {
+                path = "sdcard/" + path.TrimStart('/');
+            }
+            string full = Path.GetFullPath(Path.Combine(Folder, path.TrimStart('/')));
+            return full.StartsWith(Path.GetFullPath(Folder) + Path.DirectorySeparatorChar) ? full : null;
         }
 
         /// <summary>

@@ -6,13 +6,22 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using AndroidPhone;
+using CommonServiceLocator;
 using Core.AndroidConnect.New;
 using Core.AndroidConnect.New.Info;
+using Module.Base.Model.DataDisplayed;
+using Module.Base.Model.DataDisplayed.Data;
+using Module.Base.ViewModel.Module;
+using Module.Clean.Model;
+using Module.Clean.ViewModel;
+using Prism.Events;
+using Project.Enums.Data;
 using Project.AndroidData.Connect;
 using Project.AndroidData.Connect.Enums;
 using Service.Android.Clean;
 using Service.Android.Connection;
 using Service.Android.Model.Clean;
+using Utilities.AppTool;
 using Xunit;
 
 namespace Clean.Tests
@@ -25,6 +34,28 @@ namespace Clean.Tests
     {
         private static readonly object _monitorLock = new object();
         private static bool _monitorStarted;
+
+        private sealed class Locator : ServiceLocatorImplBase
+        {
+            private readonly IEventAggregator _events = new EventAggregator();
+
+            protected override object DoGetInstance(Type serviceType, string key)
+            {
+                return serviceType == typeof(IEventAggregator) ? _events : null;
+            }
+
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
+            {
+                return new object[0];
+            }
+        }
+
+        static CleanServiceTests()
+        {
+            WpfTypesForMono.Install();
+            var locator = new Locator();
+            ServiceLocator.SetLocatorProvider(() => locator);
+        }
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "clean-" + Guid.NewGuid().ToString("N"));
         private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
@@ -156,6 +187,75 @@ namespace Clean.Tests
                 Assert.True(clean.CleanCacheFile("/sdcard/logs/a.log"));
                 Assert.False(File.Exists(Path.Combine(_folder, "sdcard", "logs", "a.log")));
                 Assert.False(clean.CleanCacheFile("/sdcard/logs/a.log"));
+            }
+        }
+
+        /// <summary>
+        /// The list page's categories with the given items, each item's data its scan result.
+        /// </summary>
+        private static DataCategoryBase Category(DataCategory type, params DataFileBase[] items)
+        {
+            var category = new DataCategoryBase(type);
+            foreach (var item in items)
+            {
+                item.Parent = category;
+                category.Child.Add(item);
+            }
+            category.RegistCheckChangedEvent();
+            return category;
+        }
+
+        [Fact]
+        public async Task CleaningPageRemovesTheCheckedItemsAndCountsWhatWasFreed()
+        {
+            Write("deviceinfo.json", "{\"deviceName\":\"Clean Pixel\"}");
+            Write("sdcard/logs/a.log", new string('l', 100));
+            Write("sdcard/tmp/b.tmp", new string('t', 30));
+            Write("sdcard/Download/game.apk", "com.example.game\n2.0\n");
+
+            using (var phone = new EmulatedPhone(_folder, "EMUCLEAN2"))
+            {
+                phone.Start();
+                phone.Processes["com.example.game"] = 2048;
+                phone.Processes["com.example.notes"] = 512;
+                var device = await Connect("EMUCLEAN2");
+                var clean = new CleanService();
+                clean.InitCleanService(device);
+
+                var junk = Category(DataCategory.IOS_CacheFile,
+                    new DataCacheFile { OriginalData = new CacheModel { Path = "/sdcard/logs/a.log", Size = 100 } },
+                    new DataCacheFile { OriginalData = new CacheModel { Path = "/sdcard/tmp/b.tmp", Size = 30 } },
+                    // Already gone from the phone: it fails and frees nothing.
+                    new DataCacheFile { OriginalData = new CacheModel { Path = "/sdcard/tmp/gone.tmp", Size = 500 } });
+                var apps = Category(DataCategory.IOS_RuningApp,
+                    new DataRuningApp { OriginalData = new RuningAppModel { PackageName = "com.example.game", MemorySize = 2048 * 1024 } },
+                    new DataRuningApp { OriginalData = new RuningAppModel { PackageName = "com.example.notes", MemorySize = 512 * 1024 } });
+                var apks = Category(DataCategory.APK,
+                    new DataApk { OriginalData = new ApkModel { Path = "/sdcard/Download/game.apk", FileSize = 20 } });
+                junk.IsChecked = true;
+                apps.Child[0].IsChecked = true;
+
+                var parameter = new CleanModuleParameter { SerialNumber = "EMUCLEAN2", SelectCleanData = new List<DataCategoryBase> { junk, apps, apks } };
+                var page = new CleaningViewModel(clean);
+                typeof(ModuleBase).GetProperty("ModuleParameter", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, parameter);
+                page.StartTransfer();
+
+                Assert.False(File.Exists(Path.Combine(_folder, "sdcard", "logs", "a.log")));
+                Assert.False(File.Exists(Path.Combine(_folder, "sdcard", "tmp", "b.tmp")));
+                Assert.True(File.Exists(Path.Combine(_folder, "sdcard", "Download", "game.apk")));
+                Assert.False(phone.Processes.ContainsKey("com.example.game"));
+                Assert.True(phone.Processes.ContainsKey("com.example.notes"));
+                Assert.Equal(4, parameter.TotalCount);
+                Assert.Equal(3, ResultDataManager.Instance.SuccessCount);
+                Assert.Equal(100 + 30 + 2048 * 1024L, parameter.SuccessSize);
+                Assert.True(parameter.IsTransferSuccess);
+                Assert.Equal(100, page.TransmissionProgress);
+
+                // The files are gone now: cleaning them again removes nothing and is reported failed.
+                apps.Child[0].IsChecked = false;
+                page.StartTransfer();
+                Assert.Equal(0, ResultDataManager.Instance.SuccessCount);
+                Assert.False(parameter.IsTransferSuccess);
             }
         }
     }

@@ -6,6 +6,7 @@ using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
 using Prism.Events;
 using Project.Enums.Data;
+using Utilities.AppTool;
 using Xunit;
 
 namespace ModuleBase.Tests
@@ -116,6 +117,36 @@ namespace ModuleBase.Tests
 
             wifi.FilterData(0);
             Assert.Equal(3, wifi.Child.Count);
+        }
+
+        [Fact]
+        public void TheResultCountsFollowTheCheckedItemsOfATransfer()
+        {
+            CreateTree(out DataCategoryBase wifi, "home", "office", "old cafe");
+            wifi.Child[0].IsChecked = true;
+            wifi.Child[2].IsChecked = true;
+
+            // As the transfer pages do: the checked items are the total, then each item is done.
+            ResultDataManager.ClearRecord();
+            ResultDataManager.Instance.AddTotalCount(wifi.GetCheckedCount());
+            foreach (object item in wifi.GetSelectedItem(false))
+            {
+                if ((string)item == "home")
+                {
+                    ResultDataManager.Instance.AddSuccessCount(1);
+                }
+                else
+                {
+                    ResultDataManager.Instance.Record(TransmissionType.Calendar, EnumTransferResult.Fail, item);
+                }
+            }
+
+            Assert.Equal(2, ResultDataManager.Instance.TotalCount);
+            Assert.Equal(1, ResultDataManager.Instance.SuccessCount);
+            Assert.Equal(1, ResultDataManager.Instance.FailedCount);
+
+            ResultDataManager.ClearRecord();
+            Assert.Equal(0, ResultDataManager.Instance.TotalCount + ResultDataManager.Instance.SuccessCount + ResultDataManager.Instance.FailedCount);
         }
 
         [Fact]

@@ -28,6 +28,11 @@ namespace Repair.Tests
 
         public string Url { get; }
 
+        /// <summary>
+        /// How many times each path was asked for.
+        /// </summary>
+        public Dictionary<string, int> Hits { get; } = new Dictionary<string, int>();
+
         public void Put(string path, string text) => Put(path, Encoding.UTF8.GetBytes(text));
 
         public void Put(string path, byte[] data)
@@ -54,7 +59,12 @@ namespace Repair.Tests
                 byte[] data;
                 lock (_answers)
                 {
-                    _answers.TryGetValue(context.Request.Url.AbsolutePath, out data);
+                    string path = context.Request.Url.AbsolutePath;
+                    _answers.TryGetValue(path, out data);
+                    lock (Hits)
+                    {
+                        Hits[path] = (Hits.TryGetValue(path, out int hits) ? hits : 0) + 1;
+                    }
                 }
                 context.Response.StatusCode = data == null ? 404 : 200;
                 if (data != null)

@@ -131,23 +131,27 @@ namespace Repair.Tests
         }
 
         /// <summary>
-        /// A package that fails the archive check is not handed on: the download gives no file.
+        /// A package that fails the archive check is thrown away and fetched again; it is never
+        /// handed on.
         /// </summary>
         [Fact]
-        public void RepairDownload_BrokenPackage_GivesNoFile()
+        public void RepairDownload_BrokenPackage_IsFetchedAgainNotUsed()
         {
             _server.Put("/firmware/SM-G960F/BTU/G960FXXU2BRH1", "<a href=\"/files/broken.zip\">Download</a>");
             _server.Put("/files/broken.zip", new byte[] { 0x50, 0x4B, 3, 4, 1, 2, 3 });
             var service = new SamsungService();
-            int attempts = 0;
             service.ProgressEvent += (step, current, total) =>
             {
-                // The service downloads again after a failed check; the second attempt is stopped.
-                if (current == 0 || ++attempts > 1) { service.Stop(); }
+                // The user stops the second download.
+                lock (_server.Hits)
+                {
+                    if (_server.Hits["/files/broken.zip"] > 1) { service.Stop(); }
+                }
             };
             var info = new RomInfo { PDA = "G960FXXU2BRH1", Model = "SM-G960F", Region = "BTU" };
 
             Assert.Null(service.StartDownload(EventCategory.Work, info, _folder));
+            Assert.Equal(2, _server.Hits["/files/broken.zip"]);
         }
 
         /// <summary>

@@ -14,5 +14,10 @@ namespace Module.Base.Enums
         SIGN_RESTORE,
         INSTALL_OFFCIAL,
         UNINSTALL_ENHANCED,
+        // Names the recover module's WhatsApp guide uses.
+        WhatsAppBackup = BACKUP,
+        GotoWhatsApp = INSTALL_ENHANCED,
+        OpenPermission = OPEN_PERMISSION,
+        WhatsAppRestore = SIGN_RESTORE,
     }
 }

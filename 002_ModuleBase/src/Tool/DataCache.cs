@@ -6,6 +6,7 @@ using Service.Android.Connection;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Utilities.ThreadInvoke;

@@ -11,6 +11,7 @@ using Resource.Utilities;
 using System;
 using System.Diagnostics;
 using System.Windows.Media;
+using Utilities.WPF.UI;
 
 namespace Module.Base.ViewModel
 {
@@ -60,6 +61,11 @@ namespace Module.Base.ViewModel
         public Brush GetBrushValue(string key)
         {
             return ResourceManager.GetBrushValue(key);
+        }
+
+        public Brush GetBrushValue(ResourceBrush brush)
+        {
+            return ResourceManager.GetBrushValue(brush);
         }
         #endregion
 

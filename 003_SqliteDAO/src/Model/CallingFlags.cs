@@ -18,5 +18,6 @@ namespace SqliteDAO.Model
     MISSED = MissedCall,
     INCOMING = IncomingCall,
     OUTGOING = OutgoingCall,
+    REJECTED = CanceledCall,
   }
 }

@@ -248,8 +248,8 @@ namespace Module.Reinstall.Model
             IsShowProgress = true;
             IsHasUrl = true;
 
-            // Downloads go to the shared SamsungROM folder, not the hashed folder that
-            // CheckRomExists searches.
+            // The service saves the package in the folder under SamsungROM named by the hash of
+            // model, region and PDA, the one CheckRomExists searches.
             var favFolder = System.IO.Path.Combine(Utilities.AppTool.ApplicationTool.GetFirmwarePath(), "Reinstall", "SamsungROM");
 
             // Handlers are attached only for the length of this call so progress from other

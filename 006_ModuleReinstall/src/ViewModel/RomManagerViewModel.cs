@@ -307,6 +307,7 @@ namespace Module.Reinstall.ViewModel
                 // device's, ignoring case.
                 var romModel = new RomViewModel(_samsungService)
                 {
+                    Model = item.Model,
                     Version = item.OSVersion.ToString(),
                     Name = item.PhoneName,
                     Region = item.Region,

@@ -1,7 +1,7 @@
 using Project.AndroidData.Connect;
 using Service.Android.Connection;
 using System;
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 
@@ -16,11 +16,11 @@ namespace Service.Android.Device
         public static AndroidDeviceTool Instance { get; } = new AndroidDeviceTool();
 
         /// <summary>
-        /// The phones connected now.
+        /// The phones connected now, in a new collection.
         /// </summary>
-        public List<AdbDevice> GetAllAdbDevice()
+        public ObservableCollection<AdbDevice> GetAllAdbDevice()
         {
-            return AndroidConnect.Instance.GetAllDevices().ToList();
+            return AndroidConnect.Instance.GetAllDevices();
         }
 
         /// <summary>
@@ -62,6 +62,22 @@ namespace Service.Android.Device
         {
             string output = ExecuteCmd(string.Format("adb.exe -s \"{0}\" shell su -c id", (serialNumber ?? "").Replace("\"", "")));
             return output.Contains("uid=0(");
+        }
+
+        /// <summary>
+        /// Copies the phone's file remotePath to localPath with "adb pull"; true when it arrived.
+        /// With isDeleteSource the phone's file is removed after.
+        /// </summary>
+        public bool DownloadFileByADB(string serialNumber, string remotePath, string localPath, bool isDeleteSource)
+        {
+            string serial = (serialNumber ?? "").Replace("\"", "");
+            ExecuteCmd(string.Format("adb.exe -s \"{0}\" pull \"{1}\" \"{2}\"", serial, (remotePath ?? "").Replace("\"", ""), localPath));
+            bool arrived = System.IO.File.Exists(localPath);
+            if (arrived && isDeleteSource)
+            {
+                ExecuteCmd(string.Format("adb.exe -s \"{0}\" shell rm \"{1}\"", serial, (remotePath ?? "").Replace("\"", "")));
+            }
+            return arrived;
         }
 
         private static string ExecuteCmd(string cmd)

@@ -71,6 +71,23 @@ namespace Resource.Utilities
             return image;
         }
 
+        /// <summary>
+        /// The theme brush named by the enum (BrushForegroundExplian is the key "Brush_Foreground_Explian").
+        /// </summary>
+        public static Brush GetBrushValue(global::Utilities.WPF.UI.ResourceBrush brush)
+        {
+            StringBuilder key = new StringBuilder();
+            foreach (char c in brush.ToString())
+            {
+                if (char.IsUpper(c) && key.Length > 0)
+                {
+                    key.Append('_');
+                }
+                key.Append(c);
+            }
+            return GetBrushValue(key.ToString());
+        }
+
         public static Brush GetBrushValue(string rescourceKey)
         {
             Brush brush = Brushes.Transparent;

@@ -65,5 +65,12 @@ namespace Project.DB.WhatsApp.Model
         LocationMessage = Location,
         Polling = Vote,
         Image_LotteryStickers = Sticker,
+        // The names the export service's WhatsApp conversion uses.
+        TextMessage = Text,
+        ImageMessage = Photo,
+        AudioMessage = Audio,
+        VideoMessage = Video,
+        ContactMessage = VCard,
+        CallMessage = CallInfo,
     }
 }

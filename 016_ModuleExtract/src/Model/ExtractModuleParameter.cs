@@ -1,4 +1,5 @@
 using Module.Base.Model.Parameter;
+using Module.Extract.Model.Phone;
 using Module.Extract.Model.SIM;
 using Project.AndroidData.Connect;
 

@@ -27,7 +27,11 @@ namespace Module.Extract.Model
         /// </summary>
         public bool isBack { get; set; }
 
-        public ExtractDataType extractType { get; set; }
+        /// <summary>
+        /// What is taken from the account; the module's Google function takes its WhatsApp
+        /// backups.
+        /// </summary>
+        public ExtractDataType extractType { get; set; } = ExtractDataType.WhatsApp;
 
         public TransferType transferType { get; set; }
 

@@ -96,5 +96,12 @@ namespace Core.AndroidSupport.Utility
         public string requestResetDefaultSMSAppURL { get; } = "http://{0}/sms/reset/default/app";
         public string requestAppDelURL { get; } = "http://{0}/app/del";
         public string requestApkUploadURL { get; } = "http://{0}/apk/upload";
+        public string requestRestoreInfoURL { get; } = "http://{0}/restore/info";
+        public string requestWifiInsertURL { get; } = "http://{0}/wifi/insert";
+        public string requestFilesListURL { get; } = "http://{0}/files/list";
+        public string requestFilesDeleteURL { get; } = "http://{0}/files/delete";
+        public string requestFilesRenameURL { get; } = "http://{0}/files/rename";
+        public string requestFilesCreateFolderURL { get; } = "http://{0}/files/create/folder";
+        public string requestMediaScanURL { get; } = "http://{0}/media/scan";
     }
 }

@@ -1,6 +1,6 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Newtonsoft.Json;
 using Service.Google.Model;
 using Utilities.AppTool;
@@ -8,17 +8,19 @@ using Utilities.AppTool;
 namespace Service.Google.Record
 {
     /// <summary>
-    /// The list of Google WhatsApp backups downloaded to this computer, kept in a JSON file
-    /// (RecordPath, in the program's settings folder).
+    /// The record of the Google backups downloaded to this computer (a JSON file in the program's
+    /// settings folder), so they are listed again without signing in.
     /// </summary>
     public class BackupRecordService
     {
-        private static readonly object _lock = new object();
+        private readonly object _lock = new object();
+        private string _recordPath;
 
         public static BackupRecordService Instance { get; } = new BackupRecordService();
 
-        private string _recordPath;
-
+        /// <summary>
+        /// The record file; GoogleBackupRecord.json in the settings folder unless set.
+        /// </summary>
         public string RecordPath
         {
             get { return _recordPath ?? (_recordPath = Path.Combine(ApplicationTool.GetAppConfigSaveFolderPath(), "GoogleBackupRecord.json")); }
@@ -29,23 +31,30 @@ namespace Service.Google.Record
         {
             lock (_lock)
             {
-                return File.Exists(RecordPath) ? JsonConvert.DeserializeObject<List<GoogleBackupInfo>>(File.ReadAllText(RecordPath)) ?? new List<GoogleBackupInfo>() : new List<GoogleBackupInfo>();
+                if (!File.Exists(RecordPath))
+                {
+                    return new List<GoogleBackupInfo>();
+                }
+                return JsonConvert.DeserializeObject<List<GoogleBackupInfo>>(File.ReadAllText(RecordPath)) ?? new List<GoogleBackupInfo>();
             }
         }
 
         /// <summary>
-        /// Records a downloaded backup, in place of an earlier record of the same folder.
+        /// Records a downloaded backup; one without an ID gets one, and a record with the same ID
+        /// is replaced.
         /// </summary>
         public void AddGoogleBackupRecord(InfoModel info)
         {
             lock (_lock)
             {
-                var record = JsonConvert.DeserializeObject<GoogleBackupInfo>(JsonConvert.SerializeObject(info));
-                record.ID = string.IsNullOrEmpty(record.ID) ? System.Guid.NewGuid().ToString() : record.ID;
-                info.ID = record.ID;
-                List<GoogleBackupInfo> records = GetGoogleBackups().Where(p => p.BackupPath != record.BackupPath).ToList();
-                records.Add(record);
-                Save(records);
+                if (string.IsNullOrEmpty(info.ID))
+                {
+                    info.ID = Guid.NewGuid().ToString("N");
+                }
+                List<InfoModel> records = new List<InfoModel>(GetGoogleBackups());
+                records.RemoveAll(p => p.ID == info.ID);
+                records.Add(info);
+                File.WriteAllText(RecordPath, JsonConvert.SerializeObject(records));
             }
         }
 
@@ -53,14 +62,12 @@ namespace Service.Google.Record
         {
             lock (_lock)
             {
-                Save(GetGoogleBackups().Where(p => p.ID != id).ToList());
+                List<GoogleBackupInfo> records = GetGoogleBackups();
+                if (records.RemoveAll(p => p.ID == id) > 0)
+                {
+                    File.WriteAllText(RecordPath, JsonConvert.SerializeObject(records));
+                }
             }
-        }
-
-        private void Save(List<GoogleBackupInfo> records)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(RecordPath));
-            File.WriteAllText(RecordPath, JsonConvert.SerializeObject(records, Formatting.Indented));
         }
     }
 }

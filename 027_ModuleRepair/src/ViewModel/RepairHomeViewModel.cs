@@ -71,7 +71,7 @@ namespace Module.Repair.ViewModel
                         {
                             this.IsLoading = false;
                             // A null model means the ROM info could not be read, and the user is
-                            // sent to the Samsung connection guide instead.
+                            // sent to the recovery-mode guide instead, to read the version there.
                             if (this.samRomModel != null)
                             {
                                 moduleParameter.usbDevice = Service.Android.Connection.AndroidConnect.Instance.GetSamsungUsbDevice;

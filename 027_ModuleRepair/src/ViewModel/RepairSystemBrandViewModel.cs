@@ -119,7 +119,7 @@ namespace Module.Repair.ViewModel
 
         private void CheckVersionAvailable()
         {
-            // With no internet connection the flow goes straight to the repair complete screen
+            // With no internet connection the flow goes straight to the download result page
             // marked as a failure.
             if (!Service.DllResSvrLibrary.Resister.RegisterTools.GetInstence().VerifyInternetConnected())
             {

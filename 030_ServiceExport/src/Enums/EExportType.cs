@@ -8,6 +8,15 @@ namespace Service.Export.Enums
         Default,
         PCToAndroid,
         AndroidToAndroid,
-        AppleToAndroid
+        AppleToAndroid,
+
+        // Names the data manager's callers use for the same transfers.
+        Export = Default,
+        PCToDevice = PCToAndroid,
+        DeviceToDevice = AndroidToAndroid,
+        Android_To_Android_Native = AndroidToAndroid,
+        IOS_To_Android_Native = AppleToAndroid,
+        // The recover module writes a phone's recovered data back to the same phone.
+        Recover = Default
     }
 }

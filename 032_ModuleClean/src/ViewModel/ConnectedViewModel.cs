@@ -3,6 +3,7 @@ using Module.Base.ViewModel.Transmisstion;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Regions;
+using Project.Enums.Control;
 using Service.Android.Clean;
 using Utilities.AppTool;
 using Utilities.ThreadInvoke;

@@ -156,7 +156,7 @@ namespace Module.Recover.ViewModel.Complete
                         }
                         else
                         {
-                            WindowsTool.OpenInFolder(ExportService.ExportBase.ExportPath);
+                            WindowsTool.OpenInFolder(Service.Export.ExportService.ExportBase.ExportPath);
                         }
                     }
                     else
@@ -179,7 +179,7 @@ namespace Module.Recover.ViewModel.Complete
                         }
                         else
                         {
-                            WindowsTool.OpenInFolder(ExportService.ExportBase.ExportPath);
+                            WindowsTool.OpenInFolder(Service.Export.ExportService.ExportBase.ExportPath);
                         }
                     }
                     else
@@ -233,7 +233,7 @@ namespace Module.Recover.ViewModel.Complete
                     // failure goes back instead.
                     if ((FailedCount > 0) && (SuccessCount > 0))
                     {
-                        WindowsTool.OpenInFolder(ExportService.ExportBase.ExportPath);
+                        WindowsTool.OpenInFolder(Service.Export.ExportService.ExportBase.ExportPath);
                     }
                     else
                     {
@@ -253,7 +253,7 @@ namespace Module.Recover.ViewModel.Complete
                     }
                     else
                     {
-                        WindowsTool.OpenInFolder(ExportService.ExportBase.ExportPath);
+                        WindowsTool.OpenInFolder(Service.Export.ExportService.ExportBase.ExportPath);
                     }
                     if (Parameter.IsFromExtractModule)
                     {
@@ -467,7 +467,7 @@ namespace Module.Recover.ViewModel.Complete
                     var content = string.Format(GetResourceValue(showTip),SuccessCount,FailedCount);
                     // The XXXX marker in the localized text is replaced by a clickable link that
                     // opens the failed item list.
-                    CompleteTip = content.CreateClickTextBlock(GetBrushValue("Brush_Foreground_Explian"),
+                    CompleteTip = UITool.CreateClickTextBlock(content, GetBrushValue("Brush_Foreground_Explian"),
                         "XXXX", GetResourceValue("SDCardRecvoer_Finished_PartialSuccess_Button_ViewItem"), command, "StyleFontButton");
                     YesConnect = GetResourceValue("SDCardRecvoer_Finished_PartialSuccess_Button_Retry");
                     NoContent = GetResourceValue("SDCardRecvoer_Finished_Success_Button_CheckFile");
@@ -498,7 +498,7 @@ namespace Module.Recover.ViewModel.Complete
                         ? "SDCardRecvoer_Finished_Failed_Tip1"
                         : "SDCardRecvoer_Finished_Failed_Tip"), TotalCount);
                 var command = new DelegateCommand(OnViewFailedItems);
-                CompleteTip = content.CreateClickTextBlock(GetBrushValue("Brush_Foreground_Explian"),
+                CompleteTip = UITool.CreateClickTextBlock(content, GetBrushValue("Brush_Foreground_Explian"),
                     "XXXX", GetResourceValue("SDCardRecvoer_Finished_PartialSuccess_Button_ViewItem"), command, "StyleFontButton");
                 YesConnect = GetResourceValue("SDCardRecvoer_Finished_Failed_Button_TryAgain");
                 NoContent = GetResourceValue("SDCardRecvoer_Finished_Success_Button_Complete");

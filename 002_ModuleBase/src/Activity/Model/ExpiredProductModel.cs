@@ -41,8 +41,8 @@ namespace Module.Base.Activity.Model
                 // The dialog receives this model's FeatureCode and ProductID as a tuple, not the
                 // command parameter. The tuple is registered before the dialog opens so the
                 // Replace dialog can read it.
-                AddDialogWindowParameter(DialogWindowParameter.Activate, (FeatureCode, ProductID));
-                OpenDialogWindow(DialogWindowName.Replace, "", true);
+                AddDialogWindowParameter(DialogWindowParameter.Parameter1, (FeatureCode, ProductID));
+                OpenDialogWindow(DialogWindowName.ReplaceProductView, "", true);
             }
             else
             {

@@ -28,6 +28,14 @@ namespace Module.Base.Model.Parameter
             TracingUserAction.Instance.SubmitAction(TrackingEventCategory, action, lable, null, true);
         }
 
+        /// <summary>
+        /// For event names built at run time, such as "DM_Photos_To_PC".
+        /// </summary>
+        public void SubmitAction(string action, string lable = "")
+        {
+            TracingUserAction.Instance.SubmitAction(TrackingEventCategory, action, lable, null, true);
+        }
+
         public void SubmitAction(EventAction action, TrackingLableType lableType, params object[] values)
         {
             SubmitAction(TrackingEventCategory, action, lableType, values);

@@ -1,3 +1,5 @@
+using Service.Google.Model;
+using calriVio.Service.WhatsAppTransfer.BuildData;
 using Module.Base.Model.Parameter.Dialog.Permission;
 using Module.Base.ViewModel;
 using Prism.Commands;

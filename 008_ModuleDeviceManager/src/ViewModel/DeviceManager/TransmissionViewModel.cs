@@ -1,27 +1,17 @@
-using DroidKit.Event;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
-using Module.Base.Model.Parameter.Dialog.Message;
 using Module.Base.Model.Parameter.Dialog.Permission;
-using Module.Base.Model.Parameter.Message;
-using Module.Base.Tool.DataOperation;
 using Module.Base.ViewModel.Transmisstion;
 using Module.Base.View.Animation;
 using Module.DeviceManager.Model;
 using Module.DeviceManager.Tool;
-using Module.DeviceManager.View.DeviceManager.NavigationBar;
-using Module.DeviceManager.View.DeviceManager.Transmission;
 using Project.DB.WhatsApp.Model;
-using Project.Translate;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Regions;
 using Service.Android.Connection;
-using Service.Export.DeviceToPC;
 using Service.Export.Enums;
 using Service.Export.ExportService;
-using Service.Google.GDrive;
-using Service.WhatsApp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,12 +19,12 @@ using Utilities.Extensions;
 using Utilities.ThreadInvoke;
 using Service.Export.ExportService.Android;
 using Project.Enums.Control;
+using ConfirmWindow = Project.Enums.Control.ConfirmWindow;
+using TransmissionType = Utilities.AppTool.TransmissionType;
 using Project.AndroidData.Connect;
 using Service.Android.Device;
-using Service.Export.AndroidToPC;
 using Utilities.CorrectString;
 using Project.Enums.Data;
-using Service.Android.Data.Transfer;
 
 namespace Module.DeviceManager.ViewModel.DeviceManager
 {

@@ -70,7 +70,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 						TracingUserAction.Instance.SubmitAction(EventCategory.WAppTransfer, EventAction.WAppTransferFinishClick,
 							"Click: Retry");
 						RequestNavigate(ModuleCommandName.DataManager_SwitchFunction,
-							NavigationName.WhatsAppTransfer);
+							NavigationName.DeviceManager_WhatsApp_NotConnectView);
 						break;
 					case WhatsAppFunctionType.Restore:
 						// A failed to-PC restore retries from the file-path page instead of the
@@ -108,7 +108,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 						break;
 					case WhatsAppFunctionType.Transfer:
 						RequestNavigate(ModuleCommandName.DataManager_SwitchFunction,
-							NavigationName.WhatsAppTransfer);
+							NavigationName.DeviceManager_WhatsApp_NotConnectView);
 						break;
 					case WhatsAppFunctionType.Restore:
 						// IsPart is reset as well, so the next restore run does not reuse the

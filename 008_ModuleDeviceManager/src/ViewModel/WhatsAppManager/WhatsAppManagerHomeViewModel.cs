@@ -86,7 +86,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 			Parameter.TraceParameter = "WhatsApp to Device";
 			TracingUserAction.Instance.SubmitAction(EventCategory.WAppHome, EventAction.WAppHomeClick, "From: WhatsApp to Device");
 			GetEvent<FunctionButtonEnabledChanged<bool>>().Publish(false);
-			RequestNavigate(ModuleCommandName.DataManager_SwitchFunction, NavigationName.WhatsAppTransfer);
+			RequestNavigate(ModuleCommandName.DataManager_SwitchFunction, NavigationName.DeviceManager_WhatsApp_NotConnectView);
 		}
 
 		private void OnBackup(object type)
@@ -101,7 +101,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 			GetEvent<FunctionButtonEnabledChanged<bool>>().Publish(false);
 			// Backup goes through the transfer page too; FunctionType is what tells the two flows
 			// apart.
-			RequestNavigate(ModuleCommandName.DataManager_SwitchFunction, NavigationName.WhatsAppTransfer);
+			RequestNavigate(ModuleCommandName.DataManager_SwitchFunction, NavigationName.DeviceManager_WhatsApp_NotConnectView);
 		}
 
 		private void OnCommandBack()

@@ -6,6 +6,7 @@ using Module.DeviceManager.Resources.Languages;
 using Prism.Mvvm;
 using Prism.Regions;
 using Project.Enums.Control;
+using NavigateName = Project.Enums.Control.NavigationNames;
 using Project.Enums.Control.ConfirmWindow;
 using Service.Apple;
 using System;

@@ -65,8 +65,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
         {
             base.OnNavigatedTo(navigationContext);
 
-            // extract is never assigned in this class, so this line depends on it being set before
-            // navigation arrives here.
+            extract = (Model.ExtractModuleParameter)ModuleParameter;
             extract.NavigationBarVM.IsBackButtonEnabled = true;
             extract.NavigationBarVM.IsShowBackButton = true;
         }

@@ -29,8 +29,8 @@ namespace Module.Extract.ViewModel.SIMCard
     public class SIMDataDisplayedViewModel : DataDisplayedViewModel
     {
         private Model.ExtractModuleParameter _extractParameter;
-        private Module.Extract.Service.ISIMDataService _simDataService;
-        public SIMDataDisplayedViewModel(Module.Extract.Service.ISIMDataService simDataService)
+        private Module.Extract.Tool.ISIMDataService _simDataService;
+        public SIMDataDisplayedViewModel(Module.Extract.Tool.ISIMDataService simDataService)
         {
             this._simDataService = simDataService;
             this.DataDisplayedRegionName = RegionNames.Extract_DataDisplayed_Sim;

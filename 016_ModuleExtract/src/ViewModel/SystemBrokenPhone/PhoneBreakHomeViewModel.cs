@@ -15,6 +15,7 @@ using Utilities.WPF.UI;
 using Module.Base.Model;
 using Service.Android.Connection;
 using Module.Extract.Model;
+using Module.Extract.Model.Phone;
 
 namespace Module.Extract.ViewModel.SystemBrokenPhone
 {

@@ -4,14 +4,10 @@ using System.IO;
 using System.Linq;
 using Core.AndroidSupport.Communicate;
 using Core.Downloader.Business;
-using Core.Extensions;
 using Google.Protobuf;
 using GarviVo.Parsers.Information;
 using GarviVo.Parsers.Information.Model;
-using Project.Enums.BackupRestore;
 using Project.Enums.Data;
-using Project.Enums.Global;
-using Project.Enums.RecycleBin;
 using Service.Android.Device;
 using Service.Export.ExportFormat;
 using Service.Export.ExportService.Android.DataConvert;
@@ -23,7 +19,6 @@ using Utilities.Converts;
 using Utilities.CorrectString;
 using Utilities.Extensions;
 using Utilities.FileOperation;
-using Utilities.Regular;
 using Utilities.ThreadOperation;
 
 namespace Service.Export.ExportService.Android

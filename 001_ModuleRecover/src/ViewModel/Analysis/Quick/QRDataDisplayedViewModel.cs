@@ -1,17 +1,6 @@
-using SELLEVEXAlbum.Types;
-using SELLEVEXBookMark.Types;
-using SELLEVEXCallHistory.Types;
-using SELLEVEXContact.Types;
-using SELLEVEXEvent.Types;
-using SELLEVEXMemo.Types;
-using IMBMMS.Types;
-using SELLEVEXNote.Types;
-using IMBSMSChat.Types;
-using SELLEVEXVoiceMonitor.Types;
-using LineAccount.Types;
-using Microsoft.Practices.ServiceLocation;
+using static SELLEVEXAlbum.Types;
+using static IMBSMSChat.Types;
 using Module.Base.Model.DataDisplayed;
-using Module.Base.Model.DataDisplayed.Account;
 using Module.Base.Model.DataDisplayed.Data;
 using Module.Base.Model.Parameter.Dialog.Permission;
 using Module.Base.Tool;
@@ -20,7 +9,6 @@ using Module.Recover.Enums;
 using Module.Recover.Model;
 using Module.Recover.Model.Device;
 using Project.AndroidData.Connect;
-using Project.Entity.Android;
 using Project.Enums;
 using Project.Enums.Control;
 using Project.Enums.Control.ConfirmWindow;
@@ -42,7 +30,6 @@ using Utilities.AppTool;
 using Utilities.Extensions;
 using Utilities.ThreadInvoke;
 using Utilities.WPF.Photo;
-using WpAccount.Types;
 
 namespace Module.Recover.ViewModel.Analysis.Quick
 {
@@ -313,7 +300,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
             BitmapSource bitmapSource = ImageHelper.GetBitmapSource(fileName);
             if (bitmapSource != null)
             {
-               ThreadInvoke.FunctionInvoke.InvokeByMainThread(
+               FunctionInvoke.InvokeByMainThread(
                   () =>
                   {
                      fileBase.ThumbnailImage = bitmapSource;
@@ -331,7 +318,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
             BitmapSource bitmapSource = ImageHelper.GetBitmapSource(fileName);
             if (bitmapSource != null)
             {
-               ThreadInvoke.FunctionInvoke.InvokeByMainThread(
+               FunctionInvoke.InvokeByMainThread(
                   () =>
                   {
                      fileBase.ThumbnailImage = bitmapSource;
@@ -360,7 +347,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
                // attachments the last successful one is kept.
                if (bitmapSource != null)
                {
-                  ThreadInvoke.FunctionInvoke.InvokeByMainThread(
+                  FunctionInvoke.InvokeByMainThread(
                      () =>
                    {
                       fileBase.Img = bitmapSource;
@@ -379,7 +366,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
 
          // The RichTextBox is a WPF control, so it has to be created on the UI thread. The image
          // and text blocks below are also queued to that thread, after its creation.
-         ThreadInvoke.FunctionInvoke.InvokeByMainThread(() => 
+         FunctionInvoke.InvokeByMainThread(() => 
          {
             (data as DataChat).MutAttachment = new RichTextBox
             {
@@ -405,7 +392,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
                string fileName = Service.Android.Device.AndroidDeviceTool.Instance.GetThumbnial(_deviceRecoverParameter.DeviceNumber, i);
                if (!string.IsNullOrEmpty(fileName))
                {
-                  ThreadInvoke.FunctionInvoke.InvokeByMainThread(
+                  FunctionInvoke.InvokeByMainThread(
                      () =>
                      {
                         BitmapSource bitmapSource = ImageHelper.GetBitmapSource(fileName);
@@ -427,7 +414,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
                }
             }
 
-            ThreadInvoke.FunctionInvoke.InvokeByMainThread(
+            FunctionInvoke.InvokeByMainThread(
                () =>
                {
                   // Text parts are added as separate paragraphs in attachment order, alongside any
@@ -453,7 +440,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
       {
          string fileName = Service.Android.Device.AndroidDeviceTool.Instance.GetThumbnial(_deviceRecoverParameter.DeviceNumber, fileBase);
 
-         ThreadInvoke.FunctionInvoke.InvokeByMainThread(
+         FunctionInvoke.InvokeByMainThread(
                () =>
                {
                   // Line and WhatsApp thumbnails are decoded at 110 by 110 on the UI thread; a
@@ -473,7 +460,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
       private void LoadWhatsAppThumbnial(DataFileBase fileBase)
       {
          string fileName = Service.Android.Device.AndroidDeviceTool.Instance.GetThumbnial(_deviceRecoverParameter.DeviceNumber, fileBase);
-         ThreadInvoke.FunctionInvoke.InvokeByMainThread(
+         FunctionInvoke.InvokeByMainThread(
                () =>
                {
                   BitmapSource bitmapSource = ImageHelper.GetThumbnailFromFile(fileName, 110, 110);

@@ -419,20 +419,19 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
             var _selectedlan = LanguageSwitchTool.Instance.GetLanguageType();
             switch (_selectedlan)
             {
-                case LanguageType.Arabic:
-                case LanguageType.Brazilian:
-                case LanguageType.Chinese_Simplified:
-                case LanguageType.French:
-                case LanguageType.German:
-                case LanguageType.Italian:
-                case LanguageType.Japanese:
-                case LanguageType.Korean:
-                case LanguageType.Russian:
+                case LanguageType.ar:
+                case LanguageType.pt:
+                case LanguageType.zh:
+                case LanguageType.fr:
+                case LanguageType.de:
+                case LanguageType.it:
+                case LanguageType.ja:
+                case LanguageType.kr:
                     _cultureName = _selectedlan.ToString();
                     break;
-                case LanguageType.Chinese_Tradional:
-                case LanguageType.English:
-                    case LanguageType.Spanish:
+                case LanguageType.tw:
+                case LanguageType.en:
+                    case LanguageType.es:
                     break;
             }
             // The image key does not include _cultureName, so every language currently gets the

@@ -1,5 +1,4 @@
 using Core.PartitionScan.Enum;
-using DB.WhatsApp.WhatsApp.Define;
 using Google.Protobuf;
 using Module.Base.Model;
 using Module.Base.Model.DataDisplayed;
@@ -12,16 +11,13 @@ using Prism.Commands;
 using Prism.Regions;
 using Prism.Services.Dialogs;
 using Project.AndroidData.Connect;
-using Project.AndroidData.WhatsAppModel;
 using Project.Enums;
 using Project.Enums.Control;
 using Project.Enums.Data;
-using Service.Android.Enum;
 using Service.Export;
 using Service.Export.Model.SocailModel;
 using Service.Google;
 using Service.Google.Model;
-using Service.WhatsApp.T.WhatsApp.Model;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -33,22 +29,11 @@ using Utilities.Config;
 using Utilities.WPF.Photo;
 using Module.Recover.Model;
 using Resource;
-using ResourcesBridge;
-using TheApplication.Define;
-using TheApplication.Define.Model;
 using Utilities.UnitConversion;
 using Service.Android.Connection;
-using Core.Enumerate.Android;
 using Utilities;
-using Service.WhatsApp.T.Command;
-using Project.Enums.Save;
-using Service.WhatsApp.T.Command.WhatsApp;
 using Utilities.Converts;
 using Utilities.CorrectString;
-using Utilities.OS;
-using Utilities.WPF.Media;
-using Core.Partition.Utilities.Partition.api;
-using DB.WhatsApp;
 
 namespace Module.Recover.ViewModel.Analysis.WhatsApp
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using IMBCalendarAccount = Content.Export.IMBCalendarAccount;
 
 namespace Module.Base.Model.DataDisplayed.Data
 {
@@ -21,7 +20,7 @@ namespace Module.Base.Model.DataDisplayed.Data
         /// When the group becomes selected, one child is selected as well, the first child if none
         /// already is.
         /// </summary>
-        private void DataCalendarGroup_SelectionChangedEvent(Event.WpfEvent.SelectionChagedArg obj)
+        private void DataCalendarGroup_SelectionChangedEvent(SelectionChagedArg obj)
         {
             if (this.IsSelected)
             {

@@ -1,3 +1,6 @@
+using CustomControls.Controls.IElement;
+using CustomControls.Controls;
+using CustomControls.Enum;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

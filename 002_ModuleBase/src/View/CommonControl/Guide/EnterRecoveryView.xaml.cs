@@ -1,3 +1,4 @@
+using CustomControls.Controls.IElement;
 using System;
 using System.Windows;
 using System.Windows.Controls;

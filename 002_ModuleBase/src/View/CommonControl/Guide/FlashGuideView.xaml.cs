@@ -1,3 +1,4 @@
+using CustomControls.Controls.IElement;
 using Prism.Events;
 using System;
 using System.Windows;

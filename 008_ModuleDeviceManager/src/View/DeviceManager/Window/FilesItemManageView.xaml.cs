@@ -23,5 +23,18 @@ namespace Module.DeviceManager.View.DeviceManager.Window
         {
             this.Height = e.NewSize.Height;
         }
+
+        /// <summary>
+        /// The view model selects the name part once the box is shown, and cleans each edit.
+        /// </summary>
+        private void TextBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as ViewModel.DeviceManager.Window.FilesItemManageViewModel)?.TBLoadedEvent.Execute(e);
+        }
+
+        private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            (DataContext as ViewModel.DeviceManager.Window.FilesItemManageViewModel)?.NameChangedEvent.Execute(e);
+        }
     }
 }

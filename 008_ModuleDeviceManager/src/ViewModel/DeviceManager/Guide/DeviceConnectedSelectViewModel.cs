@@ -1,12 +1,9 @@
 using Module.Base.Model.DataDisplayed;
 using Module.Base.ViewModel.CommonControl.Guide;
 using Module.DeviceManager.Model;
-using Module.DeviceManager.ViewModel.CommonView.DataManager;
 using Prism.Regions;
 using Project.AndroidData.Connect;
 using Project.Enums.Control;
-using Project.Events.DeviceChecker;
-using Project.Events.DeviceConnect;
 using System.Windows;
 
 namespace Module.DeviceManager.ViewModel.DeviceManager.Guide

@@ -94,10 +94,10 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Guide
 
             TracingUserAction.Instance.SubmitAction(EventCategory.RestoreWhatsApp, EventAction.RestoreWhatsAppCheck);
 
-            AddDialogWindowParameter(Project.Enums.Control.DialogWindowParameter.One, _currentDevice.DeviceInfo.deviceName);
+            AddDialogWindowParameter(Project.Enums.Control.DialogWindowParameter.RestoreTipTargetDeviceNmae, _currentDevice.DeviceInfo.deviceName);
             // Any "+" is removed from the backup name before display, for example "+4412 2023"
             // becomes "4412 2023".
-            AddDialogWindowParameter(Project.Enums.Control.DialogWindowParameter.Two, string.Format("{0} {1}", _item.BackupName.Replace("+",""), _item.CreateDate));
+            AddDialogWindowParameter(Project.Enums.Control.DialogWindowParameter.restoreTipBackDate, string.Format("{0} {1}", _item.BackupName.Replace("+",""), _item.CreateDate));
             if (OpenDialogWindow(Project.Enums.Control.DialogWindowName.WhatsApp_RestoreConfirm, ""))
             {
                 TracingUserAction.Instance.SubmitAction(EventCategory.RestoreWhatsApp, EventAction.RestoreWhatsAppCheckResult, "Click:Restroe");

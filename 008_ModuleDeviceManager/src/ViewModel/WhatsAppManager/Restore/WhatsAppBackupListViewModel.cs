@@ -17,6 +17,7 @@ using Utilities.Plist;
 using Utilities.WPF.UI;
 using DroidKit.Enum;
 using Module.Base.ViewModel.Module;
+using NavigateRegionNames = Project.Enums.Control.NavigationNames;
 using Module.DeviceManager.Commands;
 using Module.DeviceManager.Model;
 using Project.Enums.Control;

@@ -16,6 +16,7 @@ using System.IO;
 using System.Linq;
 using Utilities.ThreadInvoke;
 using Utilities.WPF.UI;
+using ConfirmWindow = Project.Enums.Control.ConfirmWindow;
 
 namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
 {

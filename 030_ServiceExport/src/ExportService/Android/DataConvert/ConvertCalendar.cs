@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DB.AndroidDataBase.Model.InfomationModel;
-using GarviVo.Backup.Model;
 using GarviVo.Parsers.Information;
 using GarviVo.Parsers.Information.Model;
 using Service.Export.Model;

@@ -2,7 +2,6 @@ using DB.AndroidDataBase.Model.InfomationModel;
 using Google.Protobuf.Collections;
 using Service.Export.Enums;
 using Service.Export.Model;
-using Service.Export.Model.ChannelDataDto;
 using SqliteDAO.Model;
 using System;
 using System.Collections.Generic;
@@ -119,7 +118,7 @@ namespace Service.Export.ExportService.Android.DataConvert
         /// </summary>
         private CallHistoryDALModel ConvertToCallLog(CallHistoryModel model)
         {
-            var log = new CallHistoryDALModel { Address = model.Address, Duration = model.Duration, Date = model.Date };
+            var log = new CallHistoryDALModel { Address = model.Address, Duration = (long)model.Duration, Date = Utilities.TimeStamp.TimeStampConverter.GetTimeStamp1970(model.Date) };
             // There is no BLOCKED case here. Any source flag not listed keeps the CallingType
             // default of the DAL model.
             switch (model.CallingType)

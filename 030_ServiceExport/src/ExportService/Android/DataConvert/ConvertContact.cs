@@ -1,6 +1,4 @@
-using DB.AndroidDataBase.Main;
 using DB.AndroidDataBase.Model.InfomationModel;
-using DroidKit.Enum;
 using Google.Protobuf;
 using GarviVo.Parsers.Information;
 using Service.Export.ExportService.Android.DataAnalysis;

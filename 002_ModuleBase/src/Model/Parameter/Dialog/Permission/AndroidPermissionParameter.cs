@@ -13,5 +13,16 @@ namespace Module.Base.Model.Parameter.Dialog.Permission
         public string deviceNumber;
 
         public int checkPermissionType;
+
+        /// <summary>
+        /// The checkPermissionType values that callers name on this class.
+        /// </summary>
+        public static class checkPermissionEmainType
+        {
+            /// <summary>
+            /// The check before a phone's data is loaded: the helper app's own permissions (0).
+            /// </summary>
+            public const int LoadCheck = 0;
+        }
     }
 }

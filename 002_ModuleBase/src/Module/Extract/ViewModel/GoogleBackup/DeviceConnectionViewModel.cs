@@ -388,7 +388,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
             // Passed by ref, so the unit printed is whatever GetStorageStandard leaves here,
             // starting from GB.
             global::Utilities.UnitConversion.UnitType uniType = global::Utilities.UnitConversion.UnitType.GB;
-            string totalSize = $"{global::Utilities.UnitConversion.UnitTool.GetStorageStandard(storageData.totalSize, ref uniType)} {uniType}";
+            string totalSize = $"{(global::Utilities.UnitConversion.UnitTool.GetStorageStandard(storageData.totalSize, ref uniType))} {uniType}";
             // Used space is total minus available. For example, totalSize 128 and available 50
             // give 78, in the same unit before formatting to 2 decimals.
             string usedSize = global::Utilities.UnitConversion.UnitTool.GetFileSizeString(storageData.totalSize - storageData.available, 2);

@@ -1,3 +1,4 @@
+using CustomControls.Controls.IElement;
 using Module.Base.Model.DataDisplayed.Data;
 using Module.Base.ViewModel.CommonControl.DataDisplayed.DisplayedCategory;
 using System;

@@ -133,8 +133,8 @@ namespace Module.Base.View.CommonControl.DataDisplayed.DisplayedCategory
                 description = Resource.Utilities.ResourceManager.GetResourceValue("WhatsappMessage_Attachment_NotFound"),
                 buttonType = Project.Enums.Control.ConfirmWindow.ConfirmWindowButtonType.Ok
             };
-            dialogParameters.Add(Project.Enums.Control.DialogWindowParameter.ConfirmWindowParameter.ToString(), parameter);
-            DialogWindowTool.Instance.OpenDialogWindow(Project.Enums.Control.DialogWindowName.ConfirmWindow, dialogParameters);
+            dialogParameters.Add(Project.Enums.Control.DialogWindowParameter.ConfirmMessage.ToString(), parameter);
+            DialogWindowTool.Instance.OpenDialogWindow(Project.Enums.Control.DialogWindowName.ConfirmationView, dialogParameters);
         }
     }
 

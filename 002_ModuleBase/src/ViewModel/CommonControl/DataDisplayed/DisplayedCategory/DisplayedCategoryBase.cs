@@ -101,7 +101,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed.DisplayedCategory
             base.OnNavigatedTo(navigationContext);
 
             // This is the parent's own instance, not a copy.
-            DataDisplayedVM = GetNavigateParameterValue<DataDisplayedViewModel>(NavigationParameter.DataDisplayedVM);
+            DataDisplayedVM = GetNavigateParameterValue<DataDisplayedViewModel>(NavigationParameter.RootView);
 
             DataDisplayedVM.DataItemsChangedEvent += DataDisplayedVM_DataItemsChangedEvent;
             DataDisplayedVM.PropertyChanged += DataDisplayed_PropertyChanged;

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace Module.Recover.View.Analysis.Quick
+{
+    /// <summary>
+    /// Quick and deep recovery: the data read from the phone, to pick what to recover.
+    /// </summary>
+    public partial class QRDataDisplayedView : UserControl
+    {
+        public QRDataDisplayedView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,19 @@
+namespace DB.AndroidDataBase.Model.InfomationModel
+{
+    /// <summary>
+    /// One WhatsApp message: IsFromMe as its column (0 or 1), MsgDate in ms since 1970, MsgType
+    /// a WhatsAppMsgType code.
+    /// </summary>
+    public class WAMessageModel
+    {
+        public int IsFromMe { get; set; }
+
+        public string MsgText { get; set; }
+
+        public long MsgDate { get; set; }
+
+        public int MsgType { get; set; }
+
+        public WhatsAppMsgType MessageType => (WhatsAppMsgType)MsgType;
+    }
+}

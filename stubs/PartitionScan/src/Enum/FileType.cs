@@ -1,0 +1,14 @@
+namespace Core.PartitionScan.Enum
+{
+    /// <summary>
+    /// The kind of a file, told by its extension.
+    /// </summary>
+    public enum FileType
+    {
+        Unknown,
+        Image,
+        Audio,
+        Video,
+        Document
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Reflection;
+using System.Reflection.Emit;
+
+namespace Clean.Tests
+{
+    /// <summary>
+    /// Mono has no WPF. The items the clean pages list hold an image field, and the pages read their
+    /// texts from the application's resources, so those two WPF assemblies are needed: where they
+    /// cannot be found, empty types of those names are given (no application runs, so every text is
+    /// empty).
+    /// </summary>
+    internal static class WpfTypesForMono
+    {
+        private static bool _installed;
+
+        public static void Install()
+        {
+            if (_installed)
+            {
+                return;
+            }
+            _installed = true;
+            AppDomain.CurrentDomain.AssemblyResolve += (sender, args) =>
+            {
+                string name = new AssemblyName(args.Name).Name;
+                if (name != "PresentationCore" && name != "PresentationFramework")
+                {
+                    return null;
+                }
+                var builder = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.Run);
+                var module = builder.DefineDynamicModule(name);
+                if (name == "PresentationCore")
+                {
+                    module.DefineType("System.Windows.Media.ImageSource", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+                    return builder;
+                }
+                // Application.Current is null; TryFindResource is there for the calls made on it.
+                var application = module.DefineType("System.Windows.Application", TypeAttributes.Public | TypeAttributes.Class);
+                var current = application.DefineMethod("get_Current", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, application, Type.EmptyTypes);
+                current.GetILGenerator().Emit(OpCodes.Ldnull);
+                current.GetILGenerator().Emit(OpCodes.Ret);
+                application.DefineProperty("Current", PropertyAttributes.None, application, Type.EmptyTypes).SetGetMethod(current);
+                var find = application.DefineMethod("TryFindResource", MethodAttributes.Public, typeof(object), new[] { typeof(object) });
+                find.GetILGenerator().Emit(OpCodes.Ldnull);
+                find.GetILGenerator().Emit(OpCodes.Ret);
+                application.CreateType();
+                return builder;
+            };
+        }
+    }
+}

@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using CommonServiceLocator;
+using Module.Base.Model.Parameter;
+using Module.Base.ViewModel.CommonControl;
+using Prism.Events;
+using Prism.Regions;
+using Project.Enums.Control;
+
+namespace Extract.Tests
+{
+    /// <summary>
+    /// What the extract module's pages stand on when the region opens them: the service locator
+    /// with a region manager that keeps each navigation asked for.
+    /// </summary>
+    internal static class Pages
+    {
+        internal sealed class Navigation
+        {
+            public string Region;
+            public string Source;
+        }
+
+        private sealed class Regions : IRegionManager
+        {
+            public readonly List<Navigation> Requests = new List<Navigation>();
+
+            public void RequestNavigate(string regionName, string source, NavigationParameters navigationParameters)
+            {
+                lock (Requests)
+                {
+                    Requests.Add(new Navigation { Region = regionName, Source = source });
+                }
+            }
+        }
+
+        private sealed class Locator : ServiceLocatorImplBase
+        {
+            public readonly Regions Regions = new Regions();
+            private readonly IEventAggregator _events = new EventAggregator();
+
+            protected override object DoGetInstance(Type serviceType, string key)
+            {
+                if (serviceType == typeof(IRegionManager))
+                {
+                    return Regions;
+                }
+                return serviceType == typeof(IEventAggregator) ? _events : null;
+            }
+
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
+            {
+                return new object[0];
+            }
+        }
+
+        private sealed class NavigationService : IRegionNavigationService
+        {
+            public IRegion Region => null;
+
+            public IRegionNavigationJournal Journal => null;
+        }
+
+        private sealed class Frame : NavigationBarViewModel
+        {
+            protected override void OnCommandBack()
+            {
+            }
+        }
+
+        private static readonly Locator _locator = new Locator();
+
+        static Pages()
+        {
+            ServiceLocator.SetLocatorProvider(() => _locator);
+        }
+
+        /// <summary>
+        /// Opens a page with the module's parameter, as the region does on navigation.
+        /// </summary>
+        internal static T Open<T>(ModuleParameterBase parameter) where T : INavigationAware, new()
+        {
+            T page = new T();
+            parameter.NavigationBarVM = parameter.NavigationBarVM ?? new Frame();
+            var parameters = new NavigationParameters();
+            parameters.Add(NavigationParameter.Param.ToString(), parameter);
+            page.OnNavigatedTo(new NavigationContext(new NavigationService(), null, parameters));
+            return page;
+        }
+
+        internal static Navigation LastNavigation()
+        {
+            lock (_locator.Regions.Requests)
+            {
+                return _locator.Regions.Requests.Last();
+            }
+        }
+    }
+}

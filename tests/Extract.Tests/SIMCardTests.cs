@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using AndroidPhone;
+using Core.AndroidConnect.New;
+using Core.AndroidConnect.New.Info;
+using Core.AndroidSupport.Model;
+using Module.Extract.Model;
+using Module.Extract.Tool;
+using Module.Extract.ViewModel.SIMCard;
+using Project.AndroidData.Connect;
+using Project.AndroidData.Connect.Enums;
+using Project.Enums.Control;
+using Service.Android.Connection;
+using Xunit;
+
+namespace Extract.Tests
+{
+    /// <summary>
+    /// The SIM card function against the emulated phone, connected the way the program connects
+    /// it: where the start page goes, and the SIM card's contacts read from the phone.
+    /// </summary>
+    public class SIMCardTests : IDisposable
+    {
+        private static readonly object _monitorLock = new object();
+        private static bool _monitorStarted;
+
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "extract-sim-" + Guid.NewGuid().ToString("N"));
+        private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
+
+        public SIMCardTests()
+        {
+            Directory.CreateDirectory(_folder);
+            File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
+            lock (_monitorLock)
+            {
+                if (!_monitorStarted)
+                {
+                    var ready = new ManualResetEventSlim();
+                    Func<MonitorErrorType, bool> onMonitorError = e => { ready.Set(); return true; };
+                    AndroidConnect.Instance.MonitorErrorEvent += onMonitorError;
+                    AndroidConnect.Instance.MonitorConnection();
+                    Assert.True(ready.Wait(60000));
+                    AndroidConnect.Instance.MonitorErrorEvent -= onMonitorError;
+                    _monitorStarted = true;
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            File.Delete(_apk);
+            Directory.Delete(_folder, true);
+        }
+
+        /// <summary>
+        /// Windows reports the phone's arrival through WMI, which this machine lacks: the test hands
+        /// the USB monitor the device that the WMI event would have described.
+        /// </summary>
+        private static async Task Connect(string serialNumber)
+        {
+            var connected = new TaskCompletionSource<AdbDevice>();
+            Action<AdbDevice> onConnected = d => { if (d.SerialNumber == serialNumber) connected.TrySetResult(d); };
+            AndroidConnect.Instance.DeviceConnectedEvent += onConnected;
+            try
+            {
+                var serviceType = typeof(DeviceConnection).Assembly.GetType("Core.Connection.Android.ConnectionService");
+                var service = serviceType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
+                var monitor = serviceType.GetField("_usbMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+                var onDeviceChanged = monitor.GetType().GetMethod("OnDeviceChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+                var device = new AdbDevice { VID = "VID_18D1", PID = "PID_4EE2", SerialNumber = serialNumber, Brand = "GOOGLE", Status = DeviceStatus.Waitting };
+                await (Task)onDeviceChanged.Invoke(monitor, new object[] { device, false });
+                Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
+            }
+            finally
+            {
+                AndroidConnect.Instance.DeviceConnectedEvent -= onConnected;
+            }
+        }
+
+        [Fact]
+        public async Task SIMStartAsksForThePhone_ThenReadsTheSIMContactsOfTheConnectedOne()
+        {
+            File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"SIM Pixel\"}");
+            File.WriteAllText(Path.Combine(_folder, "sim.json"),
+                "[{\"id\":\"1\",\"displayname\":{\"value\":\"Ann Lee\"},\"phoneData\":[{\"dataid\":11,\"value\":\"+15550001\",\"lable\":\"mobile\"}]}," +
+                "{\"id\":\"2\",\"phoneData\":[{\"dataid\":21,\"value\":\"+15550002\",\"lable\":\"home\"}]}]");
+            var parameter = new ExtractModuleParameter();
+            var start = Pages.Open<SIMCardMainViewModel>(parameter);
+
+            start.CommandNext.Execute(null);
+            Assert.Equal(RegionNames.Extract_SwitchFunction, Pages.LastNavigation().Region);
+            Assert.Equal(NavigationName.AndroidNotConnect.ToString(), Pages.LastNavigation().Source);
+            Assert.True(parameter.IsHomeToUnConnectView);
+
+            using (var phone = new EmulatedPhone(_folder, "EMUSIM1"))
+            {
+                phone.Start();
+                await Connect("EMUSIM1");
+                start.CommandNext.Execute(null);
+                Assert.Equal(NavigationName.AndroidConnected.ToString(), Pages.LastNavigation().Source);
+
+                List<HttpContactModel> contacts = new SIMDataService().ReadContacts("EMUSIM1");
+
+                Assert.Equal(new[] { "1", "2" }, contacts.Select(c => c.id));
+                Assert.Equal("Ann Lee", contacts[0].displayname.value);
+                Assert.Equal("+15550002", contacts[1].phoneData.Single().value);
+            }
+        }
+    }
+}

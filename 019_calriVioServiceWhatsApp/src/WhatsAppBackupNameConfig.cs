@@ -34,10 +34,12 @@ namespace calriVio.Service.WhatsApp
             path.Append("WhatsApp" + @"\");
             path.Append("Databases" + @"\");
 
-            // Message and Contact databases sit one level deeper under "db"; Account is a
+            // Message (also named DbAccount: the message store a merge writes, which the restore
+            // sends) and Contact databases sit one level deeper under "db"; Account is a
             // preferences XML directly under Databases. Any other type returns empty.
             switch (dataBaseType) {
                 case WhatsAppDataBaseType.Message:
+                case WhatsAppDataBaseType.DbAccount:
                     path.Append("db" + @"\");
                     path.Append("msgstore.db");
                     break;

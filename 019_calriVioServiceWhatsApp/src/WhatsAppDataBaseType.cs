@@ -20,6 +20,9 @@ namespace calriVio.Service.WhatsApp
         /// </summary>
         Account,
 
+        /// <summary>
+        /// The message store (msgstore.db) that a merge into the backup wrote.
+        /// </summary>
         DbAccount,
     }
 }

@@ -730,7 +730,7 @@ namespace Module.Base.ViewModel.Limit
         /// Shows a failed request. If a bind was running, its message is also copied onto each
         /// affected row.
         /// </summary>
-        private void HttpResquest_ErrorEvent(VerifyResult obj)
+        private void HttpResquest_ErrorEvent(Service.DllResSvrLibrary.Resister.VerifyResult obj)
         {
             SetTracingDevice();
             TracingUserAction.Instance.SubmitAction(EventCategory.Sidebar, EventAction.Activate_Result, $"Email:{Email},Result: False", null, false);

@@ -25,7 +25,7 @@ namespace Module.Extract
             ModuleParameter = new ExtractModuleParameter()
             {
                 NavigationBarVM = this,
-                TrackingEventCategory = EventCategory.ExtractDataBrokenPhone,
+                TrackingEventCategory = EventCategory.Extract,
             };
             ModuleParameter.Feature = "35-005";
             IsShowHomeButton = true;

@@ -58,7 +58,9 @@ namespace Module.Extract
             RegisterForNavigation<SIMCardMainView, SIMCardMainViewModel>(NavigationName.SIM);
             RegisterForNavigation<SIMCardMainView, SIMCardMainViewModel>(NavigationName.SIMCardMain);
             RegisterForNavigation<SIMCardMainView, SIMCardMainViewModel>(NavigationName.WebPage_ExtractFunction);
+            RegisterForNavigation<AndroidNotConnectView, AndroidNotConnectViewModel>(NavigationName.AndroidNotConnect);
             RegisterForNavigation<AndroidConnectedView, AndroidConnectedViewModel>(NavigationName.AndroidConnected);
+            RegisterForNavigation<SIMTransmissionView, SIMTransmissionViewModel>(NavigationName.TransferConfirm);
             RegisterForNavigation<SIMTransmissionCompleteView, SIMTransmissionCompleteViewModel>(NavigationName.WebPage_ExtractTransferComplete);
 
             // Broken phone: the data types, the phone's model, its firmware's download, download

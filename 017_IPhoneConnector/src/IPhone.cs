@@ -14,7 +14,7 @@ namespace IPhoneConnector
     /// One connected iPhone: its lockdown values, and its media file system through an AFC
     /// connection (AppleMobileDeviceAPI). Device paths are '/' separated from the media root.
     /// </summary>
-    public class IPhone
+    public partial class IPhone
     {
         private const int BufferSize = 64 * 1024;
 

@@ -77,7 +77,10 @@ namespace IPhoneConnector
         //
         // Summary:
         //     Application backup.
-        Backup
+        Backup,
+        App_Mode_Install = Install,
+        App_Mode_Delete = Uninstall,
+        App_Mode_Backup = Backup
     }
 
     //
@@ -101,7 +104,11 @@ namespace IPhoneConnector
         //
         // Summary:
         //     Only documents.
-        DocumentsOnly
+        DocumentsOnly,
+        ApplicationsOnly = ApplicationOnly,
+        CompressArchiveType_Complete = All,
+        DocumentsData = DocumentsOnly,
+        CompressArchiveType_NoMetaData = 3
     }
 
     #region Enums
@@ -148,7 +155,8 @@ namespace IPhoneConnector
         // Summary:
         //     Only folders.
         Folders,
-        FilesAndDirectories = All
+        FilesAndDirectories = All,
+        FilesOnly = Files
     }
 
     public enum NotificationMessage

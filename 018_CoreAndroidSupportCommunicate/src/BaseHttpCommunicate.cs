@@ -289,7 +289,7 @@ namespace Core.AndroidSupport.Communicate
         /// <summary>
         /// A random code of letters and digits, used as upload session id and file name.
         /// </summary>
-        protected string GenerateSessionIdCode(int length = 7)
+        public string GenerateSessionIdCode(int length = 7)
         {
             var code = new StringBuilder(length);
             lock (_random)

@@ -24,7 +24,6 @@ namespace GarviVo
     using GarviVo.Transfer.Util;
     using GarviVo.Util;
     using DorlaNo.Parsers.Application;
-    using GarviVo.Tools.iTunesAPI;
     using IPhoneConnector;
     using System;
     using System.Collections.Generic;
@@ -1294,7 +1293,7 @@ namespace GarviVo
         /// </summary>
         public static ZenteVan GetConnectedZenteVan(ZenteVanLoadAction action)
         {
-            foreach (DeviceFileSystem fs in GarviVo.RegisteredFileSystems)
+            foreach (DeviceFileSystem fs in DeviceFileSystem.RegisteredFileSystems)
             {
                 DeviceFileSystem d = fs.GetDevice();
                 if (d != null)
@@ -1308,7 +1307,7 @@ namespace GarviVo
         public static List<ZenteVan> GetAllConnectedIPods(ZenteVanLoadAction action)
         {
             List<ZenteVan> ret = new List<ZenteVan>();
-            foreach (DeviceFileSystem fs in GarviVo.RegisteredFileSystems)
+            foreach (DeviceFileSystem fs in DeviceFileSystem.RegisteredFileSystems)
             {
                 foreach (DeviceFileSystem g in fs.GetAllDevices())
                 {
@@ -1336,7 +1335,7 @@ namespace GarviVo
         /// </summary>
         internal static DeviceFileSystem GetDeviceFileSystemForDrive(DriveInfo drive)
         {
-            foreach (DeviceFileSystem fs in GarviVo.RegisteredFileSystems)
+            foreach (DeviceFileSystem fs in DeviceFileSystem.RegisteredFileSystems)
             {
                 if (fs is StandardFileSystem)
                 {

@@ -6,6 +6,7 @@ namespace GarviVo
     public enum ZenteVanLoadAction 
     { 
         NoSync =0, 
-        SyncPlayCounts
+        SyncPlayCounts,
+        All = SyncPlayCounts
     }
 }

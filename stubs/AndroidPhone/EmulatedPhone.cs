@@ -3,7 +3,7 @@
 // What it answers comes from the folder the test lays out:
 //   deviceinfo.json  - the app's /deviceinfo answer
 //   contacts.json    - JSON array of contacts; contacts/<id>.jpg a contact's picture
-//   sim.json         - JSON array of the SIM card's contacts (/sim/contact answers it whole)
+//   sim.json         - JSON array of the SIM card's contacts, {id, name, numbers: [{label, value}]}
 //   calllog.json     - JSON array of call log entries
 //   video/<album>/*  - the videos, one folder an album
 //   getprop.txt      - the system properties, one "key=value" a line ("adb shell getprop")
@@ -707,8 +707,8 @@ namespace AndroidPhone
                     ReplyPage(context, "calllog.json", body);
                     return;
                 case "/sim/contact":
-                    ReplyFile(context, "sim.json");
-                    break;
+                    ReplySimContacts(context);
+                    return;
                 case "/contact/head/img":
                     ReplyFile(context, Path.Combine("contacts", context.Request.QueryString["key"] + ".jpg"));
                     return;
@@ -825,6 +825,36 @@ namespace AndroidPhone
                 ProtoField(message, 5, lines.Length > 0 ? lines[0].Trim() : "");
                 ProtoField(message, 6, lines.Length > 1 ? lines[1].Trim() : "");
                 ProtoField(device, 2, message.ToArray());
+            }
+            Reply(context, 200, device.ToArray());
+        }
+
+        /// <summary>
+        /// Answers with an IMBDevice message holding the SIM card's contacts: contact = 5
+        /// {cId = 1, cFullName = 2, cPhoneNumber = 12}, a name or number being {label = 1, value = 2}.
+        /// </summary>
+        private void ReplySimContacts(HttpListenerContext context)
+        {
+            string path = Path.Combine(Folder, "sim.json");
+            var device = new List<byte>();
+            foreach (var contact in File.Exists(path) ? JArray.Parse(File.ReadAllText(path)) : new JArray())
+            {
+                var message = new List<byte>();
+                ProtoField(message, 1, (long)contact["id"]);
+                if (contact["name"] != null)
+                {
+                    var name = new List<byte>();
+                    ProtoField(name, 2, (string)contact["name"]);
+                    ProtoField(message, 2, name.ToArray());
+                }
+                foreach (var number in contact["numbers"] ?? new JArray())
+                {
+                    var value = new List<byte>();
+                    ProtoField(value, 1, (string)number["label"]);
+                    ProtoField(value, 2, (string)number["value"]);
+                    ProtoField(message, 12, value.ToArray());
+                }
+                ProtoField(device, 5, message.ToArray());
             }
             Reply(context, 200, device.ToArray());
         }

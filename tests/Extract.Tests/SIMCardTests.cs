@@ -8,8 +8,11 @@ using System.Threading.Tasks;
 using AndroidPhone;
 using Core.AndroidConnect.New;
 using Core.AndroidConnect.New.Info;
-using Core.AndroidSupport.Model;
 using Module.Extract.Model;
+using Project.Enums.Data;
+using Service.Export.ExportService;
+using Service.Export.ExportService.Android;
+using Utilities.Config;
 using Module.Extract.Tool;
 using Module.Extract.ViewModel.SIMCard;
 using Project.AndroidData.Connect;
@@ -22,7 +25,8 @@ namespace Extract.Tests
 {
     /// <summary>
     /// The SIM card function against the emulated phone, connected the way the program connects
-    /// it: where the start page goes, and the SIM card's contacts read from the phone.
+    /// it: where the start page goes, the SIM card's contacts read from the phone and written to
+    /// the computer.
     /// </summary>
     public class SIMCardTests : IDisposable
     {
@@ -83,12 +87,12 @@ namespace Extract.Tests
         }
 
         [Fact]
-        public async Task SIMStartAsksForThePhone_ThenReadsTheSIMContactsOfTheConnectedOne()
+        public async Task SIMStartAsksForThePhone_ThenReadsTheSIMContacts_AndExportsThemToTheComputer()
         {
             File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"SIM Pixel\"}");
             File.WriteAllText(Path.Combine(_folder, "sim.json"),
-                "[{\"id\":\"1\",\"displayname\":{\"value\":\"Ann Lee\"},\"phoneData\":[{\"dataid\":11,\"value\":\"+15550001\",\"lable\":\"mobile\"}]}," +
-                "{\"id\":\"2\",\"phoneData\":[{\"dataid\":21,\"value\":\"+15550002\",\"lable\":\"home\"}]}]");
+                "[{\"id\":1,\"name\":\"Ann Lee\",\"numbers\":[{\"label\":\"mobile\",\"value\":\"+15550001\"}]}," +
+                "{\"id\":2,\"numbers\":[{\"label\":\"home\",\"value\":\"+15550002\"}]}]");
             var parameter = new ExtractModuleParameter();
             var start = Pages.Open<SIMCardMainViewModel>(parameter);
 
@@ -104,11 +108,32 @@ namespace Extract.Tests
                 start.CommandNext.Execute(null);
                 Assert.Equal(NavigationName.AndroidConnected.ToString(), Pages.LastNavigation().Source);
 
-                List<HttpContactModel> contacts = new SIMDataService().ReadContacts("EMUSIM1");
+                List<SELLEVEXContact> contacts = new SIMDataService().ReadContacts("EMUSIM1");
 
-                Assert.Equal(new[] { "1", "2" }, contacts.Select(c => c.id));
-                Assert.Equal("Ann Lee", contacts[0].displayname.value);
-                Assert.Equal("+15550002", contacts[1].phoneData.Single().value);
+                Assert.Equal(new[] { 1, 2 }, contacts.Select(c => c.CId));
+                Assert.Equal("Ann Lee", contacts[0].CFullName.Value);
+                Assert.Null(contacts[1].CFullName);
+                Assert.Equal("+15550002", contacts[1].CPhoneNumber.Single().Value);
+
+                // The transfer page hands the checked SIM contacts to the export under SIMContact.
+                string exportPath = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Function, CSecondNodeKey.Export_Path);
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Function, CSecondNodeKey.Export_Path, _folder, true);
+                var export = new ExportToPCService("EMUSIM1", new Dictionary<DataCategory, List<object>> { { DataCategory.SIMContact, contacts.Cast<object>().ToList() } });
+                var finished = new TaskCompletionSource<bool>();
+                export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
+                try
+                {
+                    export.StartExport();
+                    Assert.Same(finished.Task, await Task.WhenAny(finished.Task, Task.Delay(60000)));
+                }
+                finally
+                {
+                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Function, CSecondNodeKey.Export_Path, exportPath ?? "", true);
+                }
+                Assert.True(finished.Task.Result);
+                string written = File.ReadAllText(Directory.GetFiles(ExportBase.ExportPath, "*", SearchOption.AllDirectories).Single());
+                Assert.Contains("Ann Lee", written);
+                Assert.Contains("+15550002", written);
             }
         }
     }

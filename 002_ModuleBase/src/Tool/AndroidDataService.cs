@@ -1,5 +1,8 @@
+using DB.AndroidDataBase.AndroidDataBaseDAl;
+using DB.AndroidDataBase.Model.InfomationModel;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -12,14 +15,17 @@ using Core.AndroidSupport.Communicate.Audio;
 using Core.AndroidSupport.Communicate.Calendar;
 using Core.AndroidSupport.Communicate.Calllog;
 using Core.AndroidSupport.Communicate.Contact;
+using Core.AndroidSupport.Communicate.Document;
 using Core.AndroidSupport.Communicate.Photo;
 using Core.AndroidSupport.Communicate.SMS;
 using Core.AndroidSupport.Communicate.Video;
+using Core.AndroidSupport.Data;
 using Core.AndroidSupport.Model;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
 using Resource.Utilities;
 using Service.Android.Device;
+using Service.Android.Device.Backup;
 using Utilities;
 using Utilities.AppTool;
 using Utilities.Converts;
@@ -28,6 +34,7 @@ using Utilities.Extensions;
 using Utilities.ThreadInvoke;
 using Utilities.ThreadOperation;
 using Utilities.TimeStamp;
+using Utilities.WPF.Photo;
 using Project.Enums.Data;
 using Project.Enums.SocialApp;
 
@@ -814,7 +821,7 @@ namespace Module.Base.Tool
                     var sm = new DataChat(DataCategory.Message)
                     {
                         isAndroidMessage = true,
-                        ID = message.MId,
+                        ID = (int)message.MId,
                         OtherType = message.MType,
                         Parent = chatItem,
                         OriginalData = message,
@@ -1255,7 +1262,7 @@ namespace Module.Base.Tool
                 {
                     FunctionInvoke.InvokeByMainThread(() =>
                     {
-                        userContact.Header = res.GetBitMapSource();
+                        userContact.Header = ImageHelper.GetBitMapSource(res);
                         userContact.IsHasHead = true;
                     });
                 }
@@ -1479,7 +1486,7 @@ namespace Module.Base.Tool
                 {
                     fs.Write(headImg, 0, headImg.Length);
                 }
-                result = !string.IsNullOrEmpty(_http.UploadContatHeadImg(imgPath, ref contactImgName));
+                result = !string.IsNullOrEmpty(_http.UploadContatHeadImg(imgPath, out contactImgName));
                 if (result)
                 {
                     ((DataContact)i).HeaderName = oldImgName;
@@ -1502,7 +1509,7 @@ namespace Module.Base.Tool
         /// </summary>
         private HttpContactModel EditModel(DataItemBase i, bool isAdd = false)
         {
-            var item = (IMBContact)i.OriginalData;
+            var item = (SELLEVEXContact)i.OriginalData;
             var data = (DataContact)i;
             var edit = new HttpContactModel();
             edit.displayname = new HttpStringValues
@@ -1707,7 +1714,7 @@ namespace Module.Base.Tool
                     // Items without an original are skipped. An item whose OriginalData is another
                     // model type, such as a recovered contact, throws on this cast. The whole call
                     // then returns false with nothing sent.
-                    var contact = (IMBContact)f.OriginalData;
+                    var contact = (SELLEVEXContact)f.OriginalData;
                     var dataContact = (DataContact)f;
                     if (contact != null)
                     {
@@ -1864,10 +1871,10 @@ namespace Module.Base.Tool
             var enumType = CallEnum.Unknown;
             switch (flags)
             {
-                case CallingFlags.Outgoing:
+                case CallingFlags.OUTGOING:
                     enumType = CallEnum.Incoming;
                     break;
-                case CallingFlags.Incoming:
+                case CallingFlags.INCOMING:
                     enumType = CallEnum.IncomingMissed;
                     break;
             }

@@ -80,6 +80,28 @@ namespace Service.Android.Device
             return arrived;
         }
 
+        /// <summary>
+        /// Brings the phone's helper app to the front ("am start" of its launch activity); true
+        /// when the phone started it.
+        /// </summary>
+        public bool ActivateApp(string serialNumber)
+        {
+            string output = ExecuteCmd(string.Format("adb.exe -s \"{0}\" shell am start -n {1}/{2}", (serialNumber ?? "").Replace("\"", ""),
+                Core.AndroidConnect.New.Info.DeviceConfig.packageName, Core.AndroidConnect.New.Info.DeviceConfig.activity));
+            return output.Contains("Starting:");
+        }
+
+        /// <summary>
+        /// Opens the helper app's page in the phone's settings (App info), where the user grants
+        /// its permissions.
+        /// </summary>
+        public bool EnterAndroidApplicationInfo(string serialNumber)
+        {
+            string output = ExecuteCmd(string.Format("adb.exe -s \"{0}\" shell am start -a android.settings.APPLICATION_DETAILS_SETTINGS -d package:{1}",
+                (serialNumber ?? "").Replace("\"", ""), Core.AndroidConnect.New.Info.DeviceConfig.packageName));
+            return output.Contains("Starting:");
+        }
+
         private static string ExecuteCmd(string cmd)
         {
             using (Process p = new Process())

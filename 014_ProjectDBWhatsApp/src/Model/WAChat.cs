@@ -60,5 +60,15 @@ namespace Project.DB.WhatsApp.Model
         public List<frequents> AndroidFrequents { get; set; }
 
         public List<group_participants> AndroidGroupParticipants { get; set; }
+
+        /// <summary>
+        /// A copy with its own message list (holding the same messages).
+        /// </summary>
+        public WAChat Clone()
+        {
+            var copy = (WAChat)MemberwiseClone();
+            copy.Messages = Messages == null ? new List<WAMessage>() : new List<WAMessage>(Messages);
+            return copy;
+        }
     }
 }

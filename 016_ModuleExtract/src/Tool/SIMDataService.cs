@@ -1,18 +1,18 @@
+extern alias android;
+
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using Core.AndroidSupport.Communicate.Backup;
-using Core.AndroidSupport.Model;
 using Module.Base.Model.DataDisplayed.Data;
-using Newtonsoft.Json;
 using Project.Enums.Data;
 using Service.Android.Device;
 
 namespace Module.Extract.Tool
 {
     /// <summary>
-    /// Asks the phone's helper app for the SIM card's contacts (/sim/contact: a JSON array of
-    /// contacts, as /contact/list gives them) and makes one contact item of each.
+    /// Asks the phone's helper app for the SIM card's contacts (/sim/contact, answered as the
+    /// backup queries are: an IMBDevice message) and makes one contact item of each, holding the
+    /// phone's contact for the export.
     /// </summary>
     public class SIMDataService : ISIMDataService
     {
@@ -24,33 +24,34 @@ namespace Module.Extract.Tool
         /// <summary>
         /// The SIM card's contacts as the phone gives them; none when it answers nothing.
         /// </summary>
-        public List<HttpContactModel> ReadContacts(string deviceNumber)
+        public List<SELLEVEXContact> ReadContacts(string deviceNumber)
         {
             string ip = AndroidDeviceTool.Instance.GetDeviceIpAddressBySerialNumber(deviceNumber);
             byte[] answer = new HttpBackup(ip).Query(DataCategory.SIMCONTACT, false);
             if (answer == null || answer.Length == 0)
             {
-                return new List<HttpContactModel>();
+                return new List<SELLEVEXContact>();
             }
-            return JsonConvert.DeserializeObject<List<HttpContactModel>>(Encoding.UTF8.GetString(answer)) ?? new List<HttpContactModel>();
+            return android::IMBDevice.Parser.ParseFrom(answer).Contact.ToList();
         }
 
-        private static DataContact ToDataContact(HttpContactModel contact)
+        private static DataContact ToDataContact(SELLEVEXContact contact)
         {
             var item = new DataContact
             {
                 OriginalData = contact,
-                Cid = contact.id,
-                FullName = contact.displayname?.value,
+                Cid = contact.CId.ToString(),
+                NickName = contact.CNickName?.Value,
+                FullName = contact.CFullName?.Value,
             };
-            foreach (HttpLableValues phone in contact.phoneData ?? new List<HttpLableValues>())
+            foreach (SELLEVEXLabelValue phone in contact.CPhoneNumber)
             {
-                item.PhoneNumber.Add(new ValueModel { Lable = phone.lable, Value = phone.value, DataID = (int)phone.dataid });
+                item.PhoneNumber.Add(new ValueModel { Lable = phone.Label, Value = phone.Value, DataID = phone.DataId });
             }
             // A contact without a name shows its first number, as the phone's contacts do.
-            if (string.IsNullOrEmpty(item.FullName))
+            if (string.IsNullOrEmpty(item.NickName) && string.IsNullOrEmpty(item.FullName))
             {
-                item.FullName = item.PhoneNumber.FirstOrDefault()?.Value;
+                item.FullName = contact.CPhoneNumber.FirstOrDefault()?.Value;
             }
             return item;
         }

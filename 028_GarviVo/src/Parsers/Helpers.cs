@@ -40,6 +40,11 @@ namespace GarviVo.Parsers
             return CocoaEpoch.AddSeconds((double)timestamp + timeOffset);
         }
 
+        public static DateTime GetDateTimeFromTimeStamp2001(double timestamp, long timeOffset)
+        {
+            return CocoaEpoch.AddSeconds(timestamp + timeOffset);
+        }
+
         /// <summary>
         /// A tag text as it can be stored: null becomes "", the NUL padding and control
         /// characters of a fixed-size tag field go, and the ends are trimmed.

@@ -39,6 +39,14 @@ namespace ToolsHelper.SysLog
         /// <summary>
         /// A log that cannot be written is dropped: logging never stops the caller.
         /// </summary>
+        /// <summary>
+        /// Writes an error line.
+        /// </summary>
+        public static void Write(string message)
+        {
+            Write(message, LogMessageType.Error);
+        }
+
         public static void Write(string message, LogMessageType type)
         {
             try

@@ -52,7 +52,7 @@ namespace ToolsHelper.Tool
             USER_DATA = MusicFolder,
         }
 
-        public static Version ConverStringToVersion(string version)
+        public static Version ConverStringToVersion(this string version)
         {
             Version retVersion = null;
             string[] versionData = version.Split(new string[] { ".", }, StringSplitOptions.RemoveEmptyEntries);

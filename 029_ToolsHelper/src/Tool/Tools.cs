@@ -34,7 +34,7 @@ namespace ToolsHelper.Tool
         /// <summary>
         /// Replaces each character a file name cannot hold with '_'.
         /// </summary>
-        public static string CorrectFileName(string fileName)
+        public static string CorrectFileName(this string fileName)
         {
             if (string.IsNullOrEmpty(fileName))
             {

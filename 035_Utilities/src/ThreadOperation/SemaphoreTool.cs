@@ -23,8 +23,16 @@ namespace Utilities.ThreadOperation
 
         public int TaskCount { get; }
 
+        private int _pendingCount;
+
+        /// <summary>
+        /// True when every action queued so far has run (or been dropped).
+        /// </summary>
+        public bool IsAllFinished => Volatile.Read(ref _pendingCount) == 0;
+
         public Task InvokeByTask(Action<object> action, object parameter)
         {
+            Interlocked.Increment(ref _pendingCount);
             return Task.Run(() =>
             {
                 _semaphore.Wait();
@@ -39,6 +47,7 @@ namespace Utilities.ThreadOperation
                 finally
                 {
                     _semaphore.Release();
+                    Interlocked.Decrement(ref _pendingCount);
                 }
             });
         }

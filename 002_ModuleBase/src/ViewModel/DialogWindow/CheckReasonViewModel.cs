@@ -138,7 +138,7 @@ namespace Module.Base.ViewModel.DialogWindow
             {
                 name = socailModel.Title;
             }
-            else if (result.TransferItem is IMBLabelValue labelValue)
+            else if (result.TransferItem is SELLEVEXLabelValue labelValue)
             {
                 name = labelValue.Value;
             }

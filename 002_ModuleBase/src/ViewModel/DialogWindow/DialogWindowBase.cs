@@ -134,6 +134,15 @@ namespace Module.Base.ViewModel.DialogWindow
 
         #endregion
 
+        /// <summary>
+        /// Puts the module the dialog is used in (cd2, currentModule) on the tracing events that
+        /// follow.
+        /// </summary>
+        protected void SetTracingDevice()
+        {
+            Core.Tracing.GA4.GA4Service.Instance.CurrentModule = Module.ModuleBase.CurrentModuleName.ToString();
+        }
+
         protected virtual void OnKeyDown(KeyEventArgs args)
         {
         }

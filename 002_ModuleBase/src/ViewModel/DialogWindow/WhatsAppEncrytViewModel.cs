@@ -9,6 +9,7 @@ using Prism.Services.Dialogs;
 using Project.AndroidData.Connect;
 using Project.AndroidData.Connect.Enums;
 using Project.Enums.Control;
+using ConfirmWindow = Project.Enums.Control.ConfirmWindow;
 using Service.Android.Connection;
 using Service.Android.Device;
 using System;
@@ -266,9 +267,9 @@ namespace Module.Base.ViewModel.DialogWindow
             connection = AndroidConnect.Instance;
             if (connection.IsHasDevice)
             {
-                // When several devices are attached, only the first entry of DeviceIPs is used,
+                // When several devices are attached, only the first device (GetDeviceId) is used,
                 // and it is looked up as a serial number.
-                _currentDevice = AndroidDeviceTool.Instance.GetDeviceFromSerialNumber(connection.DeviceIPs[0]);
+                _currentDevice = AndroidDeviceTool.Instance.GetDeviceFromSerialNumber(connection.GetDeviceId);
                 DeviceImg = GetImageSourceValue("IMG_AndroidConnect_Connected");
 
                 AndroidIp = _currentDevice.IP;
@@ -590,10 +591,10 @@ namespace Module.Base.ViewModel.DialogWindow
             SerialNumber = arg2.SerialNumber;
             switch (arg1)
             {
-                case ConnectMessageType.APPNoInstalled:
+                case ConnectMessageType.InstallingApk:
                     DisConnectTip = GetResourceValue("Guide_AndroidNotConnect_Install_App");
                     break;
-                case ConnectMessageType.USBDebugMode:
+                case ConnectMessageType.StartupApp:
                     DisConnectTip = GetResourceValue("Guide_AndroidNotConnect_Lauch_App");
                     break;
                 default:

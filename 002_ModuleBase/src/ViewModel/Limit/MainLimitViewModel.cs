@@ -26,11 +26,8 @@ using Utilities.Extensions;
 using Utilities.ThreadInvoke;
 using Utilities.TWeb;
 using Module.Base.ViewModel.DialogWindow;
-using static ResourcesBridge.BridgeHelper;
 using static Service.DllResSvrLibrary.TimeLimitService;
-using static Service.DllResSvrLibrary.TrackingService;
 using static Utilities.ThreadInvoke.FunctionInvoke;
-using static Project.Enums.Language.MultilingualismManager;
 using Core.Tracing;
 using Core.Tracing.Enum;
 
@@ -471,14 +468,14 @@ namespace Module.Base.ViewModel.Limit
                     var usedTime = GetFreeUsedTimes(FunctionModel.Upgrade_OS);
                     featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("Upgrade_Function1"), isFree = true });
                     featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("Upgrade_Function2"), isFree = true });
-                    featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("Upgrade_Function3"), isFree = false, isFreeTimeVisibility = true, FreeTimes = usedTime.GetReminTimes() });
+                    featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("Upgrade_Function3"), isFree = false, isFreeTimeVisibility = true, FreeTimes = FeatureNameTool.GetReminTimes(usedTime) });
                     break;
 
                 case FunctionModel.Clear_System_Cache:
                     var usedTime2 = GetFreeUsedTimes(FunctionModel.Clear_System_Cache);
                     featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("Clear_Function1"), isFree = true });
                     featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("Clear_Function2"), isFree = true });
-                    featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("Clear_Function3"), isFree = false, isFreeTimeVisibility = true, FreeTimes = usedTime2.GetReminTimes() });
+                    featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("Clear_Function3"), isFree = false, isFreeTimeVisibility = true, FreeTimes = FeatureNameTool.GetReminTimes(usedTime2) });
                     break;
 
                 case FunctionModel.Remove_FRP_Lock:
@@ -499,8 +496,8 @@ namespace Module.Base.ViewModel.Limit
                     var usedTime3 = GetFreeUsedTimes(FunctionModel.Manage_Device_Data);
                     featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("DroidKit_Limit_Device_Tip1"), isFree = true });
                     featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("DroidKit_Limit_Device_Tip2"), isFree = true });
-                    featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("DroidKit_Limit_Device_Tip3"), isFree = false, isFreeTimeVisibility = true, FreeTimes = TimeLimitService.Instance.GetFreeCount(LimitType.FreeImportCount).GetReminCounts().Format(TimeLimitService.Instance.GetFreeCount(LimitType.FreeImportCount), 50) });
-                    featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("DroidKit_Limit_Device_Tip4"), isFree = false, isFreeTimeVisibility = true, FreeTimes = TimeLimitService.Instance.GetFreeCount(LimitType.FreeExportCount).GetReminCounts().Format(TimeLimitService.Instance.GetFreeCount(LimitType.FreeExportCount), 50) });
+                    featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("DroidKit_Limit_Device_Tip3"), isFree = false, isFreeTimeVisibility = true, FreeTimes = FeatureNameTool.GetReminCounts(TimeLimitService.Instance.GetFreeCount(LimitType.FreeImportCount)).Format(TimeLimitService.Instance.GetFreeCount(LimitType.FreeImportCount), 50) });
+                    featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("DroidKit_Limit_Device_Tip4"), isFree = false, isFreeTimeVisibility = true, FreeTimes = FeatureNameTool.GetReminCounts(TimeLimitService.Instance.GetFreeCount(LimitType.FreeExportCount)).Format(TimeLimitService.Instance.GetFreeCount(LimitType.FreeExportCount), 50) });
                     featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("DroidKit_Limit_Device_Tip5"), isFree = true });
                     featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("DroidKit_Limit_Device_Tip6"), isFree = false });
                     featureModel.Add(new FeatureModel { FeatureName = GetResourceValue("DroidKit_Limit_Device_Tip7"), isFree = false });

@@ -39,5 +39,25 @@ namespace Service.Android.Device.Permission
         ///     同意普通权限后，恢复系统应用
         /// </summary>
         NormalResetSystemApp,
+        /// <summary>
+        ///     手机的安全文件夹（隐藏空间）
+        /// </summary>
+        MySecureSpace,
+        /// <summary>
+        ///     USB调试已开启且连接完成
+        /// </summary>
+        USBDebugging,
+        /// <summary>
+        ///     充电时保持唤醒
+        /// </summary>
+        StayAwake,
+        /// <summary>
+        ///     允许通过USB安装应用
+        /// </summary>
+        Install,
+        /// <summary>
+        ///     允许安装未知来源应用
+        /// </summary>
+        UnknowSource,
     }
 }

@@ -33,6 +33,18 @@ namespace Service.Android.Device.Permission
         /// <summary>
         ///     拒绝Root
         /// </summary>
-        RPRefused
+        RPRefused,
+        /// <summary>
+        ///     请用户关闭安全文件夹（隐藏空间）
+        /// </summary>
+        MySecureSpacePermission,
+        /// <summary>
+        ///     请用户允许安装应用
+        /// </summary>
+        InstallPermission,
+        /// <summary>
+        ///     检查失败（如设备已断开）
+        /// </summary>
+        Error
     }
 }

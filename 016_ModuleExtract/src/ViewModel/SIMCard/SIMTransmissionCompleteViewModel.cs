@@ -17,6 +17,7 @@ using Prism.Events;
 using Module.Base.Model.Parameter;
 using Utilities.WPF.UI;
 using Utilities.WPF;
+using Module.Extract.Tool;
 using Prism.Modularity;
 using Project.Events;
 using Service.Export;

@@ -18,6 +18,7 @@ namespace GarviVo.Converter.MediaInfo
     public enum MediaTypes
     {
         None = 0x00,
+        General = None,
         Audio = 0x01,
         Video = 0x02,
         AudioAndVideo = Audio | Video,

@@ -12,6 +12,8 @@ namespace GarviVo.Parsers.Backup
         /// </summary>
         LINE=5,
         Kik = 6,
-        Viber=7
+        Viber=7,
+        NoAPP = ALL,
+        SingleAPP = WhatsApp
     }
 }

@@ -37,6 +37,7 @@ namespace GarviVo.Parsers.Backup
         /// 打开或关闭iCloud备份
         /// </summary>
         EXCUTE_CLOUD=8,
+        Start = EXCUTE_BACKUP,
 
     }
 }

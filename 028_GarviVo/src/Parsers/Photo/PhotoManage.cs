@@ -1,7 +1,4 @@
-using DorlaNo.LogHelp;
-using DorlaNo.MsgHandle;
 using DorlaNo.Parsers.Photo;
-using DorlaNo.Tools;
 using GarviVo.CPod;
 using GarviVo.Parsers.Backup;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using IPhoneConnector;
-using GarviVo.Components;
 using GarviVo.DataTypes;
 using GarviVo.Exceptions;
 using GarviVo.Parsers.iTunesDB;

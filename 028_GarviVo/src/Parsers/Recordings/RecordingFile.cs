@@ -1,4 +1,3 @@
-using GarviVo.Parsers.SMS;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

@@ -15,11 +15,10 @@ using System.Security.Permissions;
 using System.Security.Principal;
 using GarviVo.CommonEnum;
 using GarviVo.Parsers;
-using ToolsHelper.MediaInfo;
+using GarviVo.Converter.MediaInfo;
 using GarviVo.Util;
 using GarviVo.Transfer.Util;
 using GarviVo.Transfer.Entity;
-using GarviVo.Transfer.DataProvider;
 using GarviVo.Parsers.iTunesDB;
 using GarviVo.ParsesSqlite;
 

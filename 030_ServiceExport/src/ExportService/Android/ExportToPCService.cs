@@ -91,6 +91,7 @@ namespace Service.Export.ExportService.Android
                 exportClass.Add(keyValuePair.Key, convertCalendar.ConvertToExportToPCModel(keyValuePair.Value));
                 break;
               case DataCategory.Contact:
+              case DataCategory.SIMContact:
                 ConvertContact convertContact1 = new ConvertContact();
                 exportClass.Add(keyValuePair.Key, convertContact1.ConvertToExportToPCModel(keyValuePair.Value));
                 break;
@@ -478,6 +479,7 @@ namespace Service.Export.ExportService.Android
               break;
             case DataCategory.Contact:
             case DataCategory.BlockedContact:
+            case DataCategory.SIMContact:
               this.exportService = EFormatService.CreateExportService(this.MatchExportCategory(keyValuePair.Key), this.MatchExportFormat(keyValuePair.Key));
               if (this.exportService != null)
               {

@@ -30,5 +30,20 @@ namespace Service.Export.Model.SocailModel
         Link,//分享链接
         Vote,
         CircleVideo,
+        // Kinds the data views tell apart (002's chat preview and attachment opening).
+        Missed,
+        Rejected,
+        Sticker,
+        Animation,
+        AppShare,
+        Map,
+        GoogleMap,
+        Zip,
+        LinxInfo,
+        SM,
+        StickerPhoto,
+        JPMailPhoto,
+        LocalGPS,
+        GPSWeb,
     }
 }

@@ -97,6 +97,36 @@ namespace Utilities.WPF.Photo
         }
 
         /// <summary>
+        /// The picture held in bytes, decoded at the given width (0 keeps its own size; the
+        /// height follows the proportions); null when there is none.
+        /// </summary>
+        public static BitmapSource GetBitMapSource(byte[] bytes, int decodeWidth)
+        {
+            if (bytes == null || bytes.Length == 0)
+            {
+                return null;
+            }
+            try
+            {
+                var image = new BitmapImage();
+                using (var stream = new MemoryStream(bytes))
+                {
+                    image.BeginInit();
+                    image.CacheOption = BitmapCacheOption.OnLoad;
+                    image.DecodePixelWidth = decodeWidth;
+                    image.StreamSource = stream;
+                    image.EndInit();
+                }
+                image.Freeze();
+                return image;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
         /// As GetBitMapSource: the picture held in bytes.
         /// </summary>
         public static BitmapSource GetBitmapSource(byte[] bytes)

@@ -12,6 +12,11 @@ namespace DB.AndroidDataBase.Model.InfomationModel
 
         public string LastMsgText { get; set; }
 
+        /// <summary>
+        /// True when the chat was recovered as deleted.
+        /// </summary>
+        public bool IsDeleted { get; set; }
+
         public List<LineMessageModel> MsgModelList { get; set; } = new List<LineMessageModel>();
 
         /// <summary>

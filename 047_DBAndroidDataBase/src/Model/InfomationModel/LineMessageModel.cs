@@ -10,5 +10,10 @@ namespace DB.AndroidDataBase.Model.InfomationModel
         public string MsgDate { get; set; }
 
         public int MsgType { get; set; }
+
+        /// <summary>
+        /// True when the message was recovered as deleted.
+        /// </summary>
+        public bool IsDeleted { get; set; }
     }
 }

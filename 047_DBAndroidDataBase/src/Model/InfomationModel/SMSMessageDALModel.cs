@@ -11,5 +11,10 @@ namespace DB.AndroidDataBase.Model.InfomationModel
         public long Date { get; set; }
 
         public int SmsType { get; set; }
+
+        /// <summary>
+        /// The "read" column: 1 read.
+        /// </summary>
+        public int IsRead { get; set; }
     }
 }

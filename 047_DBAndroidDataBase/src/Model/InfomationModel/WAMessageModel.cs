@@ -14,6 +14,11 @@ namespace DB.AndroidDataBase.Model.InfomationModel
 
         public int MsgType { get; set; }
 
+        /// <summary>
+        /// True when the message was recovered as deleted.
+        /// </summary>
+        public bool IsDeleted { get; set; }
+
         public WhatsAppMsgType MessageType => (WhatsAppMsgType)MsgType;
     }
 }

@@ -1,3 +1,4 @@
+using DB.AndroidDataBase.Model.InfomationModel;
 using System.Collections.Generic;
 using System.Linq;
 

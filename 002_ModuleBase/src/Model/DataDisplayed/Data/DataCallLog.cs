@@ -1,3 +1,4 @@
+using DB.AndroidDataBase.Model.InfomationModel;
 using System.Linq;
 using Project.Enums.Data;
 using Project.Enums.SocialApp;

@@ -1,3 +1,4 @@
+using DB.AndroidDataBase.Model.InfomationModel;
 using Project.DB.WhatsApp.Model;
 using Project.Enums.Data;
 using Project.Enums.SocialApp;

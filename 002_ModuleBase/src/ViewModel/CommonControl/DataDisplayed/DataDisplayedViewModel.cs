@@ -1342,7 +1342,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                 case MsgTypeEnum.Audio:
                     str = GetResourceValue("WhatsApp_MessageType_Audio");
                     break;
-                case MsgTypeEnum.VoiceMessage:
+                case MsgTypeEnum.Voice:
                     str = GetResourceValue("WhatsApp_MessageType_AudioMessage");
                     break;
                 case MsgTypeEnum.Location:
@@ -1405,7 +1405,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                         // messages with 48.
                         image = ImageHelper.GetBitMapSource(chat.IMGBytes, 100);
                         break;
-                    case MsgTypeEnum.VoiceMessage:
+                    case MsgTypeEnum.Voice:
                         image = ImageHelper.GetBitMapSource(chat.IMGBytes, 48);
                         break;
                 }

@@ -241,11 +241,11 @@ namespace Module.Base.ViewModel.CommonControl.Guide
             viewControl.Connection_DeviceConnectFailedEvent(arg);
             ResetDisconnectTitle();
             bool result = false;
-            // The result is true only when a guide dialog was opened here. ReauthorizeDevice and
+            // The result is true only when a guide dialog was opened here. StartupAppFailed and
             // unlisted error types always return false.
             switch (arg.connectErrorType)
             {
-                case ConnectErrorType.DeviceUnauthorized:
+                case ConnectErrorType.USBUnauthorized:
                     // The offline guide is closed so that only one USB debugging guide is shown,
                     // whichever branch runs.
                     DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AndoridUSBDebuggingGuideWindow);
@@ -264,23 +264,23 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                         result = OpenDialogWindow(DialogWindowName.AndoridUSBDebuggingGuideWindow);
                     }
                     break;
-                case ConnectErrorType.CheckUsbPermission:
+                case ConnectErrorType.InstallAPKAfterRefuse:
                     //确保Dialog窗口是最新设备的提示窗口
                     DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.GuideViewRebootHuaweiToFunction);
                     var pamater = new DialogParameters();
                     pamater.Add("Brand", arg.brandType.ToString().ToLower());
                     result = OpenDialogWindow(DialogWindowName.GuideViewRebootHuaweiToFunction, pamater);
                     break;
-                case ConnectErrorType.ReauthorizeDevice:
+                case ConnectErrorType.StartupAppFailed:
                     OpenConfirmationWindow(GetResourceValue("Alert_Launch_Error_SubTitle"), ConfirmWindowButtonType.Sure,"", "", "");
                     break;
-                case ConnectErrorType.UpdatePtpMode:
+                case ConnectErrorType.OpenMTP:
                     // Close then reopen, so that a repeated error leaves one fresh dialog instead
                     // of a stale one.
                     DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AndoridiPTPGuideWindow);
                     result = OpenDialogWindow(DialogWindowName.AndoridiPTPGuideWindow);
                     break;
-                case ConnectErrorType.EnableUsbDebug:
+                case ConnectErrorType.OpenUSBDebug:
                     // Close then reopen, so that a repeated error leaves one fresh dialog instead
                     // of a stale one.
                     DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AndroidTransferGuildWindow);
@@ -319,10 +319,10 @@ namespace Module.Base.ViewModel.CommonControl.Guide
             switch (arg1)
             {
                 // Other message types leave the title unchanged.
-                case ConnectMessageType.BeforeInstallInkApp:
+                case ConnectMessageType.InstallingApk:
                 DisconnectTitle = GetResourceValue("Guide_AndroidNotConnect_Install_App");
                 break;
-                case ConnectMessageType.LaunchInkApp:
+                case ConnectMessageType.StartupApp:
                     DisconnectTitle = GetResourceValue("Guide_AndroidNotConnect_Lauch_App");
                     break;
                 default:

@@ -452,7 +452,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
 
         /// <summary>
         /// Each case closes its own dialog before reopening it, so at most one copy is shown. The
-        /// result is true only when the shown dialog returned true. NoDriverError always returns
+        /// result is true only when the shown dialog returned true. StartupAppFailed always returns
         /// false.
         /// </summary>
         private bool Connection_DeviceConnectFailedEvent(ConnectErrorModel arg)
@@ -462,7 +462,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
             {
                 // The USB dialog is closed first. With internet access, a brand-specific
                 // authorisation dialog is shown. Without it, the USB dialog is shown again.
-                case ConnectErrorType.UnauthorizedError:
+                case ConnectErrorType.USBUnauthorized:
 
                     DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.Dialog_UsbDevice);
                     if (RegisterTools.GetInstence().VerifyInternetConnected())
@@ -479,23 +479,23 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                     }
                     break;
 
-                case ConnectErrorType.UsbDebuggingError:
+                case ConnectErrorType.OpenUSBDebug:
                     DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.Dialog_UsbDebugging);
                     Prism.Services.Dialogs.DialogParameters debuggingParameters = new Prism.Services.Dialogs.DialogParameters();
                     debuggingParameters.Add("Brand", arg.brandType.ToString().ToLower());
                     result = OpenDialogWindow(DialogWindowName.Dialog_UsbDebugging, debuggingParameters, null);
                     break;
 
-                case ConnectErrorType.NoDriverError:
+                case ConnectErrorType.StartupAppFailed:
                     OpenConfirmationWindow(GetResourceValue("Alert_Launch_Error_SubTitle"), Project.Enums.Control.ConfirmWindow.ConfirmWindowButtonType.Double, "", "", "");
                     break;
 
-                case ConnectErrorType.IOSDeviceError:
+                case ConnectErrorType.Offline:
                     DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.Dialog_AndroidUnAvailable);
                     result = OpenDialogWindow(DialogWindowName.Dialog_AndroidUnAvailable, "", true);
                     break;
 
-                case ConnectErrorType.IllegalDebugging:
+                case ConnectErrorType.InstallAPKAfterRefuse:
                     DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.Dialog_RemoteBlock);
                     result = OpenDialogWindow(DialogWindowName.Dialog_RemoteBlock, "", true);
                     break;

@@ -631,12 +631,12 @@ namespace GarviVo.Parsers.Information.Service
         /// <summary>
         /// 指定的ios设备，该属性是私有数据成员_ipod的访问方法
         /// </summary>
-        iOS.BridgeTools.ZenteVan _zentevan;
+        ZenteVan _zentevan;
         /// <summary>
         /// Setting the device also hands it to the sync helper, so it must be set before
         /// OpenCalendarService or any query. Event times read it for the time zone offset.
         /// </summary>
-        public iOS.BridgeTools.ZenteVan devicePod
+        public ZenteVan devicePod
         {
             get
             {

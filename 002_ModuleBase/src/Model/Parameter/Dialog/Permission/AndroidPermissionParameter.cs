@@ -23,6 +23,12 @@ namespace Module.Base.Model.Parameter.Dialog.Permission
             /// The check before a phone's data is loaded: the helper app's own permissions (0).
             /// </summary>
             public const int LoadCheck = 0;
+
+            /// <summary>
+            /// The default-SMS-app dialog for a recovery (restore the old default app) rather than
+            /// for reading messages.
+            /// </summary>
+            public const int MessagesPermission_Recover = 7;
         }
     }
 }

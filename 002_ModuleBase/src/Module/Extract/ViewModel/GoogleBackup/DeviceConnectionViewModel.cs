@@ -416,12 +416,12 @@ namespace Module.Extract.ViewModel.GoogleBackup
         /// <param name="arg"></param>
         private bool Connection_DeviceConnectFailedEvent(ConnectErrorModel arg)
         {
-            // Returns true only when a dialog actually opened. AppError shows a confirmation and
+            // Returns true only when a dialog actually opened. StartupAppFailed shows a confirmation and
             // still returns false.
             bool isSuccess = false;
             switch (arg.connectErrorType)
             {
-                case ConnectErrorType.NoDevice:
+                case ConnectErrorType.OpenUSBDebug:
                     // The debug guide is closed first so that, when offline, the reopen below does
                     // not leave two copies open.
                     DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_HowToDebug);
@@ -437,18 +437,18 @@ namespace Module.Extract.ViewModel.GoogleBackup
                     else
                         isSuccess = OpenDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_HowToDebug, isModel: true);
                     break;
-                case ConnectErrorType.NoConnectClickSupport:
+                case ConnectErrorType.USBUnauthorized:
                     DialogParameters parameter = new DialogParameters();
                     parameter.Add("Brand", arg.brandType.ToString().ToLower());
                     isSuccess = OpenDialogWindow(DialogWindowName.Switch_DeletedDevice, parameter);
                     break;
-                case ConnectErrorType.AppError:
+                case ConnectErrorType.StartupAppFailed:
                     OpenConfirmationWindow(GetResourceValue("Alert_Launch_Error_SubTitle"));
                     break;
-                case ConnectErrorType.MTPDeviceError:
+                case ConnectErrorType.OpenMTP:
                     isSuccess = OpenDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_MTP, isModel: true);
                     break;
-                case ConnectErrorType.NonError:
+                case ConnectErrorType.InstallAPKAfterRefuse:
                     isSuccess = OpenDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_HowToDebug_MIUI, isModel: true);
                     break;
                 default:
@@ -477,8 +477,8 @@ namespace Module.Extract.ViewModel.GoogleBackup
         {
             switch (arg1)
             {
-                case ConnectMessageType.AppInstall: DisConnectTip = GetResourceValue("Guide_AndroidNotConnect_Install_App"); break;
-                case ConnectMessageType.Connecting: DisConnectTip = GetResourceValue("Guide_AndroidNotConnect_Lauch_App"); break;
+                case ConnectMessageType.InstallingApk: DisConnectTip = GetResourceValue("Guide_AndroidNotConnect_Install_App"); break;
+                case ConnectMessageType.StartupApp: DisConnectTip = GetResourceValue("Guide_AndroidNotConnect_Lauch_App"); break;
                 default: break;
             }
         }

@@ -72,7 +72,7 @@ namespace Module.Base.View.CommonControl.DataDisplayed.DisplayedCategory
                         path = item.ShowInfo.URL;
                         break;
                     case Service.Export.Model.SocailModel.MsgTypeEnum.Audio:
-                    case Service.Export.Model.SocailModel.MsgTypeEnum.Photo:
+                    case Service.Export.Model.SocailModel.MsgTypeEnum.Image:
                     case Service.Export.Model.SocailModel.MsgTypeEnum.Video:
                     case Service.Export.Model.SocailModel.MsgTypeEnum.Contact:
                     case Service.Export.Model.SocailModel.MsgTypeEnum.Zip:

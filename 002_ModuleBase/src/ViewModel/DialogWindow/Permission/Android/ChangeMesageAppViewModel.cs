@@ -67,7 +67,7 @@ namespace Module.Base.ViewModel.DialogWindow.Permission.Android
             var parameter =GetDialogParameterValue<AndroidPermissionParameter>(parameters,DialogWindowParameter.AndroidPermission);
             // A missing parameter, or any type other than MessagesPermission_Recover, gives the
             // "set default SMS" texts.
-            bool isRecover = parameter?.checkPermissionType == CheckPermissionType.MessagesPermission_Recover;
+            bool isRecover = parameter?.checkPermissionType == AndroidPermissionParameter.checkPermissionEmainType.MessagesPermission_Recover;
             ChangeAppTitle = GetResourceValue(isRecover ? "Alert_RecoveryDefaultSMS_Tip" : "Alert_DefaultSMS_Tip");
             ChangeAppTip = GetResourceValue(isRecover ? "Alert_RecoveryDefaultSMS_SubTip" : "Alert_DefaultSMS_SubTip");
             // The image key uses the language enum name from GetLanguageType, not the server

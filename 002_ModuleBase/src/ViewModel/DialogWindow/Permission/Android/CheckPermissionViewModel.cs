@@ -67,13 +67,13 @@ namespace Module.Base.ViewModel.DialogWindow.Permission.Android
                 return;
             }
 
-            // Values 0 to 6 map to check types. Any other value keeps the APK default.
-            Service.Android.Device.Permission.CheckPermissionType checkType = Service.Android.Device.Permission.CheckPermissionType.APK;
+            // Values 0 to 6 map to check types. Any other value keeps the Normal (helper app) default.
+            Service.Android.Device.Permission.CheckPermissionType checkType = Service.Android.Device.Permission.CheckPermissionType.Normal;
             switch (this.permissionParameter.checkPermissionType)
             {
                 case 0:
                     {
-                        checkType = Service.Android.Device.Permission.CheckPermissionType.APK;
+                        checkType = Service.Android.Device.Permission.CheckPermissionType.Normal;
                         break;
                     }
                 case 1:
@@ -88,7 +88,7 @@ namespace Module.Base.ViewModel.DialogWindow.Permission.Android
                     }
                 case 3:
                     {
-                        checkType = Service.Android.Device.Permission.CheckPermissionType.SuperuserAPK;
+                        checkType = Service.Android.Device.Permission.CheckPermissionType.Root;
                         break;
                     }
                 case 4:
@@ -129,16 +129,16 @@ namespace Module.Base.ViewModel.DialogWindow.Permission.Android
                 case Service.Android.Device.Permission.PermissionResultType.MySecureSpacePermission:
                     result = this.OpenDialogWindow(DialogWindowName.Permission_MySecureSpace_Yuan, "", true);
                     break;
-                case Service.Android.Device.Permission.PermissionResultType.ApkPermission:
+                case Service.Android.Device.Permission.PermissionResultType.NPRequestNormal:
                 case Service.Android.Device.Permission.PermissionResultType.InstallPermission:
                     result = this.OpenDialogWindow(DialogWindowName.Checking_Permission_Yuan, "", true);
                     break;
-                case Service.Android.Device.Permission.PermissionResultType.NoSuperUserPermission:
+                case Service.Android.Device.Permission.PermissionResultType.RPRequest:
                     // Opened under the name "superuser" so the refused case can close it by that
                     // name.
                     result = this.OpenDialogWindow(DialogWindowName.Superuser_Permission_Request_Yuan, "superuser", true);
                     break;
-                case Service.Android.Device.Permission.PermissionResultType.SuperUserPermissionRefused:
+                case Service.Android.Device.Permission.PermissionResultType.RPRefused:
                     // Closes any pending superuser request before the refusal dialog opens.
                     DialogWindowTool.Instance.CloseDialogWindow("superuser");
 

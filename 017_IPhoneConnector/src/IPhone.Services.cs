@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+
+namespace IPhoneConnector
+{
+    // Stands in for the iPhone's message services other than AFC (installation proxy: list,
+    // install, remove and archive apps; house arrest: an app's container; SpringBoard: app icons;
+    // the Wi-Fi sync switch). Their plist message protocols are not spoken here: a service is
+    // started where the caller needs its handle, and every call that needs the service's answer
+    // fails (false, null, empty). Disk usage and backup encryption are lockdown values.
+    public partial class IPhone
+    {
+        private const string InstallProxyService = "com.apple.mobile.installation_proxy";
+        private const string SpringBoardService = "com.apple.springboardservices";
+
+        private IntPtr _springBoardService = IntPtr.Zero;
+
+        /// <summary>
+        /// Lockdown values read by RefreshAppUsage (key -> text).
+        /// </summary>
+        public Dictionary<string, string> _dic = new Dictionary<string, string>();
+
+        private bool StartService(string name, out IntPtr service)
+        {
+            service = IntPtr.Zero;
+            return _connected && AppleMobileDeviceAPI.AMDeviceStartService(_deviceHandle, name, ref service, IntPtr.Zero) == AppleMobileDeviceAPI.kAMDSuccess;
+        }
+
+        public bool AppStartInstallProxy(out long socket_fd, out long service)
+        {
+            IntPtr handle;
+            socket_fd = 0;
+            service = 0;
+            if (!StartService(InstallProxyService, out handle))
+            {
+                return false;
+            }
+            service = handle.ToInt64();
+            socket_fd = AppleMobileDeviceAPI.AMDServiceConnectionCreate(handle, IntPtr.Zero, IntPtr.Zero);
+            return socket_fd > 0;
+        }
+
+        public void AppStopInstallProxy(long service)
+        {
+            AppleMobileDeviceAPI.AMDServiceConnectionInvalidate(new IntPtr(service));
+        }
+
+        /// <summary>
+        /// The installed apps by bundle id, each a dictionary of its Info.plist values; null when
+        /// the installation proxy cannot be used.
+        /// </summary>
+        public Dictionary<string, object> AgentReadAppsInfo()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The installed apps as an XML plist (an array of app dictionaries); null when the
+        /// installation proxy cannot be used.
+        /// </summary>
+        public byte[] GetApplicationContent(bool isSystemApp)
+        {
+            return null;
+        }
+
+        public bool ApplicationInstall(string archivePath, long socket_fd)
+        {
+            return false;
+        }
+
+        public bool ApplicationUninstall(string appKey, long socket_fd)
+        {
+            return false;
+        }
+
+        public bool CompressApplication(ArchiveTypeEnum archiveType, string appKey, long socket_fd)
+        {
+            return false;
+        }
+
+        public bool RemoveApplicationArchive(string appKey, long socket_fd)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// Opens the app's container (house arrest); the app calls below need it open.
+        /// </summary>
+        public bool AppConnection(string appKey)
+        {
+            IsAppAFCHandle = false;
+            return false;
+        }
+
+        public void CloseAppConnection()
+        {
+            IsAppAFCHandle = false;
+            AppAFCHandle = IntPtr.Zero;
+        }
+
+        public bool CheckAppDirExsit(string appKey, string path)
+        {
+            return false;
+        }
+
+        public bool CreateAppDir(string appKey, string path)
+        {
+            return false;
+        }
+
+        public bool ExportAppFileToPc(string appKey, string sourceFileName, string targetFileName)
+        {
+            return false;
+        }
+
+        public AppRootPath GetApplicationRootInfo(string appKey)
+        {
+            return null;
+        }
+
+        public List<IPhoneFileInfo> GetAppDirectory(string appKey, string appPath)
+        {
+            return new List<IPhoneFileInfo>();
+        }
+
+        /// <summary>
+        /// Copies a file from another device into this one through a local temporary copy.
+        /// </summary>
+        public bool CopyFileDeviceBetween(string sourcePath, string targetPath, string sourceDrive, string targetDrive, object sourceProvider)
+        {
+            IPhone source = sourceProvider as IPhone;
+            if (source == null)
+            {
+                return false;
+            }
+            string temp = System.IO.Path.GetTempFileName();
+            try
+            {
+                return source.CopyFileFromDevice(sourcePath, temp) && CopyFileToDevice(temp, targetPath);
+            }
+            finally
+            {
+                System.IO.File.Delete(temp);
+            }
+        }
+
+        public bool InitAppIconSpringBoard()
+        {
+            if (_springBoardService == IntPtr.Zero)
+            {
+                StartService(SpringBoardService, out _springBoardService);
+            }
+            return _springBoardService != IntPtr.Zero;
+        }
+
+        public void CloseAppIconconnect()
+        {
+            if (_springBoardService != IntPtr.Zero)
+            {
+                AppleMobileDeviceAPI.AMDServiceConnectionInvalidate(_springBoardService);
+                _springBoardService = IntPtr.Zero;
+            }
+        }
+
+        /// <summary>
+        /// The app's icon as PNG bytes; null without a SpringBoard connection.
+        /// </summary>
+        public byte[] GetAppIconDatas(string appKey)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Free bytes of the data partition (lockdown domain com.apple.disk_usage).
+        /// </summary>
+        public long RefreshDiskAvailableData()
+        {
+            long value;
+            return long.TryParse(CopyValueForStr("com.apple.disk_usage", "TotalDataAvailable"), out value) ? value : 0;
+        }
+
+        public void RefreshAppUsage()
+        {
+            string usage = CopyValueForStr("com.apple.disk_usage", "MobileApplicationUsage");
+            if (usage != null)
+            {
+                _dic["MobileApplicationUsage"] = usage;
+            }
+        }
+
+        /// <summary>
+        /// Whether the device encrypts its backups (lockdown domain com.apple.mobile.backup).
+        /// </summary>
+        public bool GetDeviceBackUpEncryption()
+        {
+            return string.Equals(CopyValueForStr("com.apple.mobile.backup", "WillEncrypt"), "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// The Wi-Fi sync switch is not sent to the device (see the top); the state is kept.
+        /// </summary>
+        public void EnableWifi(bool state)
+        {
+            WifiState = state;
+        }
+
+        /// <summary>
+        /// CoreFoundation's kCFBooleanTrue and dictionary callbacks, for the air-traffic calls;
+        /// zero where CoreFoundation is not loaded.
+        /// </summary>
+        public IntPtr GetkCFBooleanTrue()
+        {
+            return IntPtr.Zero;
+        }
+
+        public IntPtr GetkCFTypeDictionaryKeyCallBacks()
+        {
+            return IntPtr.Zero;
+        }
+
+        public IntPtr GetkCFTypeDictionaryValueCallBacks()
+        {
+            return IntPtr.Zero;
+        }
+    }
+}

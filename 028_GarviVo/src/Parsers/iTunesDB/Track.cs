@@ -1,0 +1,67 @@
+using GarviVo.DataTypes;
+
+namespace GarviVo.Parsers.iTunesDB
+{
+    /// <summary>
+    /// One media item on the device (a song, video, podcast, book, ...), as the music database or
+    /// the media library lists it. FilePath is the device path relative to the media root.
+    /// </summary>
+    public class Track
+    {
+        internal ZenteVanTrackLength _trackLength = new ZenteVanTrackLength(0);
+        internal ZenteVanTrackSize _fileSize = new ZenteVanTrackSize(0);
+
+        public long Id { get; set; }
+        public long DBId { get; set; }
+        public string Title { get; set; } = "";
+        public string Artist { get; set; } = "";
+        public string AlbumArtist { get; set; } = "";
+        public string Album { get; set; } = "";
+        public string Genre { get; set; } = "";
+        public string Composer { get; set; } = "";
+        public string Comment { get; set; } = "";
+        public string FilePath { get; set; } = "";
+        public string FileType { get; set; } = "";
+        public string Extension { get; set; } = "";
+        public string AvailablePath { get; set; } = "";
+        public string AvailableName { get; set; } = "";
+        public string PurchasesArtworkPath { get; set; } = "";
+        public uint Year { get; set; }
+        public uint TrackNumber { get; set; }
+        public uint AlbumTrackCount { get; set; }
+        public uint DiscNumber { get; set; }
+        public uint TotalDiscCount { get; set; }
+        public uint Bitrate { get; set; }
+        public uint SampleRate { get; set; }
+        public int PlayCount { get; set; }
+        public ZenteVanRating Rating { get; set; } = new ZenteVanRating(0);
+        public ZenteVanDateTime DateLastPlayed { get; set; }
+        public int StartTime { get; set; }
+        public int VolumeAdjustment { get; set; }
+        public int BookmarkTime { get; set; }
+        public bool RememberPlaybackPosition { get; set; }
+        public MediaType MediaType { get; set; } = MediaType.Audio;
+        public bool IsVideo { get; set; }
+        public bool IsPurchaseFile { get; set; }
+
+        /// <summary>
+        /// Whether the track's file is on the device.
+        /// </summary>
+        public bool FileIsExist { get; set; }
+
+        public ZenteVanTrackLength Length
+        {
+            get { return _trackLength; }
+        }
+
+        public ZenteVanTrackSize FileSize
+        {
+            get { return _fileSize; }
+        }
+
+        public override string ToString()
+        {
+            return Title;
+        }
+    }
+}

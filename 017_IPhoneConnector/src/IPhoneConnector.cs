@@ -203,7 +203,9 @@ namespace IPhoneConnector
         //
         // Summary:
         //     Open for create and write only. If the file exists it will be overwritten.
-        WriteNew
+        WriteNew,
+        Open = Read,
+        Write = WriteNew
     }
 
 

@@ -178,7 +178,7 @@ namespace GarviVo
                         // Files go into a copy of the iTunes folder path below the dated folder. A
                         // restore into the drive root then puts them back in their original
                         // places.
-                        backupFolder = this.CreateDictory(zenteVan, backupFolder, fileRootPath);
+                        backupFolder = CreateDictory(zenteVan, backupFolder, fileRootPath);
 
 
                         if (zenteVan.FileSystem.DirectoryExists(backupFolder))
@@ -464,7 +464,7 @@ namespace GarviVo
 
                     // Mirrors the Books path, with the drive letter removed, below the dated
                     // folder. This is the same layout as the iTunes backup.
-                    backupFolder = this.CreateDictory(zenteVan, backupFolder, fileRootPath);
+                    backupFolder = CreateDictory(zenteVan, backupFolder, fileRootPath);
 
                     if (zenteVan.FileSystem.DirectoryExists(backupFolder))
                     {

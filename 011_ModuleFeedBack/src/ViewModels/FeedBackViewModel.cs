@@ -545,28 +545,28 @@ namespace Module.FeedBack.ViewModels
             {
                 switch (Module.Base.ViewModel.Module.ModuleBase.CurrentModuleName)
                 {
-                    case NavigationName.Back:
+                    case NavigationName.RecoverView:
                         subQuestionModule = "-DataRecovery";
                         break;
-                    case NavigationName.DataExtraction_Main:
+                    case NavigationName.ExtractView:
                         subQuestionModule = "-DataExtract";
                         break;
-                    case NavigationName.SystemFix_Fix:
+                    case NavigationName.FixView:
                         subQuestionModule = "-SystemFix";
                         break;
-                    case NavigationName.ScreenUnlock_Unlcoker:
+                    case NavigationName.RemoveView:
                         subQuestionModule = "-ScreenUnlcoker";
                         break;
-                    case NavigationName.FRPBypass:
+                    case NavigationName.ByPassView:
                         subQuestionModule = "-FRPBypass";
                         break;
-                    case NavigationName.AndroidDataManager:
+                    case NavigationName.DeviceManageView:
                         subQuestionModule = "-DataManager";
                         break;
-                    case NavigationName.SystemClean:
+                    case NavigationName.CleanSystemView:
                         subQuestionModule = "-SystemClean";
                         break;
-                    case NavigationName.SystemReinstall:
+                    case NavigationName.ReinstallOSView:
                         subQuestionModule = "-SystemReinstall";
                         break;
                 }
@@ -717,30 +717,31 @@ namespace Module.FeedBack.ViewModels
 
         private string GetModuleName()
         {
-            // "HP" is the value used for any module not listed, including AndroidDataManager,
-            // which has a suffix in SubmiteLogFile but no name here.
+            // "HP" is the value used for any module not listed, including DeviceManageView,
+            // which has a suffix in SubmiteLogFile but no name here. The cases are the module
+            // names the home page sets when it opens a module.
             string moduleName = "HP";
             switch (Module.Base.ViewModel.Module.ModuleBase.CurrentModuleName)
             {
-                case NavigationName.Back:
+                case NavigationName.RecoverView:
                     moduleName = "Recovery";
                     break;
-                case NavigationName.DataExtraction_Main:
+                case NavigationName.ExtractView:
                     moduleName = "Extract";
                     break;
-                case NavigationName.SystemFix_Fix:
+                case NavigationName.FixView:
                     moduleName = "Repair";
                     break;
-                case NavigationName.SystemReinstall:
+                case NavigationName.ReinstallOSView:
                     moduleName = "Reinstall";
                     break;
-                case NavigationName.ScreenUnlock_Unlcoker:
+                case NavigationName.RemoveView:
                     moduleName = "Remove";
                     break;
-                case NavigationName.FRPBypass:
+                case NavigationName.ByPassView:
                     moduleName = "Bypass";
                     break;
-                case NavigationName.SystemClean:
+                case NavigationName.CleanSystemView:
                     moduleName = "Clean";
                     break;
             }

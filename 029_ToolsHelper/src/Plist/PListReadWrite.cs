@@ -15,6 +15,18 @@ namespace ToolsHelper.Plist
     /// </summary>
     public static class PListReadWrite
     {
+        /// <summary>
+        /// Whether strings written drop the characters an XML plist cannot hold (control
+        /// characters other than tab and line breaks, U+FFFE, U+FFFF).
+        /// </summary>
+        public static bool IsFilterSpecialCharacter { get; set; } = true;
+
+        /// <summary>
+        /// Whether data values in an XML plist are broken into lines; plist-cil always writes
+        /// them so.
+        /// </summary>
+        public static bool InsertLineBreaks { get; set; } = true;
+
         public static object readPlist(string path)
         {
             return readPlist(File.ReadAllBytes(path));
@@ -107,7 +119,7 @@ namespace ToolsHelper.Plist
                 case NSObject ns:
                     return ns;
                 case string s:
-                    return new NSString(s);
+                    return new NSString(IsFilterSpecialCharacter ? Filter(s) : s);
                 case bool b:
                     return new NSNumber(b);
                 case byte[] bytes:
@@ -141,6 +153,19 @@ namespace ToolsHelper.Plist
                     }
                     return new NSString(value.ToString());
             }
+        }
+
+        private static string Filter(string text)
+        {
+            StringBuilder kept = new StringBuilder(text.Length);
+            foreach (char c in text)
+            {
+                if (c == '\t' || c == '\n' || c == '\r' || (c >= 0x20 && c != 0xFFFE && c != 0xFFFF))
+                {
+                    kept.Append(c);
+                }
+            }
+            return kept.ToString();
         }
     }
 }

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using GarviVo.DataTypes;
+using GarviVo.Entity;
 
 namespace GarviVo.Parsers.iTunesDB
 {
@@ -43,6 +45,19 @@ namespace GarviVo.Parsers.iTunesDB
         public MediaType MediaType { get; set; } = MediaType.Audio;
         public bool IsVideo { get; set; }
         public bool IsPurchaseFile { get; set; }
+        public ZenteVanDateTime DateAdded { get; set; }
+        public List<ArtworkEntity> ArtworkList { get; } = new List<ArtworkEntity>();
+        public byte[] ArtworkByteData { get; set; }
+
+        /// <summary>
+        /// A book's persistent id, package hash, size in bytes, collection and asset id, as the
+        /// device's book list names them.
+        /// </summary>
+        public string PersistentID { get; set; } = "";
+        public string PackageHash { get; set; } = "";
+        public long BookSize { get; set; }
+        public int CollectionKey { get; set; }
+        public string PluginassetID { get; set; } = "";
 
         /// <summary>
         /// Whether the track's file is on the device.

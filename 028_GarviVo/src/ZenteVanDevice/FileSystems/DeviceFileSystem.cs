@@ -81,6 +81,11 @@ namespace GarviVo.ZenteVanDevice.FileSystems
 
         public abstract bool CopyFile(string sourcePath, string targetPath);
 
+        /// <summary>
+        /// A stream over the device file.
+        /// </summary>
+        public abstract System.IO.Stream OpenFile(string path, System.IO.FileAccess access);
+
         public abstract List<FileInfoEntity> GetAllFiles(string path);
 
         public abstract List<FileInfoEntity> GetAllFolders(string path);

@@ -149,6 +149,12 @@ namespace GarviVo.ZenteVanDevice.FileSystems
             return Phone != null && Phone.CopyFile(DevicePath(sourcePath), DevicePath(targetPath));
         }
 
+        public override System.IO.Stream OpenFile(string path, System.IO.FileAccess access)
+        {
+            OpenMode mode = access == System.IO.FileAccess.Read ? OpenMode.Read : (access == System.IO.FileAccess.Write ? OpenMode.WriteNew : OpenMode.ReadWrite);
+            return new IPhoneFile(Phone, DevicePath(path), mode);
+        }
+
         public override List<FileInfoEntity> GetAllFiles(string path)
         {
             return Items(path, false);

@@ -102,6 +102,11 @@ namespace GarviVo.ZenteVanDevice.FileSystems
 
         public override bool CopyFile(string sourcePath, string targetPath) { return Copy(Local(sourcePath), Local(targetPath)); }
 
+        public override Stream OpenFile(string path, FileAccess access)
+        {
+            return new FileStream(Local(path), access == FileAccess.Read ? FileMode.Open : FileMode.OpenOrCreate, access);
+        }
+
         private bool Copy(string source, string target)
         {
             if (!File.Exists(source)) return false;

@@ -22,8 +22,11 @@ namespace DorlaNo.Parsers.Photo
         PhotoLibrary = 2,
         CustomerAlbum = 3,
         PhotoShare=4,
-        PhotoStream=5
-       
+        PhotoStream=5,
+        Normal = CameraRoll,
+        Photocubes = PhotoLibrary,
+        Shared = PhotoShare,
+        SmartAlbum = CustomerAlbum
     }
     public enum CustomerTypeEnum
     { 
@@ -38,6 +41,8 @@ namespace DorlaNo.Parsers.Photo
         Screenshot = 8,
         Selfies = 9,
         Location = 10,
-        Favorite = 11
+        Favorite = 11,
+        Whatsapp = 12,
+        Unknown = Other
     }
 }

@@ -722,8 +722,8 @@ namespace GarviVo.Parsers.Information.Service
                 postList.Add(value);
             }
 
-            Dictionary<string, Object> temp = new Dictionary<string, Object>();
-            temp["SyncDeviceLinkAllRecordsOfPulledEntityTypeSentKey"] = true;
+            Dictionary<string, Object> entityNames = new Dictionary<string, Object>();
+            entityNames["SyncDeviceLinkAllRecordsOfPulledEntityTypeSentKey"] = true;
 
             List<Object> tempEx = new List<object>();
 
@@ -735,9 +735,9 @@ namespace GarviVo.Parsers.Information.Service
                 tempEx.Add("com.apple.contacts.Group");
             }
 
-            temp["SyncDeviceLinkEntityNamesKey"] = tempEx;
+            entityNames["SyncDeviceLinkEntityNamesKey"] = tempEx;
 
-            postList.Add(temp);
+            postList.Add(entityNames);
             {
                 //发送
                 if (domainName != DOMAIN_CONTACT)
@@ -746,7 +746,7 @@ namespace GarviVo.Parsers.Information.Service
                     // entity-names dictionary, so for child domains the flag appears twice: before
                     // and after that dictionary.
                     postList.Add(value);
-                    readyObj.Add(temp);
+                    readyObj.Add(entityNames);
 
                     msg = PListReadWrite.writeXml(readyObj);
 

@@ -302,7 +302,7 @@ namespace GarviVo.Transfer.Util.Photo
             // little-endian BitConverter; length must be 0 to 8. For example, (258, 3) gives 00 01
             // 02, and a negative value is sign-extended, so (-1, 2) gives FF FF.
             byte[] resultBytes = new byte[length];
-            Array.Copy(BitConverter.GetBytes((ulong)Values).Reverse().ToArray(), sizeof(ulong) - length, resultBytes, 0, length);
+            Array.Copy(BitConverter.GetBytes((ulong)Values).AsEnumerable().Reverse().ToArray(), sizeof(ulong) - length, resultBytes, 0, length);
             return resultBytes;
         }
 

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using IPhoneConnector;
+using Service.Apple;
+using Xunit;
+
+namespace IPhone.Tests
+{
+    /// <summary>
+    /// The iPhone's data as the program reads it: the device is found by AppleConnection, kept by
+    /// AppleDeviceManager, and its AppleData loads from the device and from its backup.
+    /// </summary>
+    [Collection("EmulatedIPhone")]
+    public class AppleDataTests
+    {
+        private const string Serial = "TESTSERIAL01";
+
+        private static void Execute(string dbPath, params string[] sql)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(dbPath));
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + dbPath + ";Version=3;Pooling=False;"))
+            {
+                connection.Open();
+                foreach (string statement in sql)
+                {
+                    using (SQLiteCommand command = new SQLiteCommand(statement, connection))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Attaches the folder as the iPhone and lets the program connect it.
+        /// </summary>
+        private static AppleDevice Connect(TempFolder device)
+        {
+            EmulatedIPhone.Root = device.Path;
+            EmulatedIPhone.Values = new Dictionary<string, object>
+            {
+                { "SerialNumber", Serial },
+                { "UniqueDeviceID", "00008030-TESTUDID" },
+                { "ProductVersion", "12.4" },
+                { "ProductType", "iPhone11,2" },
+                { "DeviceClass", "iPhone" }
+            };
+            AppleConnection.Instance.ConnectAppleDevice(IntPtr.Zero);
+            IPhoneConnectionListener.CheckDevices();
+            return AppleDeviceManager.Instance.GetAppleDevice(Serial);
+        }
+
+        private static void Detach(TempFolder device)
+        {
+            device.Dispose();
+            IPhoneConnectionListener.CheckDevices();
+        }
+
+        [Fact]
+        public void CallHistoryIsReadFromTheBackupAndMissingMessagesGiveNull()
+        {
+            TempFolder device = new TempFolder();
+            using (TempFolder backups = new TempFolder())
+            {
+                try
+                {
+                    AppleDevice apple = Connect(device);
+                    Assert.NotNull(apple);
+                    Assert.Equal(Serial, apple.DeviceInfo.SerialNumber);
+
+                    string backup = Path.Combine(backups.Path, "00008030-TESTUDID");
+                    Execute(Path.Combine(backup, "5a", "5a4935c78a5255723f707230a451d79c540d2741"),
+                        "CREATE TABLE ZCALLRECORD (Z_PK INTEGER PRIMARY KEY, ZADDRESS, ZDATE REAL, ZDURATION REAL, ZORIGINATED INTEGER, ZANSWERED INTEGER, ZCALLTYPE INTEGER)",
+                        "INSERT INTO ZCALLRECORD VALUES (1, '+15550001', 600000000.0, 42, 1, 1, 1)",
+                        "INSERT INTO ZCALLRECORD VALUES (2, '+15550002', 600000100.0, 0, 0, 0, 1)");
+                    apple.LastBackupSavePath = backup;
+
+                    apple.Data.LoadFromBackupAsync(false).Wait();
+
+                    Assert.Equal(new[] { "+15550001", "+15550002" }, apple.Data.DCallHistory.Select(c => c.Address));
+                    Assert.Equal(42, apple.Data.DCallHistory[0].Duration);
+                    Assert.Null(apple.Data.DMessage);
+                }
+                finally
+                {
+                    Detach(device);
+                }
+                Assert.Null(AppleDeviceManager.Instance.GetAppleDevice(Serial));
+            }
+        }
+
+        [Fact]
+        public void MediaOnTheDeviceIsListedByKindAndTracksWithoutFilesAreLeftOut()
+        {
+            TempFolder device = new TempFolder();
+            try
+            {
+                device.File("iTunes_Control/iTunes/iTunesCDB", "database");
+                device.File("iTunes_Control/Music/F01/song.mp3", "music");
+                device.File("iTunes_Control/Music/F02/clip.m4v", "video");
+                Execute(Path.Combine(device.Path, "iTunes_Control", "iTunes", "MediaLibrary.sqlitedb"),
+                    "CREATE TABLE base_location (base_location_id INTEGER PRIMARY KEY, path TEXT)",
+                    "CREATE TABLE item (item_pid INTEGER PRIMARY KEY, media_type INTEGER, base_location_id INTEGER)",
+                    "CREATE TABLE item_extra (item_pid INTEGER PRIMARY KEY, title TEXT, location TEXT, file_size INTEGER, total_time_ms INTEGER)",
+                    "INSERT INTO base_location VALUES (1, 'F01'), (2, 'F02')",
+                    "INSERT INTO item VALUES (11, 1, 1), (12, 2, 2), (13, 1, 1)",
+                    "INSERT INTO item_extra VALUES (11, 'Song', 'song.mp3', 5, 180000), (12, 'Clip', 'clip.m4v', 5, 60000), (13, 'Gone', 'gone.mp3', 5, 1000)");
+                AppleDevice apple = Connect(device);
+
+                apple.Data.LoadFromDeviceAsync(false).Wait();
+
+                Assert.Equal(new[] { "Song" }, apple.Data.DMusic.Select(t => t.Title));
+                Assert.Equal(180000u, apple.Data.DMusic[0].Length.MilliSeconds);
+                Assert.Equal(new[] { "Clip" }, apple.Data.DVideo.Select(t => t.Title));
+            }
+            finally
+            {
+                Detach(device);
+            }
+        }
+
+        [Fact]
+        public void ADamagedMediaLibraryGivesEmptyMediaLists()
+        {
+            TempFolder device = new TempFolder();
+            try
+            {
+                device.File("iTunes_Control/iTunes/iTunesCDB", "database");
+                device.File("iTunes_Control/iTunes/MediaLibrary.sqlitedb", "this is not a database");
+                AppleDevice apple = Connect(device);
+
+                apple.Data.LoadFromDeviceAsync(false).Wait();
+
+                Assert.Empty(apple.Data.DMusic);
+                Assert.Empty(apple.Data.DVideo);
+            }
+            finally
+            {
+                Detach(device);
+            }
+        }
+    }
+}

@@ -5,7 +5,6 @@ using GarviVo.Converter.MediaEntity;
 using ToolsHelper.Tool;
 using ToolsHelper.SysLog;
 using System.IO;
-using GarviVo.ExportPhoto;
 namespace GarviVo.Converter.DeviceConfig
 {
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ToolsHelper.Configuration;
 using System.Text.RegularExpressions;
 using ToolsHelper.SysLog;
 using System.Windows;

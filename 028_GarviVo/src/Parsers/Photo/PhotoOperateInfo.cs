@@ -1,5 +1,3 @@
-using DorlaNo.Tools;
-using GarviVo.Parsers.ChangeM3U8;
 using GarviVo.Parsers.iTunesCDB.Sync;
 using System.Collections.Generic;
 using System.Linq;

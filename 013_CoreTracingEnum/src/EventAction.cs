@@ -543,6 +543,12 @@ namespace Core.Tracing.Enum
         WindowsConnectionGuideOpen,
         Push_Facebook,
         Push_Twitter,
-        Tap_Button
+        Tap_Button,
+        DataSwitch_RestorData,
+        DataSwitch_DeleteBackup,
+        DataSwitch_ViewBackup,
+        WA_BackupPasswordTip_Show,
+        WA_PassWord_Show,
+        DialogProgress_Show
     }
 }

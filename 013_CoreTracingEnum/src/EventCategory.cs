@@ -107,6 +107,8 @@ namespace Core.Tracing.Enum
         WhatsApp,
         WhatsAppBackupToDevice,
         Work,
-        Push
+        Push,
+        DataManager,
+        Page
     }
 }

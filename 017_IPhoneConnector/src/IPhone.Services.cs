@@ -46,8 +46,8 @@ namespace IPhoneConnector
         }
 
         /// <summary>
-        /// The installed apps by bundle id, each a dictionary of its Info.plist values; null when
-        /// the installation proxy cannot be used.
+        /// The installed apps by bundle id, each a dictionary of its Info.plist values; null here,
+        /// as the installation proxy's answer is not read (see the top).
         /// </summary>
         public Dictionary<string, object> AgentReadAppsInfo()
         {
@@ -55,8 +55,8 @@ namespace IPhoneConnector
         }
 
         /// <summary>
-        /// The installed apps as an XML plist (an array of app dictionaries); null when the
-        /// installation proxy cannot be used.
+        /// The installed apps as an XML plist (an array of app dictionaries); null here, as the
+        /// installation proxy's answer is not read (see the top).
         /// </summary>
         public byte[] GetApplicationContent(bool isSystemApp)
         {
@@ -144,6 +144,40 @@ namespace IPhoneConnector
             }
         }
 
+        /// <summary>
+        /// Copies a book (a file, or an .epub folder with everything in it) to the same path on
+        /// the target device.
+        /// </summary>
+        public bool CopyBookToDeive(string bookPath, IPhone target)
+        {
+            if (target == null || !ItemExists(bookPath))
+            {
+                return false;
+            }
+            List<string> files = new List<string>();
+            if (IsDirectory(bookPath))
+            {
+                GetItemPaths(bookPath, ref files);
+            }
+            else
+            {
+                files.Add(bookPath);
+            }
+            foreach (string file in files)
+            {
+                string folder = file.Substring(0, file.LastIndexOf('/') + 1);
+                if (folder.Length > 1 && !target.IsDirectory(folder))
+                {
+                    target.CreateDirectory(folder);
+                }
+                if (!target.CopyFileDeviceBetween(file, file, null, null, this))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
         public bool InitAppIconSpringBoard()
         {
             if (_springBoardService == IntPtr.Zero)
@@ -163,11 +197,20 @@ namespace IPhoneConnector
         }
 
         /// <summary>
-        /// The app's icon as PNG bytes; null without a SpringBoard connection.
+        /// The app's icon as PNG bytes; null here (see the top).
         /// </summary>
         public byte[] GetAppIconDatas(string appKey)
         {
             return null;
+        }
+
+        /// <summary>
+        /// Saves the home screen layout (SpringBoard icon state) as a plist in folder and returns
+        /// its path; "" here (see the top).
+        /// </summary>
+        public string GetAppSpringboardIconState(string folder)
+        {
+            return "";
         }
 
         /// <summary>

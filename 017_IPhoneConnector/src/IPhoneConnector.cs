@@ -108,7 +108,9 @@ namespace IPhoneConnector
         ApplicationsOnly = ApplicationOnly,
         CompressArchiveType_Complete = All,
         DocumentsData = DocumentsOnly,
-        CompressArchiveType_NoMetaData = 3
+        CompressArchiveType_NoMetaData = 3,
+        appWithDocs = All,
+        appWithoutDocs = CompressArchiveType_NoMetaData
     }
 
     #region Enums
@@ -205,7 +207,13 @@ namespace IPhoneConnector
         //     Open for create and write only. If the file exists it will be overwritten.
         WriteNew,
         Open = Read,
-        Write = WriteNew
+        Write = WriteNew,
+        UNKNOWN = None,
+        READ_SELF = Read,
+        ReadExisting = Read,
+        _read = Read,
+        WRITE = WriteNew,
+        _write = WriteNew
     }
 
 

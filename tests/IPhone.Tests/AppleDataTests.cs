@@ -53,10 +53,15 @@ namespace IPhone.Tests
             return AppleDeviceManager.Instance.GetAppleDevice(Serial);
         }
 
+        /// <summary>
+        /// Detaches the iPhone and lets the program see it go; the background watch is stopped
+        /// so that it does not connect the devices of the other tests.
+        /// </summary>
         private static void Detach(TempFolder device)
         {
             device.Dispose();
             IPhoneConnectionListener.CheckDevices();
+            IPhoneConnectionListener.Stop();
         }
 
         [Fact]

@@ -139,6 +139,14 @@ namespace Module.Base.Tool
         #endregion 判断数据是否需要刷新
 
         /// <summary>
+        /// Reads the category's data as it is on the phone, without deleted items.
+        /// </summary>
+        public Task QueryData(string deviceNumber, Model.DataDisplayed.DataCategoryBase dataCategory)
+        {
+            return QueryData(deviceNumber, dataCategory, false);
+        }
+
+        /// <summary>
         /// 查询数据
         /// </summary>
         /// <param name="deviceNumber"></param>

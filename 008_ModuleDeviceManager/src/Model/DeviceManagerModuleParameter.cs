@@ -3,7 +3,6 @@ using Module.Base.Model;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.Parameter;
 using Project.Enums.Data;
-using TransmissionType = Utilities.AppTool.TransmissionType;
 
 namespace Module.DeviceManager.Model
 {
@@ -13,7 +12,7 @@ namespace Module.DeviceManager.Model
     /// </summary>
     internal class DeviceManagerModuleParameter : ModuleParameterBase
     {
-        public TransmissionType TransmissionType { get; set; }
+        public Utilities.AppTool.TransmissionType TransmissionType { get; set; }
 
         public ToolButtonType toolButtonType { get; set; }
 

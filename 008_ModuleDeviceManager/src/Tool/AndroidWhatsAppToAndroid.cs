@@ -4,7 +4,6 @@ using Project.Enums.Control;
 using Project.Enums.Data;
 using Service.Android.Device;
 using Service.Apple;
-using Service.WhatsApp.Enum;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,3 @@
-using DroidKit.Enums.ProcessNotification;
-using Service.WhatsApp.Enum;
 using System;
 using System.Collections.Generic;
 using System.IO;

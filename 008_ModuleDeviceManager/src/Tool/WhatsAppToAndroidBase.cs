@@ -4,20 +4,17 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Core.Tracing;
-using DroidKit.Enum;
 using calriVio.Service.WhatsApp;
 using calriVio.Service.WhatsApp.Restore;
 using Google.Protobuf;
 using Module.Base.Model;
 using Module.Base.Tool;
 using Module.Base.Utilities;
-using Project.Base.ViewModel.WhatsApp;
 using Project.DB.WhatsApp.Model;
 using Project.Enums;
 using Project.Enums.Control;
 using Prism.Regions;
 using Prism.Services.Dialogs;
-using Prism.Services.Dialogs.Implicit;
 using Service.Android.Device;
 using Utilities;
 using Utilities.AppTool;
@@ -695,7 +692,7 @@ namespace Module.DeviceManager.Tool
             // it.
             DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.DialogProgress);
 
-            TracingUserAction.Instance.SubmitAction(DroidKit.Event.EventCategory.Page, DroidKit.Event.EventAction.WA_BackupPasswordTip_Show, $"From:{_el}");
+            TracingUserAction.Instance.SubmitAction(Core.Tracing.Enum.EventCategory.Page, Core.Tracing.Enum.EventAction.WA_BackupPasswordTip_Show, $"From:{_el}");
             AddDialogWindowParameter(DialogWindowParameter.WABackupPasswordTip, arg);
             AddDialogWindowParameter(DialogWindowParameter.Source, _el);
             return this.OpenDialogWindowNew(DialogWindowName.WABackupPasswordTipDialogWindow, "", true).Result;
@@ -709,9 +706,9 @@ namespace Module.DeviceManager.Tool
 
         private bool _service_RestoreInputPasswordFunc()
         {
-            TracingUserAction.Instance.SubmitAction(DroidKit.Event.EventCategory.Page, DroidKit.Event.EventAction.WA_PassWord_Show, $"From:{_el}");
+            TracingUserAction.Instance.SubmitAction(Core.Tracing.Enum.EventCategory.Page, Core.Tracing.Enum.EventAction.WA_PassWord_Show, $"From:{_el}");
             this.OpenDialogWindow(DialogWindowName.PassWordDialogWindow, "", true);
-            TracingUserAction.Instance.SubmitAction(DroidKit.Event.EventCategory.Page, DroidKit.Event.EventAction.DialogProgress_Show, $"From:{_el}");
+            TracingUserAction.Instance.SubmitAction(Core.Tracing.Enum.EventCategory.Page, Core.Tracing.Enum.EventAction.DialogProgress_Show, $"From:{_el}");
             // Opened non-modal so the restore continues while the progress is shown.
             this.OpenDialogWindow(DialogWindowName.DialogProgress, null, false);
             return true;

@@ -48,8 +48,7 @@ namespace Module.Repair.ViewModel
             };
             AddNavigateParameter(NavigationParameter.GuideParameter, guideParameter);
             ModuleParameter.SubmitAction(EventAction.Click, TrackingLableType.Click, "Click");
-            // If the guide page is registered it is navigated to here and the direct flash
-            // navigation below is skipped.
+            // An unregistered user stops here (the activation window opens).
             if (!CheckIsRegisted(PageType.Fix_Feature))
             {
                 return;

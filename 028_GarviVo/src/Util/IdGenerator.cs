@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GarviVo.Parsers.iTunesDB;
 
@@ -11,6 +12,7 @@ namespace GarviVo.Util
     {
         private long _lastId;
         private readonly Random _random = new Random();
+        private readonly HashSet<string> _newFileNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public IdGenerator(ZenteVan zenteVan)
         {
@@ -21,6 +23,28 @@ namespace GarviVo.Util
         public long GetNewTrackId()
         {
             return ++_lastId;
+        }
+
+        /// <summary>
+        /// A device path for a new track's file (iTunes_Control/Music/Fnn/XXXX.ext) that no other
+        /// name handed out since CleanNewFileNames has.
+        /// </summary>
+        public string GetNewFileName(long trackId, string extension)
+        {
+            string name;
+            do
+            {
+                name = string.Format("iTunes_Control/Music/F{0:00}/{1}{2}", trackId % 50, GarviVo.Transfer.Util.UtilTools.GenerateRandomID(), extension);
+            } while (!_newFileNames.Add(name));
+            return name;
+        }
+
+        /// <summary>
+        /// Forgets the file names handed out, once an import is over.
+        /// </summary>
+        public void CleanNewFileNames()
+        {
+            _newFileNames.Clear();
         }
 
         /// <summary>

@@ -53,7 +53,6 @@ namespace Project.Enums.Control
         Permission,
         PermissionParameter,
         RecoverFilterDataParameter,
-        RegisterModel,
         RenameWindow_CheckNewName,
         RenameWindow_OriginalName,
         RenameWindow_SaveNewName,

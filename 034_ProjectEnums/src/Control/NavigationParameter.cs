@@ -11,7 +11,6 @@ namespace Project.Enums.Control
         DeviceToDevice_Model,
         Extract,
         Guide,
-        Guide_Back_To_Home,
         GuideParameter,
         Identifying,
         MainView,
@@ -20,12 +19,10 @@ namespace Project.Enums.Control
         ModuleParameter,
         NavigationIndex,
         Param,
-        PARAMETER_DATA,
         RecoverModuleParameter,
         RecoverSwitchFunction,
         RootView,
         SelectFunctionIndex,
         TransmissionResult,
-        UpdateNavigation
     }
 }

@@ -17,11 +17,8 @@ namespace Utilities.ThreadOperation
         /// </summary>
         public SemaphoreTool(int taskCount, int maxParallel)
         {
-            TaskCount = taskCount;
             _semaphore = new SemaphoreSlim(maxParallel, maxParallel);
         }
-
-        public int TaskCount { get; }
 
         private int _pendingCount;
 

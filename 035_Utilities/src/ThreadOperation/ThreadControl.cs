@@ -18,8 +18,6 @@ namespace Utilities.ThreadOperation
 
         public bool IsSkip { get; private set; }
 
-        public bool IsPaused { get; private set; }
-
         /// <summary>
         /// Blocks while the work is paused.
         /// </summary>
@@ -30,7 +28,6 @@ namespace Utilities.ThreadOperation
 
         public void PauseThread()
         {
-            IsPaused = true;
             _running.Reset();
             _currentRequest?.AddPaused(this);
             OnThreadPaused();
@@ -38,7 +35,6 @@ namespace Utilities.ThreadOperation
 
         public void ResumeThread()
         {
-            IsPaused = false;
             _running.Set();
         }
 

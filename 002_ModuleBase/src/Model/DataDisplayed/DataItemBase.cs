@@ -474,6 +474,14 @@ namespace Module.Base.Model.DataDisplayed
         private event Action<DataItemBase> ChildCheckChangedEvent;
 
         /// <summary>
+        /// Every checked item, deleted or not.
+        /// </summary>
+        public List<object> GetSelectedItem()
+        {
+            return GetSelectedItem(false);
+        }
+
+        /// <summary>
         /// Base nodes add nothing to an export.
         /// </summary>
         public virtual List<object> GetSelectedItem(bool isDeleted, int limitCount = -1)

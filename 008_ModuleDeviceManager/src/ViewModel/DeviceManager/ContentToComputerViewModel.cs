@@ -1,6 +1,5 @@
 namespace Module.DeviceManager.ViewModel.DeviceManager
 {
-    using Project.Enums.Const;
     using Resource;
     using Model;
     using Module.Base.Model.DataDisplayed;
@@ -14,10 +13,10 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
     using System.Linq;
     using System.Windows.Controls;
     using Utilities.AppTool;
+    using TransmissionType = Utilities.AppTool.TransmissionType;
     using Utilities.Extensions;
     using Utilities.ThreadInvoke;
     using Utilities.WPF.UI;
-    using Module.Base.ViewModel.Device.Transmission;
     using Module.Base.Utilities;
 
     public class ContentToComputerViewModel : DataDisplayedViewModel

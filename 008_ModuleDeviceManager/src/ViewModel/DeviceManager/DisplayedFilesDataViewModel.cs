@@ -23,7 +23,6 @@ using Module.Base.Model.DataDisplayed.Data;
 using Service.Android.Connection;
 using Service.DllResSvrLibrary;
 
-using Core.ResultAndMessage.Enum;
 
 using Utilities.Extensions;
 using System.Windows.Controls;
@@ -31,14 +30,12 @@ using System.Windows.Input;
 using Module.Base.Model;
 using Utilities.FileFolderDialog;
 using Utilities.AppTool;
+using TransmissionType = Utilities.AppTool.TransmissionType;
 using Module.Base.Model.Parameter;
 using Core.Tracing.Enum;
 using Core.Tracing;
 using Service.Android.Device;
 using Utilities.ThreadInvoke;
-using Utilities.ResourceBridge;
-using Core.Tracing.Model;
-using Project.Enums.Tracing;
 using System.Windows.Media;
 using System.IO;
 using Utilities.WPF.SystemIcon;
@@ -608,7 +605,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             parameter.SelectedDataCategory = DataCategory.Files;
             parameter.IsToPc = false;
             parameter.IsPCToDevice = true;
-            parameter.TransmissionType = Model.TransmissionType.Files;
+            parameter.TransmissionType = TransmissionType.Files;
 
             //为了提升后续批量操作的效率，这里保存下资源文件的路径
             DataFiles folder = CurrentFolder as DataFiles;

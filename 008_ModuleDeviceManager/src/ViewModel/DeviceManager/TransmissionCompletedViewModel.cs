@@ -12,6 +12,7 @@ using Project.Enums.Control;
 using Service.Android.Device;
 using Service.DllResSvrLibrary;
 using Utilities.AppTool;
+using TransmissionType = Utilities.AppTool.TransmissionType;
 using Utilities.WPF.UI;
 using Utilities.Win32;
 using System.Linq;

@@ -11,10 +11,10 @@ using Prism.Commands;
 using Prism.Regions;
 using Project.Enums.Data;
 using Service.Export;
+using ExportService = Service.Export.ExportService;
 using Utilities;
 using Utilities.AppTool;
 using Utilities.Config;
-using Utilities.DataBase.iTunesDb;
 using Utilities.Win32;
 using Utilities.WPF.UI;
 

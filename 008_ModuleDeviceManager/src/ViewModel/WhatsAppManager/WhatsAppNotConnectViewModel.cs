@@ -2,6 +2,7 @@ using Core.Tracing;
 using Core.Tracing.Enum;
 using Module.Base.ViewModel.CommonControl.Guide;
 using Module.DeviceManager.Model;
+using Module.Base.Utilities;
 using Module.DeviceManager.Resources.Languages;
 using Prism.Mvvm;
 using Prism.Regions;

@@ -36,7 +36,7 @@ namespace GarviVo.Converter.FFMPEGEncoderAsync
         /// <param name="qualitytype"></param>
         /// <param name="convertmediatype"></param>
         /// <returns></returns>
-        public static string CreateParams(string bitrate, string size, double startSec, double length, QualityTypeEnum qualitytype, MediaFormatEnum convertmediatype, bool isRingtone)
+        public static string CreateParams(string bitrate, string size, double startSec, double length, QualityTypeEnum qualitytype, MediaFormatEnum convertmediatype, bool isRingtone = false)
         {
             // An unknown format, including the no-convert values, falls through to the empty
             // string, which makes the converter run with only input and output paths.

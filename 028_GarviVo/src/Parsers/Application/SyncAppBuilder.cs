@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using symeVex;
-using symeVex.Common;
-using symeVex.FileSystem;
-using symeVex.Operation;
-using symeVex.Source.Manager;
-using symeVex.Source.Item;
 using GarviVo;
 
 namespace GarviVo.Parsers.Application

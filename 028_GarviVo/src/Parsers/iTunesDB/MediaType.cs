@@ -3,7 +3,7 @@ namespace GarviVo.Parsers.iTunesDB
     /// <summary>
     /// The kind of a track as the device's music database stores it. The *_2 values are the
     /// codes the iOS media library (MediaLibrary.sqlitedb, item.media_type) uses for the same
-    /// kinds.
+    /// kinds; Photo, PhotoVideo and App are transfer kinds that no database stores.
     /// </summary>
     public enum MediaType : uint
     {
@@ -28,6 +28,11 @@ namespace GarviVo.Parsers.iTunesDB
         iTunesUVideo = 0x20000,
         iTunesUGroup = 0x40000,
         PDFBooks = 0x800000,
+        Photo = 0x1000000,
+        PhotoVideo = 0x2000000,
+        App = 0x4000000,
+        Movie = Video,
+        CompleteTVShow = TVShow,
         Audiobook = AudioBook,
         iTunesU = ITunesU,
         Books = Book,

@@ -13,7 +13,7 @@ namespace GarviVo.Parsers.iTunesDB
         public MusicDatabase(ZenteVan zenteVan)
         {
             _zenteVan = zenteVan;
-            DatabaseRoot = new DatabaseRoot();
+            DatabaseRoot = new DatabaseRoot(zenteVan);
         }
 
         public DatabaseRoot DatabaseRoot { get; private set; }
@@ -30,7 +30,20 @@ namespace GarviVo.Parsers.iTunesDB
 
         public CompatibilityType Compatibility { get; set; } = CompatibilityType.Unknown;
 
-        public bool IsDirty { get; set; }
+        private bool _isDirty;
+
+        /// <summary>
+        /// Whether the database has changes not yet saved (a track added counts).
+        /// </summary>
+        public bool IsDirty
+        {
+            get { return _isDirty || TracksList.IsDirty; }
+            set
+            {
+                _isDirty = value;
+                TracksList.IsDirty = value;
+            }
+        }
 
         public bool DataBaseDamage { get; private set; }
 
@@ -82,9 +95,14 @@ namespace GarviVo.Parsers.iTunesDB
     {
         private readonly PlaylistList _playlists = new PlaylistList();
 
+        public DatabaseRoot(ZenteVan zenteVan)
+        {
+            Tracks = new TrackList(zenteVan);
+        }
+
         public int VersionNumber { get; set; }
 
-        public TrackList Tracks { get; } = new TrackList();
+        public TrackList Tracks { get; private set; }
 
         public PlaylistList GetPlaylistListV2()
         {

@@ -7,6 +7,14 @@ namespace GarviVo.Parsers.iTunesDB
     public class NewTrack
     {
         public string FilePath { get; set; } = "";
+
+        /// <summary>
+        /// The file's name, from FilePath.
+        /// </summary>
+        public string FileName
+        {
+            get { return System.IO.Path.GetFileName(FilePath ?? ""); }
+        }
         public string Title { get; set; } = "";
         public string Artist { get; set; } = "";
         public string AlbumArtist { get; set; } = "";

@@ -41,6 +41,22 @@ namespace GarviVo.Parsers.iTunesDB
         }
 
         /// <summary>
+        /// Adds a new empty playlist with this name and an id no other playlist has.
+        /// </summary>
+        public Playlist Add(string name)
+        {
+            long id = 1;
+            foreach (Playlist playlist in _playlists)
+            {
+                if (playlist.Id >= id)
+                {
+                    id = playlist.Id + 1;
+                }
+            }
+            return Add(id, name);
+        }
+
+        /// <summary>
         /// Removes the playlist; the master playlist stays unless removeMaster is set.
         /// </summary>
         public bool Remove(Playlist playlist, bool removeMaster)

@@ -64,6 +64,50 @@ namespace GarviVo.Parsers.iTunesDB
         /// </summary>
         public bool FileIsExist { get; set; }
 
+        /// <summary>
+        /// The picture file set as the track's artwork when it is added.
+        /// </summary>
+        public string ArtworkPath { get; set; } = "";
+
+        /// <summary>
+        /// The artwork's path on the device the track is copied from.
+        /// </summary>
+        public string DeviceArtworkPath { get; set; } = "";
+
+        /// <summary>
+        /// The file the track is copied to the device from (a local path, or a path on the source
+        /// device).
+        /// </summary>
+        public string SrcFilePath { get; set; } = "";
+
+        /// <summary>
+        /// Sets the picture the track shows; the artwork database (see ArtworkDB) keeps it by path.
+        /// </summary>
+        public void SetArtwork(string imagePath)
+        {
+            ArtworkPath = imagePath ?? "";
+        }
+
+        /// <summary>
+        /// The track's artwork path: the one set, else the first of its artwork list.
+        /// </summary>
+        public string GetTrackArtworkPath()
+        {
+            if (!string.IsNullOrEmpty(ArtworkPath) || ArtworkList.Count == 0)
+            {
+                return ArtworkPath;
+            }
+            return ArtworkList[0].FilePath;
+        }
+
+        /// <summary>
+        /// The kind's name, e.g. for the folder exported tracks go in.
+        /// </summary>
+        public string MediaTypeName
+        {
+            get { return MediaType.ToString(); }
+        }
+
         public ZenteVanTrackLength Length
         {
             get { return _trackLength; }

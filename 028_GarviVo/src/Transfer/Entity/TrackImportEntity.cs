@@ -8,5 +8,7 @@ namespace GarviVo.Transfer.Entity
         public string FilePath { get; set; } = "";
 
         public int MediaTypeInt { get; set; }
+
+        public bool IsVideo { get; set; }
     }
 }

@@ -7,7 +7,6 @@ using System.Collections;
 
 using GarviVo.CommonEnum;
 using GarviVo.Converter;
-using GarviVo.EventArg;
 using GarviVo.Exceptions;
 using GarviVo.ZenteVanDevice;
 using GarviVo.Parsers.iTunesDB;
@@ -16,8 +15,6 @@ using GarviVo.Converter.DeviceConfig;
 using GarviVo.Transfer;
 using ToolsHelper.ResultData;
 using GarviVo.ZenteVanDevice.FileSystems;
-using GarviVo.Verify;
-using GarviVo.CommonEnum.MediaTransfer.NoneMusicTransfer;
 using ToolsHelper.Plist;
 using ToolsHelper.SysLog;
 using SysLog = ToolsHelper.SysLog;

@@ -14,7 +14,7 @@ using GarviVo.Applications;
 using GarviVo.Transfer.Util;
 using iTunesAnalyze.Entity;
 using GarviVo.Parsers;
-using DeviceType = GarviVo.CommonEnum.DeviceType;
+using CalrivioConnector;
 using Track = GarviVo.Parsers.iTunesDB.Track;
 using MediaType = GarviVo.Parsers.iTunesDB.MediaType;
 

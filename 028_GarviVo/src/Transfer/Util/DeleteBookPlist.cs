@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using GarviVo.Imports.Sql;
-using GarviVo.Parsers.ApplicationParsers;
 using GarviVo.Util;
 using ToolsHelper.Plist;
 using ToolsHelper.Tool;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using GarviVo.Imports.Sql;
-using GarviVo.Parsers.ApplicationParsers;
 using GarviVo.Util;
 using ToolsHelper.Plist;
 using ToolsHelper.Tool;

@@ -9,6 +9,7 @@ namespace iTunesAnalyze.Entity
     public class Track
     {
         public string Location { get; set; } = "";
+        public string Name { get; set; } = "";
         public string Title { get; set; } = "";
         public string Artist { get; set; } = "";
         public string Album { get; set; } = "";

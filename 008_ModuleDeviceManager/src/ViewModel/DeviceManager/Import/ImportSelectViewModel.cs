@@ -20,6 +20,7 @@ using Service.Android.Device;
 using Service.DllResSvrLibrary;
 using Service.Export.ExportService.Android;
 using Utilities.AppTool;
+using TransmissionType = Utilities.AppTool.TransmissionType;
 using Utilities.CorrectString;
 using Utilities.Extensions;
 using Utilities.FileFolderDialog;

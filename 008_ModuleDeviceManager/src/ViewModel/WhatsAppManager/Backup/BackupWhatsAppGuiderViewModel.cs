@@ -1,15 +1,9 @@
 namespace Module.DeviceManager.ViewModel.WhatsAppManager.Backup
 {
     using Core.Tracing.Enum;
-    using DBEntity.Model;
     using Microsoft.Win32;
-    using Module.Base.Const;
-    using Module.Base.Controls;
-    using Module.Base.Dialog;
     using Module.Base.Enums;
-    using Module.DeviceManager.Const;
     using Module.DeviceManager.Model;
-    using Module.DeviceManager.Model.Prism;
     using Prism.Commands;
     using Prism.Events;
     using Prism.Regions;
@@ -17,9 +11,6 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Backup
     using Project.AndroidData.Connect;
     using Project.Enums.Control;
     using Service.Android.Connection;
-    using Service.Android.Module;
-    using Service.Android.ServiceManager;
-    using Service.Interface.DeviceManager.Interface.OperatorType;
     using System;
     using System.Windows;
     using System.Windows.Media;

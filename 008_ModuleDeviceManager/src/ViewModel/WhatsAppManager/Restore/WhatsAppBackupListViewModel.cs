@@ -1,5 +1,3 @@
-using Core.Partition;
-using DroidKit.Event.main.resource;
 using Prism.Commands;
 using Prism.Regions;
 using System;
@@ -15,17 +13,13 @@ using Utilities;
 using Utilities.Config;
 using Utilities.Plist;
 using Utilities.WPF.UI;
-using DroidKit.Enum;
 using Module.Base.ViewModel.Module;
 using NavigateRegionNames = Project.Enums.Control.NavigationNames;
-using Module.DeviceManager.Commands;
 using Module.DeviceManager.Model;
 using Project.Enums.Control;
 using Project.Enums.Control.ConfirmWindow;
 using Project.Events.FunctionButton;
 using Service.Android.Connection;
-using Service.WhatsApp.Model;
-using Service.WhatsApp.Restore;
 using System.Linq;
 using ToolsHelper.SysLog;
 

@@ -47,6 +47,36 @@ namespace DorlaNo.Parsers.Photo
         }
         #endregion
 
+        /// <summary>
+        /// Reads the UUID of every photo in the open photo database (ZASSET from iOS 14 on,
+        /// ZGENERICASSET before) into PhotoUUID.
+        /// </summary>
+        public void QuickAllPhotosUUIDs(SQLiteConnection connection, GarviVo.ZenteVan zentevan)
+        {
+            List<string> uuids = new List<string>();
+            foreach (string table in new[] { "ZASSET", "ZGENERICASSET" })
+            {
+                using (SQLiteCommand exists = new SQLiteCommand("select count(*) from sqlite_master where type = 'table' and name = @name", connection))
+                {
+                    exists.Parameters.AddWithValue("@name", table);
+                    if (Convert.ToInt32(exists.ExecuteScalar()) == 0)
+                    {
+                        continue;
+                    }
+                }
+                using (SQLiteCommand command = new SQLiteCommand("select ZUUID from " + table + " where ZUUID is not null", connection))
+                using (SQLiteDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        uuids.Add(reader.GetString(0));
+                    }
+                }
+                break;
+            }
+            PhotoUUID = uuids;
+        }
+
         #region 获取单例
         /// <summary>
         /// 单例获得

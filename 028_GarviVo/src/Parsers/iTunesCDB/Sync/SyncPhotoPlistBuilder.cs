@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using GarviVo.Parsers.Photo;
 using GarviVo.Util;
+using DorlaNo.Parsers.Photo;
 using ToolsHelper;
 using ToolsHelper.Plist;
 using ToolsHelper.SysLog;

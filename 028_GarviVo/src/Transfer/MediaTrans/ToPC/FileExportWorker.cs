@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ToolsHelper.SysLog;
 using GarviVo.Parsers.iTunesDB;
 using System.IO;
-using iTunesAnalyze.iTunesLibCom;
 
 namespace GarviVo.Transfer.MediaTrans.ToPC
 {

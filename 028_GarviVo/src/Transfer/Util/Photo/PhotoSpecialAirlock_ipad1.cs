@@ -3,7 +3,6 @@ using System.Text;
 using IPhoneConnector;
 using GarviVo.Parsers.iTunesCDB.Sync;
 using System.IO;
-using GarviVo.Parsers.zenteVanDataBase;
 using ToolsHelper.SysLog;
 using System.Drawing;
 using GarviVo.Transfer.MediaTrans;

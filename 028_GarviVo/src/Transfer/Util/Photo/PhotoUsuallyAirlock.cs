@@ -4,16 +4,12 @@ using System.Text;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Imaging;
-using GarviVo.DictionaryHelper;
 using IPhoneConnector;
 using GarviVo.Transfer.MediaTrans;
 using GarviVo.Parsers.iTunesCDB.Sync;
-using ZenraliaPodLib.Models.Enumerations;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using ToolsHelper.SysLog;
-using GarviVo.iTunesDBTask.ITunesCore.PhotoData;
-using GarviVo.Parsers.iTunesCDB.Photo;
 using iOS9iCloud;
 
 namespace GarviVo.Transfer.Util.Photo

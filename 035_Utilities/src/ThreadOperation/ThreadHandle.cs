@@ -10,6 +10,11 @@ namespace Utilities.ThreadOperation
     {
         private readonly List<ThreadControl> _paused = new List<ThreadControl>();
 
+        /// <summary>
+        /// Set by the work that has answered this request (ended its own process and requests).
+        /// </summary>
+        public bool IsHandled { get; set; }
+
         internal void AddPaused(ThreadControl control)
         {
             lock (_paused)

@@ -21,6 +21,7 @@ using Utilities.Extensions;
 using Utilities.FileOperation;
 using Utilities.UnitConversion;
 using Utilities.ThreadOperation;
+using IMBContact = SELLEVEXContact;
 
 namespace Service.Export.ExportService.Android
 {

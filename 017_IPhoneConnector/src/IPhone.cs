@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.SysLog;
 
 namespace IPhoneConnector

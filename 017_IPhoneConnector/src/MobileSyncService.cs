@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using Core.MobileBackup.Utilities;
 using ToolsHelper.SysLog;
 

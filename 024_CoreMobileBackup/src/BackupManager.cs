@@ -450,7 +450,7 @@ namespace Core.MobileBackup
                 return null;
             }
 
-            return Utilities.PListReadWrite.readPlist(Path.Combine(backupPath, manifestPlistName)) as Dictionary<string, object>;
+            return global::Utilities.Plist.PListReadWrite.readPlist(Path.Combine(backupPath, manifestPlistName)) as Dictionary<string, object>;
         }
 
         #endregion

@@ -15,7 +15,7 @@ namespace GarviVo
     using GarviVo.Parsers.Recordings;
     using GarviVo.Parsers.SyncPlaylist;
     using ToolsHelper;
-    using ToolsHelper.Plist;
+    using Utilities.Plist;
     using ToolsHelper.RegisterInfo;
     using ToolsHelper.SysLog;
     using ToolsHelper.Tool;

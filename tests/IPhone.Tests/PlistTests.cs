@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.Tool;
 using Xunit;
 

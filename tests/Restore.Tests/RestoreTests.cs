@@ -13,7 +13,6 @@ using Core.AndroidSupport.Communicate.Restore;
 using Core.AndroidSupport.Communicate.Wifi.entity;
 using Core.Google.AndroidBackup.Models;
 using Core.Google.Data.Model.contact;
-using Google.Protobuf.Datas;
 using Newtonsoft.Json.Linq;
 using Project.DB.WhatsApp;
 using Project.DB.WhatsApp.AndroidEntity;
@@ -120,11 +119,11 @@ namespace Restore.Tests
             Step(server, "TransferInfo", _ip, info);
 
             var restored = _phone.RestoredData.ToDictionary(p => p.Key, p => IMBDevice.Parser.ParseFrom(p.Value));
-            Assert.Equal(new[] { "Ann", "Bob" }, restored["Contact"].Contact.Select(c => c.CFullName).ToArray());
-            Assert.Equal("+15550002", restored["Contact"].Contact[1].CPhone.Single().Value);
-            SMSChat chat = restored["SMS"].SmsChat.Single();
-            Assert.Equal("+15550001", chat.CId);
-            Assert.Equal(new[] { "Hi Ann", "Hi back" }, chat.Sms.Select(s => s.Body).ToArray());
+            Assert.Equal(new[] { "Ann", "Bob" }, restored["Contact"].Contact.Select(c => c.CFullName.Value).ToArray());
+            Assert.Equal("+15550002", restored["Contact"].Contact[1].CPhoneNumber.Single().Value);
+            IMBSMSChat chat = restored["SMS"].SmsChat.Single();
+            Assert.Equal("+15550001", chat.CName);
+            Assert.Equal(new[] { "Hi Ann", "Hi back" }, chat.SmsMessage.Select(s => s.MName).ToArray());
             var wifi = JArray.Parse(File.ReadAllText(Path.Combine(_folder, "wifi.json"))).Single();
             Assert.Equal("Home", (string)wifi["name"]);
             Assert.Equal("secret12", (string)wifi["password"]);
@@ -140,7 +139,7 @@ namespace Restore.Tests
             Step(new GoolgeRestoreServer(), "TransferInfo", _ip, Contacts(Contact("Ann", "+15550001")));
             Assert.Empty(_phone.RestoredData);
             Assert.Equal(0, ResultDataManager.Instance.SuccessCount);
-            Assert.Equal("Ann", ResultDataManager.Instance.ResultList.Single().TransferItem);
+            Assert.Equal("Ann", ((SELLEVEXLabelValue)ResultDataManager.Instance.ResultList.Single().TransferItem).Value);
 
             // A WhatsApp restore without its message database sends nothing and leaves WhatsApp as it is.
             _phone.FreeSpace = long.MaxValue;

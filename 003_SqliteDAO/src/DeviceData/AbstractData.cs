@@ -1,4 +1,4 @@
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.SysLog;
 using Core.MobileBackup.Model;
 using SqliteDAO.Interface;
@@ -1322,7 +1322,7 @@ namespace SqliteDAO.DeviceData
             byte[] newXMLDataByte = null;
             try
             {
-                string xmlStr = ToolsHelper.Plist.PListReadWrite.writeXml(manifest);
+                string xmlStr = Utilities.Plist.PListReadWrite.writeXml(manifest);
                 byte[] objectBytes = Encoding.UTF8.GetBytes(xmlStr);
 
                 if (objectBytes != null && objectBytes.Length > 0)

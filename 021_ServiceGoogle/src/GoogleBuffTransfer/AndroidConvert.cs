@@ -4,7 +4,6 @@ using System.Linq;
 using Core.Google.AndroidBackup.Models;
 using Core.Google.Data.Model.calendar;
 using Core.Google.Data.Model.contact;
-using Google.Protobuf.Datas;
 using Service.Export.Model.SocailModel;
 using Utilities.TimeStamp;
 
@@ -26,12 +25,13 @@ namespace Service.GoogleBuffTransfer.ConvertBak
         /// <summary>
         /// Messages (List&lt;Message&gt;), one chat a first recipient.
         /// </summary>
-        public List<SMSChat> ConvertMessage(object data)
+        public List<IMBSMSChat> ConvertMessage(object data)
         {
             return ((IEnumerable<Message>)data).GroupBy(m => m.recipients?.FirstOrDefault() ?? "").Select(group =>
             {
-                var chat = new SMSChat { CId = group.Key };
-                chat.Sms.AddRange(group.Select(m => new SMS { Body = m.body ?? "", Date = m.date, Type = m.type }));
+                var chat = new IMBSMSChat { CName = group.Key, CMessageCount = group.Count(), CDate = group.Last().date, CLastName = group.Last().body ?? "" };
+                chat.ChatPhone.Add(new IMBSMSChat.Types.ChatPhone { PhoneName = group.Key });
+                chat.SmsMessage.AddRange(group.Select(m => new IMBSMSChat.Types.Message { MName = m.body ?? "", MDate = m.date, MKindType = m.type }));
                 return chat;
             }).ToList();
         }
@@ -39,30 +39,30 @@ namespace Service.GoogleBuffTransfer.ConvertBak
         /// <summary>
         /// Calendar events (List&lt;EventItemsItem&gt;), all in one calendar.
         /// </summary>
-        public List<CalendarAccount> ConvertCalendar(object data)
+        public List<IMBCalendarAccount> ConvertCalendar(object data)
         {
-            var account = new CalendarAccount { CaName = "Google" };
-            account.Event.AddRange(((IEnumerable<EventItemsItem>)data).Select(e => new CalendarEvent
+            var account = new IMBCalendarAccount { CaName = "Google" };
+            account.Event.AddRange(((IEnumerable<EventItemsItem>)data).Select(e => new IMBCalendarAccount.Types.Event
             {
-                Title = e.summary ?? "",
-                Description = e.description ?? "",
-                Location = e.location ?? "",
-                Start = ToTimeStamp(e.start?.dateTime),
-                End = ToTimeStamp(e.end?.dateTime)
+                EName = e.summary ?? "",
+                EDescription = e.description ?? "",
+                ELocation = e.location ?? "",
+                EStartTime = ToTimeStamp(e.start?.dateTime),
+                EEndTime = ToTimeStamp(e.end?.dateTime)
             }));
-            return new List<CalendarAccount> { account };
+            return new List<IMBCalendarAccount> { account };
         }
 
         /// <summary>
         /// Contacts (List&lt;EntryItem&gt;).
         /// </summary>
-        public List<Contact> ConvertContact(object data)
+        public List<SELLEVEXContact> ConvertContact(object data)
         {
             return ((IEnumerable<EntryItem>)data).Select(item =>
             {
-                var contact = new Contact { CFullName = item.contactName?.fullName?.name ?? "" };
-                item.phoneNumber?.ForEach(p => contact.CPhone.Add(new LabelValue { Label = p.label ?? "", Value = p.phoneNumber ?? "" }));
-                item.email?.ForEach(p => contact.CEmail.Add(new LabelValue { Label = p.label ?? "", Value = p.address ?? "" }));
+                var contact = new SELLEVEXContact { CFullName = new SELLEVEXLabelValue { Value = item.contactName?.fullName?.name ?? "" } };
+                item.phoneNumber?.ForEach(p => contact.CPhoneNumber.Add(new SELLEVEXLabelValue { Label = p.label ?? "", Value = p.phoneNumber ?? "" }));
+                item.email?.ForEach(p => contact.CEmail.Add(new SELLEVEXLabelValue { Label = p.label ?? "", Value = p.address ?? "" }));
                 return contact;
             }).ToList();
         }
@@ -70,12 +70,12 @@ namespace Service.GoogleBuffTransfer.ConvertBak
         /// <summary>
         /// Phone calls (List&lt;Call&gt;), one call log a number.
         /// </summary>
-        public List<CallContact> ConvertCallHistory(object data)
+        public List<IMBCallContact> ConvertCallHistory(object data)
         {
             return ((IEnumerable<Call>)data).GroupBy(c => c.number ?? "").Select(group =>
             {
-                var contact = new CallContact { CcPhoneNumber = group.Key };
-                contact.Call.AddRange(group.Select(c => new CallRecord { Type = c.type, Date = c.date, Duration = c.duration }));
+                var contact = new IMBCallContact { CcPhoneNumber = group.Key };
+                contact.History.AddRange(group.Select(c => new IMBCallContact.Types.History { HPhoneNumber = group.Key, HType = c.type.ToString(), HDate = c.date, HDuration = c.duration }));
                 return contact;
             }).ToList();
         }
@@ -83,12 +83,12 @@ namespace Service.GoogleBuffTransfer.ConvertBak
         /// <summary>
         /// WhatsApp calls (List&lt;SocialCallModel&gt;), one call log a number.
         /// </summary>
-        public List<CallContact> ConvertWhatsAppCallHistory(object data)
+        public List<IMBCallContact> ConvertWhatsAppCallHistory(object data)
         {
             return ((IEnumerable<SocialCallModel>)data).GroupBy(c => c.PhoneNumber ?? "").Select(group =>
             {
-                var contact = new CallContact { CcPhoneNumber = group.Key };
-                contact.Call.AddRange(group.Select(c => new CallRecord { Date = TimeStampConverter.GetTimeStamp1970(c.CallDatetime), Duration = (long)c.Duration }));
+                var contact = new IMBCallContact { CcPhoneNumber = group.Key };
+                contact.History.AddRange(group.Select(c => new IMBCallContact.Types.History { HPhoneNumber = group.Key, HDate = TimeStampConverter.GetTimeStamp1970(c.CallDatetime), HDuration = (long)c.Duration }));
                 return contact;
             }).ToList();
         }

@@ -365,7 +365,7 @@ namespace Core.MobileBackup.Manifest {
                 { "root", new Dictionary<string, dynamic> { { "CF$UID", 1 } } }
             });
             try {
-                byte[] data = System.Text.Encoding.UTF8.GetBytes(Utilities.PListReadWrite.writeXml(info));
+                byte[] data = System.Text.Encoding.UTF8.GetBytes(global::Utilities.Plist.PListReadWrite.writeXml(info));
 
                 return FormatPlistCallBack?.Invoke(true, data)!;
             } catch (Exception e) {
@@ -438,7 +438,7 @@ namespace Core.MobileBackup.Manifest {
                 return;
             }
 
-            var root = Utilities.PListReadWrite.readPlist(data) as Dictionary<string, object>;
+            var root = global::Utilities.Plist.PListReadWrite.readPlist(data) as Dictionary<string, object>;
             if (!root!.DETryGetValue("$objects", out List<object> objects)) {
                 return;
             }

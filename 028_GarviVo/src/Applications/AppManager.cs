@@ -8,7 +8,7 @@ using System.Threading;
 using ToolsHelper;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using System.Drawing.Imaging;
 using DorlaNo.Parsers.Application;
 using GarviVo.ZenteVanDevice.FileSystems;

@@ -111,7 +111,7 @@ namespace GarviVo.ConfigerPlists
             dic.Add("IsAppUpgrade", IsUpgrade.ToString());
             dic.Add("IsAppDowngrade", IsDowngrade.ToString());
             dicRoot.Add("calriVioAppConfig", dic);
-            ToolsHelper.Plist.PListReadWrite.writeBinary(dicRoot, configLocalPath);
+            Utilities.Plist.PListReadWrite.writeBinary(dicRoot, configLocalPath);
             if (zentevan != null)
             {
                 FileInfo fi = new FileInfo(configLocalPath);
@@ -145,7 +145,7 @@ namespace GarviVo.ConfigerPlists
                 {
                     // Any read or cast failure is swallowed. Properties set before the failure
                     // keep their new values, and the rest keep their old ones.
-                    Dictionary<string, object> dicAll = (Dictionary<string, object>)ToolsHelper.Plist.PListReadWrite.readPlist(configLocalPath);
+                    Dictionary<string, object> dicAll = (Dictionary<string, object>)Utilities.Plist.PListReadWrite.readPlist(configLocalPath);
                     Dictionary<string, object> dic = null;
                     if (dicAll != null && dicAll.Count > 0)
                     {

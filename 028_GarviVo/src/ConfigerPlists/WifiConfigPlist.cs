@@ -74,7 +74,7 @@ namespace GarviVo.ConfigerPlists
             dic.Add("SwitchUSBToWifi", switchUSBToWifi);
             dic.Add("SwitchWifiToUSB", switchWifiToUSB);
             dicRoot.Add("calriVioWifiConfig", dic);
-            ToolsHelper.Plist.PListReadWrite.writeBinary(dicRoot, configLocalPath);
+            Utilities.Plist.PListReadWrite.writeBinary(dicRoot, configLocalPath);
             if (zentevan != null)
             {
                 FileInfo fi = new FileInfo(configLocalPath);
@@ -107,7 +107,7 @@ namespace GarviVo.ConfigerPlists
                 zentevan.FileSystem.CopyFileFromDevice(configDevicePath, configLocalPath);
                 try
                 {
-                    Dictionary<string, object> dicAll = (Dictionary<string, object>)ToolsHelper.Plist.PListReadWrite.readPlist(configLocalPath);
+                    Dictionary<string, object> dicAll = (Dictionary<string, object>)Utilities.Plist.PListReadWrite.readPlist(configLocalPath);
                     Dictionary<string, object> dic = null;
                     if (dicAll != null && dicAll.Count > 0)
                     {

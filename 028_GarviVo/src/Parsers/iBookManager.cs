@@ -18,7 +18,7 @@ using System.Windows.Media.Imaging;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
 using IPhoneConnector;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 
 
 namespace GarviVo.Parsers
@@ -243,7 +243,7 @@ namespace GarviVo.Parsers
                     // and the error branch logs it.
                     if (fileInfo.Length > 0)
                     {
-                        plist = ToolsHelper.Plist.PListReadWrite.readPlist(_iBookPlistOnPc);
+                        plist = Utilities.Plist.PListReadWrite.readPlist(_iBookPlistOnPc);
                     }
                 }
                 catch (System.IO.IOException ioEx)
@@ -325,7 +325,7 @@ namespace GarviVo.Parsers
                     System.IO.FileInfo fileInfo = new System.IO.FileInfo(_purchasedBookPlistOnPc);
                     if (fileInfo.Length > 0)
                     {
-                        plist = ToolsHelper.Plist.PListReadWrite.readPlist(_purchasedBookPlistOnPc);
+                        plist = Utilities.Plist.PListReadWrite.readPlist(_purchasedBookPlistOnPc);
                     }
                 }
                 catch (System.IO.IOException ioEx)

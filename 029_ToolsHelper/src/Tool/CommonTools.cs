@@ -12,7 +12,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.RegisterInfo;
 using ToolsHelper.SysLog;
 

@@ -11,7 +11,7 @@ namespace Utilities.Plist
     /// <summary>
     /// Reads and writes Apple property lists (XML or binary; plist-cil does the parsing) as plain
     /// .NET values: Dictionary&lt;string, object&gt;, List&lt;object&gt;, string, long, double,
-    /// bool, DateTime and byte[].
+    /// bool, DateTime and byte[]; a keyed archive's UID becomes a dictionary { "CF$UID": long }.
     /// </summary>
     public static class PListReadWrite
     {
@@ -20,6 +20,12 @@ namespace Utilities.Plist
         /// as XML.
         /// </summary>
         public static bool IsFilterSpecialCharacter { get; set; } = true;
+
+        /// <summary>
+        /// Whether data values in an XML plist are broken into lines; plist-cil always writes
+        /// them so.
+        /// </summary>
+        public static bool InsertLineBreaks { get; set; } = true;
 
         /// <summary>
         /// The property list in the file; null when it is missing or can't be read.
@@ -107,7 +113,13 @@ namespace Utilities.Plist
                 case NSData data:
                     return data.Bytes;
                 case UID uid:
-                    return uid.Bytes;
+                    // A keyed archive's reference, in the form the XML format gives it: { "CF$UID": n }.
+                    long id = 0;
+                    foreach (byte b in uid.Bytes)
+                    {
+                        id = (id << 8) | b;
+                    }
+                    return new Dictionary<string, object> { { "CF$UID", id } };
                 default:
                     return item.ToString();
             }

@@ -111,7 +111,7 @@ namespace GarviVo.Converter.DeviceConfig
             rootDICT.Add("calriVioConvertConfig", configDICT);
             // The file is written locally first and copied to the device only if the write
             // produced a non-empty file, so a failed write never replaces the device copy.
-            ToolsHelper.Plist.PListReadWrite.writeBinary(rootDICT, configLocalPath);
+            Utilities.Plist.PListReadWrite.writeBinary(rootDICT, configLocalPath);
             if (zentevan != null)
             {
                 FileInfo fileInfo = new FileInfo(configLocalPath);
@@ -150,7 +150,7 @@ namespace GarviVo.Converter.DeviceConfig
                     {
                         // Any cast or parse failure is swallowed by the outer catch, so values
                         // already assigned before the failure remain.
-                        Dictionary<string, object> rootDICT = (Dictionary<string, object>)ToolsHelper.Plist.PListReadWrite.readPlist(configLocalPath);
+                        Dictionary<string, object> rootDICT = (Dictionary<string, object>)Utilities.Plist.PListReadWrite.readPlist(configLocalPath);
                         Dictionary<string, object> configDICT = null;
                         if (rootDICT != null && rootDICT.Count > 0)
                         {

@@ -91,7 +91,7 @@ namespace GarviVo.Parsers.Application
                 }
             }
 
-            string xmlStr = ToolsHelper.Plist.PListReadWrite.writeXml(new Dictionary<string, string>()
+            string xmlStr = Utilities.Plist.PListReadWrite.writeXml(new Dictionary<string, string>()
                 {   
                     {"Command", "VendDocuments"},   
                     {"Identifier", appKey} 
@@ -105,7 +105,7 @@ namespace GarviVo.Parsers.Application
                 {
                     try
                     {
-                        objDic = ToolsHelper.Plist.PListReadWrite.readPlist(rlt_bytes);
+                        objDic = Utilities.Plist.PListReadWrite.readPlist(rlt_bytes);
                         if (objDic is Dictionary<string, object>)
                         {
                             string statusStr = "";
@@ -220,7 +220,7 @@ namespace GarviVo.Parsers.Application
                 return false;
             }
 
-            string xmlStr = ToolsHelper.Plist.PListReadWrite.writeXml(new Dictionary<string, string>()
+            string xmlStr = Utilities.Plist.PListReadWrite.writeXml(new Dictionary<string, string>()
                 {   
                     {"Command", "VendDocuments"},   
                     {"Identifier", appKey} 
@@ -234,7 +234,7 @@ namespace GarviVo.Parsers.Application
                 {
                     try
                     {
-                        objDic = ToolsHelper.Plist.PListReadWrite.readPlist(rlt_bytes);
+                        objDic = Utilities.Plist.PListReadWrite.readPlist(rlt_bytes);
                         if (objDic is Dictionary<string, object>)
                         {
                             string statusStr = "";

@@ -72,7 +72,7 @@ namespace GarviVo.Parsers.Application
             }
             try
             {
-                ToolsHelper.Plist.PListReadWrite.writeBinary(appSyncModelList, AppSyncPath);
+                Utilities.Plist.PListReadWrite.writeBinary(appSyncModelList, AppSyncPath);
                 rel = true;
             }
             catch
@@ -113,7 +113,7 @@ namespace GarviVo.Parsers.Application
         private bool AppendAppIconStatePlist(List<AppSyncModel> AppSyncs, string AppIconStatePath)
         {
             bool rel = false;
-            object tmpObj = ToolsHelper.Plist.PListReadWrite.readPlist(SbIconStatePath);
+            object tmpObj = Utilities.Plist.PListReadWrite.readPlist(SbIconStatePath);
             if (tmpObj != null)
             {
                 if (tmpObj is List<object>)
@@ -160,7 +160,7 @@ namespace GarviVo.Parsers.Application
                         {
                             System.IO.File.Delete(AppIconStatePath);
                         }
-                        ToolsHelper.Plist.PListReadWrite.writeBinary(rootIconStateList, AppIconStatePath);
+                        Utilities.Plist.PListReadWrite.writeBinary(rootIconStateList, AppIconStatePath);
                         rel = true;
                     }
                     catch

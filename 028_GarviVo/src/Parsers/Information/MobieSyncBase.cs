@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
 
@@ -215,7 +215,7 @@ namespace GarviVo.Parsers.Information
 
                 if (!string.IsNullOrEmpty(result))
                 {
-                    data = (object)ToolsHelper.Plist.PListReadWrite.readPlist(Encoding.UTF8.GetBytes(result));
+                    data = (object)Utilities.Plist.PListReadWrite.readPlist(Encoding.UTF8.GetBytes(result));
                 }
                 else
                 {

@@ -10,7 +10,7 @@ using GarviVo.Parsers.iTunesDB;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
 using System.Data.SQLite;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using System.Text;
 using System.Windows;
 using System.Windows.Interop;

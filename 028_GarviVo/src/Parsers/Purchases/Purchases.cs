@@ -5,7 +5,7 @@ using IPhoneConnector;
 using GarviVo.DataTypes;
 using GarviVo.Exceptions;
 using GarviVo.Parsers.iTunesDB;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.SysLog;
 
 namespace GarviVo.Parsers.Purchases

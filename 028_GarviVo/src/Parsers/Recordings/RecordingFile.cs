@@ -4,7 +4,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.ResultData;
 
 namespace GarviVo.Parsers.Recordings

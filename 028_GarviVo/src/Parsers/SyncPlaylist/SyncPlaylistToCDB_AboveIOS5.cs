@@ -92,7 +92,7 @@ namespace GarviVo.Parsers.SyncPlaylist
                 string tempFile = Path.Combine(_zenteVan.Session.TempFilesPath, fileName);
                 _zenteVan.FileSystem.CopyFileFromDevice(path, tempFile);
                 ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Copy file from {0} to {1}", path, tempFile)); ;
-                Dictionary<string, object> dictPlist = (Dictionary<string, object>)ToolsHelper.Plist.PListReadWrite.readPlist(tempFile);
+                Dictionary<string, object> dictPlist = (Dictionary<string, object>)Utilities.Plist.PListReadWrite.readPlist(tempFile);
                 if (dictPlist.ContainsKey("name"))
                 {
                     string name = (string)dictPlist["name"];
@@ -133,7 +133,7 @@ namespace GarviVo.Parsers.SyncPlaylist
                 ToolsHelper.SysLog.LogMessager.WriteInfo(string.Format("Check {0} File isExist and AddorDelete Music!", path));
                 string tempFile = Path.Combine(_zenteVan.Session.TempFilesPath, fileName);
                 _zenteVan.FileSystem.CopyFileFromDevice(path, tempFile);
-                Dictionary<string, object> dictPlist = (Dictionary<string, object>)ToolsHelper.Plist.PListReadWrite.readPlist(tempFile);
+                Dictionary<string, object> dictPlist = (Dictionary<string, object>)Utilities.Plist.PListReadWrite.readPlist(tempFile);
                 String name = "";
                 if (dictPlist.ContainsKey("name"))
                 {

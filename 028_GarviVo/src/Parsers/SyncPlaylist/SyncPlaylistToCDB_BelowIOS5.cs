@@ -51,7 +51,7 @@ namespace GarviVo.Parsers.SyncPlaylist
             {
                 string tempFile = Path.Combine(_zenteVan.Session.TempFilesPath, fileName);
                 _zenteVan.FileSystem.CopyFileFromDevice(path, tempFile);
-                Dictionary<string, object> dictPlist = (Dictionary<string, object>)ToolsHelper.Plist.PListReadWrite.readPlist(tempFile);
+                Dictionary<string, object> dictPlist = (Dictionary<string, object>)Utilities.Plist.PListReadWrite.readPlist(tempFile);
                 String name = "";
                 // The name check comes before playlistDeleted, so a file carrying both keys is
                 // rebuilt, never deleted.

@@ -4,7 +4,7 @@ using System.IO;
 using GarviVo.Parsers.iTunesDB;
 using IPhoneConnector;
 using ToolsHelper;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.ResultData;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;

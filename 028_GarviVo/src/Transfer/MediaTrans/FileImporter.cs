@@ -15,7 +15,7 @@ using GarviVo.Converter.DeviceConfig;
 using GarviVo.Transfer;
 using ToolsHelper.ResultData;
 using GarviVo.ZenteVanDevice.FileSystems;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.SysLog;
 using SysLog = ToolsHelper.SysLog;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GarviVo.Util;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.Tool;
 
 namespace GarviVo.Transfer.Util

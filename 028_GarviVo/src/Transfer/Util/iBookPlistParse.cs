@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GarviVo.Util;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.Tool;
 
 namespace GarviVo.Transfer.Util

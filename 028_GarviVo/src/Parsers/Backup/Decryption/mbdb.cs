@@ -4,7 +4,7 @@ using System.Text;
 using Core.MobileBackup;
 using Core.MobileBackup.Manifest;
 using Core.MobileBackup.Model;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 
 namespace GarviVo.Parsers.Backup.Decryption
 {

@@ -89,7 +89,7 @@ namespace GarviVo.Parsers.Information.Backup
             Dictionary<string, object> dic = null;
             try
             {
-                object obj = ToolsHelper.Plist.PListReadWrite.readPlist(IPhoneConnector.UtilityTool.GetXmlFileData(dbPath));
+                object obj = Utilities.Plist.PListReadWrite.readPlist(IPhoneConnector.UtilityTool.GetXmlFileData(dbPath));
                 if (obj != null)
                 {
                     dic = (Dictionary<string, object>)obj;

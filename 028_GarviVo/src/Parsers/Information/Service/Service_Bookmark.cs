@@ -4,7 +4,7 @@ using GarviVo.Parsers.Information.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
 

@@ -128,9 +128,9 @@ namespace GarviVo.Parsers.Information.Service
 
             // This is a static setting on the plist writer, so it stays in effect for later writes
             // made by any caller.
-            ToolsHelper.Plist.PListReadWrite.InsertLineBreaks = true;
+            Utilities.Plist.PListReadWrite.InsertLineBreaks = true;
 
-            sendMessage = ToolsHelper.Plist.PListReadWrite.writeXml(SendCalendarPlistPropertylist);
+            sendMessage = Utilities.Plist.PListReadWrite.writeXml(SendCalendarPlistPropertylist);
             ReadCalendarPlistPropertylist = mobieSyncInstence.SendMessageGetReply(sendMessage, true);
 
             // EndSession runs whether or not a reply came back. The result is decided afterwards
@@ -189,8 +189,8 @@ namespace GarviVo.Parsers.Information.Service
             mobieSyncInstence.InsertSession(ServiceParameter.CalendarsDomain, ServiceParameter.CalendarsAnchor);
 
             List<Object> SendCalendarPlistPropertylist = PrepareCalendarPlist(ComputerCalendars, CommonEnum.InformationOperationType.Modify);
-            ToolsHelper.Plist.PListReadWrite.InsertLineBreaks = true;
-            sendMessage = ToolsHelper.Plist.PListReadWrite.writeXml(SendCalendarPlistPropertylist);
+            Utilities.Plist.PListReadWrite.InsertLineBreaks = true;
+            sendMessage = Utilities.Plist.PListReadWrite.writeXml(SendCalendarPlistPropertylist);
             // The reply is not inspected, so this method returns true whenever no exception is
             // thrown.
             mobieSyncInstence.SendMessageGetReply(sendMessage, true);
@@ -214,7 +214,7 @@ namespace GarviVo.Parsers.Information.Service
 
             // Delete sends each event's Key mapped to the placeholder string, so only Key needs to
             // be set on the events passed in. The reply is ignored and the result is always true.
-            sendMessage = ToolsHelper.Plist.PListReadWrite.writeXml(PrepareCalendarPlist(calendars, CommonEnum.InformationOperationType.Delete));
+            sendMessage = Utilities.Plist.PListReadWrite.writeXml(PrepareCalendarPlist(calendars, CommonEnum.InformationOperationType.Delete));
             mobieSyncInstence.SendMessageGetReply(sendMessage, true);
 
             mobieSyncInstence.EndSession(ServiceParameter.CalendarsDomain);

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ToolsHelper.SysLog;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using System.Threading;
 
 namespace GarviVo.Parsers.Information.Service

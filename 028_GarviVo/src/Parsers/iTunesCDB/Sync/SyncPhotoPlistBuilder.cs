@@ -8,7 +8,7 @@ using GarviVo.Parsers.Photo;
 using GarviVo.Util;
 using DorlaNo.Parsers.Photo;
 using ToolsHelper;
-using ToolsHelper.Plist;
+using Utilities.Plist;
 using ToolsHelper.SysLog;
 using ToolsHelper.Tool;
 using CommonTools = ToolsHelper.Tool.CommonTools;

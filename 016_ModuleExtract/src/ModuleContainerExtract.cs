@@ -50,6 +50,8 @@ namespace Module.Extract
             RegisterForNavigation<WhatsAppDataListView, WhatsAppDataListViewModel>(NavigationName.ExtractGoogleUserViewToFileCheckViewView);
             RegisterForNavigation<WhatsAppDataListView, WhatsAppDataListViewModel>(NavigationName.Extract_GoogleBackupSelectGoogle);
             RegisterForNavigation<WhatsAppDataListView, WhatsAppDataListViewModel>(NavigationName.PopupWindow_Extact_WhatApp);
+            RegisterForNavigation<WhatsAppDetailView, WhatsAppDetailViewModel>(NavigationName.ExtractGoogleWhatsAppListViewToGoogleDataListView);
+            RegisterForNavigation<WhatsAppDetailView, WhatsAppDetailViewModel>(NavigationName.Extract_GoogleWhatsAppDetail);
             RegisterForNavigation<ExtractTransferView, ExtractTransferViewModel>(NavigationName.Extract_GoogleWhatsAppExport);
             RegisterForNavigation<CompleteView, CompleteViewModel>(NavigationName.WebPage_ExtractGoogleBackupComplete);
 
@@ -60,6 +62,7 @@ namespace Module.Extract
             RegisterForNavigation<SIMCardMainView, SIMCardMainViewModel>(NavigationName.WebPage_ExtractFunction);
             RegisterForNavigation<AndroidNotConnectView, AndroidNotConnectViewModel>(NavigationName.AndroidNotConnect);
             RegisterForNavigation<AndroidConnectedView, AndroidConnectedViewModel>(NavigationName.AndroidConnected);
+            RegisterForNavigation<SIMDataDisplayedView, SIMDataDisplayedViewModel>(NavigationName.SIMDataDisplayed);
             RegisterForNavigation<SIMTransmissionView, SIMTransmissionViewModel>(NavigationName.TransferConfirm);
             RegisterForNavigation<SIMTransmissionCompleteView, SIMTransmissionCompleteViewModel>(NavigationName.WebPage_ExtractTransferComplete);
 

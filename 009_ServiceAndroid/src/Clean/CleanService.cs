@@ -216,9 +216,9 @@ namespace Service.Android.Clean
         public List<ApkModel> ScanApkFiles()
         {
             List<ApkModel> apks = new List<ApkModel>();
-            // APP is the query for package files (/backup/apk); a null reply yields an empty list
+            // Category 111 is the query used for package files; a null reply yields an empty list
             // rather than an error.
-            var result = new HttpBackup(connectModel.IP).Query(DataCategory.APP, false);
+            var result = new HttpBackup(connectModel.IP).Query((DataCategory)111, false);
             if (result == null) return apks;
             var packs = IMBDevice.Parser.ParseFrom(result);
             foreach (var item in packs.Apk)

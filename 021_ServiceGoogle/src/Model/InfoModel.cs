@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace Service.Google.Model
 {
     /// <summary>
@@ -41,5 +43,19 @@ namespace Service.Google.Model
         public int CallCount { get; set; }
 
         public bool FromCloud { get; set; }
+
+        /// <summary>
+        /// True once the backup's chat database has been decrypted into
+        /// WhatsApp/Databases/db/msgstore.db under BackupPath.
+        /// </summary>
+        public bool Decrypted { get; set; }
+
+        /// <summary>
+        /// Reads Decrypted again from the backup's folder, after its chats were read or decrypted.
+        /// </summary>
+        public void EncryptionChanged()
+        {
+            Decrypted = !string.IsNullOrEmpty(BackupPath) && File.Exists(Path.Combine(BackupPath, "WhatsApp", "Databases", "db", "msgstore.db"));
+        }
     }
 }

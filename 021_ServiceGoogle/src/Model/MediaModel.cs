@@ -1,3 +1,5 @@
+using Project.Enums.Data;
+
 namespace Service.Google.Model
 {
     /// <summary>
@@ -10,5 +12,10 @@ namespace Service.Google.Model
         public string Localpath { get; set; }
 
         public string DownloadUrl { get; set; }
+
+        /// <summary>
+        /// The kind of file (picture, video, music or document).
+        /// </summary>
+        public DataCategory FileType { get; set; }
     }
 }

@@ -10,7 +10,8 @@ namespace Project.Enums.Data
         AllData,
         APK,
         Apk,
-        APP,
+        /// <summary>Package files; the phone is asked for them as category 111.</summary>
+        APP = 111,
         App,
         AppApk,
         APPDATA,

@@ -15,6 +15,7 @@ using Service.Android.Connection;
 using Service.Android.Device;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Linq;
 using Utilities.AppTool;

@@ -45,5 +45,10 @@ namespace Service.Export.Model.SocailModel
         JPMailPhoto,
         LocalGPS,
         GPSWeb,
+        // The names the extract module's WhatsApp page uses: a message of no kind, live location
+        // sharing and a contact card.
+        None,
+        SharingLocation = RealTimeLocation,
+        VCard = Contact,
     }
 }

@@ -9,6 +9,10 @@ namespace Core.PartitionScan.Enum
         Image,
         Audio,
         Video,
-        Document
+        Document,
+        // The names the extract module's WhatsApp page uses.
+        IMG = Image,
+        MusicImg = Audio,
+        MP4 = Video
     }
 }

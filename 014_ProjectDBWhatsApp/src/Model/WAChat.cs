@@ -31,6 +31,11 @@ namespace Project.DB.WhatsApp.Model
         public List<WAMessage> Messages { get; set; } = new List<WAMessage>();
 
         /// <summary>
+        /// Number of messages in the chat.
+        /// </summary>
+        public int MessageCount => Messages.Count;
+
+        /// <summary>
         /// Text of the latest message (by MessageDate); null without messages.
         /// </summary>
         public string LastMsgText

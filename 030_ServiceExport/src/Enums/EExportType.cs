@@ -17,6 +17,8 @@ namespace Service.Export.Enums
         Android_To_Android_Native = AndroidToAndroid,
         IOS_To_Android_Native = AppleToAndroid,
         // The recover module writes a phone's recovered data back to the same phone.
-        Recover = Default
+        Recover = Default,
+        // The data manager restores a backup from the computer to the phone.
+        Restore = PCToAndroid
     }
 }

@@ -10,6 +10,6 @@ namespace Project.Enums.Data
         Restore,
         SocialData,
         WhatsApp,
-        Whatsapp
+        Whatsapp = WhatsApp
     }
 }

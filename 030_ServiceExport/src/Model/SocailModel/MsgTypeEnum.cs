@@ -50,5 +50,10 @@ namespace Service.Export.Model.SocailModel
         None,
         SharingLocation = RealTimeLocation,
         VCard = Contact,
+        // The names the data manager's WhatsApp backup view uses.
+        Unknown = None,
+        LocationMessage = Location,
+        LiveLocation = RealTimeLocation,
+        Poll = Vote,
     }
 }

@@ -13,6 +13,8 @@ namespace Core.PartitionScan.Enum
         // The names the extract module's WhatsApp page uses.
         IMG = Image,
         MusicImg = Audio,
-        MP4 = Video
+        MP4 = Video,
+        // The data manager's WhatsApp backup view.
+        Doc = Document
     }
 }

@@ -19,5 +19,7 @@ namespace Module.Base.Enums
         GotoWhatsApp = INSTALL_ENHANCED,
         OpenPermission = OPEN_PERMISSION,
         WhatsAppRestore = SIGN_RESTORE,
+        // No step chosen yet (the data manager's backup guide on opening).
+        None = -1,
     }
 }

@@ -68,6 +68,11 @@ namespace Resource.Utilities
         /// <summary>
         /// 土耳其语
         /// </summary>
-        tr
+        tr,
+
+        /// <summary>
+        /// Russian (no pack ships for it).
+        /// </summary>
+        ru
     }
 }

@@ -273,15 +273,15 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Backup
             Resource.Utilities.LanguageType currLanguage = Resource.Utilities.LanguageSwitchTool.Instance.GetLanguageType();
             switch (currLanguage)
             {
-                case Resource.Utilities.LanguageType.TraditionalChinese:
-                case Resource.Utilities.LanguageType.SimplifiedChinese:
-                case Resource.Utilities.LanguageType.English:
-                case Resource.Utilities.LanguageType.Germany:
-                case Resource.Utilities.LanguageType.Spanish:
-                case Resource.Utilities.LanguageType.Japanese:
-                case Resource.Utilities.LanguageType.Russian:
-                case Resource.Utilities.LanguageType.French:
-                case Resource.Utilities.LanguageType.Korean:
+                case Resource.Utilities.LanguageType.tw:
+                case Resource.Utilities.LanguageType.zh:
+                case Resource.Utilities.LanguageType.en:
+                case Resource.Utilities.LanguageType.de:
+                case Resource.Utilities.LanguageType.es:
+                case Resource.Utilities.LanguageType.ja:
+                case Resource.Utilities.LanguageType.ru:
+                case Resource.Utilities.LanguageType.fr:
+                case Resource.Utilities.LanguageType.kr:
                     _cultureName = currLanguage.ToString();
                     break;
             }

@@ -102,6 +102,57 @@ namespace Service.Android.Device
             return output.Contains("Starting:");
         }
 
+        /// <summary>
+        /// A local image file showing the item (a photo, video, message attachment or data item),
+        /// or "" when it names none: its thumbnail (else first) URL property is used as it is when
+        /// it is a file here, else downloaded from the phone's helper app into the cache.
+        /// </summary>
+        public string GetThumbnial(string serialNumber, object data)
+        {
+            var urls = (data?.GetType().GetProperties() ?? new System.Reflection.PropertyInfo[0])
+                .Where(p => p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0 && p.Name.EndsWith("Url"))
+                .OrderBy(p => p.Name.Contains("Thumbnail") ? 0 : 1)
+                .Select(p => p.GetValue(data) as string)
+                .Where(u => !string.IsNullOrEmpty(u));
+            string url = urls.FirstOrDefault();
+            if (url == null)
+            {
+                return "";
+            }
+            if (System.IO.File.Exists(url))
+            {
+                return url;
+            }
+            if (!url.StartsWith("http://") && !url.StartsWith("https://"))
+            {
+                string ip = GetDeviceIpAddressBySerialNumber(serialNumber);
+                if (string.IsNullOrEmpty(ip))
+                {
+                    return "";
+                }
+                url = "http://" + ip + "/" + url.TrimStart('/');
+            }
+            string folder = System.IO.Path.Combine(Utilities.AppTool.ApplicationTool.GetApplicationCachePath(), "Thumbnail", serialNumber ?? "");
+            string file = System.IO.Path.Combine(folder, ((uint)url.GetHashCode()).ToString("x8") + ".img");
+            if (System.IO.File.Exists(file))
+            {
+                return file;
+            }
+            try
+            {
+                System.IO.Directory.CreateDirectory(folder);
+                using (var client = new System.Net.WebClient())
+                {
+                    client.DownloadFile(url, file);
+                }
+                return file;
+            }
+            catch (System.Net.WebException)
+            {
+                return "";
+            }
+        }
+
         private static string ExecuteCmd(string cmd)
         {
             using (Process p = new Process())

@@ -1106,7 +1106,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 CategoryItems.Clear();
                 // Rebuilt on the main thread because CategoryItems is bound to the view; the
                 // category matching the stored choice becomes selected.
-                foreach (var child in _parameter.SelectedCategory.Child)
+                foreach (DataCategoryBase child in _parameter.SelectedCategory.Child)
                 {
                     child.IsSelected = false;
                     child.IsChecked = false;

@@ -199,6 +199,13 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
             RequestNavigate(NavigationRegionName.Extract_SwitchFunction, NavigationName.ExtractDetailPage);
         }
 
+        /// <summary>
+        /// The page shows no trash button; the base asks every data page for this command.
+        /// </summary>
+        public override void OnCommandToTrash()
+        {
+        }
+
         public override void SetSelectionTip()
         {
             base.SetSelectionTip();

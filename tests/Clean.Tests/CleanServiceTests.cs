@@ -22,6 +22,7 @@ using Service.Android.Clean;
 using Service.Android.Connection;
 using Service.Android.Model.Clean;
 using Utilities.AppTool;
+using Tests.Shared;
 using Xunit;
 
 namespace Clean.Tests

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading;
 using System.Linq;
 using CommonServiceLocator;
 using Module.Base.Model.DataDisplayed;
@@ -7,7 +9,11 @@ using Module.Base.Model.Parameter;
 using Module.Base.Model.Parameter.Navigate;
 using Module.Base.ViewModel.CommonControl;
 using Module.Recover.Enums;
+using Module.Recover;
 using Module.Recover.Model;
+using Module.Recover.Model.SDCard;
+using PartitionScan.Model.PartitionData;
+using Utilities.AppTool;
 using Module.Recover.ViewModel.Analysis.Guide;
 using Module.Recover.ViewModel.Analysis.Quick;
 using Module.Recover.ViewModel.Analysis.SDCard;
@@ -16,6 +22,7 @@ using Prism.Events;
 using Prism.Regions;
 using Project.Enums.Control;
 using Project.Enums.Data;
+using Tests.Shared;
 using Xunit;
 
 namespace Recover.Tests
@@ -85,6 +92,7 @@ namespace Recover.Tests
 
         static RecoverPagesTests()
         {
+            WpfTypesForMono.Install();
             ServiceLocator.SetLocatorProvider(() => _locator);
         }
 
@@ -212,6 +220,62 @@ namespace Recover.Tests
                 Assert.Equal(nameof(NavigationName.SD_Card_RecoverView_NotConnected), navigation.Source);
                 Assert.Equal(NavigationName.SD_Card_RecoverView_NotConnectedHelp, guide.NextViewName);
             }
+        }
+
+        [Fact]
+        public void SDCardTransferRecoversTheChosenFilesAndReportsTheResult()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "recover-sd-" + Guid.NewGuid().ToString("N"));
+            string card = Path.Combine(folder, "card");
+            string save = Path.Combine(folder, "pc");
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(card, "DCIM"));
+                File.WriteAllText(Path.Combine(card, "DCIM", "a.jpg"), "photo a");
+                File.WriteAllText(Path.Combine(card, "notes.txt"), "notes");
+                var partition = new PartitionScan.Partition.PartitionBase(card);
+                var found = partition.Scan();
+                var parameter = new RecoverModuleParameter
+                {
+                    FuntionType = FunctionType.SDCard,
+                    SDCardParameter = new SDCardRecoverParameter { partitionScan = partition, saveFolderPath = save }
+                };
+                parameter.SDCardParameter.SelectedItems = found.Child.Select(p => new SDCardDataItem(p)).ToList();
+                ResultDataManager.ClearRecord();
+
+                Transfer(parameter);
+
+                Assert.Equal("photo a", File.ReadAllText(Path.Combine(save, "DCIM", "a.jpg")));
+                Assert.Equal("notes", File.ReadAllText(Path.Combine(save, "notes.txt")));
+                Assert.True(parameter.IsTransferSuccess);
+                Assert.Equal(2, ResultDataManager.Instance.SuccessCount);
+                Assert.Same(parameter, LastNavigation().Parameters[NavigationParameter.TransmissionResult.ToString()]);
+
+                // A file that is gone by now recovers nothing: the transfer is reported failed.
+                parameter.SDCardParameter.SelectedItems = new List<SDCardDataItem> { new SDCardDataItem(new FileItem { Path = Path.Combine(card, "gone.txt") }) };
+                Transfer(parameter);
+                Assert.False(parameter.IsTransferSuccess);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// Opens the transfer page as the data page's "to PC" does, and waits for it to go on to
+        /// the result page.
+        /// </summary>
+        private static void Transfer(RecoverModuleParameter parameter)
+        {
+            int before = NavigationCount;
+            Open(new RecoverTransmissionViewModel(), parameter);
+            for (int i = 0; i < 300 && NavigationCount == before; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Equal("Recover_SwitchFunction", LastNavigation().Region);
+            Assert.Equal(nameof(NavigationName.Frame_NavigationStartMenu), LastNavigation().Source);
         }
     }
 }

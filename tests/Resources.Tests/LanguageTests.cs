@@ -1,5 +1,6 @@
 using Resource.Utilities;
 using Utilities.Config;
+using Tests.Shared;
 using Xunit;
 
 namespace Resources.Tests

@@ -2,6 +2,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Service.DllResSvrLibrary;
 using Service.DllResSvrLibrary.Resister;
+using Tests.Shared;
 using Xunit;
 
 namespace Resources.Tests

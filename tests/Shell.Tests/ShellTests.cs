@@ -5,6 +5,7 @@ using System.Reflection;
 using Core.Tracing.GA4;
 using Project.Shell.Utilities.UpdateConfig;
 using Utilities.AppTool;
+using Tests.Shared;
 using Xunit;
 
 namespace Shell.Tests

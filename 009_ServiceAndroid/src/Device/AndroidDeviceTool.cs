@@ -133,7 +133,12 @@ namespace Service.Android.Device
                 url = "http://" + ip + "/" + url.TrimStart('/');
             }
             string folder = System.IO.Path.Combine(Utilities.AppTool.ApplicationTool.GetApplicationCachePath(), "Thumbnail", serialNumber ?? "");
-            string file = System.IO.Path.Combine(folder, ((uint)url.GetHashCode()).ToString("x8") + ".img");
+            string name;
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                name = string.Concat(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(url)).Select(b => b.ToString("x2")));
+            }
+            string file = System.IO.Path.Combine(folder, name + ".img");
             if (System.IO.File.Exists(file))
             {
                 return file;

@@ -37,7 +37,7 @@ namespace Utilities.Converts
         /// <summary>
         /// The date part as text, e.g. "2024-05-01".
         /// </summary>
-        public static string ConvertDateTimeToDateText(DateTime dateTime)
+        public static string ConvertDateTimeToDateText(this DateTime dateTime)
         {
             return dateTime.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }

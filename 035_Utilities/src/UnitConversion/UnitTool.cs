@@ -9,6 +9,14 @@ namespace Utilities.UnitConversion
     public static class UnitTool
     {
         /// <summary>
+        /// As below, for a byte count held in a long (a file's size).
+        /// </summary>
+        public static string GetFileSizeString(this long size, int decimals = 2)
+        {
+            return GetFileSizeString((double)size, decimals);
+        }
+
+        /// <summary>
         /// The size as text with its unit, e.g. 1536 gives "1.5 KB" (at most `decimals` digits
         /// after the point); negative sizes count as 0.
         /// </summary>

@@ -130,9 +130,9 @@ namespace Module.Base.ViewModel.CommonControl
 
         protected virtual void OnCommandHome()
         {
-            // The default home target is WhatsAppTransfer in the Shell_MainView region. Subclasses
-            // override this for a different home.
-            RequestNavigate("Shell_MainView", NavigationName.WhatsAppTransfer);
+            // The default home target is the shell's home page (Home) in the Shell_MainView region.
+            // Subclasses override this for a different home.
+            RequestNavigate("Shell_MainView", NavigationName.Home);
         }
 
         protected abstract void OnCommandBack();

@@ -123,13 +123,14 @@ namespace Module.Base.ViewModel.Module
         {
             PageType pageType = PageType.Activate;
             string pageName = "";
-            // The entry view opens the unregistered window without any licence check. Modules not
+            // The entry view opens the activation window without any licence check. Modules not
+
             // listed keep PageType.Activate and an empty tracking label.
             switch (ModuleBase.CurrentModuleName)
             {
                 case NavigationName.ModuleEntryView:
                     TracingUserAction.Instance.SubmitAction(EventCategory.HomePage, EventAction.Login_Click, "From:HP", null, false);
-                    this.OpenDialogWindow(DialogWindowName.UnregisteredWindow, "", true);
+                    this.OpenActivateWindow(pageType, new LimitPageMode());
                     return;
                 case NavigationName.RecoverView:
                     pageName = "From:Recover";
@@ -187,7 +188,8 @@ namespace Module.Base.ViewModel.Module
             else
             {
                 TracingUserAction.Instance.SubmitAction(EventCategory.HomePage, EventAction.Login_Click, pageName, null, false);
-                this.OpenDialogWindow(DialogWindowName.UnregisteredWindow, "", true);
+                this.OpenActivateWindow(pageType, new LimitPageMode());
+
             }
 
         }
@@ -636,9 +638,9 @@ namespace Module.Base.ViewModel.Module
             pageMode.FromPage = pageType;
             pageMode.FunctionModel = fModel;
 
-            AddDialogWindowParameter(DialogWindowParameter.ActivateMode, pageMode);
+            AddDialogWindowParameter(DialogWindowParameter.LimitParam, pageMode);
 
-            this.OpenDialogWindow(DialogWindowName.ActivateWindow, "", true);
+            this.OpenDialogWindow(DialogWindowName.MainLimitView, "", true);
         }
 
         /// <summary>

@@ -55,5 +55,10 @@ namespace Service.Export.Model.SocailModel
         LocationMessage = Location,
         LiveLocation = RealTimeLocation,
         Poll = Vote,
+        // Names the recover module's WhatsApp data page uses.
+        文本 = Text,
+        Url = Link,
+        GPS = Location,
+        LiveGPS = RealTimeLocation
     }
 }

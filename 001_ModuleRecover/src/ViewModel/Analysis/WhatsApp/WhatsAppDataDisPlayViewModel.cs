@@ -34,6 +34,7 @@ using Service.Android.Connection;
 using Utilities;
 using Utilities.Converts;
 using Utilities.CorrectString;
+using NavigationRegionName = Project.Enums.Control.RegionNames;
 
 namespace Module.Recover.ViewModel.Analysis.WhatsApp
 {
@@ -588,7 +589,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                         Call.Child.Add(dataCallGroup);
                         foreach (SocialCallModel call in callGroup.CallList)
                         {
-                            DataCallLog group = new DataCallLog(call.CallType);
+                            DataCallLog group = new DataCallLog(call.CallType, false);
                             group.PhoneNumber = call.PhoneNumber;
                             group.DateTimeString = call.DatetimeStr;
                             // The call duration is cast to uint, so the value shown for a negative

@@ -85,7 +85,9 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
             }
 
             // The selection is split into media, chat and call log lists; only categories with
-            // selected items appear in the tracking label, e.g. "Media,Chat".
+            // selected items appear in the tracking label, e.g. "WhatsAppMedia,RestoreWhatsApp".
+            // The keys are the categories GoolgeRestoreServer's transfers switch on.
+
             ResultDataManager.ClearRecord();
             //是否是备份参数
             bool isBackup = Utilities.Config.ConfigTool.Instance.GetValueOfSecondNode<bool>(CRootKey.UserInformation, CSecondNodeKey.IsbackupPC);
@@ -95,8 +97,8 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
             lst1.AddRange(GetSelectData(false));
             Dictionary<DataCategory, List<object>> dic = new Dictionary<DataCategory, List<object>>();
              
-            dic.Add(DataCategory.Media, lst1.Where(j => j.ItemType == DataCategory.Picture || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
-            dic.Add(DataCategory.Chat, lst1.Where(j => j.ItemType == DataCategory.Chat).Select(j => j.OriginalData).ToList());
+            dic.Add(DataCategory.WhatsAppMedia, lst1.Where(j => j.ItemType == DataCategory.Picture || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
+            dic.Add(DataCategory.RestoreWhatsApp, lst1.Where(j => j.ItemType == DataCategory.Chat).Select(j => j.OriginalData).ToList());
             dic.Add(DataCategory.CallLog, lst1.Where(j => j.ItemType == DataCategory.CallLog).Select(j => j.OriginalData).ToList());
             extract.googleParameter.TransferData = dic;
             var lable = "";
@@ -156,9 +158,10 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
                     return;
                 }
                 Dictionary<DataCategory, List<object>> dic = new Dictionary<DataCategory, List<object>>();
-                dic.Add(DataCategory.Media, lst1.Where(j => j.ItemType == DataCategory.Picture || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
+                dic.Add(DataCategory.WhatsAppMedia, lst1.Where(j => j.ItemType == DataCategory.Picture || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
                 dic.Add(DataCategory.CallLog, lst1.Where(j => j.ItemType == DataCategory.CallLog).Select(j => j.OriginalData).ToList());
-                dic.Add(DataCategory.Chat, lst1.Where(j => j.ItemType == DataCategory.Chat).Select(j => j.OriginalData).ToList());
+                dic.Add(DataCategory.RestoreWhatsApp, lst1.Where(j => j.ItemType == DataCategory.Chat).Select(j => j.OriginalData).ToList());
+
                 extract.googleParameter.TransferData = dic;
                 var lable = "";
                 dic.Where(j => j.Value.Count > 0).Select(j => j.Key).ToList().ForEach(i => lable += i + ",");

@@ -2,13 +2,14 @@ using System;
 using System.Reflection;
 using System.Reflection.Emit;
 
-namespace Clean.Tests
+namespace Tests.Shared
 {
     /// <summary>
-    /// Mono has no WPF. The items the clean pages list hold an image field, and the pages read their
-    /// texts from the application's resources, so those two WPF assemblies are needed: where they
-    /// cannot be found, empty types of those names are given (no application runs, so every text is
-    /// empty).
+    /// Mono has no WPF. The non-UI code under test lives in classes that also hold WPF-typed fields
+    /// (an image, a resource dictionary) or read their texts from the application's resources, so
+    /// loading them needs the two WPF assemblies: where they cannot be found, empty types of those
+    /// names are given instead (no application runs: Application.Current is null, so every text is empty).
+    /// Test projects compile this file by link.
     /// </summary>
     internal static class WpfTypesForMono
     {
@@ -35,6 +36,7 @@ namespace Clean.Tests
                     module.DefineType("System.Windows.Media.ImageSource", TypeAttributes.Public | TypeAttributes.Class).CreateType();
                     return builder;
                 }
+                module.DefineType("System.Windows.ResourceDictionary", TypeAttributes.Public | TypeAttributes.Class).CreateType();
                 // Application.Current is null; TryFindResource is there for the calls made on it.
                 var application = module.DefineType("System.Windows.Application", TypeAttributes.Public | TypeAttributes.Class);
                 var current = application.DefineMethod("get_Current", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, application, Type.EmptyTypes);

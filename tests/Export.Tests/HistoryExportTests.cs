@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using Project.DB.WhatsApp.Model;
+using Service.Export.ExportFormat;
+using Service.Export.Model;
+using Service.Export.Model.SocailModel;
+using Service.Export.Tool.CallHistoryExport;
+using Service.Export.Tool.ChatHistoryExport;
+using Tests.Shared;
+using Utilities.Config;
+using Xunit;
+
+namespace Export.Tests
+{
+    /// <summary>
+    /// A WhatsApp chat, an SMS chat and a call history written in each chat format through 030's
+    /// history writers, as the program hands them the chats and calls the user checked, and read back.
+    /// </summary>
+    public class HistoryExportTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "history-export-" + Guid.NewGuid().ToString("N"));
+
+        static HistoryExportTests()
+        {
+            WpfTypesForMono.Install();
+            // The PDF writers draw with a .ttf from the program's folder (then Windows' font folder):
+            // off Windows, one is put there.
+            var font = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+            var target = Path.Combine(System.Windows.Forms.Application.StartupPath, Path.GetFileName(font));
+            if (File.Exists(font) && !File.Exists(target))
+            {
+                File.Copy(font, target);
+            }
+        }
+
+        public void Dispose()
+        {
+            // On Windows the HTML writer's "\Attachment" folder is a subfolder; elsewhere it is a
+            // sibling whose name holds the backslash.
+            foreach (var folder in new[] { _folder, _folder + "\\Attachment" })
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        private static SocialDetailModel CheckedChats()
+        {
+            var whatsApp = new WAChat { ChatAccount = "15550100@s.whatsapp.net", ChatName = "Ann Lee", LastMsgDate = new DateTime(2024, 5, 1, 9, 31, 0) };
+            whatsApp.Messages.Add(new WAMessage { Text = "Hi Bo", MessageType = MessageType.Text, MessageDate = new DateTime(2024, 5, 1, 9, 30, 0) });
+            whatsApp.Messages.Add(new WAMessage { Text = "Hello Ann", FromMe = true, MessageType = MessageType.Text, MessageDate = new DateTime(2024, 5, 1, 9, 31, 0) });
+            var sms = new AndroidChatModel
+            {
+                Recipient = "555 0199",
+                MsgModels = new List<SocialMsgModel> { new SocialMsgModel { MsgText = "Call me", MsgDatetime = new DateTime(2024, 5, 2, 8, 0, 0) } },
+            };
+            var chats = new List<SocialChatModel> { new SocialChatModel(whatsApp), new SocialChatModel(sms) };
+            chats.ForEach(p => p.IsChecked = true);
+            return new SocialDetailModel { ChatCollection = chats };
+        }
+
+        [Fact]
+        public void ChatsAreWrittenAsHtmlTxtAndPdf()
+        {
+            var html = EFormatService.CreateExportService(ExportCategoryType.Chat, ExportFormatType.HTML);
+            html.StartExport(new List<EMessageModel> { new EMessageModel { SocialData = CheckedChats() } }, _folder);
+            new ChatHistoryToTxt { socialDetailModel = CheckedChats(), _savePath = _folder }.HistoryToExport();
+            new ChatHistoryToPDF { socialDetailModel = CheckedChats(), _savePath = _folder }.HistoryToExport();
+
+            var page = File.ReadAllText(Path.Combine(_folder, "Ann Lee.html"));
+            Assert.Contains("\"chat_name\":\"15550100@s.whatsapp.net\"", page);
+            Assert.Contains("{\"fromMe\":false,\"text\":\"Hi Bo\"", page);
+            Assert.Contains("{\"fromMe\":true,\"text\":\"Hello Ann\"", page);
+            Assert.Contains("\"text\":\"Call me\"", File.ReadAllText(Path.Combine(_folder, "555 0199.html")));
+            Assert.Equal(2, html.SuccessCount);
+
+            var lines = File.ReadAllLines(Path.Combine(_folder, "Ann Lee.txt"));
+            Assert.Equal("Ann Lee", lines[0]);
+            Assert.Equal(new[] { "Read", "Sent" }, lines.Skip(3).Select(p => p.Substring(50, 50).Trim()));
+            Assert.Equal(new[] { "Hi Bo", "Hello Ann" }, lines.Skip(3).Select(p => p.Substring(100).Trim()));
+            Assert.EndsWith("Call me", File.ReadAllLines(Path.Combine(_folder, "555 0199.txt")).Last().TrimEnd());
+
+            foreach (var title in new[] { "Ann Lee", "555 0199" })
+            {
+                var path = Path.Combine(_folder, title + ".pdf");
+                Assert.StartsWith("%PDF-", File.ReadAllText(path).Substring(0, 5));
+                using (var pdf = PdfReader.Open(path, PdfDocumentOpenMode.Import))
+                {
+                    Assert.Equal(1, pdf.PageCount);
+                    Assert.Equal(title, pdf.Info.Title);
+                }
+            }
+        }
+
+        [Fact]
+        public void CallHistoryIsWrittenAsTxtAndHtml()
+        {
+            var calls = new List<SocialCallModel>
+            {
+                new SocialCallModel(new WACall { JidString = "15550100@s.whatsapp.net", PhoneNumber = "555 0100", IsIncoming = true, CallDate = 1714555800 }),
+                new SocialCallModel(new WACall { JidString = "15550100@s.whatsapp.net", PhoneNumber = "555 0100", IsVideo = true, CallDate = 1714559400 }),
+                new SocialCallModel(new WACall { JidString = "15550199@s.whatsapp.net", PhoneNumber = "555 0199", IsIncoming = true, IsMissed = true, CallDate = 1714563000 }),
+            };
+            var detail = new SocialDetailModel();
+            detail.CreateCallGroup(calls);
+            calls.ForEach(p => p.IsChecked = true);
+
+            new CallHistoryToTxt { socialDetailModel = detail, _savePath = _folder }.HistoryToExport();
+            new CallHistoryToHTML { socialDetailModel = detail, _savePath = _folder }.HistoryToExport();
+
+            var lines = File.ReadAllLines(Path.Combine(_folder, "555 0100.txt"));
+            Assert.Equal("555 0100", lines[0]);
+            Assert.Equal(new[] { "Aincoming", "VvideoOutgoing" }, lines.Skip(3).Select(p => p.Substring(0, 50).Trim()));
+            Assert.Equal(new[] { calls[0].DatetimeStr, calls[1].DatetimeStr }, lines.Skip(3).Select(p => p.Substring(100).Trim()));
+            Assert.StartsWith("Amissed", File.ReadAllLines(Path.Combine(_folder, "555 0199.txt")).Last());
+
+            var page = File.ReadAllText(Path.Combine(_folder, "555 0100.html"));
+            Assert.Contains("'callname':'555 0100'", page);
+            Assert.Contains("{\"phoneNumber\":\"555 0100\",\"time\":\"" + calls[1].DatetimeStr.Replace("/", "\\/") + "\",\"type\":\"VvideoOutgoing\"}", page);
+            Assert.Contains("\"type\":\"Amissed\"", File.ReadAllText(Path.Combine(_folder, "555 0199.html")));
+        }
+    }
+}

@@ -68,12 +68,14 @@ namespace Export.Tests
         [Fact]
         public void ChatsAreWrittenAsHtmlTxtAndPdf()
         {
+            Directory.CreateDirectory(_folder);
             var html = EFormatService.CreateExportService(ExportCategoryType.Chat, ExportFormatType.HTML);
             html.StartExport(new List<EMessageModel> { new EMessageModel { SocialData = CheckedChats() } }, _folder);
             new ChatHistoryToTxt { socialDetailModel = CheckedChats(), _savePath = _folder }.HistoryToExport();
             new ChatHistoryToPDF { socialDetailModel = CheckedChats(), _savePath = _folder }.HistoryToExport();
 
             var page = File.ReadAllText(Path.Combine(_folder, "Ann Lee.html"));
+            Console.Error.WriteLine("PAGE " + page.Substring(page.IndexOf("var data")));
             Assert.Contains("\"chat_name\":\"15550100@s.whatsapp.net\"", page);
             Assert.Contains("{\"fromMe\":false,\"text\":\"Hi Bo\"", page);
             Assert.Contains("{\"fromMe\":true,\"text\":\"Hello Ann\"", page);
@@ -107,6 +109,7 @@ namespace Export.Tests
                 new SocialCallModel(new WACall { JidString = "15550100@s.whatsapp.net", PhoneNumber = "555 0100", IsVideo = true, CallDate = 1714559400 }),
                 new SocialCallModel(new WACall { JidString = "15550199@s.whatsapp.net", PhoneNumber = "555 0199", IsIncoming = true, IsMissed = true, CallDate = 1714563000 }),
             };
+            Directory.CreateDirectory(_folder);
             var detail = new SocialDetailModel();
             detail.CreateCallGroup(calls);
             calls.ForEach(p => p.IsChecked = true);

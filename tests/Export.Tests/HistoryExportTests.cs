@@ -5,6 +5,7 @@ using System.Linq;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using Project.DB.WhatsApp.Model;
+using Newtonsoft.Json.Linq;
 using Service.Export.ExportFormat;
 using Service.Export.Model;
 using Service.Export.Model.SocailModel;
@@ -20,20 +21,40 @@ namespace Export.Tests
     /// A WhatsApp chat, an SMS chat and a call history written in each chat format through 030's
     /// history writers, as the program hands them the chats and calls the user checked, and read back.
     /// </summary>
-    public class HistoryExportTests : IDisposable
+    public class HistoryExportTests : IClassFixture<HistoryExportTests.FontBesideProgram>, IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "history-export-" + Guid.NewGuid().ToString("N"));
 
         static HistoryExportTests()
         {
             WpfTypesForMono.Install();
-            // The PDF writers draw with a .ttf from the program's folder (then Windows' font folder):
-            // off Windows, one is put there.
-            var font = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
-            var target = Path.Combine(System.Windows.Forms.Application.StartupPath, Path.GetFileName(font));
-            if (File.Exists(font) && !File.Exists(target))
+        }
+
+        /// <summary>
+        /// The PDF writers draw with a .ttf from the program's folder (then Windows' font folder):
+        /// off Windows one is put beside the test host for the run and taken away after.
+        /// </summary>
+        public sealed class FontBesideProgram : IDisposable
+        {
+            private readonly string _copied;
+
+            public FontBesideProgram()
             {
-                File.Copy(font, target);
+                var font = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
+                var target = Path.Combine(System.Windows.Forms.Application.StartupPath, Path.GetFileName(font));
+                if (File.Exists(font) && !File.Exists(target))
+                {
+                    File.Copy(font, target);
+                    _copied = target;
+                }
+            }
+
+            public void Dispose()
+            {
+                if (_copied != null)
+                {
+                    File.Delete(_copied);
+                }
             }
         }
 
@@ -65,6 +86,14 @@ namespace Export.Tests
             return new SocialDetailModel { ChatCollection = chats };
         }
 
+        /// <summary>The object a page's script is given (var data = ...;).</summary>
+        private static JToken PageData(string path)
+        {
+            var page = File.ReadAllText(path);
+            var start = page.IndexOf("var data = ") + "var data = ".Length;
+            return JToken.Parse(page.Substring(start, page.IndexOf(";\n", start) - start));
+        }
+
         [Fact]
         public void ChatsAreWrittenAsHtmlTxtAndPdf()
         {
@@ -74,12 +103,11 @@ namespace Export.Tests
             new ChatHistoryToTxt { socialDetailModel = CheckedChats(), _savePath = _folder }.HistoryToExport();
             new ChatHistoryToPDF { socialDetailModel = CheckedChats(), _savePath = _folder }.HistoryToExport();
 
-            var page = File.ReadAllText(Path.Combine(_folder, "Ann Lee.html"));
-            Console.Error.WriteLine("PAGE " + page.Substring(page.IndexOf("var data")));
-            Assert.Contains("\"chat_name\":\"15550100@s.whatsapp.net\"", page);
-            Assert.Contains("{\"fromMe\":false,\"text\":\"Hi Bo\"", page);
-            Assert.Contains("{\"fromMe\":true,\"text\":\"Hello Ann\"", page);
-            Assert.Contains("\"text\":\"Call me\"", File.ReadAllText(Path.Combine(_folder, "555 0199.html")));
+            var page = PageData(Path.Combine(_folder, "Ann Lee.html"));
+            Assert.Equal("15550100@s.whatsapp.net", (string)page["chat_name"]);
+            Assert.Equal(new[] { "system 2024-05-01 False", "text Hi Bo False", "text Hello Ann True" },
+                page["chat_list"].Select(p => p["type"] + " " + p["text"] + " " + p["fromMe"]));
+            Assert.Equal("Call me", (string)PageData(Path.Combine(_folder, "555 0199.html"))["chat_list"][1]["text"]);
             Assert.Equal(2, html.SuccessCount);
 
             var lines = File.ReadAllLines(Path.Combine(_folder, "Ann Lee.txt"));
@@ -123,10 +151,11 @@ namespace Export.Tests
             Assert.Equal(new[] { calls[0].DatetimeStr, calls[1].DatetimeStr }, lines.Skip(3).Select(p => p.Substring(100).Trim()));
             Assert.StartsWith("Amissed", File.ReadAllLines(Path.Combine(_folder, "555 0199.txt")).Last());
 
-            var page = File.ReadAllText(Path.Combine(_folder, "555 0100.html"));
-            Assert.Contains("'callname':'555 0100'", page);
-            Assert.Contains("{\"phoneNumber\":\"555 0100\",\"time\":\"" + calls[1].DatetimeStr.Replace("/", "\\/") + "\",\"type\":\"VvideoOutgoing\"}", page);
-            Assert.Contains("\"type\":\"Amissed\"", File.ReadAllText(Path.Combine(_folder, "555 0199.html")));
+            var page = PageData(Path.Combine(_folder, "555 0100.html"));
+            Assert.Equal("555 0100", (string)page["callname"]);
+            Assert.Equal(new[] { "Aincoming 555 0100 " + calls[0].DatetimeStr, "VvideoOutgoing 555 0100 " + calls[1].DatetimeStr },
+                page["call"].Select(p => p["type"] + " " + p["phoneNumber"] + " " + p["time"]));
+            Assert.Equal("Amissed", (string)PageData(Path.Combine(_folder, "555 0199.html"))["call"][0]["type"]);
         }
     }
 }

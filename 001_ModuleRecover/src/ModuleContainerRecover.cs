@@ -54,6 +54,7 @@ namespace Module.Recover
             RegisterForNavigation<WhatsAppDataDisPlayView, WhatsAppDataDisPlayViewModel>(NavigationName.WRAnalysis);
             RegisterForNavigation<WhatsAppDataDisPlayView>(NavigationName.cWhatsAppSelectData);
             RegisterForNavigation<WhatsAppDataImportView, WhatsAppDataImportViewModel>(NavigationName.RecoverWhatsApp);
+            RegisterForNavigation<FailurePromptView, FailurePromptViewModel>(NavigationName.FailurePromptView);
             RegisterForNavigation<SelectionFunctionView, SelectionFunctionViewModel>(NavigationName.Recover_SelectionFunction);
 
             // Deep, quick, SD card and chat app modes each have their own main view, followed by
@@ -80,6 +81,7 @@ namespace Module.Recover
             RegisterForNavigation<SRMainView, SRMainViewModel>(NavigationName.cSDCard);
             RegisterForNavigation<SRMainView>(NavigationName.SD_Card_RecoverView);
             RegisterForNavigation<SRNotConnectView, SRNotConnectViewModel>(NavigationName.SD_Card_RecoverView_NotConnected);
+            RegisterForNavigation<SRNotConnectedHelpView, SRNotConnectedHelpViewModel>(NavigationName.SD_Card_RecoverView_NotConnectedHelp);
             RegisterForNavigation<SRConnectedView, SRConnectedViewModel>(NavigationName.SD_Card_RecoverView_Connected);
             RegisterForNavigation<SRDataDisplayedView, SRDataDisplayedViewModel>(NavigationName.cSDCardSelectData);
             // Registered without a view model, so this view supplies or inherits its own data

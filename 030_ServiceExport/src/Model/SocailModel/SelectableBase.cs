@@ -75,7 +75,7 @@ namespace Service.Export.Model.SocailModel
         {
             get
             {
-                return isChecked;
+                return isChecked = true;
             }
             set
             {

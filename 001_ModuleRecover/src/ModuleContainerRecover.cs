@@ -40,9 +40,15 @@ namespace Module.Recover
         }
         public override void OnRegisterTypes()
         {
-            // The only dialog in the module; it is opened by dialog window name, not through
-            // region navigation.
+            // Dialogs are opened by dialog window name, not through region navigation.
             RegisterDialog<SDCardNotSupportView, SDCardNotSupportViewModel>(DialogWindowName.Recover_SDCardNotSupport);
+            RegisterDialog<InvalidDiskView, Module.Base.ViewModel.DialogWindow.DialogWindowBase>(DialogWindowName.InvalidDisk);
+            RegisterDialog<ChooseDeviceWindowView, ChooseDeviceWindowViewModel>(DialogWindowName.ChooseDeviceWindow);
+            RegisterDialog<NotifyAboutCallsManualBackupView, Module.Base.ViewModel.DialogWindow.DialogWindowBase>(DialogWindowName.NotifyAboutCallsManualBackup);
+            // The phone permission check (Module.Base's dialog, which reads its parameter under
+            // apiLevelRef) is opened under these names.
+            RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.Permission);
+            RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.cCheckPermissionDialog);
 
             // Each name a page navigates to must be registered here, or RequestNavigate with that
             // name finds no view to create; a page reached under several names is registered

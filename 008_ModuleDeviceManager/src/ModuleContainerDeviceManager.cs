@@ -39,6 +39,22 @@ namespace Module.DeviceManager
             RegisterDialog<View.DeviceManager.Window.OperationWaittingView, ViewModel.DeviceManager.Window.OperationWaittingViewModel>(DialogWindowName.FG11_WaittingWindow);
             RegisterDialog<View.DeviceManager.Window.FilesItemManageView, ViewModel.DeviceManager.Window.FilesItemManageViewModel>(DialogWindowName.RenameWindow);
             RegisterDialog<View.WhatsAppManager.Transfer.CloseiTunesEncryptedWindow, ViewModel.WhatsAppManager.Transfer.CloseiTunesEncryptedViewModel>(DialogWindowName.CloseiTunesEncryptedWindow);
+            RegisterDialog<View.DeviceManager.Window.OperationWaittingView, ViewModel.DeviceManager.Window.OperationWaittingViewModel>(DialogWindowName.DeviceCacheDialog);
+            RegisterDialog<View.DeviceManager.Window.ContactTransTipView, ViewModel.DeviceManager.Window.TipDialogViewModel>(DialogWindowName.ContactTransTip);
+            // The phone permission check (Module.Base's dialog, which reads its parameter under
+            // apiLevelRef) is opened under these names.
+            RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.AndroidPermission);
+            RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.AndroidPermissionDialog);
+            RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.AndroidPermissionWindow);
+            RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.AndroidSocialPermissionDialog);
+            RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.Module_Base_Dialog_AndroidPermissionWindow);
+            // WhatsApp transfer and restore dialogs.
+            RegisterDialog<View.WhatsAppManager.Windows.WhatsAppUsbDebugView, WhatsAppUsbDebugViewModel>(DialogWindowName.WhatsApp_Restore_Debug);
+            RegisterDialog<View.WhatsAppManager.Windows.RestoreInterruptTipsView, DialogWindowBase>(DialogWindowName.Whatsapp_Restore_Interrupt_Tips);
+            RegisterDialog<InstallOldWhatsAppView, DialogWindowBase>(DialogWindowName.OldWhatAppDialog);
+            RegisterDialog<View.WhatsAppManager.Windows.DialogProgressView, DialogWindowBase>(DialogWindowName.DialogProgress);
+            RegisterDialog<View.WhatsAppManager.Windows.WABackupPasswordTipView, ViewModel.DeviceManager.Window.TipDialogViewModel>(DialogWindowName.WABackupPasswordTipDialogWindow);
+            RegisterDialog<OldWhatsAppPermissionView, ViewModel.DeviceManager.Window.TipDialogViewModel>(DialogWindowName.PermissionPasswordUpdatedDialogWindow);
 
             // Navigation targets are looked up by their NavigationName key; a view navigated to
             // without a registration here cannot be resolved.

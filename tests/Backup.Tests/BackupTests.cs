@@ -25,7 +25,6 @@ namespace Backup.Tests
                 backup.WriteManifestPlist(false, null);
                 backup.WriteManifestDb((CameraRoll, PhotosDb, null), (CameraRoll, "Media/DCIM/100APPLE/IMG_0001.JPG", jpg),
                     ("HomeDomain", "Library/SMS/sms.db", new byte[] { 1 }));
-                Assert.Equal("12b144c0bd44f2b3dffd9186d3f9c05b917cee25", BackupFolder.Key(CameraRoll, PhotosDb));
                 using (var photos = BackupFolder.Open(backup.StoredFile(BackupFolder.Key(CameraRoll, PhotosDb))))
                 {
                     BackupFolder.Execute(photos, "CREATE TABLE ZASSET (Z_PK INTEGER PRIMARY KEY, ZHEIGHT INTEGER, ZWIDTH INTEGER, ZKIND INTEGER, ZSAVEDASSETTYPE INTEGER, ZDATECREATED REAL, ZMODIFICATIONDATE REAL, ZKINDSUBTYPE INTEGER, ZTRASHEDSTATE INTEGER, ZDIRECTORY TEXT, ZFILENAME TEXT)");

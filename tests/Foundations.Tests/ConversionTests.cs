@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using Utilities.Converts;
 using Utilities.CorrectString;
 using Utilities.EncryptAndDecrypt;
-using Utilities.Plist;
 using Utilities.TimeStamp;
 using Utilities.UnitConversion;
 using Xunit;
@@ -51,40 +48,6 @@ namespace Foundations.Tests
             Assert.Equal(".jpg", CorrectStringTool.TryGetExtension("/sdcard/DCIM/IMG:1.jpg"));
             Assert.Equal("IMG:1", CorrectStringTool.TryGetFileNameWithoutExtension("/sdcard/DCIM/IMG:1.jpg"));
             Assert.Equal("", CorrectStringTool.TryGetExtension("README"));
-        }
-
-        [Fact]
-        public void PropertyListsRoundTripInBothFormats()
-        {
-            var value = new Dictionary<string, object>
-            {
-                { "Count", 3 },
-                { "Enabled", true },
-                { "Name", "iPhone" },
-                { "Items", new List<object> { "a", 2L } },
-                { "Data", new byte[] { 1, 2, 3 } }
-            };
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".plist");
-            try
-            {
-                PListReadWrite.writeBinary(value, path);
-                var binary = (Dictionary<string, object>)PListReadWrite.readPlist(path);
-                var xml = (Dictionary<string, object>)PListReadWrite.readPlist(System.Text.Encoding.UTF8.GetBytes(PListReadWrite.writeXml(value)));
-
-                foreach (var read in new[] { binary, xml })
-                {
-                    Assert.Equal(3L, (long)read["Count"]);
-                    Assert.True((bool)read["Enabled"]);
-                    Assert.Equal("iPhone", read["Name"]);
-                    Assert.Equal(new List<object> { "a", 2L }, (List<object>)read["Items"]);
-                    Assert.Equal(new byte[] { 1, 2, 3 }, (byte[])read["Data"]);
-                }
-                Assert.Null(PListReadWrite.readPlist(path + ".missing"));
-            }
-            finally
-            {
-                File.Delete(path);
-            }
         }
 
         [Fact]

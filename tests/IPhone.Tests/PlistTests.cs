@@ -27,6 +27,7 @@ namespace IPhone.Tests
                 string binary = Path.Combine(folder.Path, "settings.bin.plist");
                 PListReadWrite.writeBinary(read, binary);
                 Assert.Equal(read, CommonTools.ReadExportSettingConfig(binary));
+                Assert.Equal(read, PListReadWrite.readPlist(System.Text.Encoding.UTF8.GetBytes(PListReadWrite.writeXml(read))));
             }
         }
 

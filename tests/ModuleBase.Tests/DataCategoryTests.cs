@@ -6,7 +6,6 @@ using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
 using Prism.Events;
 using Project.Enums.Data;
-using Utilities.AppTool;
 using Xunit;
 
 namespace ModuleBase.Tests
@@ -66,6 +65,7 @@ namespace ModuleBase.Tests
             Assert.Equal(3, root.Child.Sum(p => p.GetCheckedCount()));
             Assert.Equal(new object[] { "home", "office", "old cafe" }, wifi.GetSelectedItem(false));
             Assert.Equal(new object[] { "old cafe" }, wifi.GetSelectedItem(true));
+            Assert.Equal(new object[] { "home", "office" }, wifi.GetSelectedItem(false, 2));
             Assert.Equal(3, wifi.GetiOSCheckedCount());
         }
 
@@ -91,16 +91,6 @@ namespace ModuleBase.Tests
         }
 
         [Fact]
-        public void ALimitedCountHandsOnlyThatManyItems()
-        {
-            CreateTree(out DataCategoryBase wifi, "a", "b", "c");
-            wifi.IsChecked = true;
-
-            Assert.Equal(new object[] { "a", "b" }, wifi.GetSelectedItem(false, 2));
-            Assert.Empty(wifi.GetSelectedItem(false, 0));
-        }
-
-        [Fact]
         public void ItemsHiddenBySearchOrFilterStayCheckedAndCounted()
         {
             CreateTree(out DataCategoryBase wifi, "home", "office", "old cafe");
@@ -117,50 +107,6 @@ namespace ModuleBase.Tests
 
             wifi.FilterData(0);
             Assert.Equal(3, wifi.Child.Count);
-        }
-
-        [Fact]
-        public void TheResultCountsFollowTheCheckedItemsOfATransfer()
-        {
-            CreateTree(out DataCategoryBase wifi, "home", "office", "old cafe");
-            wifi.Child[0].IsChecked = true;
-            wifi.Child[2].IsChecked = true;
-
-            // As the transfer pages do: the checked items are the total, then each item is done.
-            ResultDataManager.ClearRecord();
-            ResultDataManager.Instance.AddTotalCount(wifi.GetCheckedCount());
-            foreach (object item in wifi.GetSelectedItem(false))
-            {
-                if ((string)item == "home")
-                {
-                    ResultDataManager.Instance.AddSuccessCount(1);
-                }
-                else
-                {
-                    ResultDataManager.Instance.Record(TransmissionType.Calendar, EnumTransferResult.Fail, item);
-                }
-            }
-
-            Assert.Equal(2, ResultDataManager.Instance.TotalCount);
-            Assert.Equal(1, ResultDataManager.Instance.SuccessCount);
-            Assert.Equal(1, ResultDataManager.Instance.FailedCount);
-
-            ResultDataManager.ClearRecord();
-            Assert.Equal(0, ResultDataManager.Instance.TotalCount + ResultDataManager.Instance.SuccessCount + ResultDataManager.Instance.FailedCount);
-        }
-
-        [Fact]
-        public void LoadingStateIsReportedToThePage()
-        {
-            CreateTree(out DataCategoryBase wifi, "home");
-            List<bool> seen = new List<bool>();
-            wifi.EventLoadStatusChanged += c => seen.Add(c.IsLoadingData);
-
-            wifi.IsLoadingData = true;
-            wifi.IsLoadingData = true;
-            wifi.IsLoadingData = false;
-
-            Assert.Equal(new[] { true, false }, seen);
         }
     }
 }

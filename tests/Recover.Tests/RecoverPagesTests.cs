@@ -220,6 +220,15 @@ namespace Recover.Tests
                 Assert.Equal(nameof(NavigationName.SD_Card_RecoverView_NotConnected), navigation.Source);
                 Assert.Equal(NavigationName.SD_Card_RecoverView_NotConnectedHelp, guide.NextViewName);
             }
+
+            // The help page (reached with the card list next, as the not-connected page sets it when
+            // a card comes) goes on to the card list and leads the list's Next to the card's data.
+            guide.NextViewName = NavigationName.SD_Card_RecoverView_Connected;
+            var help = new Module.Recover.ViewModel.Analysis.SDCard.Guid.SRNotConnectedHelpViewModel();
+            help.OnNavigatedTo(new NavigationContext(new NavigationService(), null, navigation.Parameters));
+            help.CommandNext.Execute(null);
+            Assert.Equal(nameof(NavigationName.SD_Card_RecoverView_Connected), LastNavigation().Source);
+            Assert.Equal(NavigationName.cSDCardSelectData, guide.NextViewName);
         }
 
         [Fact]

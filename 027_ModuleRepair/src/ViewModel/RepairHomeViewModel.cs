@@ -100,7 +100,8 @@ namespace Module.Repair.ViewModel
                 {
                     // With no device at all, the connection instructions are opened and the guide
                     // is shown as well.
-                    base.OpenDialogWindow(DialogWindowName.ConnectingInstructionsDialog, "", true);
+                    base.OpenDialogWindow(DialogWindowName.NotUSBConnectView, "", true);
+
                     moduleParameter.SubmitAction(EventAction.EA_Repair_Method_CableConnection_Select1, TrackingLableType.By, new object[] { "Click" });
                     this.OnNext();
                 }

@@ -71,7 +71,7 @@ namespace Module.Recover.ViewModel.Complete
                 // not selected.
                 if (Parameter.DeviceRecoverParameter?.SelectedData.ContainsKey(DataCategory.cMedia) ?? false)
                 {
-                    AddDialogWindowParameter(DialogWindowParameter.cAndroidPermissionParameter,
+                    AddDialogWindowParameter(DialogWindowParameter.apiLevelRef,
                         new AndroidPermissionParameter()
                         {
                             deviceNumber = Parameter.DeviceRecoverParameter.DeviceNumber,

@@ -76,7 +76,7 @@ namespace Module.Recover.ViewModel.Transmission
         private void _goolgeRetore_CompleteEvent(bool msg)
         {
             // First throws if the transfer data has no call log category.
-            var callLog = _recoverParameter.whatsAppRecoveryParameter.TransferData.Where(j => j.Key == DataCategory.WhatsAppCallLog).First().Value;
+            var callLog = _recoverParameter.whatsAppRecoveryParameter.TransferData.Where(j => j.Key == DataCategory.CallLog).First().Value;
             // After a successful restore to a device that included call logs, the user is told
             // that calls need a manual backup.
             if (msg && _recoverParameter.IsToDevice && callLog.Count != 0)

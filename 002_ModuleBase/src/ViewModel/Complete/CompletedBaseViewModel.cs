@@ -390,7 +390,8 @@ namespace Module.Base.ViewModel.Complete
 
         protected void OpenFailedReason()
         {
-            OpenDialogWindow(DialogWindowName.FailedReason, "", true);
+            OpenDialogWindow(DialogWindowName.CheckReasonView, "", true);
+
         }
     }
 }

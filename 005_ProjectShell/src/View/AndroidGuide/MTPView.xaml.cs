@@ -13,7 +13,10 @@ namespace Project.Shell.View.AndroidGuide
         public MTPView()
         {
             this.InitializeComponent();
+            // The view model's LoadedCommand fills the pictures once the view is shown.
+            Loaded += (sender, e) => (DataContext as Project.Shell.ViewModel.AndroidGuide.MTPViewModel)?.LoadedCommand.Execute(e);
         }
+
 
         private void StackPanel_SizeChanged(object sender, System.Windows.SizeChangedEventArgs e)
         {

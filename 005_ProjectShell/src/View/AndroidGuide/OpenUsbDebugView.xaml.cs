@@ -15,7 +15,10 @@ namespace Project.Shell.View.AndroidGuide
         public OpenUsbDebugView()
         {
             InitializeComponent();
+            // The view model's LoadedCommand finds this view's named parts and sets the first brand.
+            Loaded += (sender, e) => (DataContext as OpenUsbDebugViewModel)?.LoadedCommand.Execute(e);
         }
+
 
         /// <summary>
         /// Assumes the DataContext is an OpenUsbDebugViewModel; any other context makes the cast

@@ -180,7 +180,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                 {
                     param.checkPermissionType = CheckPermissionType.MessageAndShare;
                 }
-                AddDialogWindowParameter(DialogWindowParameter.AndroidPermissionParameter, param);
+                AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, param);
                 // If the user closes or fails the permission dialog, the method stops before
                 // anything is recorded or any navigation happens.
                 if (!OpenDialogWindow(DialogWindowName.AndroidPermissionWindow))
@@ -418,7 +418,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                     deviceNumber = DeviceNumber,
                     checkPermissionType = CheckPermissionType.AndroidShare
                 };
-                AddDialogWindowParameter(DialogWindowParameter.AndroidPermissionParameter, param);
+                AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, param);
                 // The permission dialog for the source is opened before any category is queried.
                 OpenDialogWindow(DialogWindowName.AndroidPermissionWindow);
 

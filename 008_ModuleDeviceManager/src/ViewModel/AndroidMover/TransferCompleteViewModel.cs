@@ -174,7 +174,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
 
         public override void OnCommandRightButton()
         {
-            base.OpenDialogWindow(DialogWindowName.Module_Base_Feedback_FailedReason, "", true);
+            base.OpenDialogWindow(DialogWindowName.CheckReasonView, "", true);
         }
 
         public override void OnGoBackEvent()

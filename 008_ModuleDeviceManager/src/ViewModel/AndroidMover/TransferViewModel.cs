@@ -148,7 +148,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                     AndroidPermissionParameter androidPermissionParameter = new AndroidPermissionParameter();
                     androidPermissionParameter.deviceNumber = this._parameter.TargetSerialNumber;
                     androidPermissionParameter.checkPermissionType = Module.Base.ViewModel.Windows.Dialog.CheckPermissionType.ExerciseRing;
-                    base.AddDialogWindowParameter(DialogWindowParameter.double_Module_Dialog_Android_Permission_CheckPermissionType, androidPermissionParameter);
+                    base.AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, androidPermissionParameter);
                     base.OpenDialogWindow(DialogWindowName.Module_Base_Dialog_AndroidPermissionWindow, "", true);
                 });
             }

@@ -274,7 +274,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                     parameter.checkPermissionType = 3;
                 }
 
-                AddDialogWindowParameter(DialogWindowParameter.AndroidPermissionParameter, parameter);
+                AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, parameter);
                 // If the dialog is declined, the page stays put. SelectedData stays filled and is
                 // cleared on the next attempt.
                 if (!OpenDialogWindow(DialogWindowName.AndroidSocialPermissionDialog))
@@ -452,7 +452,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                 if (iOSDevice.GetDeviceBackUpEncryption())
                 {
                     Core.Tracing.TracingUserAction.Instance.SubmitAction(EventCategory.Backup, EventAction.Ios_Pop_Backup_Pwd, "1", null);
-                    OpenDialogWindow(DialogWindowName.EncryptionBackupDialog);
+                    OpenDialogWindow(DialogWindowName.CloseEncryptBackupView);
                     return;
                 }
 
@@ -488,11 +488,11 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
         {
             if (obj)
             {
-                this.OpenDialogWindow(DialogWindowName.EncryptionBackupInputPasscode);
+                this.OpenDialogWindow(DialogWindowName.InputScreenPasscodeView);
             }
             else
             {
-                Module.Base.Utilities.DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.EncryptionBackupInputPasscode);
+                Module.Base.Utilities.DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.InputScreenPasscodeView);
             }
         }
 
@@ -502,7 +502,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
             // also closes any passcode prompt that is still open.
             if (IsWaittingAnimation)
             {
-                Module.Base.Utilities.DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.EncryptionBackupInputPasscode);
+                Module.Base.Utilities.DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.InputScreenPasscodeView);
             }
 
             IsWaittingAnimation = false;
@@ -799,7 +799,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
             Core.Tracing.TracingUserAction.Instance.SubmitAction(EventCategory.Backup, EventAction.Pop_iCloud, "1", null);
             this.AddDialogWindowParameter(DialogWindowParameter.CategoryType, category.CategoryName);
             string skip = "Skip";
-            if (this.OpenDialogWindow(DialogWindowName.ICloundDialog))
+            if (this.OpenDialogWindow(DialogWindowName.CloseiCloudView))
             {
                 skip = "Refresh";
                 category.IsLoadingData = true;

@@ -454,9 +454,9 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                         // its arguments. The list is only refreshed when the window reports
                         // success.
                         Func<object, object, bool> waittingOpenedDel = OnWaittingWindowOpened;
-                        this.AddDialogWindowParameter(DialogWindowParameter.WaittingWindow_Parameter2, waittingOpenedDel);
-                        this.AddDialogWindowParameter(DialogWindowParameter.WaittingWindow_Parameter3, btn.ButtonType);
-                        this.AddDialogWindowParameter(DialogWindowParameter.WaittingWindow_Parameter4, operationItems);
+                        this.AddDialogWindowParameter(DialogWindowParameter.Operation, waittingOpenedDel);
+                        this.AddDialogWindowParameter(DialogWindowParameter.Operation_Par1, btn.ButtonType);
+                        this.AddDialogWindowParameter(DialogWindowParameter.Operation_Par2, operationItems);
                         if (this.OpenDialogWindow(DialogWindowName.FG11_WaittingWindow) == true)
                         {
                             this.OnRefresh();
@@ -482,7 +482,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
         //可作为参数的方法
         private bool OnWaittingWindowOpened(object par1, object par2)
         {
-            // The arguments arrive in the order Parameter3 then Parameter4, set in
+            // The arguments arrive in the order Operation_Par1 then Operation_Par2, set in
             // OnToolButtonClick, and are cast to exactly those types.
             ToolButtonType toolButtonType = (ToolButtonType)par1;
             List<DataItemBase> operationItems = (List<DataItemBase>)par2;

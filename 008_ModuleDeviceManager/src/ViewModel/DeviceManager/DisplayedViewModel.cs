@@ -408,7 +408,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
         private void OnAddAlbum()
         {
             ModuleParameter.SubmitAction(Core.Tracing.Enum.EventAction.CLICK_PHOTO_NEW_ALBUM, "By:Click");
-            DialogWindowResult result = OpenDialogWindowNew(DialogWindowName.CreateAlbum);
+            DialogWindowResult result = OpenDialogWindowNew(DialogWindowName.CreateAlbumWindow);
             if (result != null && result.Result)
             {
                 bool isexits = false;
@@ -542,7 +542,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                         OpenConfirmationWindow(string.Format(GetResourceValue("NotSupport_MIMessage"), (device.DeviceInfo.deviceName)));
                         return;
                     }
-                    AddDialogWindowParameter(DialogWindowParameter.PermissionParameter, new AndroidPermissionParameter
+                    AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, new AndroidPermissionParameter
                     {
                         deviceNumber = _parameter.DeviceNumber,
                         checkPermissionType = 1
@@ -558,7 +558,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                     BrandEnum brand = BrandTool.GetBrand(AndroidDeviceTool.Instance.GetDeviceFromSerialNumber("").Brand);
                     if (brand == BrandEnum.Oppo || brand == BrandEnum.Realme)
                     {
-                        flag = OpenDialogWindow(DialogWindowName.EncryptionBackupHelpCenter);
+                        flag = OpenDialogWindow(DialogWindowName.AppTipConfirmationView);
                     }
                 }
                 if (!flag)
@@ -595,13 +595,13 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 // The delete itself runs through the cache dialog, which calls DeleteDataCallBack
                 // with the selected list as its second argument.
                 var deletedata = new Func<object, object, bool>(DeleteDataCallBack);
-                AddDialogWindowParameter(DialogWindowParameter.FucCallback, deletedata);
-                AddDialogWindowParameter(DialogWindowParameter.ButtonType, ToolButtonType.Delete);
-                AddDialogWindowParameter(DialogWindowParameter.Param, list);
+                AddDialogWindowParameter(DialogWindowParameter.Operation, deletedata);
+                AddDialogWindowParameter(DialogWindowParameter.Operation_Par1, ToolButtonType.Delete);
+                AddDialogWindowParameter(DialogWindowParameter.Operation_Par2, list);
                 OpenDialogWindow(DialogWindowName.DeviceCacheDialog);
                 // The permission dialog opens after the cache dialog, whether that dialog
                 // succeeded or not.
-                AddDialogWindowParameter(DialogWindowParameter.PermissionParameter, new AndroidPermissionParameter
+                AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, new AndroidPermissionParameter
                 {
                     deviceNumber = _parameter.DeviceNumber,
                     checkPermissionType = 2
@@ -1264,7 +1264,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 {
                     var paramswhatapp = new DialogParameters();
                     paramswhatapp.Add("Brand", device.DeviceInfo.deviceBrand.ToLower());
-                    flag = OpenDialogWindow(DialogWindowName.EncryptionBackupHelpCenter,paramswhatapp);
+                    flag = OpenDialogWindow(DialogWindowName.AppTipConfirmationView,paramswhatapp);
                 }
             }
             if (!flag)
@@ -1590,7 +1590,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             // dialog opens when nothing will be sent.
             if (SelectedCategory.CategoryType == DataCategory.SMS)
             {
-                AddDialogWindowParameter(DialogWindowParameter.PermissionParameter, new AndroidPermissionParameter
+                AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, new AndroidPermissionParameter
                 {
                     deviceNumber = targetNumber,
                     checkPermissionType = 3

@@ -386,7 +386,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
 
 		private void OpenPermissionCheckDialog()
 		{
-			AddDialogWindowParameter(DialogWindowParameter.AndroidPermissionParameter, new AndroidPermissionParameter
+			AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, new AndroidPermissionParameter
 			{
 				deviceNumber = Parameter.TargetNumber,
 				checkPermissionType = 2

@@ -217,7 +217,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 deviceNumber = arg,
                 checkPermissionType = 0,
             };
-            this.AddDialogWindowParameter(DialogWindowParameter.Permission, parAlarm);
+            this.AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, parAlarm);
             return this.OpenDialogWindow(DialogWindowName.AndroidPermission);
 
         }

@@ -126,17 +126,17 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 				switch (Parameter.FunctionType)
 				{
 					case WhatsAppFunctionType.Backup:
-						OpenDialogWindowNew(DialogWindowName.ClickButtonTrigger, "");
+						OpenDialogWindowNew(DialogWindowName.FeedBackView, "");
 						break;
 					case WhatsAppFunctionType.Transfer:
 						TracingUserAction.Instance.SubmitAction(EventCategory.WAppTransfer, EventAction.WAppTransferFinishClick,
 							"Click: Feedback");
-						OpenDialogWindowNew(DialogWindowName.ClickButtonTrigger, "");
+						OpenDialogWindowNew(DialogWindowName.FeedBackView, "");
 						break;
 					case WhatsAppFunctionType.Restore:
 						TracingUserAction.Instance.SubmitAction(EventCategory.WAppRestore, EventAction.WAppRestoreFinishClick,
 							"Click: Feedback");
-						OpenDialogWindowNew(DialogWindowName.ClickButtonTrigger, "");
+						OpenDialogWindowNew(DialogWindowName.FeedBackView, "");
 						break;
 				}
 			}

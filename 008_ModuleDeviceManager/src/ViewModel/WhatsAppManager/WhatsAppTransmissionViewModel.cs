@@ -304,11 +304,11 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
             {
                 // True opens the passcode hint dialog and false closes it, so the dialog follows
                 // the state reported by the Apple backup.
-                this.OpenDialogWindow(DialogWindowName.EBackupTip);
+                this.OpenDialogWindow(DialogWindowName.InputScreenPasscodeView);
             }
             else
             {
-                DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.EBackupTip);
+                DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.InputScreenPasscodeView);
             }
         }
 

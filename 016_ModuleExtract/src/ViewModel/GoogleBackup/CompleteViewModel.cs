@@ -272,7 +272,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
                 // the list of failed items.
                 CompleteTip = UITool.CreateClickTextBlock(GetResourceValue(resultTip).Format(faildCount.ToString(), "XXXX"), GetBrushValue("SDCardRecvoer_Finished_CheckReason"), "XXXX", GetResourceValue("SDCardRecvoer_Finished_CheckReason"), new DelegateCommand(() =>
                 {
-                    OpenDialogWindow(DialogWindowName.LookFaildList, "", true);
+                    OpenDialogWindow(DialogWindowName.CheckReasonView, "", true);
                 })); CompleteTitle = GetResourceValue("Extract_Transfer_Failed_Title");
             }
             else
@@ -291,7 +291,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
                 CompleteTip = UITool.CreateClickTextBlock(GetResourceValue(resultTip).Format(successCount.ToString(), faildCount.ToString(), 0),
                     GetBrushValue("SDCardRecvoer_Finished_CheckReason"), "XXXX", GetResourceValue("SDCardRecvoer_Finished_CheckReason"), new DelegateCommand(() =>
                 {
-                    OpenDialogWindow(DialogWindowName.LookFaildList, "", true);
+                    OpenDialogWindow(DialogWindowName.CheckReasonView, "", true);
                 }));
                 CompleteTitle = GetResourceValue("Extract_Transfer_PartialSuccess_Title");
             }

@@ -113,7 +113,8 @@ namespace Module.Extract.ViewModel.SIMCard
             ModuleParameter.IsTransferSuccess = obj;
             // The parameter carrying IsTransferSuccess must be registered before navigating so the
             // result screen receives it.
-            AddNavigateParameter(NavigationParameter.ModuleParamater, ModuleParameter);
+            AddNavigateParameter(NavigationParameter.Param, ModuleParameter);
+
             RequestNavigate(RegionNames.Extract_SwitchFunction, NavigationName.WebPage_ExtractTransferComplete);
         }
     }

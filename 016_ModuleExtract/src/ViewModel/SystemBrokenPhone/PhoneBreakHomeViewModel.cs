@@ -74,7 +74,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             // unless the device is a non-Samsung one.
             if (!AndroidConnect.Instance.IsHasUsbDevice)
             {
-                OpenDialogWindow(DialogWindowName.NotFoundUsbDeiceView);
+                OpenDialogWindow(DialogWindowName.NotUSBConnectView);
             }
             if (AndroidConnect.Instance.IsHasNotSamsungDevice)
             {

@@ -129,7 +129,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
             // Type 0 is the permission check used before scanning; OnCommandToDevice uses type 1
             // before writing messages back.
             androidPermissionParameter.checkPermissionType = 0;
-            AddDialogWindowParameter(DialogWindowParameter.AnalysisFailedMessage, androidPermissionParameter);
+            AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, androidPermissionParameter);
             OpenDialogWindow(DialogWindowName.Permission, "", true);
 
             // Message_Attachment is skipped here because it is not queried on its own.
@@ -580,7 +580,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
             AndroidPermissionParameter androidPermissionParameter = new AndroidPermissionParameter();
             androidPermissionParameter.deviceNumber = _deviceRecoverParameter.DeviceNumber;
             androidPermissionParameter.checkPermissionType = 1;
-            AddDialogWindowParameter(DialogWindowParameter.AnalysisFailedMessage, androidPermissionParameter);
+            AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, androidPermissionParameter);
             if (!OpenDialogWindow(DialogWindowName.Permission))
             {
                return;

@@ -147,7 +147,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                 parameters.Add("WhatsApp_Debug_BrandType", _CurrentDevice.Brand);
                 // On these brands navigation happens only if the confirm dialog returns true.
                 // Declining leaves the screen and its disconnect subscription in place.
-                if (this.OpenDialogWindow(Project.Enums.Control.DialogWindowName.ConfirmDialog, parameters, ""))
+                if (this.OpenDialogWindow(Project.Enums.Control.DialogWindowName.WhatsApp_Restore_Debug, parameters, ""))
                 {
                     UnregistEvent();
                     RequestNavigate("Recover_SwitchFunction", Project.Enums.Control.NavigationName.RecoverWhatsApp);

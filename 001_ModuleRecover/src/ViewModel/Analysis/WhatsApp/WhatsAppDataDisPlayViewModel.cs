@@ -101,8 +101,8 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                 if (Items.Any() || Items.Any(j => j.Child.Count > 0))
                 {
                     DialogParameters parameters = new DialogParameters();
-                    parameters.Add(DialogWindowParameter.RecoverFilterDataParameter.ToString(), TransferData);
-                    if (OpenDialogWindowNew(DialogWindowName.RecoverTransferDataWindow, parameters, "", true).Result)
+                    parameters.Add(DialogWindowParameter.DataTypes.ToString(), TransferData);
+                    if (OpenDialogWindowNew(DialogWindowName.ExportFomatView, parameters, "", true).Result)
                     {
                         RequestNavigate(NavigationRegionName.Recover_SwitchFunction, NavigationName.ExtractPage);
                     }
@@ -133,7 +133,7 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                 return;
             }
 
-            AdbDevice AdbDevice = chooseDeviceResult.Parameters.GetValue<AdbDevice>(DialogWindowParameter.chooseDevice.ToString());
+            AdbDevice AdbDevice = chooseDeviceResult.Parameters.GetValue<AdbDevice>(DialogWindowParameter.Result.ToString());
             recoverModuleParameter.whatsAppRecoveryParameter._currentDevice = AdbDevice;
 
             var Items = new List<DataItemBase>();

@@ -104,13 +104,13 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                     }
                     else
                     {
-                        OpenDialogWindow(DialogWindowName.AndoridUSBDebuggingGuideWindow);
+                        OpenDialogWindow(DialogWindowName.OpenUsbDebugView);
                     }
 
                     break;
                 case "MTP":
                     TracingUserAction.Instance.SubmitAction(EventCategory.Event, "Select the MTP/PTP");
-                    OpenDialogWindow(DialogWindowName.AndoridiPTPGuideWindow);
+                    OpenDialogWindow(DialogWindowName.MTPView);
                     break;
                 case "Help":
                     TracingUserAction.Instance.SubmitAction(EventCategory.Event, "Still cannot be connected");
@@ -248,7 +248,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                 case ConnectErrorType.USBUnauthorized:
                     // The offline guide is closed so that only one USB debugging guide is shown,
                     // whichever branch runs.
-                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AndoridUSBDebuggingGuideWindow);
+                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.OpenUsbDebugView);
                     if (Service.DllResSvrLibrary.Resister.RegisterTools.GetInstence().VerifyInternetConnected())
                     {
                         //close the current dialog first
@@ -261,15 +261,15 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                     }
                     else
                     {
-                        result = OpenDialogWindow(DialogWindowName.AndoridUSBDebuggingGuideWindow);
+                        result = OpenDialogWindow(DialogWindowName.OpenUsbDebugView);
                     }
                     break;
                 case ConnectErrorType.InstallAPKAfterRefuse:
                     //确保Dialog窗口是最新设备的提示窗口
-                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.GuideViewRebootHuaweiToFunction);
+                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AppTipConfirmationView);
                     var pamater = new DialogParameters();
                     pamater.Add("Brand", arg.brandType.ToString().ToLower());
-                    result = OpenDialogWindow(DialogWindowName.GuideViewRebootHuaweiToFunction, pamater);
+                    result = OpenDialogWindow(DialogWindowName.AppTipConfirmationView, pamater);
                     break;
                 case ConnectErrorType.StartupAppFailed:
                     OpenConfirmationWindow(GetResourceValue("Alert_Launch_Error_SubTitle"), ConfirmWindowButtonType.Sure,"", "", "");
@@ -277,14 +277,14 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                 case ConnectErrorType.OpenMTP:
                     // Close then reopen, so that a repeated error leaves one fresh dialog instead
                     // of a stale one.
-                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AndoridiPTPGuideWindow);
-                    result = OpenDialogWindow(DialogWindowName.AndoridiPTPGuideWindow);
+                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.MTPView);
+                    result = OpenDialogWindow(DialogWindowName.MTPView);
                     break;
                 case ConnectErrorType.OpenUSBDebug:
                     // Close then reopen, so that a repeated error leaves one fresh dialog instead
                     // of a stale one.
-                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AndroidTransferGuildWindow);
-                    result = OpenDialogWindow(DialogWindowName.AndroidTransferGuildWindow);
+                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.OpenUsbDebugView);
+                    result = OpenDialogWindow(DialogWindowName.OpenUsbDebugView);
                     break;
                 default:
                     break;
@@ -339,7 +339,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
         {
             // This dialog is not closed by CloseOpenedWindow, so it stays open through later
             // connection events.
-            return OpenDialogWindow(DialogWindowName.AndroidClosedSecurityFolder);
+            return OpenDialogWindow(DialogWindowName.CloseSecureFolderView);
         }
         /// <summary>
         /// 设备连接事件
@@ -381,10 +381,10 @@ namespace Module.Base.ViewModel.CommonControl.Guide
         /// </summary>
         private void CloseOpenedWindow()
         {
-            DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AndoridUSBDebuggingGuideWindow);
-            DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.GuideViewRebootHuaweiToFunction);
-            DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AndoridiPTPGuideWindow);
-            DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AndroidTransferGuildWindow);
+            DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.OpenUsbDebugView);
+            DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.AppTipConfirmationView);
+            DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.MTPView);
+            DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.OpenUsbDebugView);
             DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.UsbDebuggingGuideOnlineWindow);
         }
 

@@ -207,7 +207,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager.Guide
                         deviceNumber = this._deviceManagerModuleParameter.DeviceNumber,
                         checkPermissionType = AndroidPermissionParameter.checkPermissionEmainType.LoadCheck
                     };
-                    base.AddDialogWindowParameter(DialogWindowParameter.Permission, permissionParameter);
+                    base.AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, permissionParameter);
                     base.OpenDialogWindow(Project.Enums.Control.DialogWindowName.AndroidPermission, "", true);
                 }
                 // The total is taken before the tasks start; the wait below depends on each task

@@ -119,8 +119,8 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Restore
                 if (transferList.Count > 0)
                 {
                     DialogParameters parameters = new DialogParameters();
-                    parameters.Add(DialogWindowParameter.WhatsAppTransferData.ToString(), transferList);
-                    var dresult = OpenDialogWindowNew(DialogWindowName.WhatsApp_Backup_Restore, parameters);
+                    parameters.Add(DialogWindowParameter.DataTypes.ToString(), transferList);
+                    var dresult = OpenDialogWindowNew(DialogWindowName.ExportFomatView, parameters);
                     // Nothing is logged and no navigation happens if the user cancels the format
                     // dialog.
                     if (dresult.Result)
@@ -134,7 +134,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Restore
                             {
                                 if (!CheckEdge())
                                 {
-                                    OpenDialogWindow(DialogWindowName.NoticeEdge);
+                                    OpenDialogWindow(DialogWindowName.InstallEdgeView);
                                     if(!CheckEdge())
                                     {
                                         WriteWarning("not installed edge");

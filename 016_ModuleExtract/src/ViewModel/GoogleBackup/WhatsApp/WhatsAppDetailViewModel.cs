@@ -119,8 +119,8 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
             else if (lst1.Any() || lst1.Any(j => j.Child.Count > 0))
             {
                 DialogParameters parameters = new DialogParameters();
-                parameters.Add(DialogWindowParameter.TransferData.ToString(), dic);
-                DialogWindowResult name = OpenDialogWindowNew(Project.Enums.Control.DialogWindowName.SelectGoogleTransferDestinationWindow,
+                parameters.Add(DialogWindowParameter.DataTypes.ToString(), dic);
+                DialogWindowResult name = OpenDialogWindowNew(Project.Enums.Control.DialogWindowName.ExportFomatView,
                     parameters);
                 if (name.Result)
                 {
@@ -137,11 +137,12 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
             {
                 extract.googleParameter.socialDetailModel = detailModel;
             }
-            DialogWindowResult name = OpenDialogWindowNew(Project.Enums.Control.DialogWindowName.SelectTransferToDeviceWindow);
+            DialogWindowResult name = OpenDialogWindowNew(Project.Enums.Control.DialogWindowName.DeviceConnectionView);
             if (name.Result)
             {
                 IDialogParameters ps = name.Parameters;
-                AdbDevice device = ps.GetValue<AdbDevice>(DialogWindowParameter.Device.ToString());
+                AdbDevice device = ps.GetValue<AdbDevice>(DialogWindowParameter.Result.ToString());
+
                 extract._currentDevice = device;
                 List<DataItemBase> lst1 = new List<DataItemBase>();
                 lst1.AddRange(GetSelectData(false));

@@ -221,12 +221,12 @@ namespace Module.Extract.ViewModel.GoogleBackup
             {
                 case "Debug":
                     TracingUserAction.Instance.SubmitAction(EventCategory.UserInterfaces, "How to Turn on USB debug", values: null, userAction: false);
-                    OpenDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_HowToDebug, isModel: true);
+                    OpenDialogWindow(DialogWindowName.OpenUsbDebugView, isModel: true);
                     break;
 
                 case "MTP":
                     TracingUserAction.Instance.SubmitAction(EventCategory.UserInterfaces, "Select the MTP/PTP", values: null, userAction: false);
-                    OpenDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_MTP, isModel: true);
+                    OpenDialogWindow(DialogWindowName.MTPView, isModel: true);
                     break;
 
                 case "Help":
@@ -424,7 +424,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
                 case ConnectErrorType.OpenUSBDebug:
                     // The debug guide is closed first so that, when offline, the reopen below does
                     // not leave two copies open.
-                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_HowToDebug);
+                    DialogWindowTool.Instance.CloseDialogWindow(DialogWindowName.OpenUsbDebugView);
                     // Online, the brand-specific no-device page is shown. Offline, the local USB
                     // debugging guide is shown instead.
                     if (RegisterTools.GetInstence().VerifyInternetConnected()) //网络是否通
@@ -435,7 +435,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
                         isSuccess = OpenDialogWindow(DialogWindowName.Common_NoDeviceLab, param);
                     }
                     else
-                        isSuccess = OpenDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_HowToDebug, isModel: true);
+                        isSuccess = OpenDialogWindow(DialogWindowName.OpenUsbDebugView, isModel: true);
                     break;
                 case ConnectErrorType.USBUnauthorized:
                     DialogParameters parameter = new DialogParameters();
@@ -446,7 +446,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
                     OpenConfirmationWindow(GetResourceValue("Alert_Launch_Error_SubTitle"));
                     break;
                 case ConnectErrorType.OpenMTP:
-                    isSuccess = OpenDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_MTP, isModel: true);
+                    isSuccess = OpenDialogWindow(DialogWindowName.MTPView, isModel: true);
                     break;
                 case ConnectErrorType.InstallAPKAfterRefuse:
                     isSuccess = OpenDialogWindow(DialogWindowName.Extract_GoogleBackup_Connect_Guide_HowToDebug_MIUI, isModel: true);

@@ -18,7 +18,10 @@ namespace Module.Base.View.CommonControl.Guide
         public FlashGuideView()
         {
             InitializeComponent();
+            // The view model's CommandLoaded shows the chosen step in the FlashContent region.
+            Loaded += (sender, e) => (DataContext as Module.Base.ViewModel.CommonControl.Guide.FlashGuideViewModel)?.CommandLoaded.Execute(null);
         }
+
 
         /// <summary>
         /// IRadioButtonBase选中事件

@@ -1,3 +1,4 @@
+// Stands in for SqlSugar (handing on to System.Data.SQLite).
 using System;
 using System.Collections.Generic;
 using System.Linq;

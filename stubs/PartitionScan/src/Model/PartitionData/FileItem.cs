@@ -1,3 +1,4 @@
+// Stands in for the partition-scan engine.
 using System.Collections.Generic;
 
 namespace PartitionScan.Model.PartitionData

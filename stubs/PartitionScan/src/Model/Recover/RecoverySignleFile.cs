@@ -1,3 +1,4 @@
+// Stands in for the partition-scan engine.
 namespace PartitionScan.Model.Recover
 {
     /// <summary>

@@ -57,6 +57,9 @@ namespace Module.Recover
             RegisterForNavigation<AndroidNotConnectView, AndroidNotConnectViewModel>(NavigationName.USBConnect);
             RegisterForNavigation<AndroidNotConnectView>(NavigationName.RecoverConnectView);
             RegisterForNavigation<AndroidConnectedView, AndroidConnectedViewModel>(NavigationName.SwitchMain);
+            // The extract module's broken-phone flow opens these after the flash.
+            RegisterForNavigation<AndroidNotConnectView, AndroidNotConnectViewModel>(NavigationName.UnConnectView);
+            RegisterForNavigation<AndroidConnectedView, AndroidConnectedViewModel>(NavigationName.ConnectTipView);
             RegisterForNavigation<WhatsAppDataDisPlayView, WhatsAppDataDisPlayViewModel>(NavigationName.WRAnalysis);
             RegisterForNavigation<WhatsAppDataDisPlayView>(NavigationName.cWhatsAppSelectData);
             RegisterForNavigation<WhatsAppDataImportView, WhatsAppDataImportViewModel>(NavigationName.RecoverWhatsApp);

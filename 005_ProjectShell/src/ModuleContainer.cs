@@ -125,6 +125,10 @@ namespace Project.Shell
             RegisterDialog<AppleTrustView, AppleTrustViewModel>(DialogWindowName.AppleTrustView);
 
             RegisterDialog<BackUpTipView, BackUpTipViewModel>(DialogWindowName.BackUpTipView);
+            // The old-WhatsApp backup's dialogs (Module.Base's BackupAndroidWhatsApp).
+            RegisterDialog<InstallOldWhatsAppView, SuperuserRefusedViewModel>(DialogWindowName.WhatsApp_InstallWhatsApp);
+            RegisterDialog<OldWhatsAppPermissionView, SuperuserRefusedViewModel>(DialogWindowName.WhatsApp_InstallWhatsAppPermission);
+            RegisterDialog<OldTipWhatsAppView, DialogWindowBase>(DialogWindowName.WhatsApp_Loading);
 
             RegisterDialog<CloseEncryptBackupView, CloseEncryptBackupViewModel>(DialogWindowName.CloseEncryptBackupView);
 

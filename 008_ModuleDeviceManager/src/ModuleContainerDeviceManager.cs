@@ -51,10 +51,10 @@ namespace Module.DeviceManager
             // WhatsApp transfer and restore dialogs.
             RegisterDialog<View.WhatsAppManager.Windows.WhatsAppUsbDebugView, WhatsAppUsbDebugViewModel>(DialogWindowName.WhatsApp_Restore_Debug);
             RegisterDialog<View.WhatsAppManager.Windows.RestoreInterruptTipsView, DialogWindowBase>(DialogWindowName.Whatsapp_Restore_Interrupt_Tips);
-            RegisterDialog<InstallOldWhatsAppView, DialogWindowBase>(DialogWindowName.OldWhatAppDialog);
+            RegisterDialog<InstallOldWhatsAppView, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.OldWhatAppDialog);
             RegisterDialog<View.WhatsAppManager.Windows.DialogProgressView, DialogWindowBase>(DialogWindowName.DialogProgress);
             RegisterDialog<View.WhatsAppManager.Windows.WABackupPasswordTipView, ViewModel.DeviceManager.Window.TipDialogViewModel>(DialogWindowName.WABackupPasswordTipDialogWindow);
-            RegisterDialog<OldWhatsAppPermissionView, ViewModel.DeviceManager.Window.TipDialogViewModel>(DialogWindowName.PermissionPasswordUpdatedDialogWindow);
+            RegisterDialog<OldWhatsAppPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.PermissionPasswordUpdatedDialogWindow);
 
             // Navigation targets are looked up by their NavigationName key; a view navigated to
             // without a registration here cannot be resolved.

@@ -54,6 +54,8 @@ namespace Module.Extract
             RegisterForNavigation<WhatsAppDetailView, WhatsAppDetailViewModel>(NavigationName.Extract_GoogleWhatsAppDetail);
             RegisterForNavigation<ExtractTransferView, ExtractTransferViewModel>(NavigationName.Extract_GoogleWhatsAppExport);
             RegisterForNavigation<CompleteView, CompleteViewModel>(NavigationName.WebPage_ExtractGoogleBackupComplete);
+            RegisterDialog<FilterCallLogWindow, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.FilterCallLogWindow);
+            RegisterDialog<DialogWhatsPasswordView, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.DialogWhatsPassword);
 
             // SIM card: connect, read, transfer and its result.
             RegisterInstance<ISIMDataService>(new SIMDataService());
@@ -70,6 +72,9 @@ namespace Module.Extract
             // mode, the flash and its result.
             RegisterForNavigation<PhoneBreakHomeView, PhoneBreakHomeViewModel>(NavigationName.ExtractPhone);
             RegisterForNavigation<PhoneBreakHomeView, PhoneBreakHomeViewModel>(NavigationName.PhoneBreakHomeView);
+            // The recover module's pages go back here when entered from the broken-phone flow.
+            RegisterForNavigation<PhoneBreakHomeView, PhoneBreakHomeViewModel>(NavigationName.ExcractSelectAndroidPhone);
+            RegisterForNavigation<PhoneBreakHomeView, PhoneBreakHomeViewModel>(NavigationName.Phone_SwitchFunction);
             RegisterForNavigation<RepairSystemBrandView, RepairSystemBrandViewModel>(NavigationName.OemUnlockGuideView);
             RegisterForNavigation<RepairSystemBrandView, RepairSystemBrandViewModel>(NavigationName.DataTransferSelect);
             RegisterForNavigation<RepairSystemBrandView, RepairSystemBrandViewModel>(NavigationName.SystemRepairOne);

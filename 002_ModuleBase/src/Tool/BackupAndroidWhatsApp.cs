@@ -200,7 +200,7 @@ namespace Module.Base.Tool
                 {
                     Core.Tracing.TracingUserAction.Instance.SubmitAction(Core.Tracing.Enum.EventCategory.App, Core.Tracing.Enum.EventAction.WhatsApp_Backup_EnterPassword_1, "From:" + _el);
                 }
-                OpenDialogWindow(DialogWindowName.WhatsApp_InputBackupPassword,"", true);
+                OpenDialogWindow(DialogWindowName.BackUpTipView,"", true);
             }
             if (!string.IsNullOrEmpty(_el))
             {

@@ -637,10 +637,10 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
         {
             Func<string, bool> checkDelegate = CheckNewName;
             Func<object, string, bool> saveDelegate = SaveNewName;
-            this.AddDialogWindowParameter(DialogWindowParameter.RenameWindow_CheckNewName, checkDelegate);
-            this.AddDialogWindowParameter(DialogWindowParameter.RenameWindow_SaveNewName, saveDelegate);
-            this.AddDialogWindowParameter(DialogWindowParameter.RenameWindow_SelectedItem, files);
-            this.AddDialogWindowParameter(DialogWindowParameter.RenameWindow_OriginalName, files.FileName);
+            this.AddDialogWindowParameter(DialogWindowParameter.NameCheck, checkDelegate);
+            this.AddDialogWindowParameter(DialogWindowParameter.NameSave, saveDelegate);
+            this.AddDialogWindowParameter(DialogWindowParameter.NameSave_Par1, files);
+            this.AddDialogWindowParameter(DialogWindowParameter.OldName, files.FileName);
             if (this.OpenDialogWindow(DialogWindowName.RenameWindow) == true)
             {
                 this.OnRefresh();
@@ -674,8 +674,8 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
 
             Func<string, bool> checkDelegate = CheckNewName;
             Func<object, string, bool> saveDelegate = NewFolderSave;
-            this.AddDialogWindowParameter(DialogWindowParameter.RenameWindow_CheckNewName, checkDelegate);
-            this.AddDialogWindowParameter(DialogWindowParameter.RenameWindow_SaveNewName, saveDelegate);
+            this.AddDialogWindowParameter(DialogWindowParameter.NameCheck, checkDelegate);
+            this.AddDialogWindowParameter(DialogWindowParameter.NameSave, saveDelegate);
 
             if (OpenDialogWindow(DialogWindowName.RenameWindow) == true)
             {

@@ -412,7 +412,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             if (result != null && result.Result)
             {
                 bool isexits = false;
-                string name = result.Parameters.GetValue<string>(DialogWindowParameter.Name.ToString());
+                string name = result.Parameters.GetValue<string>(DialogWindowParameter.Result.ToString());
                 // Album names are compared exactly, case included, and only against NormalAlbum
                 // children of the photo category.
                 CategoryRoot.Child.FirstOrDefault(j => j.ItemType == DataCategory.LocalPhoto).Child.ToList().ForEach(j =>
@@ -793,7 +793,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             // Check events are detached while the children are regrouped, so clearing and
             // re-adding items raises no check changes; they are attached again at the end.
             categoryBase.UnregistCheckChangedEvent();
-            categoryBase.ChangeNavigationName(NavigationName.DataViewer_BookView);
+            categoryBase.ChangeNavigationName(NavigationName.DisplayedDataBooksView);
             categoryBase.IsAsChildren = false;
 
             List<DataBooks> books = new List<DataBooks>();
@@ -841,7 +841,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
         private void CreateDocumentModel(DataDisplayed.DataCategoryBase categoryBase)
         {
             categoryBase.UnregistCheckChangedEvent();
-            categoryBase.ChangeNavigationName(NavigationName.DataViewer_DocumentView);
+            categoryBase.ChangeNavigationName(NavigationName.DisplayedDataDocumentView);
             categoryBase.IsAsChildren = false;
 
             List<DataDocument> documents = new List<DataDocument>();

@@ -123,7 +123,7 @@ namespace Module.Recover.ViewModel.Analysis.SDCard
 
         public override void OnGoBackEvent()
         {
-            RequestNavigate(RegionNames.Shell_MainView, NavigationName.Shell_MainView);
+            RequestNavigate(RegionNames.Shell_MainView, NavigationName.Home);
             base.OnGoBackEvent();
         }
 

@@ -967,7 +967,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
             // returned. Otherwise the result of the setting dialog is returned.
             if (!global::Utilities.Config.ConfigTool.Instance.GetValueOfSecondNode<bool>(global::Utilities.Config.CRootKey.AppBase, global::Utilities.Config.CSecondNodeKey.ConfirmSaveToTrash))
             {
-                isCancel = OpenDialogWindow(DialogWindowName.Setting, "", true);
+                isCancel = OpenDialogWindow(DialogWindowName.ExportFomatView, "", true);
             }
             return isCancel;
         }

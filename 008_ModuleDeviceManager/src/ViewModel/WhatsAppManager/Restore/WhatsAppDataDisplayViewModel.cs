@@ -347,7 +347,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Restore
             // All three categories hide their checkboxes. Messages are listed first, then call
             // logs, then attachments, and the same order is used in the view and in the tree.
             DataCategoryBase category0 = new DataCategoryBase(DataCategory.WhatsApp_Restore_Atteachment, false, false);
-            category0.ChangeNavigationName(NavigationName.WhatsApp_DataManager_AttachmentList);
+            category0.ChangeNavigationName(NavigationName.DisplayedGridView);
             category0.Parent = CategoryRoot;//分类目录添加父目录
             category0.IsShowCheckBox = false;
 

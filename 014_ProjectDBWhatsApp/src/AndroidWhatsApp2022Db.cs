@@ -120,6 +120,7 @@ namespace Project.DB.WhatsApp
                 Duration = call.duration ?? 0,
                 CallResult = call.call_result ?? 0,
                 BytesReceived = call.bytes_transferred ?? 0,
+                CallDate = call.timestamp ?? 0,
                 CallTime = DateTimeOffset.FromUnixTimeMilliseconds(call.timestamp ?? 0).LocalDateTime,
                 AndroidData = call,
             }).ToList();

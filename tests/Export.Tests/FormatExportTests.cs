@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using DB.AndroidDataBase.Model.InfomationModel;
+using Service.Export.Enums;
 using Service.Export.ExportFormat;
 using Service.Export.Model;
 using Utilities.Config;
@@ -107,6 +110,20 @@ namespace Export.Tests
 
             Assert.Equal(contacts, failed);
             Assert.Equal(0, export.SuccessCount);
+        }
+
+        [Fact]
+        public void CallsSentToAPhoneReadBackAsTheSameKinds()
+        {
+            // Incoming, outgoing and missed calls go to the phone with the codes the PC export reads back.
+            var type = typeof(EFormatBase).Assembly.GetType("Service.Export.ExportService.Android.DataConvert.ConvertCallLog");
+            object convert = Activator.CreateInstance(type, true);
+            var calls = new[] { CallingFlags.INCOMING, CallingFlags.OUTGOING, CallingFlags.MISSED }
+                .Select(f => (object)new CallHistoryDALModel { Address = "555 0100", CallingType = f }).ToList();
+            var sent = (List<object>)type.GetMethod("ConvertToExportToDeviceModel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(convert, new object[] { calls });
+            ((IMBCallContact)Assert.Single(sent)).CcName = "Ann";
+            var read = (List<object>)type.GetMethod("ConvertToExportToPCModel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(convert, new object[] { sent });
+            Assert.Equal(new List<ECallLogType> { ECallLogType.InComing, ECallLogType.OutGoing, ECallLogType.InComing_Missed }, ((ECallLogModel)Assert.Single(read)).Records.Select(r => r.Type).ToList());
         }
     }
 }

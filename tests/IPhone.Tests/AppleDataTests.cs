@@ -127,6 +127,58 @@ namespace IPhone.Tests
             }
         }
 
+        private const string BooksPlist = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict><key>Books</key><array><dict>"
+            + "<key>Persistent ID</key><string>B1</string><key>Name</key><string>Book</string><key>Genre</key><string>Fiction</string>"
+            + "<key>Path</key><string>a.epub</string></dict></array></dict></plist>";
+
+        [Fact]
+        public void BooksOnTheDeviceAreListedWithTheirGenre()
+        {
+            TempFolder device = new TempFolder();
+            try
+            {
+                device.File("Books/Books.plist", BooksPlist);
+                device.File("Books/a.epub/mimetype", "application/epub+zip");
+                AppleDevice apple = Connect(device);
+
+                apple.Data.LoadFromDeviceAsync(false).Wait();
+
+                Assert.Equal(new[] { "Fiction" }, apple.Data.DBook.Select(t => t.Genre));
+            }
+            finally
+            {
+                Detach(device);
+            }
+        }
+
+        [Fact]
+        public void AnExportedBookKeepsTheNamesOfItsFiles()
+        {
+            TempFolder device = new TempFolder();
+            using (TempFolder pc = new TempFolder())
+            {
+                try
+                {
+                    device.File("Books/a.epub/mimetype", "application/epub+zip");
+                    device.File("Books/a.epub/META-INF/container.xml", "<container/>");
+                    AppleDevice apple = Connect(device);
+                    string zip = Path.Combine(pc.Path, "a.epub");
+
+                    apple.ExportBook("/Books/a.epub", zip, 32);
+
+                    using (var archive = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
+                    {
+                        Assert.Equal(new[] { "META-INF/container.xml", "mimetype" },
+                            archive.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
+                    }
+                }
+                finally
+                {
+                    Detach(device);
+                }
+            }
+        }
+
         [Fact]
         public void ADamagedMediaLibraryGivesEmptyMediaLists()
         {

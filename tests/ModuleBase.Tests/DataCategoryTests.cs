@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using CommonServiceLocator;
+using DB.AndroidDataBase.Model.InfomationModel;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
+using Module.Base.Tool;
 using Prism.Events;
 using Project.Enums.Data;
+using Project.Enums.SocialApp;
+using Tests.Shared;
 using Xunit;
 
 namespace ModuleBase.Tests
@@ -33,6 +38,7 @@ namespace ModuleBase.Tests
 
         static DataCategoryTests()
         {
+            WpfTypesForMono.Install();
             Locator locator = new Locator();
             ServiceLocator.SetLocatorProvider(() => locator);
         }
@@ -107,6 +113,35 @@ namespace ModuleBase.Tests
 
             wifi.FilterData(0);
             Assert.Equal(3, wifi.Child.Count);
+        }
+
+        [Fact]
+        public void AndroidCallCodesGiveTheCallTypesTheCallLogRowShows()
+        {
+            MethodInfo match = typeof(AndroidDataService).GetMethod("MatchCallLogType", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string) }, null);
+            AndroidDataService service = new AndroidDataService("EMU1");
+
+            Assert.Equal(CallEnum.IncomingCall, match.Invoke(service, new object[] { "1" }));
+            Assert.Equal(CallEnum.OutgoingCall, match.Invoke(service, new object[] { "2" }));
+        }
+
+        [Fact]
+        public void ARecoveredAndroidTextChatHandsOnOnlyItsCheckedMessages()
+        {
+            SMSMessageDALModel first = new SMSMessageDALModel(), second = new SMSMessageDALModel();
+            DataCategoryBase root = new DataCategoryBase(DataCategory.RootNode, false, false);
+            DataCategoryBase messages = new DataCategoryBase(DataCategory.Message) { Parent = root };
+            DataChat chat = new DataChat(DataCategory.Message) { OriginalData = new SMSChatDALModel { MessageList = { first, second } }, Parent = messages, IsDeleted = true };
+            chat.Child.Add(new DataChat(DataCategory.Message) { OriginalData = first, Parent = chat, IsDeleted = true });
+            chat.Child.Add(new DataChat(DataCategory.Message) { OriginalData = second, Parent = chat, IsDeleted = true });
+            messages.Child.Add(chat);
+            root.Child.Add(messages);
+            root.RegistCheckChangedEvent();
+
+            chat.Child[1].IsChecked = true;
+
+            SMSChatDALModel handed = Assert.IsType<SMSChatDALModel>(Assert.Single(messages.GetSelectedItem(true)));
+            Assert.Same(second, Assert.Single(handed.MessageList));
         }
     }
 }

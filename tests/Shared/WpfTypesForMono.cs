@@ -6,7 +6,7 @@ namespace Tests.Shared
 {
     /// <summary>
     /// Mono has no WPF. The non-UI code under test lives in classes that also hold WPF-typed fields
-    /// (an image, a resource dictionary) or read their texts from the application's resources, so
+    /// (an image, a brush, a resource dictionary, a rich text box) or read their texts from the application's resources, so
     /// loading them needs the two WPF assemblies: where they cannot be found, empty types of those
     /// names are given instead (no application runs: Application.Current is null, so every text is empty).
     /// Test projects compile this file by link.
@@ -34,9 +34,11 @@ namespace Tests.Shared
                 if (name == "PresentationCore")
                 {
                     module.DefineType("System.Windows.Media.ImageSource", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+                    module.DefineType("System.Windows.Media.Brush", TypeAttributes.Public | TypeAttributes.Class).CreateType();
                     return builder;
                 }
                 module.DefineType("System.Windows.ResourceDictionary", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+                module.DefineType("System.Windows.Controls.RichTextBox", TypeAttributes.Public | TypeAttributes.Class).CreateType();
                 // Application.Current is null; TryFindResource is there for the calls made on it.
                 var application = module.DefineType("System.Windows.Application", TypeAttributes.Public | TypeAttributes.Class);
                 var current = application.DefineMethod("get_Current", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, application, Type.EmptyTypes);

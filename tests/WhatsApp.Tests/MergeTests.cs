@@ -151,6 +151,8 @@ namespace WhatsApp.Tests
                     Assert.True(call.IsVideo);
                     Assert.Equal(95, call.Duration);
                     Assert.Equal(5000, call.BytesReceived);
+                    // The raw stamp read back gives the call's time, as the call list shows it.
+                    Assert.Equal(call.CallTime, Utilities.TimeStamp.TimeStampConverter.GetDateTimeFromTimeStamp1970(call.CallDate));
                 }
                 // The triggers dropped for the bulk writes are back, on both phones' databases.
                 Assert.Equal(1L, ChatDatabases.Scalar(dbs.MsgStore, "SELECT count(*) FROM sqlite_master WHERE type = 'trigger' AND name = 'message_bd'"));

@@ -1664,7 +1664,7 @@ namespace Module.Base.Tool
             {
                 edit.imData = new List<HttpLableValues>();
                 string type = "3";
-                if (item != null && item.CIMs.Any())
+                if (item != null && item.CIM.Any())
                 {
                     type = item.CIM.First().LabelType.ToString();
                 }
@@ -1795,10 +1795,10 @@ namespace Module.Base.Tool
             switch (type)
             {
                 case @"1":
-                    enumType = CallEnum.IncomingMissed;
+                    enumType = CallEnum.IncomingCall;
                     break;
                 case "2":
-                    enumType = CallEnum.Incoming;
+                    enumType = CallEnum.OutgoingCall;
                     break;
                 case "3":
                 // These codes map to Unknown without a warning. Any code not listed also maps to
@@ -1872,10 +1872,10 @@ namespace Module.Base.Tool
             switch (flags)
             {
                 case CallingFlags.OUTGOING:
-                    enumType = CallEnum.Incoming;
+                    enumType = CallEnum.OutgoingCall;
                     break;
                 case CallingFlags.INCOMING:
-                    enumType = CallEnum.IncomingMissed;
+                    enumType = CallEnum.IncomingCall;
                     break;
             }
 
@@ -2032,7 +2032,7 @@ namespace Module.Base.Tool
             {
                 foreach (var item in datas)
                 {
-                    var dataChat = new DataChat(DataCategory.Line)
+                    var dataChat = new DataChat(DataCategory.WhatsApp)
                     {
                         OriginalData = item,
                         IsDeleted = item.IsDeleted,
@@ -2047,7 +2047,7 @@ namespace Module.Base.Tool
                             continue;
                         }
 
-                        var dd = new DataChat(DataCategory.Line)
+                        var dd = new DataChat(DataCategory.WhatsApp)
                         {
                             OriginalData = mm,
                             Parent = dataChat,

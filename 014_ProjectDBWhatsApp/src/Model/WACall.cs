@@ -4,9 +4,9 @@ using Project.DB.WhatsApp.AndroidEntity;
 namespace Project.DB.WhatsApp.Model
 {
     /// <summary>
-    /// One WhatsApp call read from either phone. CallDate is the iPhone's time (seconds since
-    /// 2001-01-01 UTC), CallTime the local time; AndroidData is the row it was read from on an
-    /// Android phone.
+    /// One WhatsApp call read from either phone. CallDate is the phone's own stamp (iPhone: seconds
+    /// since 2001-01-01 UTC; Android: milliseconds since 1970), CallTime the local time; AndroidData
+    /// is the row it was read from on an Android phone.
     /// </summary>
     public class WACall
     {

@@ -156,8 +156,7 @@ namespace Core.AndroidSupport.Communicate.Calendar
                         this.OnSingleTransferSuccessEvent(false, 0, eventModel.Count);
 
                         // The failure is recorded only when the event has a title or a
-                        // description, but the title is what is written even when it was the
-                        // description that passed the check.
+                        // description, under the title, else the description.
                         string showName = eventItem.title;
                         if (string.IsNullOrEmpty(showName))
                         {
@@ -166,7 +165,7 @@ namespace Core.AndroidSupport.Communicate.Calendar
 
                         if (!string.IsNullOrEmpty(showName))
                         {
-                            Utilities.AppTool.ResultDataManager.Instance.Record(Utilities.AppTool.TransmissionType.Calendar, Utilities.AppTool.EnumTransferResult.AddFailed, eventItem.title);
+                            Utilities.AppTool.ResultDataManager.Instance.Record(Utilities.AppTool.TransmissionType.Calendar, Utilities.AppTool.EnumTransferResult.AddFailed, showName);
                         }
 
                     }

@@ -185,9 +185,7 @@ namespace Core.AndroidSupport.Communicate.Video
             try
             {
                 List<string> importList = importObject as List<string>;
-                // With &&, a null importObject reaches importList.Count and throws; the catch then
-                // returns "".
-                if (importList == null && importList.Count == 0)
+                if (importList == null || importList.Count == 0)
                 {
                     Trace.TraceInformation(string.Format("Import HttpDocument importList is NULL"));
                     return "";

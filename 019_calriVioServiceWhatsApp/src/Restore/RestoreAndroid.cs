@@ -39,7 +39,7 @@ namespace calriVio.Service.WhatsApp.Restore
             {
                 HttpRestore hr = new HttpRestore(_ipAndPort, true);
                 // Media and the app restart happen only after the database upload succeeds; if it
-                // fails the method skips straight to restarting the app and still returns true.
+                // fails the method returns false.
                 if (hr.UploadFile("", File.OpenRead(dbPath), "/data/data/com.fwhatsapp/databases/msgstore.db"))
                 {
                     if (UploadProgress != null) UploadProgress(30, "msgstore.db");
@@ -74,6 +74,7 @@ namespace calriVio.Service.WhatsApp.Restore
                         if (UploadProgress != null) UploadProgress(prog + 30, item.MediaLocalPath);
                     }
                 }
+                else return false;
             }
             else
             {

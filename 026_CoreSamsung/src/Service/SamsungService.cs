@@ -654,8 +654,8 @@ namespace Core.Samsung.Service
             }
         }
         /// <summary>
-        /// The first call fetches the link and on failure sets _isRetry. The nested call then skips
-        /// fetching and returns empty, so only one request is made in total.
+        /// Fetches the link; when that gives nothing or "Timeout" it is fetched once more, unless
+        /// Stop was called.
         /// </summary>
         public string CheckIsTimeOut(string model,string region,string pda)
         {
@@ -676,7 +676,7 @@ namespace Core.Samsung.Service
                 {
                     if (!stop)
                     {
-                        TempRom = CheckIsTimeOut(model, region, pda);
+                        TempRom = GetSamRomUrlByPython(model, region, pda);
                     }
                     else
                     {

@@ -404,10 +404,9 @@ namespace GarviVo.Parsers
                             {
                                 track.Artist = bookDic["Artist"] != null ? bookDic["Artist"].ToString() : "";
                             }
-                            // The key read here is spelled "Genere".
-                            if (bookDic.ContainsKey("Genere"))
+                            if (bookDic.ContainsKey("Genre"))
                             {
-                                track.Genre = bookDic["Genere"] != null ? bookDic["Genere"].ToString() : "";
+                                track.Genre = bookDic["Genre"] != null ? bookDic["Genre"].ToString() : "";
                             }
                             if (bookDic.ContainsKey("Name"))
                             {

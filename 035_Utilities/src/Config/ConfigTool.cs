@@ -191,8 +191,8 @@ namespace Utilities.Config
         }
 
         /// <summary>
-        /// Values before anything was set: the first run is the first open, and exports go to
-        /// the user's documents.
+        /// Values before anything was set: the first run is the first open, exports go to the
+        /// user's documents, and WhatsApp backups are made in and listed from one folder.
         /// </summary>
         private static string GetDefault(string name)
         {
@@ -206,6 +206,9 @@ namespace Utilities.Config
                 case nameof(CSecondNodeKey.ExportFile):
                 case nameof(CSecondNodeKey.PRINT_EXPORTPATH):
                     return Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+                case nameof(CSecondNodeKey.WhatsAppBackup):
+                case nameof(CSecondNodeKey.WhatsApp_BackupFilePath):
+                    return Path.Combine(ApplicationTool.GetAPPDATAPath(), "WhatsAppBackup");
                 default:
                     return null;
             }

@@ -59,6 +59,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             // Zero or a negative allowance means nothing may be exported, so the page stays and
             // SelectedData stays empty.
             if (result <= 0) return;
+            ResultDataManager.Instance.AddTotalCount(result);
             foreach (var array in childRows)
             {
                 if (array.Child.Count == 0) continue;
@@ -71,10 +72,6 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 result -= array.GetCheckedCount();
                 if (result <= 0) break;
             }
-
-            // Here result is the allowance left after the loop, which can be negative, and not the
-            // number exported.
-            ResultDataManager.Instance.AddTotalCount(result);
 
             if (_deviceManagerModuleParameter.SelectedData.Count == 0)
             {

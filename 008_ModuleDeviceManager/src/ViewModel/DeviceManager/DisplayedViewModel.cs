@@ -555,7 +555,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
 
                 bool flag = true;
                 if (SelectedCategory.CategoryType == DataCategory.App) {
-                    BrandEnum brand = BrandTool.GetBrand(AndroidDeviceTool.Instance.GetDeviceFromSerialNumber("").Brand);
+                    BrandEnum brand = BrandTool.GetBrand(AndroidDeviceTool.Instance.GetDeviceFromSerialNumber(_parameter.DeviceNumber).Brand);
                     if (brand == BrandEnum.Oppo || brand == BrandEnum.Realme)
                     {
                         flag = OpenDialogWindow(DialogWindowName.AppTipConfirmationView);
@@ -1258,7 +1258,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
 
             bool flag = true;
             if (SelectedCategory.CategoryType == DataCategory.App){
-                var device = AndroidDeviceTool.Instance.GetDeviceFromSerialNumber("");
+                var device = AndroidDeviceTool.Instance.GetDeviceFromSerialNumber(_parameter.DeviceNumber);
                 BrandEnum brand = BrandTool.GetBrand(device.Brand);
                 if (brand == BrandEnum.Oppo || brand == BrandEnum.Realme)
                 {

@@ -132,10 +132,10 @@ namespace GarviVo.Transfer.MediaTrans
             _iphone.GetItemPaths(sourcePath, ref fileList);
             if (fileList != null && fileList.Count > 0)
             {
-                // The "+ 2" skips the characters that follow sourcePath in each returned item
-                // path. For sourcePath "/Books" (6 characters), the first 8 characters are cut
-                // from every path.
-                _zipedTopFolderIndex = sourcePath.Length + 2;
+                // The "+ 1" skips the '/' that follows sourcePath in each returned item path. For
+                // sourcePath "/Books" (6 characters), the first 7 characters are cut from every
+                // path.
+                _zipedTopFolderIndex = sourcePath.Length + 1;
                 //调用文件压缩的封装
                 Stream zipFileStream = File.Open(zipedFileName, FileMode.OpenOrCreate);
                 _zipOutputStream = new ZipOutputStream(zipFileStream);

@@ -513,12 +513,12 @@ namespace Service.Export.ExportService.Android
               break;
             case DataCategory.Attachment:
             case DataCategory.SOCIAL_WhatsAppAttachment:
+              this.exportService = null;
               this.ExportByAdb(keyValuePair.Key, keyValuePair.Value.OfType<DownloadModel>().ToList<DownloadModel>());
               break;
           }
           ++this.exportedOtherCategroyCount;
-          // exportService keeps its last value, so an attachment category that follows a format
-          // export adds that service's success count again.
+          // Attachments count their own successes in ExportByAdb, so no writer is left to add here.
           if (this.exportService != null)
             ResultDataManager.Instance.AddSuccessCount(this.exportService.SuccessCount);
         }

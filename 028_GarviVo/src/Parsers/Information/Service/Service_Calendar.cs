@@ -543,13 +543,11 @@ namespace GarviVo.Parsers.Information.Service
                                         com_apple_calendars_Event = null;
                                     }
 
-                                    // The loop stops at the first calendar that has no events yet,
-                                    // so calendars after it in the cache get no child records.
-                                    // This also means a child record is attached only to events
-                                    // that arrived in an earlier batch.
+                                    // A calendar that has no events yet is skipped. A child record
+                                    // is attached only to events that arrived in an earlier batch.
                                     if (com_apple_calendars_Event == null)
                                     {
-                                        break;
+                                        continue;
                                     }
 
                                     // The keys are copied first because the loop below changes the

@@ -74,27 +74,26 @@ namespace Service.Export.ExportService.Android.DataConvert
                             HDate = p.Date,
                             HDateTimeString = p.Date.ConvertDateTimeAuto().ToString("MM-dd-yyyy HH:mm:ss")
                         };
-                        // These codes do not line up with what MatchCallLogType reads back:
-                        // incoming is written as "3", which that method reads as InComing_Missed.
-                        // Any change to one table has to be checked against the other.
+                        // The codes are the ones MatchCallLogType reads back. Any change to one
+                        // table has to be checked against the other.
                         switch (p.CallingType)
                         {
                             case CallingFlags.INCOMING:
-                                send.HType = "3";
-                                break;
-
-                            case CallingFlags.OUTGOING:
                                 send.HType = "1";
                                 break;
 
-                            case CallingFlags.MISSED:
+                            case CallingFlags.OUTGOING:
                                 send.HType = "2";
                                 break;
 
-                            // Rejected calls share code "2" with missed calls, so the two cannot
+                            case CallingFlags.MISSED:
+                                send.HType = "3";
+                                break;
+
+                            // Rejected calls share code "3" with missed calls, so the two cannot
                             // be told apart afterwards.
                             case CallingFlags.REJECTED:
-                                send.HType = "2";
+                                send.HType = "3";
                                 break;
 
                             case CallingFlags.BLOCKED:

@@ -308,6 +308,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
             connection.DeviceConnectingEvent += Connection_DeviceConnectingEvent;
             connection.DeviceConnectingMessageEvent += Connection_DeviceConnectingMessageEvent;
             connection.DeviceConnectedEvent += OnDeviceConnected;
+            connection.DeviceConnectFailedEvent += Connection_DeviceConnectFailedEvent;
             connection.DeviceDisconnectedEvent += Connection_DeviceDisconnectedEvent;
 
             DisConnectTip = GetResourceValue("Guide_AndroidNotConnect_Tip");

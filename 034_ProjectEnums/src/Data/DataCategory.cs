@@ -99,6 +99,7 @@ namespace Project.Enums.Data
         Line,
         Line_Attachment,
         LineAttachment,
+        LineChat,
         LineMessage,
         LocalPhoto,
         MailResources,
@@ -157,6 +158,7 @@ namespace Project.Enums.Data
         SIMContact,
         SMS,
         SmsAttachment,
+        SMSHistory,
         SOCIAL_KakaoTalkDocument,
         SOCIAL_LineDocument,
         SOCIAL_WhatsAppAttachment,
@@ -201,6 +203,7 @@ namespace Project.Enums.Data
         WhatsAppBusiness,
         WhatsAppCall,
         WhatsAppCallLog,
+        WhatsAppChat,
         WhatsAppMedia,
         WhatsAppMessage,
         WhatsAppMessageAttachment,
@@ -211,10 +214,6 @@ namespace Project.Enums.Data
         YouTube,
         ZIP,
         Zip,
-        ZippedFile,
-        /// <summary>A chat's own category: the same as the kind of chat list it stands in.</summary>
-        SMSHistory = Message,
-        LineChat = Line,
-        WhatsAppChat = WhatsApp
+        ZippedFile
     }
 }

@@ -32,6 +32,27 @@ namespace Service.Export.ExportService.Android
     {
         #region declare fields
 
+        /// <summary>
+        /// The categories the pages hand their data under, by the names this exporter sorts them by.
+        /// </summary>
+        static readonly Dictionary<DataCategory, DataCategory> ExportCategories = new Dictionary<DataCategory, DataCategory>()
+        {
+            {DataCategory.Contact, DataCategory.ART_ADDRESS },
+            {DataCategory.SMS, DataCategory.ART_CHAT },
+            {DataCategory.Message, DataCategory.ART_CHAT },
+            {DataCategory.Calendar, DataCategory.ART_CALENDAR },
+            {DataCategory.CallLog, DataCategory.ART_CALLLOG },
+            {DataCategory.Photo, DataCategory.ART_PHOTO },
+            {DataCategory.Photos, DataCategory.fileCamera },
+            {DataCategory.Video, DataCategory.fileMovie },
+            {DataCategory.Videos, DataCategory.ART_VIDEO },
+            {DataCategory.Music, DataCategory.fileMusic },
+            {DataCategory.Ringtone, DataCategory.ART_RINGTONE },
+            {DataCategory.Books, DataCategory.ART_BOOK },
+            {DataCategory.Document, DataCategory.fileDocument },
+            {DataCategory.App, DataCategory.fileAPK },
+        };
+
         static Dictionary<DataCategory, List<String>> SupportFiles = new Dictionary<DataCategory, List<string>>()
         {
             {DataCategory.fileAPK, new List<String>(){"apk"} },
@@ -109,8 +130,9 @@ namespace Service.Export.ExportService.Android
             var sb=new StringBuilder();
             sb.Append($"to device type: {_exportType}, category: ");
 
-            foreach (var dataPair in _exportData)
+            foreach (var pagePair in _exportData)
             {
+                var dataPair = new KeyValuePair<DataCategory, List<Object>>(ExportCategories.TryGetValue(pagePair.Key, out var name) ? name : pagePair.Key, pagePair.Value);
                 sb.Append($"{dataPair.Key}, ");
                 switch (dataPair.Key)
                 {

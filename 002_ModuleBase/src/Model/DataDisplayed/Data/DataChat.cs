@@ -368,7 +368,7 @@ namespace Module.Base.Model.DataDisplayed.Data
             }
             List<object> resultList = new List<object>();
             //是否为短信类型
-            if (ItemType == DataCategory.SMSHistory)
+            if (ItemType == DataCategory.Message)
             {
                 //IOS设备
                 if (OriginalData is IMBSMSChat iosSMS)
@@ -458,7 +458,7 @@ namespace Module.Base.Model.DataDisplayed.Data
                 }
             }
             //是否为WA
-            else if (ItemType == DataCategory.WhatsAppChat)
+            else if (ItemType == DataCategory.WhatsApp || ItemType == DataCategory.WhatsApp_Export_Message)
             {
                 if (OriginalData is WAChatDALModel andWA)
                 {
@@ -531,7 +531,7 @@ namespace Module.Base.Model.DataDisplayed.Data
                 }
             }
             //是否为Line
-            else if (ItemType == DataCategory.LineChat)
+            else if (ItemType == DataCategory.Line)
             {
                 if (OriginalData is LineChatDALModel lineModel)
                 {

@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using AndroidPhone;
+using Core.AndroidConnect.New;
+using Core.AndroidConnect.New.Info;
+using Project.AndroidData.Connect;
+using Project.AndroidData.Connect.Enums;
+using Project.Enums.Data;
+using Service.Android.Connection;
+using Service.Export.Enums;
+using Service.Export.ExportService.Android;
+using Xunit;
+
+namespace Export.Tests
+{
+    /// <summary>
+    /// The recover module's "to device" job: ExportToDeviceService writes the recovered data,
+    /// under the categories the recover pages hand it, back to the emulated phone.
+    /// </summary>
+    public class ToDeviceExportTests : IDisposable
+    {
+        private const string Serial = "EMUTODEV1";
+
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "to-device-" + Guid.NewGuid().ToString("N"));
+        private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
+
+        public ToDeviceExportTests()
+        {
+            Directory.CreateDirectory(_folder);
+            File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
+            var ready = new ManualResetEventSlim();
+            Func<MonitorErrorType, bool> onMonitorError = e => { ready.Set(); return true; };
+            AndroidConnect.Instance.MonitorErrorEvent += onMonitorError;
+            AndroidConnect.Instance.MonitorConnection();
+            Assert.True(ready.Wait(60000));
+            AndroidConnect.Instance.MonitorErrorEvent -= onMonitorError;
+        }
+
+        public void Dispose()
+        {
+            File.Delete(_apk);
+            Directory.Delete(_folder, true);
+        }
+
+        /// <summary>
+        /// Hands the USB monitor the device a Windows arrival event would describe (as the Extract
+        /// tests do) and waits until the phone is connected.
+        /// </summary>
+        private static async Task Connect(string serialNumber)
+        {
+            var connected = new TaskCompletionSource<AdbDevice>();
+            Action<AdbDevice> onConnected = d => { if (d.SerialNumber == serialNumber) connected.TrySetResult(d); };
+            AndroidConnect.Instance.DeviceConnectedEvent += onConnected;
+            try
+            {
+                var serviceType = typeof(DeviceConnection).Assembly.GetType("Core.Connection.Android.ConnectionService");
+                var service = serviceType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
+                var monitor = serviceType.GetField("_usbMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+                var onDeviceChanged = monitor.GetType().GetMethod("OnDeviceChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+                var device = new AdbDevice { VID = "VID_18D1", PID = "PID_4EE2", SerialNumber = serialNumber, Brand = "GOOGLE", Status = DeviceStatus.Waitting };
+                await (Task)onDeviceChanged.Invoke(monitor, new object[] { device, false });
+                Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
+            }
+            finally
+            {
+                AndroidConnect.Instance.DeviceConnectedEvent -= onConnected;
+            }
+        }
+
+        [Fact]
+        public async Task RecoveredContactsMessagesAndAPhotoAreWrittenBackToThePhone()
+        {
+            File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"Target Pixel\"}");
+            string recoveredPhoto = Path.Combine(_folder, "recovered", "IMG_1.jpg");
+            Directory.CreateDirectory(Path.GetDirectoryName(recoveredPhoto));
+            File.WriteAllBytes(recoveredPhoto, new byte[] { 1, 2, 3 });
+
+            var contact = new SELLEVEXContact { CFullName = new SELLEVEXLabelValue { Value = "Ann" } };
+            contact.CPhoneNumber.Add(new SELLEVEXLabelValue { Label = "mobile", Value = "+15550001" });
+            var chat = new IMBSMSChat { CName = "+15550001" };
+            chat.SmsMessage.Add(new IMBSMSChat.Types.Message { MName = "Hi Ann", MDate = 1700000000000, MKindType = 2 });
+            var album = new IMBAlbum { AName = "Camera" };
+            album.Photo.Add(new IMBAlbum.Types.Photo { PName = "IMG_1.jpg", PUrl = recoveredPhoto, PSize = 3 });
+            var data = new Dictionary<DataCategory, List<object>>
+            {
+                [DataCategory.Contact] = new List<object> { contact },
+                [DataCategory.SMS] = new List<object> { chat },
+                [DataCategory.Photo] = new List<object> { album },
+            };
+
+            using (var phone = new EmulatedPhone(_folder, Serial))
+            {
+                phone.Start();
+                await Connect(Serial);
+                bool? finished = null;
+                var export = new ExportToDeviceService(Serial, data, EExportType.Recover);
+                export.ExportFinishedEvent += ok => finished = ok;
+                export.StartExport();
+
+                Assert.True(finished);
+                var restored = phone.RestoredData.ToDictionary(p => p.Key, p => IMBDevice.Parser.ParseFrom(p.Value));
+                Assert.Equal("Ann", restored[DataCategory.ART_ADDRESS.ToString()].Contact.Single().CFullName.Value);
+                Assert.Equal("Hi Ann", restored[DataCategory.ART_CHAT.ToString()].SmsChat.Single().SmsMessage.Single().MName);
+                string photo = Directory.GetFiles(Path.Combine(_folder, "sdcard"), "IMG_1.jpg", SearchOption.AllDirectories).Single();
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(photo));
+                Assert.Equal("Photos", Path.GetFileName(Path.GetDirectoryName(photo)));
+            }
+        }
+    }
+}

@@ -20,7 +20,8 @@ namespace Export.Tests
 {
     /// <summary>
     /// The recover module's "to device" job: ExportToDeviceService writes the recovered data,
-    /// under the categories the recover pages hand it, back to the emulated phone.
+    /// under the categories the recover pages hand it (SMS, Contacts, Photo), back to the emulated
+    /// phone.
     /// </summary>
     public class ToDeviceExportTests : IDisposable
     {
@@ -88,7 +89,7 @@ namespace Export.Tests
             album.Photo.Add(new IMBAlbum.Types.Photo { PName = "IMG_1.jpg", PUrl = recoveredPhoto, PSize = 3 });
             var data = new Dictionary<DataCategory, List<object>>
             {
-                [DataCategory.Contact] = new List<object> { contact },
+                [DataCategory.Contacts] = new List<object> { contact },
                 [DataCategory.SMS] = new List<object> { chat },
                 [DataCategory.Photo] = new List<object> { album },
             };

@@ -184,7 +184,7 @@ namespace Recover.Tests
             Assert.True(built.IsFromExtractModule);
             Assert.Equal(FunctionType.Quick, built.FuntionType);
             Assert.Equal(new List<DataCategory> { DataCategory.Contacts, DataCategory.Call }, built.DeviceRecoverParameter.SelectedCategorys.Select(p => p.CategoryType).ToList());
-            Assert.Equal("Contacts,Call", built.TrackingSelectedCategoryString);
+            Assert.Equal($"{DataCategory.Contacts},{DataCategory.Call}", built.TrackingSelectedCategoryString);
             // Going back in the extract flow goes back in the built parameter's page.
             Assert.True(wentBack);
             // Outside the extract flow the module's own parameter is used as it is.

@@ -47,7 +47,6 @@ namespace Project.Enums.Data
         CALENDAR,
         Calendar,
         Calender,
-        Call,
         Call_Log,
         CALLHISTORY,
         CALLLOG,
@@ -60,14 +59,12 @@ namespace Project.Enums.Data
         CONTACT,
         Contact,
         ContactGroup,
-        Contacts,
         DataManager,
         DataTransfer,
         Doc,
         Docs,
         DOCUMENT,
         Document,
-        Documents,
         Download,
         EBook,
         Email,
@@ -156,7 +153,6 @@ namespace Project.Enums.Data
         SelectFile,
         SIMCONTACT,
         SIMContact,
-        SMS,
         SmsAttachment,
         SMSHistory,
         SOCIAL_KakaoTalkDocument,
@@ -179,7 +175,6 @@ namespace Project.Enums.Data
         VideoInternalStorage3GPP,
         VideoInternalStorageMKV,
         VideoInternalStorageMP4,
-        Videos,
         Voice,
         Voicemail,
         VoiceMemo,
@@ -214,6 +209,14 @@ namespace Project.Enums.Data
         YouTube,
         ZIP,
         Zip,
-        ZippedFile
+        ZippedFile,
+        /// <summary>
+        /// Names the pages give the same kinds the data service and the exporters read under.
+        /// </summary>
+        SMS = Message,
+        Contacts = Contact,
+        Call = CallLog,
+        Videos = Video,
+        Documents = Document
     }
 }

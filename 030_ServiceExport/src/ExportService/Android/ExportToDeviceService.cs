@@ -38,14 +38,12 @@ namespace Service.Export.ExportService.Android
         static readonly Dictionary<DataCategory, DataCategory> ExportCategories = new Dictionary<DataCategory, DataCategory>()
         {
             {DataCategory.Contact, DataCategory.ART_ADDRESS },
-            {DataCategory.SMS, DataCategory.ART_CHAT },
             {DataCategory.Message, DataCategory.ART_CHAT },
             {DataCategory.Calendar, DataCategory.ART_CALENDAR },
             {DataCategory.CallLog, DataCategory.ART_CALLLOG },
             {DataCategory.Photo, DataCategory.ART_PHOTO },
             {DataCategory.Photos, DataCategory.fileCamera },
             {DataCategory.Video, DataCategory.fileMovie },
-            {DataCategory.Videos, DataCategory.ART_VIDEO },
             {DataCategory.Music, DataCategory.fileMusic },
             {DataCategory.Ringtone, DataCategory.ART_RINGTONE },
             {DataCategory.Books, DataCategory.ART_BOOK },

@@ -123,6 +123,7 @@ namespace Module.Base.Tool
                 case Project.Enums.Data.DataCategory.Ringtone:
                     dataItemBases = QueryRingtone();
                     break;
+                case Project.Enums.Data.DataCategory.Music:
                 case Project.Enums.Data.DataCategory.Audio:
                     dataItemBases = QueryAudio();
                     break;

@@ -15,6 +15,7 @@ using Project.AndroidData.Connect;
 using Project.AndroidData.Connect.Enums;
 using Project.AndroidData.Model;
 using Service.Android.Connection;
+using Tests.Shared;
 using Xunit;
 
 namespace Android.Tests
@@ -25,9 +26,6 @@ namespace Android.Tests
     /// </summary>
     public class PhoneConnectionTests : IDisposable
     {
-        private static readonly object _monitorLock = new object();
-        private static bool _monitorStarted;
-
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
         private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
 
@@ -35,48 +33,13 @@ namespace Android.Tests
         {
             Directory.CreateDirectory(_folder);
             File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
-            lock (_monitorLock)
-            {
-                if (!_monitorStarted)
-                {
-                    // The monitor starts on its own thread; without WMI here it reports that it
-                    // can't watch USB, which tells that its handlers are in place.
-                    var ready = new System.Threading.ManualResetEventSlim();
-                    Func<MonitorErrorType, bool> onMonitorError = e => { ready.Set(); return true; };
-                    AndroidConnect.Instance.MonitorErrorEvent += onMonitorError;
-                    AndroidConnect.Instance.MonitorConnection();
-                    Assert.True(ready.Wait(60000));
-                    AndroidConnect.Instance.MonitorErrorEvent -= onMonitorError;
-                    _monitorStarted = true;
-                }
-            }
+            PhoneOnUsb.StartMonitor();
         }
 
         public void Dispose()
         {
             File.Delete(_apk);
             Directory.Delete(_folder, true);
-        }
-
-        /// <summary>
-        /// Windows reports the phone's arrival through WMI, which this machine lacks: the test hands
-        /// the USB monitor the device that the WMI event would have described.
-        /// </summary>
-        private static Task PlugIn(string serialNumber)
-        {
-            var serviceType = typeof(DeviceConnection).Assembly.GetType("Core.Connection.Android.ConnectionService");
-            var service = serviceType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
-            var monitor = serviceType.GetField("_usbMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
-            var onDeviceChanged = monitor.GetType().GetMethod("OnDeviceChanged", BindingFlags.NonPublic | BindingFlags.Instance);
-            var device = new AdbDevice
-            {
-                VID = "VID_18D1",
-                PID = "PID_4EE2",
-                SerialNumber = serialNumber,
-                Brand = "GOOGLE",
-                Status = DeviceStatus.Waitting
-            };
-            return (Task)onDeviceChanged.Invoke(monitor, new object[] { device, false });
         }
 
         [Fact]
@@ -96,20 +59,7 @@ namespace Android.Tests
             using (var phone = new EmulatedPhone(_folder, "EMU0001"))
             {
                 phone.Start();
-                var connected = new TaskCompletionSource<AdbDevice>();
-                Action<AdbDevice> onConnected = d => { if (d.SerialNumber == "EMU0001") connected.TrySetResult(d); };
-                AndroidConnect.Instance.DeviceConnectedEvent += onConnected;
-                try
-                {
-                    await PlugIn("EMU0001");
-                    Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
-                }
-                finally
-                {
-                    AndroidConnect.Instance.DeviceConnectedEvent -= onConnected;
-                }
-
-                var device = AndroidConnect.Instance.GetDeviceBySerialNumber("EMU0001");
+                var device = await PhoneOnUsb.Connect("EMU0001");
                 Assert.Equal("Test Pixel", device.DeviceInfo.deviceName);
                 Assert.Equal(64000000000L, device.DeviceInfo.storageDataList.Single().totalSize);
                 Assert.Equal(DeviceConfig.packageName, phone.RunningPackage);
@@ -149,7 +99,7 @@ namespace Android.Tests
                 AndroidConnect.Instance.DeviceDisconnectedEvent += onDisconnected;
                 try
                 {
-                    await PlugIn("EMU0003");
+                    await PhoneOnUsb.PlugIn("EMU0003");
                     Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
                     // The program greets the app's web socket once it opens.
                     for (int i = 0; i < 300 && !phone.SocketLog.Contains("801"); i++)
@@ -186,7 +136,7 @@ namespace Android.Tests
                 AndroidConnect.Instance.DeviceDisconnectedEvent += onDisconnected;
                 try
                 {
-                    await PlugIn("EMU0002");
+                    await PhoneOnUsb.PlugIn("EMU0002");
                     Assert.Same(disconnected.Task, await Task.WhenAny(disconnected.Task, Task.Delay(180000)));
                 }
                 finally

@@ -33,9 +33,6 @@ namespace Clean.Tests
     /// </summary>
     public class CleanServiceTests : IDisposable
     {
-        private static readonly object _monitorLock = new object();
-        private static bool _monitorStarted;
-
         private sealed class Locator : ServiceLocatorImplBase
         {
             private readonly IEventAggregator _events = new EventAggregator();
@@ -65,19 +62,7 @@ namespace Clean.Tests
         {
             Directory.CreateDirectory(_folder);
             File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
-            lock (_monitorLock)
-            {
-                if (!_monitorStarted)
-                {
-                    var ready = new ManualResetEventSlim();
-                    Func<MonitorErrorType, bool> onMonitorError = e => { ready.Set(); return true; };
-                    AndroidConnect.Instance.MonitorErrorEvent += onMonitorError;
-                    AndroidConnect.Instance.MonitorConnection();
-                    Assert.True(ready.Wait(60000));
-                    AndroidConnect.Instance.MonitorErrorEvent -= onMonitorError;
-                    _monitorStarted = true;
-                }
-            }
+            PhoneOnUsb.StartMonitor();
         }
 
         public void Dispose()
@@ -91,32 +76,6 @@ namespace Clean.Tests
             path = Path.Combine(_folder, path);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, text);
-        }
-
-        /// <summary>
-        /// Windows reports the phone's arrival through WMI, which this machine lacks: the test hands
-        /// the USB monitor the device that the WMI event would have described.
-        /// </summary>
-        private static async Task<AdbDevice> Connect(string serialNumber)
-        {
-            var connected = new TaskCompletionSource<AdbDevice>();
-            Action<AdbDevice> onConnected = d => { if (d.SerialNumber == serialNumber) connected.TrySetResult(d); };
-            AndroidConnect.Instance.DeviceConnectedEvent += onConnected;
-            try
-            {
-                var serviceType = typeof(DeviceConnection).Assembly.GetType("Core.Connection.Android.ConnectionService");
-                var service = serviceType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
-                var monitor = serviceType.GetField("_usbMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
-                var onDeviceChanged = monitor.GetType().GetMethod("OnDeviceChanged", BindingFlags.NonPublic | BindingFlags.Instance);
-                var device = new AdbDevice { VID = "VID_18D1", PID = "PID_4EE2", SerialNumber = serialNumber, Brand = "GOOGLE", Status = DeviceStatus.Waitting };
-                await (Task)onDeviceChanged.Invoke(monitor, new object[] { device, false });
-                Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
-            }
-            finally
-            {
-                AndroidConnect.Instance.DeviceConnectedEvent -= onConnected;
-            }
-            return AndroidConnect.Instance.GetDeviceBySerialNumber(serialNumber);
         }
 
         /// <summary>
@@ -152,7 +111,7 @@ namespace Clean.Tests
                 phone.Processes[DeviceConfig.packageName] = 4096;
                 phone.Processes["system_server"] = 9000;
                 phone.Processes["/system/bin/surfaceflinger"] = 7000;
-                var device = await Connect("EMUCLEAN1");
+                var device = await PhoneOnUsb.Connect("EMUCLEAN1");
 
                 IClean clean = new CleanService();
                 clean.InitCleanService(device);
@@ -219,7 +178,7 @@ namespace Clean.Tests
                 phone.Start();
                 phone.Processes["com.example.game"] = 2048;
                 phone.Processes["com.example.notes"] = 512;
-                var device = await Connect("EMUCLEAN2");
+                var device = await PhoneOnUsb.Connect("EMUCLEAN2");
                 var clean = new CleanService();
                 clean.InitCleanService(device);
 

@@ -14,6 +14,7 @@ using Project.Enums.Data;
 using Service.Android.Connection;
 using Service.Export.Enums;
 using Service.Export.ExportService.Android;
+using Tests.Shared;
 using Xunit;
 
 namespace Export.Tests
@@ -34,43 +35,13 @@ namespace Export.Tests
         {
             Directory.CreateDirectory(_folder);
             File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
-            var ready = new ManualResetEventSlim();
-            Func<MonitorErrorType, bool> onMonitorError = e => { ready.Set(); return true; };
-            AndroidConnect.Instance.MonitorErrorEvent += onMonitorError;
-            AndroidConnect.Instance.MonitorConnection();
-            Assert.True(ready.Wait(60000));
-            AndroidConnect.Instance.MonitorErrorEvent -= onMonitorError;
+            PhoneOnUsb.StartMonitor();
         }
 
         public void Dispose()
         {
             File.Delete(_apk);
             Directory.Delete(_folder, true);
-        }
-
-        /// <summary>
-        /// Hands the USB monitor the device a Windows arrival event would describe (as the Extract
-        /// tests do) and waits until the phone is connected.
-        /// </summary>
-        private static async Task Connect(string serialNumber)
-        {
-            var connected = new TaskCompletionSource<AdbDevice>();
-            Action<AdbDevice> onConnected = d => { if (d.SerialNumber == serialNumber) connected.TrySetResult(d); };
-            AndroidConnect.Instance.DeviceConnectedEvent += onConnected;
-            try
-            {
-                var serviceType = typeof(DeviceConnection).Assembly.GetType("Core.Connection.Android.ConnectionService");
-                var service = serviceType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
-                var monitor = serviceType.GetField("_usbMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
-                var onDeviceChanged = monitor.GetType().GetMethod("OnDeviceChanged", BindingFlags.NonPublic | BindingFlags.Instance);
-                var device = new AdbDevice { VID = "VID_18D1", PID = "PID_4EE2", SerialNumber = serialNumber, Brand = "GOOGLE", Status = DeviceStatus.Waitting };
-                await (Task)onDeviceChanged.Invoke(monitor, new object[] { device, false });
-                Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
-            }
-            finally
-            {
-                AndroidConnect.Instance.DeviceConnectedEvent -= onConnected;
-            }
         }
 
         [Fact]
@@ -97,7 +68,7 @@ namespace Export.Tests
             using (var phone = new EmulatedPhone(_folder, Serial))
             {
                 phone.Start();
-                await Connect(Serial);
+                await PhoneOnUsb.Connect(Serial);
                 bool? finished = null;
                 var export = new ExportToDeviceService(Serial, data, EExportType.Recover);
                 export.ExportFinishedEvent += ok => finished = ok;

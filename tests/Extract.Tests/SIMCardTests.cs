@@ -19,6 +19,7 @@ using Project.AndroidData.Connect;
 using Project.AndroidData.Connect.Enums;
 using Project.Enums.Control;
 using Service.Android.Connection;
+using Tests.Shared;
 using Xunit;
 
 namespace Extract.Tests
@@ -30,9 +31,6 @@ namespace Extract.Tests
     /// </summary>
     public class SIMCardTests : IDisposable
     {
-        private static readonly object _monitorLock = new object();
-        private static bool _monitorStarted;
-
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "extract-sim-" + Guid.NewGuid().ToString("N"));
         private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
 
@@ -40,50 +38,13 @@ namespace Extract.Tests
         {
             Directory.CreateDirectory(_folder);
             File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
-            lock (_monitorLock)
-            {
-                if (!_monitorStarted)
-                {
-                    var ready = new ManualResetEventSlim();
-                    Func<MonitorErrorType, bool> onMonitorError = e => { ready.Set(); return true; };
-                    AndroidConnect.Instance.MonitorErrorEvent += onMonitorError;
-                    AndroidConnect.Instance.MonitorConnection();
-                    Assert.True(ready.Wait(60000));
-                    AndroidConnect.Instance.MonitorErrorEvent -= onMonitorError;
-                    _monitorStarted = true;
-                }
-            }
+            PhoneOnUsb.StartMonitor();
         }
 
         public void Dispose()
         {
             File.Delete(_apk);
             Directory.Delete(_folder, true);
-        }
-
-        /// <summary>
-        /// Windows reports the phone's arrival through WMI, which this machine lacks: the test hands
-        /// the USB monitor the device that the WMI event would have described.
-        /// </summary>
-        private static async Task Connect(string serialNumber)
-        {
-            var connected = new TaskCompletionSource<AdbDevice>();
-            Action<AdbDevice> onConnected = d => { if (d.SerialNumber == serialNumber) connected.TrySetResult(d); };
-            AndroidConnect.Instance.DeviceConnectedEvent += onConnected;
-            try
-            {
-                var serviceType = typeof(DeviceConnection).Assembly.GetType("Core.Connection.Android.ConnectionService");
-                var service = serviceType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
-                var monitor = serviceType.GetField("_usbMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
-                var onDeviceChanged = monitor.GetType().GetMethod("OnDeviceChanged", BindingFlags.NonPublic | BindingFlags.Instance);
-                var device = new AdbDevice { VID = "VID_18D1", PID = "PID_4EE2", SerialNumber = serialNumber, Brand = "GOOGLE", Status = DeviceStatus.Waitting };
-                await (Task)onDeviceChanged.Invoke(monitor, new object[] { device, false });
-                Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
-            }
-            finally
-            {
-                AndroidConnect.Instance.DeviceConnectedEvent -= onConnected;
-            }
         }
 
         [Fact]
@@ -104,7 +65,7 @@ namespace Extract.Tests
             using (var phone = new EmulatedPhone(_folder, "EMUSIM1"))
             {
                 phone.Start();
-                await Connect("EMUSIM1");
+                await PhoneOnUsb.Connect("EMUSIM1");
                 start.CommandNext.Execute(null);
                 Assert.Equal(NavigationName.AndroidConnected.ToString(), Pages.LastNavigation().Source);
 

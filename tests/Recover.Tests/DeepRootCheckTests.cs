@@ -14,6 +14,7 @@ using Project.AndroidData.Connect.Enums;
 using Prism.Regions;
 using Project.Enums.Control;
 using Service.Android.Connection;
+using Tests.Shared;
 using Xunit;
 
 namespace Recover.Tests
@@ -32,34 +33,13 @@ namespace Recover.Tests
         {
             Directory.CreateDirectory(_folder);
             File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
-            // The monitor starts on its own thread; without WMI here it reports that it can't
-            // watch USB, which tells that its handlers are in place.
-            var ready = new ManualResetEventSlim();
-            Func<MonitorErrorType, bool> onMonitorError = e => { ready.Set(); return true; };
-            AndroidConnect.Instance.MonitorErrorEvent += onMonitorError;
-            AndroidConnect.Instance.MonitorConnection();
-            Assert.True(ready.Wait(60000));
-            AndroidConnect.Instance.MonitorErrorEvent -= onMonitorError;
+            PhoneOnUsb.StartMonitor();
         }
 
         public void Dispose()
         {
             File.Delete(_apk);
             Directory.Delete(_folder, true);
-        }
-
-        /// <summary>
-        /// Windows reports the phone's arrival through WMI, which this machine lacks: the test hands
-        /// the USB monitor the device that the WMI event would have described.
-        /// </summary>
-        private static Task PlugIn(string serialNumber)
-        {
-            var serviceType = typeof(DeviceConnection).Assembly.GetType("Core.Connection.Android.ConnectionService");
-            var service = serviceType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
-            var monitor = serviceType.GetField("_usbMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
-            var onDeviceChanged = monitor.GetType().GetMethod("OnDeviceChanged", BindingFlags.NonPublic | BindingFlags.Instance);
-            var device = new AdbDevice { VID = "VID_18D1", PID = "PID_4EE2", SerialNumber = serialNumber, Brand = "GOOGLE", Status = DeviceStatus.Waitting };
-            return (Task)onDeviceChanged.Invoke(monitor, new object[] { device, false });
         }
 
         [Fact]
@@ -74,7 +54,7 @@ namespace Recover.Tests
                 AndroidConnect.Instance.DeviceConnectedEvent += onConnected;
                 try
                 {
-                    await PlugIn("EMU0101");
+                    await PhoneOnUsb.PlugIn("EMU0101");
                     Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(180000)));
                 }
                 finally

@@ -377,7 +377,7 @@ namespace Core.MobileBackup
                     // description the key bag loader uses.
                     model.IsUseNewDescription = dicData.ContainsKey("BackupKeyBag");
                 }
-                Decryption.Keybag keyBag = await Utilities.KeyBagManager.Instance.GetKeyBag(model);
+                GarviVo.Parsers.Backup.Decryption.Keybag keyBag = await Utilities.KeyBagManager.Instance.GetKeyBag(model);
 
                 return keyBag != null && keyBag.UnlockBackupKeybagWithPasscode(password);
             });

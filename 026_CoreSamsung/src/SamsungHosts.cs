@@ -4,8 +4,7 @@ namespace Core.Samsung
 {
     /// <summary>
     /// Where the firmware servers are reached. Each address can be set in the program's
-    /// configuration (appSettings, key "Samsung.&lt;Name&gt;") or here in code; the tests point them
-    /// at a firmware server on this machine.
+    /// configuration (appSettings, key "Samsung.&lt;Name&gt;") or here in code.
     /// </summary>
     public static class SamsungHosts
     {

@@ -4,8 +4,7 @@ namespace Core.Google
 {
     /// <summary>
     /// Where the Google services are reached. Each address defaults to Google's own and can be set
-    /// in the program's configuration (appSettings, key "Google.&lt;Name&gt;") or here in code; the
-    /// tests point them at the Google stand-in on this machine (stubs/GoogleServer).
+    /// in the program's configuration (appSettings, key "Google.&lt;Name&gt;") or here in code.
     /// </summary>
     public static class GoogleHosts
     {

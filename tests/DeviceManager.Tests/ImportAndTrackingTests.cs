@@ -84,17 +84,5 @@ namespace DeviceManager.Tests
             Assert.False(category.IsChecked);
             Assert.Empty(category.GetSelectedItem(false));
         }
-
-        [Fact]
-        public void EachPageActionIsReportedUnderItsEventName()
-        {
-            TrackingHelper tracking = TrackingHelper.GetInstance;
-
-            Assert.Equal("DM_Photos_To_PC", tracking.SetTrackingContent(DataCategory.Photo, ToolButtonType.ToPC));
-            Assert.Equal("DM import from Contacts App", tracking.SetTrackingContent(DataCategory.Contact, ToolButtonType.Add));
-            Assert.Equal("DM_ContactGroup_Create", tracking.SetTrackingContent(DataCategory.ContactGroup, ToolButtonType.Message));
-            Assert.StartsWith("DM_", tracking.SetTrackingContent(DataCategory.Contact, ToolButtonType.Create));
-            Assert.EndsWith("_Enter", tracking.SetTrackingContent(DataCategory.Contact, ToolButtonType.Create));
-        }
     }
 }

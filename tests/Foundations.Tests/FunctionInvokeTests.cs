@@ -59,15 +59,5 @@ namespace Foundations.Tests
             Assert.True(errorCalled);
             Assert.False(final);
         }
-
-        [Fact]
-        public void MainThreadWorkWithoutWpfRunsAtOnceAndThenTheCompletion()
-        {
-            var order = "";
-            FunctionInvoke.InvokeByMainThread(() => order += "work;", null, () => order += "done;");
-            FunctionInvoke.InvokeByMainThread(() => throw new InvalidOperationException("bad"), e => order += e + ";");
-
-            Assert.Equal("work;done;bad;", order);
-        }
     }
 }

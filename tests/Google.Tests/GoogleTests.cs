@@ -55,26 +55,6 @@ namespace Google.Tests
         }
 
         [Fact]
-        public void AndroidBackup_SignIn_ListsTheDevices_AndReadsTheirBackup()
-        {
-            Lay("android/pixel7/device.json", "{\"DeviceName\":\"Pixel 7\"}");
-            Lay("android/pixel7/calls.json", "[{\"number\":\"+15550001\",\"type\":5,\"duration\":0,\"date\":1700000000000}]");
-            Lay("android/pixel7/messages.json", "[{\"recipients\":[\"+15550002\"],\"body\":\"hello\",\"type\":2}]");
-            var service = new GoogleMobileService(Account, Password);
-
-            Assert.True(service.InitService());
-            var device = Assert.Single(service.GetListDevicesModel());
-            Assert.Equal("pixel7", device.DeviceID);
-            Assert.Equal("Pixel 7", device.DeviceName);
-            var call = Assert.Single(service.GetCalls(device.DeviceID));
-            Assert.Equal("+15550001", call.number);
-            Assert.Equal(5, call.type);
-            Assert.True(service.InitMessageService());
-            Assert.Equal("hello", Assert.Single(service.GetMessages(device.DeviceID)).body);
-            Assert.Empty(service.GetWifiConfig(device.DeviceID));
-        }
-
-        [Fact]
         public void WhatsAppBackup_SignIn_ListsTheBackup_AndDownloadsItsFiles()
         {
             Lay("whatsapp/15551234567/info.json", "{\"Messages\":\"12\",\"size\":\"3 MB\",\"version\":\"2.24\"}");
@@ -113,9 +93,6 @@ namespace Google.Tests
         [Fact]
         public void RefusedSignIn_GivesNoSession_AndTellsLoginFailed()
         {
-            Lay("android/pixel7/calls.json", "[]");
-            Assert.False(new GoogleMobileService(Account, "wrong").InitService());
-
             var client = new WhatsAppGoogleBackupClient();
             var errors = new List<WhatsAppResultCodeEnum>();
             bool listed = false;

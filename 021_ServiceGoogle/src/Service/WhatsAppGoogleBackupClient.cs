@@ -11,8 +11,6 @@ using Service.Google.Record;
 
 namespace Service.Google.Service
 {
-    // Stands in for the client of Google's WhatsApp backup store: it reads the backups as folders
-    // of GoogleHosts.WhatsAppBackupUrl (the Google stand-in in tests, stubs/GoogleServer).
     /// <summary>
     /// Reads the WhatsApp backups of a Google account (GoogleHosts.WhatsAppBackupUrl, one folder a
     /// phone number with its info.json and the backup's files) and downloads one to this computer.

@@ -1,4 +1,4 @@
-using Core.MobileBackup.Decryption;
+using GarviVo.Parsers.Backup.Decryption;
 using Core.MobileBackup.Model;
 using System.Collections.Concurrent;
 using System.Security.Cryptography;

@@ -57,7 +57,7 @@ namespace Utilities.ThreadInvoke
 
         /// <summary>
         /// Runs action on the main thread and waits for it. Without a running WPF application
-        /// (console, tests) it runs on the calling thread.
+        /// it runs on the calling thread.
         /// </summary>
         public static void InvokeByMainThread(Action action, Action<string> errorEvent = null, Action finalEvent = null)
         {

@@ -26,8 +26,8 @@ namespace Service.Apple
         private bool _isLoadingDeviceData;
         private bool _isLoadingBackupData;
         /// <summary>
-        /// Device-load tasks by category; the five media categories share one task, so one
-        /// completion covers all five.
+        /// Device-load tasks by category; the six media categories share one task, so one
+        /// completion covers all six.
         /// </summary>
         private Dictionary<DataCategory, Task> tasks1 = new Dictionary<DataCategory, Task>();
         /// <summary>
@@ -136,15 +136,16 @@ namespace Service.Apple
             // device again; only isRefresh forces a new read.
             if (this._isQuickDataLoaded && !isRefresh)
             {
-                this.OnSignleLoadCompleted(DataCategory.MUSIC);
-                this.OnSignleLoadCompleted(DataCategory.PODCAST);
-                this.OnSignleLoadCompleted(DataCategory.AUDIOBOOK);
-                this.OnSignleLoadCompleted(DataCategory.TVSHOW);
+                this.OnSignleLoadCompleted(DataCategory.Music);
+                this.OnSignleLoadCompleted(DataCategory.Videos);
+                this.OnSignleLoadCompleted(DataCategory.Podcast);
+                this.OnSignleLoadCompleted(DataCategory.Audiobook);
+                this.OnSignleLoadCompleted(DataCategory.TVShow);
                 this.OnSignleLoadCompleted(DataCategory.ITUNESU);
-                this.OnSignleLoadCompleted(DataCategory.PHOTO);
-                this.OnSignleLoadCompleted(DataCategory.IBOOK);
-                this.OnSignleLoadCompleted(DataCategory.CALENDAR);
-                this.OnSignleLoadCompleted(DataCategory.CONTACT);
+                this.OnSignleLoadCompleted(DataCategory.Photos);
+                this.OnSignleLoadCompleted(DataCategory.Books);
+                this.OnSignleLoadCompleted(DataCategory.Calender);
+                this.OnSignleLoadCompleted(DataCategory.Contacts);
                 return;
             }
 
@@ -156,29 +157,30 @@ namespace Service.Apple
             this.CancellationByDevice = new CancellationTokenSource();
 
             t = this.LoadMedia();
-            this.tasks1.Add(DataCategory.MUSIC, t);
-            this.tasks1.Add(DataCategory.PODCAST, t);
-            this.tasks1.Add(DataCategory.AUDIOBOOK, t);
-            this.tasks1.Add(DataCategory.TVSHOW, t);
+            this.tasks1.Add(DataCategory.Music, t);
+            this.tasks1.Add(DataCategory.Videos, t);
+            this.tasks1.Add(DataCategory.Podcast, t);
+            this.tasks1.Add(DataCategory.Audiobook, t);
+            this.tasks1.Add(DataCategory.TVShow, t);
             this.tasks1.Add(DataCategory.ITUNESU, t);
             // If the token is cancelled, Wait throws OperationCanceledException and
             // _isLoadingDeviceData stays true, so later calls return early.
             t.Wait(this.CancellationByDevice.Token);
 
             t = this.LoadPhoto();
-            this.tasks1.Add(DataCategory.PHOTO, t);
+            this.tasks1.Add(DataCategory.Photos, t);
             t.Wait(this.CancellationByDevice.Token);
 
             t = this.LoadiBook();
-            this.tasks1.Add(DataCategory.IBOOK, t);
+            this.tasks1.Add(DataCategory.Books, t);
             t.Wait(this.CancellationByDevice.Token);
 
             t = this.LoadContact();
-            this.tasks1.Add(DataCategory.CONTACT, t);
+            this.tasks1.Add(DataCategory.Contacts, t);
             t.Wait(this.CancellationByDevice.Token);
 
             t = this.LoadCalender();
-            this.tasks1.Add(DataCategory.CALENDAR, t);
+            this.tasks1.Add(DataCategory.Calender, t);
             t.Wait(this.CancellationByDevice.Token);
 
             // Runs only once all five Wait calls have returned.
@@ -196,27 +198,27 @@ namespace Service.Apple
         {
             switch (category)
             {
-                case DataCategory.CALENDAR:
+                case DataCategory.Calender:
                     await LoadCalender();
                     break;
-                case DataCategory.CONTACT:
+                case DataCategory.Contacts:
                     await LoadContact();
                     break;
-                case DataCategory.IBOOK:
+                case DataCategory.Books:
                     await LoadiBook();
                     break;
-                // VIDEO reloads all media, so every media list is cleared and refilled and five
+                // Videos reloads all media, so every media list is cleared and refilled and six
                 // completions are raised.
-                case DataCategory.VIDEO:
+                case DataCategory.Videos:
                     await LoadMedia();
                     break;
-                case DataCategory.PHOTO:
+                case DataCategory.Photos:
                     await LoadPhoto();
                     break;
-                case DataCategory.MESSAGE:
+                case DataCategory.SMS:
                     await LoadMessage();
                     break;
-                case DataCategory.CALLHISTORY:
+                case DataCategory.CallLogs:
                     await LoadCallHistory();
                     break;
                 default:
@@ -250,8 +252,8 @@ namespace Service.Apple
 
             if (this._isBackupDataLoaded && !isRefresh)
             {
-                this.OnSignleLoadCompleted(DataCategory.CALLHISTORY);
-                this.OnSignleLoadCompleted(DataCategory.MESSAGE);
+                this.OnSignleLoadCompleted(DataCategory.CallLogs);
+                this.OnSignleLoadCompleted(DataCategory.SMS);
                 return;
             }
 
@@ -262,11 +264,11 @@ namespace Service.Apple
             t = this.LoadCallHistory();
             // The indexer replaces the entry, unlike Add in the device path, so a stale entry from
             // an earlier load is overwritten.
-            this.tasks2[DataCategory.CALLHISTORY] = t;
+            this.tasks2[DataCategory.CallLogs] = t;
             t.Wait(this.CancellationByBackup.Token);
 
             t = this.LoadMessage();
-            this.tasks2[DataCategory.MESSAGE] = t;
+            this.tasks2[DataCategory.SMS] = t;
             t.Wait(this.CancellationByBackup.Token);
 
             await Task.Delay(10);
@@ -288,7 +290,7 @@ namespace Service.Apple
             this.DCalendar = r ?? new List<CalendarEvent>();
 
 
-            this.OnSignleLoadCompleted(DataCategory.CALENDAR);
+            this.OnSignleLoadCompleted(DataCategory.Calender);
         }
 
         private void OnCalenderCloudOpened()
@@ -306,7 +308,7 @@ namespace Service.Apple
             // DMessage.
             this.DCallHistory = r;
 
-            this.OnSignleLoadCompleted(DataCategory.CALLHISTORY);
+            this.OnSignleLoadCompleted(DataCategory.CallLogs);
         }
 
         private async Task LoadContact()
@@ -323,7 +325,7 @@ namespace Service.Apple
 
             this.DContact = r ?? new List<ContactEntity>();
 
-            this.OnSignleLoadCompleted(DataCategory.CONTACT);
+            this.OnSignleLoadCompleted(DataCategory.Contacts);
         }
 
         private void OnContactCloudOpened()
@@ -337,7 +339,7 @@ namespace Service.Apple
             var r = await m.Load(this._device, this.CancellationByDevice);
             this.DBook = r ?? new List<Track>();
 
-            this.OnSignleLoadCompleted(DataCategory.IBOOK);
+            this.OnSignleLoadCompleted(DataCategory.Books);
         }
 
         /// <summary>
@@ -393,11 +395,12 @@ namespace Service.Apple
                 }
             }
 
-            // Completion for all five media categories is raised even if no items came back.
-            this.OnSignleLoadCompleted(DataCategory.MUSIC);
-            this.OnSignleLoadCompleted(DataCategory.PODCAST);
-            this.OnSignleLoadCompleted(DataCategory.AUDIOBOOK);
-            this.OnSignleLoadCompleted(DataCategory.TVSHOW);
+            // Completion for all six media categories is raised even if no items came back.
+            this.OnSignleLoadCompleted(DataCategory.Music);
+            this.OnSignleLoadCompleted(DataCategory.Videos);
+            this.OnSignleLoadCompleted(DataCategory.Podcast);
+            this.OnSignleLoadCompleted(DataCategory.Audiobook);
+            this.OnSignleLoadCompleted(DataCategory.TVShow);
             this.OnSignleLoadCompleted(DataCategory.ITUNESU);
         }
 
@@ -408,7 +411,7 @@ namespace Service.Apple
 
             this.DMessage = r;
 
-            this.OnSignleLoadCompleted(DataCategory.MESSAGE);
+            this.OnSignleLoadCompleted(DataCategory.SMS);
         }
 
         private async Task LoadPhoto()
@@ -417,7 +420,7 @@ namespace Service.Apple
             var r = await m.Load(this._device, this.CancellationByDevice);
             this.DPhoto = r ?? new List<NewPhoto>();
 
-            this.OnSignleLoadCompleted(DataCategory.PHOTO);
+            this.OnSignleLoadCompleted(DataCategory.Photos);
         }
 
         /// <summary>

@@ -1,19 +1,20 @@
 namespace Project.Enums.Control
 {
     /// <summary>
-    /// Direction of a transfer.
+    /// Direction of a transfer. The names the pages set are aliases of the ones the two-device page
+    /// reads: iPhone (or either phone) as the source and an Android phone as the target.
     /// </summary>
     public enum EnumTransferType
     {
-        Android_TO_Android,
         Bidirectional,
-        Cable,
         FromIOSToAndroid,
-        IOS_TO_Android,
-        ModuleClick,
         ServiceBackup,
         ToAndroid,
         ToComputer,
-        ToIphone
+        ToIphone,
+        IOS_TO_Android = ToIphone,
+        Android_TO_Android = ToAndroid,
+        Cable = ToAndroid,
+        ModuleClick = Bidirectional
     }
 }

@@ -25,8 +25,12 @@ namespace GarviVo.Parsers.Artwork
             Exists = _zenteVan.FileSystem.FileExists(DatabasePath);
         }
 
+        /// <summary>
+        /// The images are not rewritten (see the class comment), so saving throws.
+        /// </summary>
         public void Save()
         {
+            throw new GarviVo.Exceptions.OperationNotAllowedException("Ex_OperationNotAllowed_NotWritable");
         }
     }
 }

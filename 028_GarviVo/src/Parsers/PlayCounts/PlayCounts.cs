@@ -4,8 +4,8 @@ namespace GarviVo.Parsers.PlayCounts
 {
     /// <summary>
     /// Part of the music database stand-in (MusicDatabase): the device's play-count changes are
-    /// merged into the binary database sections, which the stand-in does not hold, so there is
-    /// nothing to merge.
+    /// merged into the binary database sections, which the stand-in does not hold: a device with
+    /// play-count changes makes the merge throw.
     /// </summary>
     internal class PlayCounts
     {
@@ -18,6 +18,11 @@ namespace GarviVo.Parsers.PlayCounts
 
         public void MergeChanges()
         {
+            ZenteVan device = _database.ZenteVan;
+            if (device.FileSystem.FileExists(device.FileSystem.ITunesFolderPath + "/Play Counts"))
+            {
+                throw new GarviVo.Exceptions.OperationNotAllowedException("Ex_OperationNotAllowed_NotWritable");
+            }
         }
     }
 }

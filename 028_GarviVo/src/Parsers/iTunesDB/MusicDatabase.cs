@@ -18,6 +18,11 @@ namespace GarviVo.Parsers.iTunesDB
 
         public DatabaseRoot DatabaseRoot { get; private set; }
 
+        internal ZenteVan ZenteVan
+        {
+            get { return _zenteVan; }
+        }
+
         public TrackList TracksList
         {
             get { return DatabaseRoot.Tracks; }
@@ -79,12 +84,16 @@ namespace GarviVo.Parsers.iTunesDB
         }
 
         /// <summary>
-        /// The binary form is not rewritten (see the class comment); the changes count as saved.
+        /// The binary form is not rewritten (see the class comment): unsaved changes throw and stay
+        /// unsaved.
         /// </summary>
         public void Save()
         {
             AssertIsWritable();
-            IsDirty = false;
+            if (IsDirty)
+            {
+                throw new GarviVo.Exceptions.OperationNotAllowedException("Ex_OperationNotAllowed_NotWritable");
+            }
         }
     }
 

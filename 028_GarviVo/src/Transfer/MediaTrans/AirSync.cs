@@ -50,12 +50,13 @@ namespace GarviVo.Transfer.MediaTrans
         }
 
         /// <summary>
-        /// Ends the session at once (see the class comment) and reports it finished.
+        /// Ends the session at once (see the class comment) and reports the sync failed: an error
+        /// message, and no finished event.
         /// </summary>
         public override void StartTransfer()
         {
             _zentevan.ManualStopIOS5Service();
-            SyncFinishedEvent?.Invoke();
+            OnFileErrorMessageEvent("MSG_COM_SyncServiceFailed");
         }
     }
 

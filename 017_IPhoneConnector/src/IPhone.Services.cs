@@ -1,13 +1,15 @@
 using System;
 using System.Collections.Generic;
+using Utilities.Plist;
 
 namespace IPhoneConnector
 {
     // Stands in for the iPhone's message services other than AFC (installation proxy: list,
     // install, remove and archive apps; house arrest: an app's container; SpringBoard: app icons;
-    // the Wi-Fi sync switch). Their plist message protocols are not spoken here: a service is
-    // started where the caller needs its handle, and every call that needs the service's answer
-    // fails (false, null, empty). Disk usage and backup encryption are lockdown values.
+    // the Wi-Fi sync switch). The app list is asked of the installation proxy ("Lookup"); the other
+    // message protocols are not spoken here: a service is started where the caller needs its
+    // handle, and every call that needs their answer fails (false, null, empty). Disk usage and
+    // backup encryption are lockdown values.
     public partial class IPhone
     {
         private const string InstallProxyService = "com.apple.mobile.installation_proxy";
@@ -46,21 +48,93 @@ namespace IPhoneConnector
         }
 
         /// <summary>
-        /// The installed apps by bundle id, each a dictionary of its Info.plist values; null here,
-        /// as the installation proxy's answer is not read (see the top).
+        /// Sends one message over a service connection: its length (4 bytes, big-endian), then
+        /// the message as an XML plist.
         /// </summary>
-        public Dictionary<string, object> AgentReadAppsInfo()
+        public bool SendServiceMessage(long connection, object message)
         {
-            return null;
+            byte[] body = System.Text.Encoding.UTF8.GetBytes(PListReadWrite.writeXml(message));
+            byte[] length = BitConverter.GetBytes(body.Length);
+            Array.Reverse(length);
+            return AppleMobileDeviceAPI.AMDServiceConnectionSend(connection, length, 4) == 4
+                && AppleMobileDeviceAPI.AMDServiceConnectionSend(connection, body, body.Length) == body.Length;
         }
 
         /// <summary>
-        /// The installed apps as an XML plist (an array of app dictionaries); null here, as the
-        /// installation proxy's answer is not read (see the top).
+        /// The next message of a service connection; null when none comes.
+        /// </summary>
+        public object ReceiveServiceMessage(long connection)
+        {
+            byte[] length = ReceiveServiceBytes(connection, 4);
+            if (length == null)
+            {
+                return null;
+            }
+            Array.Reverse(length);
+            byte[] body = ReceiveServiceBytes(connection, BitConverter.ToInt32(length, 0));
+            return body == null ? null : PListReadWrite.readPlist(body);
+        }
+
+        private static byte[] ReceiveServiceBytes(long connection, int count)
+        {
+            byte[] buffer = new byte[count];
+            for (int read = 0; read < count;)
+            {
+                byte[] part = new byte[count - read];
+                int received = AppleMobileDeviceAPI.AMDServiceConnectionReceive(connection, part, part.Length);
+                if (received <= 0)
+                {
+                    return null;
+                }
+                Array.Copy(part, 0, buffer, read, received);
+                read += received;
+            }
+            return buffer;
+        }
+
+        /// <summary>
+        /// The installation proxy's apps of one type ("User" or "System") by bundle id, each a
+        /// dictionary of its Info.plist values; null when the proxy does not answer.
+        /// </summary>
+        private Dictionary<string, object> LookupApplications(string applicationType)
+        {
+            long socket_fd, service;
+            if (!AppStartInstallProxy(out socket_fd, out service))
+            {
+                return null;
+            }
+            try
+            {
+                var options = new Dictionary<string, object> { { "ApplicationType", applicationType } };
+                if (!SendServiceMessage(socket_fd, new Dictionary<string, object> { { "Command", "Lookup" }, { "ClientOptions", options } }))
+                {
+                    return null;
+                }
+                object result = null;
+                (ReceiveServiceMessage(socket_fd) as Dictionary<string, object>)?.TryGetValue("LookupResult", out result);
+                return result as Dictionary<string, object>;
+            }
+            finally
+            {
+                AppStopInstallProxy(service);
+            }
+        }
+
+        /// <summary>
+        /// The installed user apps by bundle id, each a dictionary of its Info.plist values.
+        /// </summary>
+        public Dictionary<string, object> AgentReadAppsInfo()
+        {
+            return LookupApplications("User");
+        }
+
+        /// <summary>
+        /// The installed apps as an XML plist (a dictionary of app dictionaries by bundle id).
         /// </summary>
         public byte[] GetApplicationContent(bool isSystemApp)
         {
-            return null;
+            Dictionary<string, object> apps = LookupApplications(isSystemApp ? "System" : "User");
+            return apps == null ? null : System.Text.Encoding.UTF8.GetBytes(PListReadWrite.writeXml(apps));
         }
 
         public bool ApplicationInstall(string archivePath, long socket_fd)

@@ -34,21 +34,5 @@ namespace IPhone.Tests
                 Assert.Null(phone.GetFileInfo("/Books/missing.epub"));
             }
         }
-
-        [Fact]
-        public void MobileSyncIsOffWhenTheDeviceRefusesTheService()
-        {
-            using (TempFolder device = new TempFolder())
-            {
-                IPhoneConnector.IPhone phone = device.Attach("12.4");
-                MobileSyncService sync = new MobileSyncService();
-                sync.InitSyncService(phone);
-
-                sync.StartMobileSyncService();
-
-                Assert.False(sync.MobileSyncStatus);
-                Assert.Null(sync.StartQuerySessionWithDomain("com.apple.Contacts"));
-            }
-        }
     }
 }

@@ -39,6 +39,8 @@ namespace IPhoneConnector
         private class Service
         {
             public string Name;
+            public List<byte> Sent = new List<byte>();
+            public Queue<byte> Replies = new Queue<byte>();
         }
 
         private class Afc
@@ -185,22 +187,52 @@ namespace IPhoneConnector
         }
 
         /// <summary>
-        /// The emulated device runs no message services (mobilesync, installation proxy, house
-        /// arrest...): nothing is sent, and -1 tells the caller so.
+        /// Sends bytes to a message service. Each whole message (a 4-byte big-endian length, then
+        /// a plist) is answered by EmulatedIPhone.Answer, and its answers wait to be received in
+        /// the same form. -1 when the connection is not a started service.
         /// </summary>
         public static int AMDServiceConnectionSend(long serviceConnection, byte[] buffer, int length)
         {
-            return -1;
+            Service service = Get<Service>(serviceConnection);
+            if (service == null || !EmulatedIPhone.IsAttached) return -1;
+            lock (service)
+            {
+                for (int i = 0; i < length; i++) service.Sent.Add(buffer[i]);
+                while (service.Sent.Count >= 4)
+                {
+                    int size = (service.Sent[0] << 24) | (service.Sent[1] << 16) | (service.Sent[2] << 8) | service.Sent[3];
+                    if (service.Sent.Count < 4 + size) break;
+                    byte[] message = service.Sent.GetRange(4, size).ToArray();
+                    service.Sent.RemoveRange(0, 4 + size);
+                    foreach (NSObject answer in EmulatedIPhone.Answer(service.Name, PropertyListParser.Parse(message)))
+                    {
+                        byte[] bytes = System.Text.Encoding.UTF8.GetBytes(answer.ToXmlPropertyList());
+                        foreach (byte b in new[] { (byte)(bytes.Length >> 24), (byte)(bytes.Length >> 16), (byte)(bytes.Length >> 8), (byte)bytes.Length }) service.Replies.Enqueue(b);
+                        foreach (byte b in bytes) service.Replies.Enqueue(b);
+                    }
+                }
+            }
+            return length;
         }
 
+        /// <summary>
+        /// Receives up to length bytes of the service's answers; 0 when none wait.
+        /// </summary>
         public static int AMDServiceConnectionReceive(long serviceConnection, byte[] buffer, int length)
         {
-            return 0;
+            Service service = Get<Service>(serviceConnection);
+            if (service == null) return 0;
+            lock (service)
+            {
+                int count = Math.Min(length, service.Replies.Count);
+                for (int i = 0; i < count; i++) buffer[i] = service.Replies.Dequeue();
+                return count;
+            }
         }
 
         public static long AMDServiceConnectionReceive(long serviceConnection, byte[] buffer, long length)
         {
-            return 0;
+            return AMDServiceConnectionReceive(serviceConnection, buffer, (int)length);
         }
 
         public static int AFCConnectionOpen(IntPtr service, uint ioTimeout, ref IntPtr connection)

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using IPhoneConnector;
 
 namespace GarviVo.Parsers.Backup
@@ -6,7 +8,9 @@ namespace GarviVo.Parsers.Backup
     /// <summary>
     /// Stands in for the device backup service (the mobilebackup2 protocol that streams a whole
     /// device backup): it asks the device for the service and reports it not ready when the device
-    /// refuses; the backup protocol itself is not spoken, so a started backup ends in an error.
+    /// refuses. The device-link protocol itself is not spoken: the backup is asked for and received
+    /// in this build's plain message form (see the emulated iPhone's Answer), each file written
+    /// under the backup folder as the device names it.
     /// </summary>
     public class MobileBackupService
     {
@@ -41,7 +45,8 @@ namespace GarviVo.Parsers.Backup
         }
 
         /// <summary>
-        /// Reports the protocol as unsupported (see the class comment) and the backup as failed.
+        /// Backs the device up into backupPath and returns when it is done: progress, then
+        /// completion, or an error with the device's code.
         /// </summary>
         public void MobileBackup2(ExcuteEnum excute, string backupPath, string password, bool isFull, BackupTypeEnum backupType, bool isNewBackup)
         {
@@ -50,7 +55,29 @@ namespace GarviVo.Parsers.Backup
                 BackUpCompleteEvent?.Invoke(false);
                 return;
             }
-            ProgressErrorMessageEvent?.Invoke(-1, "backup protocol not supported");
+            long connection = AppleMobileDeviceAPI.AMDServiceConnectionCreate(_service, IntPtr.Zero, IntPtr.Zero);
+            if (!_phone.SendServiceMessage(connection, new Dictionary<string, object> { { "MessageName", "Backup" }, { "TargetIdentifier", _phone.DeviceId } }))
+            {
+                ProgressErrorMessageEvent?.Invoke(-1, "backup request not sent");
+                return;
+            }
+            Dictionary<string, object> message;
+            while ((message = _phone.ReceiveServiceMessage(connection) as Dictionary<string, object>) != null && Equals(message["MessageName"], "File"))
+            {
+                string path = Path.Combine(backupPath, message["Path"].ToString().Replace('/', Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllBytes(path, (byte[])message["Data"]);
+                ProgressValueEvent?.Invoke(Convert.ToDouble(message["Progress"]));
+            }
+            int code = message == null ? -1 : Convert.ToInt32(message["ErrorCode"]);
+            if (code == 0)
+            {
+                BackUpCompleteEvent?.Invoke(true);
+            }
+            else
+            {
+                ProgressErrorMessageEvent?.Invoke(code, message == null ? "the device stopped answering" : message["ErrorDescription"] as string);
+            }
         }
 
         public void StopBackupService()

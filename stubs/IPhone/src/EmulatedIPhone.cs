@@ -9,7 +9,7 @@ namespace IPhoneConnector
     /// <summary>
     /// Stands in for the iPhone itself: the one device that AppleMobileDeviceAPI serves. Its AFC
     /// file system ("/" of the media partition) is a local folder, its lockdown values a dictionary.
-    /// A test sets Root (and Values) before it connects; a null Root means no device is attached.
+    /// A test sets Root (and Values, Data) before it connects; a null Root means no device is attached.
     /// </summary>
     public static class EmulatedIPhone
     {

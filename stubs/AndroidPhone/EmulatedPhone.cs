@@ -14,6 +14,8 @@
 //   apps.json        - JSON array of the installed apps, {packageName, name, version}
 //   wifi.json        - the Wi-Fi networks added (/wifi/insert), {name, password}
 //   data/...         - the phone's app data; uploads (/file/upload) write there or under sdcard
+//   refused.txt      - permissions (READ_SMS) and settings (stay_on_while_plugged_in) the phone
+//                      refuses, one a line: /permission and "settings get" grant all others
 // Processes holds the running processes that "adb shell ps" shows.
 // The helper app's web socket (phone port 9999) takes the program's frames into SocketLog;
 // SendToPc sends it a text frame.
@@ -432,7 +434,21 @@ namespace AndroidPhone
                 }
                 return string.Concat(props.Select(p => "[" + p[0] + "]: [" + p[1] + "]\r\n"));
             }
+            if (line.StartsWith("settings get "))
+            {
+                // A setting the phone refuses (refused.txt) is off, any other on.
+                return (Refused(command.Last()) ? "0" : "1") + "\r\n";
+            }
             return "/system/bin/sh: " + command[0] + ": not found\r\n";
+        }
+
+        /// <summary>
+        /// True when refused.txt, one name a line, names this permission (READ_SMS) or setting.
+        /// </summary>
+        private bool Refused(string name)
+        {
+            string file = Path.Combine(Folder, "refused.txt");
+            return File.Exists(file) && File.ReadAllLines(file).Any(p => p.Trim() == name);
         }
         #endregion
 
@@ -726,6 +742,10 @@ namespace AndroidPhone
                     return;
                 case "/backup/apk":
                     ReplyApks(context);
+                    return;
+                case "/permission":
+                    bool available = !JObject.Parse(body)["permissions"].Any(p => Refused((string)p["id"]));
+                    Reply(context, 200, Encoding.UTF8.GetBytes(new JObject { ["available"] = available }.ToString()));
                     return;
                 case "/clean/file":
                     string path = (string)JObject.Parse(body)["path"];

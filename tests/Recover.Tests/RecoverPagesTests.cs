@@ -275,7 +275,7 @@ namespace Recover.Tests
         /// Opens the transfer page as the data page's "to PC" does, and waits for it to go on to
         /// the result page.
         /// </summary>
-        private static void Transfer(RecoverModuleParameter parameter)
+        internal static void Transfer(RecoverModuleParameter parameter)
         {
             int before = NavigationCount;
             Open(new RecoverTransmissionViewModel(), parameter);

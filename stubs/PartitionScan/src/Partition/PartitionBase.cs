@@ -1,10 +1,13 @@
 // Stands in for the PartitionScan engine's partition (raw reads of a card's file system): recovery
 // copies the chosen files that the card's file system still lists into the save folder.
+using Core.PartitionScan.Enum;
 using PartitionScan.Model.PartitionData;
 using PartitionScan.Model.Recover;
+using PartitionScan.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace PartitionScan.Partition
 {
@@ -47,8 +50,9 @@ namespace PartitionScan.Partition
         }
 
         /// <summary>
-        /// The files the partition's file system lists, as a root of folders and files (the
-        /// engine also finds deleted entries in the raw data; this stand-in does not).
+        /// The files of known kinds (by extension) the partition's file system lists, as a root of
+        /// folders and files (the engine also finds deleted entries in the raw data; this stand-in
+        /// does not).
         /// </summary>
         public FileItem Scan()
         {
@@ -70,7 +74,7 @@ namespace PartitionScan.Partition
                         folder.Child.Add(child);
                     }
                 }
-                foreach (string path in Directory.GetFiles(folder.Path))
+                foreach (string path in Directory.GetFiles(folder.Path).Where(p => PartitionTool.Instance.MatchFileCategory(Path.GetExtension(p)) != FileType.Unknown))
                 {
                     folder.Child.Add(new FileItem { Path = path });
                 }

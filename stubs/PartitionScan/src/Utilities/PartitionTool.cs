@@ -4,6 +4,7 @@ using PartitionScan.Model;
 using PartitionScan.Partition;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -61,12 +62,24 @@ namespace PartitionScan.Utilities
             return FileType.Unknown;
         }
 
+        /// <summary>
+        /// Folders taken as cards too, ';' between them (app setting "PartitionScan.CardFolders"), so
+        /// the job runs where no card reader is; a card's name is its folder's name.
+        /// </summary>
+        public static string CardFolders { get; set; } = ConfigurationManager.AppSettings["PartitionScan.CardFolders"];
+
+        private static string[] CardFolderList
+        {
+            get { return (CardFolders ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries); }
+        }
+
         private List<RemovableDisk> _disks = new List<RemovableDisk>();
         private Action<RemovableDisk> _availableDiskChanged;
         private Timer _timer;
 
         /// <summary>
-        /// The removable drives (memory cards in readers) found, ready or not; read from DriveInfo.
+        /// The removable drives (memory cards in readers) found, ready or not, read from DriveInfo,
+        /// then the card folders.
         /// </summary>
         public List<RemovableDisk> ConnectedDisk
         {
@@ -120,10 +133,14 @@ namespace PartitionScan.Utilities
         }
 
         /// <summary>
-        /// The partition on the drive with this root, or null when it is not a ready drive.
+        /// The partition on the drive or card folder with this root, or null when it is not a ready one.
         /// </summary>
         public PartitionBase CreatePartitionClass(string diskLetter)
         {
+            if (CardFolderList.Contains(diskLetter) && Directory.Exists(diskLetter))
+            {
+                return new PartitionBase(diskLetter);
+            }
             var drive = DriveInfo.GetDrives().FirstOrDefault(p => string.Equals(p.Name, diskLetter, StringComparison.OrdinalIgnoreCase));
             if (drive == null || !drive.IsReady)
             {
@@ -147,7 +164,13 @@ namespace PartitionScan.Utilities
                     IsAvailable = ready,
                     ChangeType = DiskStatusType.ADD
                 };
-            }).ToList();
+            }).Concat(CardFolderList.Select(p => new RemovableDisk
+            {
+                DiskLetter = p,
+                DiskName = Path.GetFileName(p.TrimEnd('\\', '/')),
+                IsAvailable = Directory.Exists(p),
+                ChangeType = DiskStatusType.ADD
+            })).ToList();
             List<RemovableDisk> changes;
             Action<RemovableDisk> handler;
             lock (_lock)

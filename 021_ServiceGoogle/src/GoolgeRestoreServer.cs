@@ -564,7 +564,7 @@ namespace Service.Google
                                     // ToString(). Duplicates are only filtered when the item is
                                     // already a string.
                                     if (whatsapp.Contains(temp)) continue;
-                                    whatsapp.Add(temp.ToString());
+                                    whatsapp.Add((temp as WAChat)?.ChatAccount ?? temp.ToString());
                                 }
                             }
                            
@@ -1292,6 +1292,10 @@ namespace Service.Google
                                 {
                                     Accounts.Add((temp as WAMessage).ToAccount);
                                 }
+                                else if (temp is WAChat)
+                                {
+                                    Accounts.Add((temp as WAChat).ChatAccount);
+                                }
                                 else
                                 {
                                     Accounts.Add(temp.ToString());
@@ -1351,6 +1355,7 @@ namespace Service.Google
                         case DataCategory.Restore_OtherFiles:
                         case DataCategory.Music:
                         case DataCategory.Voice:
+                        case DataCategory.WhatsApp_Restore_Atteachment:
                             List<MediaModel> Medias = new List<MediaModel>();
                             item.Value.ToList().ForEach(i => Medias.Add(i as MediaModel));
                             if (!Medias.Any()) continue;
@@ -1380,6 +1385,7 @@ namespace Service.Google
                             break;
 
                         case DataCategory.CallLog:
+                        case DataCategory.WhatsApp_Export_Chat:
                             List<SocialCallModel> CalllogList = new List<SocialCallModel>();
                             foreach (var temp in item.Value)
                             {
@@ -1405,6 +1411,7 @@ namespace Service.Google
                             break;
 
                         case DataCategory.WhatsAppTransfer:
+                        case DataCategory.WhatsApp_Export_Message:
 
                             List<WAChat> WatsAppList = new List<WAChat>();
                             foreach (var temp in item.Value)
@@ -1503,7 +1510,7 @@ namespace Service.Google
             }
 
 
-            string chatType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.ExportFormatSetting, CSecondNodeKey.WhatsApp);
+            string chatType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.whatsappFileFormat).ToLower();
             switch (chatType)
             {
                 case ".pdf":
@@ -1551,7 +1558,7 @@ namespace Service.Google
             }
            
 
-            string chatType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.ExportFormatSetting, CSecondNodeKey.WhatsApp);
+            string chatType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.whatsappFileFormat).ToLower();
             switch (chatType)
             {
                 // The PDF path exports HTML first. Each page is converted in
@@ -1691,18 +1698,18 @@ namespace Service.Google
             SocialDetailModel socialDetailModel = new SocialDetailModel();
             socialDetailModel.CreateCallGroup(Selectnumbers);
 
-            string callFileType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.ExportFormatSetting, CSecondNodeKey.WhatsAppCallLog);
-            // An unrecognized format leaves the previous _historyExport in place.
+            string callFileType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.CallLogForamt).ToLower();
+            // A format with no call-history writer gets the HTML one, as the chat exports do.
             switch (callFileType)
             {
                 case ".pdf":
                     _historyExport = new CallHistoryToPDF();
                     break;
-                case ".html":
-                    _historyExport = new CallHistoryToHTML();
-                    break;
                 case ".txt":
                     _historyExport = new CallHistoryToTxt();
+                    break;
+                default:
+                    _historyExport = new CallHistoryToHTML();
                     break;
             }
             if (_historyExport != null)
@@ -1759,17 +1766,17 @@ namespace Service.Google
                 socialCallGroupModels.Add(socialCallGroupModel);
             }
 
-            string callFileType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.ExportFormatSetting, CSecondNodeKey.WhatsAppCallLog);
+            string callFileType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.CallLogForamt).ToLower();
             switch (callFileType)
             {
                 case ".pdf":
                     _historyExport = new CallHistoryToPDF();
                     break;
-                case ".html":
-                    _historyExport = new CallHistoryToHTML();
-                    break;
                 case ".txt":
                     _historyExport = new CallHistoryToTxt();
+                    break;
+                default:
+                    _historyExport = new CallHistoryToHTML();
                     break;
             }
             if (_historyExport != null)
@@ -1822,17 +1829,17 @@ namespace Service.Google
             }
 
 
-            string chatType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.ExportFormatSetting, CSecondNodeKey.Messages);
+            string chatType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.MsgFileFormat).ToLower();
             switch (chatType)
             {
                 case ".pdf":
                     _historyExport = new ChatHistoryToPDF(DataCategory.SMS);
                     break;
-                case ".html":
-                    _historyExport = new ChatHistoryToHtml(DataCategory.SMS);
-                    break;
                 case ".txt":
                     _historyExport = new ChatHistoryToTxt(DataCategory.SMS);
+                    break;
+                default:
+                    _historyExport = new ChatHistoryToHtml(DataCategory.SMS);
                     break;
             }
             if (_historyExport != null)
@@ -1870,9 +1877,7 @@ namespace Service.Google
                 }
                 eContacts.Add(eContactModel);
             }
-            // Contacts are always exported as Excel. Calendar and Wi-Fi read their format from
-            // configuration.
-            var export = EFormatService.CreateExportService(ExportCategoryType.Contact, ExportFormatType.EXCEL);
+            var export = EFormatService.CreateExportService(ExportCategoryType.Contact, ConfigTool.Instance.GetExportFormat(CSecondNodeKey.ContactForamt));
             if (export != null)
             {
                 export.ExportSignleFailedEvent += Res_ExportSignleFailedEvent;
@@ -1903,7 +1908,7 @@ namespace Service.Google
                 eCalendarModels.Add(calendarModel);
             }
 
-            var exportFormatType = ConfigTool.Instance.GetExportFormat(CSecondNodeKey.Calendar);
+            var exportFormatType = ConfigTool.Instance.GetExportFormat(CSecondNodeKey.CalFileFormat);
             var export = EFormatService.CreateExportService(ExportCategoryType.Calendar, exportFormatType);
             if (export != null)
             {
@@ -1921,7 +1926,7 @@ namespace Service.Google
                 eWiFiModels.Add(new EWiFiModel() { WifiName = item.SSID, Password = item.PreSharedKey });
             }
 
-            var exportFormatType = ConfigTool.Instance.GetExportFormat(CSecondNodeKey.WiFi);
+            var exportFormatType = ConfigTool.Instance.GetExportFormat(CSecondNodeKey.WifiFormart);
             var export = EFormatService.CreateExportService(ExportCategoryType.Wifi, exportFormatType);
             if (export != null)
             {

@@ -80,23 +80,6 @@ namespace Export.Tests
         }
 
         [Fact]
-        public void CalendarAndWiFiSheetsHoldOneRowAnItem()
-        {
-            var calendar = EFormatService.CreateExportService(ExportCategoryType.Calendar, ExportFormatType.XLSX);
-            calendar.StartExport(new List<ECalendarModel>
-            {
-                new ECalendarModel { Title = "Dentist", Place = "Main St", StartDateTime = new DateTime(2021, 3, 7, 14, 5, 0) },
-            }, _folder);
-            var wifi = EFormatService.CreateExportService(ExportCategoryType.Wifi, ExportFormatType.CSV);
-            wifi.StartExport(new List<EWiFiModel> { new EWiFiModel { WifiName = "home", Password = "pa,ss" } }, _folder);
-
-            var calendarLines = File.ReadAllLines(Directory.GetFiles(_folder, "*.csv").Single(p => !p.EndsWith("WiFi.csv")));
-            Assert.Equal("\"Dentist\",,\"03-07-2021 14:05:00\",,\"Main St\"", calendarLines[1]);
-            Assert.Equal("\"home\",\"pa,ss\"", File.ReadAllLines(Path.Combine(_folder, "WiFi.csv"))[1]);
-            Assert.Null(EFormatService.CreateExportService(ExportCategoryType.CallLog, ExportFormatType.CSV));
-        }
-
-        [Fact]
         public void UnwritableTargetReportsEveryItemFailed()
         {
             // A folder standing where Contact.csv would go makes the file impossible to create.

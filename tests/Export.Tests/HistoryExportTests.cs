@@ -5,21 +5,18 @@ using System.Linq;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using Project.DB.WhatsApp.Model;
-using Newtonsoft.Json.Linq;
-using Service.Export.ExportFormat;
-using Service.Export.Model;
 using Service.Export.Model.SocailModel;
 using Service.Export.Tool.CallHistoryExport;
 using Service.Export.Tool.ChatHistoryExport;
 using Tests.Shared;
-using Utilities.Config;
 using Xunit;
 
 namespace Export.Tests
 {
     /// <summary>
-    /// A WhatsApp chat, an SMS chat and a call history written in each chat format through 030's
-    /// history writers, as the program hands them the chats and calls the user checked, and read back.
+    /// A WhatsApp chat, an SMS chat and a call history written as text and PDF through 030's history
+    /// writers, as the program hands them the chats and calls the user checked, and read back (the
+    /// HTML pages: ExportToPCTests).
     /// </summary>
     public class HistoryExportTests : IClassFixture<HistoryExportTests.FontBesideProgram>, IDisposable
     {
@@ -86,29 +83,12 @@ namespace Export.Tests
             return new SocialDetailModel { ChatCollection = chats };
         }
 
-        /// <summary>The object a page's script is given (var data = ...;).</summary>
-        private static JToken PageData(string path)
-        {
-            var page = File.ReadAllText(path);
-            var start = page.IndexOf("var data = ") + "var data = ".Length;
-            return JToken.Parse(page.Substring(start, page.IndexOf(";\n", start) - start));
-        }
-
         [Fact]
-        public void ChatsAreWrittenAsHtmlTxtAndPdf()
+        public void ChatsAreWrittenAsTxtAndPdf()
         {
             Directory.CreateDirectory(_folder);
-            var html = EFormatService.CreateExportService(ExportCategoryType.Chat, ExportFormatType.HTML);
-            html.StartExport(new List<EMessageModel> { new EMessageModel { SocialData = CheckedChats() } }, _folder);
             new ChatHistoryToTxt { socialDetailModel = CheckedChats(), _savePath = _folder }.HistoryToExport();
             new ChatHistoryToPDF { socialDetailModel = CheckedChats(), _savePath = _folder }.HistoryToExport();
-
-            var page = PageData(Path.Combine(_folder, "Ann Lee.html"));
-            Assert.Equal("15550100@s.whatsapp.net", (string)page["chat_name"]);
-            Assert.Equal(new[] { "system 2024-05-01 False", "text Hi Bo False", "text Hello Ann True" },
-                page["chat_list"].Select(p => p["type"] + " " + p["text"] + " " + p["fromMe"]));
-            Assert.Equal("Call me", (string)PageData(Path.Combine(_folder, "555 0199.html"))["chat_list"][1]["text"]);
-            Assert.Equal(2, html.SuccessCount);
 
             var lines = File.ReadAllLines(Path.Combine(_folder, "Ann Lee.txt"));
             Assert.Equal("Ann Lee", lines[0]);
@@ -129,7 +109,7 @@ namespace Export.Tests
         }
 
         [Fact]
-        public void CallHistoryIsWrittenAsTxtAndHtml()
+        public void CallHistoryIsWrittenAsTxt()
         {
             var calls = new List<SocialCallModel>
             {
@@ -143,19 +123,12 @@ namespace Export.Tests
             calls.ForEach(p => p.IsChecked = true);
 
             new CallHistoryToTxt { socialDetailModel = detail, _savePath = _folder }.HistoryToExport();
-            new CallHistoryToHTML { socialDetailModel = detail, _savePath = _folder }.HistoryToExport();
 
             var lines = File.ReadAllLines(Path.Combine(_folder, "555 0100.txt"));
             Assert.Equal("555 0100", lines[0]);
             Assert.Equal(new[] { "Aincoming", "VvideoOutgoing" }, lines.Skip(3).Select(p => p.Substring(0, 50).Trim()));
             Assert.Equal(new[] { calls[0].DatetimeStr, calls[1].DatetimeStr }, lines.Skip(3).Select(p => p.Substring(100).Trim()));
             Assert.StartsWith("Amissed", File.ReadAllLines(Path.Combine(_folder, "555 0199.txt")).Last());
-
-            var page = PageData(Path.Combine(_folder, "555 0100.html"));
-            Assert.Equal("555 0100", (string)page["callname"]);
-            Assert.Equal(new[] { "Aincoming 555 0100 " + calls[0].DatetimeStr, "VvideoOutgoing 555 0100 " + calls[1].DatetimeStr },
-                page["call"].Select(p => p["type"] + " " + p["phoneNumber"] + " " + p["time"]));
-            Assert.Equal("Amissed", (string)PageData(Path.Combine(_folder, "555 0199.html"))["call"][0]["type"]);
         }
     }
 }

@@ -20,9 +20,8 @@ using Xunit;
 namespace Export.Tests
 {
     /// <summary>
-    /// The recover module's "to device" job: ExportToDeviceService writes the recovered data,
-    /// under the categories the recover pages hand it (SMS, Contacts, Photo), back to the emulated
-    /// phone.
+    /// The "to device" job: ExportToDeviceService writes the data, under the categories the pages
+    /// hand it (the SIM card's contacts, SMS, Photo), to the emulated phone.
     /// </summary>
     public class ToDeviceExportTests : IDisposable
     {
@@ -45,7 +44,7 @@ namespace Export.Tests
         }
 
         [Fact]
-        public async Task RecoveredContactsMessagesAndAPhotoAreWrittenBackToThePhone()
+        public async Task SIMContactsMessagesAndAPhotoAreWrittenToThePhone()
         {
             File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"Target Pixel\"}");
             string recoveredPhoto = Path.Combine(_folder, "recovered", "IMG_1.jpg");
@@ -60,7 +59,7 @@ namespace Export.Tests
             album.Photo.Add(new IMBAlbum.Types.Photo { PName = "IMG_1.jpg", PUrl = recoveredPhoto, PSize = 3 });
             var data = new Dictionary<DataCategory, List<object>>
             {
-                [DataCategory.Contacts] = new List<object> { contact },
+                [DataCategory.SIMContact] = new List<object> { contact },
                 [DataCategory.SMS] = new List<object> { chat },
                 [DataCategory.Photo] = new List<object> { album },
             };

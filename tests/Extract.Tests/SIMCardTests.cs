@@ -77,8 +77,8 @@ namespace Extract.Tests
                 Assert.Equal("+15550002", contacts[1].CPhoneNumber.Single().Value);
 
                 // The transfer page hands the checked SIM contacts to the export under SIMContact.
-                string exportPath = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Function, CSecondNodeKey.Export_Path);
-                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Function, CSecondNodeKey.Export_Path, _folder, true);
+                string exportPath = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath);
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, _folder, true);
                 var export = new ExportToPCService("EMUSIM1", new Dictionary<DataCategory, List<object>> { { DataCategory.SIMContact, contacts.Cast<object>().ToList() } });
                 var finished = new TaskCompletionSource<bool>();
                 export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
@@ -89,7 +89,7 @@ namespace Extract.Tests
                 }
                 finally
                 {
-                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Function, CSecondNodeKey.Export_Path, exportPath ?? "", true);
+                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, exportPath ?? "", true);
                 }
                 Assert.True(finished.Task.Result);
                 string written = File.ReadAllText(Directory.GetFiles(ExportBase.ExportPath, "*", SearchOption.AllDirectories).Single());

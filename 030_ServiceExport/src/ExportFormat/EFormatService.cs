@@ -7,7 +7,8 @@ namespace Service.Export.ExportFormat
 {
     /// <summary>
     /// Picks the writer for a data category in the chosen format; null where no writer exists
-    /// for the pair (callers then export nothing for it).
+    /// for the pair (callers then export nothing for it). Chats have one writer, HTML, which
+    /// every format chosen for them gets.
     /// </summary>
     public static class EFormatService
     {
@@ -23,7 +24,7 @@ namespace Service.Export.ExportFormat
                 case ExportCategoryType.Wifi:
                     return isSheet ? new EExcelWiFi() : null;
                 case ExportCategoryType.Chat:
-                    return format == ExportFormatType.HTML ? new EHtmlChat() : null;
+                    return new EHtmlChat();
             }
             return null;
         }

@@ -97,13 +97,13 @@ namespace Service.Export.ExportService
         /// </summary>
         public static void BeginTransmission()
         {
-            ExportPath = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Function, CSecondNodeKey.Export_Path);
+            ExportPath = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath);
             if (string.IsNullOrEmpty(ExportPath))
             {
                 // Falls back to the user's Personal folder and saves it, so later runs reuse it
                 // without a configured path.
                 ExportPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Function, CSecondNodeKey.Export_Path, ExportPath, true);
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, ExportPath, true);
             }
             // The timestamp is yyyyMMddHHmmss, 14 digits with no separators, which keeps folder
             // names sorting by time.

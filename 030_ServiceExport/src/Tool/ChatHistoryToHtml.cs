@@ -376,7 +376,7 @@ namespace Service.Export.Tool
                 }
                 WhatsAppChatModel whatsAppChatModel = new WhatsAppChatModel();
                 whatsAppChatModel.chat_list = messageList;
-                whatsAppChatModel.chat_name = chat.Account;
+                whatsAppChatModel.chat_name = chat.Account ?? chat.ChatTitle;
                 // chat_icon stays unset when no icon was written, so the template gets no icon
                 // path.
                 if (File.Exists(iconPath))

@@ -192,7 +192,8 @@ namespace Utilities.Config
 
         /// <summary>
         /// Values before anything was set: the first run is the first open, exports go to the
-        /// user's documents, and WhatsApp backups are made in and listed from one folder.
+        /// user's documents in the format dialog's first choice, and WhatsApp backups are made in
+        /// and listed from one folder.
         /// </summary>
         private static string GetDefault(string name)
         {
@@ -206,6 +207,13 @@ namespace Utilities.Config
                 case nameof(CSecondNodeKey.ExportFile):
                 case nameof(CSecondNodeKey.PRINT_EXPORTPATH):
                     return Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+                case nameof(CSecondNodeKey.MsgFileFormat):
+                case nameof(CSecondNodeKey.CallLogForamt):
+                case nameof(CSecondNodeKey.whatsappFileFormat):
+                case nameof(CSecondNodeKey.lineFileFormat):
+                    return ".HTML";
+                case nameof(CSecondNodeKey.ContactForamt):
+                    return ".VCF";
                 case nameof(CSecondNodeKey.WhatsAppBackup):
                 case nameof(CSecondNodeKey.WhatsApp_BackupFilePath):
                     return Path.Combine(ApplicationTool.GetAPPDATAPath(), "WhatsAppBackup");

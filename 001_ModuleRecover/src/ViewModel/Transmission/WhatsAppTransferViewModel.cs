@@ -63,7 +63,7 @@ namespace Module.Recover.ViewModel.Transmission
             }
             else
             {
-                _goolgeRetore.TransferFileToPC(ExtractDataType.Restore, _recoverParameter.whatsAppRecoveryParameter.TransferData, _recoverParameter.whatsAppRecoveryParameter.socialDetailModel);
+                _goolgeRetore.TransferFileToPC(ExtractDataType.WhatsApp, _recoverParameter.whatsAppRecoveryParameter.TransferData, _recoverParameter.whatsAppRecoveryParameter.socialDetailModel);
             }
         }
 

@@ -308,7 +308,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 						$"Count:{ResultDataManager.Instance.SuccessCount};Status:{_res}");
 					break;
 				case DataCategory.WhatsAppMessage:
-					var type = ConfigTool.Instance.GetExportFormat(CSecondNodeKey.WAppMsg).ToString().ToUpper();
+					var type = ConfigTool.Instance.GetExportFormat(CSecondNodeKey.whatsappFileFormat).ToString().ToUpper();
 
 					// The message export logs under the same media action as attachments and
 					// differs only by the added Type field.

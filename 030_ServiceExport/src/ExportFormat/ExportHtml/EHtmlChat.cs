@@ -34,9 +34,9 @@ namespace Service.Export.ExportFormat.ExportHtml
             toHtml._progressValueEvent += ToHtml__progressValueEvent;
             toHtml.HistoryToExport();
 
-            // Set after HistoryToExport returns, counting chats in the collection rather than
-            // individual messages.
-            SuccessCount = model.First().SocialData.ChatCollection.Count ;
+            // Set after HistoryToExport returns, counting the messages, as the pages count a
+            // chat's checked messages.
+            SuccessCount = model.First().SocialData.ChatCollection.Sum(p => p.MsgList.Count);
         }
 
         /// <summary>

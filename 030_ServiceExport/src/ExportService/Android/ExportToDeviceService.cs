@@ -49,6 +49,20 @@ namespace Service.Export.ExportService.Android
             {DataCategory.Books, DataCategory.ART_BOOK },
             {DataCategory.Document, DataCategory.fileDocument },
             {DataCategory.App, DataCategory.fileAPK },
+            {DataCategory.Apk, DataCategory.fileAPK },
+            {DataCategory.LocalPhoto, DataCategory.fileCamera },
+            {DataCategory.Zip, DataCategory.fileCompressed },
+            {DataCategory.CompressedFolder, DataCategory.fileCompressed },
+            {DataCategory.Doc, DataCategory.fileDocument },
+            {DataCategory.Media, DataCategory.fileMusic },
+            {DataCategory.OtherCategory, DataCategory.fileMusic },
+            {DataCategory.SIMContact, DataCategory.ART_ADDRESS },
+            {DataCategory.Calender, DataCategory.ART_CALENDAR },
+            {DataCategory.CallLogs, DataCategory.ART_CALLLOG },
+            {DataCategory.Call_Log, DataCategory.ART_CALLLOG },
+            {DataCategory.Podcast, DataCategory.ART_AUDIO },
+            {DataCategory.Audiobook, DataCategory.ART_AUDIO },
+            {DataCategory.TVShow, DataCategory.ART_VIDEO },
         };
 
         static Dictionary<DataCategory, List<String>> SupportFiles = new Dictionary<DataCategory, List<string>>()
@@ -1192,7 +1206,8 @@ namespace Service.Export.ExportService.Android
         public static string GetSelectFileFilter(DataCategory fileType)
         {
             var filterFrom = new StringBuilder();
-            var suporteds = new List<string>(SupportFiles[fileType]);
+            SupportFiles.TryGetValue(ExportCategories.TryGetValue(fileType, out var name) ? name : fileType, out var files);
+            var suporteds = new List<string>(files ?? new List<string>());
 
             if (suporteds.Count == 0)
             {

@@ -12,6 +12,11 @@ using Service.Android.Device;
 using Service.Export.ExportFormat;
 using Service.Export.ExportService.Android.DataConvert;
 using Service.Export.Model;
+using Service.Export.Model.SocailModel;
+using Service.Export.Enums;
+using Service.Export.Tool.CallHistoryExport;
+using Project.DB.WhatsApp.Model;
+using Utilities.TimeStamp;
 using Utilities;
 using Utilities.AppTool;
 using Utilities.Config;
@@ -53,6 +58,7 @@ namespace Service.Export.ExportService.Android
     {
       try
       {
+        BeginTransmission();
         List<DownloadModel> source = new List<DownloadModel>();
         Dictionary<DataCategory, List<object>> exportClass = new Dictionary<DataCategory, List<object>>();
         foreach (KeyValuePair<DataCategory, List<object>> keyValuePair in this._exportData)
@@ -490,14 +496,8 @@ namespace Service.Export.ExportService.Android
               }
               break;
             case DataCategory.CallLog:
-              this.exportService = EFormatService.CreateExportService(this.MatchExportCategory(keyValuePair.Key), this.MatchExportFormat(keyValuePair.Key));
-              if (this.exportService != null)
-              {
-                this.exportService.ExportNameEvent += new Action<string>(this.ExportService_ExportNameEvent);
-                this.exportService.ExportProgressEvent += new Action<double>(this.ExportService_ExportProgressEvent);
-                this.exportService.StartExport<ECallLogModel>(keyValuePair.Value.OfType<ECallLogModel>().ToList<ECallLogModel>(), GetExportPath(keyValuePair.Key));
-                break;
-              }
+              this.exportService = null;
+              this.ExportCallHistory(keyValuePair.Value.OfType<ECallLogModel>().ToList<ECallLogModel>());
               break;
             case DataCategory.Message:
             case DataCategory.BlockedMessage:
@@ -518,11 +518,38 @@ namespace Service.Export.ExportService.Android
               break;
           }
           ++this.exportedOtherCategroyCount;
-          // Attachments count their own successes in ExportByAdb, so no writer is left to add here.
+          // Attachments and call logs count their own successes, so no writer is left to add here.
           if (this.exportService != null)
             ResultDataManager.Instance.AddSuccessCount(this.exportService.SuccessCount);
         }
       }
+    }
+
+    /// <summary>
+    /// Writes the call logs through the call-history writer, one page a contact. HTML is the only
+    /// call-log format with a writer, so every format chosen gives it.
+    /// </summary>
+    private void ExportCallHistory(List<ECallLogModel> logs)
+    {
+      var writer = new CallHistoryToHTML();
+      writer.socialDetailModel = new SocialDetailModel()
+      {
+        CallCollection = logs.Select(p => new SocialCallGroupModel()
+        {
+          CallTitle = p.Name,
+          CallList = p.Records.Select(r => new SocialCallModel(new WACall()
+          {
+            PhoneNumber = r.PhoneNumber,
+            Duration = r.Duration,
+            CallDate = r.CreateDateTime.HasValue ? TimeStampConverter.GetTimeStamp1970(r.CreateDateTime.Value) : 0,
+            IsIncoming = r.Type == ECallLogType.InComing || r.Type == ECallLogType.InComing_Missed || r.Type == ECallLogType.InComing_Refused,
+            IsMissed = r.Type == ECallLogType.InComing_Missed
+          })).ToList()
+        }).ToList()
+      };
+      writer._progressValueEvent += (name, progress) => this.ExportService_ExportProgressEvent(progress);
+      writer.HistoryToExport();
+      ResultDataManager.Instance.AddSuccessCount(logs.Sum(p => p.Records.Count));
     }
 
     private void ExportService_ExportNameEvent(string obj)
@@ -622,29 +649,28 @@ namespace Service.Export.ExportService.Android
 
     private ExportFormatType MatchExportFormat(DataCategory category)
     {
-      // Categories not listed here default to CSV_PC. The key is resolved to a format through the
-      // user configuration.
+      // Categories not listed here default to CSV_PC. The other keys are those the format dialog
+      // saves the user's choice under.
       CSecondNodeKey key = CSecondNodeKey.CSV_PC;
       switch (category)
       {
         case DataCategory.Message:
-          key = CSecondNodeKey.HTML_PC;
-          break;
         case DataCategory.BlockedMessage:
-          key = CSecondNodeKey.HTML;
+          key = CSecondNodeKey.MsgFileFormat;
           break;
         case DataCategory.Calendar:
-          key = CSecondNodeKey.ICS_PC;
+          key = CSecondNodeKey.CalFileFormat;
           break;
         case DataCategory.Contact:
         case DataCategory.BlockedContact:
-          key = CSecondNodeKey.VCF;
+        case DataCategory.SIMContact:
+          key = CSecondNodeKey.ContactForamt;
           break;
         case DataCategory.CallLog:
           key = CSecondNodeKey.LST_PC;
           break;
         case DataCategory.SOCIAL_WhatsAppMessage:
-          key = CSecondNodeKey.SOCIAL_HTML_PC;
+          key = CSecondNodeKey.whatsappFileFormat;
           break;
       }
       return ConfigTool.Instance.GetExportFormat(key);

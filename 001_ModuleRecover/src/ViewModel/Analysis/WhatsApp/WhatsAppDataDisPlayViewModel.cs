@@ -79,11 +79,11 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
             Items.AddRange(GetSelectData(false));
             Dictionary<DataCategory, List<object>>
                     TransferData = new Dictionary<DataCategory, List<object>>();
-            // Photos, videos, audio and documents all go under the Photo key, so the transfer step
-            // treats every media file as one group.
-            TransferData.Add(DataCategory.Photo, Items.Where(j => (j.ItemType == DataCategory.Photo|| j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Audio
+            // Photos, videos, audio and documents all go under one media key, so the transfer step
+            // treats every media file as one group; the keys are those GoolgeRestoreServer reads.
+            TransferData.Add(DataCategory.RestorePhoto, Items.Where(j => (j.ItemType == DataCategory.Photo|| j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Audio
            || j.ItemType == DataCategory.Document)).Select(j => j.OriginalData).ToList());
-            TransferData.Add(DataCategory.Message, Items.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
+            TransferData.Add(DataCategory.RestoreWhatsApp, Items.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
             TransferData.Add(DataCategory.CallLog, Items.Where(j => j.ItemType == DataCategory.CallLog).Select(j => j.OriginalData).ToList());
 
             recoverModuleParameter.whatsAppRecoveryParameter.TransferData = TransferData;
@@ -147,16 +147,16 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
             }
             Dictionary<DataCategory, List<object>>
                        TransferData = new Dictionary<DataCategory, List<object>>();
-            TransferData.Add(DataCategory.Photo, Items.Where(j => (j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Audio || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document)).Select
+            TransferData.Add(DataCategory.RestorePhoto, Items.Where(j => (j.ItemType == DataCategory.Photo || j.ItemType == DataCategory.Audio || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document)).Select
                 (j => j.OriginalData).ToList());
             TransferData.Add(DataCategory.CallLog, Items.Where(j => j.ItemType == DataCategory.CallLog).Select(j => j.OriginalData).ToList());
-            TransferData.Add(DataCategory.Message, Items.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
+            TransferData.Add(DataCategory.RestoreWhatsApp, Items.Where(j => j.ItemType == DataCategory.Message).Select(j => j.OriginalData).ToList());
             recoverModuleParameter.whatsAppRecoveryParameter.TransferData = TransferData;
 
             // Restoring messages needs the companion app on the target phone, so the install
             // dialog comes first and navigation happens only if the install succeeds. Media and
             // calls alone go straight to the extract page.
-            if (TransferData[DataCategory.Message].Any())
+            if (TransferData[DataCategory.RestoreWhatsApp].Any())
             {
                 FunctionInvoke.InvokeByMainThread(() =>
                  {

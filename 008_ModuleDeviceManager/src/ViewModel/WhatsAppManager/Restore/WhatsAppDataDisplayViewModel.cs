@@ -130,7 +130,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Restore
                             // PDF export of messages needs Edge installed. The notice dialog gives
                             // the user a chance to install it, and Edge is checked again once the
                             // dialog closes.
-                            if(ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.SystemSetting, CSecondNodeKey.WhatsApp_Export_Message)?.Contains("pdf") == true)
+                            if(ConfigTool.Instance.GetExportFormat(CSecondNodeKey.whatsappFileFormat) == ExportFormatType.PDF)
                             {
                                 if (!CheckEdge())
                                 {
@@ -146,11 +146,11 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Restore
                         switch (SelectedCategory.ItemType)
                         {
                             case DataCategory.WhatsApp_Export_Chat:
-                                var ChatFileType = ConfigTool.Instance.GetExportFormat((CSecondNodeKey.WhatsApp_Export_Chat)).ToString().ToUpper();
+                                var ChatFileType = ConfigTool.Instance.GetExportFormat((CSecondNodeKey.CallLogForamt)).ToString().ToUpper();
                                 TracingUserAction.Instance.SubmitAction(EventCategory.BackupPage_Click, EventAction.WaRestoreClickThisChats, string.Format("Count:{0};Type:{1}", actualDataList.Count, ChatFileType));
                                 break;
                             case DataCategory.WhatsApp_Export_Message:
-                                var MsgFileType = ConfigTool.Instance.GetExportFormat((CSecondNodeKey.WhatsApp_Export_Message)).ToString().ToUpper();
+                                var MsgFileType = ConfigTool.Instance.GetExportFormat((CSecondNodeKey.whatsappFileFormat)).ToString().ToUpper();
                                 TracingUserAction.Instance.SubmitAction(EventCategory.BackupPage_Click, EventAction.WaRestore_ClickThis_messages, string.Format("Count:{0};Type:{1}", actualDataList.Count, MsgFileType));
                                 break;
                         }

@@ -1877,7 +1877,9 @@ namespace Service.Google
                 }
                 eContacts.Add(eContactModel);
             }
-            var export = EFormatService.CreateExportService(ExportCategoryType.Contact, ConfigTool.Instance.GetExportFormat(CSecondNodeKey.ContactForamt));
+            // Contacts are always exported as Excel. Calendar and Wi-Fi read their format from
+            // configuration.
+            var export = EFormatService.CreateExportService(ExportCategoryType.Contact, ExportFormatType.EXCEL);
             if (export != null)
             {
                 export.ExportSignleFailedEvent += Res_ExportSignleFailedEvent;

@@ -86,7 +86,8 @@ internal class MainWindowViewModel : ModuleBase
         set { SetProperty(ref _isActivated, value); }
     }
 
-    private bool isSwitchLanguageEnable;
+    // Enabled from the start, as the activation preferences are; EnableChangedPublishEvent can turn either off.
+    private bool isSwitchLanguageEnable = true;
     public bool IsSwitchLanguageEnable
     {
         get => isSwitchLanguageEnable;

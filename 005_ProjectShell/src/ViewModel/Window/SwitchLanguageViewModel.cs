@@ -46,7 +46,7 @@ namespace Project.Shell.ViewModel.Window
             LanguageSwitchTool.Instance.languageList.OrderBy(p => p.LIndex).ToList()
                 .ForEach(p => { DataList.Add(new Language(p)); });
 
-            string culture = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.Language);
+            string culture = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Root, CSecondNodeKey.UserInfo);
 
             var language = DataList.FirstOrDefault(p => p.languageModel.LKey == culture);
             SelectLanguage = language;

@@ -1,5 +1,6 @@
 // Stands in for Prism's RegionNavigationService (Prism is not served here): shows a registered view in a region.
 using System;
+using System.Diagnostics;
 using System.Linq;
 using Prism.Ioc;
 using Prism.Mvvm;
@@ -25,7 +26,8 @@ namespace Prism.Regions
         /// <summary>
         /// Shows the view registered under uri: an existing view made for that name when it (or its
         /// view model) agrees through IsNavigationTarget, else a new one with its view model. The
-        /// view shown before hears OnNavigatedFrom, the new one OnNavigatedTo.
+        /// view shown before hears OnNavigatedFrom, the new one OnNavigatedTo. A name nothing
+        /// registers changes nothing.
         /// </summary>
         internal void Navigate(Uri uri, NavigationParameters parameters, bool recordInJournal)
         {
@@ -38,6 +40,12 @@ namespace Prism.Regions
                 .FirstOrDefault(v => NavigationAwareOf(v).All(aware => aware.IsNavigationTarget(context)));
             if (view == null)
             {
+                // A name no part registers fails as a navigation failure: the region keeps what it shows.
+                if (!((IContainerRegistry)_container).IsRegistered(typeof(object), name))
+                {
+                    Trace.TraceWarning($"Navigation to {name} failed: no view is registered under that name");
+                    return;
+                }
                 view = _container.Resolve(typeof(object), name);
                 ViewModelLocationProvider.AutowireViewModel(view);
                 _region.Views.Add(new System.Collections.Generic.KeyValuePair<string, object>(name, view));

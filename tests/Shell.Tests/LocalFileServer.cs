@@ -20,7 +20,10 @@ namespace Shell.Tests
 
         public string LastPath { get; private set; }
 
-        public LocalFileServer(string body, int status = 200)
+        /// <summary>
+        /// Listens at baseUrl, or at a free port of 127.0.0.1.
+        /// </summary>
+        public LocalFileServer(string body, int status = 200, string baseUrl = null)
         {
             _body = body == null ? null : Encoding.UTF8.GetBytes(body);
             _status = status;
@@ -28,7 +31,7 @@ namespace Shell.Tests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            BaseUrl = $"http://127.0.0.1:{port}/";
+            BaseUrl = baseUrl ?? $"http://127.0.0.1:{port}/";
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();

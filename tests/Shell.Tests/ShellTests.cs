@@ -1,20 +1,21 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using System.Configuration;
 using Core.Tracing.GA4;
 using Project.Shell.Utilities.UpdateConfig;
 using Utilities.AppTool;
-using Tests.Shared;
+using Resource.Utilities;
 using Xunit;
 
 namespace Shell.Tests
 {
+    [Collection(nameof(ProgramStart))]
     public class ShellTests
     {
         static ShellTests()
         {
-            WpfTypesForMono.Install();
+            ProgramStart.Install();
         }
 
         private const string UpdatePlist = @"<?xml version=""1.0"" encoding=""UTF-8""?>
@@ -40,21 +41,22 @@ namespace Shell.Tests
 </dict></plist>";
 
         /// <summary>
-        /// The update check downloads the update server's config from the address it is pointed
-        /// at and reads the new version, its dates and its notes from it.
+        /// The update check downloads the update server's config from the address its setting
+        /// points at, reads the new version, its dates and its notes from it, and offers the
+        /// server's build since it is newer than the release date of the program's language pack.
         /// </summary>
         [Fact]
-        public void UpdateCheck_ReadsTheNewVersionFromTheServerItIsPointedAt()
+        public void UpdateCheck_OffersTheNewerBuildOfTheServerItIsPointedAt()
         {
+            LanguageSwitchTool.Instance.SetLanguage();
             using (var tracking = new LocalFileServer(null, 204))
-            using (var server = new LocalFileServer(UpdatePlist))
+            using (var server = new LocalFileServer(UpdatePlist, 200, UpdateServer))
             {
                 GA4Service.CollectUrl = tracking.BaseUrl;
-                PointUpdateCheckAt(server.BaseUrl + "config/droidkit.xml");
 
                 var info = AutoUpdate.Instance.QuerySoftwareUpate();
 
-                Assert.Equal("/config/droidkit.xml", server.LastPath);
+                Assert.Equal(UpdatePath, server.LastPath);
                 Assert.Equal(new Version(9, 1, 0), info.AppVersion);
                 Assert.Equal("20260301", info.ReleaseTime);
                 Assert.Equal("20250101", info.MinTime);
@@ -62,6 +64,8 @@ namespace Shell.Tests
                 Assert.Equal("en", notes.Language);
                 Assert.Equal(new[] { "Faster scans", "Fixes" }, notes.Details);
                 Assert.True(ApplicationTool.showLiveChat);
+                Assert.True(info.IsHasUpdate);
+                Assert.False(info.MustUpdate);
             }
         }
 
@@ -73,37 +77,41 @@ namespace Shell.Tests
         public void UpdateCheck_WithoutAConfigFromTheServer_OffersNoUpdate()
         {
             using (var tracking = new LocalFileServer(null, 204))
-            using (var server = new LocalFileServer(null, 404))
+            using (var server = new LocalFileServer(null, 404, UpdateServer))
             {
                 GA4Service.CollectUrl = tracking.BaseUrl;
-                PointUpdateCheckAt(server.BaseUrl + "config/droidkit.xml");
 
                 var info = AutoUpdate.Instance.QuerySoftwareUpate();
 
-                Assert.Equal("/config/droidkit.xml", server.LastPath);
+                Assert.Equal(UpdatePath, server.LastPath);
                 Assert.False(info.IsHasUpdate);
                 Assert.Null(info.AppVersion);
             }
         }
 
-        private static void PointUpdateCheckAt(string url)
-        {
-            typeof(AutoUpdate).GetField("_configUrl", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(AutoUpdate.Instance, url);
-        }
+        /// <summary>
+        /// The update server this test's config (App.config) points the update check at.
+        /// </summary>
+        private static readonly Uri UpdateUrl = new Uri(ConfigurationManager.AppSettings["UpdateConfigUrl"]);
+
+        private static readonly string UpdateServer = UpdateUrl.GetLeftPart(UriPartial.Authority) + "/";
+
+        private static readonly string UpdatePath = UpdateUrl.AbsolutePath;
 
         /// <summary>
         /// The build puts every module in the folder the program loads its modules from
         /// (App.CreateModuleCatalog: Modules beside the program), and the cleaner the main window
-        /// starts on closing at resource\processor.exe. Finding each module's container in the
+        /// starts on closing at resource\processor.exe, and beside it the tools the jobs run (7z.exe,
+        /// Samdownloader.exe). Finding each module's container in the
         /// folder (DirectoryModuleCatalog) needs WPF, which Mono lacks.
         /// </summary>
         [Fact]
         public void Build_LaysOutTheModulesAndTheCleanerWhereTheProgramLooksForThem()
         {
-            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", ".."));
-            string programPath = Path.Combine(root, "005_ProjectShell", "bin", "Debug", "net48");
+            string programPath = ProgramStart.ProgramFolder;
             string modulePath = Path.Combine(programPath, "Modules");
             Assert.True(File.Exists(Path.Combine(programPath, "resource", "processor.exe")));
+            Assert.True(File.Exists(Path.Combine(programPath, "7z.exe")) && File.Exists(Path.Combine(programPath, "Samdownloader.exe")));
 
             var modules = Directory.GetFiles(modulePath, "*.dll").Select(Path.GetFileNameWithoutExtension).OrderBy(n => n);
 

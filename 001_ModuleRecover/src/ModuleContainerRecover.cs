@@ -45,6 +45,7 @@ namespace Module.Recover
             RegisterDialog<InvalidDiskView, Module.Base.ViewModel.DialogWindow.DialogWindowBase>(DialogWindowName.InvalidDisk);
             RegisterDialog<ChooseDeviceWindowView, ChooseDeviceWindowViewModel>(DialogWindowName.ChooseDeviceWindow);
             RegisterDialog<NotifyAboutCallsManualBackupView, Module.Base.ViewModel.DialogWindow.DialogWindowBase>(DialogWindowName.NotifyAboutCallsManualBackup);
+            RegisterDialog<Module.Base.View.DialogWindow.InstallAppTipView, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.RecoverAppInstall);
             // The phone permission check (Module.Base's dialog, which reads its parameter under
             // apiLevelRef) is opened under these names.
             RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.Permission);
@@ -101,6 +102,7 @@ namespace Module.Recover
             // last.
             RegisterForNavigation<RecoverTransmissionView, RecoverTransmissionViewModel>(NavigationName.QP_DataTransfer);
             RegisterForNavigation<RecoverTransmissionView>(NavigationName.ExtractPage);
+            RegisterForNavigation<RecoverTransmissionView>(NavigationName.ExtractDetailPage);
             RegisterForNavigation<RecoverCompleteView, RecoverCompleteViewModel>(NavigationName.Frame_NavigationStartMenu);
             RegisterForNavigation<RecoverWhatsAppGuiderView, RecoverWhatsAppGuiderViewModel>(NavigationName.CounterfeitingDetection);
             RegisterForNavigation<RecoverWhatsAppGuiderView>(NavigationName.WhatsApp_BackStep1);

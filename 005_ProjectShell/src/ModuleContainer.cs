@@ -136,6 +136,33 @@ namespace Project.Shell
 
             RegisterDialog<InstallEdgeView, InstallEdgeViewModel>(DialogWindowName.InstallEdgeView);
 
+            // Module.Base's guides, permission steps and connection tips open the views above under
+            // these names too.
+            RegisterDialog<OpenUsbDebugView, OpenUsbDebugViewModel>(DialogWindowName.AndroidAllowTips);
+            RegisterDialog<OpenUsbDebugView, OpenUsbDebugViewModel>(DialogWindowName.UsbDebuggingGuideOnlineWindow);
+            RegisterDialog<OpenUsbDebugView, OpenUsbDebugViewModel>(DialogWindowName.WhatsApp_UsbDebug_Window_View);
+            RegisterDialog<OpenUsbDebugView, OpenUsbDebugViewModel>(DialogWindowName.Common_NoDeviceLab);
+            RegisterDialog<OpenUsbDebugView, OpenUsbDebugViewModel>(DialogWindowName.Dialog_UsbDevice);
+            RegisterDialog<OpenUsbDebugView, OpenUsbDebugViewModel>(DialogWindowName.Dialog_UsbDebugging);
+            RegisterDialog<MTPView, MTPViewModel>(DialogWindowName.EnableMTPHelp);
+            RegisterDialog<TrustAndroid, TrustAndroidViewModel>(DialogWindowName.Switch_DeletedDevice);
+            RegisterDialog<TrustAndroid, TrustAndroidViewModel>(DialogWindowName.Dialog_AuthorizeDevice);
+            RegisterDialog<InstallAppTipView, SuperuserRefusedViewModel>(DialogWindowName.InstallTransferToDeviceTipsWindow);
+            RegisterDialog<InstallAppTipView, SuperuserRefusedViewModel>(DialogWindowName.Extract_GoogleBackup_Connect_Guide_HowToDebug_MIUI);
+            RegisterDialog<InstallAppTipView, SuperuserRefusedViewModel>(DialogWindowName.Dialog_RemoteBlock);
+            RegisterDialog<CloseSecureFolderView, CloseSecureFolderViewModel>(DialogWindowName.Permission_MySecureSpace_Yuan);
+            RegisterDialog<CloseSecureFolderView, CloseSecureFolderViewModel>(DialogWindowName.Dialog_CloseSecureFolder);
+            RegisterDialog<PermissionRequestView, PermissionRequestViewModel>(DialogWindowName.Checking_Permission_Yuan);
+            RegisterDialog<RequestSuperuserView, RequestSuperuserViewModel>(DialogWindowName.Superuser_Permission_Request_Yuan);
+            RegisterDialog<SuperuserRefusedView, SuperuserRefusedViewModel>(DialogWindowName.Superuser_Permission_Refused_Yuan);
+            RegisterDialog<ChangeMesageAppView, ChangeMesageAppViewModel>(DialogWindowName.Android_ChangeMesageApp);
+            RegisterDialog<AndroidGuideView, AndroidGuideViewModel>(DialogWindowName.Dialog_AndroidUnAvailable);
+            RegisterDialog<AndroidGuideView, AndroidGuideViewModel>(DialogWindowName.Dialog_AndroidAssistant);
+            RegisterDialog<AppleGuideView, AppleGuideViewModel>(DialogWindowName.Dialog_AppleUnAvailable);
+            RegisterDialog<SelectDeviceTypeView, SelectDeviceTypeViewModel>(DialogWindowName.Dialog_DeviceUnAvailable);
+            RegisterDialog<InputScreenPasscodeView, InputScreenPasscodeViewModel>(DialogWindowName.Dialog_InputPasscode);
+            RegisterDialog<AppleTrustView, AppleTrustViewModel>(DialogWindowName.Dialog_TrustPhone);
+
             // From here on, views are registered for region navigation rather than as dialogs, and
             // are opened by NavigationName keys.
             RegisterForNavigation<MainView, MainViewModel>(NavigationName.Home);

@@ -79,6 +79,7 @@ namespace Module.DeviceManager
             RegisterForNavigation<DeviceConnectedSelectView, DeviceConnectedSelectViewModel>(NavigationName.DeviceConnectedSelectView);
             RegisterForNavigation<DeviceConnectedSelectView, DeviceConnectedSelectViewModel>(NavigationName.Datamanger_SelectDevice);
             RegisterForNavigation<DeviceConnectedSelectView, DeviceConnectedSelectViewModel>(NavigationName.Model_Select);
+            RegisterForNavigation<DeviceConnectedSelectView, DeviceConnectedSelectViewModel>(NavigationName.DeviceSwitch);
 
             RegisterForNavigation<AndroidNotConnectedView, AndroidNotConnectedViewModel>(NavigationName.DeviceManagerAndroidNotConnectedView);
             RegisterForNavigation<AndroidNotConnectedView, AndroidNotConnectedViewModel>(NavigationName.No_Connect);

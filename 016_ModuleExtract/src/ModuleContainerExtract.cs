@@ -56,6 +56,9 @@ namespace Module.Extract
             RegisterForNavigation<CompleteView, CompleteViewModel>(NavigationName.WebPage_ExtractGoogleBackupComplete);
             RegisterDialog<FilterCallLogWindow, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.FilterCallLogWindow);
             RegisterDialog<DialogWhatsPasswordView, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.DialogWhatsPassword);
+            RegisterDialog<DefaultCallAppView, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.Android_Setting_Default_Call);
+            // The permission check on the phone that received the call logs (parameter under apiLevelRef).
+            RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.Android_Tip);
 
             // SIM card: connect, read, transfer and its result.
             RegisterInstance<ISIMDataService>(new SIMDataService());
@@ -75,6 +78,8 @@ namespace Module.Extract
             // The recover module's pages go back here when entered from the broken-phone flow.
             RegisterForNavigation<PhoneBreakHomeView, PhoneBreakHomeViewModel>(NavigationName.ExcractSelectAndroidPhone);
             RegisterForNavigation<PhoneBreakHomeView, PhoneBreakHomeViewModel>(NavigationName.Phone_SwitchFunction);
+            // The model page goes back here.
+            RegisterForNavigation<PhoneBreakHomeView, PhoneBreakHomeViewModel>(NavigationName.ChooseModel);
             RegisterForNavigation<RepairSystemBrandView, RepairSystemBrandViewModel>(NavigationName.OemUnlockGuideView);
             RegisterForNavigation<RepairSystemBrandView, RepairSystemBrandViewModel>(NavigationName.DataTransferSelect);
             RegisterForNavigation<RepairSystemBrandView, RepairSystemBrandViewModel>(NavigationName.SystemRepairOne);
@@ -83,9 +88,13 @@ namespace Module.Extract
             RegisterForNavigation<DownloadAndroidRomCompleteView, DownloadAndroidRomCompleteViewModel>(NavigationName.DownloadRomCompletedView);
             RegisterForNavigation<DownloadAndroidRomCompleteView, DownloadAndroidRomCompleteViewModel>(NavigationName.PhoneNoNetworkView);
             RegisterForNavigation<DownloadAndroidRomCompleteView, DownloadAndroidRomCompleteViewModel>(NavigationName.TransferResult);
+            RegisterForNavigation<DownloadAndroidRomCompleteView, DownloadAndroidRomCompleteViewModel>(NavigationName.ExtractAndroidConnectPhone);
             RegisterForNavigation<RecoveryGuideView, RecoveryGuideViewModel>(NavigationName.DisconnectAndroidDevice);
             RegisterForNavigation<FlashRomView, FlashRomViewmodel>(NavigationName.TransferPossibility);
             RegisterForNavigation<FlashRomView, FlashRomViewmodel>(NavigationName.RepairFlashVerifyView);
+            // The guides' next page after the firmware is at hand.
+            RegisterForNavigation<FlashRomView, FlashRomViewmodel>(NavigationName.SamErrorDownload);
+            RegisterForNavigation<FlashRomView, FlashRomViewmodel>(NavigationName.ExtractAndroidSelectData);
             RegisterForNavigation<FlashRomCompleteView, FlashRomCompleteViewModel>(NavigationName.FlashRomComplete);
             // The Samsung services the download and flash pages take (the repair module registers
             // the same ones).

@@ -132,7 +132,7 @@ namespace Module.Extract.ViewModel.GoogleBackup
                     {
                         deviceNumber = extract._currentDevice.SerialNumber,
                         checkPermissionType = (int)DataType.CallLog
-                    }; AddDialogWindowParameter(DialogWindowParameter.android, parameter);
+                    }; AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, parameter);
                     OpenDialogWindow(DialogWindowName.Android_Tip, "", true);
                 }
                 CommitDevice();

@@ -56,7 +56,7 @@ namespace Module.Recover.ViewModel.Analysis.Guide
             this.HelpFontWeight = FontWeights.Bold;
             recoverModuleParameter = _recoverParameterBuilder.Get(this.ModuleParameter);
             recoverModuleParameter.ExtractModuleParamwter = this.ModuleParameter;
-            this.AddNavigateParameter(NavigationParameter.Identifying, recoverModuleParameter);
+            this.AddNavigateParameter(NavigationParameter.Param, recoverModuleParameter);
             //指示灯在10秒之后打开
             TimerCenter.Instance.StartTimer("Module_Recover_Device_NotConnect", 10, this.OnTimerCallBack);
 
@@ -120,7 +120,7 @@ namespace Module.Recover.ViewModel.Analysis.Guide
             this.GetEvent<EventOpenSupport>().Unsubscribe(OnOpenSupport);
             if (recoverModuleParameter.IsFromExtractModule)
             {
-                this.AddNavigateParameter(NavigationParameter.Identifying, recoverModuleParameter.ExtractModuleParamwter);
+                this.AddNavigateParameter(NavigationParameter.Param, recoverModuleParameter.ExtractModuleParamwter);
                 RequestNavigate("Extract_SwitchFunction", NavigationName.ExcractSelectAndroidPhone);
                 return;
             }

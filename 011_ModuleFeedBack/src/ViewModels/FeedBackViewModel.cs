@@ -767,8 +767,8 @@ namespace Module.FeedBack.ViewModels
                 sBuilder.Append("<br><b>Device:</b> " + SubmitDeviceText + "</br>");
             }
             // The normal window uses "feedback_question_type" plus index+1 (the keys its list
-            // shows). The emergency window uses "EmergencyAssistance_Problems_Tip" plus index+1, and adds the module
-            // suffix. For example, emergency index 0 on the FRP page gives key
+            // shows). The emergency window uses "EmergencyAssistance_Problems_Tip" plus index+1,
+            // and adds the module suffix. For example, emergency index 0 on the FRP page gives key
             // "EmergencyAssistance_Problems_Tip1" followed by "-FRPBypass".
             sBuilder.Append("<br><b>Question Type:</b> " + this.GetResourceValue(IsNomalFeedBackWindow ? "feedback_question_type" + (selectedQuestionIndex + 1).ToString() : "EmergencyAssistance_Problems_Tip" + (selectedQuestionIndex + 1).ToString()) + (IsNomalFeedBackWindow ? "" : subQuestionModule) + "</br>");
             sBuilder.Append("<br>" + this.SubmitTitleDecriptionText + "</br>");

@@ -55,7 +55,7 @@ namespace Module.Extract
             RegisterForNavigation<ExtractTransferView, ExtractTransferViewModel>(NavigationName.Extract_GoogleWhatsAppExport);
             RegisterForNavigation<CompleteView, CompleteViewModel>(NavigationName.WebPage_ExtractGoogleBackupComplete);
             RegisterDialog<FilterCallLogWindow, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.FilterCallLogWindow);
-            RegisterDialog<DialogWhatsPasswordView, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.DialogWhatsPassword);
+            RegisterDialog<DialogWhatsPasswordView, DialogWhatsPasswordViewModel>(DialogWindowName.DialogWhatsPassword);
 
             // SIM card: connect, read, transfer and its result.
             RegisterInstance<ISIMDataService>(new SIMDataService());

@@ -1,7 +1,8 @@
 // Stands in for Google's servers on this machine: the sign-in of one test account and that
 // account's data, served from the folder the test lays out. Point Core.Google.GoogleHosts at
 // BaseUrl + "/auth", "/oauth", "/android", "/whatsapp", "/contacts", "/calendar", "/photos".
-//   POST /auth (form Email, Passwd)  - "Auth=<token>" for the test account, else 403 "Error=BadAuthentication"
+//   POST /auth (form Email, Passwd)  - "Auth=<token>" for the test account (its password, or the browser
+//                                      sign-in's token in its place), else 403 "Error=BadAuthentication"
 //   GET  /oauth/auth?redirect_uri=X  - the browser sign-in: consents at once, redirects to X?code=...
 //   POST /oauth/token                - {"access_token": token} for that code
 //   GET  /oauth/userinfo             - the account's email and name
@@ -72,7 +73,7 @@ namespace GoogleServer
                 if (path == "/auth" && request.HttpMethod == "POST")
                 {
                     var form = System.Web.HttpUtility.ParseQueryString(new StreamReader(request.InputStream).ReadToEnd());
-                    bool known = string.Equals(form["Email"], _account, StringComparison.OrdinalIgnoreCase) && form["Passwd"] == _password;
+                    bool known = string.Equals(form["Email"], _account, StringComparison.OrdinalIgnoreCase) && (form["Passwd"] == _password || form["Passwd"] == _token);
                     Send(response, known ? 200 : 403, known ? "Auth=" + _token : "Error=BadAuthentication");
                 }
                 else if (path == "/oauth/auth")

@@ -14,6 +14,7 @@ namespace Extract.Tests
     /// The WhatsApp backups of the Google account, as the extract module's backup list downloads
     /// them, against the Google stand-in.
     /// </summary>
+    [Collection("Google account")]
     public class GoogleBackupTests : IDisposable
     {
         private const string Account = "tester@gmail.com";

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using calriVio.Service.WhatsApp.Merge;
 using Project.DB.WhatsApp.Model;
@@ -15,11 +14,11 @@ namespace Service.Google.Service
         public static QueryGoogle Instance { get; } = new QueryGoogle();
 
         /// <summary>
-        /// A downloaded Google backup: its WhatsApp data lies under the "files" folder.
+        /// A downloaded Google backup, once its databases are decrypted into WhatsApp/Databases/db.
         /// </summary>
         public SocialDetailModel GetSocialDetail(string socialGBackupPath)
         {
-            return GetAndroidSocialDetail(Path.Combine(socialGBackupPath, "files"));
+            return GetAndroidSocialDetail(socialGBackupPath);
         }
 
         /// <summary>

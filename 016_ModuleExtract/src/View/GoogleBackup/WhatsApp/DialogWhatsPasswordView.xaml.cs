@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace Module.Extract.View.GoogleBackup.WhatsApp
 {
     /// <summary>
-    /// Shown when a chosen backup's chats and calls are encrypted: they cannot be read here, so it closes with false.
+    /// Asks for the key of a chosen backup whose chats and calls are encrypted (DialogWhatsPasswordViewModel).
     /// </summary>
     public partial class DialogWhatsPasswordView : UserControl
     {

@@ -14,6 +14,9 @@ using Project.Enums.Control;
 using Project.Events;
 using Project.Events.FunctionButton;
 using Service.Google;
+using Service.Google.Model;
+using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Utilities;
@@ -68,6 +71,15 @@ namespace Module.Extract.ViewModel.GoogleBackup.GoogleCloud
                 // navigated to again, so the account details land on the current module parameter.
                 extract = (ExtractModuleParameter)ModuleParameter;
                 extract.googleParameter.CloudInfo = cloudLoginInfoModel;
+                // The account's WhatsApp backups are listed for the backup list, signed in with
+                // the sign-in's token in place of a password.
+                extract.googleParameter.Account = cloudLoginInfoModel.Email;
+                extract.googleParameter.Password = cloudLoginInfoModel.GoogleID;
+                extract.googleParameter.IsLogin = true;
+                Action<List<InfoModel>> listed = backups => extract.googleParameter.WhatAppData = backups;
+                _goolgeRetore.WhatsappBackupResultEvent += listed;
+                _goolgeRetore.WhatsAppBackupLogin(cloudLoginInfoModel.Email, cloudLoginInfoModel.GoogleID);
+                _goolgeRetore.WhatsappBackupResultEvent -= listed;
                 RequestNavigate("Extract_SwitchFunction", NavigationName.GoogleCloudSwitchPanel);
             }
         }

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Core.Google;
+using Core.Google.Data.Login;
+using Core.Google.Data.Models.user;
+using GoogleServer;
+using Module.Extract.Model.Google;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Modes;
+using Org.BouncyCastle.Crypto.Parameters;
+using Project.DB.WhatsApp.AndroidEntity;
+using Service.Export.Model.SocailModel;
+using Service.Google;
+using Service.Google.Model;
+using Service.Google.Record;
+using Service.Google.Service;
+using Tests.Shared;
+using Xunit;
+
+namespace Extract.Tests
+{
+    /// <summary>
+    /// The Google account's WhatsApp backup as the extract module's pages take it: sign in, the
+    /// backup list, its download, the key that opens its databases and the chats read from them.
+    /// (The Google tests share the hosts and the backup record, so they run one at a time.)
+    /// </summary>
+    [Collection("Google account")]
+    public class GoogleWhatsAppTests : IDisposable
+    {
+        private const string Account = "tester@gmail.com";
+        private const string Key = "00112233445566778899aabbccddeeff0123456789abcdef0f1e2d3c4b5a6978";
+        private readonly string _cloud = Path.Combine(Path.GetTempPath(), "extract-wa-" + Guid.NewGuid().ToString("N"));
+        private readonly string _number = "1555" + DateTime.Now.Ticks % 10000000;
+        private readonly GoogleStandIn _server;
+
+        public GoogleWhatsAppTests()
+        {
+            WpfTypesForMono.Install();
+            Directory.CreateDirectory(_cloud);
+            _server = new GoogleStandIn(_cloud, Account, "secret");
+            GoogleHosts.AuthUrl = _server.BaseUrl + "/auth";
+            GoogleHosts.OAuthUrl = _server.BaseUrl + "/oauth";
+            GoogleHosts.WhatsAppBackupUrl = _server.BaseUrl + "/whatsapp";
+            BackupRecordService.Instance.RecordPath = _cloud + "-record.json";
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            Directory.Delete(_cloud, true);
+            File.Delete(BackupRecordService.Instance.RecordPath);
+        }
+
+        [Fact]
+        public void SignIn_ListsTheDriveBackup_WhoseKeyOpensItsChats()
+        {
+            string drive = Path.Combine(_cloud, "whatsapp", _number);
+            Directory.CreateDirectory(Path.Combine(drive, "files", "Databases"));
+            File.WriteAllText(Path.Combine(drive, "info.json"), "{\"size\":\"1 MB\",\"version\":\"2.24\",\"time\":\"2026-12-01 10:00:00\",\"Messages\":\"2\",\"Media_files\":\"0\"}");
+            File.WriteAllBytes(Path.Combine(drive, "files", "Databases", "msgstore.db.crypt15"), Encrypt(MessageStore(), true));
+            File.WriteAllBytes(Path.Combine(drive, "files", "Databases", "wa.db.crypt15"), Encrypt(Contacts(), false));
+            LoginAccount.Getinstance().OpenBrowser = url => Task.Run(() => new WebClient().DownloadString(url));
+            var google = new GoolgeRestoreServer();
+
+            // The sign-in page: the browser sign-in, then the account's WhatsApp backups listed
+            // with its token.
+            CloudLoginInfoModel signedIn = null;
+            var done = new ManualResetEventSlim();
+            google.LoginGoogleEvent += (ok, info) => { signedIn = info; done.Set(); };
+            google.LoginGoogle();
+            Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
+            List<InfoModel> listed = null;
+            google.WhatsappBackupResultEvent += backups => listed = backups;
+            google.WhatsAppBackupLogin(signedIn.Email, signedIn.GoogleID);
+            InfoModel backup = Assert.Single(listed);
+            Assert.Equal(_number, backup.name);
+
+            // The backup list's item for it, downloaded.
+            var item = new GoogleBackupItem(new WhatsAppGoogleBackupClient(), new WhatsAppAccount { Email = signedIn.Email, Password = signedIn.GoogleID, PhoneNumber = backup.name }, null, null)
+            {
+                InfoModel = backup
+            };
+            try
+            {
+                Assert.True(item.Download());
+                string db = Path.Combine(item.InfoModel.BackupPath, "WhatsApp", "Databases", "db");
+
+                // The password dialog: a key that does not open the backup leaves it encrypted; its
+                // key does, and the detail page reads the chats.
+                Assert.False(WhatsAppEncryptedBackup.Decrypt(item.InfoModel, Key.Replace('0', '1')));
+                Assert.False(Directory.Exists(db));
+                Assert.True(WhatsAppEncryptedBackup.Decrypt(item.InfoModel, string.Join(" ", Enumerable.Range(0, 16).Select(i => Key.Substring(i * 4, 4)))));
+                Assert.True(item.InfoModel.Decrypted);
+
+                // SQLite opens the Windows path the reader names as it is.
+                foreach (string name in new[] { "msgstore.db", "wa.db" })
+                {
+                    symlink(Path.Combine(db, name), item.InfoModel.BackupPath + @"\WhatsApp\Databases\db\" + name);
+                }
+                SocialDetailModel detail = google.GetGoogleWhatsAppData(item.InfoModel.BackupPath);
+                Assert.Equal(new[] { "Carl C.", "Club" }, detail.ChatCollection.Select(c => c.ChatTitle).OrderBy(t => t));
+                Assert.Equal("Hello club", detail.ChatCollection.Single(c => c.ChatTitle == "Club").MsgList.Single().MsgText);
+            }
+            finally
+            {
+                SQLiteConnection.ClearAllPools();
+                Directory.Delete(item.InfoModel.BackupPath, true);
+                unlink(item.InfoModel.BackupPath + @"\WhatsApp\Databases\db\msgstore.db");
+                unlink(item.InfoModel.BackupPath + @"\WhatsApp\Databases\db\wa.db");
+            }
+        }
+
+        /// <summary>
+        /// A message store of the 2022 layout: a chat with Carl and a group, "Club", where Dora writes.
+        /// </summary>
+        private byte[] MessageStore()
+        {
+            return Database(new[] { typeof(jid), typeof(chat), typeof(message), typeof(messages), typeof(message_media), typeof(message_location),
+                typeof(message_vcard), typeof(message_thumbnail), typeof(message_link), typeof(message_text), typeof(message_poll_option),
+                typeof(call_log), typeof(group_participant_user), typeof(group_participants), typeof(frequent), typeof(frequents), typeof(receipts) },
+                "INSERT INTO jid (_id, user, server, type, raw_string) VALUES (1, '491703333333', 's.whatsapp.net', 0, '491703333333@s.whatsapp.net')," +
+                " (2, '120363000000000002', 'g.us', 1, '120363000000000002@g.us'), (3, '491704444444', 's.whatsapp.net', 0, '491704444444@s.whatsapp.net');" +
+                "INSERT INTO chat (_id, jid_row_id, subject, created_timestamp, archived) VALUES (1, 1, NULL, 1700000000000, 0), (2, 2, 'Club', 1700000000000, 0);" +
+                "INSERT INTO message (_id, chat_row_id, from_me, key_id, sender_jid_row_id, status, timestamp, received_timestamp, receipt_server_timestamp, message_type, text_data, origin, sort_id)" +
+                " VALUES (1, -1, 0, '-1', 0, 0, 0, 0, -1, 0, NULL, 0, 1), (2, 1, 0, 'C1', 0, 0, 1700000005000, 1700000005000, 1700000005000, 0, 'Hi Carl', 0, 2)," +
+                " (3, 2, 0, 'G1', 3, 0, 1700000006000, 1700000006000, 1700000006000, 0, 'Hello club', 0, 3);");
+        }
+
+        private byte[] Contacts()
+        {
+            return Database(new[] { typeof(wa_contacts) }, "INSERT INTO wa_contacts (jid, display_name) VALUES ('491703333333@s.whatsapp.net', 'Carl C.');");
+        }
+
+        /// <summary>
+        /// The bytes of a database with a table for each entity (a column a property) and the rows
+        /// sql inserts.
+        /// </summary>
+        private byte[] Database(Type[] tables, string sql)
+        {
+            string file = Path.Combine(_cloud, Guid.NewGuid().ToString("N") + ".db");
+            using (var connection = new SQLiteConnection("Data Source=" + file))
+            {
+                connection.Open();
+                foreach (Type table in tables)
+                {
+                    sql = $"CREATE TABLE {table.Name} ({string.Join(", ", table.GetProperties().Select(p => p.Name))});" + sql;
+                }
+                new SQLiteCommand(sql, connection).ExecuteNonQuery();
+            }
+            SQLiteConnection.ClearAllPools();
+            return File.ReadAllBytes(file);
+        }
+
+        /// <summary>
+        /// A .crypt15 file of data, as WhatsApp writes one with Key: the header with the IV, the
+        /// zlib stream encrypted with AES-GCM under the HKDF of the key, the tag and (for the message
+        /// store) the MD5 of what precedes.
+        /// </summary>
+        private static byte[] Encrypt(byte[] data, bool withChecksum)
+        {
+            byte[] iv = Enumerable.Range(1, 16).Select(i => (byte)(i * 7)).ToArray();
+            byte[] root = Enumerable.Range(0, 32).Select(i => Convert.ToByte(Key.Substring(i * 2, 2), 16)).ToArray();
+            byte[] aesKey = new HMACSHA256(new HMACSHA256(new byte[32]).ComputeHash(root)).ComputeHash(Encoding.ASCII.GetBytes("backup encryption\u0001"));
+            var zlib = new MemoryStream();
+            zlib.Write(new byte[] { 0x78, 0x9C }, 0, 2);
+            using (var deflate = new DeflateStream(zlib, CompressionMode.Compress, true))
+            {
+                deflate.Write(data, 0, data.Length);
+            }
+            uint a = 1, b = 0;
+            foreach (byte d in data)
+            {
+                a = (a + d) % 65521;
+                b = (b + a) % 65521;
+            }
+            zlib.Write(new[] { (byte)(b >> 8), (byte)b, (byte)(a >> 8), (byte)a }, 0, 4);
+            byte[] plain = zlib.ToArray();
+            var gcm = new GcmBlockCipher(new AesEngine());
+            gcm.Init(true, new AeadParameters(new KeyParameter(aesKey), 128, iv));
+            byte[] sealedData = new byte[gcm.GetOutputSize(plain.Length)];
+            gcm.DoFinal(sealedData, gcm.ProcessBytes(plain, 0, plain.Length, sealedData, 0));
+            byte[] header = new byte[] { 0x08, 0x01, 0x1A, 18, 0x0A, 16 }.Concat(iv).ToArray();
+            byte[] file = new[] { (byte)header.Length, (byte)1 }.Concat(header).Concat(sealedData).ToArray();
+            return withChecksum ? file.Concat(MD5.Create().ComputeHash(file)).ToArray() : file;
+        }
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int symlink(string target, string linkpath);
+
+        [DllImport("libc", SetLastError = true)]
+        private static extern int unlink(string path);
+    }
+}

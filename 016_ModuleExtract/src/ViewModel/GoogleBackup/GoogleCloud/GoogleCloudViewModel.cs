@@ -76,6 +76,7 @@ namespace Module.Extract.ViewModel.GoogleBackup.GoogleCloud
                 extract.googleParameter.Account = cloudLoginInfoModel.Email;
                 extract.googleParameter.Password = cloudLoginInfoModel.GoogleID;
                 extract.googleParameter.IsLogin = true;
+                extract.googleParameter.WhatAppData = null;
                 Action<List<InfoModel>> listed = backups => extract.googleParameter.WhatAppData = backups;
                 _goolgeRetore.WhatsappBackupResultEvent += listed;
                 _goolgeRetore.WhatsAppBackupLogin(cloudLoginInfoModel.Email, cloudLoginInfoModel.GoogleID);

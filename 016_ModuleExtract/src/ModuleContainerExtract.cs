@@ -55,7 +55,7 @@ namespace Module.Extract
             RegisterForNavigation<ExtractTransferView, ExtractTransferViewModel>(NavigationName.Extract_GoogleWhatsAppExport);
             RegisterForNavigation<CompleteView, CompleteViewModel>(NavigationName.WebPage_ExtractGoogleBackupComplete);
             RegisterDialog<FilterCallLogWindow, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.FilterCallLogWindow);
-            RegisterDialog<DialogWhatsPasswordView, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.DialogWhatsPassword);
+            RegisterDialog<DialogWhatsPasswordView, DialogWhatsPasswordViewModel>(DialogWindowName.DialogWhatsPassword);
             RegisterDialog<DefaultCallAppView, Module.Base.ViewModel.DialogWindow.Permission.Android.SuperuserRefusedViewModel>(DialogWindowName.Android_Setting_Default_Call);
             // The permission check on the phone that received the call logs (parameter under apiLevelRef).
             RegisterDialog<Module.Base.View.DialogWindow.Permission.Android.CheckPermissionView, Module.Base.ViewModel.DialogWindow.Permission.Android.CheckPermissionViewModel>(DialogWindowName.Android_Tip);

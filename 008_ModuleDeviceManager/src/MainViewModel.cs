@@ -53,7 +53,7 @@ namespace Module.DeviceManager
             this.IsShowBackButton = false;
             // The parameter is registered before navigating, so the first child view receives it
             // when it is navigated to.
-            this.AddNavigateParameter(NavigationParameter.MainView, this.ModuleParameter);
+            this.AddNavigateParameter(NavigationParameter.Param, this.ModuleParameter);
             this.RequestNavigate("DeviceManager_MainView", NavigationName.SelectFunctionView);
         }
 

@@ -44,7 +44,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
             base.ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
 
             // The new parameter is stored for the screens reached after this one.
-            AddNavigateParameter(NavigationParameter.AndroidMover, base.ModuleParameter);
+            AddNavigateParameter(NavigationParameter.Param, base.ModuleParameter);
             base.GetEvent<FunctionButtonEnabledChanged<bool>>().Publish(true);
             TracingUserAction.Instance.SubmitAction(EventCategory.AndroidMover, EventAction.ShowAndroidMover, "1");
         }

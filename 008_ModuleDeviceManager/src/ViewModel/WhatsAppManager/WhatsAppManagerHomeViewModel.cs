@@ -52,7 +52,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 				NavigationBarVM = ModuleParameter.NavigationBarVM
 			};
 			
-			AddNavigateParameter(NavigationParameter.DeviceConnectType, ModuleParameter);
+			AddNavigateParameter(NavigationParameter.Param, ModuleParameter);
 
 			Parameter = ModuleParameter as WhatsAppManagerParameter;
 

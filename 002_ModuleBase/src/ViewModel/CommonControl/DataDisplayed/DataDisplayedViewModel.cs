@@ -1049,6 +1049,15 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                 case Project.Enums.Data.DataCategory.WhatsApp_Call:
                 case Project.Enums.Data.DataCategory.BookMark:
                 case Project.Enums.Data.DataCategory.Voicemail:
+                case Project.Enums.Data.DataCategory.LocalPhoto:
+                case Project.Enums.Data.DataCategory.Music:
+                case Project.Enums.Data.DataCategory.SMS:
+                case Project.Enums.Data.DataCategory.Call_Log:
+                case Project.Enums.Data.DataCategory.Calendar:
+                case Project.Enums.Data.DataCategory.Books:
+                case Project.Enums.Data.DataCategory.App:
+                case Project.Enums.Data.DataCategory.Media:
+                case Project.Enums.Data.DataCategory.Chat:
                     list.AddRange(GetChild(dataItemBase));
                     break;
                     

@@ -81,7 +81,7 @@ namespace Recover.Tests
             public IRegionNavigationJournal Journal => null;
         }
 
-        private sealed class Frame : NavigationBarViewModel
+        internal sealed class Frame : NavigationBarViewModel
         {
             protected override void OnCommandBack()
             {
@@ -166,7 +166,7 @@ namespace Recover.Tests
         [Fact]
         public void EntryFromTheExtractModuleBuildsAQuickParameterOfItsCategories()
         {
-            var extract = new RecoverModuleParameter
+            var extract = new Module.Extract.Model.ExtractModuleParameter
             {
                 ExtendParameter = new ExtendParameter
                 {

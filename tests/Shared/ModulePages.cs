@@ -14,9 +14,11 @@ namespace Tests.Shared
     /// </summary>
     internal sealed class ModulePages : IContainerRegistry
     {
-        private sealed class NavigationService : IRegionNavigationService
+        private sealed class NavigationService : IRegionNavigationService, IRegion
         {
-            public IRegion Region => null;
+            public string Name { get; set; }
+
+            public IRegion Region => this;
 
             public IRegionNavigationJournal Journal => null;
         }
@@ -35,10 +37,10 @@ namespace Tests.Shared
         /// Makes the view model of the page registered under the name and navigates it there with
         /// the parameters, as the region does.
         /// </summary>
-        public INavigationAware Open(string name, NavigationParameters parameters)
+        public INavigationAware Open(string name, NavigationParameters parameters, string region = null)
         {
             var page = (INavigationAware)Activator.CreateInstance(_viewModels[name], true);
-            page.OnNavigatedTo(new NavigationContext(new NavigationService(), null, parameters));
+            page.OnNavigatedTo(new NavigationContext(new NavigationService { Name = region }, null, parameters));
             return page;
         }
 

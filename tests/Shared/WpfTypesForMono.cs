@@ -11,7 +11,7 @@ namespace Tests.Shared
     /// loading them needs the two WPF assemblies: where they cannot be found, empty types of those
     /// names are given instead (no application runs: Application.Current is null, so every text is empty),
     /// one assembly a name, so that a call between two parts with a WPF type in it finds its method.
-    /// A page's view (a UserControl) loads too, so a module's container can register its pages.
+    /// A page's view (a UserControl) loads too, and is made empty, so a module's container can register its pages.
     /// Test projects compile this file by link.
     /// </summary>
     internal static class WpfTypesForMono
@@ -78,6 +78,8 @@ namespace Tests.Shared
                 var application = made["System.Windows.Application"];
                 ReturnsNull(application, "get_Current", application, MethodAttributes.Static);
                 ReturnsNull(application, "TryFindResource", typeof(object), 0, typeof(object));
+                // A view loads no markup: it is made empty.
+                ReturnsNull(application, "LoadComponent", null, MethodAttributes.Static, typeof(object), typeof(Uri));
             }
             foreach (TypeBuilder type in made.Values)
             {
@@ -87,12 +89,15 @@ namespace Tests.Shared
         }
 
         /// <summary>
-        /// A method (a property's getter, for get_ names) that returns null.
+        /// A method (a property's getter, for get_ names) that returns null, or nothing.
         /// </summary>
         private static void ReturnsNull(TypeBuilder type, string name, Type returns, MethodAttributes attributes, params Type[] parameters)
         {
             var method = type.DefineMethod(name, MethodAttributes.Public | MethodAttributes.SpecialName | attributes, returns, parameters);
-            method.GetILGenerator().Emit(OpCodes.Ldnull);
+            if (returns != null)
+            {
+                method.GetILGenerator().Emit(OpCodes.Ldnull);
+            }
             method.GetILGenerator().Emit(OpCodes.Ret);
             if (name.StartsWith("get_"))
             {

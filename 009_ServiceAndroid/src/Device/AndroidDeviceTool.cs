@@ -24,11 +24,12 @@ namespace Service.Android.Device
         }
 
         /// <summary>
-        /// The connected phone with this serial number (case ignored), or null.
+        /// The connected phone with this serial number (case ignored), or null; an empty number
+        /// (the connected-phone pages ask so) gives the phone connected first.
         /// </summary>
         public AdbDevice GetDeviceFromSerialNumber(string serialNumber)
         {
-            return GetAllAdbDevice().FirstOrDefault(p => string.Equals(p.SerialNumber, serialNumber, StringComparison.OrdinalIgnoreCase));
+            return serialNumber == "" ? AndroidConnect.Instance.GetDevice : GetAllAdbDevice().FirstOrDefault(p => string.Equals(p.SerialNumber, serialNumber, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>

@@ -62,7 +62,7 @@ namespace Module.Recover.ViewModel.Analysis.Guide
                     break;
             }
 
-            this.AddNavigateParameter(NavigationParameter.Identifying, recoverModuleParameter);
+            this.AddNavigateParameter(NavigationParameter.Param, recoverModuleParameter);
         }
 
         public override void OnCommandNext()
@@ -128,7 +128,7 @@ namespace Module.Recover.ViewModel.Analysis.Guide
             // extract module's own parameter.
             if (recoverModuleParameter.IsFromExtractModule)
             {
-                this.AddNavigateParameter(NavigationParameter.Identifying, recoverModuleParameter.ExtractModuleParamwter);
+                this.AddNavigateParameter(NavigationParameter.Param, recoverModuleParameter.ExtractModuleParamwter);
                 RequestNavigate("Extract_SwitchFunction", NavigationName.ExcractSelectAndroidPhone);
                 return;
             }

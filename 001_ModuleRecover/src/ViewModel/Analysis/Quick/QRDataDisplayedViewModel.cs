@@ -494,7 +494,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
          // or quick option page, depending on the recover mode.
          if (((RecoverModuleParameter)ModuleParameter).IsFromExtractModule)
          {
-            AddNavigateParameter(NavigationParameter.Extract, ((RecoverModuleParameter)ModuleParameter).ExtractModuleParamwter);
+            AddNavigateParameter(NavigationParameter.Param, ((RecoverModuleParameter)ModuleParameter).ExtractModuleParamwter);
             RequestNavigate("Extract_SwitchFunction", NavigationName.Phone_SwitchFunction);
          }
          else

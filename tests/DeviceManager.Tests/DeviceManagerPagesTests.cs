@@ -114,8 +114,8 @@ namespace DeviceManager.Tests
             whatsApp.TransferCommand.Execute(null);
             OpenNext<WhatsAppNotConnectViewModel>(NavigationName.DeviceManager_WhatsApp_NotConnectView);
             Assert.Equal(WhatsAppFunctionType.Transfer, Handed<WhatsAppManagerParameter>().FunctionType);
-            // The restore page builds WPF text as it is made, so it is not opened here: it reads
-            // the same key as a WhatsApp manager's state.
+            // The restore page builds WPF text as it is made, so it is not opened here; it reads
+            // the WhatsApp manager's state under the same key.
             whatsApp.RestroeCommand.Execute(null);
             Assert.Equal(NavigationName.WhatsAppRestore.ToString(), Last.Source);
             Assert.Equal(WhatsAppFunctionType.Restore, Handed<WhatsAppManagerParameter>().FunctionType);

@@ -112,10 +112,10 @@ namespace DeviceManager.Tests
             menu.FunctionList[2].IsSelected = true;
             var whatsApp = OpenNext<WhatsAppManagerHomeViewModel>(NavigationName.DataManager_WhatsAppManager);
             whatsApp.TransferCommand.Execute(null);
-            OpenNext<WhatsAppNotConnectViewModel>(NavigationName.DeviceManager_WhatsApp_NotConnectView);
+            // The two-phone page listens for iPhones on the main window and the restore page builds WPF
+            // text as it is made, so neither is opened here; both read the manager's state under Param.
+            Assert.Equal(NavigationName.DeviceManager_WhatsApp_NotConnectView.ToString(), Last.Source);
             Assert.Equal(WhatsAppFunctionType.Transfer, Handed<WhatsAppManagerParameter>().FunctionType);
-            // The restore page builds WPF text as it is made, so it is not opened here; it reads
-            // the WhatsApp manager's state under the same key.
             whatsApp.RestroeCommand.Execute(null);
             Assert.Equal(NavigationName.WhatsAppRestore.ToString(), Last.Source);
             Assert.Equal(WhatsAppFunctionType.Restore, Handed<WhatsAppManagerParameter>().FunctionType);

@@ -82,6 +82,7 @@ namespace Recover.Tests
                 Assert.False(parameter.DeviceRecoverParameter.IsRooted);
                 // Home and back wait while the check runs.
                 Assert.False(parameter.NavigationBarVM.IsHomeButtonEnabled);
+                await PhoneOnUsb.PlugIn("EMU0101", true);
             }
         }
     }

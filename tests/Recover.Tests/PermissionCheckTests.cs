@@ -52,6 +52,7 @@ namespace Recover.Tests
                 Assert.False(CheckPermissionsTool.Instance.CheckPermission("EMU0291", CheckPermissionType.Normal, guide));
                 Assert.False(CheckPermissionsTool.Instance.CheckPermission("EMU0291", CheckPermissionType.StayAwake, guide));
                 Assert.Equal(PermissionResultType.NPRequestNormal, Assert.Single(asked));
+                await PhoneOnUsb.PlugIn("EMU0291", true);
             }
         }
     }

@@ -43,16 +43,16 @@ namespace Tests.Shared
         }
 
         /// <summary>
-        /// Hands the USB monitor the device that a Windows arrival event would describe.
+        /// Hands the USB monitor the device that a Windows arrival (or, removed, removal) event would describe.
         /// </summary>
-        public static Task PlugIn(string serialNumber)
+        public static Task PlugIn(string serialNumber, bool removed = false)
         {
             var serviceType = typeof(DeviceConnection).Assembly.GetType("Core.Connection.Android.ConnectionService");
             var service = serviceType.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
             var monitor = serviceType.GetField("_usbMonitor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
             var onDeviceChanged = monitor.GetType().GetMethod("OnDeviceChanged", BindingFlags.NonPublic | BindingFlags.Instance);
             var device = new AdbDevice { VID = "VID_18D1", PID = "PID_4EE2", SerialNumber = serialNumber, Brand = "GOOGLE", Status = DeviceStatus.Waitting };
-            return (Task)onDeviceChanged.Invoke(monitor, new object[] { device, false });
+            return (Task)onDeviceChanged.Invoke(monitor, new object[] { device, removed });
         }
 
         /// <summary>

@@ -137,6 +137,12 @@ namespace AndroidPhone
             {
                 // Found on PATH only when it may be executed; mono runs it as a managed program.
                 System.Diagnostics.Process.Start("chmod", "+x \"" + cmd + "\"").WaitForExit();
+                // Mono starts a managed program it finds in the current folder by that relative
+                // name, in the folder the program asks for: the one on PATH is found from elsewhere.
+                if (Path.GetDirectoryName(cmd) == Environment.CurrentDirectory)
+                {
+                    Environment.CurrentDirectory = Path.GetTempPath();
+                }
             }
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -194,18 +200,18 @@ namespace AndroidPhone
                     string[] lines;
                     using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                     {
-                        lines = reader.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                        lines = reader.ReadToEnd().Split('\n');
                     }
-                    Reply(context, 200, Encoding.UTF8.GetBytes(Adb(lines[0], lines.Skip(1).ToList())));
+                    Reply(context, 200, Encoding.UTF8.GetBytes(Adb(lines[0], lines.Skip(1).Take(lines.Length - 2).ToList())));
                 }
                 else if (port == _controlPort && context.Request.Url.AbsolutePath == "/flash")
                 {
                     string[] lines;
                     using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                     {
-                        lines = reader.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                        lines = reader.ReadToEnd().Split('\n');
                     }
-                    Reply(context, 200, Encoding.UTF8.GetBytes(Flash(lines[0], lines.Skip(1).ToList())));
+                    Reply(context, 200, Encoding.UTF8.GetBytes(Flash(lines[0], lines.Skip(1).Take(lines.Length - 2).ToList())));
                 }
                 else if (phonePort == AppPort && IsPlugged && RunningPackage != null)
                 {
@@ -287,9 +293,18 @@ namespace AndroidPhone
                     case "forward":
                         return Forward(command);
                     case "reboot":
+                    case "wait-for-device":
                         return "";
                     case "shell":
                         return Shell(command.Skip(1).ToList());
+                    case "pull":
+                        return Pull(command[1], Path.Combine(workingFolder, command[2]));
+                    case "push":
+                        return Push(Path.Combine(workingFolder, command[1]), command[2]);
+                    case "backup":
+                        return Backup(Path.Combine(workingFolder, command[2]), command.Skip(3).ToList());
+                    case "restore":
+                        return Restore(Path.Combine(workingFolder, command[1]));
                 }
             }
             return "adb: unknown command " + command[0] + "\r\n";
@@ -307,7 +322,153 @@ namespace AndroidPhone
                 return "Performing Streamed Install\r\nadb: failed to install " + apkPath + ": Failure [INSTALL_PARSE_FAILED_NOT_APK]\r\n";
             }
             _installed[lines[0].Trim()] = lines.Length > 1 ? lines[1].Trim() : "";
+            string installedApk = StoragePath(ApkPath(lines[0].Trim()));
+            Directory.CreateDirectory(Path.GetDirectoryName(installedApk));
+            File.Copy(apkPath, installedApk, true);
             return "Performing Streamed Install\r\nSuccess\r\n";
+        }
+
+        /// <summary>
+        /// Where an installed package's apk is kept (data/app/&lt;package&gt;/base.apk).
+        /// </summary>
+        private static string ApkPath(string package)
+        {
+            return "/data/app/" + package + "/base.apk";
+        }
+
+        /// <summary>
+        /// Copies a phone file or folder to the PC; a folder goes into the PC folder when that
+        /// exists, else becomes it, as adb does.
+        /// </summary>
+        private string Pull(string phonePath, string pcPath)
+        {
+            string path = StoragePath(phonePath);
+            if (path != null && File.Exists(path))
+            {
+                File.Copy(path, Directory.Exists(pcPath) ? Path.Combine(pcPath, Path.GetFileName(path)) : pcPath, true);
+                return phonePath + ": 1 file pulled, 0 skipped.\r\n";
+            }
+            if (path == null || !Directory.Exists(path))
+            {
+                return "adb: error: failed to stat remote object '" + phonePath + "': No such file or directory\r\n";
+            }
+            string target = Directory.Exists(pcPath) ? Path.Combine(pcPath, Path.GetFileName(path)) : pcPath;
+            var files = Directory.GetFiles(path, "*", SearchOption.AllDirectories);
+            foreach (string file in files)
+            {
+                string copy = Path.Combine(target, file.Substring(path.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy, true);
+            }
+            return phonePath + ": " + files.Length + " files pulled, 0 skipped.\r\n";
+        }
+
+        private string Push(string pcPath, string phonePath)
+        {
+            string path = StoragePath(phonePath.EndsWith("/") ? phonePath + Path.GetFileName(pcPath) : phonePath);
+            if (!File.Exists(pcPath) || path == null)
+            {
+                return "adb: error: cannot stat '" + pcPath + "': No such file or directory\r\n";
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.Copy(pcPath, path, true);
+            return pcPath + ": 1 file pushed, 0 skipped.\r\n";
+        }
+
+        /// <summary>
+        /// The password the user types on the phone's screen when adb backs it up or restores it
+        /// (none: the backup is not encrypted).
+        /// </summary>
+        public string BackupPassword { get; set; }
+
+        /// <summary>
+        /// "adb backup -f file packages": an Android backup of the installed packages' data
+        /// (data/data/&lt;package&gt;), as apps/&lt;package&gt;/_manifest then its files by domain:
+        /// db (databases), sp (shared_prefs), f (files), r (the rest).
+        /// </summary>
+        private string Backup(string file, List<string> packages)
+        {
+            string folder = Path.Combine(Folder, "backup-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                foreach (string package in packages.Where(_installed.ContainsKey))
+                {
+                    string app = Path.Combine(folder, "apps", package);
+                    Directory.CreateDirectory(app);
+                    File.WriteAllText(Path.Combine(app, "_manifest"), "1\n" + package + "\n1\n" + _installed[package] + "\n\n0\n0\n");
+                    string data = StoragePath("/data/data/" + package);
+                    foreach (string source in Directory.Exists(data) ? Directory.GetFiles(data, "*", SearchOption.AllDirectories) : new string[0])
+                    {
+                        var parts = source.Substring(data.Length + 1).Split(Path.DirectorySeparatorChar).ToList();
+                        string domain;
+                        parts[0] = BackupDomains.TryGetValue(parts[0], out domain) ? domain : "r" + Path.DirectorySeparatorChar + parts[0];
+                        string target = Path.Combine(app, string.Join(Path.DirectorySeparatorChar.ToString(), parts));
+                        Directory.CreateDirectory(Path.GetDirectoryName(target));
+                        File.Copy(source, target);
+                    }
+                }
+                using (var tar = new MemoryStream())
+                using (var backup = File.Create(file))
+                {
+                    if (Directory.Exists(Path.Combine(folder, "apps")))
+                    {
+                        BsdTar.Write(tar, folder, new[] { "apps" }, name => { });
+                    }
+                    tar.Position = 0;
+                    AndroidBackup.Pack(tar, backup, BackupPassword);
+                }
+                return "";
+            }
+            finally
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The backup domains and the data folders they stand for.
+        /// </summary>
+        private static readonly Dictionary<string, string> BackupDomains = new Dictionary<string, string> { ["databases"] = "db", ["shared_prefs"] = "sp", ["files"] = "f" };
+
+        /// <summary>
+        /// "adb restore file": lays each installed package's files of an Android backup back into
+        /// data/data/&lt;package&gt;; a backup the phone's password does not open restores nothing.
+        /// </summary>
+        private string Restore(string file)
+        {
+            if (!File.Exists(file))
+            {
+                return "Unable to open file " + file + "\r\n";
+            }
+            using (var tar = new MemoryStream())
+            {
+                try
+                {
+                    using (var backup = File.OpenRead(file))
+                    {
+                        AndroidBackup.Unpack(backup, tar, BackupPassword);
+                    }
+                }
+                catch (Exception)
+                {
+                    return "";
+                }
+                tar.Position = 0;
+                BsdTar.Read(tar, Folder, name => { }, name =>
+                {
+                    var parts = name.Split('/').ToList();
+                    if (parts.Count < 4 || parts[0] != "apps" || !_installed.ContainsKey(parts[1]))
+                    {
+                        return null;
+                    }
+                    parts[2] = parts[2] == "r" ? null : BackupDomains.FirstOrDefault(d => d.Value == parts[2]).Key ?? parts[2];
+                    return Path.Combine(new[] { "data", "data", parts[1] }.Concat(parts.Skip(2).Where(p => p != null)).ToArray());
+                });
+            }
+            return "";
         }
 
         private string Forward(List<string> command)
@@ -373,9 +534,122 @@ namespace AndroidPhone
             return spec.StartsWith("tcp:") && int.TryParse(spec.Substring(4), out port) ? port : -1;
         }
 
-        private string Shell(List<string> command)
+        /// <summary>
+        /// Runs the phone shell's command line (adb joins its words, as sh reads them): commands
+        /// joined by "&&", each output filtered by "| grep text".
+        /// </summary>
+        private string Shell(List<string> words)
+        {
+            var output = new StringBuilder();
+            string folder = "/";
+            foreach (string segment in string.Join(" ", words).Split(new[] { "&&" }, StringSplitOptions.None))
+            {
+                var pipes = segment.Split('|');
+                var command = ShellWords(pipes[0]);
+                string answer = command.Count == 0 ? "" : ShellCommand(command, ref folder);
+                foreach (var filter in pipes.Skip(1).Select(ShellWords).Where(w => w.Count > 1 && w[0] == "grep"))
+                {
+                    answer = string.Concat(answer.Split('\n').Where(l => l.Contains(filter[1])).Select(l => l.TrimEnd('\r') + "\r\n"));
+                }
+                output.Append(answer);
+            }
+            return output.ToString();
+        }
+
+        /// <summary>
+        /// The words of a sh command, '...' and "..." quoting.
+        /// </summary>
+        private static List<string> ShellWords(string line)
+        {
+            var words = new List<string>();
+            var word = new StringBuilder();
+            char quote = '\0';
+            bool any = false;
+            foreach (char c in line + " ")
+            {
+                if (quote != '\0' ? c == quote : c == '\'' || c == '"')
+                {
+                    quote = quote == '\0' ? c : '\0';
+                    any = true;
+                }
+                else if (char.IsWhiteSpace(c) && quote == '\0')
+                {
+                    if (any)
+                    {
+                        words.Add(word.ToString());
+                    }
+                    word.Clear();
+                    any = false;
+                }
+                else
+                {
+                    word.Append(c);
+                    any = true;
+                }
+            }
+            return words;
+        }
+
+        private static string PhonePath(string folder, string path)
+        {
+            return path.StartsWith("/") ? path : folder.TrimEnd('/') + "/" + path;
+        }
+
+        private string ShellCommand(List<string> command, ref string folder)
         {
             string line = string.Join(" ", command);
+            string target = command.Count > 1 ? StoragePath(PhonePath(folder, command.Last())) : null;
+            switch (command[0])
+            {
+                case "cd":
+                    folder = PhonePath(folder, command.Last());
+                    return target != null && Directory.Exists(target) ? "" : "/system/bin/sh: cd: " + command.Last() + ": No such file or directory\r\n";
+                case "mkdir":
+                    Directory.CreateDirectory(target);
+                    return "";
+                case "rm":
+                    if (File.Exists(target))
+                    {
+                        File.Delete(target);
+                    }
+                    else if (Directory.Exists(target) && command.Contains("-rf"))
+                    {
+                        Directory.Delete(target, true);
+                    }
+                    return "";
+                case "mv":
+                    string from = StoragePath(PhonePath(folder, command[1]));
+                    if (!File.Exists(from))
+                    {
+                        return "mv: bad '" + command[1] + "': No such file or directory\r\n";
+                    }
+                    File.Move(from, target);
+                    return "";
+                case "ls":
+                    return target != null && Directory.Exists(target)
+                        ? string.Concat(Directory.GetFileSystemEntries(target).Select(e => Path.GetFileName(e)).OrderBy(e => e, StringComparer.Ordinal).Select(e => e + "\r\n"))
+                        : "ls: " + command.Last() + ": No such file or directory\r\n";
+                case "tar":
+                    if (target == null || !File.Exists(target))
+                    {
+                        return "tar: " + command.Last() + ": No such file or directory\r\n";
+                    }
+                    var names = new StringBuilder();
+                    using (var stream = File.OpenRead(target))
+                    {
+                        BsdTar.Read(stream, Path.GetDirectoryName(StoragePath(PhonePath(folder, "x"))), name => { if (command[1].Contains("v")) names.Append(name + "\r\n"); });
+                    }
+                    return names.ToString();
+            }
+            if (line.StartsWith("pm path "))
+            {
+                return _installed.ContainsKey(command.Last()) ? "package:" + ApkPath(command.Last()) + "\r\n" : "";
+            }
+            if (line.StartsWith("pm dump "))
+            {
+                command = new List<string> { "dumpsys", "package", command.Last() };
+                line = string.Join(" ", command);
+            }
             if (line.StartsWith("pm list packages"))
             {
                 string filter = command.Count > 3 ? command[3] : "";
@@ -727,6 +1001,34 @@ namespace AndroidPhone
                 case "/backup/apk":
                     ReplyApks(context);
                     return;
+                case "/backup/contact":
+                    Reply(context, 200, BackupContacts());
+                    return;
+                case "/backup/message":
+                    Reply(context, 200, BackupMessages());
+                    return;
+                case "/backup/call/log":
+                    Reply(context, 200, BackupCallLog());
+                    return;
+                case "/backup/calendar":
+                    Reply(context, 200, BackupCalendars());
+                    return;
+                case "/backup/photo":
+                    Reply(context, 200, BackupPhotos());
+                    return;
+                case "/backup/video":
+                case "/backup/audio":
+                case "/backup/ringtone":
+                    Reply(context, 200, BackupMedia(context.Request.Url.AbsolutePath.Substring(8)));
+                    return;
+                case "/backup/document":
+                case "/backup/book":
+                case "/backup/zip":
+                    Reply(context, 200, BackupDocuments(context.Request.Url.AbsolutePath.Substring(8)));
+                    return;
+                case "/backup/files":
+                    Reply(context, 200, BackupFiles((string)JObject.Parse(body)["parentId"]));
+                    return;
                 case "/clean/file":
                     string path = (string)JObject.Parse(body)["path"];
                     var file = SharedFiles().FirstOrDefault(f => SharedPath(f) == path);
@@ -784,17 +1086,17 @@ namespace AndroidPhone
         }
 
         /// <summary>
-        /// Answers a JSON array of package names with an IMBDevice message (protobuf) holding the
-        /// installed apps among them: app = 1 {aPackageName = 1, aName = 2, aVersion = 3}.
+        /// Answers a JSON array of package names (no body: all) with an IMBDevice message (protobuf)
+        /// holding the installed apps among them: app = 1 {aPackageName = 1, aName = 2, aVersion = 3}.
         /// </summary>
         private void ReplyApps(HttpListenerContext context, string body)
         {
             string path = Path.Combine(Folder, "apps.json");
-            var wanted = JArray.Parse(body).Select(p => (string)p).ToList();
+            var wanted = body.Length > 0 ? JArray.Parse(body).Select(p => (string)p).ToList() : null;
             var device = new List<byte>();
             foreach (var app in File.Exists(path) ? JArray.Parse(File.ReadAllText(path)) : new JArray())
             {
-                if (wanted.Contains((string)app["packageName"]))
+                if (wanted == null || wanted.Contains((string)app["packageName"]))
                 {
                     var message = new List<byte>();
                     ProtoField(message, 1, (string)app["packageName"]);
@@ -857,6 +1159,273 @@ namespace AndroidPhone
                 ProtoField(device, 5, message.ToArray());
             }
             Reply(context, 200, device.ToArray());
+        }
+
+        private JArray ReadJson(string name)
+        {
+            string path = Path.Combine(Folder, name);
+            return File.Exists(path) ? JArray.Parse(File.ReadAllText(path)) : new JArray();
+        }
+
+        private static byte[] LabelValue(string label, string value, byte[] data = null)
+        {
+            var message = new List<byte>();
+            ProtoField(message, 1, label);
+            ProtoField(message, 2, value);
+            if (data != null)
+            {
+                ProtoField(message, 3, data);
+            }
+            return message.ToArray();
+        }
+
+        /// <summary>
+        /// contacts.json as IMBDevice contact = 5 {cId = 1, cFullName = 2, cNickName = 6, cNote = 7,
+        /// cCompany = 8, cHeadImage = 11 (contacts/&lt;id&gt;.jpg), cPhoneNumber = 12, cEmail = 13}.
+        /// </summary>
+        private byte[] BackupContacts()
+        {
+            var device = new List<byte>();
+            foreach (var contact in ReadJson("contacts.json"))
+            {
+                var message = new List<byte>();
+                ProtoField(message, 1, long.Parse((string)contact["id"]));
+                ProtoField(message, 2, LabelValue("", (string)contact["displayname"]?["value"]));
+                ProtoField(message, 6, LabelValue("", (string)contact["nickname"]?["value"]));
+                ProtoField(message, 7, LabelValue("", (string)contact["note"]?["value"]));
+                ProtoField(message, 8, LabelValue("", (string)contact["companyName"]?["value"]));
+                string picture = Path.Combine(Folder, "contacts", (string)contact["id"] + ".jpg");
+                ProtoField(message, 11, LabelValue("", "", File.Exists(picture) ? File.ReadAllBytes(picture) : new byte[0]));
+                foreach (var number in contact["phoneData"] ?? new JArray())
+                {
+                    ProtoField(message, 12, LabelValue((string)number["lable"], (string)number["value"]));
+                }
+                foreach (var email in contact["emailData"] ?? new JArray())
+                {
+                    ProtoField(message, 13, LabelValue((string)email["lable"], (string)email["value"]));
+                }
+                ProtoField(device, 5, message.ToArray());
+            }
+            return device.ToArray();
+        }
+
+        /// <summary>
+        /// sms.json ({id, threadId, address, body, date, type: 1 received, 2 sent}) as IMBDevice
+        /// smsChat = 3, one a thread: {cName = 1 address, cLastName = 2 last text, cDate = 3,
+        /// cMessageCount = 4, chatPhone = 6, smsMessage = 7 {mId = 3, mChatId = 4, mName = 5 text,
+        /// mDate = 6, mKindType = 8}, cId = 8}.
+        /// </summary>
+        private byte[] BackupMessages()
+        {
+            var device = new List<byte>();
+            foreach (var thread in ReadJson("sms.json").GroupBy(m => (long)m["threadId"]))
+            {
+                var messages = thread.OrderBy(m => (long)m["date"]).ToList();
+                var chat = new List<byte>();
+                ProtoField(chat, 1, (string)messages[0]["address"]);
+                ProtoField(chat, 2, (string)messages.Last()["body"]);
+                ProtoField(chat, 3, (long)messages.Last()["date"]);
+                ProtoField(chat, 4, messages.Count);
+                var phone = new List<byte>();
+                ProtoField(phone, 1, (string)messages[0]["address"]);
+                ProtoField(chat, 6, phone.ToArray());
+                foreach (var sms in messages)
+                {
+                    var message = new List<byte>();
+                    ProtoField(message, 3, (long)sms["id"]);
+                    ProtoField(message, 4, thread.Key);
+                    ProtoField(message, 5, (string)sms["body"]);
+                    ProtoField(message, 6, (long)sms["date"]);
+                    ProtoField(message, 8, (long)sms["type"]);
+                    ProtoField(chat, 7, message.ToArray());
+                }
+                ProtoField(chat, 8, thread.Key);
+                ProtoField(device, 3, chat.ToArray());
+            }
+            return device.ToArray();
+        }
+
+        /// <summary>
+        /// calllog.json as IMBDevice callContact = 6, one a number: {ccPhoneNumber = 1, ccName = 2,
+        /// history = 3 {hPhoneNumber = 1, hDuration = 2, hDate = 3, hType = 5, hId = 6}}.
+        /// </summary>
+        private byte[] BackupCallLog()
+        {
+            var device = new List<byte>();
+            foreach (var number in ReadJson("calllog.json").GroupBy(c => (string)c["number"]))
+            {
+                var contact = new List<byte>();
+                ProtoField(contact, 1, number.Key);
+                ProtoField(contact, 2, (string)number.First()["cachedname"] ?? number.Key);
+                foreach (var call in number)
+                {
+                    var history = new List<byte>();
+                    ProtoField(history, 1, number.Key);
+                    ProtoField(history, 2, (long)call["duration"]);
+                    ProtoField(history, 3, (long)call["date"]);
+                    ProtoField(history, 5, (string)call["type"]);
+                    ProtoField(history, 6, long.Parse((string)call["id"]));
+                    ProtoField(contact, 3, history.ToArray());
+                }
+                ProtoField(device, 6, contact.ToArray());
+            }
+            return device.ToArray();
+        }
+
+        /// <summary>
+        /// calendar.json ({id, name, accountName, events: [{id, title, description, start, end,
+        /// allDay, location}]}) as IMBDevice account = 4 {caName = 1, event = 2 {eName = 1,
+        /// eDescription = 2, eStartTime = 3, eEndTime = 4, eAllDay = 5, eLocation = 6, eId = 7},
+        /// caId = 3, caAccountName = 4}.
+        /// </summary>
+        private byte[] BackupCalendars()
+        {
+            var device = new List<byte>();
+            foreach (var calendar in ReadJson("calendar.json"))
+            {
+                var account = new List<byte>();
+                ProtoField(account, 1, (string)calendar["name"]);
+                foreach (var item in calendar["events"] ?? new JArray())
+                {
+                    var message = new List<byte>();
+                    ProtoField(message, 1, (string)item["title"]);
+                    ProtoField(message, 2, (string)item["description"]);
+                    ProtoField(message, 3, (long)item["start"]);
+                    ProtoField(message, 4, (long)item["end"]);
+                    ProtoField(message, 5, (bool?)item["allDay"] == true ? 1 : 0);
+                    ProtoField(message, 6, (string)item["location"]);
+                    ProtoField(message, 7, (long)item["id"]);
+                    ProtoField(account, 2, message.ToArray());
+                }
+                ProtoField(account, 3, (long)calendar["id"]);
+                ProtoField(account, 4, (string)calendar["accountName"]);
+                ProtoField(device, 4, account.ToArray());
+            }
+            return device.ToArray();
+        }
+
+        /// <summary>
+        /// The kind of a file of the shared storage, by its extension (and audio under Ringtones
+        /// being a ringtone): photo, video, audio, ringtone, document, book, zip or null.
+        /// </summary>
+        private string Kind(FileInfo file)
+        {
+            string extension = file.Extension.TrimStart('.').ToLowerInvariant();
+            var kinds = new Dictionary<string, string[]>
+            {
+                ["photo"] = new[] { "jpg", "jpeg", "png", "gif", "bmp", "webp", "heic" },
+                ["video"] = new[] { "mp4", "3gp", "mkv", "avi", "mov", "webm" },
+                ["audio"] = new[] { "mp3", "m4a", "aac", "wav", "ogg", "flac", "amr" },
+                ["document"] = new[] { "doc", "docx", "xls", "xlsx", "ppt", "pptx", "pdf", "txt" },
+                ["book"] = new[] { "epub", "mobi", "azw", "azw3", "fb2" },
+                ["zip"] = new[] { "zip", "rar", "7z", "tar", "gz" }
+            };
+            string kind = kinds.FirstOrDefault(k => k.Value.Contains(extension)).Key;
+            return kind == "audio" && SharedPath(file).StartsWith("/sdcard/Ringtones/") ? "ringtone" : kind;
+        }
+
+        private static long Milliseconds(DateTime time)
+        {
+            return (long)(time.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalMilliseconds;
+        }
+
+        /// <summary>
+        /// The photos of the shared storage as IMBDevice album = 8, one a folder: {aName = 1,
+        /// photo = 2 {pName = 1, pUrl = 2, pDownloadUrl = 3, pSize = 4, pId = 5 {idInt = 1},
+        /// pCreateTime = 9}}; the download key is the file's path in the phone folder.
+        /// </summary>
+        private byte[] BackupPhotos()
+        {
+            var device = new List<byte>();
+            int id = 0;
+            foreach (var album in SharedFiles().Where(f => Kind(f) == "photo").GroupBy(f => f.Directory.Name))
+            {
+                var message = new List<byte>();
+                ProtoField(message, 1, album.Key);
+                foreach (var file in album)
+                {
+                    var photo = new List<byte>();
+                    ProtoField(photo, 1, file.Name);
+                    ProtoField(photo, 2, SharedPath(file));
+                    ProtoField(photo, 3, SharedPath(file).Substring(1));
+                    ProtoField(photo, 4, file.Length);
+                    var photoId = new List<byte>();
+                    ProtoField(photoId, 1, ++id);
+                    ProtoField(photo, 5, photoId.ToArray());
+                    ProtoField(photo, 9, Milliseconds(file.LastWriteTime));
+                    ProtoField(message, 2, photo.ToArray());
+                }
+                ProtoField(device, 8, message.ToArray());
+            }
+            return device.ToArray();
+        }
+
+        /// <summary>
+        /// The shared storage's files of a kind (video, audio, ringtone) as IMBDevice video = 11,
+        /// audio = 9 or ringtone = 10: {mName = 1, mUrl = 2, mDownloadUrl = 3, mSize = 4, mId = 6,
+        /// mAlbum = 9 its folder, mCreateTime = 10}.
+        /// </summary>
+        private byte[] BackupMedia(string kind)
+        {
+            var device = new List<byte>();
+            int id = 0;
+            foreach (var file in SharedFiles().Where(f => Kind(f) == kind))
+            {
+                var message = new List<byte>();
+                ProtoField(message, 1, file.Name);
+                ProtoField(message, 2, SharedPath(file));
+                ProtoField(message, 3, SharedPath(file).Substring(1));
+                ProtoField(message, 4, file.Length);
+                ProtoField(message, 6, ++id);
+                ProtoField(message, 9, file.Directory.Name);
+                ProtoField(message, 10, Milliseconds(file.LastWriteTime));
+                ProtoField(device, kind == "video" ? 11 : kind == "audio" ? 9 : 10, message.ToArray());
+            }
+            return device.ToArray();
+        }
+
+        /// <summary>
+        /// The shared storage's files of a kind (document, book, zip) as IMBDevice document = 12,
+        /// book = 13 or zipped = 14: {dName = 1, dFilePath = 2, dFileSize = 3, dCreateTime = 4,
+        /// dDownloadUrl = 8}.
+        /// </summary>
+        private byte[] BackupDocuments(string kind)
+        {
+            var device = new List<byte>();
+            foreach (var file in SharedFiles().Where(f => Kind(f) == kind))
+            {
+                var message = new List<byte>();
+                ProtoField(message, 1, file.Name);
+                ProtoField(message, 2, SharedPath(file));
+                ProtoField(message, 3, file.Length);
+                ProtoField(message, 4, Milliseconds(file.LastWriteTime));
+                ProtoField(message, 8, SharedPath(file).Substring(1));
+                ProtoField(device, kind == "document" ? 12 : kind == "book" ? 13 : 14, message.ToArray());
+            }
+            return device.ToArray();
+        }
+
+        /// <summary>
+        /// The entries of one folder of the shared storage as IMBDevice files = 7: {fName = 1,
+        /// fPath = 2, fParentName = 3, fSize = 4, fDateTime = 5, fFormat = 9 (0 a folder, 1 a file)}.
+        /// </summary>
+        private byte[] BackupFiles(string parent)
+        {
+            var device = new List<byte>();
+            string path = StoragePath(parent.TrimEnd('/') + "/x");
+            var folder = path == null ? null : new DirectoryInfo(Path.GetDirectoryName(path));
+            foreach (var entry in folder != null && folder.Exists ? folder.GetFileSystemInfos().OrderBy(e => e.Name) : Enumerable.Empty<FileSystemInfo>())
+            {
+                var message = new List<byte>();
+                ProtoField(message, 1, entry.Name);
+                ProtoField(message, 2, parent.TrimEnd('/') + "/" + entry.Name);
+                ProtoField(message, 3, folder.Name);
+                ProtoField(message, 4, (entry as FileInfo)?.Length ?? 0);
+                ProtoField(message, 5, Milliseconds(entry.LastWriteTime));
+                ProtoField(message, 9, entry is FileInfo ? 1 : 0);
+                ProtoField(device, 7, message.ToArray());
+            }
+            return device.ToArray();
         }
 
         private static void ProtoField(List<byte> buffer, int field, string value)

@@ -22,7 +22,7 @@ namespace WhatsApp.Tests
         /// An Android WhatsApp backup (2022 layout): a chat with Carl (a text and a picture with its
         /// file), a group with Carl (admin) and Dora, wa.db naming Carl, the account file.
         /// </summary>
-        private static string WriteAndroidBackup(ChatDatabases dbs)
+        internal static string WriteAndroidBackup(ChatDatabases dbs)
         {
             string backup = Path.Combine(dbs.Root, "androidbackup");
             long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();

@@ -29,6 +29,12 @@ namespace Tests.Shared
                 {
                     return null;
                 }
+                // Built once: every assembly that names it then sees the same types.
+                var built = Array.Find(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == name);
+                if (built != null)
+                {
+                    return built;
+                }
                 var builder = AssemblyBuilder.DefineDynamicAssembly(new AssemblyName(name), AssemblyBuilderAccess.Run);
                 var module = builder.DefineDynamicModule(name);
                 if (name == "PresentationCore")

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using AndroidPhone;
+using Core.AndroidConnect.New.Info;
+using Module.Base.Model.DataDisplayed;
+using Module.Base.Model.DataDisplayed.Data;
+using Module.Base.Tool;
+using Project.Enums.Data;
+using Service.Export.ExportService;
+using Service.Export.ExportService.Android;
+using Tests.Shared;
+using Utilities.Config;
+using Xunit;
+
+namespace Recover.Tests
+{
+    /// <summary>
+    /// Recover's quick scan of a phone on USB: the phone's contacts and messages, read from the
+    /// emulated phone's helper app as the scan page reads them, then written to the computer as
+    /// the transfer page writes them.
+    /// </summary>
+    public class QuickScanTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "quickscan-" + Guid.NewGuid().ToString("N"));
+        private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
+
+        public QuickScanTests()
+        {
+            RecoverPagesTests.Init();
+            Directory.CreateDirectory(_folder);
+            File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
+            PhoneOnUsb.StartMonitor();
+        }
+
+        public void Dispose()
+        {
+            File.Delete(_apk);
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public async Task ListsThePhonesContactsAndMessages_AndWritesThemToTheComputer()
+        {
+            File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"Scan Pixel\"}");
+            File.WriteAllText(Path.Combine(_folder, "contacts.json"),
+                "[{\"id\":\"3\",\"displayname\":{\"value\":\"Ann Lee\"},\"companyName\":{\"value\":\"Acme\"},\"phoneData\":[{\"value\":\"+15550101\",\"lable\":\"mobile\"}]}," +
+                "{\"id\":\"4\",\"phoneData\":[{\"value\":\"+15550102\",\"lable\":\"home\"}]}]");
+            File.WriteAllText(Path.Combine(_folder, "sms.json"),
+                "[{\"id\":11,\"threadId\":5,\"address\":\"+15550101\",\"body\":\"Lunch at noon?\",\"date\":1700000000000,\"type\":1}," +
+                "{\"id\":12,\"threadId\":5,\"address\":\"+15550101\",\"body\":\"Yes, see you\",\"date\":1700000060000,\"type\":2}]");
+            using (var phone = new EmulatedPhone(_folder, "EMUQR01"))
+            {
+                phone.Start();
+                await PhoneOnUsb.Connect("EMUQR01");
+                AndroidDataCacheService.Instance.IsDeviceManagerModule = false;
+                AndroidDataCacheService.Instance.SetAllDataInvalid("EMUQR01");
+                var service = new AndroidDataService("EMUQR01");
+                var contacts = new DataCategoryBase(DataCategory.Contact);
+                var messages = new DataCategoryBase(DataCategory.Message);
+
+                service.QueryData(contacts, false, true);
+                service.QueryData(messages, false, true);
+
+                var people = contacts.Child.Cast<DataContact>().ToList();
+                Assert.Equal(new[] { "Ann Lee", "+15550102" }, people.Select(c => c.FullName));
+                Assert.Equal("Acme", people[0].Organization);
+                var chat = (DataChat)messages.Child.Single();
+                Assert.Equal("+15550101", chat.Title);
+                Assert.Equal(new[] { "Lunch at noon?", "Yes, see you" }, chat.Child.Cast<DataChat>().Select(m => m.MsgText));
+                Assert.Equal(new[] { false, true }, chat.Child.Cast<DataChat>().Select(m => m.IsOneself));
+
+                // Everything checked, the transfer page hands it to the export to the computer.
+                foreach (var category in new[] { contacts, messages })
+                {
+                    category.RegistCheckChangedEvent();
+                    category.IsChecked = true;
+                }
+                var selected = new Dictionary<DataCategory, List<object>>
+                {
+                    { DataCategory.Contact, contacts.GetSelectedItem(false, -1) },
+                    { DataCategory.Message, messages.GetSelectedItem(false, -1) }
+                };
+                string exportPath = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Function, CSecondNodeKey.Export_Path);
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Function, CSecondNodeKey.Export_Path, Path.Combine(_folder, "pc"), true);
+                var export = new ExportToPCService("EMUQR01", selected);
+                var finished = new TaskCompletionSource<bool>();
+                export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
+                try
+                {
+                    export.StartExport();
+                    Assert.Same(finished.Task, await Task.WhenAny(finished.Task, Task.Delay(60000)));
+                }
+                finally
+                {
+                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Function, CSecondNodeKey.Export_Path, exportPath ?? "", true);
+                }
+                Assert.True(finished.Task.Result);
+                string written = string.Concat(Directory.GetFiles(ExportBase.ExportPath, "*", SearchOption.AllDirectories).Select(File.ReadAllText));
+                Assert.Contains("Ann Lee", written);
+                Assert.Contains("+15550102", written);
+                Assert.Contains("Lunch at noon?", written);
+                Assert.Contains("Yes, see you", written);
+            }
+        }
+    }
+}

@@ -289,7 +289,7 @@ namespace AndroidPhone
                     case "install":
                         return Install(Path.Combine(workingFolder, command.Last()));
                     case "uninstall":
-                        return _installed.Remove(command.Last()) ? "Success\r\n" : "Failure [DELETE_FAILED_INTERNAL_ERROR]\r\n";
+                        return Uninstall(command.Last()) ? "Success\r\n" : "Failure [DELETE_FAILED_INTERNAL_ERROR]\r\n";
                     case "forward":
                         return Forward(command);
                     case "reboot":
@@ -326,6 +326,18 @@ namespace AndroidPhone
             Directory.CreateDirectory(Path.GetDirectoryName(installedApk));
             File.Copy(apkPath, installedApk, true);
             return "Performing Streamed Install\r\nSuccess\r\n";
+        }
+
+        /// <summary>
+        /// Removes the package with its apk and its data (data/data/&lt;package&gt;).
+        /// </summary>
+        private bool Uninstall(string package)
+        {
+            foreach (string folder in new[] { "/data/data/" + package, "/data/app/" + package }.Select(StoragePath).Where(Directory.Exists))
+            {
+                Directory.Delete(folder, true);
+            }
+            return _installed.Remove(package);
         }
 
         /// <summary>
@@ -383,7 +395,7 @@ namespace AndroidPhone
 
         /// <summary>
         /// "adb backup -f file packages": an Android backup of the installed packages' data
-        /// (data/data/&lt;package&gt;), as apps/&lt;package&gt;/_manifest then its files by domain:
+        /// (data/data/&lt;package&gt;), its files only, as apps/&lt;package&gt;/_manifest then its files by domain:
         /// db (databases), sp (shared_prefs), f (files), r (the rest).
         /// </summary>
         private string Backup(string file, List<string> packages)
@@ -410,10 +422,8 @@ namespace AndroidPhone
                 using (var tar = new MemoryStream())
                 using (var backup = File.Create(file))
                 {
-                    if (Directory.Exists(Path.Combine(folder, "apps")))
-                    {
-                        BsdTar.Write(tar, folder, new[] { "apps" }, name => { });
-                    }
+                    var files = Directory.Exists(folder) ? Directory.GetFiles(folder, "*", SearchOption.AllDirectories) : new string[0];
+                    BsdTar.Write(tar, folder, files.Select(f => f.Substring(folder.Length + 1)).OrderBy(f => Path.GetFileName(f) != "_manifest").ThenBy(f => f, StringComparer.Ordinal), name => { });
                     tar.Position = 0;
                     AndroidBackup.Pack(tar, backup, BackupPassword);
                 }

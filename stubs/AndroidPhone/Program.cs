@@ -128,7 +128,7 @@ namespace AndroidPhone
                 words.RemoveAt(0);
                 return RunAdb(words, folder);
             }
-            string path = Path.Combine(folder, words[0]);
+            string path = Path.Combine(folder, words[0].Replace('\\', Path.DirectorySeparatorChar));
             if (File.Exists(path))
             {
                 var start = new System.Diagnostics.ProcessStartInfo(path, string.Join(" ", words.Skip(1).Select(w => "\"" + w + "\"")))

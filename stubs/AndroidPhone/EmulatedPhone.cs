@@ -5,6 +5,9 @@
 //   contacts.json    - JSON array of contacts; contacts/<id>.jpg a contact's picture
 //   sim.json         - JSON array of the SIM card's contacts, {id, name, numbers: [{label, value}]}
 //   calllog.json     - JSON array of call log entries
+//   sms.json         - JSON array of text messages, {id, threadId, address, body, date, type}
+//   calendar.json    - JSON array of calendars with their events (/backup/calendar)
+//   data/data/<pkg>  - an app's data, which "adb backup" saves and "adb restore" lays back
 //   video/<album>/*  - the videos, one folder an album
 //   getprop.txt      - the system properties, one "key=value" a line ("adb shell getprop")
 // In download mode (InDownloadMode) adb sees no phone and the flash tool (Flash.Shell) writes the

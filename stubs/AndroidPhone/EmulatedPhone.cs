@@ -154,12 +154,12 @@ namespace AndroidPhone
             _listener.Prefixes.Add("http://127.0.0.1:" + _controlPort + "/");
             _listener.Start();
             new Thread(Listen) { IsBackground = true, Name = "EmulatedPhone" }.Start();
-            Environment.SetEnvironmentVariable(Program.PhoneVariable, "127.0.0.1:" + _controlPort);
+            Environment.SetEnvironmentVariable(Program.PhoneVariable, (Environment.GetEnvironmentVariable(Program.PhoneVariable) + ";127.0.0.1:" + _controlPort).TrimStart(';'));
         }
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable(Program.PhoneVariable, null);
+            Environment.SetEnvironmentVariable(Program.PhoneVariable, string.Join(";", (Environment.GetEnvironmentVariable(Program.PhoneVariable) ?? "").Split(';').Where(p => p != "127.0.0.1:" + _controlPort)));
             _listener.Close();
             lock (_lock)
             {
@@ -205,7 +205,7 @@ namespace AndroidPhone
                     {
                         lines = reader.ReadToEnd().Split('\n');
                     }
-                    Reply(context, 200, Encoding.UTF8.GetBytes(Adb(lines[0], lines.Skip(1).Take(lines.Length - 2).ToList())));
+                    ReplyText(context, Adb(lines[0], lines.Skip(1).Take(lines.Length - 2).ToList()));
                 }
                 else if (port == _controlPort && context.Request.Url.AbsolutePath == "/flash")
                 {
@@ -214,7 +214,7 @@ namespace AndroidPhone
                     {
                         lines = reader.ReadToEnd().Split('\n');
                     }
-                    Reply(context, 200, Encoding.UTF8.GetBytes(Flash(lines[0], lines.Skip(1).Take(lines.Length - 2).ToList())));
+                    ReplyText(context, Flash(lines[0], lines.Skip(1).Take(lines.Length - 2).ToList()));
                 }
                 else if (phonePort == AppPort && IsPlugged && RunningPackage != null)
                 {
@@ -278,7 +278,7 @@ namespace AndroidPhone
             }
             if (!seen || !args[1].Equals(SerialNumber, StringComparison.OrdinalIgnoreCase))
             {
-                return NoDeviceAnswer(args);
+                return null;
             }
             if (State != "device")
             {
@@ -732,7 +732,7 @@ namespace AndroidPhone
         {
             if (!IsPlugged || !InDownloadMode)
             {
-                return "No device in download mode.\r\n";
+                return null;
             }
             var paths = files.Select(f => Path.Combine(workingFolder, f.Replace('\\', Path.DirectorySeparatorChar))).ToList();
             var missing = paths.FirstOrDefault(p => !File.Exists(p));
@@ -1537,6 +1537,14 @@ namespace AndroidPhone
                 ["list"] = new JArray(all.Skip(start).Take(count))
             };
             Reply(context, 200, Encoding.UTF8.GetBytes(page.ToString()));
+        }
+
+        /// <summary>
+        /// A command's answer; none (another phone's command) is 404, so adb asks the next phone.
+        /// </summary>
+        private static void ReplyText(HttpListenerContext context, string answer)
+        {
+            Reply(context, answer == null ? 404 : 200, Encoding.UTF8.GetBytes(answer ?? ""));
         }
 
         private static void Reply(HttpListenerContext context, int status, byte[] data)

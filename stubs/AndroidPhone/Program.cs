@@ -189,13 +189,14 @@ namespace AndroidPhone
         }
 
         /// <summary>
-        /// Sends the words (and this shell's folder, which relative paths refer to) to the phone's
-        /// control path; with no phone reachable, the answer is noPhone.
+        /// Sends the words (and this shell's folder, which relative paths refer to) to each phone
+        /// in turn until one answers (the phones' device lists are joined); with none answering,
+        /// the answer is noPhone.
         /// </summary>
         private static string Send(string path, List<string> words, string folder, string noPhone)
         {
-            string phone = Environment.GetEnvironmentVariable(PhoneVariable);
-            if (!string.IsNullOrEmpty(phone))
+            var answers = new List<string>();
+            foreach (string phone in (Environment.GetEnvironmentVariable(PhoneVariable) ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 try
                 {
@@ -203,14 +204,18 @@ namespace AndroidPhone
                     {
                         var body = new StringBuilder(folder).Append('\n');
                         words.ForEach(w => body.Append(w).Append('\n'));
-                        return client.UploadString("http://" + phone + path, body.ToString());
+                        answers.Add(client.UploadString("http://" + phone + path, body.ToString()));
                     }
                 }
                 catch (WebException)
                 {
                 }
+                if (answers.Count > 0 && (words.Count == 0 || words[0] != "devices"))
+                {
+                    return answers[0];
+                }
             }
-            return noPhone;
+            return answers.Count == 0 ? noPhone : noPhone.TrimEnd() + "\r\n" + string.Concat(answers.Select(a => a.Substring(noPhone.TrimEnd().Length).Trim() + "\r\n").Where(a => a != "\r\n")) + "\r\n";
         }
 
         private static List<string> Split(string line)

@@ -18,6 +18,7 @@ namespace DeviceManager.Tests
     /// The data manager's category page reads its categories, under the page's names, from the
     /// emulated phone's helper app through the data cache, as the page refreshes one.
     /// </summary>
+    [Collection("EmulatedPhone")]
     public class CategoryPageTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "dm-" + Guid.NewGuid().ToString("N"));

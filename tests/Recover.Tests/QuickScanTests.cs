@@ -22,6 +22,7 @@ namespace Recover.Tests
     /// emulated phone's helper app as the scan page reads them, then written to the computer as
     /// the transfer page writes them.
     /// </summary>
+    [Collection("Recover pages")]
     public class QuickScanTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "quickscan-" + Guid.NewGuid().ToString("N"));

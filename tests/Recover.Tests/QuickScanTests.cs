@@ -84,8 +84,8 @@ namespace Recover.Tests
                     { DataCategory.Contact, contacts.GetSelectedItem(false, -1) },
                     { DataCategory.Message, messages.GetSelectedItem(false, -1) }
                 };
-                string exportPath = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Function, CSecondNodeKey.Export_Path);
-                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Function, CSecondNodeKey.Export_Path, Path.Combine(_folder, "pc"), true);
+                string exportPath = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath);
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, Path.Combine(_folder, "pc"), true);
                 var export = new ExportToPCService("EMUQR01", selected);
                 var finished = new TaskCompletionSource<bool>();
                 export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
@@ -96,7 +96,7 @@ namespace Recover.Tests
                 }
                 finally
                 {
-                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Function, CSecondNodeKey.Export_Path, exportPath ?? "", true);
+                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, exportPath ?? "", true);
                 }
                 Assert.True(finished.Task.Result);
                 string written = string.Concat(Directory.GetFiles(ExportBase.ExportPath, "*", SearchOption.AllDirectories).Select(File.ReadAllText));
@@ -104,6 +104,7 @@ namespace Recover.Tests
                 Assert.Contains("+15550102", written);
                 Assert.Contains("Lunch at noon?", written);
                 Assert.Contains("Yes, see you", written);
+                await PhoneOnUsb.PlugIn("EMUQR01", true);
             }
         }
     }

@@ -174,11 +174,12 @@ namespace Module.Base.ViewModel
         }
 
         /// <summary>
-        /// Opens the confirmation window. The button texts are resource keys.
+        /// Opens the confirmation window, without a title, under guid (by which it can be closed).
+        /// The button texts are resource keys.
         /// </summary>
-        public bool OpenConfirmationWindow(object description, ConfirmWindowButtonType buttonType = ConfirmWindowButtonType.OK, string yesButtonContent = "", string noButtonContent = "", string title = "")
+        public bool OpenConfirmationWindow(object description, ConfirmWindowButtonType buttonType = ConfirmWindowButtonType.OK, string yesButtonContent = "", string noButtonContent = "", string guid = "")
         {
-            return OpenConfirmationWindow(description, title, buttonType, yesButtonContent, noButtonContent);
+            return OpenConfirmationWindow(description, "", buttonType, yesButtonContent, noButtonContent, guid);
         }
 
         /// <summary>

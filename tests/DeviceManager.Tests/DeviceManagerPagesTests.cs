@@ -28,6 +28,7 @@ namespace DeviceManager.Tests
     /// The device manager's pages as its container registers them: the module's state reaches each
     /// tool and the tools' next pages, and the data page hands on what is checked.
     /// </summary>
+    [Collection("EmulatedPhone")]
     public class DeviceManagerPagesTests
     {
         private sealed class Navigation
@@ -105,9 +106,11 @@ namespace DeviceManager.Tests
             menu.FunctionList[1].IsSelected = true;
             var mover = OpenNext<AndroidMoverHomeViewModel>(NavigationName.DataManager_AndroidMover);
             mover.MigrateCommand.Execute(EnumTransferType.Android_TO_Android);
-            OpenNext<NotConnectViewModel>(NavigationName.AndroidScaningDevice);
+            var pairing = OpenNext<NotConnectViewModel>(NavigationName.AndroidScaningDevice);
             Assert.Equal(EnumTransferType.Android_TO_Android, Handed<AndroidMoverParameter>().TransferType);
             Assert.Same(main, Handed<AndroidMoverParameter>().NavigationBarVM);
+            // Left open, the pairing page would answer the other tests' phones.
+            _pages.Leave(pairing);
 
             menu.FunctionList[2].IsSelected = true;
             var whatsApp = OpenNext<WhatsAppManagerHomeViewModel>(NavigationName.DataManager_WhatsAppManager);

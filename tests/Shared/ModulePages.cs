@@ -44,6 +44,14 @@ namespace Tests.Shared
             return page;
         }
 
+        /// <summary>
+        /// Navigates the page away, as the region does when the next page takes its place.
+        /// </summary>
+        public void Leave(INavigationAware page, string region = null)
+        {
+            page.OnNavigatedFrom(new NavigationContext(new NavigationService { Name = region }, null, null));
+        }
+
         public void RegisterForNavigation<TView, TViewModel>(string name)
         {
             _viewModels[name] = typeof(TViewModel);

@@ -1365,7 +1365,8 @@ namespace AndroidPhone
         /// <summary>
         /// The photos of the shared storage as IMBDevice album = 8, one a folder: {aName = 1,
         /// photo = 2 {pName = 1, pUrl = 2, pDownloadUrl = 3, pSize = 4, pId = 5 {idInt = 1},
-        /// pCreateTime = 9}}; the download key is the file's path in the phone folder.
+        /// pCreateTime = 9}}; the download URLs (here and below) are /download?key=<the file's path in
+        /// the phone folder>.
         /// </summary>
         private byte[] BackupPhotos()
         {
@@ -1380,7 +1381,7 @@ namespace AndroidPhone
                     var photo = new List<byte>();
                     ProtoField(photo, 1, file.Name);
                     ProtoField(photo, 2, SharedPath(file));
-                    ProtoField(photo, 3, SharedPath(file).Substring(1));
+                    ProtoField(photo, 3, "/download?key=" + Uri.EscapeDataString(SharedPath(file).Substring(1)));
                     ProtoField(photo, 4, file.Length);
                     var photoId = new List<byte>();
                     ProtoField(photoId, 1, ++id);
@@ -1407,7 +1408,7 @@ namespace AndroidPhone
                 var message = new List<byte>();
                 ProtoField(message, 1, file.Name);
                 ProtoField(message, 2, SharedPath(file));
-                ProtoField(message, 3, SharedPath(file).Substring(1));
+                ProtoField(message, 3, "/download?key=" + Uri.EscapeDataString(SharedPath(file).Substring(1)));
                 ProtoField(message, 4, file.Length);
                 ProtoField(message, 6, ++id);
                 ProtoField(message, 9, file.Directory.Name);
@@ -1432,7 +1433,7 @@ namespace AndroidPhone
                 ProtoField(message, 2, SharedPath(file));
                 ProtoField(message, 3, file.Length);
                 ProtoField(message, 4, Milliseconds(file.LastWriteTime));
-                ProtoField(message, 8, SharedPath(file).Substring(1));
+                ProtoField(message, 8, "/download?key=" + Uri.EscapeDataString(SharedPath(file).Substring(1)));
                 ProtoField(device, kind == "document" ? 12 : kind == "book" ? 13 : 14, message.ToArray());
             }
             return device.ToArray();

@@ -40,7 +40,7 @@ namespace DeviceManager.Tests
         }
 
         [Fact]
-        public async Task ReadsThePhonesContactsMessagesAndCalendar()
+        public async Task ReadsThePhonesContactsMessagesCalendarPhotosAndCalls()
         {
             File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"DM Pixel\"}");
             File.WriteAllText(Path.Combine(_folder, "contacts.json"), "[{\"id\":\"1\",\"displayname\":{\"value\":\"Bo Ek\"},\"emailData\":[{\"value\":\"bo@example.org\",\"lable\":\"work\"}]}]");
@@ -49,6 +49,9 @@ namespace DeviceManager.Tests
                 "{\"id\":2,\"threadId\":2,\"address\":\"+4670002\",\"body\":\"Tack\",\"date\":1700000100000,\"type\":2}]");
             File.WriteAllText(Path.Combine(_folder, "calendar.json"),
                 "[{\"id\":3,\"name\":\"Home\",\"accountName\":\"bo@example.org\",\"events\":[{\"id\":9,\"title\":\"Dentist\",\"start\":1700000000000,\"end\":1700003600000}]}]");
+            File.WriteAllText(Path.Combine(_folder, "calllog.json"), "[{\"id\":\"1\",\"number\":\"+4670003\",\"duration\":42,\"type\":2,\"date\":1700000000000}]");
+            Directory.CreateDirectory(Path.Combine(_folder, "sdcard", "DCIM", "Camera"));
+            File.WriteAllText(Path.Combine(_folder, "sdcard", "DCIM", "Camera", "beach.jpg"), "jpeg");
             using (var phone = new EmulatedPhone(_folder, "EMUDM01"))
             {
                 phone.Start();
@@ -58,8 +61,10 @@ namespace DeviceManager.Tests
                 var contacts = new DataCategoryBase(DataCategory.Contacts, false, false);
                 var messages = new DataCategoryBase(DataCategory.SMS, false, false);
                 var calendar = new DataCategoryBase(DataCategory.Calendar, false, false);
+                var photos = new DataCategoryBase(DataCategory.LocalPhoto, false, false);
+                var calls = new DataCategoryBase(DataCategory.Call_Log, false, false);
 
-                foreach (var category in new[] { contacts, messages, calendar })
+                foreach (var category in new[] { contacts, messages, calendar, photos, calls })
                 {
                     await AndroidDataCacheService.Instance.QueryData("EMUDM01", category, false);
                     Assert.True(category.IsDataLoaded);
@@ -72,6 +77,8 @@ namespace DeviceManager.Tests
                 Assert.Equal(2, messages.ItemCount);
                 var home = calendar.Child.Single();
                 Assert.Equal("Dentist", ((DataCalendar)home.Child.Single()).Title);
+                Assert.Equal("beach.jpg", ((DataPhoto)photos.Child.Single().Child.Single()).FileName);
+                Assert.Equal(1, calls.ItemCount);
             }
         }
     }

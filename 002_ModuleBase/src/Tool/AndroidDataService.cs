@@ -117,6 +117,7 @@ namespace Module.Base.Tool
             List<DataItemBase> dataItemBases = null;
             switch (category)
             {
+                case Project.Enums.Data.DataCategory.LocalPhoto:
                 case Project.Enums.Data.DataCategory.Photo:
                     dataItemBases = QueryPhoto();
                     break;
@@ -134,6 +135,7 @@ namespace Module.Base.Tool
                     dataItemBases = QueryDocument();
                     break;
 
+                case Project.Enums.Data.DataCategory.Messages:
                 case Project.Enums.Data.DataCategory.Message:
                     dataItemBases = QueryMessage();
                     break;
@@ -143,6 +145,7 @@ namespace Module.Base.Tool
                 case Project.Enums.Data.DataCategory.Contact:
                     dataItemBases = QueryContact();
                     break;
+                case Project.Enums.Data.DataCategory.Call_Log:
                 case Project.Enums.Data.DataCategory.CallLog:
                     dataItemBases = QueryCallLog();
                     break;
@@ -168,9 +171,11 @@ namespace Module.Base.Tool
                 case Project.Enums.Data.DataCategory.App:
                     dataItemBases = QueryAPP();
                     break;
+                case Project.Enums.Data.DataCategory.Book:
                 case Project.Enums.Data.DataCategory.Books:
                     dataItemBases = QueryBooks();
                     break;
+                case Project.Enums.Data.DataCategory.ZIP:
                 case Project.Enums.Data.DataCategory.Zip:
                     dataItemBases = QueryZip();
                     break;

@@ -62,18 +62,24 @@ namespace Core.AndroidSupport.Data
         {
             switch (category)
             {
+                case DataCategory.LocalPhoto:
                 case DataCategory.Photo: return DataCategory.PHOTO;
                 case DataCategory.Ringtone: return DataCategory.RINGTONE;
+                case DataCategory.Music:
                 case DataCategory.Audio: return DataCategory.AUDIO;
                 case DataCategory.Video: return DataCategory.VIDEO;
                 case DataCategory.Document: return DataCategory.DOCUMENT;
+                case DataCategory.Messages:
                 case DataCategory.Message: return DataCategory.MESSAGE;
                 case DataCategory.Calendar: return DataCategory.CALENDAR;
                 case DataCategory.Contact: return DataCategory.CONTACT;
+                case DataCategory.Call_Log:
                 case DataCategory.CallLog: return DataCategory.CALLLOG;
                 case DataCategory.APK: return DataCategory.APP;
                 case DataCategory.App: return DataCategory.APPDATA;
+                case DataCategory.Book:
                 case DataCategory.Books: return DataCategory.BOOK;
+                case DataCategory.ZIP:
                 case DataCategory.Zip: return DataCategory.ZIP;
                 default: return DataCategory.None;
             }

@@ -125,10 +125,12 @@ namespace Service.Export.ExportService
             {
                 // Related categories share a folder: both photo sources go to the Photo folder,
                 // and Audio and the Samsung music source go to the Music folder.
+                case DataCategory.LocalPhoto:
                 case DataCategory.Photo:
                 case DataCategory.Photo_SamsungGallery:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_Photo");
                     break;
+                case DataCategory.Music:
                 case DataCategory.Audio:
                 case DataCategory.Music_SamsungMyFiles:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_Music");
@@ -139,6 +141,7 @@ namespace Service.Export.ExportService
                 case DataCategory.Document:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_Document");
                     break;
+                case DataCategory.Messages:
                 case DataCategory.Message:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_Message");
                     break;
@@ -172,6 +175,7 @@ namespace Service.Export.ExportService
                 case DataCategory.App:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_App");
                     break;
+                case DataCategory.Books:
                 case DataCategory.Book:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_Books");
                     break;

@@ -69,20 +69,25 @@ namespace Service.Export.ExportService.Android
           {
             switch (keyValuePair.Key)
             {
+              case DataCategory.LocalPhoto:
               case DataCategory.Photo:
               case DataCategory.Photos:
               case DataCategory.Videos:
+              case DataCategory.Books:
               case DataCategory.Documents:
               case DataCategory.SOCIAL_WhatsAppDocument:
               case DataCategory.SOCIAL_LineDocument:
               case DataCategory.SOCIAL_KakaoTalkDocument:
               case DataCategory.SOCIAL_WhatsAppPhotoVideo:
               case DataCategory.SOCIAL_WhatsAppMessagePicture:
+              case DataCategory.Audio:
               case DataCategory.Music:
               case DataCategory.OtherFiles:
+              case DataCategory.App:
               case DataCategory.Apps:
                 source.AddRange((IEnumerable<DownloadModel>) this.CreateExportFiles(keyValuePair));
                 break;
+              case DataCategory.Messages:
               case DataCategory.Message:
               case DataCategory.BlockedMessage:
               case DataCategory.SOCIAL_WhatsAppMessage:
@@ -105,6 +110,7 @@ namespace Service.Export.ExportService.Android
                 ConvertContact convertContact2 = new ConvertContact();
                 exportClass.Add(keyValuePair.Key, convertContact2.ConvertToExportToPCModel(keyValuePair.Value));
                 break;
+              case DataCategory.Call_Log:
               case DataCategory.CallLog:
                 ConvertCallLog convertCallLog = new ConvertCallLog();
                 exportClass.Add(keyValuePair.Key, convertCallLog.ConvertToExportToPCModel(keyValuePair.Value));
@@ -140,6 +146,7 @@ namespace Service.Export.ExportService.Android
       {
         case DataCategory.Photos:
         case DataCategory.Videos:
+        case DataCategory.Audio:
         case DataCategory.Music:
           data.Value.ForEach((Action<object>) (p =>
           {
@@ -154,6 +161,7 @@ namespace Service.Export.ExportService.Android
             });
           }));
           break;
+        case DataCategory.Books:
         case DataCategory.Documents:
         case DataCategory.SOCIAL_WhatsAppDocument:
         case DataCategory.SOCIAL_LineDocument:
@@ -171,6 +179,7 @@ namespace Service.Export.ExportService.Android
             });
           }));
           break;
+        case DataCategory.App:
         case DataCategory.Apps:
           data.Value.ForEach((Action<object>) (p =>
           {
@@ -186,6 +195,7 @@ namespace Service.Export.ExportService.Android
             });
           }));
           break;
+        case DataCategory.LocalPhoto:
         case DataCategory.Photo:
         case DataCategory.SOCIAL_WhatsAppPhotoVideo:
           data.Value.ForEach((Action<object>) (p =>
@@ -495,10 +505,12 @@ namespace Service.Export.ExportService.Android
                 break;
               }
               break;
+            case DataCategory.Call_Log:
             case DataCategory.CallLog:
               this.exportService = null;
               this.ExportCallHistory(keyValuePair.Value.OfType<ECallLogModel>().ToList<ECallLogModel>());
               break;
+            case DataCategory.Messages:
             case DataCategory.Message:
             case DataCategory.BlockedMessage:
             case DataCategory.SOCIAL_WhatsAppMessage:
@@ -638,6 +650,7 @@ namespace Service.Export.ExportService.Android
         case DataCategory.CallLog:
           exportCategoryType = ExportCategoryType.CallLog;
           break;
+        case DataCategory.Messages:
         case DataCategory.Message:
         case DataCategory.BlockedMessage:
         case DataCategory.SOCIAL_WhatsAppMessage:
@@ -654,6 +667,7 @@ namespace Service.Export.ExportService.Android
       CSecondNodeKey key = CSecondNodeKey.CSV_PC;
       switch (category)
       {
+        case DataCategory.Messages:
         case DataCategory.Message:
         case DataCategory.BlockedMessage:
           key = CSecondNodeKey.MsgFileFormat;

@@ -97,7 +97,7 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
             lst1.AddRange(GetSelectData(false));
             Dictionary<DataCategory, List<object>> dic = new Dictionary<DataCategory, List<object>>();
              
-            dic.Add(DataCategory.WhatsAppMedia, lst1.Where(j => j.ItemType == DataCategory.Picture || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
+            dic.Add(DataCategory.WhatsAppMedia, lst1.Where(j => j.ItemType == DataCategory.Picture || j.ItemType == DataCategory.Photos || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Audio || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
             dic.Add(DataCategory.RestoreWhatsApp, lst1.Where(j => j.ItemType == DataCategory.Chat).Select(j => j.OriginalData).ToList());
             dic.Add(DataCategory.CallLog, lst1.Where(j => j.ItemType == DataCategory.CallLog).Select(j => j.OriginalData).ToList());
             extract.googleParameter.TransferData = dic;
@@ -159,7 +159,7 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
                     return;
                 }
                 Dictionary<DataCategory, List<object>> dic = new Dictionary<DataCategory, List<object>>();
-                dic.Add(DataCategory.WhatsAppMedia, lst1.Where(j => j.ItemType == DataCategory.Picture || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
+                dic.Add(DataCategory.WhatsAppMedia, lst1.Where(j => j.ItemType == DataCategory.Picture || j.ItemType == DataCategory.Photos || j.ItemType == DataCategory.Music || j.ItemType == DataCategory.Audio || j.ItemType == DataCategory.Video || j.ItemType == DataCategory.Document).Select(j => j.OriginalData).ToList());
                 dic.Add(DataCategory.CallLog, lst1.Where(j => j.ItemType == DataCategory.CallLog).Select(j => j.OriginalData).ToList());
                 dic.Add(DataCategory.RestoreWhatsApp, lst1.Where(j => j.ItemType == DataCategory.Chat).Select(j => j.OriginalData).ToList());
 
@@ -202,6 +202,7 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
             base.OnLoadAttachment(data);
             switch (data.ItemType)
             {
+                case DataCategory.Photos:
                 case DataCategory.Picture:
 
                     var photodata = data as DataPhoto;
@@ -212,6 +213,7 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
                         FunctionInvoke.InvokeByMainThread(() => { photodata.ThumbnailImage = GetThumbnail(photodata.ThumbnailUrl); });
                     }
                     break;
+                case DataCategory.Audio:
                 case DataCategory.Music:
                     var Audiodata = data as DataMusic;
                     if (Audiodata != null || Audiodata != null)

@@ -124,11 +124,13 @@ namespace DeviceManager.Tests
             Assert.Equal(WhatsAppFunctionType.Restore, Handed<WhatsAppManagerParameter>().FunctionType);
         }
 
-        [Fact]
-        public void DeleteHandsOnTheCheckedPhotosOfEachAlbum()
+        [Theory]
+        [InlineData(DataCategory.LocalPhoto)]
+        [InlineData(DataCategory.Photo)]
+        public void DeleteHandsOnTheCheckedPhotosOfEachAlbum(DataCategory category)
         {
             var page = Activator.CreateInstance(typeof(TrackingHelper).Assembly.GetType("Module.DeviceManager.ViewModel.DeviceManager.DisplayedViewModel"));
-            var photos = new DataCategoryBase(DataCategory.LocalPhoto);
+            var photos = new DataCategoryBase(category);
             var checkedPhotos = new List<DataItemBase>();
             foreach (string name in new[] { "Camera", "Screenshots" })
             {

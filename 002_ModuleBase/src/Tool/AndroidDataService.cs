@@ -159,6 +159,7 @@ namespace Module.Base.Tool
 
                     break;
                 case Project.Enums.Data.DataCategory.WhatsApp:
+                case Project.Enums.Data.DataCategory.Whatsapp:
                     if (isCanQueryDeleteData)
                     {
                         dataItemBases = QueryWhatsApp();
@@ -235,12 +236,14 @@ namespace Module.Base.Tool
             var result = false;
             switch (dataCategoryType)
             {
+                case Project.Enums.Data.DataCategory.LocalPhoto:
                 case Project.Enums.Data.DataCategory.Photo:
                     result = DeletePhoto(dataCategory);
                     break;
                 case Project.Enums.Data.DataCategory.Ringtone:
                     result = true;
                     break;
+                case Project.Enums.Data.DataCategory.Music:
                 case Project.Enums.Data.DataCategory.Audio:
                     result = DeleteAudio(dataCategory);
                     break;
@@ -253,6 +256,7 @@ namespace Module.Base.Tool
                 case Project.Enums.Data.DataCategory.Books:
                     result = DeleteBooks(dataCategory);
                     break;
+                case Project.Enums.Data.DataCategory.Messages:
                 case Project.Enums.Data.DataCategory.Message:
                     result = DeleteMessage(dataCategory);
                     break;
@@ -262,6 +266,7 @@ namespace Module.Base.Tool
                 case Project.Enums.Data.DataCategory.Contact:
                     result = DeleteContact(dataCategory);
                     break;
+                case Project.Enums.Data.DataCategory.Call_Log:
                 case Project.Enums.Data.DataCategory.CallLog:
                     result = DeleteCalllog(dataCategory);
                     break;

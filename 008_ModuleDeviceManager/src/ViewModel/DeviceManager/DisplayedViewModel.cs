@@ -890,14 +890,17 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             switch (category.ItemType)
             {
                 case DataCategory.LocalPhoto:
+                case DataCategory.Photo:
                 case DataCategory.Videos:
                 case DataCategory.Music:
+                case DataCategory.Audio:
                 case DataCategory.Document:
                 case DataCategory.Books:
                     buttonType = buttonType | ToolButtonType.Transfer | ToolButtonType.Delete | ToolButtonType.TransferToDevice;
                     break;
 
                 case DataCategory.SMS:
+                case DataCategory.Messages:
                     buttonType = buttonType | ToolButtonType.Transfer | ToolButtonType.Delete;
                     break;
 
@@ -910,6 +913,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                     break;
 
                 case DataCategory.Call_Log:
+                case DataCategory.CallLog:
                     buttonType = buttonType | ToolButtonType.Transfer | ToolButtonType.Delete;
                     break;
 
@@ -1184,6 +1188,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 switch (data.ItemType)
                 {
                     case DataCategory.LocalPhoto:
+                    case DataCategory.Photo:
                         LoadPhotoThumbnial(data as DataDisplayed.DataFileBase);
 
                         break;
@@ -1194,6 +1199,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                         break;
 
                     case DataCategory.SMS:
+                    case DataCategory.Messages:
                     case DataCategory.MessageAttachment:
                         CreateMessageAttachment(data);
                         break;
@@ -1351,8 +1357,10 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             switch (SelectedCategory.CategoryType)
             {
                 case DataCategory.SMS:
+                case DataCategory.Messages:
                 case DataCategory.Contacts:
                 case DataCategory.Call_Log:
+                case DataCategory.CallLog:
                     // For these categories each checked or partly checked (null) top-level child
                     // counts as one item, not its leaves.
                     count = SelectedCategory.Child.ToList().FindAll(p => p.IsChecked != false).Count;
@@ -1365,6 +1373,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                     break;
 
                 case DataCategory.LocalPhoto:
+                case DataCategory.Photo:
                     count = SelectedCategory.GetCheckedCount();
                     break;
 
@@ -1448,9 +1457,11 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             switch (category)
             {
                 case DataCategory.LocalPhoto:
+                case DataCategory.Photo:
                     type = PageType.DM_AllData_Photo;
                     break;
                 case DataCategory.Music:
+                case DataCategory.Audio:
                     type = PageType.DM_AllData_Music;
                     break;
                 case DataCategory.Videos:
@@ -1460,6 +1471,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                     type = PageType.DM_AllData_Document;
                     break;
                 case DataCategory.SMS:
+                case DataCategory.Messages:
                     type = PageType.DM_AllData_Message;
                     break;
                 case DataCategory.Contacts:
@@ -1475,6 +1487,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                     type = PageType.DM_AllData_App;
                     break;
                 case DataCategory.Call_Log:
+                case DataCategory.CallLog:
                     type = PageType.DM_AllData_CallLog;
                     break;
                 case DataCategory.WhatsApp:
@@ -1523,8 +1536,10 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             switch (SelectedCategory.CategoryType)
             {
                 case DataCategory.SMS:
+                case DataCategory.Messages:
                 case DataCategory.Contacts:
                 case DataCategory.Call_Log:
+                case DataCategory.CallLog:
                     count = (SelectedCategory as DataItemBase).Child.ToList().FindAll(p => p.IsChecked != false).Count;
 
                     break;
@@ -1534,6 +1549,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                     break;
 
                 case DataCategory.LocalPhoto:
+                case DataCategory.Photo:
                     count = SelectedCategory.GetCheckedCount();
                     break;
 

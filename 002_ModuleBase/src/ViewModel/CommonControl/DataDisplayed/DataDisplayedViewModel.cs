@@ -1050,6 +1050,8 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                 case Project.Enums.Data.DataCategory.BookMark:
                 case Project.Enums.Data.DataCategory.Voicemail:
                 case Project.Enums.Data.DataCategory.LocalPhoto:
+                case Project.Enums.Data.DataCategory.Photo:
+                case Project.Enums.Data.DataCategory.Messages:
                 case Project.Enums.Data.DataCategory.Music:
                 case Project.Enums.Data.DataCategory.SMS:
                 case Project.Enums.Data.DataCategory.Call_Log:

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -20,13 +21,15 @@ namespace Recover.Tests
     /// <summary>
     /// Recover's quick scan of a phone on USB: the phone's contacts and messages, read from the
     /// emulated phone's helper app as the scan page reads them, then written to the computer as
-    /// the transfer page writes them.
+    /// the transfer page writes them; the deep scan of the same phone lists each record once, with
+    /// the WhatsApp chats of the message store it pulls.
     /// </summary>
     [Collection("Recover pages")]
     public class QuickScanTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "quickscan-" + Guid.NewGuid().ToString("N"));
         private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
+        private readonly string _pulled = Path.Combine(Path.GetTempPath(), "DeviceDB", "EMUQR01");
 
         public QuickScanTests()
         {
@@ -40,10 +43,14 @@ namespace Recover.Tests
         {
             File.Delete(_apk);
             Directory.Delete(_folder, true);
+            if (Directory.Exists(_pulled))
+            {
+                Directory.Delete(_pulled, true);
+            }
         }
 
         [Fact]
-        public async Task ListsThePhonesContactsAndMessages_AndWritesThemToTheComputer()
+        public async Task ListsThePhonesContactsAndMessages_AndWritesThemToTheComputer_TheDeepScanListsEachOnce()
         {
             File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"Scan Pixel\"}");
             File.WriteAllText(Path.Combine(_folder, "contacts.json"),
@@ -52,6 +59,7 @@ namespace Recover.Tests
             File.WriteAllText(Path.Combine(_folder, "sms.json"),
                 "[{\"id\":11,\"threadId\":5,\"address\":\"+15550101\",\"body\":\"Lunch at noon?\",\"date\":1700000000000,\"type\":1}," +
                 "{\"id\":12,\"threadId\":5,\"address\":\"+15550101\",\"body\":\"Yes, see you\",\"date\":1700000060000,\"type\":2}]");
+            File.WriteAllText(Path.Combine(_folder, "calllog.json"), "[{\"id\":\"1\",\"number\":\"+15550101\",\"duration\":42,\"type\":2,\"date\":1700000000000}]");
             using (var phone = new EmulatedPhone(_folder, "EMUQR01"))
             {
                 phone.Start();
@@ -104,7 +112,51 @@ namespace Recover.Tests
                 Assert.Contains("+15550102", written);
                 Assert.Contains("Lunch at noon?", written);
                 Assert.Contains("Yes, see you", written);
+
+                // The deep scan page reads the same categories again, deleted records asked for.
+                AndroidDataCacheService.Instance.SetAllDataInvalid("EMUQR01");
+                var deep = new[] { DataCategory.Message, DataCategory.Contact, DataCategory.CallLog, DataCategory.WhatsApp }.Select(c => new DataCategoryBase(c)).ToList();
+                foreach (var category in deep)
+                {
+                    if (category.CategoryType == DataCategory.WhatsApp)
+                    {
+                        // Where the root copy of the phone's message store lands, which the scan pulls.
+                        WriteMsgStore(Path.Combine(_folder, "sdcard", "msgstore.db"));
+                    }
+                    service.QueryData(category, true, true);
+                }
+                Assert.Equal(new[] { 1, 2, 1, 1 }, deep.Select(c => c.Child.Count));
+                var waChat = (DataChat)deep[3].Child.Single();
+                Assert.Equal("15550103", waChat.Title);
+                Assert.Equal("See you at the station", ((DataChat)waChat.Child.Single()).MsgText);
                 await PhoneOnUsb.PlugIn("EMUQR01", true);
+            }
+        }
+
+        /// <summary>
+        /// A WhatsApp message store (2022 layout) with one chat of one message.
+        /// </summary>
+        private static void WriteMsgStore(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var store = new SQLiteConnection("Data Source=" + path))
+            {
+                store.Open();
+                foreach (string sql in new[]
+                {
+                    "CREATE TABLE jid (_id INTEGER PRIMARY KEY, user TEXT, server TEXT, raw_string TEXT)",
+                    "CREATE TABLE chat (_id INTEGER PRIMARY KEY, jid_row_id INTEGER, subject TEXT)",
+                    "CREATE TABLE message (_id INTEGER PRIMARY KEY, chat_row_id INTEGER, from_me INTEGER, key_id TEXT, timestamp INTEGER, message_type INTEGER, text_data TEXT)",
+                    "INSERT INTO jid VALUES (1, '15550103', 's.whatsapp.net', '15550103@s.whatsapp.net')",
+                    "INSERT INTO chat VALUES (1, 1, NULL)",
+                    "INSERT INTO message VALUES (1, 1, 1, 'k1', 1700000120000, 0, 'See you at the station')"
+                })
+                {
+                    using (var command = new SQLiteCommand(sql, store))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                }
             }
         }
     }

@@ -554,10 +554,12 @@ namespace Module.Base.Tool
                 });
             }
             // Deleted items come first in the result, then normal ones; the result is a new list,
-            // so changing it does not touch the cache.
+            // so changing it does not touch the cache. The deleted query answers the normal items
+            // first, then the recovered ones: only what follows the normal items is added here
+            // (all of it where the normal query answers nothing, as for WhatsApp and LINE chats).
             if (isQueryDeletedData)
             {
-                result.AddRange(_deletedData);
+                result.AddRange(_deletedData.Skip(_data.Count));
             }
             result.AddRange(_data);
 

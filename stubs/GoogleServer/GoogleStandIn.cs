@@ -1,6 +1,7 @@
 // Stands in for Google's servers on this machine: the sign-in of one test account and that
-// account's data, served from the folder the test lays out. Point Core.Google.GoogleHosts at
-// BaseUrl + "/auth", "/oauth", "/android", "/whatsapp", "/contacts", "/calendar", "/photos".
+// account's data, served from the folder the test lays out, on a free port or the one given
+// (LocalServers: 8703). Point Core.Google.GoogleHosts at BaseUrl + "/auth", "/oauth" and, for the
+// data, at folders of it (the tests: "/android", "/whatsapp", "/contacts", "/calendar", "/photos").
 //   POST /auth (form Email, Passwd)  - "Auth=<token>" for the test account (its password, or the browser
 //                                      sign-in's token in its place), else 403 "Error=BadAuthentication"
 //   GET  /oauth/auth?redirect_uri=X  - the browser sign-in: consents at once, redirects to X?code=...
@@ -29,14 +30,14 @@ namespace GoogleServer
         private readonly string _code = Guid.NewGuid().ToString("N");
         private readonly HttpListener _listener = new HttpListener();
 
-        public GoogleStandIn(string folder, string account, string password)
+        public GoogleStandIn(string folder, string account, string password, int port = 0)
         {
             _folder = folder;
             _account = account;
             _password = password;
-            var free = new TcpListener(IPAddress.Loopback, 0);
+            var free = new TcpListener(IPAddress.Loopback, port);
             free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             BaseUrl = $"http://127.0.0.1:{port}";
             _listener.Prefixes.Add(BaseUrl + "/");

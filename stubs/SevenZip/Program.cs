@@ -2,7 +2,8 @@
 //   x <archive> -o<folder> ...   extract
 //   a <archive> <folder>\* ...   pack the folder's content, the type following the extension
 //   t <archive> ...              test every entry
-// for zip and tar archives. Progress goes to standard output as "NN%" lines; the exit code is 0,
+// for zip and tar archives: x and t tell the kind from the content (tar's "ustar" at byte 257, else zip's
+// "PK" header), as 7-Zip does, so a firmware part named *.tar.md5 unpacks as the tar it is. Progress goes to standard output as "NN%" lines; the exit code is 0,
 // or 2 with a message on standard error when the archive is missing or broken.
 using System;
 using System.Collections.Generic;
@@ -62,10 +63,19 @@ namespace SevenZip
             return path.EndsWith(".tar", StringComparison.OrdinalIgnoreCase);
         }
 
+        private static bool HoldsTar(string archive)
+        {
+            var head = new byte[262];
+            using (var stream = File.OpenRead(archive))
+            {
+                return stream.Read(head, 0, head.Length) == head.Length && System.Text.Encoding.ASCII.GetString(head, 257, 5) == "ustar";
+            }
+        }
+
         private static void Extract(string archive, string folder)
         {
             Directory.CreateDirectory(folder);
-            if (IsTar(archive))
+            if (HoldsTar(archive))
             {
                 using (var stream = File.OpenRead(archive))
                 using (var tar = TarArchive.CreateInputTarArchive(stream, null))
@@ -98,7 +108,7 @@ namespace SevenZip
 
         private static void Test(string archive)
         {
-            if (IsTar(archive))
+            if (HoldsTar(archive))
             {
                 using (var stream = new TarInputStream(File.OpenRead(archive), null))
                 {

@@ -7,13 +7,15 @@ using System.Threading;
 using Core.Google;
 using Core.Google.AndroidBackup;
 using Core.Google.Data.Login;
+using Core.Google.Data.Model.contact;
 using Core.Google.Data.Models.user;
-using Core.Google.Data.QueryData;
 using GoogleServer;
+using Service.Google;
 using Service.Google.Enums;
 using Service.Google.Model;
 using Service.Google.Record;
 using Service.Google.Service;
+using Tests.Shared;
 using Xunit;
 
 namespace Google.Tests
@@ -122,34 +124,42 @@ namespace Google.Tests
             Assert.Empty(BackupRecordService.Instance.GetGoogleBackups());
         }
 
+        /// <summary>
+        /// The sign-in page at the shipped settings' addresses, served by LocalServers.exe from a folder: the browser
+        /// sign-in gives the account, whose WhatsApp backup is listed with its token and whose contacts load.
+        /// </summary>
         [Fact]
-        public void BrowserSignIn_GivesTheAccount_WhoseContactsLoad()
+        public void BrowserSignIn_AtTheShippedAddresses_ListsTheWhatsAppBackup_AndTheContacts()
         {
-            Lay("contacts.json", "{\"feed\":{\"entry\":[{\"contactName\":{\"fullName\":{\"name\":\"Ann Lee\"}},\"phoneNumber\":[{\"label\":\"mobile\",\"phoneNumber\":\"+15550003\"}]}]}}");
-            var login = LoginAccount.Getinstance();
+            Lay("servers/google/account.txt", Account + "\n" + Password);
+            Lay("servers/google/v1/clients/wa/backups/15551234567/info.json", "{\"Messages\":\"12\"}");
+            Lay("servers/google/m8/feeds/contacts/default/full.json", "{\"feed\":{\"entry\":[{\"contactName\":{\"fullName\":{\"name\":\"Ann Lee\"}},\"phoneNumber\":[{\"label\":\"mobile\",\"phoneNumber\":\"+15550003\"}]}," +
+                "{\"contactName\":{\"fullName\":{\"name\":\"Bo Chen\"}}}]}}");
+            GoogleHosts.AuthUrl = ShippedServers.Setting("Google.AuthUrl");
+            GoogleHosts.OAuthUrl = ShippedServers.Setting("Google.OAuthUrl");
+            GoogleHosts.WhatsAppBackupUrl = ShippedServers.Setting("Google.WhatsAppBackupUrl");
+            GoogleHosts.ContactsUrl = ShippedServers.Setting("Google.ContactsUrl");
             // A browser opens the page and returns at once, as Process.Start does.
-            login.OpenBrowser = url => System.Threading.Tasks.Task.Run(() => new WebClient().DownloadString(url));
-            CloudLoginInfoModel signedIn = null;
-            var done = new ManualResetEventSlim();
-            Action<bool, CloudLoginInfoModel> result = (ok, info) => { signedIn = ok ? info : null; done.Set(); };
-            login.LoginResult += result;
-            try
+            LoginAccount.Getinstance().OpenBrowser = url => System.Threading.Tasks.Task.Run(() => new WebClient().DownloadString(url));
+            var google = new GoolgeRestoreServer();
+            using (new ShippedServers(Path.Combine(_cloud, "servers")))
             {
-                login.LoginGoogle();
+                CloudLoginInfoModel signedIn = null;
+                var done = new ManualResetEventSlim();
+                google.LoginGoogleEvent += (ok, info) => { signedIn = info; done.Set(); };
+                google.LoginGoogle();
                 Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
-            }
-            finally
-            {
-                login.LoginResult -= result;
-            }
-            Assert.Equal(Account, signedIn.Email);
+                Assert.Equal(Account, signedIn.Email);
 
-            var contacts = new GoogleAllContact(signedIn.GoogleID);
-            contacts.InitData();
-            Assert.True(contacts.IsLoadComplete);
-            var entry = Assert.Single(contacts.Contact.feed.entry);
-            Assert.Equal("Ann Lee", entry.contactName.fullName.name);
-            Assert.Equal("+15550003", entry.phoneNumber.Single().phoneNumber);
+                List<InfoModel> listed = null;
+                google.WhatsappBackupResultEvent += backups => listed = backups;
+                google.WhatsAppBackupLogin(signedIn.Email, signedIn.GoogleID);
+                Assert.Equal("15551234567", Assert.Single(listed).name);
+
+                var contacts = Assert.Single(google.GetGoogleData<GoogleContactData>(GoogleDataTypeEnum.Contacts, signedIn.GoogleID));
+                Assert.Equal(new[] { "Ann Lee", "Bo Chen" }, contacts.feed.entry.Select(e => e.contactName.fullName.name));
+                Assert.Equal("+15550003", contacts.feed.entry[0].phoneNumber.Single().phoneNumber);
+            }
         }
     }
 }

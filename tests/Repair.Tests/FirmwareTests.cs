@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using AndroidPhone;
 using Core.Samsung;
 using Core.Samsung.Enums;
@@ -12,6 +14,7 @@ using Core.Tracing.GA4;
 using ICSharpCode.SharpZipLib.Tar;
 using ICSharpCode.SharpZipLib.Zip;
 using Service.Android.Rom;
+using Tests.Shared;
 using Xunit;
 
 namespace Repair.Tests
@@ -86,30 +89,40 @@ namespace Repair.Tests
         private static byte[] Bytes(int count, byte value) => Enumerable.Repeat(value, count).ToArray();
 
         /// <summary>
-        /// The phone's build is found on the firmware server (device code page), then its package is
-        /// fetched through the firmware site's page and checked (download page).
+        /// The phone's build is found in its model's ROM list (device code page), then its package is fetched through
+        /// the firmware site's page and checked (download page), at the shipped settings' addresses served by
+        /// LocalServers.exe from a folder holding the list and the package.
         /// </summary>
         [Fact]
         public void RepairDownload_FindsThePhonesBuildAndFetchesItsPackage()
         {
             byte[] package = Zip(("AP_G960FXXU2BRH1.tar", Bytes(3000, 1)), ("BL_G960FXXU2BRH1.tar", Bytes(100, 2)));
-            _server.Put("/firmware/SM-G960F/BTU/G960FXXU2BRH1", "<html><a href=\"/files/SM-G960F_BTU.zip\">Download</a></html>");
-            _server.Put("/files/SM-G960F_BTU.zip", package);
+            string servers = Path.Combine(_folder, "servers");
+            string build = Path.Combine(servers, "samsung", "firmware", "SM-G960F", "BTU", "G960FXXU2BRH1");
+            Directory.CreateDirectory(build);
+            File.WriteAllBytes(Path.Combine(build, "SM-G960F_BTU.zip"), package);
+            Directory.CreateDirectory(Path.Combine(servers, "samsung", "api", "roms"));
+            File.WriteAllText(Path.Combine(servers, "samsung", "api", "roms", "SM-G960F.json"), RomList);
+            SamsungHosts.RomListUrl = ShippedServers.Setting("Samsung.RomListUrl");
+            SamsungHosts.FirmwareSiteUrl = ShippedServers.Setting("Samsung.FirmwareSiteUrl");
             var service = new SamsungService();
             var progress = new List<long>();
             service.ProgressEvent += (step, current, total) => progress.Add(current);
 
-            var info = new RomInfo { PDA = "G960FXXU2BRH1" };
-            var webExistRomInfo = new RomInfo();
-            Assert.True(service.CheckVersionAvailable(null, ref info, ref webExistRomInfo));
-            Assert.Equal(("SM-G960F", "BTU", "G960FOXM2BRH1", "G960FXXU2BRH1"), (info.Model, info.Region, info.CSC, info.ModemCP));
+            using (new ShippedServers(servers))
+            {
+                var info = new RomInfo { PDA = "G960FXXU2BRH1" };
+                var webExistRomInfo = new RomInfo();
+                Assert.True(service.CheckVersionAvailable(null, ref info, ref webExistRomInfo));
+                Assert.Equal(("SM-G960F", "BTU", "G960FOXM2BRH1", "G960FXXU2BRH1"), (info.Model, info.Region, info.CSC, info.ModemCP));
 
-            string romFile = service.StartDownload(EventCategory.Work, info, _folder);
+                string romFile = service.StartDownload(EventCategory.Work, info, _folder);
 
-            Assert.NotNull(romFile);
-            Assert.Equal(package, File.ReadAllBytes(romFile));
-            Assert.StartsWith(_folder, romFile);
-            Assert.NotEmpty(progress);
+                Assert.NotNull(romFile);
+                Assert.Equal(package, File.ReadAllBytes(romFile));
+                Assert.StartsWith(_folder, romFile);
+                Assert.NotEmpty(progress);
+            }
         }
 
         /// <summary>
@@ -197,9 +210,16 @@ namespace Repair.Tests
             {
                 ap.Add(("userdata.img", Bytes(700, 5)));
             }
+            // Each part as firmware holds it: a tar with its MD5 line after it, named *.tar.md5.
+            (string, byte[]) Part(string name, params (string, byte[])[] files)
+            {
+                byte[] tar = Tar(files);
+                string md5 = BitConverter.ToString(MD5.Create().ComputeHash(tar)).Replace("-", "").ToLower();
+                return (name + ".tar.md5", tar.Concat(Encoding.ASCII.GetBytes(md5 + "  " + name + ".tar\n")).ToArray());
+            }
             string zip = Path.Combine(_folder, "SAMFW_G960F_fac.zip");
-            File.WriteAllBytes(zip, Zip(("AP_G960F.tar", Tar(ap.ToArray())), ("BL_G960F.tar", Tar(("sboot.bin", Bytes(10, 6)))),
-                ("CP_G960F.tar", Tar(("modem.bin", Bytes(20, 7)))), ("CSC_G960F.tar", Tar(("cache.img", Bytes(30, 8))))));
+            File.WriteAllBytes(zip, Zip(Part("AP_G960F", ap.ToArray()), Part("BL_G960F", ("sboot.bin", Bytes(10, 6))),
+                Part("CP_G960F", ("modem.bin", Bytes(20, 7))), Part("CSC_G960F", ("cache.img", Bytes(30, 8)))));
             return zip;
         }
 
@@ -282,7 +302,7 @@ namespace Repair.Tests
                 Assert.Equal(4, flashed.Count);
                 // The modem slot takes the package's first file (the shipped rule), so only AP, BL
                 // and CSC are sure to be there by name.
-                Assert.Superset(new HashSet<string> { "AP_G960F.tar", "BL_G960F.tar", "CSC_G960F.tar" }, new HashSet<string>(flashed));
+                Assert.Superset(new HashSet<string> { "AP_G960F.tar.md5", "BL_G960F.tar.md5", "CSC_G960F.tar.md5" }, new HashSet<string>(flashed));
             }
         }
     }

@@ -14,17 +14,24 @@ using Core.Google;
 using Core.Google.Data.Login;
 using Core.Google.Data.Models.user;
 using GoogleServer;
+using Module.Base.Model.DataDisplayed;
+using Module.Base.Model.DataDisplayed.Data;
+using Module.Extract.Model;
 using Module.Extract.Model.Google;
+using Module.Extract.ViewModel.GoogleBackup;
+using Module.Extract.ViewModel.GoogleBackup.WhatsApp;
 using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Modes;
 using Org.BouncyCastle.Crypto.Parameters;
 using Project.DB.WhatsApp.AndroidEntity;
+using Project.Enums.Data;
 using Service.Export.Model.SocailModel;
 using Service.Google;
 using Service.Google.Model;
 using Service.Google.Record;
 using Service.Google.Service;
 using Tests.Shared;
+using Utilities.Config;
 using Xunit;
 
 namespace Extract.Tests
@@ -62,10 +69,13 @@ namespace Extract.Tests
         }
 
         [Fact]
-        public void SignIn_ListsTheDriveBackup_WhoseKeyOpensItsChats()
+        public void SignIn_ShowsTheAccount_ListsTheDriveBackup_WhoseKeyOpensItsChats_WithTheirPictures()
         {
             string drive = Path.Combine(_cloud, "whatsapp", _number);
             Directory.CreateDirectory(Path.Combine(drive, "files", "Databases"));
+            Directory.CreateDirectory(Path.Combine(drive, "files", "Media", "WhatsApp Images"));
+            File.WriteAllText(Path.Combine(drive, "files", "Media", "WhatsApp Images", "IMG-1.jpg"), "Carl's picture");
+            File.WriteAllText(Path.Combine(drive, "files", "Media", "WhatsApp Images", "IMG-2.jpg"), "another picture");
             File.WriteAllText(Path.Combine(drive, "info.json"), "{\"size\":\"1 MB\",\"version\":\"2.24\",\"time\":\"2026-12-01 10:00:00\",\"Messages\":\"2\",\"Media_files\":\"0\"}");
             File.WriteAllBytes(Path.Combine(drive, "files", "Databases", "msgstore.db.crypt15"), Encrypt(MessageStore(), true));
             File.WriteAllBytes(Path.Combine(drive, "files", "Databases", "wa.db.crypt15"), Encrypt(Contacts(), false));
@@ -79,6 +89,13 @@ namespace Extract.Tests
             google.LoginGoogleEvent += (ok, info) => { signedIn = info; done.Set(); };
             google.LoginGoogle();
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
+            // The account page it opens, handed the module's parameter that keeps the sign-in.
+            var extract = new ExtractModuleParameter();
+            extract.googleParameter.CloudInfo = signedIn;
+            extract.googleParameter.Account = signedIn.Email;
+            var home = Pages.Open<GoogleUserinfoViewModel>(extract);
+            Assert.Equal("tester", home.Name);
+            Assert.Equal(Account, home.MyProperty);
             List<InfoModel> listed = null;
             google.WhatsappBackupResultEvent += backups => listed = backups;
             google.WhatsAppBackupLogin(signedIn.Email, signedIn.GoogleID);
@@ -110,6 +127,33 @@ namespace Extract.Tests
                 SocialDetailModel detail = google.GetGoogleWhatsAppData(item.InfoModel.BackupPath);
                 Assert.Equal(new[] { "Carl C.", "Club" }, detail.ChatCollection.Select(c => c.ChatTitle).OrderBy(t => t));
                 Assert.Equal("Hello club", detail.ChatCollection.Single(c => c.ChatTitle == "Club").MsgList.Single().MsgText);
+
+                // The detail page's media category lists both pictures.
+                extract.googleParameter.CurrentGoogleBackup = item.InfoModel;
+                var page = Pages.Open<WhatsAppDetailViewModel>(extract);
+                DataCategoryBase media = page.CategoryItems.Single(c => c.CategoryType == DataCategory.Media);
+                DataCategoryBase chats = page.CategoryItems.Single(c => c.CategoryType == DataCategory.Chat);
+                Assert.True(SpinWait.SpinUntil(() => media.ItemCount == 2 && chats.Child.Count == 2, 30000));
+                Assert.Equal(new[] { "IMG-1.jpg", "IMG-2.jpg" }, media.Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));
+
+                // Carl's chat, exported to the computer, names its picture and has it copied beside it.
+                object carl = chats.Child.Cast<DataChat>().Single(c => c.Title == "Carl C.").OriginalData;
+                string exportFolder = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath);
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, Path.Combine(_cloud, "export"), true);
+                var exported = new TaskCompletionSource<bool>();
+                google.CompleteEvent += ok => exported.TrySetResult(ok);
+                try
+                {
+                    google.TransferFileToPC(extract.googleParameter.extractType, new Dictionary<DataCategory, List<object>> { [DataCategory.RestoreWhatsApp] = new List<object> { carl } }, detail);
+                    Assert.True(exported.Task.Wait(60000) && exported.Task.Result);
+                }
+                finally
+                {
+                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, exportFolder ?? "", true);
+                }
+                string html = Directory.GetFiles(Path.Combine(_cloud, "export"), "*.html", SearchOption.AllDirectories).Single();
+                Assert.Contains("\"type\":\"image\",\"url\":\"Attachment\\/IMG-1.jpg\"", File.ReadAllText(html));
+                Assert.Equal("Carl's picture", File.ReadAllText(Path.Combine(Path.GetDirectoryName(html), "Attachment", "IMG-1.jpg")));
             }
             finally
             {
@@ -121,7 +165,8 @@ namespace Extract.Tests
         }
 
         /// <summary>
-        /// A message store of the 2022 layout: a chat with Carl and a group, "Club", where Dora writes.
+        /// A message store of the 2022 layout: a chat with Carl, who sends a picture, and a group,
+        /// "Club", where Dora writes.
         /// </summary>
         private byte[] MessageStore()
         {
@@ -133,7 +178,9 @@ namespace Extract.Tests
                 "INSERT INTO chat (_id, jid_row_id, subject, created_timestamp, archived) VALUES (1, 1, NULL, 1700000000000, 0), (2, 2, 'Club', 1700000000000, 0);" +
                 "INSERT INTO message (_id, chat_row_id, from_me, key_id, sender_jid_row_id, status, timestamp, received_timestamp, receipt_server_timestamp, message_type, text_data, origin, sort_id)" +
                 " VALUES (1, -1, 0, '-1', 0, 0, 0, 0, -1, 0, NULL, 0, 1), (2, 1, 0, 'C1', 0, 0, 1700000005000, 1700000005000, 1700000005000, 0, 'Hi Carl', 0, 2)," +
-                " (3, 2, 0, 'G1', 3, 0, 1700000006000, 1700000006000, 1700000006000, 0, 'Hello club', 0, 3);");
+                " (3, 2, 0, 'G1', 3, 0, 1700000006000, 1700000006000, 1700000006000, 0, 'Hello club', 0, 3)," +
+                " (4, 1, 0, 'C2', 0, 0, 1700000007000, 1700000007000, 1700000007000, 1, NULL, 0, 4);" +
+                "INSERT INTO message_media (message_row_id, chat_row_id, file_path, mime_type) VALUES (4, 1, 'Media/WhatsApp Images/IMG-1.jpg', 'image/jpeg');");
         }
 
         private byte[] Contacts()

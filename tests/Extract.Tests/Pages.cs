@@ -7,12 +7,13 @@ using Module.Base.ViewModel.CommonControl;
 using Prism.Events;
 using Prism.Regions;
 using Project.Enums.Control;
+using Service.Google;
 
 namespace Extract.Tests
 {
     /// <summary>
     /// What the extract module's pages stand on when the region opens them: the service locator
-    /// with a region manager that keeps each navigation asked for.
+    /// with a region manager that keeps each navigation asked for, and the Google service.
     /// </summary>
     internal static class Pages
     {
@@ -46,6 +47,10 @@ namespace Extract.Tests
                 {
                     return Regions;
                 }
+                if (serviceType == typeof(IGoogle))
+                {
+                    return new GoolgeRestoreServer();
+                }
                 return serviceType == typeof(IEventAggregator) ? _events : null;
             }
 
@@ -55,9 +60,14 @@ namespace Extract.Tests
             }
         }
 
-        private sealed class NavigationService : IRegionNavigationService
+        /// <summary>
+        /// The module's own region, where its pages open.
+        /// </summary>
+        private sealed class NavigationService : IRegionNavigationService, IRegion
         {
-            public IRegion Region => null;
+            public string Name => RegionNames.Extract_SwitchFunction;
+
+            public IRegion Region => this;
 
             public IRegionNavigationJournal Journal => null;
         }

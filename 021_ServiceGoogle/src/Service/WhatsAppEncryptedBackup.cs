@@ -26,8 +26,9 @@ namespace Service.Google.Service
     {
         /// <summary>
         /// Decrypts the downloaded backup's databases (files/Databases/*.db.crypt15) into
-        /// WhatsApp/Databases/db under its BackupPath; false, writing nothing, when key does not
-        /// open them all.
+        /// WhatsApp/Databases/db under its BackupPath and copies its files/Media into WhatsApp/Media,
+        /// where the chats' attachments are read; false, writing nothing, when key does not open
+        /// them all.
         /// </summary>
         public static bool Decrypt(InfoModel backup, string key)
         {
@@ -44,6 +45,16 @@ namespace Service.Google.Service
             foreach (var database in databases)
             {
                 File.WriteAllBytes(Path.Combine(target, database.Key), database.Value);
+            }
+            // The chats name their media as WhatsApp names it on the phone ("Media/..."), read
+            // under WhatsApp; files/Media stays as it is for the media category.
+            string downloaded = Path.Combine(backup.BackupPath, "files");
+            string media = Path.Combine(downloaded, "Media");
+            foreach (string file in Directory.Exists(media) ? Directory.GetFiles(media, "*", SearchOption.AllDirectories) : new string[0])
+            {
+                string copy = Path.Combine(backup.BackupPath, "WhatsApp", file.Substring(downloaded.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy, true);
             }
             backup.EncryptionChanged();
             return true;

@@ -58,14 +58,17 @@ namespace Module.Extract.ViewModel.GoogleBackup
 
 
         /// <summary>
-        /// Turns the navigation bar back button on and makes it usable, since the import page hides
-        /// it.
+        /// Shows the signed-in account and turns the navigation bar back button on and makes it
+        /// usable, since the import page hides it.
         /// </summary>
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
             base.OnNavigatedTo(navigationContext);
 
             extract = (Model.ExtractModuleParameter)ModuleParameter;
+            // The page shows the signed-in account: its name and its address.
+            Name = extract.googleParameter.CloudInfo?.Name;
+            MyProperty = extract.googleParameter.Account;
             extract.NavigationBarVM.IsBackButtonEnabled = true;
             extract.NavigationBarVM.IsShowBackButton = true;
         }

@@ -27,8 +27,9 @@ namespace Extract.Tests
     /// <summary>
     /// The SIM card function against the emulated phone, connected the way the program connects
     /// it: where the start page goes, the SIM card's contacts read from the phone and written to
-    /// the computer.
+    /// the computer. (It shares the export folder setting with the Google tests, so it runs beside none of them.)
     /// </summary>
+    [Collection("Google account")]
     public class SIMCardTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "extract-sim-" + Guid.NewGuid().ToString("N"));

@@ -20,6 +20,7 @@ namespace Extract.Tests
         {
             public string Region;
             public string Source;
+            public NavigationParameters Parameters;
         }
 
         private sealed class Regions : IRegionManager
@@ -30,7 +31,7 @@ namespace Extract.Tests
             {
                 lock (Requests)
                 {
-                    Requests.Add(new Navigation { Region = regionName, Source = source });
+                    Requests.Add(new Navigation { Region = regionName, Source = source, Parameters = navigationParameters });
                 }
             }
         }
@@ -62,7 +63,7 @@ namespace Extract.Tests
             public IRegionNavigationJournal Journal => null;
         }
 
-        private sealed class Frame : NavigationBarViewModel
+        internal sealed class Frame : NavigationBarViewModel
         {
             protected override void OnCommandBack()
             {
@@ -89,11 +90,14 @@ namespace Extract.Tests
             return page;
         }
 
-        internal static Navigation LastNavigation()
+        /// <summary>
+        /// The last navigation asked for (to the page named, when one is: the tests run at once).
+        /// </summary>
+        internal static Navigation LastNavigation(string source = null)
         {
             lock (_locator.Regions.Requests)
             {
-                return _locator.Regions.Requests.Last();
+                return _locator.Regions.Requests.Last(n => source == null || n.Source == source);
             }
         }
     }

@@ -2,11 +2,27 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
 using AndroidPhone;
 using calriVio.Service.WhatsApp;
 using calriVio.Service.WhatsApp.Backup;
+using calriVio.Service.WhatsApp.Merge;
 using calriVio.Service.WhatsApp.Restore;
+using CommonServiceLocator;
+using Core.AndroidConnect.New.Info;
 using Core.AndroidSupport.AdbTool;
+using Module.Base.Model;
+using Module.Base.ViewModel.CommonControl;
+using Module.DeviceManager;
+using Module.DeviceManager.Model;
+using Module.DeviceManager.ViewModel.WhatsAppManager;
+using Module.DeviceManager.ViewModel.WhatsAppManager.Restore;
+using Prism.Events;
+using Prism.Regions;
+using Project.DB.WhatsApp.Model;
+using Project.Enums.Control;
+using Project.Enums.Data;
 using Service.Google;
 using Tests.Shared;
 using Utilities.AppTool;
@@ -23,6 +39,68 @@ namespace WhatsApp.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "waphone-" + Guid.NewGuid().ToString("N"));
 
+        private sealed class Frame : NavigationBarViewModel
+        {
+            protected override void OnCommandBack()
+            {
+            }
+        }
+
+        /// <summary>
+        /// What the WhatsApp manager's pages stand on: the Google service, events and a region
+        /// manager that keeps each navigation asked for.
+        /// </summary>
+        private sealed class Locator : ServiceLocatorImplBase, IRegionManager
+        {
+            private readonly List<KeyValuePair<string, NavigationParameters>> _requests = new List<KeyValuePair<string, NavigationParameters>>();
+            private readonly IEventAggregator _events = new EventAggregator();
+            private readonly IGoogle _google = new GoolgeRestoreServer();
+
+            public void RequestNavigate(string regionName, string source, NavigationParameters navigationParameters)
+            {
+                lock (_requests)
+                {
+                    _requests.Add(new KeyValuePair<string, NavigationParameters>(source, navigationParameters));
+                }
+            }
+
+            public KeyValuePair<string, NavigationParameters> Last()
+            {
+                lock (_requests)
+                {
+                    return _requests.LastOrDefault();
+                }
+            }
+
+            protected override object DoGetInstance(Type serviceType, string key)
+            {
+                return serviceType == typeof(IRegionManager) ? this : serviceType == typeof(IEventAggregator) ? _events : serviceType == typeof(IGoogle) ? (object)_google : null;
+            }
+
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
+            {
+                return new object[0];
+            }
+        }
+
+        private sealed class NavigationService : IRegionNavigationService
+        {
+            public IRegion Region => null;
+
+            public IRegionNavigationJournal Journal => null;
+        }
+
+        private static readonly Locator _locator = new Locator();
+        private static readonly ModulePages _pages;
+        private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
+
+        static WhatsAppUsbTests()
+        {
+            WpfTypesForMono.Install();
+            ServiceLocator.SetLocatorProvider(() => _locator);
+            _pages = new ModulePages(new ModuleContainerDeviceManager());
+        }
+
         public WhatsAppUsbTests()
         {
             WpfTypesForMono.Install();
@@ -33,6 +111,7 @@ namespace WhatsApp.Tests
 
         public void Dispose()
         {
+            File.Delete(_apk);
             Directory.Delete(_folder, true);
         }
 
@@ -53,14 +132,7 @@ namespace WhatsApp.Tests
         /// </summary>
         private string BackUp(EmulatedPhone phone, ChatDatabases dbs)
         {
-            string source = FromAndroidTests.WriteAndroidBackup(dbs);
-            string data = Path.Combine(_folder, "data", "data", "com.whatsapp");
-            Directory.CreateDirectory(Path.Combine(data, "databases"));
-            Directory.CreateDirectory(Path.Combine(data, "shared_prefs"));
-            File.Copy(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(source, WhatsAppDataBaseType.Message)), Path.Combine(data, "databases", "msgstore.db"));
-            File.Copy(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(source, WhatsAppDataBaseType.Contact)), Path.Combine(data, "databases", "wa.db"));
-            File.Copy(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(source, WhatsAppDataBaseType.Account)), Path.Combine(data, "shared_prefs", "com.whatsapp_preferences_light.xml"));
-            DirectoryTool.CopyFolder(Path.Combine(source, "WhatsApp", "Media"), Path.Combine(_folder, "sdcard", "Android", "media", "com.whatsapp", "WhatsApp", "Media"), false);
+            LayWhatsApp(phone, FromAndroidTests.WriteAndroidBackup(dbs));
             phone.BackupPassword = "1234";
             InstallWhatsApp(phone.SerialNumber, "2.24.5.76");
             string backupPath = Path.Combine(dbs.Root, "usb");
@@ -71,6 +143,22 @@ namespace WhatsApp.Tests
             Assert.True(backup.Backup(), "errors: " + string.Join(",", errors));
             Assert.Equal(new[] { "491700000000" }, backup.GetWhatsAppAccount());
             return backupPath;
+        }
+
+        /// <summary>
+        /// Lays a WhatsApp backup's message store, contacts, settings and media on the phone as its
+        /// WhatsApp's data. The phone's message store.
+        /// </summary>
+        private static string LayWhatsApp(EmulatedPhone phone, string source)
+        {
+            string data = Path.Combine(phone.Folder, "data", "data", "com.whatsapp");
+            Directory.CreateDirectory(Path.Combine(data, "databases"));
+            Directory.CreateDirectory(Path.Combine(data, "shared_prefs"));
+            File.Copy(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(source, WhatsAppDataBaseType.Message)), Path.Combine(data, "databases", "msgstore.db"));
+            File.Copy(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(source, WhatsAppDataBaseType.Contact)), Path.Combine(data, "databases", "wa.db"));
+            File.Copy(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(source, WhatsAppDataBaseType.Account)), Path.Combine(data, "shared_prefs", "com.whatsapp_preferences_light.xml"));
+            DirectoryTool.CopyFolder(Path.Combine(source, "WhatsApp", "Media"), Path.Combine(phone.Folder, "sdcard", "Android", "media", "com.whatsapp", "WhatsApp", "Media"), false);
+            return Path.Combine(data, "databases", "msgstore.db");
         }
 
         [Fact]
@@ -125,6 +213,84 @@ namespace WhatsApp.Tests
                 Assert.True(File.Exists(Path.Combine(_folder, "sdcard", "Android", "media", "com.whatsapp", "WhatsApp", "Media", "WhatsApp Images", "Sent", "IMG-2.jpg")));
                 Assert.False(File.Exists(Path.Combine(_folder, "sdcard", "WhatsApp.tar")));
                 Assert.Contains("versionName=2.24.5.76", AdbHelper.ExecuteAdb("EMUWA03", "shell dumpsys package com.whatsapp"));
+            }
+        }
+
+        /// <summary>
+        /// The WhatsApp manager's restore of chosen chats: on the data page of phone A's backup one
+        /// chat is checked and sent to phone B, whose transfer page merges it into B's own WhatsApp.
+        /// </summary>
+        [Fact]
+        public async Task RestoresAChosenChatOfABackupBesideTheOtherPhonesOwn()
+        {
+            using (var dbs = new ChatDatabases())
+            using (var phoneA = new EmulatedPhone(_folder, "EMUWA04"))
+            using (var phoneB = new EmulatedPhone(Path.Combine(_folder, "b"), "EMUWA05"))
+            {
+                phoneA.Start();
+                phoneB.Start();
+                string backupPath = BackUp(phoneA, dbs);
+                // B's own WhatsApp holds the club alone.
+                using (var store = ChatDatabases.Open(LayWhatsApp(phoneB, backupPath)))
+                {
+                    ChatDatabases.Execute(store, "DELETE FROM message WHERE chat_row_id = 1");
+                    ChatDatabases.Execute(store, "DELETE FROM chat WHERE _id = 1");
+                    ChatDatabases.Execute(store, "UPDATE message SET text_data = 'Club on B' WHERE key_id = 'G1'");
+                }
+                phoneB.BackupPassword = "1234";
+                InstallWhatsApp("EMUWA05", "2.24.5.76");
+                File.WriteAllText(Path.Combine(phoneB.Folder, "deviceinfo.json"), "{\"deviceName\":\"Phone B\"}");
+                File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
+                PhoneOnUsb.StartMonitor();
+                await PhoneOnUsb.Connect("EMUWA05");
+
+                var state = new WhatsAppManagerParameter { CurrentBackupPath = backupPath, NavigationBarVM = new Frame() };
+                var data = (WhatsAppDataDisplayViewModel)_pages.Open(nameof(NavigationName.DataPreview), new NavigationParameters { { NavigationParameter.Param.ToString(), state } });
+                var messages = data.CategoryItems.Single(c => c.CategoryType == DataCategory.WhatsApp_Export_Message);
+                for (int i = 0; i < 300 && (data.IsLoadingData || messages.Child.Count < 2); i++)
+                {
+                    await Task.Delay(100);
+                }
+                messages.IsSelected = true;
+                var carl = messages.Child.Single(c => ((WAChat)c.OriginalData).ChatAccount == "491703333333@s.whatsapp.net");
+                // The chat is checked with its messages (the page's check events may come after).
+                carl.IsChecked = true;
+                foreach (var message in carl.Child)
+                {
+                    message.IsChecked = true;
+                }
+                data.OnCommandToDevice();
+                var next = _locator.Last();
+                Assert.Equal(nameof(NavigationName.WhatsApp_DataManager_To_TransferData), next.Key);
+                // The page that picks B checks the licence, which refuses here: B as it hands it on.
+                state.TargetDevice = new DeviceModel { DeviceName = "Phone B", SerialNumber = "EMUWA05" };
+                // It opens the transfer page, whose animation is a WPF control that Mono lacks: the
+                // page is made up to it and starts its transfer as it would after it. The transfer
+                // takes the chosen chat and goes to back B up, where the page's text for that step,
+                // a resource Mono lacks too, stops it.
+                var transfer = new WhatsAppTransmissionViewModel();
+                Assert.Throws<TypeLoadException>(() => transfer.OnNavigatedTo(new NavigationContext(new NavigationService(), null, next.Value)));
+                Assert.Throws<ArgumentNullException>(() => transfer.StartTransfer());
+                object service = typeof(WhatsAppTransmissionViewModel).GetField("_whatsAppToAndroidService", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(transfer);
+                var chats = (List<WAChat>)service.GetType().BaseType.GetField("_chats", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+                Assert.Equal("Hi Carl", chats.Single().Messages.First().Text);
+
+                // Its steps from there open dialogs, which Mono can't build either: B backed up as
+                // it is (step 2), the chat merged into its store (3), the store restored to B (4).
+                string target = Path.Combine(dbs.Root, "target");
+                var backupB = new BackupWhatsAppFromUSB("EMUWA05", target);
+                backupB.GetUserInputBackupPasswordFunc += () => "1234";
+                Assert.True(backupB.Backup(false));
+                Assert.True(new ToAndroid2023(chats, new List<WACall>(), target).InsertDb());
+                string merged = Path.Combine(target, Guid.NewGuid().ToString("N"));
+                File.Copy(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(target, WhatsAppDataBaseType.DbAccount)), merged);
+                var restore = new RestoreToAndroidUSB("EMUWA05", Path.Combine(target, WhatsAppBackupNameConfig.ABFileName), merged, target);
+                restore.RestoreInputPasswordFunc += () => true;
+                Assert.True(restore.Restore(WhatsAppBackupNameConfig.GetApkPath(target)));
+
+                string msgstore = Path.Combine(phoneB.Folder, "data", "data", "com.whatsapp", "databases", "msgstore.db");
+                Assert.Equal("Club on B", ChatDatabases.Scalar(msgstore, "SELECT text_data FROM message WHERE key_id = 'G1'"));
+                Assert.Equal("Hi Carl", ChatDatabases.Scalar(msgstore, "SELECT text_data FROM message WHERE key_id = 'C1'"));
             }
         }
 

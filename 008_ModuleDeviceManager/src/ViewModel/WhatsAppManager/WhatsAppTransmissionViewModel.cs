@@ -529,11 +529,11 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
                 foreach (object data in dataInfo.Value)
                 {
                     //查找
-                    if (dataInfo.Key == DataCategory.WhatsAppMessage)
+                    if (dataInfo.Key == DataCategory.WhatsApp_Export_Message)
                     {
                         waChatList.Add((WAChat)data);
                     }
-                    else if (dataInfo.Key == DataCategory.WhatsAppCall)
+                    else if (dataInfo.Key == DataCategory.WhatsApp_Export_Chat)
                     {
                         waCallList.Add((WACall)data);
                     }

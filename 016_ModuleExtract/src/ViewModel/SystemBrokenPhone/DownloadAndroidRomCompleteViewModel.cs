@@ -42,6 +42,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 PreViewName = NavigationName.ExtractAndroidConnectPhone,
                 NextRegionName = "Extract_SwitchFunction",
                 NextViewName = NavigationName.ExtractAndroidSelectData,
+                BrandEnum = Base.Enums.BrandEnum.Samsung,
                 SelectedCategoryString = ((ExtractModuleParameter)this.ModuleParameter).SelectedTypeString
             };
             this.AddNavigateParameter(NavigationParameter.GuideParameter, parameter);

@@ -1,12 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using AndroidPhone;
 using CommonServiceLocator;
+using Core.AndroidConnect.New.Info;
+using Module.Base.Model;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
 using Module.Base.Model.Parameter;
+using Module.Base.Model.Parameter.Dialog.Permission;
+using Module.Base.Tool;
 using Module.Base.ViewModel.CommonControl;
 using Module.Base.ViewModel.CommonControl.DataDisplayed;
 using Module.DeviceManager;
@@ -19,17 +27,20 @@ using Prism.Events;
 using Prism.Regions;
 using Project.Enums.Control;
 using Project.Enums.Data;
+using Service.Android.Connection;
 using Tests.Shared;
+using Utilities.Config;
 using Xunit;
 
 namespace DeviceManager.Tests
 {
     /// <summary>
     /// The device manager's pages as its container registers them: the module's state reaches each
-    /// tool and the tools' next pages, and the data page hands on what is checked.
+    /// tool and the tools' next pages, and the data page hands on what is checked; the data and
+    /// file pages, opened as the device home opens them, work the emulated phone's data.
     /// </summary>
     [Collection("EmulatedPhone")]
-    public class DeviceManagerPagesTests
+    public class DeviceManagerPagesTests : IDisposable
     {
         private sealed class Navigation
         {
@@ -71,7 +82,117 @@ namespace DeviceManager.Tests
             _pages = new ModulePages(new ModuleContainerDeviceManager());
         }
 
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "dmp-" + Guid.NewGuid().ToString("N"));
+        private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
+        private readonly string _savedExportFolder = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath);
+
+        public DeviceManagerPagesTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "phone"));
+            Directory.CreateDirectory(Path.Combine(_folder, "pc"));
+            File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
+            File.WriteAllText(Path.Combine(_folder, "phone", "deviceinfo.json"), "{\"deviceName\":\"DM Pixel\",\"deviceBrand\":\"google\"}");
+            File.WriteAllText(Path.Combine(_folder, "phone", "sms.json"),
+                "[{\"id\":1,\"threadId\":1,\"address\":\"+4670001\",\"body\":\"Hej\",\"date\":1700000000000,\"type\":1}," +
+                "{\"id\":2,\"threadId\":2,\"address\":\"+4670002\",\"body\":\"Tack\",\"date\":1700000100000,\"type\":2}]");
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, Path.Combine(_folder, "pc"), true);
+            PageWindows.Install();
+            PageWindows.Reset();
+        }
+
+        public void Dispose()
+        {
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, _savedExportFolder, true);
+            File.Delete(_apk);
+            Directory.Delete(_folder, true);
+        }
+
         private static Navigation Last => _locator.Requests.Last();
+
+        private static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 600 && !done(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>
+        /// The emulated phone on USB; disposed, it is unplugged, so that no later page meets it.
+        /// </summary>
+        private sealed class Phone : IDisposable
+        {
+            public EmulatedPhone Emulated;
+
+            public void Dispose()
+            {
+                PhoneOnUsb.PlugIn(Emulated.SerialNumber, true).Wait();
+                Emulated.Dispose();
+            }
+        }
+
+        private async Task<Phone> Connect(string serialNumber, string brand = "GOOGLE")
+        {
+            PhoneOnUsb.StartMonitor();
+            var phone = new Phone { Emulated = new EmulatedPhone(Path.Combine(_folder, "phone"), serialNumber) };
+            phone.Emulated.Start();
+            // The brand is the one Windows reports for the USB device.
+            (await PhoneOnUsb.Connect(serialNumber)).Brand = brand;
+            AndroidDataCacheService.Instance.IsDeviceManagerModule = true;
+            AndroidDataCacheService.Instance.SetAllDataInvalid(serialNumber);
+            return phone;
+        }
+
+        /// <summary>
+        /// The module's state as the menu hands it on, with what the device home sets on a tile's
+        /// click: the phone, the tiles and the one clicked.
+        /// </summary>
+        private static ModuleParameterBase State(string serialNumber, DataCategory tile)
+        {
+            var main = (NavigationBarViewModel)_pages.Open(NavigationName.MainView.ToString(), new NavigationParameters());
+            main.CommandLoaded.Execute(null);
+            var state = Handed<ModuleParameterBase>();
+            var tiles = new DataCategoryBase(DataCategory.DataManager, false, false);
+            tiles.Child.Add(new DataCategoryBase(tile, false, false) { Parent = tiles });
+            foreach (var value in new object[] { serialNumber, tiles, tile })
+            {
+                state.GetType().GetProperties().First(p => p.PropertyType == value.GetType() && p.Name.StartsWith(value is string ? "DeviceNumber" : "Selected"))
+                    .SetValue(state, value);
+            }
+            return state;
+        }
+
+        private static T Open<T>(NavigationName name, object state)
+        {
+            return (T)_pages.Open(name.ToString(), new NavigationParameters { { NavigationParameter.Param.ToString(), state } });
+        }
+
+        /// <summary>
+        /// The data page of the tile, once it has read the tile's data from the phone.
+        /// </summary>
+        private static DataDisplayedViewModel OpenDataPage(string serialNumber, DataCategory tile)
+        {
+            var state = State(serialNumber, tile);
+            var page = Open<DataDisplayedViewModel>(NavigationName.Datamanger_OperationPage, state);
+            Until(() => page.SelectedCategory?.IsDataLoaded == true && !page.IsLoadingData);
+            return page;
+        }
+
+        private static void Click(DataDisplayedViewModel page, ToolButtonType button)
+        {
+            page.OnToolButtonClick(page.ToolButtons.Single(b => b.ButtonType == button));
+        }
+
+        /// <summary>
+        /// The transfer page the last navigation opened, run to its end.
+        /// </summary>
+        private static void Transfer(NavigationName name)
+        {
+            var page = OpenNext<INavigationAware>(name);
+            Until(() => Last.Source == NavigationName.Transmission_Transmission.ToString());
+            _pages.Leave(page);
+        }
 
         /// <summary>
         /// Opens the page the last navigation asked for, with what it handed on.
@@ -151,6 +272,50 @@ namespace DeviceManager.Tests
             var handed = typeof(DataDisplayedViewModel).GetMethod("GetSelectData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { false });
 
             Assert.Equal(checkedPhotos, (List<DataItemBase>)handed);
+        }
+
+        [Theory]
+        [InlineData(DataCategory.Messages, NavigationName.DisplayedChatView, new[] { ToolButtonType.Transfer, ToolButtonType.Delete })]
+        [InlineData(DataCategory.Whatsapp, NavigationName.DisplayedWhatsAppChatView, new[] { ToolButtonType.Transfer, ToolButtonType.Delete, ToolButtonType.TransferToDevice })]
+        public async Task TheMessagesAndWhatsappTilesOpenTheirChatViewsWithTheirButtons(DataCategory tile, NavigationName view, ToolButtonType[] buttons)
+        {
+            using (await Connect("EMUDM" + tile))
+            {
+                var page = OpenDataPage("EMUDM" + tile, tile);
+
+                Assert.Equal(view.ToString(), _locator.Requests.Last(r => r.Source.StartsWith("Displayed")).Source);
+                Assert.Subset(new HashSet<ToolButtonType>(page.ToolButtons.Select(b => b.ButtonType)), new HashSet<ToolButtonType>(buttons));
+                Assert.Equal(tile == DataCategory.Messages ? 2 : 0, page.SelectedCategory.Child.Count);
+                _pages.Leave(page);
+            }
+        }
+
+        [Theory]
+        [InlineData("GOOGLE")]
+        [InlineData("Xiaomi")]
+        public async Task DeletingAMessageFirstAsksToBecomeTheDefaultSmsAppAndIsRefusedOnXiaomi(string brand)
+        {
+            using (await Connect("EMUDEL" + brand, brand))
+            {
+                var page = OpenDataPage("EMUDEL" + brand, DataCategory.Messages);
+                page.SelectedCategory.Child.First().IsChecked = true;
+
+                Click(page, ToolButtonType.Delete);
+
+                var opened = PageWindows.Opened.Select(o => o.Key).ToList();
+                if (brand == "Xiaomi")
+                {
+                    // The refusal follows the confirmation, and nothing is asked of the phone.
+                    Assert.Equal(new List<DialogWindowName> { DialogWindowName.ConfirmationView, DialogWindowName.ConfirmationView }, opened);
+                    Assert.Equal("NotSupport_MIMessage", ((ConfirmWindowParameter)PageWindows.Opened[1].Value[DialogWindowParameter.ConfirmMessage.ToString()]).description);
+                }
+                else
+                {
+                    Assert.Equal(new List<DialogWindowName> { DialogWindowName.ConfirmationView, DialogWindowName.AndroidPermission, DialogWindowName.DeviceCacheDialog, DialogWindowName.AndroidPermission }, opened);
+                    Assert.Equal(1, ((AndroidPermissionParameter)PageWindows.Opened[1].Value[DialogWindowParameter.apiLevelRef.ToString()]).checkPermissionType);
+                }
+                _pages.Leave(page);
+            }
         }
     }
 }

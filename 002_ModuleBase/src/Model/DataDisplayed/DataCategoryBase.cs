@@ -215,9 +215,11 @@ namespace Module.Base.Model.DataDisplayed
                 case DataCategory.CallLog:
                     return NavigationName.DisplayedCallLogView;
                 case DataCategory.Message:
+                case DataCategory.Messages:
                 case DataCategory.Line:
                     return NavigationName.DisplayedChatView;
                 case DataCategory.WhatsApp:
+                case DataCategory.Whatsapp:
                     return NavigationName.DisplayedWhatsAppChatView;
                 case DataCategory.Calendar:
                     return NavigationName.DisplayedCalendarView;

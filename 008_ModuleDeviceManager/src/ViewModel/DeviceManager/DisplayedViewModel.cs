@@ -415,7 +415,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 string name = result.Parameters.GetValue<string>(DialogWindowParameter.Result.ToString());
                 // Album names are compared exactly, case included, and only against NormalAlbum
                 // children of the photo category.
-                CategoryRoot.Child.FirstOrDefault(j => j.ItemType == DataCategory.LocalPhoto).Child.ToList().ForEach(j =>
+                CategoryRoot.Child.FirstOrDefault(j => j.ItemType is DataCategory.LocalPhoto or DataCategory.Photo).Child.ToList().ForEach(j =>
                 {
                     if (isexits)
                     {
@@ -532,7 +532,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             AndroidDataService andData = new AndroidDataService(_parameter.DeviceNumber);
             if (OpenConfirmationWindow(GetSelectData().Count == 1 ? (GetResourceValue("PromptText_DeleteItem")).Format(GetSelectData().Count) : (GetResourceValue("PromptText_DeleteItems")).Format(GetSelectData().Count), ConfirmWindowButtonType.OkCancel))
             {
-                if (SelectedCategory.CategoryType == DataCategory.SMS)
+                if (SelectedCategory.CategoryType is DataCategory.SMS or DataCategory.Messages)
                 {
                     // Deleting SMS is refused on Xiaomi phones before any permission check is
                     // made.
@@ -922,6 +922,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                     break;
 
                 case DataCategory.WhatsApp:
+                case DataCategory.Whatsapp:
                 case DataCategory.WhatsAppBusiness:
                     buttonType = buttonType | ToolButtonType.Transfer | ToolButtonType.Delete | ToolButtonType.TransferToDevice;
                     break;
@@ -1329,11 +1330,11 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             {
                 return;
             }
-            if (SelectedCategory.CategoryType == DataCategory.LocalPhoto && SelectedItem != null)
+            if (SelectedCategory.CategoryType is DataCategory.LocalPhoto or DataCategory.Photo && SelectedItem != null)
             {
-                // Imported photos go to the folder of the album selected at the moment; this
-                // relies on SelectedItem carrying a SELLEVEXAlbum.
-                _parameter.SelectedAlbumPath = ((SELLEVEXAlbum)(SelectedItem.OriginalData)).AParent;
+                // Imported photos go to the folder of the album selected at the moment, the one
+                // its photos lie in (none for an empty album: then the default folder).
+                _parameter.SelectedAlbumPath = ((IMBAlbum)(SelectedItem.OriginalData)).Photo.Select(p => p.PUrl.Substring(0, p.PUrl.LastIndexOf('/'))).FirstOrDefault();
             }
             StartTransfer();
             // The category is marked invalid right after the transfer starts, so it is queried
@@ -1491,6 +1492,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                     type = PageType.DM_AllData_CallLog;
                     break;
                 case DataCategory.WhatsApp:
+                case DataCategory.Whatsapp:
                     type = PageType.DM_AllData_WhatsApp;
                     break;
                 case DataCategory.WhatsAppBusiness:
@@ -1518,7 +1520,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             }
             // The check is done against the target phone's brand, before any state in _parameter
             // is changed.
-            if (SelectedCategory.CategoryType == DataCategory.SMS)
+            if (SelectedCategory.CategoryType is DataCategory.SMS or DataCategory.Messages)
             {
                 var device = AndroidConnect.Instance.GetDeviceBySerialNumber(targetNumber);
                 if (device.Brand.ToLower() == "xiaomi")
@@ -1604,7 +1606,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             }
             // The permission check goes to the target phone, and only after the limit check, so no
             // dialog opens when nothing will be sent.
-            if (SelectedCategory.CategoryType == DataCategory.SMS)
+            if (SelectedCategory.CategoryType is DataCategory.SMS or DataCategory.Messages)
             {
                 AddDialogWindowParameter(DialogWindowParameter.apiLevelRef, new AndroidPermissionParameter
                 {

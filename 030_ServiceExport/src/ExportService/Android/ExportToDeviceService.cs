@@ -65,6 +65,7 @@ namespace Service.Export.ExportService.Android
             {DataCategory.Podcast, DataCategory.ART_AUDIO },
             {DataCategory.Audiobook, DataCategory.ART_AUDIO },
             {DataCategory.TVShow, DataCategory.ART_VIDEO },
+            {DataCategory.Files, DataCategory.fileDownload },
         };
 
         static Dictionary<DataCategory, List<String>> SupportFiles = new Dictionary<DataCategory, List<string>>()

@@ -83,6 +83,7 @@ namespace Service.Export.ExportService.Android
               case DataCategory.Audio:
               case DataCategory.Music:
               case DataCategory.OtherFiles:
+              case DataCategory.Files:
               case DataCategory.App:
               case DataCategory.Apps:
                 source.AddRange((IEnumerable<DownloadModel>) this.CreateExportFiles(keyValuePair));
@@ -256,6 +257,7 @@ namespace Service.Export.ExportService.Android
           }));
           break;
         case DataCategory.OtherFiles:
+        case DataCategory.Files:
           data.Value.ForEach((Action<object>) (p =>
           {
             // Once skipped, the remaining items are dropped without being recorded, unlike the

@@ -303,9 +303,11 @@ namespace AndroidPhone
                     case "shell":
                         return Shell(command.Skip(1).ToList());
                     case "pull":
-                        return Pull(command[1], Path.Combine(workingFolder, command[2]));
+                        var pulled = Operands(command);
+                        return Pull(pulled[0], Path.Combine(workingFolder, pulled.Last()));
                     case "push":
-                        return Push(Path.Combine(workingFolder, command[1]), command[2]);
+                        var pushed = Operands(command);
+                        return string.Concat(pushed.Take(pushed.Count - 1).Select(p => Push(Path.Combine(workingFolder, p), pushed.Last())));
                     case "backup":
                         return Backup(Path.Combine(workingFolder, command[2]), command.Skip(3).ToList());
                     case "restore":
@@ -313,6 +315,15 @@ namespace AndroidPhone
                 }
             }
             return "adb: unknown command " + command[0] + "\r\n";
+        }
+
+        /// <summary>
+        /// The files a push or pull names, as adb reads them: its options (-p, -a, --sync, -n, -Z,
+        /// and -z with its algorithm) left out.
+        /// </summary>
+        private static List<string> Operands(List<string> command)
+        {
+            return command.Skip(1).Where((w, i) => !w.StartsWith("-") && command[i] != "-z").ToList();
         }
 
         private string Install(string apkPath)
@@ -641,9 +652,11 @@ namespace AndroidPhone
                     File.Move(from, target);
                     return "";
                 case "ls":
-                    return target != null && Directory.Exists(target)
-                        ? string.Concat(Directory.GetFileSystemEntries(target).Select(e => Path.GetFileName(e)).OrderBy(e => e, StringComparer.Ordinal).Select(e => e + "\r\n"))
-                        : "ls: " + command.Last() + ": No such file or directory\r\n";
+                    if (target == null || !Directory.Exists(target))
+                    {
+                        return "ls: " + command.Last() + ": No such file or directory\r\n";
+                    }
+                    return command.Contains("-R") ? ListRecursive(command.Last(), target) : List(target);
                 case "tar":
                     if (target == null || !File.Exists(target))
                     {
@@ -727,6 +740,23 @@ namespace AndroidPhone
                 return (Refused(command.Last()) ? "0" : "1") + "\r\n";
             }
             return "/system/bin/sh: " + command[0] + ": not found\r\n";
+        }
+
+        /// <summary>
+        /// The names in a folder, one a line, in order.
+        /// </summary>
+        private static string List(string folder)
+        {
+            return string.Concat(Directory.GetFileSystemEntries(folder).Select(e => Path.GetFileName(e)).OrderBy(e => e, StringComparer.Ordinal).Select(e => e + "\r\n"));
+        }
+
+        /// <summary>
+        /// "ls -R": "&lt;dir&gt;:" and its names, then after a blank line each subfolder the same way.
+        /// </summary>
+        private static string ListRecursive(string phonePath, string folder)
+        {
+            return phonePath + ":\r\n" + List(folder) + string.Concat(Directory.GetDirectories(folder).OrderBy(d => d, StringComparer.Ordinal)
+                .Select(d => "\r\n" + ListRecursive(phonePath.TrimEnd('/') + "/" + Path.GetFileName(d), d)));
         }
 
         /// <summary>
@@ -973,7 +1003,16 @@ namespace AndroidPhone
             switch (context.Request.Url.AbsolutePath)
             {
                 case "/file/upload":
-                    Reply(context, 200, Encoding.UTF8.GetBytes(Store(context.Request.QueryString["path"], data)));
+                    // A contact's picture (no path) waits in contacts/ under its name until a contact is saved with it.
+                    string headImage = context.Request.QueryString["fileType"] == "contactHeadImage" ? "contacts/" + Path.GetFileName(context.Request.QueryString["fileName"]) : null;
+                    if (headImage != null && data.Length <= FreeSpace)
+                    {
+                        Directory.CreateDirectory(Path.Combine(Folder, "contacts"));
+                        File.WriteAllBytes(Path.Combine(Folder, headImage), data);
+                        ReplyText(context, new JObject { ["name"] = Path.GetFileName(headImage), ["filePath"] = headImage, ["size"] = data.Length, ["createTime"] = Milliseconds(DateTime.Now) }.ToString());
+                        return;
+                    }
+                    Reply(context, 200, Encoding.UTF8.GetBytes(headImage != null ? "0002" : Store(context.Request.QueryString["path"], data)));
                     return;
                 case "/restore/info":
                     string answer = data.Length > FreeSpace ? "0002" : "0000";
@@ -982,6 +1021,7 @@ namespace AndroidPhone
                         lock (_lock)
                         {
                             RestoredData.Add(new KeyValuePair<string, byte[]>(context.Request.QueryString["category"], data));
+                            Insert(ProtoRead(data));
                         }
                     }
                     Reply(context, 200, Encoding.UTF8.GetBytes(answer));
@@ -1001,7 +1041,7 @@ namespace AndroidPhone
                     Reply(context, backupFile != null && File.Exists(backupFile) ? 200 : 404, backupFile != null && File.Exists(backupFile) ? File.ReadAllBytes(backupFile) : new byte[0]);
                     return;
                 case "/deviceinfo":
-                    ReplyFile(context, "deviceinfo.json");
+                    ReplyDeviceInfo(context);
                     return;
                 case "/contact/list":
                     ReplyPage(context, "contacts.json", body);
@@ -1061,6 +1101,76 @@ namespace AndroidPhone
                     return;
                 case "/backup/files":
                     Reply(context, 200, BackupFiles((string)JObject.Parse(body)["parentId"]));
+                    return;
+                case "/files/list":
+                    Reply(context, 200, BackupFiles((string)JObject.Parse(body)["path"]));
+                    return;
+                case "/files/delete":
+                    lock (_lock)
+                    {
+                        ReplyText(context, JArray.Parse(body).Select(p => StoragePath((string)p)).Count(DeletePath) > 0 ? "0000" : "0001");
+                    }
+                    return;
+                case "/files/rename":
+                    string from = StoragePath((string)JObject.Parse(body)["path"]), to = StoragePath((string)JObject.Parse(body)["newPath"]);
+                    bool folder = from != null && Directory.Exists(from);
+                    if (to != null && (folder || File.Exists(from)) && !File.Exists(to) && !Directory.Exists(to))
+                    {
+                        if (folder) Directory.Move(from, to); else File.Move(from, to);
+                    }
+                    ReplyText(context, to != null && (File.Exists(to) || Directory.Exists(to)) ? "0000" : "0001");
+                    return;
+                case "/files/create/folder":
+                    string created = StoragePath((string)JObject.Parse(body)["path"]);
+                    ReplyText(context, created != null && Directory.CreateDirectory(created).Exists ? "0000" : "0001");
+                    return;
+                case "/media/scan":
+                    string scanned = StoragePath((string)JObject.Parse(body)["path"]);
+                    ReplyText(context, scanned != null && (Directory.Exists(scanned) || File.Exists(scanned)) ? "0000" : "0001");
+                    return;
+                case "/photo/album/create":
+                    string album = (string)JObject.Parse(body)["albumName"];
+                    Directory.CreateDirectory(StoragePath("/sdcard/" + album));
+                    ReplyText(context, new JObject { ["albumId"] = "/sdcard/" + album, ["albumName"] = album }.ToString());
+                    return;
+                case "/photo/del":
+                case "/video/del":
+                case "/audio/delete":
+                    string kind = context.Request.Url.AbsolutePath.Split('/')[1];
+                    var ids = JObject.Parse(body)["del" + char.ToUpper(kind[0]) + kind.Substring(1) + "Data"].Select(p => (string)p["id"]);
+                    lock (_lock)
+                    {
+                        var files = Numbered(kind);
+                        ReplyText(context, new JArray(ids.Where(i => int.TryParse(i, out int n) && n >= 1 && n <= files.Count && DeletePath(files[n - 1].FullName))).ToString());
+                    }
+                    return;
+                case "/sms/del":
+                    ReplyText(context, Remove("sms.json", JObject.Parse(body).Properties().Select(p => p.Name.Split(':')[0])));
+                    return;
+                case "/contact/del":
+                    ReplyText(context, Remove("contacts.json", JObject.Parse(body)["delContact"].Select(p => (string)p["id"])));
+                    return;
+                case "/callog/del":
+                    ReplyText(context, Remove("calllog.json", JObject.Parse(body)["delCalllog"].Select(p => (string)p["id"])));
+                    return;
+                case "/calendar/event/del":
+                    var events = JObject.Parse(body)["delCalendar"].Select(p => (string)p["id"]).ToList();
+                    lock (_lock)
+                    {
+                        var calendars = ReadJson("calendar.json");
+                        var deleted = calendars.SelectMany(c => c["events"] ?? new JArray()).Where(e => events.Contains((string)e["id"])).ToList();
+                        deleted.ForEach(e => e.Remove());
+                        WriteJson("calendar.json", calendars);
+                        ReplyText(context, new JArray(deleted.Select(e => (string)e["id"])).ToString());
+                    }
+                    return;
+                case "/contact/insert":
+                case "/contact/upate":
+                    ReplyText(context, SaveContact(JObject.Parse(body), context.Request.Url.AbsolutePath == "/contact/insert"));
+                    return;
+                case "/calendar/event/insert":
+                case "/calendar/event/update":
+                    ReplyText(context, SaveEvent(JObject.Parse(body), context.Request.Url.AbsolutePath == "/calendar/event/insert"));
                     return;
                 case "/clean/file":
                     string path = (string)JObject.Parse(body)["path"];
@@ -1198,6 +1308,289 @@ namespace AndroidPhone
         {
             string path = Path.Combine(Folder, name);
             return File.Exists(path) ? JArray.Parse(File.ReadAllText(path)) : new JArray();
+        }
+
+        private void WriteJson(string name, JArray items)
+        {
+            File.WriteAllText(Path.Combine(Folder, name), items.ToString());
+        }
+
+        private static long NextId(IEnumerable<JToken> items)
+        {
+            return items.Select(i => (long)i["id"]).DefaultIfEmpty().Max() + 1;
+        }
+
+        /// <summary>
+        /// Removes the entries of a JSON file whose id is among ids; the ids removed, as a JSON list.
+        /// </summary>
+        private string Remove(string name, IEnumerable<string> ids)
+        {
+            lock (_lock)
+            {
+                var all = ReadJson(name);
+                var removed = all.Where(e => ids.Contains((string)e["id"])).ToList();
+                removed.ForEach(e => e.Remove());
+                if (removed.Count > 0)
+                {
+                    WriteJson(name, all);
+                }
+                return new JArray(removed.Select(e => (string)e["id"])).ToString();
+            }
+        }
+
+        /// <summary>
+        /// Deletes a file or folder of the phone folder; false when there is none.
+        /// </summary>
+        private static bool DeletePath(string path)
+        {
+            if (path != null && File.Exists(path))
+            {
+                File.Delete(path);
+                return true;
+            }
+            if (path != null && Directory.Exists(path))
+            {
+                Directory.Delete(path, true);
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The shared storage's files of a kind (photo, video, audio) in the order the backup
+        /// answers number them, from 1.
+        /// </summary>
+        private List<FileInfo> Numbered(string kind)
+        {
+            var files = SharedFiles().Where(f => Kind(f) == kind);
+            return (kind == "photo" ? files.GroupBy(f => f.Directory.Name).SelectMany(a => a) : files).ToList();
+        }
+
+        /// <summary>
+        /// Adds a contact in the helper app's form ({id, displayname, phoneData, emailData,
+        /// headImage, ...}) to contacts.json under a new id, or puts it in place of the one with its
+        /// id; a picture uploaded under headImage's name becomes contacts/&lt;id&gt;.jpg. The contact
+        /// as saved, or none when no contact has its id.
+        /// </summary>
+        private string SaveContact(JObject contact, bool insert)
+        {
+            foreach (var empty in contact.Properties().Where(p => p.Value.Type == JTokenType.Null).ToList())
+            {
+                empty.Remove();
+            }
+            lock (_lock)
+            {
+                var contacts = ReadJson("contacts.json");
+                var old = contacts.FirstOrDefault(c => (string)c["id"] == (string)contact["id"]);
+                if (insert)
+                {
+                    contact["id"] = contact["rowContactId"] = NextId(contacts).ToString();
+                    contacts.Add(contact);
+                }
+                else if (old == null)
+                {
+                    return null;
+                }
+                else
+                {
+                    old.Replace(contact);
+                }
+                string picture = Path.Combine(Folder, "contacts", Path.GetFileName((string)contact["headImage"]?["value"] ?? ""));
+                if (File.Exists(picture))
+                {
+                    File.Copy(picture, Path.Combine(Folder, "contacts", contact["id"] + ".jpg"), true);
+                    File.Delete(picture);
+                }
+                WriteJson("contacts.json", contacts);
+                return contact.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Adds an event ({id, calendarId, title, description, location, dtstart, dtend}) under a
+        /// new id to its calendar in calendar.json (the first one when none has calendarId), or
+        /// changes the event with its id. The event as saved, or none when there is no such
+        /// calendar or event.
+        /// </summary>
+        private string SaveEvent(JObject item, bool insert)
+        {
+            lock (_lock)
+            {
+                var calendars = ReadJson("calendar.json");
+                var events = calendars.SelectMany(c => c["events"] ?? new JArray()).ToList();
+                var calendar = calendars.FirstOrDefault(c => (string)c["id"] == (string)item["calendarId"]) ?? calendars.FirstOrDefault();
+                var saved = insert ? new JObject { ["id"] = NextId(events) } : (JObject)events.FirstOrDefault(e => (string)e["id"] == (string)item["id"]);
+                if (saved == null || calendar == null)
+                {
+                    return null;
+                }
+                saved["title"] = item["title"];
+                saved["description"] = item["description"];
+                saved["location"] = item["location"];
+                saved["start"] = item["dtstart"];
+                saved["end"] = item["dtend"];
+                if (insert)
+                {
+                    calendar["events"] = calendar["events"] ?? new JArray();
+                    ((JArray)calendar["events"]).Add(saved);
+                }
+                WriteJson("calendar.json", calendars);
+                item["id"] = saved["id"].ToString();
+                return item.ToString();
+            }
+        }
+
+        /// <summary>
+        /// deviceinfo.json; where it lists no storage, the phone folder's drive as the phone's
+        /// (SDCARD), as the helper app always reports it.
+        /// </summary>
+        private void ReplyDeviceInfo(HttpListenerContext context)
+        {
+            string path = Path.Combine(Folder, "deviceinfo.json");
+            if (!File.Exists(path))
+            {
+                Reply(context, 404, new byte[0]);
+                return;
+            }
+            var info = JObject.Parse(File.ReadAllText(path));
+            if (info["storageDataList"] == null)
+            {
+                var drive = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(Folder)));
+                info["storageDataList"] = new JArray(new JObject
+                {
+                    ["storageKind"] = "SDCARD",
+                    ["rootPath"] = "/storage/emulated/0",
+                    ["totalSize"] = drive.TotalSize,
+                    ["available"] = Math.Min(drive.AvailableFreeSpace, FreeSpace)
+                });
+            }
+            ReplyText(context, info.ToString());
+        }
+
+        /// <summary>
+        /// Adds what a restored IMBDevice message holds to the phone's data: its contacts (5) to
+        /// contacts.json, messages (3) to sms.json, each calendar's events (4) to calendar.json (a
+        /// calendar of that name, else a new one) and calls (6) to calllog.json, each under a new id.
+        /// </summary>
+        private void Insert(List<KeyValuePair<int, object>> device)
+        {
+            var contacts = ReadJson("contacts.json");
+            foreach (var contact in Messages(device, 5))
+            {
+                contacts.Add(new JObject
+                {
+                    ["id"] = NextId(contacts).ToString(),
+                    ["displayname"] = new JObject { ["value"] = Text(Messages(contact, 2).FirstOrDefault(), 2) },
+                    ["phoneData"] = new JArray(Messages(contact, 12).Select(n => new JObject { ["lable"] = Text(n, 1), ["value"] = Text(n, 2) })),
+                    ["emailData"] = new JArray(Messages(contact, 13).Select(n => new JObject { ["lable"] = Text(n, 1), ["value"] = Text(n, 2) }))
+                });
+            }
+            var sms = ReadJson("sms.json");
+            foreach (var chat in Messages(device, 3))
+            {
+                string address = Text(chat, 1) ?? Text(Messages(chat, 6).FirstOrDefault(), 1);
+                var thread = sms.FirstOrDefault(m => (string)m["address"] == address);
+                long threadId = thread != null ? (long)thread["threadId"] : sms.Select(m => (long)m["threadId"]).DefaultIfEmpty().Max() + 1;
+                foreach (var message in Messages(chat, 7))
+                {
+                    sms.Add(new JObject { ["id"] = NextId(sms), ["threadId"] = threadId, ["address"] = address, ["body"] = Text(message, 5), ["date"] = Number(message, 6), ["type"] = Number(message, 8) });
+                }
+            }
+            var calendars = ReadJson("calendar.json");
+            foreach (var account in Messages(device, 4))
+            {
+                var calendar = calendars.FirstOrDefault(c => (string)c["name"] == Text(account, 1));
+                if (calendar == null)
+                {
+                    calendar = new JObject { ["id"] = NextId(calendars), ["name"] = Text(account, 1), ["accountName"] = Text(account, 4), ["events"] = new JArray() };
+                    calendars.Add(calendar);
+                }
+                calendar["events"] = calendar["events"] ?? new JArray();
+                foreach (var item in Messages(account, 2))
+                {
+                    ((JArray)calendar["events"]).Add(new JObject
+                    {
+                        ["id"] = NextId(calendars.SelectMany(c => c["events"] ?? new JArray())),
+                        ["title"] = Text(item, 1),
+                        ["description"] = Text(item, 2),
+                        ["start"] = Number(item, 3),
+                        ["end"] = Number(item, 4),
+                        ["allDay"] = Number(item, 5) == 1,
+                        ["location"] = Text(item, 6)
+                    });
+                }
+            }
+            var calls = ReadJson("calllog.json");
+            foreach (var number in Messages(device, 6))
+            {
+                foreach (var call in Messages(number, 3))
+                {
+                    calls.Add(new JObject
+                    {
+                        ["id"] = NextId(calls).ToString(),
+                        ["number"] = Text(call, 1) ?? Text(number, 1),
+                        ["cachedname"] = Text(number, 2),
+                        ["duration"] = Number(call, 2),
+                        ["type"] = Text(call, 5),
+                        ["date"] = Number(call, 3)
+                    });
+                }
+            }
+            foreach (var data in new[] { "contacts.json", "sms.json", "calendar.json", "calllog.json" }.Zip(new[] { contacts, sms, calendars, calls }, (n, d) => new { n, d }))
+            {
+                if (data.d.Count > 0)
+                {
+                    WriteJson(data.n, data.d);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The fields of a protobuf message, in order: number and value (a long for a varint, the
+        /// bytes for the rest).
+        /// </summary>
+        private static List<KeyValuePair<int, object>> ProtoRead(byte[] data)
+        {
+            var fields = new List<KeyValuePair<int, object>>();
+            int at = 0;
+            while (at < data.Length)
+            {
+                ulong key = ProtoReadVarint(data, ref at);
+                int size = (int)(key & 7) == 1 ? 8 : (int)(key & 7) == 5 ? 4 : (int)(key & 7) == 2 ? (int)ProtoReadVarint(data, ref at) : -1;
+                fields.Add(new KeyValuePair<int, object>((int)(key >> 3), size < 0 ? (object)(long)ProtoReadVarint(data, ref at) : data.Skip(at).Take(size).ToArray()));
+                at += Math.Max(size, 0);
+            }
+            return fields;
+        }
+
+        private static ulong ProtoReadVarint(byte[] data, ref int at)
+        {
+            ulong value = 0;
+            for (int shift = 0; ; shift += 7)
+            {
+                byte b = data[at++];
+                value |= (ulong)(b & 0x7F) << shift;
+                if (b < 0x80)
+                {
+                    return value;
+                }
+            }
+        }
+
+        private static IEnumerable<List<KeyValuePair<int, object>>> Messages(List<KeyValuePair<int, object>> fields, int number)
+        {
+            return fields.Where(f => f.Key == number && f.Value is byte[]).Select(f => ProtoRead((byte[])f.Value));
+        }
+
+        private static string Text(List<KeyValuePair<int, object>> fields, int number)
+        {
+            var value = fields?.FirstOrDefault(f => f.Key == number && f.Value is byte[]).Value;
+            return value == null ? null : Encoding.UTF8.GetString((byte[])value);
+        }
+
+        private static long Number(List<KeyValuePair<int, object>> fields, int number)
+        {
+            return fields.Where(f => f.Key == number && f.Value is long).Select(f => (long)f.Value).FirstOrDefault();
         }
 
         private static byte[] LabelValue(string label, string value, byte[] data = null)
@@ -1441,7 +1834,8 @@ namespace AndroidPhone
 
         /// <summary>
         /// The entries of one folder of the shared storage as IMBDevice files = 7: {fName = 1,
-        /// fPath = 2, fParentName = 3, fSize = 4, fDateTime = 5, fFormat = 9 (0 a folder, 1 a file)}.
+        /// fPath = 2, fParentName = 3 (the folder's path), fSize = 4, fDateTime = 5, fDownloadUrl = 8
+        /// (a file's), fFormat = 9 (0 a folder, 1 a file)}.
         /// </summary>
         private byte[] BackupFiles(string parent)
         {
@@ -1453,9 +1847,13 @@ namespace AndroidPhone
                 var message = new List<byte>();
                 ProtoField(message, 1, entry.Name);
                 ProtoField(message, 2, parent.TrimEnd('/') + "/" + entry.Name);
-                ProtoField(message, 3, folder.Name);
+                ProtoField(message, 3, parent.TrimEnd('/'));
                 ProtoField(message, 4, (entry as FileInfo)?.Length ?? 0);
                 ProtoField(message, 5, Milliseconds(entry.LastWriteTime));
+                if (entry is FileInfo)
+                {
+                    ProtoField(message, 8, "/download?key=" + Uri.EscapeDataString(entry.FullName.Substring(Path.GetFullPath(Folder).Length + 1).Replace('\\', '/')));
+                }
                 ProtoField(message, 9, entry is FileInfo ? 1 : 0);
                 ProtoField(device, 7, message.ToArray());
             }

@@ -1,5 +1,5 @@
 // Stands in for Windows cmd.exe with adb on its PATH: each line read from standard input (after
-// cmd's banner, each echoed after its prompt, as cmd.exe does) or the command after /c is run.
+// cmd's banner, each echoed after its prompt, as cmd.exe does) or the command after the first /c is run.
 // Commands joined by "&&" or "&", "cd [/d]", a drive change ("D:", or off Windows the first two
 // characters of a path), "set" and "> file" work as in cmd.exe; adb and adb.exe commands, and the
 // flash tool's (Flash.Shell with the image files to write), go to the emulated phone; another
@@ -38,9 +38,11 @@ namespace AndroidPhone
                     return 0;
             }
             string folder = Environment.CurrentDirectory;
-            if (args.Length > 1 && args[0].Equals("/c", StringComparison.OrdinalIgnoreCase))
+            // As cmd.exe, the command is what follows the first /c ("cmd /c ..." too).
+            int run = Array.FindIndex(args, a => a.Equals("/c", StringComparison.OrdinalIgnoreCase));
+            if (run >= 0 && run + 1 < args.Length)
             {
-                Console.Write(RunLine(string.Join(" ", args, 1, args.Length - 1), ref folder).Replace(ExitMark, ""));
+                Console.Write(RunLine(string.Join(" ", args, run + 1, args.Length - run - 1), ref folder).Replace(ExitMark, ""));
                 return 0;
             }
             Console.Write("Microsoft Windows [Version 10.0.19045]\r\n(c) Microsoft Corporation. All rights reserved.\r\n");

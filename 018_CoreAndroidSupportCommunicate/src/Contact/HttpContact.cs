@@ -363,7 +363,8 @@ namespace Core.AndroidSupport.Communicate.Contact
                 entity.sourceUrl = path;
                 FileInfo file = new FileInfo(path);
 
-                var fileName = GenerateSessionIdCode(4);
+                // The picture goes under the name the contact is saved with (the file's).
+                var fileName = file.Name;
                 var size = file.Length.ToString();
                 entity.attributes.Add("fileType", "contactHeadImage");
                 entity.attributes.Add("fileName", fileName);

@@ -19,6 +19,7 @@
 //   data/...         - the phone's app data; uploads (/file/upload) write there or under sdcard
 //   refused.txt      - permissions (READ_SMS) and settings (stay_on_while_plugged_in) the phone
 //                      refuses, one a line: /permission and "settings get" grant all others
+//   rooted.txt       - the phone is rooted: "su -c <command>" runs the command as root
 // Processes holds the running processes that "adb shell ps" shows.
 // The helper app's web socket (phone port 9999) takes the program's frames into SocketLog;
 // SendToPc sends it a text frame.
@@ -621,6 +622,11 @@ namespace AndroidPhone
             return path.StartsWith("/") ? path : folder.TrimEnd('/') + "/" + path;
         }
 
+        /// <summary>
+        /// True while the shell runs a command through su (root).
+        /// </summary>
+        private bool _asRoot;
+
         private string ShellCommand(List<string> command, ref string folder)
         {
             string line = string.Join(" ", command);
@@ -632,6 +638,36 @@ namespace AndroidPhone
                     return target != null && Directory.Exists(target) ? "" : "/system/bin/sh: cd: " + command.Last() + ": No such file or directory\r\n";
                 case "mkdir":
                     Directory.CreateDirectory(target);
+                    return "";
+                case "su":
+                    // A rooted phone (rooted.txt in its folder) runs the command after -c as root.
+                    if (!File.Exists(Path.Combine(Folder, "rooted.txt")))
+                    {
+                        return "/system/bin/sh: su: not found\r\n";
+                    }
+                    _asRoot = true;
+                    try
+                    {
+                        return command.Count > 2 && command[1] == "-c" ? Shell(new List<string> { command[2] }) : "";
+                    }
+                    finally
+                    {
+                        _asRoot = false;
+                    }
+                case "id":
+                    return _asRoot ? "uid=0(root) gid=0(root)\r\n" : "uid=2000(shell) gid=2000(shell)\r\n";
+                case "cp":
+                    string source = StoragePath(PhonePath(folder, command[1]));
+                    if (command[1].StartsWith("/data/") && !_asRoot)
+                    {
+                        return "cp: " + command[1] + ": Permission denied\r\n";
+                    }
+                    if (source == null || !File.Exists(source) || target == null)
+                    {
+                        return "cp: " + command[1] + ": No such file or directory\r\n";
+                    }
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(source, target, true);
                     return "";
                 case "rm":
                     if (File.Exists(target))

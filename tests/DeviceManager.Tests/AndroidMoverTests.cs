@@ -79,5 +79,54 @@ namespace DeviceManager.Tests
                 Assert.Equal(new[] { "+3120001", "+3120002" }, moved.Contact.Select(c => c.CPhoneNumber.Single().Value));
             }
         }
+
+        [Fact]
+        public async Task MovesTwoPhotosABookAndAnArchiveOntoTheOtherPhonesStorage()
+        {
+            File.WriteAllText(Path.Combine(_folder, "source", "deviceinfo.json"), "{\"deviceName\":\"Old Pixel\"}");
+            File.WriteAllText(Path.Combine(_folder, "target", "deviceinfo.json"), "{\"deviceName\":\"New Pixel\"}");
+            string sdcard = Path.Combine(_folder, "source", "sdcard");
+            Directory.CreateDirectory(Path.Combine(sdcard, "DCIM", "Camera"));
+            Directory.CreateDirectory(Path.Combine(sdcard, "Books"));
+            Directory.CreateDirectory(Path.Combine(sdcard, "Download"));
+            File.WriteAllText(Path.Combine(sdcard, "DCIM", "Camera", "a.jpg"), "photo a");
+            File.WriteAllText(Path.Combine(sdcard, "DCIM", "Camera", "b.jpg"), "photo b");
+            File.WriteAllText(Path.Combine(sdcard, "Books", "tale.epub"), "a tale");
+            File.WriteAllText(Path.Combine(sdcard, "Download", "pack.zip"), "a pack");
+            using (var source = new EmulatedPhone(Path.Combine(_folder, "source"), "EMUMV03"))
+            using (var target = new EmulatedPhone(Path.Combine(_folder, "target"), "EMUMV04"))
+            {
+                source.Start();
+                target.Start();
+                await PhoneOnUsb.Connect("EMUMV03");
+                await PhoneOnUsb.Connect("EMUMV04");
+                AndroidDataCacheService.Instance.IsDeviceManagerModule = true;
+                AndroidDataCacheService.Instance.SetAllDataInvalid("EMUMV03");
+                var selected = new Dictionary<DataCategory, List<object>>();
+                foreach (var category in new[] { DataCategory.Photo, DataCategory.Books, DataCategory.Zip })
+                {
+                    var read = new DataCategoryBase(category, false, false);
+                    await AndroidDataCacheService.Instance.QueryData("EMUMV03", read);
+                    read.RegistCheckChangedEvent();
+                    read.IsChecked = true;
+                    selected[category] = read.GetSelectedItem(false);
+                }
+
+                var export = new ExportToDeviceService("EMUMV03", "EMUMV04", selected, EExportType.Android_To_Android_Native);
+                var finished = new TaskCompletionSource<bool>();
+                export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
+                export.StartExport();
+                Assert.Same(finished.Task, await Task.WhenAny(finished.Task, Task.Delay(120000)));
+
+                Assert.True(finished.Task.Result);
+                string moved = Path.Combine(_folder, "target", "sdcard");
+                Assert.Equal("photo a", File.ReadAllText(Path.Combine(moved, "DCIM", "Camera", "Camera", "a.jpg")));
+                Assert.Equal("photo b", File.ReadAllText(Path.Combine(moved, "DCIM", "Camera", "Camera", "b.jpg")));
+                Assert.Equal("a tale", File.ReadAllText(Path.Combine(moved, "Documents", "tale.epub")));
+                Assert.Equal("a pack", File.ReadAllText(Path.Combine(moved, "Archives", "pack.zip")));
+                // The packages pushed are removed once unpacked.
+                Assert.Empty(Directory.GetFiles(moved, "*.tar", SearchOption.AllDirectories));
+            }
+        }
     }
 }

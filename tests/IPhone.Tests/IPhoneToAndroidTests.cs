@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using AndroidPhone;
 using CommonServiceLocator;
+using DorlaNo.Parsers.Photo;
 using Backup.Tests;
 using Core.AndroidConnect.New.Info;
 using IPhoneConnector;
@@ -88,7 +89,7 @@ namespace IPhone.Tests
         }
 
         [Fact]
-        public async Task TheMoverReadsTheIPhonesCategoriesAndMovesContactsAndMessagesToTheAndroidPhone()
+        public async Task TheMoverReadsTheIPhonesCategoriesAndMovesContactsMessagesAPhotoAndAVideoToTheAndroidPhone()
         {
             TempFolder device = new TempFolder();
             BackupFolder data = new BackupFolder();
@@ -117,6 +118,8 @@ namespace IPhone.Tests
                     BackupFolder.Execute(sms, "INSERT INTO message VALUES (1, 'Hi Ann', NULL, 600000000000000000, 1, 1, 0), (2, 'Hi back', NULL, 600000100000000000, 0, 0, 0)");
                     BackupFolder.Execute(sms, "INSERT INTO chat_message_join VALUES (1, 1), (1, 2)");
                 }
+                device.File("DCIM/100APPLE/IMG_0001.JPG", "photo");
+                device.File("DCIM/100APPLE/IMG_0002.MOV", "video");
                 AppleDevice iphone = Connect(device, data);
                 var announced = new List<DataCategory>();
                 iphone.Data.EventSignleItemCompleted += c => { lock (announced) announced.Add(c); };
@@ -145,6 +148,12 @@ namespace IPhone.Tests
                     {
                         [DataCategory.Contacts] = iphone.Data.DContact.OfType<object>().ToList(),
                         [DataCategory.SMS] = iphone.Data.DMessage.OfType<object>().ToList(),
+                        // The camera roll as the photo page hands it (a video is a photo with IsVideo).
+                        [DataCategory.Photos] = new List<object>
+                        {
+                            new NewPhoto { FileName = "IMG_0001.JPG", FilePath = "/DCIM/100APPLE/IMG_0001.JPG", FileSize = 5 },
+                            new NewPhoto { FileName = "IMG_0002.MOV", FilePath = "/DCIM/100APPLE/IMG_0002.MOV", FileSize = 5 },
+                        },
                     };
                     bool? moved = null;
                     var export = new ExportToDeviceService(Serial, AndroidSerial, selected, EExportType.IOS_To_Android_Native);
@@ -155,6 +164,8 @@ namespace IPhone.Tests
                     var restored = phone.RestoredData.ToDictionary(p => p.Key, p => IMBDevice.Parser.ParseFrom(p.Value));
                     Assert.Equal(new[] { "+15550001", "+15550002" }, restored[DataCategory.ART_ADDRESS.ToString()].Contact.Select(c => c.CPhoneNumber.Single().Value).OrderBy(n => n));
                     Assert.Equal(new[] { "Hi Ann", "Hi back" }, restored[DataCategory.ART_CHAT.ToString()].SmsChat.Single().SmsMessage.Select(m => m.MName));
+                    Assert.Equal("photo", File.ReadAllText(Path.Combine(android, "sdcard", "DCIM", "Camera", "IMG_0001.JPG")));
+                    Assert.Equal("video", File.ReadAllText(Path.Combine(android, "sdcard", "DCIM", "Camera", "IMG_0002.MOV")));
                 }
             }
             finally

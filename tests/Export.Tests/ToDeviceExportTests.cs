@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using AndroidPhone;
 using Core.AndroidConnect.New;
 using Core.AndroidConnect.New.Info;
+using Newtonsoft.Json.Linq;
 using Project.AndroidData.Connect;
 using Project.AndroidData.Connect.Enums;
 using Project.Enums.Data;
@@ -77,6 +78,11 @@ namespace Export.Tests
                 var restored = phone.RestoredData.ToDictionary(p => p.Key, p => IMBDevice.Parser.ParseFrom(p.Value));
                 Assert.Equal("Ann", restored[DataCategory.ART_ADDRESS.ToString()].Contact.Single().CFullName.Value);
                 Assert.Equal("Hi Ann", restored[DataCategory.ART_CHAT.ToString()].SmsChat.Single().SmsMessage.Single().MName);
+                // Reading the phone afterwards shows them.
+                Assert.Equal("Ann", (string)JArray.Parse(File.ReadAllText(Path.Combine(_folder, "contacts.json"))).Single()["displayname"]["value"]);
+                var message = JArray.Parse(File.ReadAllText(Path.Combine(_folder, "sms.json"))).Single();
+                Assert.Equal("+15550001", (string)message["address"]);
+                Assert.Equal(2, (int)message["type"]);
                 string photo = Directory.GetFiles(Path.Combine(_folder, "sdcard"), "IMG_1.jpg", SearchOption.AllDirectories).Single();
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(photo));
                 Assert.Equal("Photos", Path.GetFileName(Path.GetDirectoryName(photo)));

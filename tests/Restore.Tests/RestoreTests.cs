@@ -124,6 +124,11 @@ namespace Restore.Tests
             IMBSMSChat chat = restored["SMS"].SmsChat.Single();
             Assert.Equal("+15550001", chat.CName);
             Assert.Equal(new[] { "Hi Ann", "Hi back" }, chat.SmsMessage.Select(s => s.MName).ToArray());
+            // Reading the phone afterwards shows them.
+            var contacts = JArray.Parse(File.ReadAllText(Path.Combine(_folder, "contacts.json")));
+            Assert.Equal(new[] { "Ann", "Bob" }, contacts.Select(c => (string)c["displayname"]["value"]));
+            Assert.Equal("+15550002", (string)contacts[1]["phoneData"].Single()["value"]);
+            Assert.Equal(new[] { "Hi Ann", "Hi back" }, JArray.Parse(File.ReadAllText(Path.Combine(_folder, "sms.json"))).Select(m => (string)m["body"]));
             var wifi = JArray.Parse(File.ReadAllText(Path.Combine(_folder, "wifi.json"))).Single();
             Assert.Equal("Home", (string)wifi["name"]);
             Assert.Equal("secret12", (string)wifi["password"]);

@@ -9,6 +9,7 @@ using Core.AndroidConnect.New.Info;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Tool;
 using Project.Enums.Data;
+using Service.Android.Device;
 using Service.Export.Enums;
 using Service.Export.ExportService.Android;
 using Tests.Shared;
@@ -77,6 +78,30 @@ namespace DeviceManager.Tests
                 var moved = IMBDevice.Parser.ParseFrom(target.RestoredData.Single().Value);
                 Assert.Equal(new[] { "Cy Moe", "Di Lo" }, moved.Contact.Select(c => c.CFullName.Value));
                 Assert.Equal(new[] { "+3120001", "+3120002" }, moved.Contact.Select(c => c.CPhoneNumber.Single().Value));
+            }
+        }
+
+        /// <summary>
+        /// What the pairing page lists (DoubleDeviceNotConnectViewModel.SetAllDevices): each phone with
+        /// its first storage's free and total space. The page itself is not opened: its device text
+        /// format is a language text, which no application gives under Mono.
+        /// </summary>
+        [Fact]
+        public async Task ThePairingPageHasTheStorageOfTwoPhonesWhoseInfoListsNone()
+        {
+            File.WriteAllText(Path.Combine(_folder, "source", "deviceinfo.json"), "{\"deviceName\":\"Old Pixel\"}");
+            File.WriteAllText(Path.Combine(_folder, "target", "deviceinfo.json"), "{\"deviceName\":\"New Pixel\"}");
+            using (var source = new EmulatedPhone(Path.Combine(_folder, "source"), "EMUMV05"))
+            using (var target = new EmulatedPhone(Path.Combine(_folder, "target"), "EMUMV06"))
+            {
+                source.Start();
+                target.Start();
+                await PhoneOnUsb.Connect("EMUMV05");
+                await PhoneOnUsb.Connect("EMUMV06");
+
+                var phones = AndroidDeviceTool.Instance.GetAllAdbDevice().Where(d => d.SerialNumber == "EMUMV05" || d.SerialNumber == "EMUMV06").ToList();
+                Assert.Equal(new[] { "New Pixel", "Old Pixel" }, phones.Select(d => d.DeviceInfo.deviceName).OrderBy(n => n));
+                Assert.All(phones, d => Assert.InRange(d.DeviceInfo.storageDataList.FirstOrDefault().available, 1, d.DeviceInfo.storageDataList.First().totalSize));
             }
         }
 

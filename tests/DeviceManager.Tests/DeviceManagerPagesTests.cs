@@ -27,7 +27,8 @@ using Prism.Events;
 using Prism.Regions;
 using Project.Enums.Control;
 using Project.Enums.Data;
-using Service.Android.Connection;
+using Service.Export.ExportService;
+using Service.Export.ExportService.Android;
 using Tests.Shared;
 using Utilities.Config;
 using Xunit;
@@ -155,12 +156,15 @@ namespace DeviceManager.Tests
             var state = Handed<ModuleParameterBase>();
             var tiles = new DataCategoryBase(DataCategory.DataManager, false, false);
             tiles.Child.Add(new DataCategoryBase(tile, false, false) { Parent = tiles });
-            foreach (var value in new object[] { serialNumber, tiles, tile })
-            {
-                state.GetType().GetProperties().First(p => p.PropertyType == value.GetType() && p.Name.StartsWith(value is string ? "DeviceNumber" : "Selected"))
-                    .SetValue(state, value);
-            }
+            Set(state, "DeviceNumber", serialNumber);
+            Set(state, "SelectedCategory", tiles);
+            Set(state, "SelectedDataCategory", tile);
             return state;
+        }
+
+        private static void Set(object state, string name, object value)
+        {
+            state.GetType().GetProperty(name).SetValue(state, value);
         }
 
         private static T Open<T>(NavigationName name, object state)
@@ -185,13 +189,18 @@ namespace DeviceManager.Tests
         }
 
         /// <summary>
-        /// The transfer page the last navigation opened, run to its end.
+        /// What the file page hands on (its files under Files) run by the service its transfer page
+        /// starts for it (the page's view does not load here), to its end.
         /// </summary>
-        private static void Transfer(NavigationName name)
+        private static bool TransferFiles(string serialNumber, object file1, object file2, string folder)
         {
-            var page = OpenNext<INavigationAware>(name);
-            Until(() => Last.Source == NavigationName.Transmission_Transmission.ToString());
-            _pages.Leave(page);
+            var files = new Dictionary<DataCategory, List<object>> { { DataCategory.Files, new List<object> { file1, file2 }.FindAll(f => f != null) } };
+            var export = folder == null ? new ExportToPCService(serialNumber, files) : (ExportBase)new ExportToDeviceService(serialNumber, files, folder);
+            var finished = new TaskCompletionSource<bool>();
+            export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
+            export.StartExport();
+            Assert.True(finished.Task.Wait(60000));
+            return finished.Task.Result;
         }
 
         /// <summary>
@@ -315,6 +324,53 @@ namespace DeviceManager.Tests
                     Assert.Equal(1, ((AndroidPermissionParameter)PageWindows.Opened[1].Value[DialogWindowParameter.apiLevelRef.ToString()]).checkPermissionType);
                 }
                 _pages.Leave(page);
+            }
+        }
+
+        [Fact]
+        public async Task AnAlbumMadeUnderThePhotoTileIsMadeOnThePhone()
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera"));
+            File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera", "beach.jpg"), "jpeg");
+            using (await Connect("EMUALBUM"))
+            {
+                var page = OpenDataPage("EMUALBUM", DataCategory.Photo);
+                PageWindows.Reset((window, parameters) => new DialogWindowResult
+                {
+                    Result = true,
+                    Parameters = new Prism.Services.Dialogs.DialogParameters { { DialogWindowParameter.Result.ToString(), "Trips" } }
+                });
+
+                ((Prism.Commands.DelegateCommand)page.GetType().GetProperty("AddAlbumCommand").GetValue(page)).Execute(null);
+
+                Assert.True(Directory.Exists(Path.Combine(_folder, "phone", "sdcard", "Trips")));
+                _pages.Leave(page);
+            }
+        }
+
+        /// <summary>
+        /// The file page hands on the files checked in the folder it lists, or the computer's files
+        /// chosen for the folder open, once the unregistered program's count of them allows (none
+        /// here: the licence stand-in refuses).
+        /// </summary>
+        [Fact]
+        public async Task TheFileManagersFilesAreWrittenToThePcAndAPcFileImportedIntoDownloadLandsThere()
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "Documents"));
+            Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "Download"));
+            File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Documents", "a.txt"), "alpha");
+            File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Documents", "b.txt"), "beta");
+            File.WriteAllText(Path.Combine(_folder, "pc", "notes.txt"), "notes");
+            using (await Connect("EMUDMFILES"))
+            {
+                var documents = new DataCategoryBase(DataCategory.Files, false, false);
+                new AndroidDataService("EMUDMFILES").FQuery(documents, "/storage/emulated/0/Documents");
+
+                Assert.True(TransferFiles("EMUDMFILES", documents.Child[0].OriginalData, documents.Child[1].OriginalData, null));
+                Assert.Equal(new[] { "alpha", "beta" }, Directory.GetFiles(ExportBase.ExportPath, "*.txt", SearchOption.AllDirectories).OrderBy(f => f).Select(File.ReadAllText));
+                Assert.True(TransferFiles("EMUDMFILES", Path.Combine(_folder, "pc", "notes.txt"), null, "/storage/emulated/0/Download/"));
+
+                Assert.Equal("notes", File.ReadAllText(Path.Combine(_folder, "phone", "sdcard", "Download", "notes.txt")));
             }
         }
     }

@@ -1,12 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Threading.Tasks;
+using AndroidPhone;
 using CommonServiceLocator;
+using Core.AndroidConnect.New.Info;
+using Module.Base.Model;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
 using Module.Base.Model.Parameter;
+using Module.Base.Model.Parameter.Dialog.Permission;
+using Module.Base.Tool;
 using Module.Base.ViewModel.CommonControl;
 using Module.Base.ViewModel.CommonControl.DataDisplayed;
 using Module.DeviceManager;
@@ -19,17 +27,21 @@ using Prism.Events;
 using Prism.Regions;
 using Project.Enums.Control;
 using Project.Enums.Data;
+using Service.Export.ExportService;
+using Service.Export.ExportService.Android;
 using Tests.Shared;
+using Utilities.Config;
 using Xunit;
 
 namespace DeviceManager.Tests
 {
     /// <summary>
     /// The device manager's pages as its container registers them: the module's state reaches each
-    /// tool and the tools' next pages, and the data page hands on what is checked.
+    /// tool and the tools' next pages, and the data page hands on what is checked; the data and
+    /// file pages, opened as the device home opens them, work the emulated phone's data.
     /// </summary>
     [Collection("EmulatedPhone")]
-    public class DeviceManagerPagesTests
+    public class DeviceManagerPagesTests : IDisposable
     {
         private sealed class Navigation
         {
@@ -71,7 +83,125 @@ namespace DeviceManager.Tests
             _pages = new ModulePages(new ModuleContainerDeviceManager());
         }
 
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "dmp-" + Guid.NewGuid().ToString("N"));
+        private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
+        private readonly string _savedExportFolder = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath);
+
+        public DeviceManagerPagesTests()
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "phone"));
+            Directory.CreateDirectory(Path.Combine(_folder, "pc"));
+            File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
+            File.WriteAllText(Path.Combine(_folder, "phone", "deviceinfo.json"), "{\"deviceName\":\"DM Pixel\",\"deviceBrand\":\"google\"}");
+            File.WriteAllText(Path.Combine(_folder, "phone", "sms.json"),
+                "[{\"id\":1,\"threadId\":1,\"address\":\"+4670001\",\"body\":\"Hej\",\"date\":1700000000000,\"type\":1}," +
+                "{\"id\":2,\"threadId\":2,\"address\":\"+4670002\",\"body\":\"Tack\",\"date\":1700000100000,\"type\":2}]");
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, Path.Combine(_folder, "pc"), true);
+            PageWindows.Install();
+            PageWindows.Reset();
+        }
+
+        public void Dispose()
+        {
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, _savedExportFolder, true);
+            File.Delete(_apk);
+            Directory.Delete(_folder, true);
+        }
+
         private static Navigation Last => _locator.Requests.Last();
+
+        private static void Until(Func<bool> done)
+        {
+            for (int i = 0; i < 600 && !done(); i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.True(done());
+        }
+
+        /// <summary>
+        /// The emulated phone on USB; disposed, it is unplugged, so that no later page meets it.
+        /// </summary>
+        private sealed class Phone : IDisposable
+        {
+            public EmulatedPhone Emulated;
+
+            public void Dispose()
+            {
+                PhoneOnUsb.PlugIn(Emulated.SerialNumber, true).Wait();
+                Emulated.Dispose();
+            }
+        }
+
+        private async Task<Phone> Connect(string serialNumber, string brand = "GOOGLE")
+        {
+            PhoneOnUsb.StartMonitor();
+            var phone = new Phone { Emulated = new EmulatedPhone(Path.Combine(_folder, "phone"), serialNumber) };
+            phone.Emulated.Start();
+            // The brand is the one Windows reports for the USB device.
+            (await PhoneOnUsb.Connect(serialNumber)).Brand = brand;
+            AndroidDataCacheService.Instance.IsDeviceManagerModule = true;
+            AndroidDataCacheService.Instance.SetAllDataInvalid(serialNumber);
+            return phone;
+        }
+
+        /// <summary>
+        /// The module's state as the menu hands it on, with what the device home sets on a tile's
+        /// click: the phone, the tiles and the one clicked.
+        /// </summary>
+        private static ModuleParameterBase State(string serialNumber, DataCategory tile)
+        {
+            var main = (NavigationBarViewModel)_pages.Open(NavigationName.MainView.ToString(), new NavigationParameters());
+            main.CommandLoaded.Execute(null);
+            var state = Handed<ModuleParameterBase>();
+            var tiles = new DataCategoryBase(DataCategory.DataManager, false, false);
+            tiles.Child.Add(new DataCategoryBase(tile, false, false) { Parent = tiles });
+            Set(state, "DeviceNumber", serialNumber);
+            Set(state, "SelectedCategory", tiles);
+            Set(state, "SelectedDataCategory", tile);
+            return state;
+        }
+
+        private static void Set(object state, string name, object value)
+        {
+            state.GetType().GetProperty(name).SetValue(state, value);
+        }
+
+        private static T Open<T>(NavigationName name, object state)
+        {
+            return (T)_pages.Open(name.ToString(), new NavigationParameters { { NavigationParameter.Param.ToString(), state } });
+        }
+
+        /// <summary>
+        /// The data page of the tile, once it has read the tile's data from the phone.
+        /// </summary>
+        private static DataDisplayedViewModel OpenDataPage(string serialNumber, DataCategory tile)
+        {
+            var state = State(serialNumber, tile);
+            var page = Open<DataDisplayedViewModel>(NavigationName.Datamanger_OperationPage, state);
+            Until(() => page.SelectedCategory?.IsDataLoaded == true && !page.IsLoadingData);
+            return page;
+        }
+
+        private static void Click(DataDisplayedViewModel page, ToolButtonType button)
+        {
+            page.OnToolButtonClick(page.ToolButtons.Single(b => b.ButtonType == button));
+        }
+
+        /// <summary>
+        /// What the file page hands on (its files under Files) run by the service its transfer page
+        /// starts for it (the page's view does not load here), to its end.
+        /// </summary>
+        private static bool TransferFiles(string serialNumber, object file1, object file2, string folder)
+        {
+            var files = new Dictionary<DataCategory, List<object>> { { DataCategory.Files, new List<object> { file1, file2 }.FindAll(f => f != null) } };
+            var export = folder == null ? new ExportToPCService(serialNumber, files) : (ExportBase)new ExportToDeviceService(serialNumber, files, folder);
+            var finished = new TaskCompletionSource<bool>();
+            export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
+            export.StartExport();
+            Assert.True(finished.Task.Wait(60000));
+            return finished.Task.Result;
+        }
 
         /// <summary>
         /// Opens the page the last navigation asked for, with what it handed on.
@@ -151,6 +281,97 @@ namespace DeviceManager.Tests
             var handed = typeof(DataDisplayedViewModel).GetMethod("GetSelectData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { false });
 
             Assert.Equal(checkedPhotos, (List<DataItemBase>)handed);
+        }
+
+        [Theory]
+        [InlineData(DataCategory.Messages, NavigationName.DisplayedChatView, new[] { ToolButtonType.Transfer, ToolButtonType.Delete })]
+        [InlineData(DataCategory.Whatsapp, NavigationName.DisplayedWhatsAppChatView, new[] { ToolButtonType.Transfer, ToolButtonType.Delete, ToolButtonType.TransferToDevice })]
+        public async Task TheMessagesAndWhatsappTilesOpenTheirChatViewsWithTheirButtons(DataCategory tile, NavigationName view, ToolButtonType[] buttons)
+        {
+            using (await Connect("EMUDM" + tile))
+            {
+                var page = OpenDataPage("EMUDM" + tile, tile);
+
+                Assert.Equal(view.ToString(), _locator.Requests.Last(r => r.Source.StartsWith("Displayed")).Source);
+                Assert.Subset(new HashSet<ToolButtonType>(page.ToolButtons.Select(b => b.ButtonType)), new HashSet<ToolButtonType>(buttons));
+                Assert.Equal(tile == DataCategory.Messages ? 2 : 0, page.SelectedCategory.Child.Count);
+                _pages.Leave(page);
+            }
+        }
+
+        [Theory]
+        [InlineData("GOOGLE")]
+        [InlineData("Xiaomi")]
+        public async Task DeletingAMessageFirstAsksToBecomeTheDefaultSmsAppAndIsRefusedOnXiaomi(string brand)
+        {
+            using (await Connect("EMUDEL" + brand, brand))
+            {
+                var page = OpenDataPage("EMUDEL" + brand, DataCategory.Messages);
+                page.SelectedCategory.Child.First().IsChecked = true;
+
+                Click(page, ToolButtonType.Delete);
+
+                var opened = PageWindows.Opened.Select(o => o.Key).ToList();
+                if (brand == "Xiaomi")
+                {
+                    // The refusal follows the confirmation, and nothing is asked of the phone.
+                    Assert.Equal(new List<DialogWindowName> { DialogWindowName.ConfirmationView, DialogWindowName.ConfirmationView }, opened);
+                    Assert.Equal("NotSupport_MIMessage", ((ConfirmWindowParameter)PageWindows.Opened[1].Value[DialogWindowParameter.ConfirmMessage.ToString()]).description);
+                }
+                else
+                {
+                    Assert.Equal(new List<DialogWindowName> { DialogWindowName.ConfirmationView, DialogWindowName.AndroidPermission, DialogWindowName.DeviceCacheDialog, DialogWindowName.AndroidPermission }, opened);
+                    Assert.Equal(1, ((AndroidPermissionParameter)PageWindows.Opened[1].Value[DialogWindowParameter.apiLevelRef.ToString()]).checkPermissionType);
+                }
+                _pages.Leave(page);
+            }
+        }
+
+        [Fact]
+        public async Task AnAlbumMadeUnderThePhotoTileIsMadeOnThePhone()
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera"));
+            File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera", "beach.jpg"), "jpeg");
+            using (await Connect("EMUALBUM"))
+            {
+                var page = OpenDataPage("EMUALBUM", DataCategory.Photo);
+                PageWindows.Reset((window, parameters) => new DialogWindowResult
+                {
+                    Result = true,
+                    Parameters = new Prism.Services.Dialogs.DialogParameters { { DialogWindowParameter.Result.ToString(), "Trips" } }
+                });
+
+                ((Prism.Commands.DelegateCommand)page.GetType().GetProperty("AddAlbumCommand").GetValue(page)).Execute(null);
+
+                Assert.True(Directory.Exists(Path.Combine(_folder, "phone", "sdcard", "Trips")));
+                _pages.Leave(page);
+            }
+        }
+
+        /// <summary>
+        /// The file page hands on the files checked in the folder it lists, or the computer's files
+        /// chosen for the folder open, once the unregistered program's count of them allows (none
+        /// here: the licence stand-in refuses).
+        /// </summary>
+        [Fact]
+        public async Task TheFileManagersFilesAreWrittenToThePcAndAPcFileImportedIntoDownloadLandsThere()
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "Documents"));
+            Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "Download"));
+            File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Documents", "a.txt"), "alpha");
+            File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Documents", "b.txt"), "beta");
+            File.WriteAllText(Path.Combine(_folder, "pc", "notes.txt"), "notes");
+            using (await Connect("EMUDMFILES"))
+            {
+                var documents = new DataCategoryBase(DataCategory.Files, false, false);
+                new AndroidDataService("EMUDMFILES").FQuery(documents, "/storage/emulated/0/Documents");
+
+                Assert.True(TransferFiles("EMUDMFILES", documents.Child[0].OriginalData, documents.Child[1].OriginalData, null));
+                Assert.Equal(new[] { "alpha", "beta" }, Directory.GetFiles(ExportBase.ExportPath, "*.txt", SearchOption.AllDirectories).OrderBy(f => f).Select(File.ReadAllText));
+                Assert.True(TransferFiles("EMUDMFILES", Path.Combine(_folder, "pc", "notes.txt"), null, "/storage/emulated/0/Download/"));
+
+                Assert.Equal("notes", File.ReadAllText(Path.Combine(_folder, "phone", "sdcard", "Download", "notes.txt")));
+            }
         }
     }
 }

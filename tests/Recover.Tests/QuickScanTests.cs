@@ -20,7 +20,7 @@ namespace Recover.Tests
     /// <summary>
     /// Recover's quick scan of a phone on USB: the phone's contacts and messages, read from the
     /// emulated phone's helper app as the scan page reads them, then written to the computer as
-    /// the transfer page writes them.
+    /// the transfer page writes them; LINE's attachments, read through adb's "ls -R".
     /// </summary>
     [Collection("Recover pages")]
     public class QuickScanTests : IDisposable
@@ -52,6 +52,13 @@ namespace Recover.Tests
             File.WriteAllText(Path.Combine(_folder, "sms.json"),
                 "[{\"id\":11,\"threadId\":5,\"address\":\"+15550101\",\"body\":\"Lunch at noon?\",\"date\":1700000000000,\"type\":1}," +
                 "{\"id\":12,\"threadId\":5,\"address\":\"+15550101\",\"body\":\"Yes, see you\",\"date\":1700000060000,\"type\":2}]");
+            // LINE's attachments: a chat's photo and a sticker (listed with "ls -R"), and a file elsewhere in its folder.
+            string line = Path.Combine(_folder, "sdcard", "Android", "data", "jp.naver.line.android", "files");
+            Directory.CreateDirectory(Path.Combine(line, "chats", "room1"));
+            Directory.CreateDirectory(Path.Combine(line, "stickers", "pack"));
+            File.WriteAllText(Path.Combine(line, "chats", "room1", "pic.jpg"), "jpeg");
+            File.WriteAllText(Path.Combine(line, "stickers", "pack", "wave.png"), "png");
+            File.WriteAllText(Path.Combine(line, "settings.dat"), "other");
             using (var phone = new EmulatedPhone(_folder, "EMUQR01"))
             {
                 phone.Start();
@@ -61,9 +68,11 @@ namespace Recover.Tests
                 var service = new AndroidDataService("EMUQR01");
                 var contacts = new DataCategoryBase(DataCategory.Contact);
                 var messages = new DataCategoryBase(DataCategory.Message);
+                var lineFiles = new DataCategoryBase(DataCategory.LineAttachment);
 
                 service.QueryData(contacts, false, true);
                 service.QueryData(messages, false, true);
+                service.QueryData(lineFiles, false, true);
 
                 var people = contacts.Child.Cast<DataContact>().ToList();
                 Assert.Equal(new[] { "Ann Lee", "+15550102" }, people.Select(c => c.FullName));
@@ -72,6 +81,7 @@ namespace Recover.Tests
                 Assert.Equal("+15550101", chat.Title);
                 Assert.Equal(new[] { "Lunch at noon?", "Yes, see you" }, chat.Child.Cast<DataChat>().Select(m => m.MsgText));
                 Assert.Equal(new[] { false, true }, chat.Child.Cast<DataChat>().Select(m => m.IsOneself));
+                Assert.Equal(new[] { "pic.jpg", "wave.png" }, lineFiles.Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));
 
                 // Everything checked, the transfer page hands it to the export to the computer.
                 foreach (var category in new[] { contacts, messages })

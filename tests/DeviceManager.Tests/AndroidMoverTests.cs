@@ -78,6 +78,8 @@ namespace DeviceManager.Tests
                 var moved = IMBDevice.Parser.ParseFrom(target.RestoredData.Single().Value);
                 Assert.Equal(new[] { "Cy Moe", "Di Lo" }, moved.Contact.Select(c => c.CFullName.Value));
                 Assert.Equal(new[] { "+3120001", "+3120002" }, moved.Contact.Select(c => c.CPhoneNumber.Single().Value));
+                await PhoneOnUsb.PlugIn("EMUMV01", true);
+                await PhoneOnUsb.PlugIn("EMUMV02", true);
             }
         }
 
@@ -102,6 +104,8 @@ namespace DeviceManager.Tests
                 var phones = AndroidDeviceTool.Instance.GetAllAdbDevice().Where(d => d.SerialNumber == "EMUMV05" || d.SerialNumber == "EMUMV06").ToList();
                 Assert.Equal(new[] { "New Pixel", "Old Pixel" }, phones.Select(d => d.DeviceInfo.deviceName).OrderBy(n => n));
                 Assert.All(phones, d => Assert.InRange(d.DeviceInfo.storageDataList.FirstOrDefault().available, 1, d.DeviceInfo.storageDataList.First().totalSize));
+                await PhoneOnUsb.PlugIn("EMUMV05", true);
+                await PhoneOnUsb.PlugIn("EMUMV06", true);
             }
         }
 
@@ -151,6 +155,8 @@ namespace DeviceManager.Tests
                 Assert.Equal("a pack", File.ReadAllText(Path.Combine(moved, "Archives", "pack.zip")));
                 // The packages pushed are removed once unpacked.
                 Assert.Empty(Directory.GetFiles(moved, "*.tar", SearchOption.AllDirectories));
+                await PhoneOnUsb.PlugIn("EMUMV03", true);
+                await PhoneOnUsb.PlugIn("EMUMV04", true);
             }
         }
     }

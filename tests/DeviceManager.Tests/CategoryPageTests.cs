@@ -79,6 +79,7 @@ namespace DeviceManager.Tests
                 Assert.Equal("Dentist", ((DataCalendar)home.Child.Single()).Title);
                 Assert.Equal("beach.jpg", ((DataPhoto)photos.Child.Single().Child.Single()).FileName);
                 Assert.Equal(1, calls.ItemCount);
+                await PhoneOnUsb.PlugIn("EMUDM01", true);
             }
         }
     }

@@ -45,6 +45,11 @@ namespace DeviceManager.Tests
 
         public void Dispose()
         {
+            // Unplugged, the phone leaves the program's list, which the pairing pages read.
+            if (_serial != null)
+            {
+                PhoneOnUsb.PlugIn(_serial, true).Wait();
+            }
             File.Delete(_apk);
             Directory.Delete(_folder, true);
         }

@@ -1152,7 +1152,14 @@ namespace AndroidPhone
                     bool folder = from != null && Directory.Exists(from);
                     if (to != null && (folder || File.Exists(from)) && !File.Exists(to) && !Directory.Exists(to))
                     {
-                        if (folder) Directory.Move(from, to); else File.Move(from, to);
+                        if (folder)
+                        {
+                            Directory.Move(from, to);
+                        }
+                        else
+                        {
+                            File.Move(from, to);
+                        }
                     }
                     ReplyText(context, to != null && (File.Exists(to) || Directory.Exists(to)) ? "0000" : "0001");
                     return;

@@ -81,8 +81,9 @@ namespace DeviceManager.Tests
         }
 
         [Fact]
-        public async Task DeletingAPhotoAMessageAContactAndACallRemovesThemFromThePhone()
+        public async Task DeletingAPhotoAMessageAContactACallAndAnEventRemovesThemFromThePhone()
         {
+            File.WriteAllText(FolderFile("calendar.json"), "[{\"id\":3,\"name\":\"Home\",\"events\":[{\"id\":9,\"title\":\"Dentist\",\"start\":1700000000000,\"end\":1700003600000}]}]");
             File.WriteAllText(Path.Combine(_folder, "sdcard", "DCIM", "Camera", "beach.jpg"), "jpeg");
             File.WriteAllText(Path.Combine(_folder, "sdcard", "DCIM", "Camera", "dune.jpg"), "jpeg");
             File.WriteAllText(FolderFile("sms.json"),
@@ -96,17 +97,20 @@ namespace DeviceManager.Tests
                 var messages = await Read(DataCategory.Message);
                 var contacts = await Read(DataCategory.Contact);
                 var calls = await Read(DataCategory.CallLog);
+                var calendar = await Read(DataCategory.Calendar);
                 var service = new AndroidDataService(_serial);
 
                 Assert.True(service.DeleteData(photos.Child.Single().Child.Where(p => ((DataPhoto)p).FileName == "dune.jpg").ToList(), DataCategory.LocalPhoto));
                 Assert.True(service.DeleteData(new List<DataItemBase> { messages.Child.Single().Child.Single(m => ((DataChat)m).MsgText == "Tack") }, DataCategory.Message));
                 Assert.True(service.DeleteData(contacts.Child.Where(c => ((DataContact)c).FullName == "Al Fry").ToList(), DataCategory.Contact));
                 Assert.True(service.DeleteData(calls.Child.Single(c => ((DataCallLog)c).PhoneNumber == "+4670004").Child.ToList(), DataCategory.CallLog));
+                Assert.True(service.DeleteData(calendar.Child.Single().Child.ToList(), DataCategory.Calendar));
 
                 Assert.Equal(new[] { "beach.jpg" }, Directory.GetFiles(Path.Combine(_folder, "sdcard", "DCIM", "Camera")).Select(Path.GetFileName));
                 Assert.Equal(new[] { "Hej" }, JArray.Parse(File.ReadAllText(FolderFile("sms.json"))).Select(m => (string)m["body"]));
                 Assert.Equal(new[] { "Bo Ek" }, JArray.Parse(File.ReadAllText(FolderFile("contacts.json"))).Select(c => (string)c["displayname"]["value"]));
                 Assert.Equal(new[] { "+4670003" }, JArray.Parse(File.ReadAllText(FolderFile("calllog.json"))).Select(c => (string)c["number"]));
+                Assert.Empty(JArray.Parse(File.ReadAllText(FolderFile("calendar.json"))).Single()["events"]);
             }
         }
 

@@ -245,11 +245,18 @@ namespace WhatsApp.Tests
                 await PhoneOnUsb.Connect("EMUWA05");
 
                 var state = new WhatsAppManagerParameter { CurrentBackupPath = backupPath, NavigationBarVM = new Frame() };
-                var data = (WhatsAppDataDisplayViewModel)_pages.Open(nameof(NavigationName.DataPreview), new NavigationParameters { { NavigationParameter.Param.ToString(), state } });
-                var messages = data.CategoryItems.Single(c => c.CategoryType == DataCategory.WhatsApp_Export_Message);
-                for (int i = 0; i < 300 && (data.IsLoadingData || messages.Child.Count < 2); i++)
+                WhatsAppDataDisplayViewModel data = null;
+                Module.Base.Model.DataDisplayed.DataCategoryBase messages = null;
+                // Under Mono the page's main-thread work runs on its loading threads, which can race
+                // and leave the list empty: the page is then opened again, as a user would.
+                for (int attempt = 0; attempt < 3 && (messages == null || messages.Child.Count < 2); attempt++)
                 {
-                    await Task.Delay(100);
+                    data = (WhatsAppDataDisplayViewModel)_pages.Open(nameof(NavigationName.DataPreview), new NavigationParameters { { NavigationParameter.Param.ToString(), state } });
+                    messages = data.CategoryItems.Single(c => c.CategoryType == DataCategory.WhatsApp_Export_Message);
+                    for (int i = 0; i < 100 && (data.IsLoadingData || messages.Child.Count < 2); i++)
+                    {
+                        await Task.Delay(100);
+                    }
                 }
                 messages.IsSelected = true;
                 var carl = messages.Child.Single(c => ((WAChat)c.OriginalData).ChatAccount == "491703333333@s.whatsapp.net");

@@ -1523,7 +1523,7 @@ namespace AndroidPhone
                 contacts.Add(new JObject
                 {
                     ["id"] = NextId(contacts).ToString(),
-                    ["displayname"] = new JObject { ["value"] = Text(Messages(contact, 2).FirstOrDefault(), 2) },
+                    ["displayname"] = new JObject { ["value"] = Text(Messages(contact, 2).FirstOrDefault(), 2) ?? DisplayName(contact) },
                     ["phoneData"] = new JArray(Messages(contact, 12).Select(n => new JObject { ["lable"] = Text(n, 1), ["value"] = Text(n, 2) })),
                     ["emailData"] = new JArray(Messages(contact, 13).Select(n => new JObject { ["lable"] = Text(n, 1), ["value"] = Text(n, 2) }))
                 });
@@ -1586,6 +1586,16 @@ namespace AndroidPhone
                     WriteJson(data.n, data.d);
                 }
             }
+        }
+
+        /// <summary>
+        /// The display name a phone makes of a contact's first, middle and last names (3, 4, 5)
+        /// when it has no full name; none when it has no name parts.
+        /// </summary>
+        private static string DisplayName(List<KeyValuePair<int, object>> contact)
+        {
+            string name = string.Join(" ", new[] { 3, 4, 5 }.Select(n => Text(Messages(contact, n).FirstOrDefault(), 2)).Where(p => !string.IsNullOrEmpty(p)));
+            return name.Length == 0 ? null : name;
         }
 
         /// <summary>

@@ -93,7 +93,7 @@ namespace Backup.Tests
                 SMSChatModel person = sms.SMSItemList.Single(c => c.ChatId == 1);
                 Assert.Equal("+491701111111", person.ContactName);
                 Assert.Equal(new[] { 1, 2 }, person.MsgModelList.Select(m => m.RowId).ToArray());
-                Assert.Equal(600000100000000000, person.LastMsgDate);
+                Assert.Equal(1578307300000, person.LastMsgDate);
                 SMSMessageModel sent = person.MsgModelList[1];
                 Assert.Equal(1, sent.IsFromMe);
                 SMSAttachmentModel jpeg = Assert.Single(sent.AttachmentList);

@@ -11,6 +11,9 @@ using Backup.Tests;
 using Core.AndroidConnect.New.Info;
 using IPhoneConnector;
 using Module.Base.Model;
+using Module.Base.Model.DataDisplayed;
+using Module.Base.Model.DataDisplayed.Data;
+using Module.Base.Tool;
 using Project.DB.WhatsApp.Entity;
 using Project.DB.WhatsApp.Model;
 using Prism.Events;
@@ -55,6 +58,7 @@ namespace IPhone.Tests
 
         static IPhoneToAndroidTests()
         {
+            WpfTypesForMono.Install();
             Locator locator = new Locator();
             ServiceLocator.SetLocatorProvider(() => locator);
         }
@@ -103,9 +107,9 @@ namespace IPhone.Tests
                     BackupFolder.Execute(book, "CREATE TABLE ABPerson (ROWID INTEGER PRIMARY KEY, First TEXT, Last TEXT)");
                     BackupFolder.Execute(book, "CREATE TABLE ABMultiValue (UID INTEGER PRIMARY KEY, record_id INTEGER, property INTEGER, identifier INTEGER, label INTEGER, value TEXT)");
                     BackupFolder.Execute(book, "CREATE TABLE ABMultiValueLabel (value TEXT)");
-                    BackupFolder.Execute(book, "INSERT INTO ABPerson VALUES (1, 'Ann', 'Lee'), (2, 'Bob', NULL)");
+                    BackupFolder.Execute(book, "INSERT INTO ABPerson VALUES (1, 'Ann', 'Lee'), (2, 'Bob', NULL), (3, 'Cy', 'Park')");
                     BackupFolder.Execute(book, "INSERT INTO ABMultiValueLabel VALUES ('_$!<Mobile>!$_')");
-                    BackupFolder.Execute(book, "INSERT INTO ABMultiValue VALUES (1, 1, 3, 0, 1, '+15550001'), (2, 2, 3, 0, 1, '+15550002')");
+                    BackupFolder.Execute(book, "INSERT INTO ABMultiValue VALUES (1, 1, 3, 0, 1, '+15550001'), (2, 2, 3, 0, 1, '+15550002'), (3, 3, 3, 0, 1, '+15550003')");
                 }
                 using (var sms = BackupFolder.Open(data.StoredFile(BackupFolder.Key("HomeDomain", "Library/SMS/sms.db"))))
                 {
@@ -114,9 +118,9 @@ namespace IPhone.Tests
                     BackupFolder.Execute(sms, "CREATE TABLE chat_message_join (chat_id INTEGER, message_id INTEGER)");
                     BackupFolder.Execute(sms, "CREATE TABLE attachment (ROWID INTEGER PRIMARY KEY, filename TEXT, mime_type TEXT, created_date INTEGER, transfer_name TEXT)");
                     BackupFolder.Execute(sms, "CREATE TABLE message_attachment_join (message_id INTEGER, attachment_id INTEGER)");
-                    BackupFolder.Execute(sms, "INSERT INTO chat VALUES (1, '+15550001', 45, '')");
-                    BackupFolder.Execute(sms, "INSERT INTO message VALUES (1, 'Hi Ann', NULL, 600000000000000000, 1, 1, 0), (2, 'Hi back', NULL, 600000100000000000, 0, 0, 0)");
-                    BackupFolder.Execute(sms, "INSERT INTO chat_message_join VALUES (1, 1), (1, 2)");
+                    BackupFolder.Execute(sms, "INSERT INTO chat VALUES (1, '+15550001', 45, ''), (2, '+15550003', 45, '')");
+                    BackupFolder.Execute(sms, "INSERT INTO message VALUES (1, 'Hi Ann', NULL, 600000000000000000, 1, 1, 0), (2, 'Hi back', NULL, 600000100000000000, 0, 0, 0), (3, 'Hi Cy', NULL, 700000000000000000, 1, 1, 0)");
+                    BackupFolder.Execute(sms, "INSERT INTO chat_message_join VALUES (1, 1), (1, 2), (2, 3)");
                 }
                 device.File("DCIM/100APPLE/IMG_0001.JPG", "photo");
                 device.File("DCIM/100APPLE/IMG_0002.MOV", "video");
@@ -134,7 +138,7 @@ namespace IPhone.Tests
 
                 Assert.Subset(new HashSet<DataCategory>(announced), new HashSet<DataCategory> { DataCategory.Music, DataCategory.Photos, DataCategory.Videos,
                     DataCategory.Contacts, DataCategory.Podcast, DataCategory.Audiobook, DataCategory.Books, DataCategory.TVShow, DataCategory.Calender, DataCategory.SMS, DataCategory.CallLogs });
-                Assert.Equal(new[] { "Ann", "Bob" }, iphone.Data.DContact.Select(c => c.FirstName).OrderBy(n => n));
+                Assert.Equal(new[] { "Ann", "Bob", "Cy" }, iphone.Data.DContact.Select(c => c.FirstName).OrderBy(n => n));
 
                 Directory.CreateDirectory(android);
                 File.WriteAllText(Path.Combine(android, "deviceinfo.json"), "{\"deviceName\":\"Target Pixel\"}");
@@ -162,8 +166,22 @@ namespace IPhone.Tests
 
                     Assert.True(moved);
                     var restored = phone.RestoredData.ToDictionary(p => p.Key, p => IMBDevice.Parser.ParseFrom(p.Value));
-                    Assert.Equal(new[] { "+15550001", "+15550002" }, restored[DataCategory.ART_ADDRESS.ToString()].Contact.Select(c => c.CPhoneNumber.Single().Value).OrderBy(n => n));
-                    Assert.Equal(new[] { "Hi Ann", "Hi back" }, restored[DataCategory.ART_CHAT.ToString()].SmsChat.Single().SmsMessage.Select(m => m.MName));
+                    Assert.Equal(new[] { "+15550001", "+15550002", "+15550003" }, restored[DataCategory.ART_ADDRESS.ToString()].Contact.Select(c => c.CPhoneNumber.Single().Value).OrderBy(n => n));
+                    // The phone's messages carry milliseconds since 1970; the iPhone's nanoseconds since 2001.
+                    Assert.Equal(new[] { 1578307200000L, 1578307300000L, 1678307200000L }, restored[DataCategory.ART_CHAT.ToString()].SmsChat.SelectMany(c => c.SmsMessage).Select(m => m.MDate));
+                    Assert.Equal(new[] { 1578307300000L, 1678307200000L }, restored[DataCategory.ART_CHAT.ToString()].SmsChat.Select(c => c.CDate));
+
+                    // The phone's data page lists each contact by name and each message at the time the iPhone showed.
+                    AndroidDataCacheService.Instance.SetAllDataInvalid(AndroidSerial);
+                    var contacts = new DataCategoryBase(DataCategory.Contact);
+                    var messages = new DataCategoryBase(DataCategory.Message);
+                    new AndroidDataService(AndroidSerial).QueryData(contacts, false, true);
+                    new AndroidDataService(AndroidSerial).QueryData(messages, false, true);
+                    var epoch = new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                    var read = messages.Child.SelectMany(c => c.Child).Cast<DataChat>().OrderBy(m => m.MsgText).ToList();
+                    Assert.Equal(new[] { "Hi Ann", "Hi back", "Hi Cy" }, read.Select(m => m.MsgText));
+                    Assert.Equal(new[] { 600000000, 600000100, 700000000 }.Select(t => epoch.AddSeconds(t).ToLocalTime()), read.Select(m => m.ChatDateTime));
+                    Assert.Equal(new[] { "Ann Lee", "Bob", "Cy Park" }, contacts.Child.Cast<DataContact>().Select(c => c.FullName).OrderBy(n => n));
                     Assert.Equal("photo", File.ReadAllText(Path.Combine(android, "sdcard", "DCIM", "Camera", "IMG_0001.JPG")));
                     Assert.Equal("video", File.ReadAllText(Path.Combine(android, "sdcard", "DCIM", "Camera", "IMG_0002.MOV")));
                 }

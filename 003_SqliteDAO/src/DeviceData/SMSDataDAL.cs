@@ -71,7 +71,7 @@ namespace SqliteDAO.DeviceData
                     {
                         RowId = reader.GetInt32(0),
                         TargetChatId = chat.ChatId,
-                        MsgDate = reader.IsDBNull(2) ? 0 : Convert.ToInt64(reader.GetValue(2)),
+                        MsgDate = PhoneTime(reader, 2),
                         MsgText = Text(reader, 3),
                         Subject = Text(reader, 4),
                         IsFromMe = reader.IsDBNull(5) ? 0 : Convert.ToInt32(reader.GetValue(5)),
@@ -97,7 +97,7 @@ namespace SqliteDAO.DeviceData
                             MsgID = message.RowId,
                             FileName = string.IsNullOrEmpty(name) ? Path.GetFileName(phonePath ?? "") : name,
                             MimeType = Text(reader, 2),
-                            CreateDate = reader.IsDBNull(3) ? 0 : Convert.ToInt64(reader.GetValue(3)),
+                            CreateDate = PhoneTime(reader, 3),
                         };
                         string stored = StoredFile(phonePath);
                         if (stored != null)
@@ -157,6 +157,20 @@ namespace SqliteDAO.DeviceData
                     row(reader);
                 }
             }
+        }
+
+        /// <summary>
+        /// The phone's time (milliseconds since 1970) of an sms.db stamp: seconds before iOS 11,
+        /// nanoseconds from iOS 11 on, since 2001-01-01 UTC; none stays 0.
+        /// </summary>
+        private static long PhoneTime(SQLiteDataReader reader, int ordinal)
+        {
+            if (reader.IsDBNull(ordinal))
+            {
+                return 0;
+            }
+            long stamp = Convert.ToInt64(reader.GetValue(ordinal));
+            return (Math.Abs(stamp) > 100000000000L ? stamp / 1000000 : stamp * 1000) + 978307200000L;
         }
 
         private static string Text(SQLiteDataReader reader, int ordinal)

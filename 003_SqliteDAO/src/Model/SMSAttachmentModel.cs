@@ -16,6 +16,9 @@ namespace SqliteDAO.Model
 
         public string MimeType { get; set; }
 
+        /// <summary>
+        /// Milliseconds since 1970, as SMSMessageModel.MsgDate.
+        /// </summary>
         public long CreateDate { get; set; }
 
         public List<SMSAttachDetailModel> AttachDetailList { get; set; } = new List<SMSAttachDetailModel>();

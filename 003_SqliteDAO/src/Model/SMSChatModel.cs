@@ -20,7 +20,7 @@ namespace SqliteDAO.Model
         public string ContactName { get; set; }
 
         /// <summary>
-        /// The date of the last message, as sms.db keeps it (see SMSMessageModel.MsgDate).
+        /// The date of the last message, in milliseconds since 1970 (see SMSMessageModel.MsgDate).
         /// </summary>
         public long LastMsgDate { get; set; }
 

@@ -12,8 +12,8 @@ namespace SqliteDAO.Model
         public int TargetChatId { get; set; }
 
         /// <summary>
-        /// Time since 2001-01-01 as sms.db keeps it: seconds before iOS 11, nanoseconds from iOS 11
-        /// on.
+        /// The phone's time: milliseconds since 1970-01-01 UTC (sms.db keeps seconds or nanoseconds
+        /// since 2001).
         /// </summary>
         public long MsgDate { get; set; }
 

@@ -30,7 +30,7 @@ namespace Utilities.TimeStamp
         /// </summary>
         public static DateTime GetDateTimeFromTimeStamp1970(double timeStamp)
         {
-            return Epoch1970.AddSeconds(ConvertHightToLowTime(timeStamp)).ToLocalTime();
+            return Epoch1970.AddMilliseconds(ConvertLowToHightTimeSeconds(timeStamp)).ToLocalTime();
         }
 
         /// <summary>
@@ -43,11 +43,12 @@ namespace Utilities.TimeStamp
         }
 
         /// <summary>
-        /// A stamp in seconds: milliseconds are divided by 1000, seconds stay.
+        /// A stamp in milliseconds, as the phone's messages carry it: microseconds are divided by
+        /// 1000, milliseconds stay.
         /// </summary>
         public static double ConvertHightToLowTime(double timeStamp)
         {
-            return Math.Abs(timeStamp) > MillisecondThreshold ? timeStamp / 1000d : timeStamp;
+            return Math.Abs(timeStamp) > MillisecondThreshold * 1000d ? timeStamp / 1000d : timeStamp;
         }
 
         /// <summary>

@@ -203,7 +203,7 @@ namespace Repair.Tests
             }
         }
 
-        private string LayPackage(bool withUserdata)
+        private string LayPackage(bool withUserdata, string folder)
         {
             var ap = new List<(string, byte[])> { ("boot.img", Bytes(500, 3)), ("system.img", Bytes(1500, 4)) };
             if (withUserdata)
@@ -217,20 +217,31 @@ namespace Repair.Tests
                 string md5 = BitConverter.ToString(MD5.Create().ComputeHash(tar)).Replace("-", "").ToLower();
                 return (name + ".tar.md5", tar.Concat(Encoding.ASCII.GetBytes(md5 + "  " + name + ".tar\n")).ToArray());
             }
-            string zip = Path.Combine(_folder, "SAMFW_G960F_fac.zip");
-            File.WriteAllBytes(zip, Zip(Part("AP_G960F", ap.ToArray()), Part("BL_G960F", ("sboot.bin", Bytes(10, 6))),
-                Part("CP_G960F", ("modem.bin", Bytes(20, 7))), Part("CSC_G960F", ("cache.img", Bytes(30, 8)))));
+            Directory.CreateDirectory(folder);
+            string zip = Path.Combine(folder, "SAMFW.COM_G960F_fac.zip");
+            File.WriteAllBytes(zip, Zip(Part("AP_G960FXXU2BRH1", ap.ToArray()), Part("BL_G960FXXU2BRH1", ("sboot.bin", Bytes(10, 6))),
+                Part("CP_G960FXXU2BRH1", ("modem.bin", Bytes(20, 7))), Part("CSC_G960FOXM2BRH1", ("cache.img", Bytes(30, 8))),
+                Part("HOME_CSC_G960FOXM2BRH1", ("cache.img", Bytes(30, 9)))));
             return zip;
         }
 
         /// <summary>
-        /// Repair flashes the system again and keeps the user's data: the firmware is unpacked and
-        /// its AP image rebuilt without userdata, then written to the phone in download mode.
+        /// Repair flashes the system again and keeps the user's data: the firmware, downloaded into the
+        /// program's firmware folder under a user folder named with a dot, is unpacked, its AP unpacked
+        /// beside it and rebuilt without userdata, then written to the phone in download mode; the
+        /// other user's folder that the path's first dot cuts to is left as it was.
         /// </summary>
         [Fact]
         public void RepairFlash_WritesSystemWithoutUserdata()
         {
-            string zip = LayPackage(true);
+            string users = Path.Combine(_folder, "Users");
+            Directory.CreateDirectory(Path.Combine(users, "john"));
+            File.WriteAllText(Path.Combine(users, "john", "cv.pdf"), "cv");
+            // Mono reads the application data folder from XDG_CONFIG_HOME.
+            string savedAppData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(users, "john.doe", "AppData", "Roaming"));
+            string zip = LayPackage(true, Path.Combine(Utilities.AppTool.ApplicationTool.GetFirmwarePath(), "Repair", "SamsungROM"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", savedAppData);
             using (var phone = new EmulatedPhone(_folder, "R58M1234") { InDownloadMode = true })
             {
                 phone.Start();
@@ -256,6 +267,9 @@ namespace Repair.Tests
                     for (var entry = tar.GetNextEntry(); entry != null; entry = tar.GetNextEntry()) { names.Add(entry.Name); }
                     Assert.Equal(new[] { "boot.img", "system.img" }, names.OrderBy(p => p));
                 }
+                string apFolder = Path.Combine(Path.ChangeExtension(zip, null), "AP_G960FXXU2BRH1");
+                Assert.Equal(new[] { "boot.img", "system.img", "userdata.img" }, Directory.GetFiles(apFolder).Select(Path.GetFileName).OrderBy(p => p));
+                Assert.Equal(new[] { "cv.pdf" }, Directory.GetFileSystemEntries(Path.Combine(users, "john")).Select(Path.GetFileName));
             }
         }
 
@@ -266,7 +280,7 @@ namespace Repair.Tests
         [Fact]
         public void RepairFlash_PackageWithoutUserdata_Fails()
         {
-            string zip = LayPackage(false);
+            string zip = LayPackage(false, _folder);
             using (var phone = new EmulatedPhone(_folder, "R58M1234") { InDownloadMode = true })
             {
                 phone.Start();
@@ -282,12 +296,12 @@ namespace Repair.Tests
         }
 
         /// <summary>
-        /// Reinstall writes the whole firmware (AP, BL, modem, CSC) to the phone in download mode.
+        /// Reinstall writes the whole firmware (AP, BL, modem, CSC), each part once, to the phone in download mode.
         /// </summary>
         [Fact]
         public void ReinstallFlash_WritesEveryPart()
         {
-            string zip = LayPackage(true);
+            string zip = LayPackage(true, _folder);
             using (var phone = new EmulatedPhone(_folder, "R58M1234") { InDownloadMode = true })
             {
                 phone.Start();
@@ -298,11 +312,8 @@ namespace Repair.Tests
                 flash.StartFlash(flash.ExtractRom(zip), false);
 
                 Assert.Equal(new[] { true }, results);
-                var flashed = phone.FlashedFiles.Select(p => p.Split(' ')[0]).ToList();
-                Assert.Equal(4, flashed.Count);
-                // The modem slot takes the package's first file (the shipped rule), so only AP, BL
-                // and CSC are sure to be there by name.
-                Assert.Superset(new HashSet<string> { "AP_G960F.tar.md5", "BL_G960F.tar.md5", "CSC_G960F.tar.md5" }, new HashSet<string>(flashed));
+                Assert.Equal(new[] { "AP_G960FXXU2BRH1.tar.md5", "BL_G960FXXU2BRH1.tar.md5", "CP_G960FXXU2BRH1.tar.md5", "CSC_G960FOXM2BRH1.tar.md5" },
+                    phone.FlashedFiles.Select(p => p.Split(' ')[0]));
             }
         }
     }

@@ -160,7 +160,7 @@ namespace Core.Samsung.Service
                 }
             }
 
-            foreach (FileInfo file in new DirectoryInfo(ap.Substring(0, ap.IndexOf("."))).GetFiles())
+            foreach (FileInfo file in new DirectoryInfo(ap.Substring(0, ap.IndexOf(".", ap.Length - Path.GetFileName(ap).Length))).GetFiles())
             {
                 if (!file.Name.Contains("userdata"))
                 {
@@ -168,7 +168,7 @@ namespace Core.Samsung.Service
                     Trace.TraceInformation(string.Format("Copy Img To Temp {0}", file.Name));
                 }
             }
-            foreach (DirectoryInfo dir in new DirectoryInfo(ap.Substring(0, ap.IndexOf("."))).GetDirectories())
+            foreach (DirectoryInfo dir in new DirectoryInfo(ap.Substring(0, ap.IndexOf(".", ap.Length - Path.GetFileName(ap).Length))).GetDirectories())
             {
                 foreach (FileInfo file in dir.GetFiles())
                 {
@@ -186,7 +186,7 @@ namespace Core.Samsung.Service
         {
             zip_7z.ProgressEvent += APDeCompressEvent;
             string ap = GetRomPath(files, "AP_");
-            DirectoryInfo dir = new DirectoryInfo(ap.Substring(0, ap.IndexOf(".")));
+            DirectoryInfo dir = new DirectoryInfo(ap.Substring(0, ap.IndexOf(".", ap.Length - Path.GetFileName(ap).Length)));
             if (dir.Exists && dir.GetFiles().Length > 0)
             {
                 foreach (FileInfo file in dir.GetFiles())
@@ -211,11 +211,6 @@ namespace Core.Samsung.Service
 
         private string GetRomPath(List<FileInfo> files, string key)
         {
-            if (key == "CP")
-            {
-                return files[0].FullName;
-            }
-
             FileInfo fileInfo = files.FirstOrDefault(t => t.Name.StartsWith(key));
             if (fileInfo == null)
             {
@@ -272,7 +267,7 @@ namespace Core.Samsung.Service
                     }
 
                     ProgressEvent?.Invoke(FlashStep.ExtractAP, 100, 100);
-                    FileInfo[] apFiles = new DirectoryInfo(ap.Substring(0, ap.IndexOf("."))).GetFiles();
+                    FileInfo[] apFiles = new DirectoryInfo(ap.Substring(0, ap.IndexOf(".", ap.Length - Path.GetFileName(ap).Length))).GetFiles();
                     if (!hasUserdata)
                     {
                         hasUserdata = apFiles.Any(o => o.Name.Contains("userdata"));
@@ -328,7 +323,7 @@ namespace Core.Samsung.Service
                 string ap = GetRomPath(files, "AP_");
                 string bl = GetRomPath(files, "BL_");
                 string csc = GetRomPath(files, "CSC_");
-                string cp = GetRomPath(files, "CP");
+                string cp = GetRomPath(files, "CP_");
                 SyncCmdExcute($"Flash.Shell \"{ap}\" \"{bl}\" \"{cp}\" \"{csc}\"");
                 KillProcess();
                 CompleteEvent?.Invoke(true);

@@ -373,5 +373,22 @@ namespace DeviceManager.Tests
                 Assert.Equal("notes", File.ReadAllText(Path.Combine(_folder, "phone", "sdcard", "Download", "notes.txt")));
             }
         }
+
+        /// <summary>
+        /// Computer files imported into the file page's top folder (the page hands on its root path)
+        /// all land in the phone's top folder.
+        /// </summary>
+        [Fact]
+        public async Task PcFilesImportedIntoTheTopFolderAllLandThere()
+        {
+            File.WriteAllText(Path.Combine(_folder, "pc", "notes.txt"), "notes");
+            File.WriteAllText(Path.Combine(_folder, "pc", "todo.txt"), "todo");
+            using (await Connect("EMUDMTOP"))
+            {
+                Assert.True(TransferFiles("EMUDMTOP", Path.Combine(_folder, "pc", "notes.txt"), Path.Combine(_folder, "pc", "todo.txt"), "/storage/emulated/0/"));
+
+                Assert.Equal(new[] { "notes", "todo" }, new[] { "notes.txt", "todo.txt" }.Select(f => File.ReadAllText(Path.Combine(_folder, "phone", "sdcard", f))));
+            }
+        }
     }
 }

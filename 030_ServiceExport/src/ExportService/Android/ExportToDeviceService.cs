@@ -370,13 +370,14 @@ namespace Service.Export.ExportService.Android
 
             if (!string.IsNullOrEmpty(fileName) && fileName.StartsWith(".")) fileName = fileName.Substring(1);
 
-            if (!string.IsNullOrEmpty(_parentPathInDevice))
+            string parentPath = _parentPathInDevice;
+            if (!string.IsNullOrEmpty(parentPath))
             {
-                if (!_parentPathInDevice.EndsWith("/")) _parentPathInDevice += "/";
+                if (!parentPath.EndsWith("/")) parentPath += "/";
 
-                _parentPathInDevice = _parentPathInDevice.Replace("/storage/emulated/0/", "");
+                parentPath = parentPath.Replace("/storage/emulated/0/", "");
 
-                dir = _parentPathInDevice + fileName;
+                dir = parentPath + fileName;
             }
             else if (!String.IsNullOrEmpty(SelectedAlbumPath))
             {

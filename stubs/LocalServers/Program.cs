@@ -15,7 +15,7 @@ namespace LocalServers
     {
         /// <summary>
         /// LocalServers &lt;folder&gt;: http://127.0.0.1:8700/ serves the files of the folder (by their path under
-        /// it), :8701/ answers every registration call 403, :8702/ answers every analytics post 204, :8703/ is the Google
+        /// it), :8701/ answers every registration call 403 with a short refusal text, :8702/ answers every analytics post 204, :8703/ is the Google
         /// stand-in serving the folder's google/, signing in the account of google/account.txt (address, then password,
         /// one a line; without that file there is none), and :8704/ serves samsung/ (a folder is a page of links to its files). The ports are those of
         /// 005_ProjectShell's App.config.
@@ -29,7 +29,13 @@ namespace LocalServers
             }
             string folder = Path.GetFullPath(args[0]);
             Start("http://127.0.0.1:8700/", context => ServeFile(folder, context));
-            Start("http://127.0.0.1:8701/", context => context.Response.StatusCode = 403);
+            Start("http://127.0.0.1:8701/", context =>
+            {
+                context.Response.StatusCode = 403;
+                // The activation window shows the server's message; an empty one would read as no internet.
+                byte[] refusal = Encoding.UTF8.GetBytes("This activation is refused.");
+                context.Response.OutputStream.Write(refusal, 0, refusal.Length);
+            });
             Start("http://127.0.0.1:8702/", context => context.Response.StatusCode = 204);
             string google = Path.Combine(folder, "google");
             if (File.Exists(Path.Combine(google, "account.txt")))

@@ -1,6 +1,8 @@
 using Resource.Utilities;
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Text;
 using Utilities.Win32;
 
@@ -383,12 +385,13 @@ namespace Module.Base.Utilities
         /// <summary>
         /// Maps a page type to a feature name by its enum name prefix or by the matching Activate_
         /// and BuyNow_ members. The first matching branch wins, and no match gives an empty string.
-        /// Renaming an enum member can change its prefix and so its feature.
+        /// Renaming an enum member can change its prefix and so its feature. An alias reads as the
+        /// shipped name declared before it.
         /// </summary>
         private string GetFeature(PageType pageType)
         {
             var feature = string.Empty;
-            var key = pageType.ToString();
+            var key = typeof(PageType).GetFields(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(f => pageType.Equals(f.GetValue(null)))?.Name ?? "";
             if (key.StartsWith("Recovery_") || pageType == PageType.Activate_Recovery || pageType == PageType.BuyNow_Recovery)
             {
                 feature = "recover";

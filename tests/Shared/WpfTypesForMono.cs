@@ -47,13 +47,13 @@ namespace Tests.Shared
         private static readonly string[] CoreTypes =
         {
             "System.Windows.Media.ImageSource", "System.Windows.Media.Brush", "System.Windows.TextDecorationCollection",
-            "System.Windows.TextDecorations", "System.Windows.Media.Imaging.BitmapSource"
+            "System.Windows.TextDecorations", "System.Windows.Media.Imaging.BitmapSource", "System.Windows.Input.MouseButtonEventArgs"
         };
 
         private static readonly string[] FrameworkTypes =
         {
             "System.Windows.ResourceDictionary", "System.Windows.Controls.RichTextBox", "System.Windows.Controls.UserControl",
-            "System.Windows.Controls.TextBlock", "System.Windows.Application"
+            "System.Windows.Controls.TextBlock", "System.Windows.Application", "System.Windows.Controls.Control"
         };
 
         private static Assembly Make(string name)
@@ -65,6 +65,8 @@ namespace Tests.Shared
             {
                 made[type] = module.DefineType(type, TypeAttributes.Public | TypeAttributes.Class);
             }
+            // The value types a dialog's fields hold.
+            module.DefineType(name == "PresentationCore" ? "System.Windows.Visibility" : "System.Windows.Thickness", TypeAttributes.Public | TypeAttributes.Sealed, typeof(ValueType)).CreateType();
             if (name == "PresentationCore")
             {
                 ReturnsNull(made["System.Windows.TextDecorations"], "get_Underline", made["System.Windows.TextDecorationCollection"], MethodAttributes.Static);

@@ -1100,6 +1100,12 @@ namespace AndroidPhone
                 case "/download":
                     ReplyFile(context, context.Request.QueryString["key"]);
                     return;
+                case "/thumbnail":
+                    // The picture the phone keeps for a file of its storage: a photo is its own; the
+                    // phone can't draw a video's frame here, so that lies in thumbnails/ as <name>.jpg.
+                    string shown = StoragePath(context.Request.QueryString["key"]) ?? "";
+                    ReplyFile(context, File.Exists(shown) && Kind(new FileInfo(shown)) == "photo" ? shown : Path.Combine("thumbnails", Path.GetFileName(shown) + ".jpg"));
+                    return;
                 case "/backup/app":
                     ReplyApps(context, body);
                     return;

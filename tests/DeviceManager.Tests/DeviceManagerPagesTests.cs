@@ -327,6 +327,57 @@ namespace DeviceManager.Tests
             }
         }
 
+        /// <summary>
+        /// The device manager's photo and video pages, then Recover's quick scan page of both, load
+        /// each item's thumbnail from the phone into the program's cache, from which they show it
+        /// (WPF decodes it, which Mono can't: the files are read).
+        /// </summary>
+        [Fact]
+        public async Task ThePhotoAndVideoPagesFetchEachOnesThumbnailFromThePhone()
+        {
+            string camera = Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera");
+            Directory.CreateDirectory(camera);
+            Directory.CreateDirectory(Path.Combine(_folder, "phone", "thumbnails"));
+            File.WriteAllText(Path.Combine(camera, "beach.jpg"), "beach");
+            File.WriteAllText(Path.Combine(camera, "dune.jpg"), "dune");
+            File.WriteAllText(Path.Combine(camera, "surf.mp4"), "surf video");
+            File.WriteAllText(Path.Combine(_folder, "phone", "thumbnails", "surf.mp4.jpg"), "surf frame");
+            string cache = Path.Combine(Utilities.AppTool.ApplicationTool.GetApplicationCachePath(), "Thumbnail", "EMUTHUMB");
+            Func<int, bool> fetched = count => Directory.Exists(cache) && Directory.GetFiles(cache).Length == count;
+            using (await Connect("EMUTHUMB"))
+            {
+                foreach (bool quickScan in new[] { false, true })
+                {
+                    if (Directory.Exists(cache))
+                    {
+                        Directory.Delete(cache, true);
+                    }
+                    DataDisplayedViewModel[] pages;
+                    if (quickScan)
+                    {
+                        var scan = new Module.Recover.Model.Device.DeviceRecoverParameter { DeviceNumber = "EMUTHUMB", IsNeedReadData = true };
+                        scan.SelectedCategorys.AddRange(new[] { new DataCategoryBase(DataCategory.Photo), new DataCategoryBase(DataCategory.Video) });
+                        var state = new Module.Recover.Model.RecoverModuleParameter { NavigationBarVM = State("EMUTHUMB", DataCategory.Photo).NavigationBarVM, DeviceRecoverParameter = scan };
+                        pages = new[] { (DataDisplayedViewModel)new ModulePages(new Module.Recover.ModuleContainerRecover()).Open(NavigationName.BackUpRecord_DC.ToString(),
+                            new NavigationParameters { { NavigationParameter.Param.ToString(), state } }) };
+                        // Its photos show first; its videos once their list is chosen, after the photos' loader
+                        // ends (a list chosen while it ends waits for the next scroll).
+                        var loading = typeof(DataDisplayedViewModel).GetField("isLoadingThumbnial", BindingFlags.NonPublic | BindingFlags.Instance);
+                        Until(() => fetched(2) && !(bool)loading.GetValue(pages[0]));
+                        pages[0].CategoryItems.Last().IsSelected = true;
+                    }
+                    else
+                    {
+                        pages = new[] { OpenDataPage("EMUTHUMB", DataCategory.Photo), OpenDataPage("EMUTHUMB", DataCategory.Videos) };
+                    }
+
+                    Until(() => fetched(3));
+                    Assert.Equal(new[] { "beach", "dune", "surf frame" }, Directory.GetFiles(cache).Select(File.ReadAllText).OrderBy(t => t));
+                    Array.ForEach(pages, page => _pages.Leave(page));
+                }
+            }
+        }
+
         [Fact]
         public async Task AnAlbumMadeUnderThePhotoTileIsMadeOnThePhone()
         {

@@ -106,7 +106,8 @@ namespace Service.Android.Device
         /// <summary>
         /// A local image file showing the item (a photo, video, message attachment or data item),
         /// or "" when it names none: its thumbnail (else first) URL property is used as it is when
-        /// it is a file here, else downloaded from the phone's helper app into the cache.
+        /// it is a file here, else downloaded into the cache, from its address or, for the file's
+        /// path on the phone, from the helper app's thumbnail service.
         /// </summary>
         public string GetThumbnial(string serialNumber, object data)
         {
@@ -131,7 +132,7 @@ namespace Service.Android.Device
                 {
                     return "";
                 }
-                url = "http://" + ip + "/" + url.TrimStart('/');
+                url = string.Format(Core.AndroidSupport.Utility.AdHttpRequestURLManager.getInstance().requestThumbnailURL, ip, Uri.EscapeDataString(url));
             }
             string folder = System.IO.Path.Combine(Utilities.AppTool.ApplicationTool.GetApplicationCachePath(), "Thumbnail", serialNumber ?? "");
             string name;

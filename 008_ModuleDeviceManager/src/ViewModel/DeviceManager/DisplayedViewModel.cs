@@ -1,4 +1,5 @@
-using static SELLEVEXAlbum.Types;
+using static IMBAlbum.Types;
+using SELLEVEXMedia = IMBMedia;
 using static IMBSMSChat.Types;
 using Module.Base.Enums;
 using Module.Base.Model;
@@ -1190,6 +1191,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 {
                     case DataCategory.LocalPhoto:
                     case DataCategory.Photo:
+                    case DataCategory.Photos:
                         LoadPhotoThumbnial(data as DataDisplayed.DataFileBase);
 
                         break;

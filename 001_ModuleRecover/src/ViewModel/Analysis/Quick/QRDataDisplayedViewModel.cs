@@ -1,4 +1,5 @@
-using static SELLEVEXAlbum.Types;
+using static IMBAlbum.Types;
+using SELLEVEXMedia = IMBMedia;
 using static IMBSMSChat.Types;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
@@ -264,9 +265,11 @@ namespace Module.Recover.ViewModel.Analysis.Quick
          switch (data.ItemType)
          {
             case DataCategory.Photo:
+            case DataCategory.Photos:
                LoadPhotoThumbnial((DataFileBase)data);
                break;
             case DataCategory.Video_Videos:
+            case DataCategory.Video:
                LoadVideoThumbnial((DataFileBase)data);
                break;
             case DataCategory.Message_SMS:

@@ -379,22 +379,29 @@ namespace DeviceManager.Tests
         }
 
         [Fact]
-        public async Task AnAlbumMadeUnderThePhotoTileIsMadeOnThePhone()
+        public async Task AnAlbumMadeUnderThePhotoTileIsMadeOnThePhoneUnlessOneThereHasItsName()
         {
             Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera"));
             File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera", "beach.jpg"), "jpeg");
             using (await Connect("EMUALBUM"))
             {
                 var page = OpenDataPage("EMUALBUM", DataCategory.Photo);
+                string name = "Camera";
                 PageWindows.Reset((window, parameters) => new DialogWindowResult
                 {
                     Result = true,
-                    Parameters = new Prism.Services.Dialogs.DialogParameters { { DialogWindowParameter.Result.ToString(), "Trips" } }
+                    Parameters = new Prism.Services.Dialogs.DialogParameters { { DialogWindowParameter.Result.ToString(), name } }
                 });
+                var addAlbum = (Prism.Commands.DelegateCommand)page.GetType().GetProperty("AddAlbumCommand").GetValue(page);
 
-                ((Prism.Commands.DelegateCommand)page.GetType().GetProperty("AddAlbumCommand").GetValue(page)).Execute(null);
+                addAlbum.Execute(null);
+                name = "Trips";
+                addAlbum.Execute(null);
 
-                Assert.True(Directory.Exists(Path.Combine(_folder, "phone", "sdcard", "Trips")));
+                // The existing album's name is refused with the page's warning, and nothing is made for it.
+                Assert.Equal(new List<DialogWindowName> { DialogWindowName.CreateAlbumWindow, DialogWindowName.ConfirmationView, DialogWindowName.CreateAlbumWindow }, PageWindows.Opened.Select(o => o.Key).ToList());
+                Assert.Equal("DM_Photo_CreatAlbum_Alert_Exist", ((ConfirmWindowParameter)PageWindows.Opened[1].Value[DialogWindowParameter.ConfirmMessage.ToString()]).description);
+                Assert.Equal(new[] { "DCIM", "Trips" }, Directory.GetDirectories(Path.Combine(_folder, "phone", "sdcard")).Select(Path.GetFileName).OrderBy(n => n));
                 _pages.Leave(page);
             }
         }

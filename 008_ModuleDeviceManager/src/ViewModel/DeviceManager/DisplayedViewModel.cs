@@ -414,15 +414,15 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             {
                 bool isexits = false;
                 string name = result.Parameters.GetValue<string>(DialogWindowParameter.Result.ToString());
-                // Album names are compared exactly, case included, and only against NormalAlbum
-                // children of the photo category.
+                // Album names are compared exactly, case included, and only against the albums
+                // of the photo category.
                 CategoryRoot.Child.FirstOrDefault(j => j.ItemType is DataCategory.LocalPhoto or DataCategory.Photo).Child.ToList().ForEach(j =>
                 {
                     if (isexits)
                     {
                         return;
                     }
-                    if (j.ItemType == DataCategory.NormalAlbum && (j as DataDisplayed.Data.DataAlbum).AlbumName == name)
+                    if (j.ItemType == DataCategory.IOS_Album && (j as DataDisplayed.Data.DataAlbum).AlbumName == name)
                     {
                         isexits = true;
                         OpenConfirmationWindow(string.Format(GetResourceValue("DM_Photo_CreatAlbum_Alert_Exist"), (name)));

@@ -407,6 +407,38 @@ namespace DeviceManager.Tests
         }
 
         /// <summary>
+        /// The import page, given a photo and a file of a kind it can't place by its "add more"
+        /// (its navigation builds WPF texts, which don't load here), lists and counts the photo
+        /// alone; behind the unregistered program's count of them (none here), what it lists goes
+        /// to the phone.
+        /// </summary>
+        [Fact]
+        public async Task ImportingAnUnplaceableFileWithAPhotoListsAndImportsThePhotoOnly()
+        {
+            File.WriteAllText(Path.Combine(_folder, "pc", "beach.jpg"), "beach");
+            File.WriteAllText(Path.Combine(_folder, "pc", "notes.xyz"), "notes");
+            using (await Connect("EMUIMPORT"))
+            {
+                var page = Activator.CreateInstance(typeof(TrackingHelper).Assembly.GetType("Module.DeviceManager.ViewModel.DeviceManager.Import.ImportSelectViewModel"), true);
+                var listed = (IEnumerable<DataCategoryBase>)page.GetType().GetProperty("ImportItems").GetValue(page);
+                PageWindows.ChosenFiles = new List<string> { Path.Combine(_folder, "pc", "notes.xyz"), Path.Combine(_folder, "pc", "beach.jpg") };
+
+                ((Prism.Commands.DelegateCommand)page.GetType().GetProperty("CommandAddMore").GetValue(page)).Execute(null);
+                Until(() => (bool)page.GetType().GetProperty("IsNextButtonEnabled").GetValue(page));
+
+                var photos = listed.Single();
+                Assert.Equal(1, photos.ItemCount);
+                var files = photos.Child.Select(f => f.OriginalData.GetType().GetProperty("FilePath").GetValue(f.OriginalData)).ToList();
+                var export = new ExportToDeviceService("EMUIMPORT", new Dictionary<DataCategory, List<object>> { { photos.CategoryType, files } }, Service.Export.Enums.EExportType.PCToDevice);
+                var finished = new TaskCompletionSource<bool>();
+                export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
+                export.StartExport();
+                Assert.True(finished.Task.Wait(60000) && finished.Task.Result);
+                Assert.Equal(new[] { "beach" }, Directory.GetFiles(Path.Combine(_folder, "phone", "sdcard"), "*", SearchOption.AllDirectories).Select(File.ReadAllText));
+            }
+        }
+
+        /// <summary>
         /// The file page hands on the files checked in the folder it lists, or the computer's files
         /// chosen for the folder open, once the unregistered program's count of them allows (none
         /// here: the licence stand-in refuses).

@@ -1310,7 +1310,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 }
                 // Files whose type is not recognised are skipped: they are not counted toward the
                 // limit and are not added to the total.
-                if (type != DataCategory.None)
+                if (type != DataCategory.Unknown)
                 {
                     ResultDataManager.Instance.AddTotalCount(1);
                     var detail = new List<object>() { i };

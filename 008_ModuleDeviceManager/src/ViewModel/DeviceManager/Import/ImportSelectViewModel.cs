@@ -318,7 +318,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager.Import
                     DataCategory type = ExportToDeviceService.GetFileType(pair.Key);
                     // Files whose extension has no import category are dropped here without any
                     // message, so they never appear in the list.
-                    if (type == DataCategory.NoThisDataCategory)
+                    if (type == DataCategory.Unknown)
                     {
                         continue;
                     }

@@ -327,24 +327,114 @@ namespace DeviceManager.Tests
             }
         }
 
+        /// <summary>
+        /// The device manager's photo and video pages, then Recover's quick scan page of both, load
+        /// each item's thumbnail from the phone into the program's cache, from which they show it
+        /// (WPF decodes it, which Mono can't: the files are read).
+        /// </summary>
         [Fact]
-        public async Task AnAlbumMadeUnderThePhotoTileIsMadeOnThePhone()
+        public async Task ThePhotoAndVideoPagesFetchEachOnesThumbnailFromThePhone()
+        {
+            string camera = Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera");
+            Directory.CreateDirectory(camera);
+            Directory.CreateDirectory(Path.Combine(_folder, "phone", "thumbnails"));
+            File.WriteAllText(Path.Combine(camera, "beach.jpg"), "beach");
+            File.WriteAllText(Path.Combine(camera, "dune.jpg"), "dune");
+            File.WriteAllText(Path.Combine(camera, "surf.mp4"), "surf video");
+            File.WriteAllText(Path.Combine(_folder, "phone", "thumbnails", "surf.mp4.jpg"), "surf frame");
+            string cache = Path.Combine(Utilities.AppTool.ApplicationTool.GetApplicationCachePath(), "Thumbnail", "EMUTHUMB");
+            Func<int, bool> fetched = count => Directory.Exists(cache) && Directory.GetFiles(cache).Length == count;
+            using (await Connect("EMUTHUMB"))
+            {
+                foreach (bool quickScan in new[] { false, true })
+                {
+                    if (Directory.Exists(cache))
+                    {
+                        Directory.Delete(cache, true);
+                    }
+                    DataDisplayedViewModel[] pages;
+                    if (quickScan)
+                    {
+                        var scan = new Module.Recover.Model.Device.DeviceRecoverParameter { DeviceNumber = "EMUTHUMB", IsNeedReadData = true };
+                        scan.SelectedCategorys.AddRange(new[] { new DataCategoryBase(DataCategory.Photo), new DataCategoryBase(DataCategory.Video) });
+                        var state = new Module.Recover.Model.RecoverModuleParameter { NavigationBarVM = State("EMUTHUMB", DataCategory.Photo).NavigationBarVM, DeviceRecoverParameter = scan };
+                        pages = new[] { (DataDisplayedViewModel)new ModulePages(new Module.Recover.ModuleContainerRecover()).Open(NavigationName.BackUpRecord_DC.ToString(),
+                            new NavigationParameters { { NavigationParameter.Param.ToString(), state } }) };
+                        // Its photos show first; its videos once their list is chosen, after the photos' loader
+                        // ends (a list chosen while it ends waits for the next scroll).
+                        var loading = typeof(DataDisplayedViewModel).GetField("isLoadingThumbnial", BindingFlags.NonPublic | BindingFlags.Instance);
+                        Until(() => fetched(2) && !(bool)loading.GetValue(pages[0]));
+                        pages[0].CategoryItems.Last().IsSelected = true;
+                    }
+                    else
+                    {
+                        pages = new[] { OpenDataPage("EMUTHUMB", DataCategory.Photo), OpenDataPage("EMUTHUMB", DataCategory.Videos) };
+                    }
+
+                    Until(() => fetched(3));
+                    Assert.Equal(new[] { "beach", "dune", "surf frame" }, Directory.GetFiles(cache).Select(File.ReadAllText).OrderBy(t => t));
+                    Array.ForEach(pages, page => _pages.Leave(page));
+                }
+            }
+        }
+
+        [Fact]
+        public async Task AnAlbumMadeUnderThePhotoTileIsMadeOnThePhoneUnlessOneThereHasItsName()
         {
             Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera"));
             File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "DCIM", "Camera", "beach.jpg"), "jpeg");
             using (await Connect("EMUALBUM"))
             {
                 var page = OpenDataPage("EMUALBUM", DataCategory.Photo);
+                string name = "Camera";
                 PageWindows.Reset((window, parameters) => new DialogWindowResult
                 {
                     Result = true,
-                    Parameters = new Prism.Services.Dialogs.DialogParameters { { DialogWindowParameter.Result.ToString(), "Trips" } }
+                    Parameters = new Prism.Services.Dialogs.DialogParameters { { DialogWindowParameter.Result.ToString(), name } }
                 });
+                var addAlbum = (Prism.Commands.DelegateCommand)page.GetType().GetProperty("AddAlbumCommand").GetValue(page);
 
-                ((Prism.Commands.DelegateCommand)page.GetType().GetProperty("AddAlbumCommand").GetValue(page)).Execute(null);
+                addAlbum.Execute(null);
+                name = "Trips";
+                addAlbum.Execute(null);
 
-                Assert.True(Directory.Exists(Path.Combine(_folder, "phone", "sdcard", "Trips")));
+                // The existing album's name is refused with the page's warning, and nothing is made for it.
+                Assert.Equal(new List<DialogWindowName> { DialogWindowName.CreateAlbumWindow, DialogWindowName.ConfirmationView, DialogWindowName.CreateAlbumWindow }, PageWindows.Opened.Select(o => o.Key).ToList());
+                Assert.Equal("DM_Photo_CreatAlbum_Alert_Exist", ((ConfirmWindowParameter)PageWindows.Opened[1].Value[DialogWindowParameter.ConfirmMessage.ToString()]).description);
+                Assert.Equal(new[] { "DCIM", "Trips" }, Directory.GetDirectories(Path.Combine(_folder, "phone", "sdcard")).Select(Path.GetFileName).OrderBy(n => n));
                 _pages.Leave(page);
+            }
+        }
+
+        /// <summary>
+        /// The import page, given a photo and a file of a kind it can't place by its "add more"
+        /// (its navigation builds WPF texts, which don't load here), lists and counts the photo
+        /// alone; behind the unregistered program's count of them (none here), what it lists goes
+        /// to the phone.
+        /// </summary>
+        [Fact]
+        public async Task ImportingAnUnplaceableFileWithAPhotoListsAndImportsThePhotoOnly()
+        {
+            File.WriteAllText(Path.Combine(_folder, "pc", "beach.jpg"), "beach");
+            File.WriteAllText(Path.Combine(_folder, "pc", "notes.xyz"), "notes");
+            using (await Connect("EMUIMPORT"))
+            {
+                var page = Activator.CreateInstance(typeof(TrackingHelper).Assembly.GetType("Module.DeviceManager.ViewModel.DeviceManager.Import.ImportSelectViewModel"), true);
+                var listed = (IEnumerable<DataCategoryBase>)page.GetType().GetProperty("ImportItems").GetValue(page);
+                PageWindows.ChosenFiles = new List<string> { Path.Combine(_folder, "pc", "notes.xyz"), Path.Combine(_folder, "pc", "beach.jpg") };
+
+                ((Prism.Commands.DelegateCommand)page.GetType().GetProperty("CommandAddMore").GetValue(page)).Execute(null);
+                Until(() => (bool)page.GetType().GetProperty("IsNextButtonEnabled").GetValue(page));
+
+                var photos = listed.Single();
+                Assert.Equal(1, photos.ItemCount);
+                var files = photos.Child.Select(f => f.OriginalData.GetType().GetProperty("FilePath").GetValue(f.OriginalData)).ToList();
+                var export = new ExportToDeviceService("EMUIMPORT", new Dictionary<DataCategory, List<object>> { { photos.CategoryType, files } }, Service.Export.Enums.EExportType.PCToDevice);
+                var finished = new TaskCompletionSource<bool>();
+                export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
+                export.StartExport();
+                Assert.True(finished.Task.Wait(60000) && finished.Task.Result);
+                Assert.Equal(new[] { "beach" }, Directory.GetFiles(Path.Combine(_folder, "phone", "sdcard"), "*", SearchOption.AllDirectories).Select(File.ReadAllText));
             }
         }
 

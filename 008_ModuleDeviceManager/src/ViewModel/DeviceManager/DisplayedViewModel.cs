@@ -1,4 +1,5 @@
-using static SELLEVEXAlbum.Types;
+using static IMBAlbum.Types;
+using SELLEVEXMedia = IMBMedia;
 using static IMBSMSChat.Types;
 using Module.Base.Enums;
 using Module.Base.Model;
@@ -413,15 +414,15 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             {
                 bool isexits = false;
                 string name = result.Parameters.GetValue<string>(DialogWindowParameter.Result.ToString());
-                // Album names are compared exactly, case included, and only against NormalAlbum
-                // children of the photo category.
+                // Album names are compared exactly, case included, and only against the albums
+                // of the photo category.
                 CategoryRoot.Child.FirstOrDefault(j => j.ItemType is DataCategory.LocalPhoto or DataCategory.Photo).Child.ToList().ForEach(j =>
                 {
                     if (isexits)
                     {
                         return;
                     }
-                    if (j.ItemType == DataCategory.NormalAlbum && (j as DataDisplayed.Data.DataAlbum).AlbumName == name)
+                    if (j.ItemType == DataCategory.IOS_Album && (j as DataDisplayed.Data.DataAlbum).AlbumName == name)
                     {
                         isexits = true;
                         OpenConfirmationWindow(string.Format(GetResourceValue("DM_Photo_CreatAlbum_Alert_Exist"), (name)));
@@ -1190,6 +1191,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 {
                     case DataCategory.LocalPhoto:
                     case DataCategory.Photo:
+                    case DataCategory.Photos:
                         LoadPhotoThumbnial(data as DataDisplayed.DataFileBase);
 
                         break;
@@ -1308,7 +1310,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 }
                 // Files whose type is not recognised are skipped: they are not counted toward the
                 // limit and are not added to the total.
-                if (type != DataCategory.None)
+                if (type != DataCategory.Unknown)
                 {
                     ResultDataManager.Instance.AddTotalCount(1);
                     var detail = new List<object>() { i };

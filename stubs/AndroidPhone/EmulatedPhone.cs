@@ -1247,7 +1247,8 @@ namespace AndroidPhone
 
         /// <summary>
         /// The file in the phone folder for a phone path: /data/... as it is, shared storage
-        /// (/sdcard/..., /storage/emulated/0/... or a relative path) under sdcard; null outside.
+        /// (/sdcard/..., /storage/emulated/0/... or a relative path) under sdcard, its names in any case;
+        /// null outside.
         /// </summary>
         public string StoragePath(string phonePath)
         {
@@ -1268,7 +1269,19 @@ namespace AndroidPhone
                 path = "sdcard/" + path.TrimStart('/');
             }
             string full = Path.GetFullPath(Path.Combine(Folder, path.TrimStart('/')));
-            return full.StartsWith(Path.GetFullPath(Folder) + Path.DirectorySeparatorChar) ? full : null;
+            string folder = Path.Combine(Path.GetFullPath(Folder), "sdcard");
+            if (!full.StartsWith(folder + Path.DirectorySeparatorChar))
+            {
+                return full.StartsWith(Path.GetFullPath(Folder) + Path.DirectorySeparatorChar) ? full : null;
+            }
+            // Shared storage ignores case: each name takes the entry's that differs from it in case only.
+            foreach (string name in full.Substring(folder.Length + 1).Split(Path.DirectorySeparatorChar))
+            {
+                string exact = Path.Combine(folder, name);
+                folder = File.Exists(exact) || Directory.Exists(exact) || !Directory.Exists(folder) ? exact
+                    : Directory.EnumerateFileSystemEntries(folder).FirstOrDefault(e => Path.GetFileName(e).Equals(name, StringComparison.OrdinalIgnoreCase)) ?? exact;
+            }
+            return full.EndsWith(Path.DirectorySeparatorChar.ToString()) ? folder + Path.DirectorySeparatorChar : folder;
         }
 
         /// <summary>

@@ -9,6 +9,10 @@ using Core.AndroidConnect.New.Info;
 using Module.Base.Model.DataDisplayed;
 using Module.Base.Model.DataDisplayed.Data;
 using Module.Base.Tool;
+using Module.Recover;
+using Module.Recover.ViewModel.Analysis.Deep;
+using Module.Recover.ViewModel.Analysis.Guide;
+using Project.Enums.Control;
 using Project.Enums.Data;
 using Service.Export.ExportService;
 using Service.Export.ExportService.Android;
@@ -29,7 +33,7 @@ namespace Recover.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "quickscan-" + Guid.NewGuid().ToString("N"));
         private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
-        private readonly string _pulled = Path.Combine(Path.GetTempPath(), "DeviceDB", "EMUQR01");
+        private readonly string[] _pulled = { Path.Combine(Path.GetTempPath(), "DeviceDB", "EMUQR01"), Path.Combine(Path.GetTempPath(), "DeviceDB", "EMUDR01") };
 
         public QuickScanTests()
         {
@@ -43,9 +47,9 @@ namespace Recover.Tests
         {
             File.Delete(_apk);
             Directory.Delete(_folder, true);
-            if (Directory.Exists(_pulled))
+            foreach (string pulled in _pulled.Where(Directory.Exists))
             {
-                Directory.Delete(_pulled, true);
+                Directory.Delete(pulled, true);
             }
         }
 
@@ -138,6 +142,89 @@ namespace Recover.Tests
                 Assert.Equal("15550103", waChat.Title);
                 Assert.Equal("See you at the station", ((DataChat)waChat.Child.Single()).MsgText);
                 await PhoneOnUsb.PlugIn("EMUQR01", true);
+            }
+        }
+
+        /// <summary>
+        /// The deep scan of a rooted phone, page by page: the WhatsApp and LINE it selects bring
+        /// their attachment nodes, which list the media on the phone (under WhatsApp/Media, asked
+        /// for as whatsapp/media) and write them to the computer.
+        /// </summary>
+        [Fact]
+        public async Task TheDeepScanListsWhatsAppAndLineAttachments_AndWritesThemToTheComputer()
+        {
+            PageWindows.Install(false);
+            PageWindows.Reset();
+            File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"Deep Pixel\"}");
+            File.WriteAllText(Path.Combine(_folder, "rooted.txt"), "");
+            WriteMsgStore(Path.Combine(_folder, "data", "data", "com.whatsapp", "databases", "msgstore.db"));
+            var media = new Dictionary<string, string>
+            {
+                { "sdcard/WhatsApp/Media/WhatsApp Images/IMG-1.jpg", "wa photo" },
+                { "sdcard/WhatsApp/Media/WhatsApp Documents/notes.pdf", "wa document" },
+                { "sdcard/Android/data/jp.naver.line.android/files/chats/room1/pic.jpg", "line photo" },
+                { "sdcard/Android/data/jp.naver.line.android/files/chats/room1/voice.m4a", "line voice" }
+            };
+            foreach (var file in media)
+            {
+                string path = Path.Combine(_folder, file.Key);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, file.Value);
+            }
+            string exportPath = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath);
+            ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, Path.Combine(_folder, "pc"), true);
+            try
+            {
+                using (var phone = new EmulatedPhone(_folder, "EMUDR01"))
+                {
+                    phone.Start();
+                    await PhoneOnUsb.Connect("EMUDR01");
+                    var pages = new ModulePages(new ModuleContainerRecover());
+                    var main = new DRMainViewModel();
+                    var parameter = RecoverPagesTests.Open(main);
+                    main.CategoryRoot.Child.Cast<DataCategoryBase>().Where(c => c.CategoryType != DataCategory.WhatsApp && c.CategoryType != DataCategory.Line)
+                        .ToList().ForEach(c => c.IsChecked = false);
+                    main.CommandNext.Execute(null);
+                    var next = RecoverPagesTests.LastNavigation();
+                    ((AndroidConnectedViewModel)pages.Open(next.Source, next.Parameters)).CommandStart.Execute(null);
+                    next = RecoverPagesTests.LastNavigation();
+                    Assert.Equal(nameof(NavigationName.DR_CheckRoot), next.Source);
+                    int before = RecoverPagesTests.NavigationCount;
+                    pages.Open(next.Source, next.Parameters);
+                    for (int i = 0; i < 600 && RecoverPagesTests.NavigationCount == before; i++)
+                    {
+                        await Task.Delay(100);
+                    }
+                    next = RecoverPagesTests.LastNavigation();
+                    Assert.Equal(nameof(NavigationName.BackUpRecord_DC), next.Source);
+                    var data = (Module.Base.ViewModel.CommonControl.DataDisplayed.DataDisplayedViewModel)pages.Open(next.Source, next.Parameters, next.Region);
+                    for (int i = 0; i < 600 && data.IsLoadingData; i++)
+                    {
+                        await Task.Delay(100);
+                    }
+
+                    var attachments = data.CategoryItems.Where(c => c.CategoryType == DataCategory.WhatsAppAttachment || c.CategoryType == DataCategory.LineAttachment).ToList();
+                    Assert.Equal(new[] { DataCategory.WhatsAppAttachment, DataCategory.LineAttachment }, attachments.Select(c => c.CategoryType).ToArray());
+                    Assert.Equal(new[] { "IMG-1.jpg", "notes.pdf" }, attachments[0].Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));
+                    Assert.Equal(new[] { "pic.jpg", "voice.m4a" }, attachments[1].Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));
+
+                    // Both checked, "to PC" hands them on (the unregistered program stops there) and the
+                    // transfer page writes them.
+                    foreach (var category in attachments)
+                    {
+                        category.RegistCheckChangedEvent();
+                        category.IsChecked = true;
+                    }
+                    data.OnCommandToPC();
+                    RecoverPagesTests.Transfer(parameter);
+                    Assert.True(parameter.IsTransferSuccess);
+                    Assert.Equal(media.Values.OrderBy(v => v), Directory.GetFiles(ExportBase.ExportPath, "*", SearchOption.AllDirectories).Select(File.ReadAllText).OrderBy(v => v));
+                }
+            }
+            finally
+            {
+                await PhoneOnUsb.PlugIn("EMUDR01", true);
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, CSecondNodeKey.DefaultExportFolderPath, exportPath ?? "", true);
             }
         }
 

@@ -161,12 +161,14 @@ namespace Service.Export.ExportService
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_Line");
                     break;
                 case DataCategory.Line_Attachment:
+                case DataCategory.LineAttachment:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_LineAttachment");
                     break;
                 case DataCategory.WhatsApp:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_WhatsApp");
                     break;
                 case DataCategory.WhatsApp_Attachment:
+                case DataCategory.WhatsAppAttachment:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_WhatsAppAttachment");
                     break;
                 case DataCategory.APK:

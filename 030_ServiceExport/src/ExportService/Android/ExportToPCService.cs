@@ -118,6 +118,8 @@ namespace Service.Export.ExportService.Android
                 break;
               case DataCategory.Attachment:
               case DataCategory.SOCIAL_WhatsAppAttachment:
+              case DataCategory.LineAttachment:
+              case DataCategory.WhatsAppAttachment:
                 ConvertSocialAttachment socialAttachment = new ConvertSocialAttachment();
                 exportClass.Add(keyValuePair.Key, socialAttachment.ConvertToExportToPCModel(keyValuePair.Value));
                 break;
@@ -527,6 +529,8 @@ namespace Service.Export.ExportService.Android
               break;
             case DataCategory.Attachment:
             case DataCategory.SOCIAL_WhatsAppAttachment:
+            case DataCategory.LineAttachment:
+            case DataCategory.WhatsAppAttachment:
               this.exportService = null;
               this.ExportByAdb(keyValuePair.Key, keyValuePair.Value.OfType<DownloadModel>().ToList<DownloadModel>());
               break;

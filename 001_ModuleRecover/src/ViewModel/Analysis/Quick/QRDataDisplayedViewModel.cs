@@ -234,9 +234,11 @@ namespace Module.Recover.ViewModel.Analysis.Quick
                case DataCategory.Message_SMS:
                   CreateCategory(DataCategory.Message_Attachment);
                   break;
+               case DataCategory.WhatsApp:
                case DataCategory.WhatsAppMessage:
-                  CreateCategory(DataCategory.WhatsAppAttachments);
+                  CreateCategory(DataCategory.WhatsAppAttachment);
                   break;
+               case DataCategory.Line:
                case DataCategory.LineMessage:
                   CreateCategory(DataCategory.LineAttachment);
                   break;
@@ -282,7 +284,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
             case DataCategory.WhatsAppMessage:
                LoadWhatsAppThumbnial((DataChat)data);
                break;
-            case DataCategory.WhatsAppAttachments:
+            case DataCategory.WhatsAppAttachment:
                LoadWhatsAppThumbnial((DataFileBase)data);
                break;
             default:

@@ -9,13 +9,13 @@ using Project.Enums.Control;
 using Resource.Utilities;
 using Utilities.FileFolderDialog;
 
-namespace DeviceManager.Tests
+namespace Tests.Shared
 {
     /// <summary>
     /// The windows a page opens and the user answers: WPF's dialogs (a page's OpenDialogWindowNew,
     /// which opens them on the application's dispatcher, missing here) and Windows Forms' file chooser.
     /// Each opening is recorded with its parameters and answered as the test says; a waiting dialog
-    /// runs its operation, as it does.
+    /// runs its operation, as it does. Test projects compile this file by link.
     /// </summary>
     internal static class PageWindows
     {
@@ -33,19 +33,24 @@ namespace DeviceManager.Tests
 
         private static bool _installed;
 
-        public static void Install()
+        /// <param name="texts">Whether the texts the windows show are their keys (else empty, as where
+        /// no language pack is loaded: pages that make WPF elements of their texts need that).</param>
+        public static void Install(bool texts = true)
         {
             if (_installed)
             {
                 return;
             }
             _installed = true;
-            var harmony = new Harmony("DeviceManager.Tests");
+            var harmony = new Harmony("Tests.Shared");
             harmony.Patch(typeof(ViewModelBase).GetMethod(nameof(ViewModelBase.OpenDialogWindowNew), new[] { typeof(DialogWindowName), typeof(string), typeof(bool), typeof(bool) }),
                 new HarmonyMethod(typeof(PageWindows), nameof(OpenPagesDialog)));
             harmony.Patch(typeof(ViewModelBase).GetMethod(nameof(ViewModelBase.OpenDialogWindowNew), new[] { typeof(DialogWindowName), typeof(DialogParameters), typeof(string), typeof(bool) }),
                 new HarmonyMethod(typeof(PageWindows), nameof(OpenDialog)));
-            harmony.Patch(typeof(ResourceManager).GetMethod(nameof(ResourceManager.GetResourceValue)), postfix: new HarmonyMethod(typeof(PageWindows), nameof(Text)));
+            if (texts)
+            {
+                harmony.Patch(typeof(ResourceManager).GetMethod(nameof(ResourceManager.GetResourceValue)), postfix: new HarmonyMethod(typeof(PageWindows), nameof(Text)));
+            }
             harmony.Patch(typeof(ChooseDialogTool).GetMethod(nameof(ChooseDialogTool.OpenSelectFileDialog), new[] { typeof(string), typeof(bool) }),
                 new HarmonyMethod(typeof(PageWindows), nameof(ChooseFiles)));
         }

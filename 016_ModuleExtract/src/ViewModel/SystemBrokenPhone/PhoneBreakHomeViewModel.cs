@@ -127,13 +127,10 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
 
             List<DataCategory> dataCategories = new List<DataCategory>()
             {
-                DataCategory.PhoneContact, DataCategory.PhoneMessage, DataCategory.PhoneCallLog,
-                DataCategory.PhotoInternalStorageRAWPhoto, DataCategory.PhotoInternalStorageJPG,
-                DataCategory.PhotoInternalStoragePNG, DataCategory.PhotoInternalStorageBMP,
-                DataCategory.PhotoInternalStorageGIF, DataCategory.PhotoInternalStorageWEBP,
-                DataCategory.PhoneWhatsApp,
-                DataCategory.VideoInternalStorageMP4, DataCategory.VideoInternalStorage3GPP,
-                DataCategory.VideoInternalStorageMKV
+                DataCategory.Contact, DataCategory.Message, DataCategory.CallLog,
+                DataCategory.Photo,
+                DataCategory.WhatsApp,
+                DataCategory.Video
             };
 
             foreach (DataCategory dataCategory in dataCategories)

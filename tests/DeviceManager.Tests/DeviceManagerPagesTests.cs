@@ -26,9 +26,12 @@ using Module.DeviceManager.ViewModel.WhatsAppManager;
 using Prism.Events;
 using Prism.Regions;
 using Project.Enums.Control;
+using Project.DB.WhatsApp.Model;
 using Project.Enums.Data;
 using Service.Export.ExportService;
 using Service.Export.ExportService.Android;
+using Service.Export.Model.SocailModel;
+using Service.Google;
 using Tests.Shared;
 using Utilities.Config;
 using Xunit;
@@ -368,10 +371,38 @@ namespace DeviceManager.Tests
 
                 Assert.True(TransferFiles("EMUDMFILES", documents.Child[0].OriginalData, documents.Child[1].OriginalData, null));
                 Assert.Equal(new[] { "alpha", "beta" }, Directory.GetFiles(ExportBase.ExportPath, "*.txt", SearchOption.AllDirectories).OrderBy(f => f).Select(File.ReadAllText));
+                Assert.Equal("alpha", File.ReadAllText(Path.Combine(ExportBase.ExportPath, "Device_MainPage_Files_Title", "a.txt")));
                 Assert.True(TransferFiles("EMUDMFILES", Path.Combine(_folder, "pc", "notes.txt"), null, "/storage/emulated/0/Download/"));
 
                 Assert.Equal("notes", File.ReadAllText(Path.Combine(_folder, "phone", "sdcard", "Download", "notes.txt")));
             }
+        }
+
+        /// <summary>
+        /// Exports land in their category's folder (named by the language pack's text, its key
+        /// here): the chats of a Google Drive WhatsApp backup, as its page hands them to the
+        /// restore service, and the SIM card's contacts, as the SIM transfer page hands them on.
+        /// </summary>
+        [Fact]
+        public void TheDriveWhatsAppChatsAndTheSimContactsAreWrittenToTheirCategorysFolders()
+        {
+            var chat = new WAChat { ChatAccount = "15550100@s.whatsapp.net", ChatName = "Ann Lee" };
+            chat.Messages.Add(new WAMessage { Text = "Hi Bo", MessageType = MessageType.Text, MessageDate = new DateTime(2024, 5, 1, 9, 30, 0) });
+            var server = new GoolgeRestoreServer();
+            var done = new TaskCompletionSource<bool>();
+            server.CompleteEvent += result => done.TrySetResult(result);
+            server.TransferFileToPC(ExtractDataType.WhatsApp, new Dictionary<DataCategory, List<object>> { [DataCategory.RestoreWhatsApp] = new List<object> { chat } },
+                new SocialDetailModel { ChatCollection = new List<SocialChatModel> { new SocialChatModel(chat) } });
+            Assert.True(done.Task.Wait(60000) && done.Task.Result);
+            Assert.Contains("Hi Bo", File.ReadAllText(Path.Combine(ExportBase.ExportPath, "Data_Category_WhatsApp", "Ann Lee.html")));
+
+            var contact = new SELLEVEXContact { CFullName = new SELLEVEXLabelValue { Value = "Ann Lee" } };
+            var export = new ExportToPCService("EMUDMSIM", new Dictionary<DataCategory, List<object>> { { DataCategory.SIMContact, new List<object> { contact } } });
+            bool? finished = null;
+            export.ExportFinishedEvent += ok => finished = ok;
+            export.StartExport();
+            Assert.True(finished);
+            Assert.Contains("Ann Lee", File.ReadAllText(Directory.GetFiles(Path.Combine(ExportBase.ExportPath, "Data_Category_Cotact")).Single()));
         }
     }
 }

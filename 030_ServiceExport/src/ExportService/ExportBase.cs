@@ -152,6 +152,7 @@ namespace Service.Export.ExportService
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_Calendar");
                     break;
                 case DataCategory.Contact:
+                case DataCategory.SIMContact:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_Cotact");
                     break;
                 case DataCategory.CallLog:
@@ -165,6 +166,7 @@ namespace Service.Export.ExportService
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_LineAttachment");
                     break;
                 case DataCategory.WhatsApp:
+                case DataCategory.WhatsAppTransfer:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_WhatsApp");
                     break;
                 case DataCategory.WhatsApp_Attachment:
@@ -188,6 +190,7 @@ namespace Service.Export.ExportService
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_WiFi");
                     break;
                 case DataCategory.File:
+                case DataCategory.OtherFiles:
                     dataCategoryString = ResourceManager.GetResourceValue("Device_MainPage_Files_Title");
                     break;
                 case DataCategory.MediaDocuments_Ringtone:

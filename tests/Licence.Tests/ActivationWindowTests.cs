@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using AndroidPhone;
 using CommonServiceLocator;
 using Core.AndroidConnect.New.Info;
-using DeviceManager.Tests;
+using Tests.Shared;
 using Module.Base.Activity.Enum;
 using Module.Base.Activity.Model;
 using Module.Base.Model.DataDisplayed;

@@ -235,9 +235,11 @@ namespace Module.Recover.ViewModel.Analysis.Quick
                case DataCategory.Message_SMS:
                   CreateCategory(DataCategory.Message_Attachment);
                   break;
+               case DataCategory.WhatsApp:
                case DataCategory.WhatsAppMessage:
-                  CreateCategory(DataCategory.WhatsAppAttachments);
+                  CreateCategory(DataCategory.WhatsAppAttachment);
                   break;
+               case DataCategory.Line:
                case DataCategory.LineMessage:
                   CreateCategory(DataCategory.LineAttachment);
                   break;
@@ -285,7 +287,7 @@ namespace Module.Recover.ViewModel.Analysis.Quick
             case DataCategory.WhatsAppMessage:
                LoadWhatsAppThumbnial((DataChat)data);
                break;
-            case DataCategory.WhatsAppAttachments:
+            case DataCategory.WhatsAppAttachment:
                LoadWhatsAppThumbnial((DataFileBase)data);
                break;
             default:

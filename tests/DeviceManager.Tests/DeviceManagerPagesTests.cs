@@ -32,6 +32,7 @@ using Service.Export.ExportService;
 using Service.Export.ExportService.Android;
 using Service.Export.Model.SocailModel;
 using Service.Google;
+using Service.Google.Model;
 using Tests.Shared;
 using Utilities.Config;
 using Xunit;
@@ -487,7 +488,7 @@ namespace DeviceManager.Tests
 
         /// <summary>
         /// Exports land in their category's folder (named by the language pack's text, its key
-        /// here): the chats of a Google Drive WhatsApp backup, as its page hands them to the
+        /// here): the chats and media of a Google Drive WhatsApp backup, as its page hands them to the
         /// restore service, and the SIM card's contacts, as the SIM transfer page hands them on.
         /// </summary>
         [Fact]
@@ -502,6 +503,11 @@ namespace DeviceManager.Tests
                 new SocialDetailModel { ChatCollection = new List<SocialChatModel> { new SocialChatModel(chat) } });
             Assert.True(done.Task.Wait(60000) && done.Task.Result);
             Assert.Contains("Hi Bo", File.ReadAllText(Path.Combine(ExportBase.ExportPath, "Data_Category_WhatsApp", "Ann Lee.html")));
+            File.WriteAllText(Path.Combine(_folder, "pc", "IMG-1.jpg"), "picture");
+            done = new TaskCompletionSource<bool>();
+            server.TransferFileToPC(ExtractDataType.WhatsApp, new Dictionary<DataCategory, List<object>> { [DataCategory.WhatsAppMedia] = new List<object> { new MediaModel { FileName = "IMG-1.jpg", Localpath = Path.Combine(_folder, "pc", "IMG-1.jpg") } } }, null);
+            Assert.True(done.Task.Wait(60000) && done.Task.Result);
+            Assert.Equal("picture", File.ReadAllText(Path.Combine(ExportBase.ExportPath, "Data_Category_WhatsAppAttachment", "IMG-1.jpg")));
 
             var contact = new SELLEVEXContact { CFullName = new SELLEVEXLabelValue { Value = "Ann Lee" } };
             var export = new ExportToPCService("EMUDMSIM", new Dictionary<DataCategory, List<object>> { { DataCategory.SIMContact, new List<object> { contact } } });

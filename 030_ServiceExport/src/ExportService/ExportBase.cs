@@ -171,6 +171,8 @@ namespace Service.Export.ExportService
                     break;
                 case DataCategory.WhatsApp_Attachment:
                 case DataCategory.WhatsAppAttachment:
+                case DataCategory.WhatsAppMedia:
+                case DataCategory.WhatsApp_Restore_Atteachment:
                     dataCategoryString = ResourceManager.GetResourceValue("Data_Category_WhatsAppAttachment");
                     break;
                 case DataCategory.APK:

@@ -15,6 +15,7 @@
 //   sdcard/*         - the shared storage (/sdcard/...): the clean socket (phone port 2487) scans it
 //                      for junk and large files, /backup/apk lists its .apk files, /clean/file deletes
 //   apps.json        - JSON array of the installed apps, {packageName, name, version}
+//   data/app/<pkg>/  - an installed app: base.apk (as "adb install" puts it) and icon.png, its icon
 //   wifi.json        - the Wi-Fi networks added (/wifi/insert), {name, password}
 //   data/...         - the phone's app data; uploads (/file/upload) write there or under sdcard
 //   refused.txt      - permissions (READ_SMS) and settings (stay_on_while_plugged_in) the phone
@@ -1292,7 +1293,9 @@ namespace AndroidPhone
 
         /// <summary>
         /// Answers a JSON array of package names (no body: all) with an IMBDevice message (protobuf)
-        /// holding the installed apps among them: app = 1 {aPackageName = 1, aName = 2, aVersion = 3}.
+        /// holding the installed apps among them: app = 1 {aPackageName = 1, aName = 2, aVersion = 3,
+        /// aUrl = 4 (the apk's path), aDownloadUrl = 5, aSize = 6 (the apk's), aThumbnailUrl = 7 (the
+        /// icon's path, which /thumbnail serves)}.
         /// </summary>
         private void ReplyApps(HttpListenerContext context, string body)
         {
@@ -1303,10 +1306,15 @@ namespace AndroidPhone
             {
                 if (wanted == null || wanted.Contains((string)app["packageName"]))
                 {
+                    string apk = ApkPath((string)app["packageName"]);
                     var message = new List<byte>();
                     ProtoField(message, 1, (string)app["packageName"]);
                     ProtoField(message, 2, (string)app["name"]);
                     ProtoField(message, 3, (string)app["version"]);
+                    ProtoField(message, 4, apk);
+                    ProtoField(message, 5, "/download?key=" + Uri.EscapeDataString(apk.Substring(1)));
+                    ProtoField(message, 6, File.Exists(StoragePath(apk)) ? new FileInfo(StoragePath(apk)).Length : 0);
+                    ProtoField(message, 7, apk.Replace("base.apk", "icon.png"));
                     ProtoField(device, 1, message.ToArray());
                 }
             }

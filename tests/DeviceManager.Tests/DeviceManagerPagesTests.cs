@@ -382,6 +382,44 @@ namespace DeviceManager.Tests
             }
         }
 
+        /// <summary>
+        /// The app page loads each installed app's icon from the phone into the program's cache, and
+        /// the apps it hands on are written to the computer as their apks.
+        /// </summary>
+        [Fact]
+        public async Task TheAppPageFetchesEachAppsIconAndExportsItsApk()
+        {
+            string[] packages = { "org.example.maps", "org.example.notes" };
+            foreach (string package in packages)
+            {
+                Directory.CreateDirectory(Path.Combine(_folder, "phone", "data", "app", package));
+                File.WriteAllLines(Path.Combine(_folder, "phone", "data", "app", package, "base.apk"), new[] { package, "2.0" });
+                File.WriteAllText(Path.Combine(_folder, "phone", "data", "app", package, "icon.png"), package + " icon");
+            }
+            File.WriteAllText(Path.Combine(_folder, "phone", "apps.json"), "[{\"packageName\":\"org.example.maps\",\"name\":\"Maps\",\"version\":\"2.0\"},{\"packageName\":\"org.example.notes\",\"name\":\"Notes\",\"version\":\"2.0\"}]");
+            string cache = Path.Combine(Utilities.AppTool.ApplicationTool.GetApplicationCachePath(), "Thumbnail", "EMUAPPS");
+            if (Directory.Exists(cache))
+            {
+                Directory.Delete(cache, true);
+            }
+            using (await Connect("EMUAPPS"))
+            {
+                var page = OpenDataPage("EMUAPPS", DataCategory.App);
+                Until(() => Directory.Exists(cache) && Directory.GetFiles(cache).Length == 2);
+                Assert.Equal(packages.Select(p => p + " icon"), Directory.GetFiles(cache).Select(File.ReadAllText).OrderBy(t => t));
+
+                page.SelectedCategory.IsChecked = true;
+                var export = new ExportToPCService("EMUAPPS", new Dictionary<DataCategory, List<object>> { { page.SelectedCategory.CategoryType, page.SelectedCategory.GetSelectedItem(false) } });
+                var finished = new TaskCompletionSource<bool>();
+                export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
+                export.StartExport();
+                Assert.True(finished.Task.Wait(60000) && finished.Task.Result);
+                Assert.Equal(packages.Select(p => File.ReadAllBytes(Path.Combine(_folder, "phone", "data", "app", p, "base.apk"))),
+                    new[] { "Maps.apk", "Notes.apk" }.Select(a => File.ReadAllBytes(Path.Combine(ExportBase.ExportPath, "Data_Category_App", a))));
+                _pages.Leave(page);
+            }
+        }
+
         [Fact]
         public async Task AnAlbumMadeUnderThePhotoTileIsMadeOnThePhoneUnlessOneThereHasItsName()
         {

@@ -1,5 +1,6 @@
 using static IMBAlbum.Types;
 using SELLEVEXMedia = IMBMedia;
+using SELLEVEXApp = IMBApp;
 using static IMBSMSChat.Types;
 using Module.Base.Enums;
 using Module.Base.Model;
@@ -1208,6 +1209,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                         break;
 
                     case DataCategory.App:
+                    case DataCategory.IOS_CacheApp:
                         LoadAppThumbnial(data as DataDisplayed.Data.DataApp);
 
                         break;

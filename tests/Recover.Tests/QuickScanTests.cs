@@ -146,9 +146,9 @@ namespace Recover.Tests
         }
 
         /// <summary>
-        /// The deep scan of a rooted phone, page by page: the WhatsApp and LINE it selects bring
-        /// their attachment nodes, which list the media on the phone (under WhatsApp/Media, asked
-        /// for as whatsapp/media) and write them to the computer.
+        /// The deep scan of a rooted phone, page by page: the WhatsApp and LINE it selects list the
+        /// chats of the databases it pulls and bring their attachment nodes, which list the media on
+        /// the phone (under WhatsApp/Media, asked for as whatsapp/media); all are written to the computer.
         /// </summary>
         [Fact]
         public async Task TheDeepScanListsWhatsAppAndLineAttachments_AndWritesThemToTheComputer()
@@ -157,7 +157,13 @@ namespace Recover.Tests
             PageWindows.Reset();
             File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"Deep Pixel\"}");
             File.WriteAllText(Path.Combine(_folder, "rooted.txt"), "");
-            WriteMsgStore(Path.Combine(_folder, "data", "data", "com.whatsapp", "databases", "msgstore.db"));
+            WriteMsgStore(Path.Combine(_folder, "data", "data", "com.whatsapp", "databases", "msgstore.db"),
+                "INSERT INTO jid VALUES (2, '120363', 'g.us', '120363@g.us')", "INSERT INTO chat VALUES (2, 2, 'Hiking club')",
+                "INSERT INTO message VALUES (2, 2, 0, 'k2', 1700000180000, 0, 'Trail at nine')", "INSERT INTO message VALUES (3, 2, 1, 'k3', 1700000240000, 0, 'Bring water')");
+            WriteDb(Path.Combine(_folder, "data", "data", "jp.naver.line.android", "databases", "naver_line"),
+                "CREATE TABLE chat (chat_id TEXT, chat_name TEXT)", "CREATE TABLE chat_history (chat_id TEXT, content TEXT, created_time INTEGER, attachement_type INTEGER)",
+                "INSERT INTO chat VALUES ('u1', 'Mia Sato'), ('c2', 'Book club')",
+                "INSERT INTO chat_history VALUES ('u1', 'Dinner at seven?', 1700000300000, 0), ('u1', NULL, 1700000360000, 1), ('c2', 'Chapter three tonight', 1700000420000, 0)");
             var media = new Dictionary<string, string>
             {
                 { "sdcard/WhatsApp/Media/WhatsApp Images/IMG-1.jpg", "wa photo" },
@@ -203,14 +209,15 @@ namespace Recover.Tests
                         await Task.Delay(100);
                     }
 
-                    var attachments = data.CategoryItems.Where(c => c.CategoryType == DataCategory.WhatsAppAttachment || c.CategoryType == DataCategory.LineAttachment).ToList();
-                    Assert.Equal(new[] { DataCategory.WhatsAppAttachment, DataCategory.LineAttachment }, attachments.Select(c => c.CategoryType).ToArray());
-                    Assert.Equal(new[] { "IMG-1.jpg", "notes.pdf" }, attachments[0].Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));
-                    Assert.Equal(new[] { "pic.jpg", "voice.m4a" }, attachments[1].Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));
+                    var found = data.CategoryItems.ToDictionary(c => c.CategoryType);
+                    Assert.Equal(new[] { "15550103", "Hiking club" }, found[DataCategory.WhatsApp].Child.Cast<DataChat>().Select(c => c.Title));
+                    Assert.Equal(new[] { "Mia Sato", "Book club" }, found[DataCategory.Line].Child.Cast<DataChat>().Select(c => c.Title));
+                    Assert.Equal(new[] { "IMG-1.jpg", "notes.pdf" }, found[DataCategory.WhatsAppAttachment].Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));
+                    Assert.Equal(new[] { "pic.jpg", "voice.m4a" }, found[DataCategory.LineAttachment].Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));
 
-                    // Both checked, "to PC" hands them on (the unregistered program stops there) and the
+                    // All checked, "to PC" hands them on (the unregistered program stops there) and the
                     // transfer page writes them.
-                    foreach (var category in attachments)
+                    foreach (var category in data.CategoryItems)
                     {
                         category.RegistCheckChangedEvent();
                         category.IsChecked = true;
@@ -218,7 +225,10 @@ namespace Recover.Tests
                     data.OnCommandToPC();
                     RecoverPagesTests.Transfer(parameter);
                     Assert.True(parameter.IsTransferSuccess);
-                    Assert.Equal(media.Values.OrderBy(v => v), Directory.GetFiles(ExportBase.ExportPath, "*", SearchOption.AllDirectories).Select(File.ReadAllText).OrderBy(v => v));
+                    var written = Directory.GetFiles(ExportBase.ExportPath, "*", SearchOption.AllDirectories);
+                    Assert.Empty(media.Values.Except(written.Select(File.ReadAllText)));
+                    string html = string.Concat(written.Where(f => f.EndsWith(".html")).Select(File.ReadAllText));
+                    Assert.Empty(new[] { "See you at the station", "Trail at nine", "Bring water", "Dinner at seven?", "Chapter three tonight" }.Where(t => !html.Contains(t)));
                 }
             }
             finally
@@ -229,23 +239,28 @@ namespace Recover.Tests
         }
 
         /// <summary>
-        /// A WhatsApp message store (2022 layout) with one chat of one message.
+        /// A WhatsApp message store (2022 layout) with one chat of one message, and the rows given.
         /// </summary>
-        private static void WriteMsgStore(string path)
+        private static void WriteMsgStore(string path, params string[] rows)
+        {
+            WriteDb(path, new[]
+            {
+                "CREATE TABLE jid (_id INTEGER PRIMARY KEY, user TEXT, server TEXT, raw_string TEXT)",
+                "CREATE TABLE chat (_id INTEGER PRIMARY KEY, jid_row_id INTEGER, subject TEXT)",
+                "CREATE TABLE message (_id INTEGER PRIMARY KEY, chat_row_id INTEGER, from_me INTEGER, key_id TEXT, timestamp INTEGER, message_type INTEGER, text_data TEXT)",
+                "INSERT INTO jid VALUES (1, '15550103', 's.whatsapp.net', '15550103@s.whatsapp.net')",
+                "INSERT INTO chat VALUES (1, 1, NULL)",
+                "INSERT INTO message VALUES (1, 1, 1, 'k1', 1700000120000, 0, 'See you at the station')"
+            }.Concat(rows).ToArray());
+        }
+
+        private static void WriteDb(string path, params string[] sqls)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             using (var store = new SQLiteConnection("Data Source=" + path))
             {
                 store.Open();
-                foreach (string sql in new[]
-                {
-                    "CREATE TABLE jid (_id INTEGER PRIMARY KEY, user TEXT, server TEXT, raw_string TEXT)",
-                    "CREATE TABLE chat (_id INTEGER PRIMARY KEY, jid_row_id INTEGER, subject TEXT)",
-                    "CREATE TABLE message (_id INTEGER PRIMARY KEY, chat_row_id INTEGER, from_me INTEGER, key_id TEXT, timestamp INTEGER, message_type INTEGER, text_data TEXT)",
-                    "INSERT INTO jid VALUES (1, '15550103', 's.whatsapp.net', '15550103@s.whatsapp.net')",
-                    "INSERT INTO chat VALUES (1, 1, NULL)",
-                    "INSERT INTO message VALUES (1, 1, 1, 'k1', 1700000120000, 0, 'See you at the station')"
-                })
+                foreach (string sql in sqls)
                 {
                     using (var command = new SQLiteCommand(sql, store))
                     {

@@ -92,6 +92,8 @@ namespace Service.Export.ExportService.Android
               case DataCategory.Message:
               case DataCategory.BlockedMessage:
               case DataCategory.SOCIAL_WhatsAppMessage:
+              case DataCategory.WhatsApp:
+              case DataCategory.Line:
                 ConvertChat convertChat = new ConvertChat();
                 // Message conversion also yields attachment downloads, which join the file list
                 // and are fetched with the other files.
@@ -518,6 +520,8 @@ namespace Service.Export.ExportService.Android
             case DataCategory.Message:
             case DataCategory.BlockedMessage:
             case DataCategory.SOCIAL_WhatsAppMessage:
+            case DataCategory.WhatsApp:
+            case DataCategory.Line:
               this.exportService = EFormatService.CreateExportService(this.MatchExportCategory(keyValuePair.Key), this.MatchExportFormat(keyValuePair.Key));
               if (this.exportService != null)
               {
@@ -660,6 +664,8 @@ namespace Service.Export.ExportService.Android
         case DataCategory.Message:
         case DataCategory.BlockedMessage:
         case DataCategory.SOCIAL_WhatsAppMessage:
+        case DataCategory.WhatsApp:
+        case DataCategory.Line:
           exportCategoryType = ExportCategoryType.Chat;
           break;
       }
@@ -690,7 +696,11 @@ namespace Service.Export.ExportService.Android
           key = CSecondNodeKey.LST_PC;
           break;
         case DataCategory.SOCIAL_WhatsAppMessage:
+        case DataCategory.WhatsApp:
           key = CSecondNodeKey.whatsappFileFormat;
+          break;
+        case DataCategory.Line:
+          key = CSecondNodeKey.lineFileFormat;
           break;
       }
       return ConfigTool.Instance.GetExportFormat(key);

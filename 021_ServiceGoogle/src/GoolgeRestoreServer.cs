@@ -564,7 +564,7 @@ namespace Service.Google
                                     // ToString(). Duplicates are only filtered when the item is
                                     // already a string.
                                     if (whatsapp.Contains(temp)) continue;
-                                    whatsapp.Add((temp as WAChat)?.ChatAccount ?? temp.ToString());
+                                    whatsapp.Add((temp as WAMessage)?.ToAccount ?? (temp as WAChat)?.ChatAccount ?? temp.ToString());
                                 }
                             }
                            
@@ -771,8 +771,7 @@ namespace Service.Google
                 return;
             }
 
-            // The source path comes from the caller's parameter. With Google data, "files" is
-            // appended inside TransferWhatsAppToAndroid.
+            // The source path comes from the caller's parameter.
             TransferWhatsAppToAndroid(ip, serialNumber, whatsappCallLog, parameter?.ToString(), _isGoogleData,true);
         }
 
@@ -1065,16 +1064,9 @@ namespace Service.Google
             _DeviceIPAndPort = DeviceIPAndPort;
             _isCall = isCall;
 
-            if (isGoogle)
-            {
-                // Google backups keep their WhatsApp data under a "files" subfolder. Local sources
-                // are used as they are.
-                _sourcePath = Path.Combine(SourcePath, "files");
-            }
-            else
-            {
-                _sourcePath = SourcePath;
-            }
+            // A Google backup's decrypted databases and media are under its WhatsApp folder, as a
+            // local source's are.
+            _sourcePath = SourcePath;
 
             _socialModels = SessionAccount;
          

@@ -92,7 +92,14 @@ namespace Extract.Tests
         /// </summary>
         internal static T Open<T>(ModuleParameterBase parameter) where T : INavigationAware, new()
         {
-            T page = new T();
+            return Open(parameter, new T());
+        }
+
+        /// <summary>
+        /// Opens a page made with what the container hands its constructor.
+        /// </summary>
+        internal static T Open<T>(ModuleParameterBase parameter, T page) where T : INavigationAware
+        {
             parameter.NavigationBarVM = parameter.NavigationBarVM ?? new Frame();
             var parameters = new NavigationParameters();
             parameters.Add(NavigationParameter.Param.ToString(), parameter);

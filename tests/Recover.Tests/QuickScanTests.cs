@@ -148,7 +148,9 @@ namespace Recover.Tests
         /// <summary>
         /// The deep scan of a rooted phone, page by page: the WhatsApp and LINE it selects list the
         /// chats of the databases it pulls and bring their attachment nodes, which list the media on
-        /// the phone (under WhatsApp/Media, asked for as whatsapp/media); all are written to the computer.
+        /// the phone (under WhatsApp/Media, asked for as whatsapp/media); all are written to the computer,
+        /// a captioned photo as an image entry, a captioned document as a document entry, and each LINE
+        /// message with its date and time.
         /// </summary>
         [Fact]
         public async Task TheDeepScanListsWhatsAppAndLineAttachments_AndWritesThemToTheComputer()
@@ -159,11 +161,12 @@ namespace Recover.Tests
             File.WriteAllText(Path.Combine(_folder, "rooted.txt"), "");
             WriteMsgStore(Path.Combine(_folder, "data", "data", "com.whatsapp", "databases", "msgstore.db"),
                 "INSERT INTO jid VALUES (2, '120363', 'g.us', '120363@g.us')", "INSERT INTO chat VALUES (2, 2, 'Hiking club')",
-                "INSERT INTO message VALUES (2, 2, 0, 'k2', 1700000180000, 0, 'Trail at nine')", "INSERT INTO message VALUES (3, 2, 1, 'k3', 1700000240000, 0, 'Bring water')");
+                "INSERT INTO message VALUES (2, 2, 0, 'k2', 1700000180000, 0, 'Trail at nine')", "INSERT INTO message VALUES (3, 2, 1, 'k3', 1700000240000, 0, 'Bring water')",
+                "INSERT INTO message VALUES (4, 1, 0, 'k4', 1700000150000, 1, 'Photo of the greenhouse')", "INSERT INTO message VALUES (5, 1, 0, 'k5', 1700000160000, 9, 'Greenhouse plan')");
             WriteDb(Path.Combine(_folder, "data", "data", "jp.naver.line.android", "databases", "naver_line"),
                 "CREATE TABLE chat (chat_id TEXT, chat_name TEXT)", "CREATE TABLE chat_history (chat_id TEXT, content TEXT, created_time INTEGER, attachement_type INTEGER)",
                 "INSERT INTO chat VALUES ('u1', 'Mia Sato'), ('c2', 'Book club')",
-                "INSERT INTO chat_history VALUES ('u1', 'Dinner at seven?', 1700000300000, 0), ('u1', NULL, 1700000360000, 1), ('c2', 'Chapter three tonight', 1700000420000, 0)");
+                "INSERT INTO chat_history VALUES ('u1', 'Dinner at seven?', 1700000300000, 0), ('u1', NULL, 1700000360000, 1), ('c2', 'Chapter three tonight', 1700100000000, 0)");
             var media = new Dictionary<string, string>
             {
                 { "sdcard/WhatsApp/Media/WhatsApp Images/IMG-1.jpg", "wa photo" },
@@ -229,6 +232,16 @@ namespace Recover.Tests
                     Assert.Empty(media.Values.Except(written.Select(File.ReadAllText)));
                     string html = string.Concat(written.Where(f => f.EndsWith(".html")).Select(File.ReadAllText));
                     Assert.Empty(new[] { "See you at the station", "Trail at nine", "Bring water", "Dinner at seven?", "Chapter three tonight" }.Where(t => !html.Contains(t)));
+                    Assert.Matches("\"text\":\"Photo of the greenhouse\"[^}]*\"type\":\"image\"", html);
+                    Assert.Matches("\"text\":\"Greenhouse plan\"[^}]*\"type\":\"doc\"", html);
+                    // Each LINE page dates its message: the day line, then the message's time.
+                    foreach (var line in new[] { ("Mia Sato", "Dinner at seven?", 1700000300000), ("Book club", "Chapter three tonight", 1700100000000) })
+                    {
+                        DateTime at = DateTimeOffset.FromUnixTimeMilliseconds(line.Item3).LocalDateTime;
+                        string page = File.ReadAllText(written.Single(f => Path.GetFileName(f) == line.Item1 + ".html"));
+                        Assert.Contains($"\"text\":\"{at:yyyy-MM-dd}\"", page);
+                        Assert.Contains($"\"text\":\"{line.Item2}\",\"time\":\"{at:HH:mm}\"", page);
+                    }
                 }
             }
             finally

@@ -228,6 +228,8 @@ namespace Service.Export.Tool
                                 chatModel.url = Directory.GetParent(availableFilePath).Name + @"/" + newFileName;
                             }
                         }
+                        // A message without a WAMessage (a deep scan's recovered record) is written with its type only.
+                        var waMessage = msg.OriginalData as WAMessage;
                         //判断消息类型
                         switch (msg.MsgType)
                         {
@@ -236,6 +238,7 @@ namespace Service.Export.Tool
                                 break;
                             case MsgTypeEnum.Image:
                             case MsgTypeEnum.ImageRemark:
+                                if (waMessage == null) { chatModel.type = WhatsAppMessageType.image; break; }
                                 // Stickers则为贴图
                                 if (((WAMessage)msg.OriginalData).MessageType == MessageType.Image_LotteryStickers
                                     || ((WAMessage)msg.OriginalData).MessageType == MessageType.Sticker)
@@ -246,9 +249,10 @@ namespace Service.Export.Tool
                             case MsgTypeEnum.Video:
                             case MsgTypeEnum.VideoRemark:
                                 chatModel.type = WhatsAppMessageType.video;
+                                if (waMessage == null) break;
                                 // Width and height come from the underlying message's Android
                                 // media data and are read with .Value, so both must be present for
-                                // video messages.
+                                // a video message that carries one.
                                 chatModel.videoWidth = ((WAMessage)msg.OriginalData).Media.AndroidData.width.Value;
                                 chatModel.videoHeight = ((WAMessage)msg.OriginalData).Media.AndroidData.height.Value;
                                 var thumbnailAndroidData = ((WAMessage)msg.OriginalData).ThumbnailAndroidData;
@@ -274,12 +278,14 @@ namespace Service.Export.Tool
                                 break;
                             case MsgTypeEnum.Location:
                                 chatModel.type = WhatsAppMessageType.location;
+                                if (waMessage == null) break;
                                 chatModel.latitude = ((WAMessage)msg.OriginalData).Media.Latitude;
                                 chatModel.longtitude = ((WAMessage)msg.OriginalData).Media.Longitude;
                                 break;
                             case MsgTypeEnum.Contact:
                             case MsgTypeEnum.Contacts:
                                 chatModel.type = WhatsAppMessageType.contact;
+                                if (waMessage == null) break;
                                 chatModel.contactName = ((WAMessage)msg.OriginalData).Media.VCardName;
                                 if (((WAMessage)msg.OriginalData).Media.VCardString != null)
                                 {
@@ -323,6 +329,7 @@ namespace Service.Export.Tool
                             case MsgTypeEnum.File:
                             case MsgTypeEnum.Document:
                                 chatModel.type = WhatsAppMessageType.doc;
+                                if (waMessage == null && msg.Media == null) break;
                                 // Without media details, the document name is taken from the
                                 // message text, the size is shown as "0KB", and the type is
                                 // guessed from the name. Otherwise name, size (one decimal) and

@@ -431,8 +431,8 @@ namespace Service.Export.ExportService.Android.DataConvert
             return chat;
         }
         /// <summary>
-        /// The LINE date string is used exactly as given. MsgDatetime is left at its default, and
-        /// sp is not used.
+        /// The LINE date string is used exactly as given, and MsgDatetime is read from it
+        /// (LineDBDAL's "MM-dd-yyyy HH:mm:ss", local time). sp is not used.
         /// </summary>
         private SocialChatModel CreateChat(LineChatDALModel m1, string sp)
         {
@@ -446,6 +446,7 @@ namespace Service.Export.ExportService.Android.DataConvert
                 var msg = new SocialMsgModel
                 {
                     MsgDateStr = p.MsgDate,
+                    MsgDatetime = System.DateTime.ParseExact(p.MsgDate, "MM-dd-yyyy HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture),
                     MsgText = p.MsgText
                 };
                 // Stickers are shown as images. Any unlisted LINE type becomes File.

@@ -396,7 +396,7 @@ namespace DeviceManager.Tests
                 File.WriteAllLines(Path.Combine(_folder, "phone", "data", "app", package, "base.apk"), new[] { package, "2.0" });
                 File.WriteAllText(Path.Combine(_folder, "phone", "data", "app", package, "icon.png"), package + " icon");
             }
-            File.WriteAllText(Path.Combine(_folder, "phone", "apps.json"), "[{\"packageName\":\"org.example.maps\",\"name\":\"Maps\",\"version\":\"2.0\"},{\"packageName\":\"org.example.notes\",\"name\":\"Notes\",\"version\":\"2.0\"}]");
+            File.WriteAllText(Path.Combine(_folder, "phone", "apps.json"), "[{\"packageName\":\"org.example.maps\",\"name\":\"Kite Log\",\"version\":\"2.0\"},{\"packageName\":\"org.example.notes\",\"name\":\"Tide Table\",\"version\":\"2.0\"}]");
             string cache = Path.Combine(Utilities.AppTool.ApplicationTool.GetApplicationCachePath(), "Thumbnail", "EMUAPPS");
             if (Directory.Exists(cache))
             {
@@ -407,6 +407,7 @@ namespace DeviceManager.Tests
                 var page = OpenDataPage("EMUAPPS", DataCategory.App);
                 Until(() => Directory.Exists(cache) && Directory.GetFiles(cache).Length == 2);
                 Assert.Equal(packages.Select(p => p + " icon"), Directory.GetFiles(cache).Select(File.ReadAllText).OrderBy(t => t));
+                Assert.Equal(new[] { "Kite Log", "Tide Table" }, page.DataItems.Cast<DataApp>().Select(a => a.AppName));
 
                 page.SelectedCategory.IsChecked = true;
                 var export = new ExportToPCService("EMUAPPS", new Dictionary<DataCategory, List<object>> { { page.SelectedCategory.CategoryType, page.SelectedCategory.GetSelectedItem(false) } });
@@ -415,7 +416,12 @@ namespace DeviceManager.Tests
                 export.StartExport();
                 Assert.True(finished.Task.Wait(60000) && finished.Task.Result);
                 Assert.Equal(packages.Select(p => File.ReadAllBytes(Path.Combine(_folder, "phone", "data", "app", p, "base.apk"))),
-                    new[] { "Maps.apk", "Notes.apk" }.Select(a => File.ReadAllBytes(Path.Combine(ExportBase.ExportPath, "Data_Category_App", a))));
+                    new[] { "Kite Log.apk", "Tide Table.apk" }.Select(a => File.ReadAllBytes(Path.Combine(ExportBase.ExportPath, "Data_Category_App", a))));
+
+                // What the page's search does with the box's text (its handler takes WPF's TextChangedEventArgs, not made here).
+                page.SearchText = "Table";
+                page.GetType().GetMethod("OnSearchTextChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+                Assert.Equal(new[] { "org.example.notes" }, page.DataItems.Cast<DataApp>().Select(a => a.PackageName));
                 _pages.Leave(page);
             }
         }

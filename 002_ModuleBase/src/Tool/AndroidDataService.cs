@@ -2210,6 +2210,7 @@ namespace Module.Base.Tool
                 var dataApp = new DataApp
                 {
                     FileName = model.AName,
+                    AppName = model.AName,
                     PackageName = model.APackageName,
                     FileSize = model.ASize,
                     VersionString = model.AVersion,

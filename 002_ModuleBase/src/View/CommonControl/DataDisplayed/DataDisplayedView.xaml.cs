@@ -50,5 +50,10 @@ namespace Module.Base.View.CommonControl.DataDisplayed
         {
             (sender as Border).Width = _width;
         }
+
+        private void Search_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            (DataContext as ViewModel.CommonControl.DataDisplayed.DataDisplayedViewModel)?.SearchTextChangedEvent.Execute(e);
+        }
     }
 }

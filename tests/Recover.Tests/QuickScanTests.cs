@@ -149,8 +149,8 @@ namespace Recover.Tests
         /// The deep scan of a rooted phone, page by page: the WhatsApp and LINE it selects list the
         /// chats of the databases it pulls and bring their attachment nodes, which list the media on
         /// the phone (under WhatsApp/Media, asked for as whatsapp/media); all are written to the computer,
-        /// a captioned photo as an image entry, a captioned document as a document entry, and each LINE
-        /// message with its date and time.
+        /// a captioned photo as an image entry, a captioned document as a document entry, each WhatsApp
+        /// message as sent or received, and each LINE message under its date's day line, with its time.
         /// </summary>
         [Fact]
         public async Task TheDeepScanListsWhatsAppAndLineAttachments_AndWritesThemToTheComputer()
@@ -166,7 +166,7 @@ namespace Recover.Tests
             WriteDb(Path.Combine(_folder, "data", "data", "jp.naver.line.android", "databases", "naver_line"),
                 "CREATE TABLE chat (chat_id TEXT, chat_name TEXT)", "CREATE TABLE chat_history (chat_id TEXT, content TEXT, created_time INTEGER, attachement_type INTEGER)",
                 "INSERT INTO chat VALUES ('u1', 'Mia Sato'), ('c2', 'Book club')",
-                "INSERT INTO chat_history VALUES ('u1', 'Dinner at seven?', 1700000300000, 0), ('u1', NULL, 1700000360000, 1), ('c2', 'Chapter three tonight', 1700100000000, 0)");
+                "INSERT INTO chat_history VALUES ('u1', 'Dinner at seven?', 1700000300000, 0), ('u1', NULL, 1700000360000, 1), ('c2', 'Chapter three tonight', 1700100000000, 0), ('c2', 'Chapter four', 1702692000000, 0)");
             var media = new Dictionary<string, string>
             {
                 { "sdcard/WhatsApp/Media/WhatsApp Images/IMG-1.jpg", "wa photo" },
@@ -234,8 +234,10 @@ namespace Recover.Tests
                     Assert.Empty(new[] { "See you at the station", "Trail at nine", "Bring water", "Dinner at seven?", "Chapter three tonight" }.Where(t => !html.Contains(t)));
                     Assert.Matches("\"text\":\"Photo of the greenhouse\"[^}]*\"type\":\"image\"", html);
                     Assert.Matches("\"text\":\"Greenhouse plan\"[^}]*\"type\":\"doc\"", html);
-                    // Each LINE page dates its message: the day line, then the message's time.
-                    foreach (var line in new[] { ("Mia Sato", "Dinner at seven?", 1700000300000), ("Book club", "Chapter three tonight", 1700100000000) })
+                    Assert.Matches("\"fromMe\":true[^}]*\"text\":\"Bring water\"", html);
+                    Assert.Matches("\"fromMe\":false[^}]*\"text\":\"Trail at nine\"", html);
+                    // Each LINE page dates its message: the day line (one a date, months apart too), then the message's time.
+                    foreach (var line in new[] { ("Mia Sato", "Dinner at seven?", 1700000300000), ("Book club", "Chapter three tonight", 1700100000000), ("Book club", "Chapter four", 1702692000000) })
                     {
                         DateTime at = DateTimeOffset.FromUnixTimeMilliseconds(line.Item3).LocalDateTime;
                         string page = File.ReadAllText(written.Single(f => Path.GetFileName(f) == line.Item1 + ".html"));

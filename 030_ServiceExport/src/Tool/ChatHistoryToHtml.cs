@@ -169,7 +169,7 @@ namespace Service.Export.Tool
                     File.WriteAllBytes(iconPath, chat.IconBytes);
                 }
                 bool isDayShow = false;
-                int currentDay = 0;
+                DateTime? currentDay = null;
                 var messageList = new List<WhatsAppMessageModel>();
 
                 foreach (var msg in chat.MsgList)
@@ -177,11 +177,10 @@ namespace Service.Export.Tool
                     if (msg.IsChecked == true)
                     {
                         // A date separator is inserted before the first checked message and again
-                        // whenever the day-of-month differs from the previous checked message.
-                        // Only Day is compared, not month or year.
-                        if (currentDay == 0 || currentDay != msg.MsgDatetime.Day)
+                        // whenever the date differs from the previous checked message.
+                        if (currentDay != msg.MsgDatetime.Date)
                         {
-                            currentDay = msg.MsgDatetime.Day;
+                            currentDay = msg.MsgDatetime.Date;
                             isDayShow = true;
                         }
                         if (isDayShow)

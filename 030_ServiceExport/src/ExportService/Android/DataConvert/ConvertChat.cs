@@ -486,6 +486,7 @@ namespace Service.Export.ExportService.Android.DataConvert
             {
                 var msg = new SocialMsgModel
                 {
+                    IsSend = p.IsFromMe == 1,
                     MsgSendDate = p.MsgDate,
                     MsgDatetime = p.MsgDate.ConvertDateTimeAuto(),
                     MsgDateStr = p.MsgDate.ConvertDateTimeAuto().ToString("MM-dd-yyyy HH:mm:ss"),

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using calriVio.Service.WhatsApp;
 using calriVio.Service.WhatsApp.Merge;
 using Project.DB.WhatsApp;
 using Project.DB.WhatsApp.AndroidEntity;
@@ -22,7 +23,7 @@ namespace WhatsApp.Tests
 
         /// <summary>
         /// An iPhone backup: a chat with Anna (a text and a picture), a group of Anna (admin) and
-        /// Ben with one message from Ben and a member change, and a video call with Ben.
+        /// Ben with a message from Ben, then one from Anna, and a member change, and a video call with Ben.
         /// </summary>
         private static void WriteIOSBackup(ChatDatabases dbs)
         {
@@ -40,7 +41,8 @@ namespace WhatsApp.Tests
                 ChatDatabases.Execute(ios, "INSERT INTO ZWACHATSESSION (Z_PK, ZARCHIVED, ZCONTACTJID, ZPARTNERNAME, ZLASTMESSAGEDATE, ZMESSAGECOUNTER) VALUES (2, 1, @p0, 'Family', @p1, 0)", Group, now);
                 ChatDatabases.Execute(ios, "INSERT INTO ZWAMESSAGE (Z_PK, ZCHATSESSION, ZISFROMME, ZMESSAGESTATUS, ZMESSAGETYPE, ZSORT, ZMESSAGEDATE, ZSTANZAID, ZTEXT, ZFROMJID) VALUES (1, 1, 0, 8, 0, 1, @p0, 'A1', 'Hello', @p1)", now - 60, Anna);
                 ChatDatabases.Execute(ios, "INSERT INTO ZWAMESSAGE (Z_PK, ZCHATSESSION, ZISFROMME, ZMESSAGESTATUS, ZMESSAGETYPE, ZSORT, ZMESSAGEDATE, ZSTANZAID, ZMEDIAITEM, ZTOJID) VALUES (2, 1, 1, 8, 1, 2, @p0, 'A2', 1, @p1)", now - 30, Anna);
-                ChatDatabases.Execute(ios, "INSERT INTO ZWAMESSAGE (Z_PK, ZCHATSESSION, ZISFROMME, ZMESSAGESTATUS, ZMESSAGETYPE, ZSORT, ZMESSAGEDATE, ZSTANZAID, ZTEXT, ZFROMJID) VALUES (3, 2, 0, 8, 0, 1, @p0, 'G1', 'Hi all', @p1)", now - 10, Ben);
+                ChatDatabases.Execute(ios, "INSERT INTO ZWAMESSAGE (Z_PK, ZCHATSESSION, ZISFROMME, ZMESSAGESTATUS, ZMESSAGETYPE, ZSORT, ZMESSAGEDATE, ZSTANZAID, ZTEXT, ZFROMJID, ZGROUPMEMBER) VALUES (3, 2, 0, 8, 0, 1, @p0, 'G1', 'Hi all', @p1, 2)", now - 10, Group);
+                ChatDatabases.Execute(ios, "INSERT INTO ZWAMESSAGE (Z_PK, ZCHATSESSION, ZISFROMME, ZMESSAGESTATUS, ZMESSAGETYPE, ZSORT, ZMESSAGEDATE, ZSTANZAID, ZTEXT, ZFROMJID, ZGROUPMEMBER) VALUES (4, 2, 0, 8, 0, 2, @p0, 'G2', 'Hi Ben', @p1, 1)", now - 5, Group);
                 ChatDatabases.Execute(ios, "INSERT INTO ZWAMEDIAITEM (Z_PK, ZMESSAGE, ZFILESIZE, ZLATITUDE, ZLONGITUDE, ZMOVIEDURATION, ZMEDIAORIGIN, ZMEDIALOCALPATH, ZVCARDSTRING, ZMEDIAKEY) VALUES (1, 2, 4, 1920, 1080, 0, 0, @p0, 'image/jpeg', @p1)", ImagePath, new byte[] { 7, 7 });
                 ChatDatabases.Execute(ios, "INSERT INTO ZWAGROUPINFO (Z_PK, ZCHATSESSION, ZCREATIONDATE, ZCREATORJID, ZSUBJECTOWNERJID) VALUES (1, 2, @p0, @p1, @p1)", now - 1000, Anna);
                 ChatDatabases.Execute(ios, "INSERT INTO ZWAGROUPMEMBER (Z_PK, ZCHATSESSION, ZISACTIVE, ZISADMIN, ZMEMBERJID) VALUES (1, 2, 1, 1, @p0)", Anna);
@@ -78,6 +80,8 @@ namespace WhatsApp.Tests
                 ChatDatabases.CreateTable<message_thumbnail>(android, "message_row_id");
                 ChatDatabases.CreateTable<call_log>(android, "_id");
                 ChatDatabases.CreateTable<group_participant_user>(android, "_id");
+                foreach (string table in new[] { "messages", "message_link", "message_text", "message_poll_option", "group_participants", "frequent", "frequents", "receipts" })
+                    ChatDatabases.Execute(android, "CREATE TABLE " + table + " (_id)");
                 ChatDatabases.Execute(android, "CREATE TRIGGER message_bd BEFORE DELETE ON message BEGIN DELETE FROM message_media WHERE message_row_id = old._id; END");
                 if (withMessage)
                 {
@@ -119,7 +123,7 @@ namespace WhatsApp.Tests
                     Assert.Equal(1, groupChat.archived);
 
                     List<message> messages = android.GetMessage();
-                    Assert.Equal(4, messages.Count);
+                    Assert.Equal(5, messages.Count);
                     message hello = messages.Single(m => m.key_id == "A1");
                     message picture = messages.Single(m => m.key_id == "A2");
                     message groupMessage = messages.Single(m => m.key_id == "G1");
@@ -130,7 +134,7 @@ namespace WhatsApp.Tests
                     Assert.Equal(1, picture.message_type);
                     Assert.Equal(new int?[] { 2, 3, 4 }, new[] { hello.sort_id, picture.sort_id, groupMessage.sort_id });
                     Assert.Equal(picture._id, annaChat.last_message_row_id);
-                    Assert.Equal(groupMessage._id, android.GetChats().Single(c => c._id == groupChat._id).last_message_row_id);
+                    Assert.Equal(messages.Single(m => m.key_id == "G2")._id, android.GetChats().Single(c => c._id == groupChat._id).last_message_row_id);
 
                     message_media media = Assert.Single(android.GetMessage_Medias());
                     Assert.Equal(picture._id, media.message_row_id);
@@ -154,6 +158,12 @@ namespace WhatsApp.Tests
                     // The raw stamp read back gives the call's time, as the call list shows it.
                     Assert.Equal(call.CallTime, Utilities.TimeStamp.TimeStampConverter.GetDateTimeFromTimeStamp1970(call.CallDate));
                 }
+                // Read back as the phone's store, each group message keeps its sender.
+                ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(dbs.AndroidFolder, WhatsAppDataBaseType.Message));
+                using (var wa = ChatDatabases.Open(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(dbs.AndroidFolder, WhatsAppDataBaseType.Contact))))
+                    ChatDatabases.CreateTable<wa_contacts>(wa);
+                WAChat family = new FromAndroid2022(dbs.AndroidFolder).GetWAChats().Single(c => c.ChatAccount == Group);
+                Assert.Equal(new[] { Ben, Anna }, family.Messages.Select(m => m.FromAccount).ToArray());
                 // The triggers dropped for the bulk writes are back, on both phones' databases.
                 Assert.Equal(1L, ChatDatabases.Scalar(dbs.MsgStore, "SELECT count(*) FROM sqlite_master WHERE type = 'trigger' AND name = 'message_bd'"));
                 Assert.Equal(1L, ChatDatabases.Scalar(dbs.IOSFile(ChatDatabases.ChatStorageKey), "SELECT count(*) FROM sqlite_master WHERE type = 'trigger'"));

@@ -193,7 +193,8 @@ namespace calriVio.Service.WhatsApp.Merge
                 message.MessageDate = GetDateTime((double)ms.ZMESSAGEDATE);
                 message.ReceivedTime = message.MessageDate;
                 message.SendTime = GetDateTime((double)(ms.ZSENTDATE == null ? ms.ZMESSAGEDATE : ms.ZSENTDATE));
-                message.FromAccount = ms.ZFROMJID;
+                // A group's messages hold the group in ZFROMJID; the sender is their group member.
+                message.FromAccount = zWAGROUPMEMBERs.FirstOrDefault(member => member.Z_PK == ms.ZGROUPMEMBER)?.ZMEMBERJID ?? ms.ZFROMJID;
                 message.ToAccount = ms.ZTOJID;
                 message.MediaSectionID = ms.ZMEDIASECTIONID;
                 message.Text = ms.ZTEXT;

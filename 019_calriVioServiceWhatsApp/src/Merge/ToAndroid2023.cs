@@ -514,9 +514,9 @@ namespace calriVio.Service.WhatsApp.Merge
             {
                 waMessage.Android2022Data.chat_row_id = chat_id;
 
-                // Only one-to-one chats record a sender jid. Group messages always get 0.
+                // A group message from me records no sender jid.
                 int sender_jid_row_id = 0;
-                if (!isGroup && waMessage.FromAccount != null)
+                if ((!isGroup || !waMessage.FromMe) && waMessage.FromAccount != null)
                 {
                     if (jids.FirstOrDefault(jid => jid.raw_string.Equals(waMessage.FromAccount)) == null)
                     {
@@ -527,7 +527,7 @@ namespace calriVio.Service.WhatsApp.Merge
                         sender_jid_row_id = jids.First(jid => jid.raw_string.Equals(waMessage.FromAccount))._id;
                     }
                 }
-                waMessage.Android2022Data.sender_jid_row_id = isGroup ? 0 : sender_jid_row_id;
+                waMessage.Android2022Data.sender_jid_row_id = sender_jid_row_id;
                 // Keeps new messages in insertion order after the existing rows. The returned row
                 // id becomes the base for the next message.
                 waMessage.Android2022Data.sort_id = messageId + 1;
@@ -546,7 +546,7 @@ namespace calriVio.Service.WhatsApp.Merge
             message_Iphone.chat_row_id = chat_id;
 
             int sender_jid_row_id = 0;
-            if (!isGroup && waMessage.FromAccount != null)
+            if ((!isGroup || !waMessage.FromMe) && waMessage.FromAccount != null)
             {
                 if (jids.FirstOrDefault(jid => jid.raw_string.Equals(waMessage.FromAccount)) == null)
                 {

@@ -9,6 +9,9 @@ using Prism.Regions;
 using Project.Enums.Control;
 using Service.Google;
 
+// The pages' navigations are kept in one list that the tests read back, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Extract.Tests
 {
     /// <summary>
@@ -108,7 +111,7 @@ namespace Extract.Tests
         }
 
         /// <summary>
-        /// The last navigation asked for (to the page named, when one is: the tests run at once).
+        /// The last navigation asked for (to the page named, when one is).
         /// </summary>
         internal static Navigation LastNavigation(string source = null)
         {

@@ -17,5 +17,10 @@ namespace Module.DeviceManager.View.DeviceManager
             // XAML is loaded; this gives 20 units on the left and right and none above or below.
             GV.UpdateListViewPadding(new Thickness(20, 0, 20, 0));
         }
+
+        private void ListView_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            (DataContext as Module.Base.ViewModel.CommonControl.DataDisplayed.DataDisplayedViewModel)?.CommandDoubleClick.Execute(e);
+        }
     }
 }

@@ -347,11 +347,12 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Restore
             // All three categories hide their checkboxes. Messages are listed first, then call
             // logs, then attachments, and the same order is used in the view and in the tree.
             DataCategoryBase category0 = new DataCategoryBase(DataCategory.WhatsApp_Restore_Atteachment, false, false);
-            category0.ChangeNavigationName(NavigationName.DisplayedGridView);
+            category0.ChangeNavigationName(NavigationName.DisplayedAlbumPhotoView);
             category0.Parent = CategoryRoot;//分类目录添加父目录
             category0.IsShowCheckBox = false;
 
             DataCategoryBase category = new DataCategoryBase(DataCategory.WhatsApp_Export_Chat, false, false);
+            category.ChangeNavigationName(NavigationName.DisplayedCallLogView);
             category.Parent = CategoryRoot;//分类目录添加父目录       
             category.IsShowCheckBox = false;
 

@@ -113,6 +113,23 @@ namespace ModuleBase.Tests
 
             wifi.FilterData(0);
             Assert.Equal(3, wifi.Child.Count);
+
+            // On the messages category, a chat found by its own last text shows all its messages,
+            // whatever an earlier search left of them.
+            DataCategoryBase messages = new DataCategoryBase(DataCategory.Message);
+            foreach (string[] texts in new[] { new[] { "Where to?", "At the library" }, new[] { "Movie tonight?", "Bring the tickets" } })
+            {
+                DataChat chat = new DataChat(DataCategory.Message) { Descrition = texts[1], Parent = messages };
+                foreach (string text in texts)
+                {
+                    chat.Child.Add(new DataChat(DataCategory.Message) { MsgText = text, Parent = chat });
+                }
+                messages.Child.Add(chat);
+            }
+            messages.SearchData("library");
+            Assert.Equal(new[] { 2 }, messages.Child.Select(c => c.Child.Count));
+            messages.SearchData("tickets");
+            Assert.Equal(new[] { "Movie tonight?", "Bring the tickets" }, messages.Child.Single().Child.Cast<DataChat>().Select(m => m.MsgText));
         }
 
         [Fact]

@@ -214,6 +214,8 @@ namespace Recover.Tests
 
                     var found = data.CategoryItems.ToDictionary(c => c.CategoryType);
                     Assert.Equal(new[] { "15550103", "Hiking club" }, found[DataCategory.WhatsApp].Child.Cast<DataChat>().Select(c => c.Title));
+                    // Each WhatsApp chat carries its last message's date.
+                    Assert.Equal(new[] { 1700000160000, 1700000240000 }.Select(ms => DateTimeOffset.FromUnixTimeMilliseconds(ms).LocalDateTime), found[DataCategory.WhatsApp].Child.Cast<DataChat>().Select(c => c.ChatDateTime));
                     Assert.Equal(new[] { "Mia Sato", "Book club" }, found[DataCategory.Line].Child.Cast<DataChat>().Select(c => c.Title));
                     Assert.Equal(new[] { "IMG-1.jpg", "notes.pdf" }, found[DataCategory.WhatsAppAttachment].Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));
                     Assert.Equal(new[] { "pic.jpg", "voice.m4a" }, found[DataCategory.LineAttachment].Child.Cast<DataFileBase>().Select(f => f.FileName).OrderBy(n => n));

@@ -2067,6 +2067,8 @@ namespace Module.Base.Tool
                             ChatDateTime = mm.MsgDate.ConvertDateTimeAuto()
                         };
                         dataChat.Child.Add(dd);
+                        dataChat.ChatDateTime = dd.ChatDateTime;
+                        dataChat.ChatTimeString = dd.ChatDateString;
                     }
 
                     if (dataChat.Child.Count > 0)

@@ -181,6 +181,7 @@ namespace Module.Base.Model.DataDisplayed
             {
                 if (item.IsMatchSearch(searchText))
                 {
+                    item.SearchData("");
                     Child.Add(item);
                 }
                 else
@@ -205,6 +206,9 @@ namespace Module.Base.Model.DataDisplayed
             {
                 case DataCategory.Video:
                     return NavigationName.DisplayedVideoView;
+                case DataCategory.Photo:
+                case DataCategory.LocalPhoto:
+                    return NavigationName.DisplayedAlbumPhotoView;
                 case DataCategory.Music:
                 case DataCategory.Audio:
                     return NavigationName.DisplayedMusicView;
@@ -220,6 +224,8 @@ namespace Module.Base.Model.DataDisplayed
                     return NavigationName.DisplayedChatView;
                 case DataCategory.WhatsApp:
                 case DataCategory.Whatsapp:
+                case DataCategory.WhatsApp_Export_Message:
+                case DataCategory.Chat:
                     return NavigationName.DisplayedWhatsAppChatView;
                 case DataCategory.Calendar:
                     return NavigationName.DisplayedCalendarView;

@@ -37,6 +37,7 @@ namespace Extract.Tests
 
         public SIMCardTests()
         {
+            WpfTypesForMono.Install();
             Directory.CreateDirectory(_folder);
             File.WriteAllLines(_apk, new[] { DeviceConfig.packageName, "1.0.0" });
             PhoneOnUsb.StartMonitor();

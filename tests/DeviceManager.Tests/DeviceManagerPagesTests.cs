@@ -280,6 +280,7 @@ namespace DeviceManager.Tests
                     }
                 }
             }
+            Assert.Equal(NavigationName.DisplayedAlbumPhotoView, photos.NavigationName);
             ((DataDisplayedViewModel)page).SelectedCategory = photos;
 
             var handed = typeof(DataDisplayedViewModel).GetMethod("GetSelectData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { false });

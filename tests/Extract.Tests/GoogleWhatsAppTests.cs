@@ -151,6 +151,7 @@ namespace Extract.Tests
         private static DataCategoryBase Chats(WhatsAppDetailViewModel page)
         {
             DataCategoryBase chats = page.CategoryItems.Single(c => c.CategoryType == DataCategory.Chat);
+            Assert.Equal(Project.Enums.Control.NavigationName.DisplayedWhatsAppChatView, chats.NavigationName);
             Assert.True(SpinWait.SpinUntil(() => chats.Child.Count == 2 && chats.IsCheckEnabled, 30000));
             return chats;
         }

@@ -258,8 +258,8 @@ namespace WhatsApp.Tests
                         await Task.Delay(100);
                     }
                 }
-                // The calls open in the call-log list, the attachments in the album view.
-                Assert.Equal(new[] { NavigationName.DisplayedCallLogView, NavigationName.DisplayedAlbumPhotoView }, data.CategoryItems.Skip(1).Select(c => c.NavigationName).ToArray());
+                // The chats open in the WhatsApp chat view, the calls in the call-log list, the attachments in the album view.
+                Assert.Equal(new[] { NavigationName.DisplayedWhatsAppChatView, NavigationName.DisplayedCallLogView, NavigationName.DisplayedAlbumPhotoView }, data.CategoryItems.Select(c => c.NavigationName).ToArray());
                 messages.IsSelected = true;
                 var carl = messages.Child.Single(c => ((WAChat)c.OriginalData).ChatAccount == "491703333333@s.whatsapp.net");
                 // The chat is checked with its messages (the page's check events may come after).

@@ -82,6 +82,10 @@ namespace Recover.Tests
                 Assert.False(parameter.DeviceRecoverParameter.IsRooted);
                 // Home and back wait while the check runs.
                 Assert.False(parameter.NavigationBarVM.IsHomeButtonEnabled);
+                // The root guide turns them on again, so the user can leave it.
+                RecoverPagesTests.Open(new Module.Recover.ViewModel.Analysis.Deep.Root.DRNotRootViewModel(), parameter);
+                Assert.True(parameter.NavigationBarVM.IsHomeButtonEnabled);
+                Assert.True(parameter.NavigationBarVM.IsBackButtonEnabled);
                 await PhoneOnUsb.PlugIn("EMU0101", true);
             }
         }

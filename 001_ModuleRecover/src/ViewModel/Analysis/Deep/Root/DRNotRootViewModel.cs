@@ -1,3 +1,5 @@
+using Prism.Regions;
+
 namespace Module.Recover.ViewModel.Analysis.Deep.Root
 {
     /// <summary>
@@ -5,5 +7,11 @@ namespace Module.Recover.ViewModel.Analysis.Deep.Root
     /// </summary>
     public class DRNotRootViewModel : DRRootProcessViewModelBase
     {
+        public override void OnNavigatedTo(NavigationContext navigationContext)
+        {
+            base.OnNavigatedTo(navigationContext);
+            ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
+            ModuleParameter.NavigationBarVM.IsBackButtonEnabled = true;
+        }
     }
 }

@@ -10,6 +10,14 @@ namespace Module.Extract.View.SystemBrokenPhone
         public RecoveryGuideView()
         {
             InitializeComponent();
+            // The guide shows its first step in the content region once the view is shown.
+            Loaded += (sender, e) =>
+            {
+                if (DataContext is Module.Base.ViewModel.CommonControl.Guide.EnterRecoveryViewModel viewModel)
+                {
+                    ((System.Windows.Input.ICommand)viewModel.CommandLoaded).Execute(null);
+                }
+            };
         }
     }
 }

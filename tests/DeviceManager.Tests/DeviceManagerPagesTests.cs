@@ -458,8 +458,8 @@ namespace DeviceManager.Tests
         /// <summary>
         /// The import page, given a photo and a file of a kind it can't place by its "add more"
         /// (its navigation builds WPF texts, which don't load here), lists and counts the photo
-        /// alone; behind the unregistered program's count of them (none here), what it lists goes
-        /// to the phone.
+        /// alone, and its View opens the files dialog on the photo's files; behind the unregistered
+        /// program's count of them (none here), what it lists goes to the phone.
         /// </summary>
         [Fact]
         public async Task ImportingAnUnplaceableFileWithAPhotoListsAndImportsThePhotoOnly()
@@ -477,6 +477,13 @@ namespace DeviceManager.Tests
 
                 var photos = listed.Single();
                 Assert.Equal(1, photos.ItemCount);
+                // The row's View opens the files dialog on the photo's category. The dialog is made
+                // without its WPF brushes, and its count text, WPF too, stops it once it has its
+                // category.
+                ((Prism.Commands.DelegateCommand<object>)photos.GetType().GetProperty("CommandView").GetValue(photos)).Execute(photos);
+                var dialog = (Module.Base.ViewModel.DialogWindow.DialogWindowBase)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(TrackingHelper).Assembly.GetType("Module.DeviceManager.ViewModel.DeviceManager.Window.ImportFilesViewsViewModel"));
+                Record.Exception(() => dialog.DialogOpened(PageWindows.Opened.Single(o => o.Key == DialogWindowName.ViewImportFiles).Value));
+                Assert.Same(photos, dialog.GetType().GetProperty("CategoryItem").GetValue(dialog));
                 var files = photos.Child.Select(f => f.OriginalData.GetType().GetProperty("FilePath").GetValue(f.OriginalData)).ToList();
                 var export = new ExportToDeviceService("EMUIMPORT", new Dictionary<DataCategory, List<object>> { { photos.CategoryType, files } }, Service.Export.Enums.EExportType.PCToDevice);
                 var finished = new TaskCompletionSource<bool>();

@@ -11,5 +11,10 @@ namespace Module.DeviceManager.View.WhatsAppManager.Restroe
         {
             InitializeComponent();
         }
+
+        private void Search_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            (DataContext as Module.Base.ViewModel.CommonControl.DataDisplayed.DataDisplayedViewModel)?.SearchTextChangedEvent.Execute(e);
+        }
     }
 }

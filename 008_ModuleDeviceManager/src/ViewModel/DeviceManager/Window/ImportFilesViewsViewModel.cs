@@ -39,7 +39,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager.Window
         public override void DialogOpened(IDialogParameters parameters)
         {
             base.DialogOpened(parameters);
-             this.CategoryItem = GetDialogParameterValue<ImportItemCategory>(parameters, Project.Enums.Control.DialogWindowParameter.CategoryItem);
+             this.CategoryItem = GetDialogParameterValue<ImportItemCategory>(parameters, Project.Enums.Control.DialogWindowParameter.ImportItemCategory);
             // The handler is removed only in OnClickOK, so closing another way leaves it
             // registered.
             this.categoryItem.RegistCheckedChangedEvent(OnCheckedChanged);

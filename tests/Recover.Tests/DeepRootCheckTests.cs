@@ -83,9 +83,13 @@ namespace Recover.Tests
                 // Home and back wait while the check runs.
                 Assert.False(parameter.NavigationBarVM.IsHomeButtonEnabled);
                 // The root guide turns them on again, so the user can leave it.
-                RecoverPagesTests.Open(new Module.Recover.ViewModel.Analysis.Deep.Root.DRNotRootViewModel(), parameter);
+                var guide = new Module.Recover.ViewModel.Analysis.Deep.Root.DRNotRootViewModel();
+                RecoverPagesTests.Open(guide, parameter);
                 Assert.True(parameter.NavigationBarVM.IsHomeButtonEnabled);
                 Assert.True(parameter.NavigationBarVM.IsBackButtonEnabled);
+                // Back returns to the deep recovery's first page.
+                guide.OnGoBackEvent();
+                Assert.Equal(nameof(NavigationName.DR_Main), RecoverPagesTests.LastNavigation().Source);
                 await PhoneOnUsb.PlugIn("EMU0101", true);
             }
         }

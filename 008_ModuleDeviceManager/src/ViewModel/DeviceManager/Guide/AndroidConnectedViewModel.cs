@@ -262,11 +262,10 @@ namespace Module.DeviceManager.ViewModel.DeviceManager.Guide
             {
                 return;
             }
-            // OnGoBackEvent does not return from this method, so the code below still reads
-            // _currentDevice.SerialNumber.
             if (base._currentDevice == null)
             {
                 this.OnGoBackEvent();
+                return;
             }
             DataItemBase dataitem = item as DataItemBase;
             Trace.TraceInformation(string.Format("Select {0} To Manager", dataitem.ItemType));

@@ -13,5 +13,11 @@ namespace Module.Recover.ViewModel.Analysis.Deep.Root
             ModuleParameter.NavigationBarVM.IsHomeButtonEnabled = true;
             ModuleParameter.NavigationBarVM.IsBackButtonEnabled = true;
         }
+
+        public override void OnGoBackEvent()
+        {
+            RequestNavigate("Recover_SwitchFunction", Project.Enums.Control.NavigationName.DR_Main);
+            base.OnGoBackEvent();
+        }
     }
 }

@@ -47,9 +47,8 @@ namespace Module.Recover.ViewModel.Analysis.Guide
                 {
                     sbSelectedCategory.Append($"{item.CategoryType},");
                 }
-                // Drops the trailing comma; an empty selection would give Remove a start of -1 and
-                // throw.
-                _recoverModuleParameter.TrackingSelectedCategoryString = sbSelectedCategory.ToString().Remove( sbSelectedCategory.Length - 1, 1 );
+                // Drops the trailing comma; an empty selection gives an empty string.
+                _recoverModuleParameter.TrackingSelectedCategoryString = sbSelectedCategory.Length > 0 ? sbSelectedCategory.ToString().Remove( sbSelectedCategory.Length - 1, 1 ) : string.Empty;
 
                 _recoverModuleParameter.DeviceRecoverParameter = new DeviceRecoverParameter
                 {

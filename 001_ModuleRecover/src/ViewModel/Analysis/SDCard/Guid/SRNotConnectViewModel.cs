@@ -58,8 +58,8 @@ namespace Module.Recover.ViewModel.Analysis.SDCard.Guid
                 GuideParameter.NextViewName = NavigationName.SD_Card_RecoverView_Connected;
                 GuideParameter.PreRegionName = RegionNames.Recover_SwitchFunction;
                 GuideParameter.PreViewName = NavigationName.SD_Card_RecoverView;
-                // Unlike the connected page, this handler is not sent to the main thread.
-                RequestNavigate(preRegionName, preNavigationName);
+                // Like the connected page, navigation is sent to the main thread.
+                Utilities.ThreadInvoke.FunctionInvoke.InvokeByMainThread(() => RequestNavigate(preRegionName, preNavigationName));
             }
         }
 

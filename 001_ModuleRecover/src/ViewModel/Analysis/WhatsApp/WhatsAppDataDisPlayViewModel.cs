@@ -528,9 +528,9 @@ namespace Module.Recover.ViewModel.Analysis.WhatsApp
                                     case MsgTypeEnum.Voice:
                                         {
 
-                                            // This reads the file path of the voice note's media
-                                            // with no null check on Media or its data.
-                                            Dchat.FileName = msg.Media.AndroidData.file_path.TryGetFileNameWithoutExtension();
+                                            // This reads the file path of the voice note's media,
+                                            // leaving the name empty when Media or its data is missing.
+                                            Dchat.FileName = msg.Media?.AndroidData?.file_path.TryGetFileNameWithoutExtension();
                                             Dchat.Img = GetImageSourceValue(ImageNameKey.SVG_WhatsApp_Audio);
                                         }
                                         break;

@@ -149,8 +149,8 @@ namespace Module.Base.Model.DataDisplayed.Data
         }
 
         /// <summary>
-        /// limitCount is not used here. In the grouped case the deleted filter looks at this book's
-        /// own IsDeleted, not at each child's.
+        /// limitCount is not used here. In the grouped case the deleted filter looks at each
+        /// child's own IsDeleted.
         /// </summary>
         public override List<object> GetSelectedItem(bool isDeleted, int limitCount = -1)
         {
@@ -165,7 +165,7 @@ namespace Module.Base.Model.DataDisplayed.Data
                     // Only fully checked items count; a null (indeterminate) state is skipped.
                     if (it.IsChecked == true)
                     {
-                        if ((isDeleted && this.IsDeleted) || !isDeleted)
+                        if ((isDeleted && it.IsDeleted) || !isDeleted)
                         {
                             inSelectedRows.Add(it.OriginalData);
                         }

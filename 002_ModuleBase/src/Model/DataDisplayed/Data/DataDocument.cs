@@ -233,7 +233,7 @@ namespace Module.Base.Model.DataDisplayed.Data
                     if (child.IsChecked == true)
                     {
                         //如果是已删除，则判断该数据是否已经删除
-                        if (isDeleted && IsDeleted || !isDeleted)
+                        if (isDeleted && child.IsDeleted || !isDeleted)
                         {
                             //如果限制数量为负数则获取该分类下所有数据
                             if (limitCount >= 0)

@@ -208,6 +208,7 @@ namespace Module.Base.Model.DataDisplayed
                 _cacheChild.ForEach(p => p.SearchData(searchText));
                 Child.AddRange(_cacheChild);
                 _cacheChild = null;
+                LastListMode = 0;
             }
             else
             {

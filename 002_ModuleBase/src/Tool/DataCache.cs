@@ -164,11 +164,17 @@ namespace Module.Base.Tool
 
             System.Threading.Interlocked.Increment(ref _processeThreadCount);
 
-            var data = await this.GetData(deviceNumber, dataCategory.CategoryType, isQueryDeletedData);
-
-            // Decremented right after the data arrives, so the tree update below does not count
-            // towards the limit.
-            System.Threading.Interlocked.Decrement(ref _processeThreadCount);
+            List<DataItemBase> data;
+            try
+            {
+                data = await this.GetData(deviceNumber, dataCategory.CategoryType, isQueryDeletedData);
+            }
+            finally
+            {
+                // Decremented right after the data arrives, so the tree update below does not count
+                // towards the limit.
+                System.Threading.Interlocked.Decrement(ref _processeThreadCount);
+            }
 
             data.ForEach(p => { p.Parent = dataCategory; });
 
@@ -478,6 +484,7 @@ namespace Module.Base.Tool
         private string _serialNumber;
         private List<DataItemBase> _data;
         private List<DataItemBase> _deletedData;
+        private bool _isDeletedDataLoaded;
         private object _lock = new object();
 
         /// <summary>
@@ -505,9 +512,9 @@ namespace Module.Base.Tool
             IsLoadingData = true;
 
             List<DataItemBase> result = new List<DataItemBase>();
-            // Only a category that is invalid and not removed goes to the device; otherwise the
-            // cached lists are returned as they are.
-            if (!_isRemoved && IsDataInvalid)
+            // Only a category that is not removed and is invalid, or lacks requested deleted items,
+            // goes to the device; otherwise the cached lists are returned as they are.
+            if (!_isRemoved && (IsDataInvalid || (isQueryDeletedData && !_isDeletedDataLoaded)))
             {
                 //1、加载数据时，需要进行线程安全的控制:重建cache实例，等cache重建之后，再进行添加
                 //2、采用TaskRun的方式，异步加载一下，避免因多个线程加载同一数据源，导致读写失败报错
@@ -533,6 +540,7 @@ namespace Module.Base.Tool
                                 {
                                     _deletedData.AddRange(data1);
                                 }
+                                _isDeletedDataLoaded = true;
                             }
 
                             if (IsDataInvalid)
@@ -576,6 +584,7 @@ namespace Module.Base.Tool
         {
             // The cached lists are cleared too, so reads before the next load see empty data.
             IsDataInvalid = true;
+            _isDeletedDataLoaded = false;
 
             _data.Clear();
             _deletedData.Clear();

@@ -488,13 +488,18 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
             // Older pending items are dropped so the newest scroll position wins. Items dropped
             // here keep IsThumbnailLoaded false, so a later scroll or selection can queue them
             // again.
-            WaitLoadThumbnailList.Clear();
-            // Pending items are kept on a stack, so the last item pushed is popped and started
-            // first.
-            list.ForEach(p => WaitLoadThumbnailList.Push(p));
-            if (!isLoadingThumbnial)
+            bool startWorker;
+            lock (WaitLoadThumbnailList)
             {
+                WaitLoadThumbnailList.Clear();
+                // Pending items are kept on a stack, so the last item pushed is popped and started
+                // first.
+                list.ForEach(p => WaitLoadThumbnailList.Push(p));
+                startWorker = !isLoadingThumbnial;
                 isLoadingThumbnial = true;
+            }
+            if (startWorker)
+            {
                 FunctionInvoke.InvokeByThread(() =>
                 {
                     DataItemBase pop;
@@ -520,6 +525,8 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                     {
                         control = new SemaphoreTool(0, 2);
                     }
+                    while (true)
+                    {
                     while (WaitLoadThumbnailList.TryPop(out pop))
                     {
                         // OnNavigatedFrom sets this flag. The worker then drops the whole pending
@@ -561,13 +568,21 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                         }
                         
                     }
-                    // Polls every 500 ms until all queued tasks finish or navigation away stops
-                    // the wait. Only then can a new worker start.
-                    while (!control.IsAllFinished && !_isStopLoadThunbnial)
+                    // Polls every 500 ms until all queued tasks finish, a new batch arrives or
+                    // navigation away stops the wait. Only then can a new worker start.
+                    while (!control.IsAllFinished && !_isStopLoadThunbnial && WaitLoadThumbnailList.IsEmpty)
                     {
                         Thread.Sleep(500);
                     }
-                    isLoadingThumbnial = false;
+                    lock (WaitLoadThumbnailList)
+                    {
+                        if (WaitLoadThumbnailList.IsEmpty || _isStopLoadThunbnial)
+                        {
+                            isLoadingThumbnial = false;
+                            break;
+                        }
+                    }
+                    }
                 }, "LoadThumbnial");
             }
 
@@ -1319,6 +1334,7 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                 MemoryStream ms = new MemoryStream();
                 enc.Frames.Add(BitmapFrame.Create(shellThumb));
                 enc.Save(ms);
+                ms.Position = 0;
                 bi.BeginInit();
                 bi.StreamSource = ms;
                 bi.EndInit();

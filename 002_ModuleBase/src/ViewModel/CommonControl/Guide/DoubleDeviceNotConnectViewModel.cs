@@ -698,7 +698,7 @@ namespace Module.Base.ViewModel.CommonControl.Guide
                     {
                         SourceSelectedDevice = SourceAllDevice.Where(o => o.SerialNumber == LastSourceDeviceNumber).FirstOrDefault();
                     }
-                    if (SourceSelectedDevice == null)
+                    if (SourceSelectedDevice == null || !SourceAllDevice.Contains(SourceSelectedDevice))
                     {
                         SourceSelectedDevice = SourceAllDevice.FirstOrDefault();
                     }

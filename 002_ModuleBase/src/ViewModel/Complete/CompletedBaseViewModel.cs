@@ -278,6 +278,7 @@ namespace Module.Base.ViewModel.Complete
             if (CurrentModuleName == NavigationName.WhatsAppGroupTransfer && ModuleParameter.IsTransferSuccess && SuccessCount == 0)
             {
                 ModuleParameter.IsTransferSuccess = false;
+                CompleteAnimation = new AnimationFinishedFailedView();
             }
             // This runs after the group override above, so a group transfer with zero successes
             // also gets the delayed support prompt.

@@ -31,7 +31,10 @@ namespace Module.Base.ViewModel.DialogWindow.Permission.Android
 
             this.permissionParameter = GetDialogParameterValue<AndroidPermissionParameter>(parameters, DialogWindowParameter.apiLevelRef);
 
-            AndroidDeviceTool.Instance.ActivateApp(permissionParameter.deviceNumber);
+            if (this.permissionParameter != null)
+            {
+                AndroidDeviceTool.Instance.ActivateApp(permissionParameter.deviceNumber);
+            }
 
             // A Func<bool> passed under CheckType replaces the built-in check entirely, and its
             // return value becomes the dialog result.

@@ -746,6 +746,7 @@ namespace SqliteDAO.DeviceData
                             mySqlitecommand.CommandText = "select Count(*) from files where fileID=@fileID";
                             mySqlitecommand.Parameters.AddWithValue("@fileID", MBFile.key);
                             bool isIn = false;
+                            object existingFlags = DBNull.Value;
                             object objCount = Convert.IsDBNull(mySqlitecommand.ExecuteScalar()) ? null : mySqlitecommand.ExecuteScalar();
 
                             // A count of 0 or a null result means a plain insert. Exactly one row
@@ -763,6 +764,8 @@ namespace SqliteDAO.DeviceData
                                 }
                                 else if (Convert.ToInt32(objCount) == 1)//已经存在数据记录则先删除数据在插入
                                 {
+                                    mySqlitecommand.CommandText = "select flags from files where fileID=@fileID";
+                                    existingFlags = mySqlitecommand.ExecuteScalar() ?? DBNull.Value;
                                     mySqlitecommand.CommandText = "delete from files where fileID=@fileID";
                                     mySqlitecommand.Parameters.AddWithValue("@fileID", MBFile.key);
                                     if (mySqlitecommand.ExecuteNonQuery() == 1)
@@ -779,7 +782,7 @@ namespace SqliteDAO.DeviceData
                                     mySqlitecommand.CommandText = sqlStr;
                                     // These are the file-type bits of the Unix mode: 0x4000 is a
                                     // directory (flags 2) and 0x8000 a regular file (flags 1).
-                                    // Other types add no @flags value.
+                                    // Other types keep the flags of the row being replaced.
                                     int ftype = MBFile.Mode & 0xF000;//Folder:16384 File:32768
                                     // key must have at least two characters, since stored files
                                     // live in a subfolder named by its first two.
@@ -848,6 +851,10 @@ namespace SqliteDAO.DeviceData
                                     else if (ftype == 0x8000)
                                     {
                                         mySqlitecommand.Parameters.AddWithValue("@flags", 1);
+                                    }
+                                    else
+                                    {
+                                        mySqlitecommand.Parameters.AddWithValue("@flags", existingFlags);
                                     }
                                     mySqlitecommand.Parameters.AddWithValue("@file", fileByte);
                                     mySqlitecommand.ExecuteNonQuery();

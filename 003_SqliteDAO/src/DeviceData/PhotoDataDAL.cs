@@ -295,6 +295,7 @@ namespace SqliteDAO.DeviceData
                                 // IsNullOrEmpty check below is always false and every row produces
                                 // an item.
                                 string path = "/" + directory + "/" + filename;
+                                string originalPath = path;
                                 if (!string.IsNullOrEmpty(path))
                                 {
                                     PhotoModel pItem = new PhotoModel();
@@ -317,8 +318,8 @@ namespace SqliteDAO.DeviceData
 
                                     pItem.Name = filename;
                                     pItem.Path = path;
-                                    pItem.Height = reader["zheight"] != null ? Convert.ToInt32(reader["zheight"]) : 0;
-                                    pItem.Width = reader["zwidth"] != null ? Convert.ToInt32(reader["zwidth"]) : 0;
+                                    pItem.Height = reader["zheight"] != DBNull.Value ? Convert.ToInt32(reader["zheight"]) : 0;
+                                    pItem.Width = reader["zwidth"] != DBNull.Value ? Convert.ToInt32(reader["zwidth"]) : 0;
                                     // Ordinals 5 and 6 are zdatecreated and zmodificationdate in
                                     // both query shapes, so they must stay in those positions in
                                     // the select list.
@@ -326,15 +327,13 @@ namespace SqliteDAO.DeviceData
                                     pItem.ModifyTime = reader.IsDBNull(6) ? 0 : reader.GetDouble(6);
                                     if (reader["zoriginalfilesize"] != null && !String.IsNullOrEmpty(reader["zoriginalfilesize"].ToString()))
                                     {
-                                        // Convert.ToInt32 overflows for files of 2 GB or larger.
-                                        // That throws, which aborts the remaining rows through the
-                                        // outer catch.
-                                        pItem.FileSize = Convert.ToInt32(reader["zoriginalfilesize"]);
+                                        // Sizes beyond the Int32 range are capped at Int32.MaxValue.
+                                        pItem.FileSize = (int)Math.Min(Convert.ToInt64(reader["zoriginalfilesize"]), int.MaxValue);
                                     }
                                     // The thumbnail path is derived from the original path. For
                                     // example, "/DCIM/100APPLE/IMG_1.JPG" becomes
                                     // "/PhotoData/Thumbnails/V2/DCIM/100APPLE/IMG_1.JPG".
-                                    pItem.ThumbnailImageDirectory = "/PhotoData/Thumbnails/V2" + pItem.Path;
+                                    pItem.ThumbnailImageDirectory = "/PhotoData/Thumbnails/V2" + originalPath;
                                     if (reader["zsavedassettype"] != null && !string.IsNullOrEmpty(reader["zsavedassettype"].ToString()))
                                     {
                                         int type = Convert.ToInt32(reader["zsavedassettype"]);
@@ -358,7 +357,7 @@ namespace SqliteDAO.DeviceData
                                         // items are never marked as deleted.
                                         if (version.Major > 7 && type != 256)
                                         {
-                                            if (reader["ZTRASHEDSTATE"] != null && Convert.ToInt32(reader["ZTRASHEDSTATE"]) == 1)
+                                            if (reader["ZTRASHEDSTATE"] != DBNull.Value && Convert.ToInt32(reader["ZTRASHEDSTATE"]) == 1)
                                             {
                                                 pItem.IsDeletedPhoto = true;
                                             }
@@ -623,7 +622,7 @@ namespace SqliteDAO.DeviceData
                         // No thumbnail filter here, because manifestPath is already the thumbnail
                         // path. The first existing match is stored separately in
                         // BackupThumbnailPath.
-                        var tmpItems = _manifestDatas.Where(c => c != null && !string.IsNullOrEmpty(c.FilePath) && c.FilePath.Contains(manifestPath) && c.IsFileExist == true);
+                        var tmpItems = _manifestDatas.Where(c => c != null && !string.IsNullOrEmpty(c.FilePath) && !string.IsNullOrEmpty(manifestPath) && c.FilePath.Contains(manifestPath) && c.IsFileExist == true);
                         if (tmpItems != null && tmpItems.Count() > 0)
                         {
                             var tmpModel = tmpItems.FirstOrDefault();
@@ -734,12 +733,10 @@ namespace SqliteDAO.DeviceData
                                     if (tmpImgItem != null)
                                     {
                                         string imgBasckUpPath = tmpImgItem.FileBackUpPath;
-                                        if (!string.IsNullOrEmpty(imgBasckUpPath) && File.Exists(imgBasckUpPath))
+                                        if (!string.IsNullOrEmpty(imgBasckUpPath) && File.Exists(imgBasckUpPath) && !photoItem.AdjustmentsList.ContainsKey(imgBasckUpPath))
                                         {
                                             // If two .mov entries share a base name, the same
-                                            // image can be added twice. That throws a
-                                            // duplicate-key exception, which aborts the whole
-                                            // scan.
+                                            // image is added only once.
                                             photoItem.AdjustmentsList.Add(imgBasckUpPath, tmpImgItem.FilePath);
                                         }
                                     }

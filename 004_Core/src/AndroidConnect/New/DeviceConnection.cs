@@ -375,12 +375,11 @@ namespace Core.AndroidConnect.New
         }
 
         /// <summary>
-        /// Unlike the other raisers this has no null check, so it throws NullReferenceException
-        /// when no handler is subscribed.
+        /// Returns false when no handler is subscribed.
         /// </summary>
         internal static bool OnDeviceConnectFailed(ConnectErrorModel errorModel)
         {
-            return Instance.DeviceConnectFailedEvent.Invoke(errorModel);
+            return Instance.DeviceConnectFailedEvent?.Invoke(errorModel) ?? false;
         }
 
         internal static void OnDeviceMessageEvent(AdWifiConnStatusCode msg)

@@ -38,10 +38,10 @@ namespace Core.Connection.Android.Utilities
                 };
 
                 proc.Start();
-                // Stdout is read to the end before stderr, so a child that fills the stderr pipe
-                // first can stall both sides.
+                // Stderr is drained in the background while stdout is read to the end.
+                var errTask = proc.StandardError.ReadToEndAsync();
                 ret = proc.StandardOutput.ReadToEnd();
-                var errMsg = proc.StandardError.ReadToEnd();
+                var errMsg = errTask.Result;
                 if (!string.IsNullOrEmpty(errMsg))
                 {
                     Trace.TraceError($"run <{startupExePath}> return error: {errMsg}");

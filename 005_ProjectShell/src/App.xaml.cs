@@ -77,6 +77,7 @@ namespace Project.Shell
             // changing the config or sending analytics.
             if (ProcessHasBeenlaunched())
             {
+                this.Exit -= App_Exit;
                 Current.Shutdown();
                 return;
             }

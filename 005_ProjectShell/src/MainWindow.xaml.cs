@@ -37,8 +37,8 @@ namespace Project.Shell
                 if (FlowDirection == FlowDirection.LeftToRight)
                     return new Rect(point.X, point.Y, SupportPanel.ActualWidth, SupportPanel.ActualHeight);
                 // In right-to-left layout X is counted from the window's right edge: a width of
-                // 800 and point.X of 100 give 700.
-                return new Rect(ActualWidth - point.X, point.Y, SupportPanel.ActualWidth, SupportPanel.ActualHeight);
+                // 800, point.X of 100 and a panel width of 50 give 650.
+                return new Rect(ActualWidth - point.X - SupportPanel.ActualWidth, point.Y, SupportPanel.ActualWidth, SupportPanel.ActualHeight);
             });
         }
 

@@ -424,15 +424,18 @@ namespace Project.Shell.Utilities
             {
                 try
                 {
-                    string keys = "";
-                    var dic = new ResourceDictionary() { Source = new Uri(svg,UriKind.RelativeOrAbsolute) };
-                    foreach (var item in dic.Keys)
+                    Application.Current?.Dispatcher.Invoke(() =>
                     {
-                        keys = item.ToString();
-                        break;
-                    }
-                    Application.Current.Resources.MergedDictionaries.Add(dic);
-                    activity.TitleSVG = (DrawingImage)Application.Current.TryFindResource(keys);
+                        string keys = "";
+                        var dic = new ResourceDictionary() { Source = new Uri(svg,UriKind.RelativeOrAbsolute) };
+                        foreach (var item in dic.Keys)
+                        {
+                            keys = item.ToString();
+                            break;
+                        }
+                        Application.Current.Resources.MergedDictionaries.Add(dic);
+                        activity.TitleSVG = (DrawingImage)Application.Current.TryFindResource(keys);
+                    });
                 }
                 catch (System.Exception)
                 {
@@ -476,6 +479,7 @@ namespace Project.Shell.Utilities
             catch (System.Exception ex)
             {
                 Log("download <" + url + "> exception: " + ex.Message);
+                tempPath = null;
             }
             return tempPath;
         }
@@ -503,10 +507,10 @@ namespace Project.Shell.Utilities
                 {
                     try
                     {
+                        GetSetting(out int v, out bool s, out bool e);
+
                         if (File.Exists(_configSettingPath))
                             File.Delete(_configSettingPath);
-
-                        GetSetting(out int v, out bool s, out bool e);
                         if (!ver.HasValue) { ver = v; }
                         if (!start.HasValue) { start = s; }
                         if (!end.HasValue) { end = e; }

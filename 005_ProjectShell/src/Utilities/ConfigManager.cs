@@ -173,8 +173,8 @@ namespace Project.Shell.Utilities
                 {
                     return false;
                 }
-                FileStream fs = new FileStream(savePath, FileMode.Create);
                 Stream responseStream = webRequest.GetResponse().GetResponseStream();
+                FileStream fs = new FileStream(savePath, FileMode.Create);
                 try
                 {
                     Byte[] responseDataBuffers = new Byte[1024];
@@ -219,6 +219,9 @@ namespace Project.Shell.Utilities
                 }
                 catch (Exception e)
                 {
+                    fs.Close();
+                    responseStream.Close();
+                    return false;
                 }
                 fs.Close();
                 responseStream.Close();

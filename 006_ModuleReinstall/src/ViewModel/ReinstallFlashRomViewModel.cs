@@ -54,6 +54,8 @@ namespace Module.Reinstall.ViewModel
             }, "Flash_Rom_Thread", (error) =>
             {
                 //失败情况
+                IsWaittingAnimation = false;
+                _flashRomService_CompleteEvent(false);
             });
         }
 

@@ -530,13 +530,13 @@ namespace Module.Reinstall.ViewModel
             try
             {
                 Version temp;
-                Version.TryParse(_androidVersion, out temp);
+                temp = GetRomVersion(_androidVersion);
                 var romVersion = GetRomVersion(model.Version);
                 if (temp == null || romVersion == null)
                 {
                     ((ReinstallModuleParameter)ModuleParameter).op = Operation.Reinstall;
                 }
-                else if (temp == romVersion)
+                else if (temp.Major == romVersion.Major && temp.Minor == romVersion.Minor && Math.Max(temp.Build, 0) == Math.Max(romVersion.Build, 0) && Math.Max(temp.Revision, 0) == Math.Max(romVersion.Revision, 0))
                 {
                     (ModuleParameter as ReinstallModuleParameter).op = Operation.Reinstall;
                 }

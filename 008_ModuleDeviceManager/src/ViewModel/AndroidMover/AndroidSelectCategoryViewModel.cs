@@ -125,9 +125,9 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
             _parameter.SelectedData.Clear();
 
             var checkedCategorys = CategoryRoot.Child.Where(o => o.IsChecked == true).ToList();
-            // The count is taken over all categories before any Xiaomi message skip, and it is the
+            // The count covers only the categories actually added to SelectedData, and it is the
             // value passed to AddTotalCount.
-            var totalCount = CategoryRoot.Child.Sum(p => p.GetCheckedCount());
+            int totalCount = 0;
 
             bool isContainsSupportData = false;
 
@@ -163,6 +163,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                         continue;
                     }
                 }
+                totalCount += item.GetCheckedCount();
                 var list = item.GetSelectedItem(false);
                 _parameter.SelectedData.Add(item.ItemType, list);
             }
@@ -186,12 +187,12 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                 if (!OpenDialogWindow(DialogWindowName.AndroidPermissionWindow))
                     return;
             }
-            ResultDataManager.Instance.AddTotalCount(totalCount);
             // With nothing selected, no tracing is sent and the page does not move on.
             if (_parameter.SelectedData.Count == 0)
             {
                 return;
             }
+            ResultDataManager.Instance.AddTotalCount(totalCount);
 
             string tracingSelectCategorys = "";
             foreach (var item in _parameter.SelectedData)
@@ -433,6 +434,8 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                     Task.Factory.StartNew(async (obj) =>
                     {
                         DataCategoryBase temp = obj as DataCategoryBase;
+                        try
+                        {
                         // Only categories the cache marks invalid are queried again. While the
                         // query runs, the item is shown as loading, unchecked and not checkable;
                         // once loading finishes, EventLoadStatusChanged re-checks it from its
@@ -444,10 +447,18 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                             contentItem.IsCheckEnabled = false;
                             await AndroidDataCacheService.Instance.QueryData(DeviceNumber, temp);
                         }
+                        }
+                        catch (Exception ex)
+                        {
+                            Trace.TraceError("load category data failed: " + ex);
+                        }
+                        finally
+                        {
                         // Interlocked is used because the tasks finish concurrently on pool
                         // threads. A plain increment could lose counts and keep the wait loop from
                         // ever matching categoryCount.
                         Interlocked.Increment(ref fCount);
+                        }
                     }, contentItem);
                 }
 

@@ -19,6 +19,8 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
     {
         private AndroidMoverParameter _parameter;
 
+        private bool _isSkiped;
+
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
             base.OnNavigatedTo(navigationContext);
@@ -48,6 +50,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
         {
             // The cancel branch comes first so a stopped transfer never shows success or failure
             // wording, even when some items were copied.
+            this._isSkiped = this._parameter.IsTransferSkiped;
             if (this._parameter.IsTransferSkiped)
             {
                 base.CompleteAnimation = new AnimationFinshedCanceledView();
@@ -112,7 +115,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
         {
             // Only a clean success or a stop returns to the landing page; every other result
             // offers a retry.
-            if ((this._parameter.IsTransferSuccess && base.FailedCount <= 0.0) || this._parameter.IsTransferSkiped)
+            if ((this._parameter.IsTransferSuccess && base.FailedCount <= 0.0) || this._isSkiped)
             {
                 base.RequestNavigate("DataManager_SwitchFunction", NavigationName.Module_DM_QulityPage);
             }

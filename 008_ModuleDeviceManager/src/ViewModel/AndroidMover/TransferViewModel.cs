@@ -105,7 +105,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
         {
             // SkipThread calls this confirmation callback; the thread is stopped only when it
             // returns true, and the same answer marks the transfer as skipped.
-            this._export.SkipThread(() =>
+            this._export?.SkipThread(() =>
             {
                 string sourceParagraph = base.GetResourceValue("DM_TransMission_Alert_StopTip");
                 bool isStoped = base.OpenConfirmationWindow(sourceParagraph, ConfirmWindowButtonType.Double, "", "", "");

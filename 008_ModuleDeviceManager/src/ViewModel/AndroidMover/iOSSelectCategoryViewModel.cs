@@ -847,7 +847,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
 
             //数据正在载入
             DataCategoryBase datacategory = (DataCategoryBase)CategoryRoot.Child.FirstOrDefault(p => (p as DataCategoryBase).IsLoadingData);
-            if (datacategory != null && (datacategory.CategoryType != DataCategory.SMS || datacategory.CategoryType != DataCategory.CallLogs))
+            if (datacategory != null && (datacategory.CategoryType != DataCategory.SMS && datacategory.CategoryType != DataCategory.CallLogs))
             {
                 IsNextButtonEnabled = false;
             }

@@ -182,10 +182,12 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
             if (dc != null && dc.IsNewAdd)
             {
                 CategoryItems.FirstOrDefault((j) => j.CategoryType == DataCategory.Contacts).Child.Remove(dc);
-                // After a new contact is dropped, the first contact is selected; this assumes the
-                // contacts category still has at least one child.
+                // After a new contact is dropped, the first remaining contact, if any, is selected.
                 SelectedItem = CategoryItems.FirstOrDefault((j) => j.CategoryType == DataCategory.Contacts).Child.FirstOrDefault();
-                SelectedItem.IsSelected = true;
+                if (SelectedItem != null)
+                {
+                    SelectedItem.IsSelected = true;
+                }
             }
 
             OnRefresh(true);

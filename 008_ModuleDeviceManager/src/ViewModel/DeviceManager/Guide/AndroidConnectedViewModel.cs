@@ -225,6 +225,8 @@ namespace Module.DeviceManager.ViewModel.DeviceManager.Guide
                         // Only categories the cache marks invalid are reloaded; valid ones count
                         // as done at once. While loading, a category is unchecked and its checkbox
                         // disabled.
+                        try
+                        {
                         if (AndroidDataCacheService.Instance.IsCategoryInvalided(this._deviceManagerModuleParameter.DeviceNumber, categoryBase1.CategoryType))
                         {
                             categoryBase.IsLoadingData = true;
@@ -232,14 +234,18 @@ namespace Module.DeviceManager.ViewModel.DeviceManager.Guide
                             categoryBase.IsCheckEnabled = false;
                             await AndroidDataCacheService.Instance.QueryData(this._deviceManagerModuleParameter.DeviceNumber, categoryBase1, false);
                         }
+                        }
+                        finally
+                        {
                         // Increments come from several pool threads, hence Interlocked; a plain ++
                         // could lose counts and leave the wait loop spinning.
                         Interlocked.Increment(ref fCount);
+                        }
                     }, categoryBase);
                 }
 
                 // Polls every 300 ms until all categories are counted. If a QueryData call throws,
-                // its increment never happens and this loop does not end.
+                // its category is still counted, so this loop ends.
                 while (totalCount != fCount)
                 {
                     Thread.Sleep(300);

@@ -264,7 +264,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
         /// </summary>
         public override void OnCommandStop()
         {
-            this._export.SkipThread(() =>
+            this._export?.SkipThread(() =>
             {
                 var errorTip = GetResourceValue("DM_TransMission_Alert_StopTip");
                 var r = OpenConfirmationWindow(errorTip, ConfirmWindow.ConfirmWindowButtonType.YesAndNo);
@@ -283,6 +283,8 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
 
         private void UnLoadEvent()
         {
+            if (this._export == null)
+                return;
             this._export.ExportItemNameEvent -= _export_ExportItemNameEvent;
             this._export.ExportProgressChangedEvent -= _export_ExportProgressChangedEvent;
             this._export.ExportFinishedEvent -= _export_ExportFinishedEvent;

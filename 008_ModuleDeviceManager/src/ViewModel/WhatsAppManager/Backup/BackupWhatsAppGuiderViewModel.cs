@@ -144,8 +144,8 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Backup
         #region 注册设备变动事件
         private void RegistEvent()
         {
-            // Each OnNavigatedTo adds the handler again; OnGoBackEvent and OnNext remove one copy,
-            // so leaving by any other route keeps it attached.
+            // Any earlier copy is removed first so the handler is attached only once.
+            AndroidConnect.Instance.DeviceDisconnectedEvent -= Connection_DeviceDisConnectingEvent;
             AndroidConnect.Instance.DeviceDisconnectedEvent += Connection_DeviceDisConnectingEvent;
         }
 
@@ -187,6 +187,13 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Backup
                     }
                     break;
             }
+        }
+
+        public override void OnNavigatedFrom(NavigationContext navigationContext)
+        {
+            base.OnNavigatedFrom(navigationContext);
+
+            UnregistEvent();
         }
 
         public override void OnNavigatedTo(NavigationContext navigationContext)

@@ -763,10 +763,10 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Restore
                                             };
                                             if (!string.IsNullOrEmpty(msg.Link.Url))
                                             {
-                                                // new Uri throws on a relative or malformed URL; the
-                                                // chat-level catch then skips the rest of this chat.
-                                                Uri uri = new Uri(msg.Link.Url);
-                                                listChild.ShowInfo.Domain = uri.Host;
+                                                // A relative or malformed URL leaves the domain
+                                                // unset and the message is still shown.
+                                                if (Uri.TryCreate(msg.Link.Url, UriKind.Absolute, out Uri uri))
+                                                    listChild.ShowInfo.Domain = uri.Host;
                                             }
                                             listChild.IMGBytes = msg.MsgThumbnailBytes;
 

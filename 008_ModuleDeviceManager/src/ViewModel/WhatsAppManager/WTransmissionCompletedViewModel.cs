@@ -374,8 +374,8 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager
 						CompleteTip = GetResourceValue("WhatsApp_Transfer_Finished_Tip_Failed");
 					}
 
-					YesConnect = GetResourceValue("DM_TransmissionComplete_Button_TryAgain");
-					NoContent = GetResourceValue("DM_TransmissionComplete_Button_ViewFile");
+					YesConnect = GetResourceValue("DM_TransmissionComplete_Button_ViewFile");
+					NoContent = GetResourceValue("DM_TransmissionComplete_Button_TryAgain");
 				}
 				else
 				{

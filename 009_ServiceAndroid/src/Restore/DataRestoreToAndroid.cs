@@ -206,7 +206,7 @@ namespace Service.Android.Restore
             this.FolderName = fileData.FolderName;
             // Running from inside the staging root keeps archive entries relative
             // (FolderName/file), so they unpack into /sdcard/[DCIM/]FolderName on the phone.
-            this.SyncCmdExcute(string.Format("cd {0} && bsdtar.exe cvf {1}.tar {1}", this._TempTarPath, fileData.FolderName));
+            this.SyncCmdExcute(string.Format("cd \"{0}\" && bsdtar.exe cvf \"{1}.tar\" \"{1}\"", this._TempTarPath, fileData.FolderName));
 
             // The tar size is the denominator for push progress; the file must exist once bsdtar
             // returns, or FileInfo.Length throws.
@@ -216,7 +216,7 @@ namespace Service.Android.Restore
 
             // ADB_TRACE=rwx makes adb print the "writex ... DATA ... len=" trace lines that the
             // SendToPhone branch counts as pushed bytes.
-            this.SyncCmdExcute(string.Format("set ADB_TRACE=rwx && {0} push -p {1}/{2}.tar /sdcard/{3}", 
+            this.SyncCmdExcute(string.Format("set ADB_TRACE=rwx && {0} push -p \"{1}/{2}.tar\" /sdcard/{3}", 
                 this._AdbCmd, 
                 this._TempTarPath, 
                 fileData.FolderName, 
@@ -228,7 +228,7 @@ namespace Service.Android.Restore
 
             // Argument {2} is the DCIM prefix and {1} the folder name, an order different from the
             // push command.
-            this.SyncCmdExcute(string.Format("set ADB_TRACE=0 && {0} shell \"cd /sdcard/{2} && tar xvf {1}.tar\"", 
+            this.SyncCmdExcute(string.Format("set ADB_TRACE=0 && {0} shell \"cd /sdcard/{2} && tar xvf '{1}.tar'\"", 
                 this._AdbCmd,
                 fileData.FolderName, 
                 isPhoto ? "DCIM/" : ""));
@@ -240,7 +240,7 @@ namespace Service.Android.Restore
 
             this.ProgressType = Service.Android.Restore.ProgressType.DeleteFile;
             // Removes only the pushed archive on the device; the extracted files stay.
-            this.ExecuteCmd(string.Format("{0} shell \"cd /sdcard/{1} && rm -rvf {2}.tar\"", 
+            this.ExecuteCmd(string.Format("{0} shell \"cd /sdcard/{1} && rm -rvf '{2}.tar'\"", 
                 this._AdbCmd, 
                 isPhoto ? "DCIM/" : "", 
                 fileData.FolderName));
@@ -334,9 +334,8 @@ namespace Service.Android.Restore
                 p.StartInfo.RedirectStandardError = true;
                 p.StartInfo.CreateNoWindow = true;
                 p.Start();
-                // "&& exit" closes the shell only when the command succeeds; after a failure
-                // cmd.exe keeps waiting on stdin.
-                p.StandardInput.WriteLine(cmd + " && exit");
+                // "& exit" closes the shell whether or not the command succeeds.
+                p.StandardInput.WriteLine(cmd + " & exit");
                 p.StandardInput.AutoFlush = true;
                 string output = p.StandardOutput.ReadToEnd();
                 string error = p.StandardError.ReadToEnd();
@@ -369,7 +368,7 @@ namespace Service.Android.Restore
             p.StartInfo.RedirectStandardOutput = true;
 
             p.Start();
-            p.StandardInput.WriteLine(cmd + " && exit");
+            p.StandardInput.WriteLine(cmd + " & exit");
             p.BeginOutputReadLine();
             p.BeginErrorReadLine();
             p.WaitForExit();

@@ -114,16 +114,22 @@ namespace Resource.Controls
                 return;
             }
 
-            if (SelectDatePanel.SelectedDate.Value > CDisplayDateEnd)
+            DateTime? clamped = SelectDatePanel.SelectedDate;
+            if (clamped.Value > CDisplayDateEnd)
             {
-                SelectDatePanel.SelectedDate = CDisplayDateEnd;
+                clamped = CDisplayDateEnd;
             }
 
             // The start bound is applied after the end bound, so if Start is later than End the
             // result is Start.
-            if (SelectDatePanel.SelectedDate.Value < CDisplayDateStart)
+            if (clamped.Value < CDisplayDateStart)
             {
-                SelectDatePanel.SelectedDate = CDisplayDateStart;
+                clamped = CDisplayDateStart;
+            }
+
+            if (clamped != SelectDatePanel.SelectedDate)
+            {
+                SelectDatePanel.SelectedDate = clamped;
             }
 
             SelectDate.Content = SelectDatePanel.SelectedDate.Value.ToString("yyyy-MM-dd");

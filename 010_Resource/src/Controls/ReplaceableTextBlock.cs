@@ -78,9 +78,9 @@ namespace Resource.Controls
             string[] temps = this.ReplaceableText.Split(new string[] { this.PlaceHolder.Replace("\\", "") }, StringSplitOptions.None);
             for (int i = 0; i < temps.Length; i++)
             {
-                // Each even-index part is followed by a coloured replacement run. Odd-index parts
-                // are added as plain text.
-                if (i % 2 == 0)
+                // Each part except the last is followed by a coloured replacement run. The last part
+                // is added as plain text.
+                if (i < temps.Length - 1)
                 {
                     Run run = new Run();
                     run.Text = temps[i];

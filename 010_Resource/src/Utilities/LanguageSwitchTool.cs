@@ -186,7 +186,7 @@ namespace Resource.Utilities
                 {
                     cultureKey = "ko-KR";
                 }
-                else if (cultureName.Contains("zh-tw"))
+                else if (cultureName.Contains("zh-TW"))
                 {
                     cultureKey = "zh-TW";
                 }

@@ -73,7 +73,7 @@ namespace Project.Handler.Utilities
                     }
 
                     //排除帮助命令
-                    if (param != "?")
+                    if (param != "?" && (arg != EnumArg.Help || i + 1 < args.Length))
                     {
                         // The increment moves to the value token, so each command consumes two
                         // arguments; e.g. "-d a;b -log c" gives Delete="a;b" and LogPath="c".
@@ -84,7 +84,8 @@ namespace Project.Handler.Utilities
                         }
                     }
 
-                    // For "?" no value is consumed, so the stored value is the "?" token itself.
+                    // For "?", or "-h" as the last argument, no value is consumed, so the stored
+                    // value is the help token itself.
                     Operations[arg] = args[i];
 
                     Log.WriteLine("command line: " + param + " " + Operations[arg]);

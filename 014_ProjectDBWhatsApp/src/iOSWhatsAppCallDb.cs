@@ -85,7 +85,7 @@ namespace Project.DB.WhatsApp
         {
             // The base is shifted by the whole hours of the current UTC offset, and the result is
             // truncated to whole seconds.
-            DateTime dt2 = new DateTime(2001, 1, 1, System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours, 0, 0);
+            DateTime dt2 = new DateTime(2001, 1, 1, 0, 0, 0).AddHours(System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours);
 
             TimeSpan timedifference = createTime - dt2;
             return (int)timedifference.TotalSeconds;

@@ -287,8 +287,8 @@ namespace Module.Extract.ViewModel.GoogleBackup
                 {
                     resultTip = faildCount == 1 ? "Extract_Transfer_PartialSuccess_Tip21" : "Extract_Transfer_PartialSuccess_Tip22";
                 }
-                // The third argument, 0, is passed to the format call alongside the two counts.
-                CompleteTip = UITool.CreateClickTextBlock(GetResourceValue(resultTip).Format(successCount.ToString(), faildCount.ToString(), 0),
+                // The third argument, "XXXX", is passed to the format call alongside the two counts.
+                CompleteTip = UITool.CreateClickTextBlock(GetResourceValue(resultTip).Format(successCount.ToString(), faildCount.ToString(), "XXXX"),
                     GetBrushValue("SDCardRecvoer_Finished_CheckReason"), "XXXX", GetResourceValue("SDCardRecvoer_Finished_CheckReason"), new DelegateCommand(() =>
                 {
                     OpenDialogWindow(DialogWindowName.CheckReasonView, "", true);

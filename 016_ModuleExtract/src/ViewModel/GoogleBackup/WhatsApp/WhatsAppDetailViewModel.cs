@@ -569,7 +569,10 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
 
                                                    break;
                                                case MsgTypeEnum.Audio:
-                                                   detailitem.FileName = CorrectStringTool.TryGetFileNameWithoutExtension(msg.Media.AndroidData.file_path);
+                                                   if (msg.Media != null)
+                                                   {
+                                                       detailitem.FileName = CorrectStringTool.TryGetFileNameWithoutExtension(msg.Media.AndroidData.file_path);
+                                                   }
                                                    detailitem.Img = GetImageSourceValue("SVG_WhatsApp_Audio");
                                                    break;
                                            }

@@ -98,6 +98,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
             bool r = OpenConfirmationWindow(GetResourceValue("Reinstall_RomList_BackConfirm_When_Downloading"), ConfirmWindowButtonType.YesNo);
             if(r)
             {
+                _isCancel = true;
                 _samsungService?.Stop();
                 _isDownloading = false;
                 OnBack();

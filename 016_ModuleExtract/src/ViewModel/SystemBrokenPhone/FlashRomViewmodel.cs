@@ -67,6 +67,7 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 StartTransfer();
             }, "Flash_Rom_Thread", (error) =>
             {
+                _flashRomService_CompleteEvent(false);
             });
         }
 

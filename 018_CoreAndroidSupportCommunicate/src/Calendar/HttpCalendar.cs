@@ -384,9 +384,8 @@ namespace Core.AndroidSupport.Communicate.Calendar
                             {
 
                                 // Events match on trimmed title only, case-sensitive; a null title
-                                // on either side throws, which Import's catch then reports as
-                                // failed events.
-                                if (a.title.Trim() == e.title.Trim())
+                                // on either side never matches.
+                                if (a.title != null && e.title != null && a.title.Trim() == e.title.Trim())
                                 {
                                     eigenvalue = true;
 

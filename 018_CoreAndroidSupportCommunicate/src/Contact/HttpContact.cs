@@ -379,6 +379,7 @@ namespace Core.AndroidSupport.Communicate.Contact
                 if (documentModel != null)
                 {
                     result = "0000";
+                    contactImgName = fileName;
                 }
             }
             catch (Exception ex)

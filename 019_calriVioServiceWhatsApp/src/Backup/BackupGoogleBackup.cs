@@ -72,7 +72,12 @@ namespace calriVio.Service.WhatsApp.Backup
                             var targetPath = Path.Combine(path, fileName);
                             // Only the part from "Media/" onward is kept, so the source is looked
                             // up under the restored "files" folder.
-                            var relativeGooglePath = mediaData.filePath.Substring(mediaData.filePath.IndexOf("Media/"));
+                            var mediaIndex = mediaData.filePath.IndexOf("Media/");
+                            if (mediaIndex < 0)
+                            {
+                                continue;
+                            }
+                            var relativeGooglePath = mediaData.filePath.Substring(mediaIndex);
                             var sourcePath = Path.Combine(_googlePath, "files", relativeGooglePath);
                             // Entries whose target or source would resolve outside their base
                             // folders are skipped without counting toward progress.

@@ -249,11 +249,11 @@ namespace calriVio.Service.WhatsApp.Merge
                     // used instead. Both values must be non-null or Value throws.
                     message.SendTime = GetDateTime((ms.receipt_server_timestamp.Value == -1) ? ms.received_timestamp.Value : ms.receipt_server_timestamp.Value);
                     message.ReceivedTime = GetDateTime(ms.received_timestamp ?? 0);
-                    message.FromAccount = message.FromMe ? GetAccountForKeyId(ms, message) : null;
-                    message.ToAccount = message.FromMe ? (String)null : GetAccountForKeyId(ms, message);
+                    message.FromAccount = message.FromMe ? myAccount : GetAccountForKeyId(ms, message);
+                    message.ToAccount = message.FromMe ? GetAccountForKeyId(ms, message) : (String)null;
                     // When neither account resolves, the chat JID is used as the sender so that
                     // every message has an account.
-                    if (message.FromAccount == null && message.ToAccount == null)
+                    if (string.IsNullOrEmpty(message.FromAccount) && message.ToAccount == null)
                         message.FromAccount = ms.key_remote_jid;
                     message.Flags = Flags.HasAttachment2 | Flags.HasAttachment1;
                     message.MessageType = GetMessageType(ms);
@@ -270,7 +270,7 @@ namespace calriVio.Service.WhatsApp.Merge
                             TimeStamp = GetDateTime(ms.timestamp ?? 0),
                             ThumbData = GetMediaThumb(ms.thumb_image)
                         };
-                        if (!message.Link.Url.StartsWith("http"))
+                        if (message.Link.Url != null && !message.Link.Url.StartsWith("http") && message.Link.Url.IndexOf("http") >= 0)
                         {
                             message.Link.Url = message.Link.Url.Substring(message.Link.Url.IndexOf("http"));
                             message.Link.Url = message.Link.Url.Split('\n')[0].Split(' ')[0];
@@ -333,7 +333,7 @@ namespace calriVio.Service.WhatsApp.Merge
                             {
                                 // Contact cards are linked to a known user by the card name with
                                 // "+" removed, which is then used to fetch that user's icon.
-                                var dbJid = dbJids.FirstOrDefault(jid => jid.user == message.Media.VCardName.Replace("+", ""));
+                                var dbJid = message.Media.VCardName == null ? null : dbJids.FirstOrDefault(jid => jid.user == message.Media.VCardName.Replace("+", ""));
                                 if (dbJid != null)
                                 {
                                     message.ContactIconBytes = GetChatIcon(dbJid.raw_string);
@@ -785,14 +785,14 @@ namespace calriVio.Service.WhatsApp.Merge
             if ((ms.media_wa_type == 4L) || (ms.media_wa_type == 14L))
             {
                 // In the older layout an empty data value means several contacts, which are stored
-                // serialized in thumb_image. GetContactList returns null for an empty blob, and
-                // the loop would then throw.
+                // serialized in thumb_image. GetContactList returns null for an empty blob, which
+                // is treated as an empty list.
                 if (string.IsNullOrEmpty(ms.data))
                 {
 
                     string vcardseparator = "_$!<VCard-Separator>!$_";
                     string nameseparator = "_$!<Name-Separator>!$_";
-                    var contactList = GetContactList(ms.thumb_image);
+                    var contactList = GetContactList(ms.thumb_image) ?? new List<string>();
                     string contactNames = ms.media_name;
                     string vcardsStr = null;
                     foreach (var contact in contactList)

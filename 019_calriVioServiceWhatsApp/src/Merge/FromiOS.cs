@@ -345,12 +345,9 @@ namespace calriVio.Service.WhatsApp.Merge
                         int v_end = media.DirectPath.LastIndexOf("&oe=");
                         if (v_start >= 0 && v_end > 0)
                         {
-                            // The second Substring argument is a length, not an end index. It is
-                            // the offset of "&oe=" plus 10, counted from the start of the whole
-                            // string. If "/v/" is not at position 0, the cut runs past the
-                            // intended end, or throws and falls into the catch with the path left
-                            // uncut.
-                            media.DirectPath = media.DirectPath.Substring(media.DirectPath.IndexOf("/v/"), media.DirectPath.LastIndexOf("&oe=") + 10);
+                            // The second Substring argument is a length, not an end index. It runs
+                            // from "/v/" to 10 characters past the offset of "&oe=".
+                            media.DirectPath = media.DirectPath.Substring(v_start, v_end + 10 - v_start);
                         }
                     }
                     catch
@@ -384,7 +381,7 @@ namespace calriVio.Service.WhatsApp.Merge
         double GetiOSTime(DateTime createTime)
         {
             //苹果为2001年
-            DateTime dt2001 = new DateTime(2001, 1, 1, TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours, 0, 0);
+            DateTime dt2001 = new DateTime(2001, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             TimeSpan ts = createTime - dt2001;
             int mytime = (int)ts.TotalSeconds;
             return mytime;

@@ -28,9 +28,9 @@ namespace calriVio.Service.WhatsApp.Merge
             _sourceData = sourceData;
             _ipAndPort = ipAndPort;
             _targetPath = targetPath;
-            // A path ending in "\\" is used as it is. Any other path gets "\\msgstore.db"
+            // A path ending in "\\" gets "msgstore.db" appended. Any other path gets "\\msgstore.db"
             // appended.
-            var savePath = Path.Combine(_targetPath.EndsWith("\\") ? _targetPath : _targetPath + "\\msgstore.db");
+            var savePath = Path.Combine(_targetPath.EndsWith("\\") ? _targetPath + "msgstore.db" : _targetPath + "\\msgstore.db");
             _whatsAppDb = new AndroidWhatsApp(savePath);
         }
         public ToAndroid(List<call_log> sourceData, string ipAndPort, string targetPath)
@@ -38,7 +38,7 @@ namespace calriVio.Service.WhatsApp.Merge
             _sourceCallData = sourceData;
             _ipAndPort = ipAndPort;
             _targetPath = targetPath;
-            var savePath = Path.Combine(_targetPath.EndsWith("\\") ? _targetPath : _targetPath + "\\msgstore.db");
+            var savePath = Path.Combine(_targetPath.EndsWith("\\") ? _targetPath + "msgstore.db" : _targetPath + "\\msgstore.db");
             _whatsAppDb = new AndroidWhatsApp(savePath);
         }
 
@@ -240,7 +240,8 @@ namespace calriVio.Service.WhatsApp.Merge
 
                     //5 message_media
                     if (ms.MessageType != MessageType.BroadcastMessage && ms.MessageType != MessageType.Unknown && ms.MessageType != MessageType.BizMessage
-                    && ms.MessageType != MessageType.DocumentOther && ms.MessageType != MessageType.VCard && ms.MessageType != MessageType.Contact)
+                    && ms.MessageType != MessageType.DocumentOther && ms.MessageType != MessageType.VCard && ms.MessageType != MessageType.Contact
+                    && (ms.AndroidMessageMedia != null || ms.Media != null))
                     {
                         AndroidEntity.message_media mediadata = null;
                         if (ms.AndroidMessageMedia != null)

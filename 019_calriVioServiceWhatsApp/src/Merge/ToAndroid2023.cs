@@ -696,7 +696,13 @@ namespace calriVio.Service.WhatsApp.Merge
         private int InsertJID(WAChat waChat)
         {
             int jid_id;
-            if (waChat.AndroidJid == null)
+            string rawString = waChat.AndroidJid == null ? waChat.ChatAccount : waChat.AndroidJid.raw_string;
+            jid existingJid = jids.FirstOrDefault(jid => jid.raw_string.Equals(rawString));
+            if (existingJid != null)
+            {
+                jid_id = existingJid._id;
+            }
+            else if (waChat.AndroidJid == null)
             {
                 jid_id = CreateJID(waChat);
             }
@@ -782,9 +788,9 @@ namespace calriVio.Service.WhatsApp.Merge
             DateTime androidTimeStart = new DateTime(1970, 1, 1, 0, 0, 0);
             // The epoch is moved forward by the local UTC offset, so a local DateTime becomes UTC
             // epoch milliseconds. Example: at UTC+8, local 2023-01-01 08:00 gives 1672531200000.
-            // Only whole hours are taken from the offset, so at UTC+5:30 the shift is 5 hours. The
-            // offset is the one in effect now, not the one at createTime.
-            androidTimeStart = androidTimeStart.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours);
+            // The full offset is taken, including half hours, and it is the one in effect at
+            // createTime.
+            androidTimeStart = androidTimeStart.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(createTime).TotalHours);
             TimeSpan delta = createTime - androidTimeStart;
             return (long)delta.TotalMilliseconds;
         }

@@ -569,6 +569,8 @@ namespace calriVio.Service.WhatsApp.Restore
             await Task.Delay(timeOut);
         }
 
+        private Process _syncProcess;
+
         public void SyncCmdExcute(string cmd)
         {
             Trace.TraceInformation($"RestoreToAndroidUSB : whatsapp restore cmd: {cmd}");
@@ -586,8 +588,9 @@ namespace calriVio.Service.WhatsApp.Restore
             process.ErrorDataReceived += Process_ErrorDataReceived;
             process.StartInfo.RedirectStandardInput = true;
             process.StartInfo.RedirectStandardOutput = true;
+            _syncProcess = process;
             process.Start();
-            process.StandardInput.WriteLine(cmd + " && exit");
+            process.StandardInput.WriteLine(cmd + " & exit");
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             process.WaitForExit();
@@ -609,7 +612,7 @@ namespace calriVio.Service.WhatsApp.Restore
             Trace.TraceInformation("RestoreToAndroidUSB output: " + data);
             if (!string.IsNullOrEmpty(data) && data.Contains("Error exit delayed from previous errors."))
             {
-                KillProcess("cmd");
+                KillSyncProcess();
             }
 
             if (_Step == WhatsAppRestoreStep.UnTarWhatsAppTar)
@@ -633,12 +636,12 @@ namespace calriVio.Service.WhatsApp.Restore
             {
                 if (data != null && data.Contains("QUIT...."))
                 {
-                    KillProcess("cmd");
+                    KillSyncProcess();
                 }
 
                 if (data != null && data.Contains("disconnected"))
                 {
-                    KillProcess("cmd");
+                    KillSyncProcess();
                 }
 
                 if (data != null && data.Contains("[truncated]") && data.Contains("writex") && data.Contains("DATA"))
@@ -658,17 +661,17 @@ namespace calriVio.Service.WhatsApp.Restore
             {
                 if (data != null && data.Contains("QUIT...."))
                 {
-                    KillProcess("cmd");
+                    KillSyncProcess();
                 }
 
                 if (data != null && data.Contains("had errors"))
                 {
-                    KillProcess("cmd");
+                    KillSyncProcess();
                 }
 
                 if (string.IsNullOrEmpty(data))
                 {
-                    KillProcess("cmd");
+                    KillSyncProcess();
                 }
 
                 if (data != null && data.StartsWith($"WhatsApp/"))
@@ -697,6 +700,17 @@ namespace calriVio.Service.WhatsApp.Restore
             }
         }
 
+
+        private void KillSyncProcess()
+        {
+            try
+            {
+                _syncProcess?.Kill();
+            }
+            catch
+            {
+            }
+        }
 
         public void PublishErrorEvent(string msg)
         {

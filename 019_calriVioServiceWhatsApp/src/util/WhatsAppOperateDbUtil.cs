@@ -33,16 +33,16 @@ namespace calriVio.Service.WhatsApp.util {
             int MEDIAITEMCOUNT = 0;
             int GROUPMEMBERSCHANGECOUNT = 0;
 
-            // Cross join of six single-row count subqueries, so exactly one row comes back with
-            // all counts.
+            // Cross join of six single-row max-key subqueries, so exactly one row comes back with
+            // all highest keys (0 for an empty table).
             SqliteUtil.qurey(dbPath,
                 "SELECT CHATSESSION.CHATSESSIONCOUNT,GROUPINFO.GROUPINFOCOUNT,GROUPMENBER.GROUPMEMBERCOUNT,MESSAGE.MESSAGECOUNT,GROUPMENBERCHANGE.GROUPMEMBERSCHANGECOUNT,MEDIAITEM.MEDIAITEMCOUNT " +
-                    "FROM(SELECT COUNT(ZWACHATSESSION.Z_PK) AS CHATSESSIONCOUNT FROM ZWACHATSESSION) CHATSESSION," +
-                    "(SELECT COUNT(ZWAGROUPINFO.Z_PK) AS GROUPINFOCOUNT  FROM ZWAGROUPINFO) GROUPINFO," +
-                    "(SELECT COUNT(ZWAGROUPMEMBER.Z_PK) AS GROUPMEMBERCOUNT  FROM ZWAGROUPMEMBER) GROUPMENBER," +
-                    "(SELECT COUNT(ZWAMESSAGE.Z_PK) AS MESSAGECOUNT  FROM ZWAMESSAGE) MESSAGE," +
-                    "(SELECT COUNT(ZWAGROUPMEMBERSCHANGE.Z_PK) AS GROUPMEMBERSCHANGECOUNT  FROM ZWAGROUPMEMBERSCHANGE) GROUPMENBERCHANGE," +
-                    "(SELECT COUNT(ZWAMEDIAITEM.Z_PK) AS MEDIAITEMCOUNT FROM ZWAMEDIAITEM) MEDIAITEM",
+                    "FROM(SELECT IFNULL(MAX(ZWACHATSESSION.Z_PK),0) AS CHATSESSIONCOUNT FROM ZWACHATSESSION) CHATSESSION," +
+                    "(SELECT IFNULL(MAX(ZWAGROUPINFO.Z_PK),0) AS GROUPINFOCOUNT  FROM ZWAGROUPINFO) GROUPINFO," +
+                    "(SELECT IFNULL(MAX(ZWAGROUPMEMBER.Z_PK),0) AS GROUPMEMBERCOUNT  FROM ZWAGROUPMEMBER) GROUPMENBER," +
+                    "(SELECT IFNULL(MAX(ZWAMESSAGE.Z_PK),0) AS MESSAGECOUNT  FROM ZWAMESSAGE) MESSAGE," +
+                    "(SELECT IFNULL(MAX(ZWAGROUPMEMBERSCHANGE.Z_PK),0) AS GROUPMEMBERSCHANGECOUNT  FROM ZWAGROUPMEMBERSCHANGE) GROUPMENBERCHANGE," +
+                    "(SELECT IFNULL(MAX(ZWAMEDIAITEM.Z_PK),0) AS MEDIAITEMCOUNT FROM ZWAMEDIAITEM) MEDIAITEM",
                 dr =>
                 {
                     while (dr.Read())
@@ -58,8 +58,8 @@ namespace calriVio.Service.WhatsApp.util {
                     }
                 });
 
-            // Sets each entity's Z_MAX to its row count. This matches the highest key only when
-            // keys run 1..n without gaps; e.g. rows with keys 1,2,5 give Z_MAX 3. Statements run
+            // Sets each entity's Z_MAX to its highest existing key; e.g. rows with keys 1,2,5
+            // give Z_MAX 5. Statements run
             // in order through one ExecuteReader call, and if the count query failed all maxima
             // are written as 0.
             SqliteUtil.qurey(dbPath,

@@ -161,6 +161,8 @@ namespace Service.Apple
                 return;
             }
 
+            this.IsNeedInstallDriver = false;
+
             // set to true
             if (this.isExcueted)
                 return;

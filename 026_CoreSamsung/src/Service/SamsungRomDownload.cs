@@ -7,7 +7,7 @@ namespace Core.Samsung.Service
 {
     public class SamsungRomDownload
     {
-        private bool isSkip = false;
+        private volatile bool isSkip = false;
         public event Action<long, long> progressEvent;
         public event Action<string> downloadErrorEvent;
 
@@ -113,7 +113,7 @@ namespace Core.Samsung.Service
                 outStreamZ.Close();
                 outStream.Close();
 
-                result = true;
+                result = !isSkip;
             }
             catch (Exception)
             {

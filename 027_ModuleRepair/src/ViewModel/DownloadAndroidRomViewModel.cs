@@ -155,10 +155,15 @@ namespace Module.Repair.ViewModel
                     {
                         fi.Delete();
                     }
-                    // The second download is not checked again; whatever file it returns is
-                    // stored.
+                    // The second download is not checked for completeness again; only a missing
+                    // file counts as an error.
                     romFile = DownloadRom(romPath);
                     if (_isCancel)
+                    {
+                        _romGetError = true;
+                        return;
+                    }
+                    if (string.IsNullOrEmpty(romFile) || !File.Exists(romFile))
                     {
                         _romGetError = true;
                         return;

@@ -31,8 +31,8 @@ namespace Module.Repair.ViewModel
         {
             this._iEvent = iEvent;
             this._flashRomService = flashRomService;
-            // This handler is attached in the constructor and never detached here, so it fires for
-            // every disconnect for as long as the instance lives.
+            // This handler is attached in the constructor, detached when the page is left and
+            // attached again on each visit.
             AndroidConnect.Instance.DeviceDisconnectedEvent += new Action<AdbDevice>(this.Instance_DeviceDisconnectedEvent);
         }
 
@@ -66,9 +66,11 @@ namespace Module.Repair.ViewModel
             this._flashRomService.Init();
             this._flashRomService.ProgressEvent += new Action<FlashStep, double, double>(this._flashRomService_ProgressEvent);
             this._flashRomService.CompleteEvent += new Action<bool>(this._flashRomService_CompleteEvent);
+            AndroidConnect.Instance.DeviceDisconnectedEvent -= new Action<AdbDevice>(this.Instance_DeviceDisconnectedEvent);
+            AndroidConnect.Instance.DeviceDisconnectedEvent += new Action<AdbDevice>(this.Instance_DeviceDisconnectedEvent);
             // The transfer runs on a worker thread because extraction and flashing block; errors
-            // from it are passed to an empty handler and discarded.
-            FunctionInvoke.InvokeByThread(() => this.StartTransfer(), "Flash_Rom_Thread", delegate (string error) { });
+            // from it are reported as a failed flash.
+            FunctionInvoke.InvokeByThread(() => this.StartTransfer(), "Flash_Rom_Thread", delegate (string error) { this._flashRomService_CompleteEvent(false); });
         }
 
         private void InitUI()
@@ -156,6 +158,7 @@ namespace Module.Repair.ViewModel
             this._iEvent.GetEvent<FlashEvent>().Unsubscribe(new Action<FlashEventData>(this.OnFlashMsg));
             this._flashRomService.ProgressEvent -= new Action<FlashStep, double, double>(this._flashRomService_ProgressEvent);
             this._flashRomService.CompleteEvent -= new Action<bool>(this._flashRomService_CompleteEvent);
+            AndroidConnect.Instance.DeviceDisconnectedEvent -= new Action<AdbDevice>(this.Instance_DeviceDisconnectedEvent);
         }
 
         private void OnFlashMsg(FlashEventData args)

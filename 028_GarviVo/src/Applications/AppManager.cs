@@ -1304,7 +1304,7 @@ namespace GarviVo.Applications
             // SourceAppList is loaded from the source only the first time. After that the source
             // manager's cached DeviceApplist is reused, so apps installed since then on the source
             // are not seen.
-            if (SourceAppList.Count == 0)
+            if (SourceAppList == null || SourceAppList.Count == 0)
             {
                 List<ApplicationEntry> appList = sourceAppManager.LoadDeviceApps(false);
                 SourceAppList = appList;
@@ -1467,6 +1467,7 @@ namespace GarviVo.Applications
                         {
                             isCalcuTotalSize = false;
                             SuccessResult = false;
+                            ConfirmResult = false;
                             LogMessager.WriteInfo("Install App Is Cancels - 2.");
                         }
                     }
@@ -1549,6 +1550,7 @@ namespace GarviVo.Applications
                                 catch
                                 {
                                     LogMessager.WriteInfo("App version compare exception.");
+                                    ConfirmResult = false;
                                 }
                             }
                             else if (!string.IsNullOrEmpty(existAppInfo.AppKey))
@@ -2115,21 +2117,20 @@ namespace GarviVo.Applications
             string minAppOSVersion = MinimumOSVersion;
             bool availableReslt = false;
             List<int> deviceFamilyList = null;
-            // With no device family list, the app is reported as not supported, because
-            // availableReslt stays false. CheckAppAvailable treats an empty list as supported, but
-            // it is never called in that case.
+            // With no device family list, CheckAppAvailable receives null and treats the app as
+            // supported.
             if (deviceFamil != null && deviceFamil.Count() > 0)
             {
                 deviceFamilyList = deviceFamil.Select(i => Convert.ToInt32(i)).ToList();
+            }
 
-                try
-                {
-                    availableReslt = CheckAppAvailable(deviceFamilyList);
-                }
-                catch
-                {
-                    availableReslt = false;
-                }
+            try
+            {
+                availableReslt = CheckAppAvailable(deviceFamilyList);
+            }
+            catch
+            {
+                availableReslt = false;
             }
             bool versionResult = false;
             try

@@ -14,9 +14,9 @@ namespace GarviVo.CPod
         Podcast = 0x0020,
         ItunesU = 0x0040,
         AudioBook = 0x0080,
-        Ringtone = 0x0160,
+        Ringtone = 0x0100,
 
-        IBook = 0x0320,
+        IBook = 0x0200,
         AllTypes = 0xFFFFFFFF
     }   
 

@@ -226,9 +226,10 @@ namespace GarviVo.Converter.ConvertTools
         public void ConvertMedia()
         {
             LogMessager.WriteDebug("ConvertMedia method enter");
-            // ConvertMedia subscribes these handlers on every call, and they are only removed once
-            // the queue is empty. Calling it again while encodes are still queued adds a second
-            // subscription.
+            // ConvertMedia subscribes these handlers on every call. Any earlier subscription is
+            // removed first, so a run left unfinished does not leave a second subscription.
+            ConvEnc.OnEncodeProgress -= ConvEnc_OnEncodeProgress;
+            ConvEnc.OnEncodeFinished -= ConvEnc_OnEncodeFinished;
             ConvEnc.OnEncodeProgress += new EncodeProgressEventHandler(ConvEnc_OnEncodeProgress);
             ConvEnc.OnEncodeFinished += new EncodeFinishedEventHandler(ConvEnc_OnEncodeFinished);
 
@@ -250,9 +251,8 @@ namespace GarviVo.Converter.ConvertTools
                 {
                     config = new ConfigPlist(this.zentevan);
                     TotalDatetime = GetTotalDateTime();
-                    // Count taken after the first file was dequeued, so it is one less than the
-                    // number of files queued.
-                    TotalItemCount = ConvertDescrQueue.Length;
+                    // Count taken after the first file was dequeued, so that file is added back.
+                    TotalItemCount = ConvertDescrQueue.Length + 1;
                     // totalSize is computed but never read. On the first call CurrCompleteDatetime
                     // is 0, so the division only yields 0, or NaN when TotalDatetime is 0.
                     double totalSize = Math.Floor((double)CurrCompleteDatetime / (double)TotalDatetime * 100);
@@ -267,7 +267,7 @@ namespace GarviVo.Converter.ConvertTools
                 {
                     ringtoneConfig = new RingtoneConfigPlist();
                     
-                    TotalItemCount = ConvertDescrQueue.Length;
+                    TotalItemCount = ConvertDescrQueue.Length + 1;
                     // This also writes ConvertStart and ConvertLength onto every queued ringtone,
                     // so it must run before any of them is encoded.
                     TotalDatetime = GetRingtoneTotalDateTime();
@@ -1101,9 +1101,8 @@ namespace GarviVo.Converter.ConvertTools
                     }
                 }
                 // Files that were neither converted nor failed count as cancelled. TotalItemCount
-                // was taken after the first file was dequeued, so it excludes that file. For
-                // example, with 5 queued files, TotalItemCount is 4; after 2 succeed and 1 fails,
-                // CancelCount is 4 - 2 - 1 = 1.
+                // includes the first file. For example, with 5 queued files, TotalItemCount is 5;
+                // after 2 succeed and 1 fails, CancelCount is 5 - 2 - 1 = 2.
                 CancelCount = TotalItemCount - SuccessCount - FaildCount;
                 if (AllEncodeFinishedEvent != null)
                     AllEncodeFinishedEvent.Invoke("MSG_COM_Convert_Result", SuccessCount, FaildCount, CancelCount);

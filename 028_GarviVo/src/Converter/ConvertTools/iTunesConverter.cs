@@ -71,7 +71,15 @@ namespace GarviVo.Converter.ConvertTools
             {
                 // FFmpeg prints "Duration: 00:03:25.47" to stderr; the fixed 11-character slice is
                 // split into hours, minutes, seconds and hundredths.
-                result = result.Substring(result.IndexOf( "Duration: ") + "Duration: ".Length, "00:00:00.00".Length);
+                int durationIndex = result.IndexOf("Duration: ");
+                if (durationIndex >= 0 && result.Length >= durationIndex + "Duration: ".Length + "00:00:00.00".Length)
+                {
+                    result = result.Substring(durationIndex + "Duration: ".Length, "00:00:00.00".Length);
+                }
+                else
+                {
+                    result = string.Empty;
+                }
             }
             string[] resutls = result.Split(new char[] { ':', '.' });
             TimeSpan ts = new TimeSpan();
@@ -79,7 +87,18 @@ namespace GarviVo.Converter.ConvertTools
             {
                 // The hundredths field is passed as milliseconds, so 47 counts as 47 ms; whole
                 // seconds are unaffected.
-                ts = new TimeSpan(0, System.Convert.ToInt16(resutls[0]), System.Convert.ToInt16(resutls[1]), System.Convert.ToInt16(resutls[2]), System.Convert.ToInt16(resutls[3]));
+                try
+                {
+                    ts = new TimeSpan(0, System.Convert.ToInt16(resutls[0]), System.Convert.ToInt16(resutls[1]), System.Convert.ToInt16(resutls[2]), System.Convert.ToInt16(resutls[3]));
+                }
+                catch (FormatException)
+                {
+                    ts = new TimeSpan();
+                }
+                catch (OverflowException)
+                {
+                    ts = new TimeSpan();
+                }
             }
             // If no duration was parsed the total stays 0, which turns off progress reporting.
             CurrentFileTotalTimes = (long)ts.TotalSeconds;

@@ -151,12 +151,12 @@ namespace GarviVo.Converter.ConvertTools
 							// Both bounds are rounded down to multiples of 4 and the other side is
 							// rebuilt from the display aspect ratio. Example: a 16:9 source fitted
 							// to a width of 750 gives 748 wide and floor(748*9/16/4)*4 = 420 high.
-							if (num > this.DeviceMediaDisc.ScreenWidth)
+							if (num >= this.DeviceMediaDisc.ScreenWidth)
 							{
 								num = Math.Floor((double)this.DeviceMediaDisc.ScreenWidth / 4.0) * 4.0;
 								num2 = Math.Floor(num * (num4 / num3) / 4.0) * 4.0;
 							}
-							if (num2 > this.DeviceMediaDisc.ScreenHeight)
+							if (num2 >= this.DeviceMediaDisc.ScreenHeight)
 							{
 								num2 = Math.Floor((double)this.DeviceMediaDisc.ScreenHeight / 4.0) * 4.0;
 								num = Math.Floor(num2 * (num3 / num4) / 4.0) * 4.0;

@@ -153,6 +153,7 @@ namespace GarviVo.Converter.FFMPEGEncoderAsync
 
             tempEncodedVideo.SourceMediaPath = sourceFile;
             tempEncodedVideo.EncodedMediaPath = outputFile;
+            tempMediaFile = null;
 
             // -t takes a length, so endTime acts as the clip duration: startTime 5 with endTime 3
             // covers seconds 5 to 8. The output size is fixed at 480x620.
@@ -286,8 +287,8 @@ namespace GarviVo.Converter.FFMPEGEncoderAsync
                         iProgressErrorCount = 0;
                         EncodeProgressEventArgs args = new EncodeProgressEventArgs();
                         args.RawOutputLine = e.Data;
-                        args.MediaName = Path.GetFileName(tempMediaFile.Path);
-                        args.TotalFrames = tempMediaFile.TotalFrames;
+                        args.MediaName = Path.GetFileName(tempEncodedVideo.SourceMediaPath);
+                        args.TotalFrames = tempMediaFile != null ? tempMediaFile.TotalFrames : 0;
                         // Splitting on spaces and '=' turns "frame= 3522 fps= 31 q=..." into
                         // ["frame","3522","fps","31",...], so [1] is the frame count and [3] the
                         // fps. For "size= 1024kB time=..." both parses fail and give 0. A line
@@ -320,7 +321,7 @@ namespace GarviVo.Converter.FFMPEGEncoderAsync
                         }
 
 
-                        args.TotalDateTime = Convert.ToInt64(tempMediaFile.Duration.TotalSeconds);
+                        args.TotalDateTime = tempMediaFile != null ? Convert.ToInt64(tempMediaFile.Duration.TotalSeconds) : 0;
 
                         short iFPS = 0;
                         short.TryParse(strList[3], out iFPS);
@@ -772,7 +773,7 @@ namespace GarviVo.Converter.FFMPEGEncoderAsync
             {
                 if (strVideoInfoLine.Contains("mp"))
                     input.AudioFormat = MediaFormatEnum.MP;
-                else if (strVideoInfoLine.Contains("acc"))
+                else if (strVideoInfoLine.Contains("aac"))
                     input.AudioFormat = MediaFormatEnum.AAC;
                 else
                     input.AudioFormat = MediaFormatEnum.Unknown;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GarviVo.Converter.MediaEntity;
 namespace GarviVo.Converter.FFMPEGEncoderAsync
 {
@@ -177,18 +178,18 @@ namespace GarviVo.Converter.FFMPEGEncoderAsync
         /// <returns></returns>
         private static string RingtoneLowQuality(double startSec, double length)
         {
-            // startSec and length are formatted with the current culture, so a fractional value
-            // may be written with a comma decimal separator.
-            return string.Format("-y -vn -ab {0} -ar {1} -ss {2} -t {3} -acodec libvo_aacenc ", LQAudioBitrate, LQAudioSamplingFrequency, startSec, length);
+            // startSec and length are formatted with the invariant culture, so a fractional value
+            // is always written with a period decimal separator.
+            return string.Format(CultureInfo.InvariantCulture, "-y -vn -ab {0} -ar {1} -ss {2} -t {3} -acodec libvo_aacenc ", LQAudioBitrate, LQAudioSamplingFrequency, startSec, length);
         }
         private static string RingtoneHighQuality(double startSec, double length)
         {
-            return string.Format("-y -vn -ab {0} -ss {1} -t {2} -acodec libvo_aacenc ", HQAudioBitrate, startSec, length);
+            return string.Format(CultureInfo.InvariantCulture, "-y -vn -ab {0} -ss {1} -t {2} -acodec libvo_aacenc ", HQAudioBitrate, startSec, length);
         }
 
         private static string RingtoneLLowQuality(double startSec, double length)
         {
-            return string.Format("-y -vn -ab {0} -ar {1} -ss {2} -t {3} -acodec libvo_aacenc ", LLQAudioBitrate, LQAudioSamplingFrequency, startSec, length);
+            return string.Format(CultureInfo.InvariantCulture, "-y -vn -ab {0} -ar {1} -ss {2} -t {3} -acodec libvo_aacenc ", LLQAudioBitrate, LQAudioSamplingFrequency, startSec, length);
         }
         private static string GIFQuality(string size)
         {

@@ -97,7 +97,7 @@ namespace GarviVo.Converter.MediaInfo
                 }
                 else if (MediaType.MediaKind == MediaTypes.AudioAndVideo)
                 {
-                    fn.MediaType = MediaTypeEnum.Audio;
+                    fn.MediaType = MediaTypeEnum.Video;
 
                 }
                 else if (MediaType.MediaKind == MediaTypes.Video)
@@ -164,7 +164,7 @@ namespace GarviVo.Converter.MediaInfo
                 }
                 else
                 {
-                    fn.MediaType = MediaTypeEnum.Unknown;
+                    fn.AudioFormat = MediaFormatEnum.Unknown;
                 }
 
                 //视频格式
@@ -212,7 +212,7 @@ namespace GarviVo.Converter.MediaInfo
                 fn.VideoBitRate = Convert.ToDouble(string.IsNullOrEmpty(duration) ? "0" : duration);
                 
                 //视频 Ratation
-                duration = MediaType.Get(StreamKind.Video, 0, "Ratation");
+                duration = MediaType.Get(StreamKind.Video, 0, "Rotation");
                 fn.VideoRatation = duration;//视频Ratation
                 duration = MediaType.Get(StreamKind.Audio, 0, "SamplingRate");
                 //匹配并获得数字
@@ -246,7 +246,7 @@ namespace GarviVo.Converter.MediaInfo
                     fn.SamplingRate = 44100;
                 }
 
-                duration = MediaType.Get(StreamKind.Audio, 0, "PixelAspectRatio");
+                duration = MediaType.Get(StreamKind.Video, 0, "PixelAspectRatio");
                 if (!string.IsNullOrEmpty(duration))
                 {
                     // The ratio text is written against 1, so "1.778" becomes "1.778:1".
@@ -256,7 +256,7 @@ namespace GarviVo.Converter.MediaInfo
                 {
                     fn.SAR = "";
                 }
-                duration = MediaType.Get(StreamKind.Audio, 0, "DisplayAspectRatio");
+                duration = MediaType.Get(StreamKind.Video, 0, "DisplayAspectRatio");
                 if (!string.IsNullOrEmpty(duration))
                 {
                     fn.DAR = string.Format("{0}:{1}", duration, 1);
@@ -266,14 +266,17 @@ namespace GarviVo.Converter.MediaInfo
                     fn.DAR = "";
                 }
 
-                duration = MediaType.Get(StreamKind.Image, 0, ":Height");
-                if (!string.IsNullOrEmpty(duration))
+                if (string.IsNullOrEmpty(fn.DAR))
                 {
-                    fn.DAR = string.Format("{0}:{1}", duration, 1);
-                }
-                else
-                {
-                    fn.DAR = "";
+                    duration = MediaType.Get(StreamKind.Image, 0, ":Height");
+                    if (!string.IsNullOrEmpty(duration))
+                    {
+                        fn.DAR = string.Format("{0}:{1}", duration, 1);
+                    }
+                    else
+                    {
+                        fn.DAR = "";
+                    }
                 }
 
                 // The conversion window defaults to the whole file: from 0 for its full length in

@@ -375,9 +375,9 @@ namespace GarviVo
                 // is; otherwise every occurrence of the drive letter is removed. It is appended
                 // below by string concatenation, so it has to begin with a separator.
                 string sqlitePath = zenteVan.FileSystem.ITunesFolderPath.StartsWith("/") ? zenteVan.FileSystem.ITunesFolderPath : zenteVan.FileSystem.ITunesFolderPath.Replace(zenteVan.FileSystem.DriveLetter, "");
-                // Runs only when the library folder exists. This check uses sqlitePath, while the
-                // copy sources below use fileRootPath.
-                if (zenteVan.FileSystem.DirectoryExists(Path.Combine(sqlitePath, @"iTunes Library.itlp")))
+                // Runs only when the library folder exists. This check and the copy sources below
+                // use fileRootPath.
+                if (zenteVan.FileSystem.DirectoryExists(Path.Combine(fileRootPath, @"iTunes Library.itlp")))
                 {
                     string originalFolder = DateTime.Now.ToString("yyyy-MM-dd");
                     string originalPath = backupRoot + @"/" + originalFolder + "-original";

@@ -105,9 +105,9 @@ namespace GarviVo.DataTypes
 		/// </returns>
 		public int CompareTo(Object obj)
 		{
-			// Orders by the raw TimeStamp, not by DateTime. Another type throws
+			// Orders by DateTime, not by the raw TimeStamp. Another type throws
 			// InvalidCastException, and null throws NullReferenceException.
-			return (this.TimeStamp.CompareTo(((ZenteVanDateTime) obj).TimeStamp));
+			return (this.DateTime.CompareTo(((ZenteVanDateTime) obj).DateTime));
 		}
 	}
 }

@@ -17,9 +17,8 @@ namespace GarviVo.Databinding
 			this.AllowNew = false;
 			this.ListChanged += new ListChangedEventHandler(DataBoundTrackList_ListChanged);
 
-            // While this stays false, the ItemAdded handler does not run, so additions do not
-            // reach OriginalList.
-            this.RaiseListChangedEvents = false;
+            // On, so the ItemAdded handler runs and additions reach OriginalList.
+            this.RaiseListChangedEvents = true;
 		}
 
 		/// <summary>

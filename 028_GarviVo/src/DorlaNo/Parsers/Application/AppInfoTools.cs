@@ -119,13 +119,13 @@ namespace DorlaNo.Parsers.Application
                 return false;
             }
             // Fetches the connection again if the constructor got none. If the provider is still
-            // null, the next line throws NullReferenceException.
+            // null, false is returned.
             if (_iphone == null)
             {
                 object iphoneProvider = _zentevan.FileSystem.GetProvider();
                 _iphone = iphoneProvider != null ? (IPhoneConnector.IPhone)iphoneProvider : null;
             }
-            if (_iphone.InitAppIconSpringBoard())
+            if (_iphone != null && _iphone.InitAppIconSpringBoard())
             {
                 return true;
             }

@@ -77,6 +77,10 @@ namespace DorlaNo.Parsers.Photo
             {
                 this.assetTable = "ZASSET";
             }
+            else
+            {
+                this.assetTable = "ZGENERICASSET";
+            }
             // The lists are cleared before reloading so keys and photos from a previous device do
             // not remain. The albums must be loaded before LoadAllPhoto fills the photo cache.
             PhotoAlbumList.Clear();
@@ -425,13 +429,12 @@ namespace DorlaNo.Parsers.Photo
                     {
                         string querySubSql = "";
                         // The camera roll count on iOS 10 and later uses saved asset type 3 or 6
-                        // with no ZKIND filter, so videos are counted too. GetAlbumSql filters on
-                        // ZKIND 0.
+                        // and ZKIND 0, the same filter as GetAlbumSql.
                         if (photoAlbum.AlbumType == AlbumTypeEnum.CameraRoll)
                         {
                             sql = @"SELECT Count(a.Z_PK) FROM ZGENERICASSET as a 
                                 left join ZADDITIONALASSETATTRIBUTES b
-                                ON a.zadditionalattributes=b.Z_PK WHERE (ZSAVEDASSETTYPE =3 OR ZSAVEDASSETTYPE=6) and ZTRASHEDSTATE!=1";
+                                ON a.zadditionalattributes=b.Z_PK WHERE a.ZKIND = 0 and (ZSAVEDASSETTYPE =3 OR ZSAVEDASSETTYPE=6) and ZTRASHEDSTATE!=1";
                         }
                         else
                         {
@@ -474,7 +477,7 @@ namespace DorlaNo.Parsers.Photo
                         {
                             sql = @"SELECT Count(a.Z_PK) FROM ZASSET as a 
                                 left join ZADDITIONALASSETATTRIBUTES b
-                                ON a.zadditionalattributes=b.Z_PK WHERE (ZSAVEDASSETTYPE =3 OR ZSAVEDASSETTYPE=6) and ZTRASHEDSTATE!=1";
+                                ON a.zadditionalattributes=b.Z_PK WHERE a.ZKIND = 0 and (ZSAVEDASSETTYPE =3 OR ZSAVEDASSETTYPE=6) and ZTRASHEDSTATE!=1";
                         }
                         else
                         {
@@ -1403,11 +1406,11 @@ namespace DorlaNo.Parsers.Photo
             List<NewPhotoAlbum> albums = new List<NewPhotoAlbum>();
             try
             {
-                if (this.OpenConnection() && CheckTableFieldIsExist("ZGENERICASSET", "ZTRASHEDDATE"))
+                if (this.OpenConnection() && CheckTableFieldIsExist(this.assetTable, "ZTRASHEDDATE"))
                 {
                     using (SQLiteCommand query = new SQLiteCommand(_photoConnection))
                     {
-                        query.CommandText = "select ZAVALANCHEUUID,ZDATECREATED from ZGENERICASSET where (ZAVALANCHEPICKTYPE=20 OR ZAVALANCHEPICKTYPE=2 OR ZAVALANCHEPICKTYPE=52) AND ZTRASHEDDATE IS NULL";
+                        query.CommandText = "select ZAVALANCHEUUID,ZDATECREATED from " + this.assetTable + " where (ZAVALANCHEPICKTYPE=20 OR ZAVALANCHEPICKTYPE=2 OR ZAVALANCHEPICKTYPE=52) AND ZTRASHEDDATE IS NULL";
                         using (SQLiteDataReader reader = query.ExecuteReader())
                         {
                             int photoCount = 1;
@@ -1450,7 +1453,7 @@ namespace DorlaNo.Parsers.Photo
                         // are cleared on each pass because the command object is reused.
                         for (int i = 0; i < albums.Count; i++)
                         {
-                            querNum.CommandText = "SELECT COUNT(ZAVALANCHEUUID) as count FROM ZGENERICASSET WHERE (ZAVALANCHEPICKTYPE=20 OR ZAVALANCHEPICKTYPE=2 OR ZAVALANCHEPICKTYPE=52) AND ZTRASHEDDATE IS NULL AND ZAVALANCHEUUID=@burstId";
+                            querNum.CommandText = "SELECT COUNT(ZAVALANCHEUUID) as count FROM " + this.assetTable + " WHERE (ZAVALANCHEPICKTYPE=20 OR ZAVALANCHEPICKTYPE=2 OR ZAVALANCHEPICKTYPE=52) AND ZTRASHEDDATE IS NULL AND ZAVALANCHEUUID=@burstId";
                             querNum.Parameters.Clear();
                             querNum.Parameters.AddWithValue("burstId", albums[i].PhotoBurstsID ?? "");
                             using (SQLiteDataReader reader = querNum.ExecuteReader())
@@ -2182,12 +2185,11 @@ namespace DorlaNo.Parsers.Photo
                     decimal createDateTime = reader.GetDecimal(1);
                     newPhoto.CreateDate = createDateTime;
                     newPhoto.CreateTime = this.GetDate(newPhoto);
-                    // ZDURATION must be in the select for videos. For iOS 8 and earlier, which do
-                    // not select it, this throws and only the type fields after it are lost for
-                    // that row.
+                    // ZDURATION is read only when the select includes it. iOS 8 and earlier do
+                    // not select it, so their videos keep a play time of 0.
                     if (reader.GetInt32(2) == 1)
                     {
-                        double duration = reader["ZDURATION"] != DBNull.Value ? Convert.ToDouble(reader["ZDURATION"]) : 0;
+                        double duration = CheckFieldIsExist("ZDURATION", sqlText) && reader["ZDURATION"] != DBNull.Value ? Convert.ToDouble(reader["ZDURATION"]) : 0;
                         if (duration > 0)
                         {
 
@@ -2773,8 +2775,8 @@ namespace DorlaNo.Parsers.Photo
                     {
                         if (currentVersion >= new Version("9.0.0"))
                         {
-                            // On iOS 9 and later, these two lists are built only when the asset
-                            // table has a ZMASTER column. Otherwise the text stays empty.
+                            // On iOS 9 and later, these two lists are built here when the asset
+                            // table has a ZMASTER column. Otherwise the query below builds them.
                             if (CheckCloudMaster())
                             {
                                 querySql = "select a.Z_PK FROM " + assetTable + @" as a 
@@ -2783,9 +2785,9 @@ namespace DorlaNo.Parsers.Photo
                                 where ZKIND = 1 AND ZDIRECTORY IS NOT NULL AND ZFILENAME IS NOT NULL and ZKINDSUBTYPE=102 order by ZDATECREATED";
                             }
                         }
-                        else if (currentVersion.Major > 7 && string.IsNullOrEmpty(querySql))
+                        if (currentVersion.Major > 7 && string.IsNullOrEmpty(querySql))
                         {
-                            querySql = @"select a.Z_PK FROM ZGENERICASSET as a 
+                            querySql = "select a.Z_PK FROM " + assetTable + @" as a 
                                 left join ZADDITIONALASSETATTRIBUTES b
                                 ON a.zadditionalattributes=b.Z_PK
                                 where ZKIND = 1 AND ZDIRECTORY IS NOT NULL AND ZFILENAME IS NOT NULL and ZKINDSUBTYPE=102 order by ZDATECREATED";
@@ -2804,9 +2806,9 @@ namespace DorlaNo.Parsers.Photo
                                 where ZKIND = 1 AND ZDIRECTORY IS NOT NULL AND ZFILENAME IS NOT NULL and ZKINDSUBTYPE=101 order by ZDATECREATED";
                             }
                         }
-                        else if (currentVersion.Major > 7 && string.IsNullOrEmpty(querySql))
+                        if (currentVersion.Major > 7 && string.IsNullOrEmpty(querySql))
                         {
-                            querySql = @"select a.Z_PK FROM ZGENERICASSET as a 
+                            querySql = "select a.Z_PK FROM " + assetTable + @" as a 
                                 left join ZADDITIONALASSETATTRIBUTES b
                                 ON a.zadditionalattributes=b.Z_PK
                                 where ZKIND = 1 AND ZDIRECTORY IS NOT NULL AND ZFILENAME IS NOT NULL and ZKINDSUBTYPE=101 order by ZDATECREATED";
@@ -2879,6 +2881,7 @@ namespace DorlaNo.Parsers.Photo
                         {
                             try
                             {
+                                querySql = "select a.Z_PK FROM " + assetTable + @" as a left join ZADDITIONALASSETATTRIBUTES b ON a.zadditionalattributes=b.Z_PK where (a.ZAVALANCHEPICKTYPE=2 OR a.ZAVALANCHEPICKTYPE=20) AND a.ZTRASHEDDATE IS NULL AND a.ZTRASHEDSTATE=0 order by a.ZDATECREATED";
                                 query = new SQLiteCommand(querySql, this._photoConnection);
                                 query.Parameters.AddWithValue("albumKey", _cameraBurstKey);
                             }

@@ -320,7 +320,7 @@ namespace DorlaNo.Parsers.Photo
                 iphone.CreateDirectory(backupPath);
             }
             //获得当天日期路径
-            string backupTodayPath = System.IO.Path.Combine(backupPath, DateTime.Now.ToString("yyyyMMdd"));
+            string backupTodayPath = backupPath + "/" + DateTime.Now.ToString("yyyyMMdd");
             if (!iphone.ItemExists(backupTodayPath))
             {
                 iphone.CreateDirectory(backupTodayPath);
@@ -334,7 +334,7 @@ namespace DorlaNo.Parsers.Photo
             // overwrite the last one.
             while (true)
             {
-                backupMaxPath = Path.Combine(backupTodayPath, maxContainerIndex.ToString());
+                backupMaxPath = backupTodayPath + "/" + maxContainerIndex.ToString();
                 if (!iphone.ItemExists(backupMaxPath))
                 {
                     iphone.CreateDirectory(backupMaxPath);
@@ -362,19 +362,19 @@ namespace DorlaNo.Parsers.Photo
             //备份数据库
             if (iphone.ItemExists(sqlitePath))
             {
-                string sqliteDestionPath = Path.Combine(backupMaxPath, "Photos.sqlite");
+                string sqliteDestionPath = backupMaxPath + "/" + "Photos.sqlite";
                 iphone.CopyFile(sqlitePath, sqliteDestionPath);
             }
 
             if (iphone.ItemExists(walPath))
             {
-                string walDestionPath = Path.Combine(backupMaxPath, "Photos.sqlite-wal");
+                string walDestionPath = backupMaxPath + "/" + "Photos.sqlite-wal";
                 iphone.CopyFile(walPath, walDestionPath);
             }
 
             if (iphone.ItemExists(shmPath))
             {
-                string shmDestionPath = Path.Combine(backupMaxPath, "Photos.sqlite-shm");
+                string shmDestionPath = backupMaxPath + "/" + "Photos.sqlite-shm";
                 iphone.CopyFile(shmPath, shmDestionPath);
             }
         }

@@ -92,8 +92,8 @@ namespace DorlaNo.Parsers.Photo
             //获得原图的像素点集合
             int byteNumber = sourceBitmap.Format.BitsPerPixel * sourceRect.Width / 8;
             byte[] pixels = new byte[sourceRect.Height * byteNumber];
-            // This throws if the source is not 32 bits per pixel, because the pixels are read back
-            // as Bgra32 below. The result is not scaled to ThumbnailWidth.
+            // The pixels are read back in the source format below, and the result is scaled
+            // to ThumbnailWidth.
             sourceBitmap.CopyPixels(sourceRect, pixels, byteNumber, 0);
             // pixels is never null here. byteNumber is 0 only for an empty image, and by then
             // CopyPixels has already been called with it.
@@ -101,7 +101,9 @@ namespace DorlaNo.Parsers.Photo
                 return null;
             //创建图片
             //stride应该是储存图片的标准格式的，根据当前像素类型而定
-            BitmapFrame thumbnailBitmap = BitmapFrame.Create(BitmapSource.Create(sourceRect.Width, sourceRect.Height, 0, 0, PixelFormats.Bgra32, null, pixels, byteNumber));
+            BitmapSource croppedBitmap = BitmapSource.Create(sourceRect.Width, sourceRect.Height, 0, 0, sourceBitmap.Format, sourceBitmap.Palette, pixels, byteNumber);
+            double scale = (double)ThumbnailWidth / sourceRect.Width;
+            BitmapFrame thumbnailBitmap = BitmapFrame.Create(new TransformedBitmap(croppedBitmap, new ScaleTransform(scale, scale)));
             JpegBitmapEncoder enc = new JpegBitmapEncoder();
             enc.Frames.Add(thumbnailBitmap);
             MemoryStream stream = new MemoryStream();

@@ -286,10 +286,7 @@ namespace GarviVo.Parsers.Application
                         rlt = IPhoneConnector.AppleMobileDeviceAPI.AFCConnectionSetSecureContext(tmp_handle_afc, io_context);
                         if (rlt != 0)
                         {
-                            if (_socket_fd > 0)
-                            {
-                                IPhoneConnector.AppleMobileDeviceAPI.CFRelease(_socket_fd);
-                            }
+                            CloseHouseArrestService();
 
                             return false;
                         }

@@ -236,6 +236,7 @@ namespace GarviVo.Parsers.Information.Backup
                         }
                         sb.Append("@phone");
 
+                        if (!string.IsNullOrWhiteSpace(c.Address))
                         using (SQLiteCommand command = new SQLiteCommand(sb.ToString(), contactdbConnection))
                         {
                             // The address is wrapped in % wildcards. For example, "5551234" also

@@ -53,7 +53,7 @@ namespace GarviVo.Parsers.Information.Backup
                             while (reader.Read())
                             {
                                 SafariHistory entity = new SafariHistory();
-                                entity.VisitCount = reader["visit_count"] != null ? Convert.ToInt32(reader["visit_count"]) : 0;
+                                entity.VisitCount = reader["visit_count"] != null && reader["visit_count"] != DBNull.Value ? Convert.ToInt32(reader["visit_count"]) : 0;
                                 entity.Url = reader["url"] != null ? reader["url"].ToString() : "";
                                 entity.Title = reader["title"] != null ? reader["title"].ToString() : "";
                                 // Ordinal 2 is visit_time in the select list. A NULL value here

@@ -64,12 +64,12 @@ namespace GarviVo.Parsers.Information.Backup
                                 {
                                     entity.Expiration = Convert.ToDouble(reader["expiration"]);
                                 }
-                                // The audio file name is the remote uid followed by ".amr". For
-                                // example, uid 42 gives "42.amr". Entries without a uid get no
+                                // The audio file name is the row id followed by ".amr". For
+                                // example, row id 42 gives "42.amr". Entries without a row id get no
                                 // file name.
-                                if (!string.IsNullOrEmpty(entity.RemoteUid))
+                                if (reader["ROWID"] != null && !string.IsNullOrEmpty(reader["ROWID"].ToString()))
                                 {
-                                    entity.FileName = entity.RemoteUid + ".amr";
+                                    entity.FileName = reader["ROWID"].ToString() + ".amr";
                                 }
                                 list.Add(entity);
                             }

@@ -106,9 +106,8 @@ namespace GarviVo.Parsers.Information.Model
                           bookmark.Key = reader.GetInt32(0);
                           bookmark.Name = reader.IsDBNull(1) ? "" : reader.GetString(1);
                           bookmark.IsFolder = false;
-                          // A null URL from the left join makes GetString throw, which ends the
-                          // read.
-                          bookmark.Url = reader.GetString(2);
+                          // A null URL from the left join is read as an empty string.
+                          bookmark.Url = reader.IsDBNull(2) ? "" : reader.GetString(2);
                           result.Add(bookmark);
                         }
                       }

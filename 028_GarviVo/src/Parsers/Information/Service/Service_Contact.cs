@@ -404,8 +404,8 @@ namespace GarviVo.Parsers.Information.Service
                 LogMessager.WriteInfo("Save AllContacts Other Data");
                 int recvCount = 0;
                 // Keeps pulling replies until the device reports it is ready to receive changes.
-                // Empty replies are tolerated 21 times in a row before giving up; an exception
-                // also ends the loop and is logged.
+                // Empty replies and replies without a dictionary are tolerated 21 times before
+                // giving up; an exception also ends the loop and is logged.
                 while (true)
                 {
                     ReplyRet = mobieSyncInstence.SendMessageGetReply(mobieSyncInstence.mobieSync.SendMsg, true);
@@ -422,6 +422,12 @@ namespace GarviVo.Parsers.Information.Service
                             Dictionary<string, Object> replyDict = mobieSyncInstence.GetDictionaryFromReply(ReplyRet);
                             if (replyDict == null)
                             {
+                                if (recvCount > 20)
+                                {
+                                    LogMessager.WriteInfo("Get Contacts Other Data Is Null After 20 Times. ********");
+                                    break;
+                                }
+                                recvCount++;
                                 continue;
                             }
                             if (replyDict.Keys.Count() <= 0)

@@ -34,8 +34,8 @@ namespace GarviVo.Parsers.PlayCounts.Sqlite
             {
                 _localDynamicFile = Path.Combine(_zenteVan.Session.TempFilesPath, "dynamic.itdb");
 
-                // Unlike IOS5Sqlite, an exception during the copy is logged and the connection is
-                // still opened on whatever file exists.
+                // An exception during the copy is logged and rethrown, so no connection is
+                // opened on a missing or partial file.
                 try
                 {
                     // Up to three attempts; success needs the local size to equal the device size,
@@ -64,6 +64,7 @@ namespace GarviVo.Parsers.PlayCounts.Sqlite
                 catch (Exception ex)
                 {
                     ToolsHelper.SysLog.LogMessager.Write(ex.Message, ToolsHelper.SysLog.LogMessager.LogMessageType.Error);
+                    throw;
                 }
 
                 // Initialize sqlite connection.

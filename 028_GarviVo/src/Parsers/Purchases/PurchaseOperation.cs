@@ -533,7 +533,7 @@ on item.album_artist_pid = album_artist.album_artist_pid left join genre on genr
                             // candidate that exists on the device is used, and the loop then
                             // stops.
                             string artPath = awdataReader["relative_path"] != null ? awdataReader["relative_path"].ToString() : "";
-                            string fPath = directoryPath + artPath;
+                            string fPath = _zenteVan.FileSystem.DriveLetter + directoryPath.TrimStart('/') + artPath;
                             if (_zenteVan.FileSystem.FileExists(fPath))
                             {
                                 trackItem.PurchasesArtworkPath = fPath;

@@ -257,6 +257,7 @@ namespace GarviVo.Parsers.Recordings
         public int DeleteRecording(Dictionary<int, string> Dic_Z_PK)
         {
             int operate = 0;
+            int localRows = 0;
             if (!string.IsNullOrEmpty(DestinationPath))
             {
                 if (File.Exists(DestinationPath))
@@ -264,6 +265,8 @@ namespace GarviVo.Parsers.Recordings
                     // The steps between StartSync and EndSync run only when the local database
                     // file exists.
                     _zentevan.StartSync();
+                    try
+                    {
 
                     // The keys are ints, so the IN list holds digits and commas only. An empty
                     // dictionary gives "IN ()", which does not match the key list.
@@ -276,6 +279,7 @@ namespace GarviVo.Parsers.Recordings
                         {
                             command.CommandText = strSql;
                             operate = command.ExecuteNonQuery();
+                            localRows = operate;
 
                             command.CommandText = "update Z_PRIMARYKEY set Z_MAX=(select Max(Z_PK) FROM ZRECORDING) WHERE Z_NAME='Recording'";
                             command.ExecuteNonQuery();
@@ -295,7 +299,7 @@ namespace GarviVo.Parsers.Recordings
                     // The device is changed only after local rows were deleted. The old database
                     // and its -shm/-wal are removed so that no stale journal is applied over the
                     // new copy.
-                    if (operate > 0)
+                    if (operate > 0 || localRows > 0)
                     {
                         // Runs after the updates above and overwrites Z_MAX for the entity with
                         // the lowest Z_ENT, using the max key of the table in use.
@@ -345,7 +349,11 @@ namespace GarviVo.Parsers.Recordings
                         _zentevan.FileSystem.CopyFileToDevice(AssetManifestTempPath, recordingPlistPath);
 
                     }
-                    _zentevan.EndSync();
+                    }
+                    finally
+                    {
+                        _zentevan.EndSync();
+                    }
                 }
                 else
                 {

@@ -62,8 +62,8 @@ namespace GarviVo.Parsers.SyncPlaylist
                     else
                     {
                         long playlistPersistentID = (long)dictPlist["playlistPersistentID"];
-                        List<object> trackPersistentIDs = null;
-                        if (dictPlist["trackPersistentIDs"] != null)
+                        List<object> trackPersistentIDs = new List<object>();
+                        if (dictPlist.ContainsKey("trackPersistentIDs") && dictPlist["trackPersistentIDs"] != null)
                         {
                             trackPersistentIDs = (List<object>)dictPlist["trackPersistentIDs"];
                         }

@@ -145,8 +145,8 @@ namespace GarviVo.Parsers.SyncPlaylist
                 }
                 // A required key. The indexer throws KeyNotFoundException if it is missing.
                 long playlistPersistentID = (long)dictPlist["playlistPersistentID"];
-                List<object> trackPersistentIDs = null;
-                if (dictPlist["trackPersistentIDs"] != null)
+                List<object> trackPersistentIDs = new List<object>();
+                if (dictPlist.ContainsKey("trackPersistentIDs") && dictPlist["trackPersistentIDs"] != null)
                 {
                     trackPersistentIDs = (List<object>)dictPlist["trackPersistentIDs"];
                 }

@@ -66,7 +66,7 @@ namespace GarviVo.Parsers.SyncPlaylist
                     {
                         long playlistPersistentID = (long)dictPlist["playlistPersistentID"];
                         List<object> trackPersistentIDs = null;
-                        if (dictPlist["trackPersistentIDs"] != null)
+                        if (dictPlist.ContainsKey("trackPersistentIDs") && dictPlist["trackPersistentIDs"] != null)
                         {
                             trackPersistentIDs = (List<object>)dictPlist["trackPersistentIDs"];
                         }
@@ -83,7 +83,7 @@ namespace GarviVo.Parsers.SyncPlaylist
                             playlist1.RemoveAllItems();
                         }
                         // Unknown track IDs are skipped, and the file's order is kept.
-                        foreach (long dbid in trackPersistentIDs)
+                        foreach (long dbid in trackPersistentIDs ?? new List<object>())
                         {
                             Track track = _zenteVan.Tracks.FindByDBId(dbid);
                             if (track != null)

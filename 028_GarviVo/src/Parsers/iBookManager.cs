@@ -361,9 +361,8 @@ namespace GarviVo.Parsers
                 return;
             }
             List<object> plistBooks = null;
-            // The indexer throws KeyNotFoundException when the "Books" key is absent; there is no
-            // ContainsKey check here.
-            if (plistDict["Books"] is List<object>)
+            // When the "Books" key is absent, plistBooks stays null and nothing is added.
+            if (plistDict.ContainsKey("Books") && plistDict["Books"] is List<object>)
             {
                 plistBooks = plistDict["Books"] != null ? (List<object>)plistDict["Books"] : null;
             }
@@ -643,8 +642,7 @@ namespace GarviVo.Parsers
                     continue;
                 }
                 
-                // Path.Combine below throws on invalid path characters, so such books are skipped
-                // first.
+                // Books whose path holds invalid path characters are skipped.
                 if (filePath.IndexOfAny(Path.GetInvalidPathChars()) >= 0)
                 {
                     continue;
@@ -654,13 +652,13 @@ namespace GarviVo.Parsers
                 {
                     try
                     {
-                        // Path.Combine uses '\' on Windows, so this makes a mixed
-                        // "/Books/x.epub\iTunesArtwork" path for the device. "iTunesArtwork" is
-                        // tried first, then "cover.jpg".
-                        string touchPath = Path.Combine(filePath, "iTunesArtwork");
+                        // Device paths are joined with '/', for example
+                        // "/Books/x.epub/iTunesArtwork". "iTunesArtwork" is tried first, then
+                        // "cover.jpg".
+                        string touchPath = filePath + "/iTunesArtwork";
                         if (!_zentevan.FileSystem.FileExists(touchPath))
                         {
-                            touchPath = Path.Combine(filePath, "cover.jpg");
+                            touchPath = filePath + "/cover.jpg";
                             if (!_zentevan.FileSystem.FileExists(touchPath))
                             {
                                 continue;
@@ -895,7 +893,7 @@ namespace GarviVo.Parsers
             }
             byte[] artData = null;
             string pictureName = bookTrack.PersistentID + ".png";
-            string savePath = Path.Combine(picturePath, pictureName);
+            string savePath = devicePicturePath + "/" + pictureName;
             if (_zentevan.FileSystem.FileExists(savePath))
             {
                 artData = ReadDeviceFileToBytes(savePath);

@@ -54,9 +54,6 @@ namespace GarviVo.Parsers.iTunesSD.Shuffle3Gen
                     if (cnt > 0)
                     {
                         _pll.Add(pl);
-                        // Incremented once per playlist added here, so it counts normal playlists,
-                        // not tracks. It is written as the header's normalTrackCnt.
-                        _normaltrackcnt += 1;
                     }
                 }
             }
@@ -162,6 +159,11 @@ namespace GarviVo.Parsers.iTunesSD.Shuffle3Gen
             // The bdhs header is 16 four-byte words (0x40), so hths starts straight after it.
             _offsetHths = 4 * 16;
             TrackListEntry trackListEntry = new TrackListEntry(_zenteVan.Tracks);
+            // The header's normalTrackCnt counts the tracks written that are not podcasts,
+            // video podcasts or audiobooks.
+            _normaltrackcnt = _zenteVan.Tracks.BindingList.Count(t => t.MediaType != GarviVo.Parsers.iTunesDB.MediaType.Audiobook
+            && t.MediaType != GarviVo.Parsers.iTunesDB.MediaType.Podcast
+            && t.MediaType != GarviVo.Parsers.iTunesDB.MediaType.VideoPodcast);
             // hphs follows the track list header and all fixed-size track entries. With 2 tracks:
             // 64 + (20 + 8) + 2 * 372 = 836.
             _offsetHphs = _offsetHths + trackListEntry.TotalSize;

@@ -151,8 +151,8 @@ namespace GarviVo.Transfer.MediaOperate
 
                     _airSync.FileErrorMessageEvent += new AbstractProgress.FileErrorMessageHandler(airSync_FileErrorMessageEvent);
                     _airSync.FileProgressMessageEvent += new AbstractProgress.FileProgressMessageHandler(airSync_FileProgressMessageEvent);
-                    // Completion is reported only from the sync-finished callback. If PrepareData
-                    // fails, no completion event is raised and the handlers stay attached.
+                    // Completion is reported from the sync-finished callback. If PrepareData
+                    // fails, the callback is called directly.
                     _airSync.SyncFinishedEvent += new AirSync.SyncFinishedHandler(OnSyncFinishedEvent);
                     if (_airSync.PrepareData())
                     {
@@ -161,7 +161,7 @@ namespace GarviVo.Transfer.MediaOperate
                     else
                     {
                         LogMessager.WriteInfo("AirSync Prepare Data Is Error.");
-
+                        OnSyncFinishedEvent();
                     }
                 }
                 else
@@ -198,9 +198,12 @@ namespace GarviVo.Transfer.MediaOperate
 
             // Each new delegate here compares equal to the one added, because both wrap the same
             // target and method, so the removals succeed.
-            _airSync.FileErrorMessageEvent -= new AbstractProgress.FileErrorMessageHandler(airSync_FileErrorMessageEvent);
-            _airSync.FileProgressMessageEvent -= new AbstractProgress.FileProgressMessageHandler(airSync_FileProgressMessageEvent);
-            _airSync.SyncFinishedEvent -= new AirSync.SyncFinishedHandler(OnSyncFinishedEvent);
+            if (_airSync != null)
+            {
+                _airSync.FileErrorMessageEvent -= new AbstractProgress.FileErrorMessageHandler(airSync_FileErrorMessageEvent);
+                _airSync.FileProgressMessageEvent -= new AbstractProgress.FileProgressMessageHandler(airSync_FileProgressMessageEvent);
+                _airSync.SyncFinishedEvent -= new AirSync.SyncFinishedHandler(OnSyncFinishedEvent);
+            }
             OnProcedureCompeleteEvent("MSG_COM_Completed");
 
             LogMessager.WriteInfo("-------------------End Airsync Delete " + _delType.ToString() + "------------------");

@@ -100,7 +100,7 @@ namespace GarviVo.Transfer.MediaTrans
             }
             // When no target catalogue could be read, the list starts empty, so the rewritten
             // plist holds only the books copied in this run. When the plist was read but has no
-            // "Books" key, bbList stays null.
+            // "Books" key, the list also starts empty.
             if (plObject != null)
             {
                 Dictionary<string, object> BooksDict = plObject as Dictionary<string, object>;
@@ -109,7 +109,7 @@ namespace GarviVo.Transfer.MediaTrans
                     bbList = BooksDict["Books"] as List<object>;
                 }
             }
-            else
+            if (bbList == null)
             {
                 bbList = new List<object>();
             }

@@ -137,7 +137,7 @@ namespace GarviVo.Transfer.MediaTrans
                 // path.
                 _zipedTopFolderIndex = sourcePath.Length + 1;
                 //调用文件压缩的封装
-                Stream zipFileStream = File.Open(zipedFileName, FileMode.OpenOrCreate);
+                Stream zipFileStream = File.Open(zipedFileName, FileMode.Create);
                 _zipOutputStream = new ZipOutputStream(zipFileStream);
 
                 for (int i = 0; i < fileList.Count; i++)
@@ -252,26 +252,29 @@ namespace GarviVo.Transfer.MediaTrans
         {
             // Entry data is streamed from the current zip entry in 2048-byte chunks until Read
             // returns 0.
-            IPhoneFile iphoneFile = new IPhoneFile(_zentevan.iPhoneObject, deviceFullFileName, OpenMode.Write);
-            byte[] data = new byte[2048];
-            while (true)
+            using (IPhoneFile iphoneFile = new IPhoneFile(_zentevan.iPhoneObject, deviceFullFileName, OpenMode.Write))
             {
-                int readCount = 0;
-                try
+                byte[] data = new byte[2048];
+                while (true)
                 {
-                    readCount = _zipInputStream.Read(data, 0, data.Length);
-                    if (readCount > 0)
+                    int readCount = 0;
+                    try
                     {
-                        iphoneFile.Write(data, 0, readCount);
+                        readCount = _zipInputStream.Read(data, 0, data.Length);
+                        if (readCount > 0)
+                        {
+                            iphoneFile.Write(data, 0, readCount);
+                        }
+                        else
+                        {
+                            break;
+                        }
                     }
-                    else
+                    catch (IOException e)
                     {
+                        LogMessager.WriteInfo("Decompress error:" + e.ToString());
                         break;
                     }
-                }
-                catch (IOException e)
-                {
-                    LogMessager.WriteInfo("Decompress error:" + e.ToString());
                 }
             }
         }

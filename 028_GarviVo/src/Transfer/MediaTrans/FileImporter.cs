@@ -285,6 +285,7 @@ namespace GarviVo.Transfer.MediaTrans
                             else 
                             {
                                 LogMessager.WriteInfo("import file to device error:source file not exist:" + item.SrcFilePath);
+                                throw new FileNotFoundException("source file not exist", item.SrcFilePath);
                             }
 
                         }
@@ -316,7 +317,14 @@ namespace GarviVo.Transfer.MediaTrans
 
                         if (OperateTypeDict.ContainsKey(MediaType.Ringtone.ToString()))
                         {
-                            SaveRingtonePlist(_successTracks);
+                            try
+                            {
+                                SaveRingtonePlist(_successTracks);
+                            }
+                            catch (Exception rex)
+                            {
+                                SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", rex.StackTrace, rex.Message));
+                            }
                         }
                     }
                 }
@@ -340,7 +348,7 @@ namespace GarviVo.Transfer.MediaTrans
                 success = false;
                 SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message));
             }
-            // Any exception during verify, save or the ringtone plist write deletes every copied
+            // Any exception during verify or save deletes every copied
             // file and reports it as failed. The database changes already made in memory are not
             // rolled back here.
             if (!success)

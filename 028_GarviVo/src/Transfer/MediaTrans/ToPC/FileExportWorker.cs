@@ -140,12 +140,14 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
         /// </summary>
         private void CopyFilesOnPC(string sourcePath, string targetPath)
         {
+            bool targetCreated = false;
             try
             {
                 using (FileStream inStream = File.OpenRead(sourcePath))
                 {
                     using (FileStream outstream = File.Create(targetPath))
                     {
+                        targetCreated = true;
                         byte[] buffer = new byte[bufferBytesOnPc];
                         //read data into the buffer until the end of the file
                         while (true)
@@ -163,6 +165,17 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
             catch (IOException ex)
             {
                 LogMessager.WriteInfo("copy files on PC IO exception" + ex.ToString());
+                if (targetCreated)
+                {
+                    try
+                    {
+                        File.Delete(targetPath);
+                    }
+                    catch (IOException delEx)
+                    {
+                        LogMessager.WriteInfo("delete partial target file exception" + delEx.ToString());
+                    }
+                }
             }
 
         }

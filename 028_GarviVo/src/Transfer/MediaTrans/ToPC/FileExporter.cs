@@ -192,6 +192,8 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
                 catch (IOException ex)
                 {
                     LogMessager.WriteInfo("copy files on pc exception:" + ex.ToString());
+                    OnExportErrorMessageEvent("Export Failed.", null);
+                    return;
                 }
                 OnExportCompleteEvent();
 
@@ -219,8 +221,8 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
             TrackCOM itunesTrackCom = new TrackCOM();
             itunesTrackCom.InitiTunesInstence();
 
-            // If the iTunes window cannot be minimized, nothing is exported, yet completion is
-            // still raised and true is returned.
+            // If the iTunes window cannot be minimized, nothing is exported, an error is raised
+            // and false is returned.
             if (itunesTrackCom.SetiTunesWindowMinmized())
             {
                 _currCount = 0;
@@ -260,6 +262,8 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
             else
             {
                 ToolsHelper.SysLog.LogMessager.WriteInfo("Init iTunes Is Failed.");
+                OnExportErrorMessageEvent("Export Failed. Init iTunes Is Failed.", null);
+                return false;
             }
 
             // Clear empties the caller's own list object too, not just this reference to it.
@@ -276,16 +280,18 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
 
         /// <summary>
         /// Streams source to target in fixed chunks. File.Create truncates an existing target.
-        /// IOExceptions are only logged, so callers still count the file as finished.
+        /// IOExceptions are logged, a target created here is removed, and the exception is rethrown.
         /// </summary>
         private void CopyFilesOnPC(string sourcePath, string targetPath)
         {
+            bool targetCreated = false;
             try
             {
                 using (FileStream inStream = File.OpenRead(sourcePath))
                 {
                     using (FileStream outstream = File.Create(targetPath))
                     {
+                        targetCreated = true;
                         byte[] buffer = new byte[bufferBytesOnPc];
                         //read data into the buffer until the end of the file
                         while (true)
@@ -305,6 +311,11 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
             catch (IOException ex)
             {
                 LogMessager.WriteInfo("copy files on PC IO exception" + ex.ToString());
+                if (targetCreated)
+                {
+                    File.Delete(targetPath);
+                }
+                throw;
             }
         }
 

@@ -114,8 +114,8 @@ namespace GarviVo.Transfer.Util.Photo
                     // throws and is caught below, which turns on the full set.
                     Version currVersion = new Version(iosVersion);
                     // Every branch from 7.0.0 up turns full creation off, and only below 7.0.0
-                    // keeps it on. Version treats a missing build as lower, so "7.0" counts as
-                    // below "7.0.0".
+                    // keeps it on. The 7.0 bounds use two parts, so "7.0" counts as 7.0 and not
+                    // as older.
                     if (currVersion >= new Version("9.0.0"))  //IOS9 
                     {
                         this.isFullCreate = false;
@@ -124,11 +124,11 @@ namespace GarviVo.Transfer.Util.Photo
                     {
                         this.isFullCreate = false;
                     }
-                    else if (currVersion >= new Version("7.0.0") && currVersion < new Version("8.0.0"))
+                    else if (currVersion >= new Version("7.0") && currVersion < new Version("8.0.0"))
                     {
                         this.isFullCreate = false;
                     }
-                    else if (currVersion < new Version("7.0.0"))
+                    else if (currVersion < new Version("7.0"))
                     {
                         this.isFullCreate = true;
                     }
@@ -269,7 +269,7 @@ namespace GarviVo.Transfer.Util.Photo
             string Str = "";
             if (!String.IsNullOrEmpty(FormatString))
             {
-                int Location = 0;
+                int Location = -1;
                 // Scans for the first character that is neither '0' nor '-'.
                 for (int iLoop = 0; iLoop < FormatString.Length; iLoop++)
                 {
@@ -282,9 +282,13 @@ namespace GarviVo.Transfer.Util.Photo
                         }
                     }
                 }
-                if (Location != 0)
+                if (Location >= 0)
                 {
                     Str = FormatString.Substring(Location, FormatString.Length - Location);
+                }
+                else
+                {
+                    Str = "0";
                 }
             }
             return Str;

@@ -27,9 +27,9 @@ namespace GarviVo.Transfer.Util.Photo
             {
                 return CutImage;
             }
-            // Asking for write access means a read-only file throws here, outside the try,
-            // straight to the caller. FileShare.ReadWrite lets other handles stay open.
-            FileStream fs = new FileStream(ImagePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+            // Only read access is asked for, so a read-only file opens normally; errors here are
+            // outside the try and go straight to the caller. FileShare.ReadWrite lets other handles stay open.
+            FileStream fs = new FileStream(ImagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             if (fs != null)
             {
                 try
@@ -56,6 +56,7 @@ namespace GarviVo.Transfer.Util.Photo
                             try
                             {
                                 // Decoding errors are swallowed and leave CutImage null.
+                                ImageStream.Seek(0, SeekOrigin.Begin);
                                 CutImage = Image.FromStream(ImageStream, true);
                             }
                             catch (Exception)
@@ -66,8 +67,11 @@ namespace GarviVo.Transfer.Util.Photo
                         {
                             CutImage = null;
                         }
-                        ImageStream.Close();
-                        ImageStream.Dispose();
+                        if (CutImage == null)
+                        {
+                            ImageStream.Close();
+                            ImageStream.Dispose();
+                        }
                     }
                     else
                     {
@@ -80,11 +84,15 @@ namespace GarviVo.Transfer.Util.Photo
                         {
                             try
                             {
-                                using (MemoryStream ms = new MemoryStream(images))
+                                MemoryStream ms = new MemoryStream(images);
                                 {
                                     ms.Write(images, 0, images.Length);
+                                    ms.Seek(0, SeekOrigin.Begin);
                                     CutImage = Image.FromStream(ms, true);
-                                    ms.Close();
+                                    if (CutImage == null)
+                                    {
+                                        ms.Close();
+                                    }
                                 }
                             }
                             catch (Exception)

@@ -332,7 +332,10 @@ namespace GarviVo.Transfer.Util.Photo
                 System.IO.MemoryStream ms = this.GetThumbnailDataFromStream(imgByte);
                 if (ms != null)
                 {
-                    orgImg = System.Drawing.Image.FromStream(ms);
+                    using (System.Drawing.Image decodedImg = System.Drawing.Image.FromStream(ms))
+                    {
+                        orgImg = new System.Drawing.Bitmap(decodedImg);
+                    }
                     ms.Close();
                     ms.Dispose();
                 }
@@ -340,7 +343,10 @@ namespace GarviVo.Transfer.Util.Photo
                 {
                     using (System.IO.MemoryStream imgMs = new System.IO.MemoryStream(imgByte))
                     {
-                        orgImg = System.Drawing.Image.FromStream(imgMs);
+                        using (System.Drawing.Image decodedImg = System.Drawing.Image.FromStream(imgMs))
+                        {
+                            orgImg = new System.Drawing.Bitmap(decodedImg);
+                        }
                     }
                 }
             }

@@ -162,7 +162,7 @@ namespace GarviVo.Transfer.Util.Photo
             }
 
             byte[] ImageByte_4040 = new byte[] { };
-            if (thumbDict[3141])
+            if (thumbDict[4040])
             {
                 ImageByte_4040 = Createithmb_4040_Image(wordSlidingImage);
                 if (ImageByte_4040 == null || ImageByte_4040.Length == 0)
@@ -498,10 +498,8 @@ namespace GarviVo.Transfer.Util.Photo
             img = null;
             try
             {
-                using (MemoryStream originalImageStream = new MemoryStream(imgByte))
-                {
-                    img = Image.FromStream(originalImageStream);
-                }
+                MemoryStream originalImageStream = new MemoryStream(imgByte);
+                img = Image.FromStream(originalImageStream);
             }
             catch (Exception ex)
             {
@@ -515,7 +513,7 @@ namespace GarviVo.Transfer.Util.Photo
         /// <summary>
         /// Returns a square of side controlWidth when the original is wider than controlWidth.
         /// Otherwise, if it is taller than controlHeight, the side is controlHeight. If it is
-        /// neither, the original image itself is returned. Returns null if cropping fails.
+        /// neither, the cropped square itself is returned. Returns null if cropping fails.
         /// </summary>
         private Image GetOriginalCutScalingThumb(Image originalImage, int controlWidth, int controlHeight)
         {
@@ -543,7 +541,7 @@ namespace GarviVo.Transfer.Util.Photo
             }
             else
             {
-                scalingImage = originalImage;
+                scalingImage = cutImage;
             }
             return scalingImage;
         }

@@ -482,7 +482,7 @@ namespace GarviVo.Transfer.Util.Photo
                         return null;
                     }
 
-                    FileStream fileStream = new FileStream(_sourceImgPath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+                    FileStream fileStream = new FileStream(_sourceImgPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     BinaryReader br = new BinaryReader(fileStream);
                     imgByte = br.ReadBytes((int)br.BaseStream.Length);
                     br.Close();
@@ -515,7 +515,10 @@ namespace GarviVo.Transfer.Util.Photo
             {
                 using (MemoryStream ms = new MemoryStream(imgByte))
                 {
-                    originalImage = System.Drawing.Image.FromStream(ms);
+                    using (Image streamImage = System.Drawing.Image.FromStream(ms))
+                    {
+                        originalImage = new Bitmap(streamImage);
+                    }
 
                 }
             }
@@ -557,9 +560,9 @@ namespace GarviVo.Transfer.Util.Photo
             }
             else
             {
-                // An original no larger than the limit on either side is returned as is, without
-                // the crop.
-                re_image = originalImage;
+                // An original no larger than the limit on either side is returned cropped, without
+                // scaling.
+                re_image = compressImage;
             }
 
             return re_image;

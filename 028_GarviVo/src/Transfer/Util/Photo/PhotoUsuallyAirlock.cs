@@ -130,6 +130,7 @@ namespace GarviVo.Transfer.Util.Photo
             }
 
             //from the device to read the original image for binary data
+            imgByte = null;
             ReadSourceImageByte(targetPath);
 
             // Buffers start empty rather than null, so the null checks below always pass. When
@@ -426,13 +427,13 @@ namespace GarviVo.Transfer.Util.Photo
 
         private Image ReadOriginalImageData(string targetPath)
         {
-            // imgByte is cached on the instance. Once one call has read the file, later calls
-            // reuse those bytes without reading the device again.
+            // imgByte is cached on the instance and cleared at the start of each CreateSyncImage,
+            // so the bytes read here belong to the current photo.
             if (imgByte == null)
             {
                 try
                 {
-                    IPhoneFile file = new IPhoneFile(_iphone, targetPath, OpenMode.ReadWrite);
+                    IPhoneFile file = new IPhoneFile(_isToDevice ? _targetIPhone : _iphone, targetPath, OpenMode.ReadWrite);
                     // The length is cast to int, so the whole file is read into memory in a single
                     // buffer.
                     imgByte = new byte[(int)file.Length];
@@ -458,7 +459,8 @@ namespace GarviVo.Transfer.Util.Photo
                 MemoryStream stream = GetThumbnailDataFromStream(imgByte);
                 if (stream != null)
                 {
-                    m_Image = Image.FromStream(stream);
+                    using (Image decoded = Image.FromStream(stream))
+                        m_Image = new Bitmap(decoded);
                     stream.Close();
                     stream.Dispose();
                 }
@@ -467,7 +469,8 @@ namespace GarviVo.Transfer.Util.Photo
                     // The using block disposes this stream right after Image.FromStream.
                     using (MemoryStream oMemoryStream = new MemoryStream(imgByte))
                     {
-                        m_Image = Image.FromStream(oMemoryStream);
+                        using (Image decoded = Image.FromStream(oMemoryStream))
+                            m_Image = new Bitmap(decoded);
                     }
                 }
             }
@@ -797,9 +800,10 @@ namespace GarviVo.Transfer.Util.Photo
                 JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(bs));
                 ms = new MemoryStream();
-                // The returned stream is positioned at its end after saving, which
-                // Image.FromStream then reads.
+                // The returned stream is rewound after saving, so Image.FromStream reads it
+                // from the start.
                 encoder.Save(ms);
+                ms.Position = 0;
                 bs = null;
                 sourceBitmap = null;
             }

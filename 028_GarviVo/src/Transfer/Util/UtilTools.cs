@@ -91,7 +91,7 @@ namespace GarviVo.Transfer.Util
             if (string.IsNullOrEmpty(tempT.Title))
             {
                 var filename = new FileInfo(tempT.FilePath).Name;
-                tempT.Title = filename.Substring(0, filename.LastIndexOf('.'));
+                tempT.Title = Path.GetFileNameWithoutExtension(filename);
             }
 
             tempT.SampleRate = Convert.ToInt32(string.IsNullOrEmpty(mediatypedll.Get(StreamKind.Audio, 0, "SamplingRate")) ? "0" : mediatypedll.Get(StreamKind.Audio, 0, "SamplingRate"));
@@ -686,6 +686,7 @@ namespace GarviVo.Transfer.Util
         #endregion
 
         public static string Extension = "";
+        private static readonly Random randomIdSource = new Random();
         /// <summary>
         /// Returns an 8-character decimal string.
         /// </summary>
@@ -693,8 +694,11 @@ namespace GarviVo.Transfer.Util
         {
             string key = "";
             // Random.Next returns a value from 0 to int.MaxValue, so it can have anywhere from 1
-            // to 10 digits. The seed is the current millisecond, from 0 to 999.
-            key = new Random(DateTime.Now.Millisecond).Next().ToString();
+            // to 10 digits. One shared generator is used for every call.
+            lock (randomIdSource)
+            {
+                key = randomIdSource.Next().ToString();
+            }
             // Ensure we have eight digits
             if (key.Length > 8)
             {

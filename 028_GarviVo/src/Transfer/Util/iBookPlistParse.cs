@@ -96,8 +96,12 @@ namespace GarviVo.Transfer.Util
             }
             catch
             {
-                // If serialization fails, the method returns while the device file is still
-                // renamed to "_Backup", so no Books.plist is left in place.
+                // If serialization fails, the backup is restored under the original name before
+                // returning.
+                if (pod.FileSystem.FileExists(DeviceiBookPlistPath + "_Backup"))
+                {
+                    pod.FileSystem.Rename(DeviceiBookPlistPath + "_Backup", DeviceiBookPlistPath);
+                }
                 return result;
             }
             

@@ -110,7 +110,7 @@ namespace GarviVo.Util
                     DBPaths.Add(@"/PhotoData/Photos.sqlite-shm", "");
                     DBPaths.Add(@"/PhotoData/Photos.sqlite-wal", "");
                     break;
-                // iTunesCDB adds no paths, so StartExtract would throw at First() on the empty key
+                // iTunesCDB adds no paths, so StartExtract returns early on the empty key
                 // list.
                 case ExtractType.iTunesCDB:
                     break;
@@ -135,7 +135,7 @@ namespace GarviVo.Util
             // stale path, if extraction returns early or fails.
             GetDBFilePath();
 
-            if (this.DBPaths == null)
+            if (this.DBPaths == null || this.DBPaths.Count == 0)
             {
                 return;
             }
@@ -310,10 +310,9 @@ namespace GarviVo.Util
                 }
             }
 
-            this.DBPaths = dicNewDB;
-
             if (success)
             {
+                this.DBPaths = dicNewDB;
                 try
                 {
                     // 分别拷贝数据库文件和日志文件

@@ -296,7 +296,7 @@ select item_pid from item_store where sync_id =@sync_id))", _libraryConnection))
             string SQLText = "";
             // On iOS 7 the key is the sync_id through a join; later versions key by item_pid, so
             // lookups must use the matching id for the device version.
-            if (_zentevan.DeviceInfo.Version.StartsWith("7."))
+            if (_zentevan.DeviceInfo.Version != null && _zentevan.DeviceInfo.Version.StartsWith("7."))
             {
                 SQLText = "SELECT artwork_cache_id,item_store.sync_id as pid FROM item_store,item_extra where item_store.item_pid = item_extra.item_pid";
             }
@@ -475,7 +475,7 @@ select item_pid from item_store where sync_id =@sync_id))", _libraryConnection))
             // zero is dropped, so "0a" becomes "a".
             string folder = hash.Substring(0, 2);
             //非iOS 8的设备，以"0"开头的文件夹名需要去掉开头的"0"
-            if (!_zentevan.DeviceInfo.Version.StartsWith("8.") && folder.StartsWith("0"))
+            if (_zentevan.DeviceInfo.Version != null && !_zentevan.DeviceInfo.Version.StartsWith("8.") && folder.StartsWith("0"))
             {
                 folder = folder.Substring(1, folder.Length - 1);
             }

@@ -497,6 +497,7 @@ namespace GarviVo
 
         internal bool listenState = false;
         internal double SyncHandleStep;
+        private readonly object _athLock = new object();
 
         /// <summary>
         /// Starts the background loop that reads ATH messages. Returns true only if the thread
@@ -594,12 +595,17 @@ namespace GarviVo
             string messageName = "";
             while (true)
             {
-                if (!listenState || AthServiceInfo == null || iPhoneObject == null || !iPhoneObject.IsConnected)
+                long msgid;
+                lock (_athLock)
                 {
-                    LogMessager.WriteInfo("AirSync Stop, Break read message!");
-                    break;
+                    var info = AthServiceInfo;
+                    if (!listenState || info == null || iPhoneObject == null || !iPhoneObject.IsConnected)
+                    {
+                        LogMessager.WriteInfo("AirSync Stop, Break read message!");
+                        break;
+                    }
+                    msgid = iTunesAPI.ATHostConnectionReadMessage(info.ThreadValue);
                 }
-                long msgid = iTunesAPI.ATHostConnectionReadMessage(AthServiceInfo.ThreadValue);
                 if (msgid != 0)
                 {
                     messageName = MessageGetName(msgid);
@@ -769,12 +775,17 @@ namespace GarviVo
             bool ret = false;
             listenState = false;
             AllowAthSync = false;
-            if (AthServiceInfo != null && AthServiceInfo.ThreadValue > 0)
+            var info = AthServiceInfo;
+            if (info != null && info.ThreadValue > 0)
             {
                 try
                 {
-                    iTunesAPI.ATHostConnectionInvalidate(AthServiceInfo.ThreadValue);
-                    iTunesAPI.ATHostConnectionRelease(AthServiceInfo.ThreadValue);
+                    iTunesAPI.ATHostConnectionInvalidate(info.ThreadValue);
+                    lock (_athLock)
+                    {
+                        iTunesAPI.ATHostConnectionRelease(info.ThreadValue);
+                        _athServiceInfo = null;
+                    }
                     ret = true;
                 }
                 catch { }

@@ -222,9 +222,9 @@ namespace GarviVo.ZenteVanDevice.FileSystems
             get {
                 // The comparison is strict and uses System.Version ordering: "4.0" is not
                 // accepted, but "4.0.0" and "4.0.1" are, because a missing build part sorts below
-                // 0. Unlike NeedHashABChkSum, Version is not null-checked before the constructor
-                // runs.
-                if (this.IsIosDevice && new Version(this.Version) > new Version("4.0")) {
+                // 0. A null or unparsable Version gives false.
+                Version iosVersion;
+                if (this.IsIosDevice && System.Version.TryParse(this.Version, out iosVersion) && iosVersion > new Version("4.0")) {
                     switch (this.Family) {
                         case ZenteVanFamily.zenteVan_Touch_4:
                         case ZenteVanFamily.zenteVan_Touch_5:

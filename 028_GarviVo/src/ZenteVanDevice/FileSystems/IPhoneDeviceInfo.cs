@@ -405,7 +405,8 @@ namespace GarviVo.ZenteVanDevice.FileSystems
             this._photoFormats.Add(new SupportedArtworkFormat(0xbc1, PixelFormat.Format16bppRgb555));
 
 
-            // Unlike the ProductType read, this assumes iPhoneproperty is not null.
+            // A null iPhoneproperty is treated as empty, so every value below takes its default.
+            if (iPhoneproperty == null) iPhoneproperty = new Dictionary<string, string>();
             if (iPhoneproperty.ContainsKey("DeviceName"))
             {
                 this.DeviceName = iPhoneproperty["DeviceName"] != null ? iPhoneproperty["DeviceName"] : string.Empty;
@@ -417,7 +418,7 @@ namespace GarviVo.ZenteVanDevice.FileSystems
             if (iPhoneproperty.ContainsKey("Encryption"))
             {
                 // Only an exact "1" after trimming counts as encrypted; "true" or "0" give false.
-                this.IsEncryption = (iPhoneproperty["Encryption"].ToString().Trim() == "1");
+                this.IsEncryption = (iPhoneproperty["Encryption"] != null && iPhoneproperty["Encryption"].ToString().Trim() == "1");
             }
             else
             {

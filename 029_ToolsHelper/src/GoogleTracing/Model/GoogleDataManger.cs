@@ -128,14 +128,17 @@ namespace ToolsHelper.GoogleTracing.Model
         {
             Queue<Dictionary<string, string>> messageCache = new Queue<Dictionary<string, string>>();
 
-            while(true)
+            lock (msgQueue)
             {
-                if(msgQueue.Count < 1)
+                while(true)
                 {
-                    break;
+                    if(msgQueue.Count < 1)
+                    {
+                        break;
+                    }
+                    Dictionary<string, string> disString = msgQueue.Dequeue();
+                    messageCache.Enqueue(disString);
                 }
-                Dictionary<string, string> disString = msgQueue.Dequeue();
-                messageCache.Enqueue(disString);
             }
 
             BinarySerialize<Queue<Dictionary<string, string>>> binarySerialize = new BinarySerialize<Queue<Dictionary<string, string>>>();
@@ -163,7 +166,10 @@ namespace ToolsHelper.GoogleTracing.Model
                 return;
             }
 
-            msgQueue.Enqueue(parameters);
+            lock (msgQueue)
+            {
+                msgQueue.Enqueue(parameters);
+            }
 
             currentTime = (DateTime.Now.Ticks) / 10000000.0;
 
@@ -179,11 +185,15 @@ namespace ToolsHelper.GoogleTracing.Model
            {
                while (true)
                {
-                   if (msgQueue.Count < 1)
+                   Dictionary<string, string> parm;
+                   lock (msgQueue)
                    {
-                       break;
+                       if (msgQueue.Count < 1)
+                       {
+                           break;
+                       }
+                       parm = msgQueue.Dequeue();
                    }
-                   Dictionary<string, string> parm = msgQueue.Dequeue();
                    try
                    {
                        SendMsgToGoogle(parm);

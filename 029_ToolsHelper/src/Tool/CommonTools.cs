@@ -1019,7 +1019,8 @@ namespace ToolsHelper.Tool
         }
 
         /// <summary>
-        /// Returns true when the signing certificate subject contains SignerName as a substring.
+        /// Returns true when the signing certificate chains to a trusted root and its subject
+        /// contains SignerName as a substring.
         /// Unsigned files make CreateFromSignedFile throw, which is logged and reported as false.
         /// </summary>
         public static bool GetNameOfSigner(string filePath, string SignerName)
@@ -1028,7 +1029,11 @@ namespace ToolsHelper.Tool
             try
             {
                 X509Certificate certificate = X509Certificate.CreateFromSignedFile(filePath);
-                if (certificate.Subject.Contains(SignerName))
+                X509Certificate2 certificate2 = new X509Certificate2(certificate);
+                X509Chain chain = new X509Chain();
+                chain.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                chain.ChainPolicy.VerificationFlags = X509VerificationFlags.IgnoreNotTimeValid;
+                if (chain.Build(certificate2) && certificate.Subject.Contains(SignerName))
                 {
                     isEqual = true;
                 }

@@ -270,12 +270,15 @@ namespace Service.Export.ExportService.Android.DataAnalysis
 
             string typeStr = str.Substring(0, index).ToUpper().Trim();
             string valueStr = "";
-            // Escaped characters are unescaped here. Every remaining ";" becomes a space, so the
-            // Split(';') calls below for N and ORG only split on text produced by quoted-printable
-            // decoding.
+            // Escaped characters are unescaped here. Every remaining ";" becomes a space except in
+            // N and ORG values, which the Split(';') calls below divide into their parts.
             if (index < str.Length - 1)
+            {
                 valueStr = str.Substring(index + 1).Replace("\\\\", "  ").Replace("\\r", "\r").Replace("\\n", "\n")
-                    .Replace("\\:", ":").Replace("\\;", "  ").Replace(";", " ");
+                    .Replace("\\:", ":").Replace("\\;", "  ");
+                if (!(typeStr.Equals("N") || typeStr.StartsWith("N;") || typeStr.StartsWith("ORG")))
+                    valueStr = valueStr.Replace(";", " ");
+            }
 
             #region ENCODING=QUOTED-PRINTABLE
 

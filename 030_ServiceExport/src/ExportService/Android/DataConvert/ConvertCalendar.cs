@@ -56,7 +56,7 @@ namespace Service.Export.ExportService.Android.DataConvert
         EDescription = model.Description,
         EStartTime = model.StartTime,
         EEndTime = model.EndTime,
-        EAllDay = model.AllDay == 0,
+        EAllDay = model.AllDay != 0,
         ELocation = model.Location
       };
     }

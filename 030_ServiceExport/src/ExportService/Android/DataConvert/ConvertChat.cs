@@ -395,15 +395,13 @@ namespace Service.Export.ExportService.Android.DataConvert
                             var fileName = string.IsNullOrEmpty(att.APartName) ? att.ACl : att.APartName;
                             var tempSavePath = Path.Combine(sp, FileTool.GetAvailableFileName(fileName));
                             // GIF overrides any earlier type. The path is then taken from the
-                            // first attachment with empty AText, and if there is none,
-                            // FirstOrDefault returns null and .ACl throws.
+                            // content location of this attachment.
                             if (att.ACt.Contains("/gif"))
                             {
                                 msg.MsgType = MsgTypeEnum.Gif;
                                 extension = ".gif";
                                 tempSavePath = Path.Combine(sp,
-                                    FileTool.GetAvailableFileName(p.Attachment
-                                        .FirstOrDefault(j => j.AText == "").ACl));
+                                    FileTool.GetAvailableFileName(att.ACl));
                             }
                             // Overwrites APartName on the protobuf attachment, and that same
                             // object is stored as the download's Data.

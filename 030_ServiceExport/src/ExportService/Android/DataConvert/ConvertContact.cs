@@ -53,10 +53,10 @@ namespace Service.Export.ExportService.Android.DataConvert
         {
             SELLEVEXContact contact = new SELLEVEXContact()
             {
-                CFirstName = new SELLEVEXLabelValue() { Value = model.FirstName },
-                CLastName = new SELLEVEXLabelValue() { Value = model.LastName },
-                CNickName = new SELLEVEXLabelValue() { Value = model.NickName },//昵称（新增）
-                CNote = new SELLEVEXLabelValue() { Value = model.Note },//备注（新增）
+                CFirstName = new SELLEVEXLabelValue() { Value = model.FirstName ?? "" },
+                CLastName = new SELLEVEXLabelValue() { Value = model.LastName ?? "" },
+                CNickName = new SELLEVEXLabelValue() { Value = model.NickName ?? "" },//昵称（新增）
+                CNote = new SELLEVEXLabelValue() { Value = model.Note ?? "" },//备注（新增）
             };
             // Null lists are skipped, so a row with no phones yields an empty repeated field
             // rather than an exception.

@@ -456,6 +456,7 @@ namespace Service.Export.ExportService.Android
                         break;
 
                     case DataCategory.ART_ADDRESS:
+                    case DataCategory.fileVCard:
                         {
                             tempItemPath = "\\Contacts.list";
                             infoFile = tempCachePath + tempItemPath;
@@ -1085,7 +1086,7 @@ namespace Service.Export.ExportService.Android
             _currentProcess.StartInfo.RedirectStandardInput = true;
             _currentProcess.StartInfo.RedirectStandardOutput = true;
             _currentProcess.Start();
-            _currentProcess.StandardInput.WriteLine(cmd + " && exit");
+            _currentProcess.StandardInput.WriteLine(cmd + " & exit");
             _currentProcess.BeginOutputReadLine();
             _currentProcess.BeginErrorReadLine();
             if (waitSeconds > 0)

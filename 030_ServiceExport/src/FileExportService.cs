@@ -46,7 +46,7 @@ namespace Service.Export
 
                     // The list is shared with SkipThread and the other download tasks, so every
                     // change to it is made under the lock.
-                    lock (downloadLocker)
+                    lock (_downloadTasks)
                     {
                         _downloadTasks.Add(download);
                     }
@@ -74,7 +74,7 @@ namespace Service.Export
                     // whether the file counts as a success or a failure.
                     bool ret = download.Download(file.DownloadUrl, localPath);
 
-                    lock (downloadLocker)
+                    lock (_downloadTasks)
                     {
                         _downloadTasks.Remove(download);
                     }
@@ -113,7 +113,12 @@ namespace Service.Export
 
             // Stopping each live downloader makes its Download call return, so its task still
             // records a result and leaves the list.
-            _downloadTasks.ForEach(d =>
+            List<Downloader> running;
+            lock (_downloadTasks)
+            {
+                running = _downloadTasks.ToList();
+            }
+            running.ForEach(d =>
             {
                 d.Stop();
             });

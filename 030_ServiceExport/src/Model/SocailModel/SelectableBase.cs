@@ -68,14 +68,14 @@ namespace Service.Export.Model.SocailModel
 
         /// <summary>
         /// Three-state value: null means partly checked, which a group uses when only some of its
-        /// calls are checked.
+        /// calls are checked. Rows start checked: the services hand on only the rows chosen.
         /// </summary>
-        protected Nullable<bool> isChecked = false;
+        protected Nullable<bool> isChecked = true;
         public Nullable<bool> IsChecked
         {
             get
             {
-                return isChecked = true;
+                return isChecked;
             }
             set
             {

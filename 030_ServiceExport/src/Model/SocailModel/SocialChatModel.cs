@@ -484,13 +484,12 @@ namespace Service.Export.Model.SocailModel
                             break;
                         case MessageType.Contact:
                             model.MsgType = MsgTypeEnum.Contact;
-                            // This needs Media to be present for contact messages. A null media
-                            // record would throw here.
-                            model.MsgText = p.Media.VCardName;
+                            // A contact message with no media record gets no contact name.
+                            model.MsgText = p.Media?.VCardName;
                             break;
                         case MessageType.MultipleContact:
                             model.MsgType = MsgTypeEnum.Contacts;
-                            if (p.Media.VCardName != null)
+                            if (p.Media?.VCardName != null)
                             { model.MsgText = p.Media.VCardName.Replace("_$!<Name-Separator>!$_", " "); }
 
                             break;

@@ -35,7 +35,7 @@ namespace Service.Export.Tool.CallHistoryExport
                 if (callGroup.IsChecked != false && callGroup.CallList != null)
                 {
                     // When a stop is requested, everything already written under the save path is
-                    // deleted, but the current group is still exported after the deletion.
+                    // deleted and no further group is exported.
                     if (stopFlag)   //停止信号
                     {
                         //清除导出的HTML以及资源
@@ -45,6 +45,7 @@ namespace Service.Export.Tool.CallHistoryExport
                         {
                             File.Delete(info.FullName);
                         }
+                        break;
                     }
 
                     AddSignleCall(callGroup);
@@ -106,10 +107,10 @@ namespace Service.Export.Tool.CallHistoryExport
                     }
                 }
                 // For example, a title of Bob gives
-                // {'call':[...],'callname':'Bob','chattype':'GROUP'}. The title goes in unescaped,
-                // so a quote in it ends the string early.
+                // {'call':[...],'callname':'Bob','chattype':'GROUP'}. The title is escaped so that
+                // it stays inside its string.
                 string jsonReplace = string.Format("{0}'call':{1},'callname':'{2}','chattype':'{3}'{4}",
-                    "{", callStr, callGroup.CallTitle, "GROUP", "}");
+                    "{", callStr, EscapeJsString(callGroup.CallTitle), "GROUP", "}");
                 // REPLACE_DATA is the placeholder in the template that receives this object.
                 tempHtmlContent = tempHtmlContent.Replace("REPLACE_DATA", jsonReplace);
 
@@ -154,6 +155,31 @@ namespace Service.Export.Tool.CallHistoryExport
 
             }
             return validData;
+        }
+
+        /// <summary>
+        /// Encodes text for use inside a quoted script string in the page.
+        /// </summary>
+        private static string EscapeJsString(string value)
+        {
+            if (value == null)
+            {
+                return "";
+            }
+            StringBuilder sb = new StringBuilder(value.Length);
+            foreach (char c in value)
+            {
+                if (c == '\\' || c == '\'' || c == '"' || c == '<' || c == '>' || c == '&'
+                    || c < 0x20 || c == '\u2028' || c == '\u2029')
+                {
+                    sb.AppendFormat("\\u{0:x4}", (int)c);
+                }
+                else
+                {
+                    sb.Append(c);
+                }
+            }
+            return sb.ToString();
         }
 
 

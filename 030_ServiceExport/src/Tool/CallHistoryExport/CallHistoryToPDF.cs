@@ -56,11 +56,15 @@ namespace Service.Export.Tool.CallHistoryExport
                 //创建导出文件夹
                 _savePath = _savePath = Service.Export.ExportService.ExportBase.GetExportPath(Project.Enums.Data.DataCategory.CallLog);
             }
-            // Counts every group, unlike the text and HTML exporters, which count only checked
-            // ones, and the calls inside a group are not filtered by IsChecked.
-            _count = socialDetailModel.CallCollection.Count();
+            // Counts only checked groups, like the text and HTML exporters, and unchecked calls
+            // inside a group are skipped.
+            _count = socialDetailModel.CallCollection.Count(g => g.IsChecked != false);
             foreach (SocialCallGroupModel socialCallGroupModel in socialDetailModel.CallCollection)
             {
+                if (socialCallGroupModel.IsChecked == false)
+                {
+                    continue;
+                }
                 CreateGroupPdfDocument(socialCallGroupModel);
 
                 if (socialCallGroupModel.CallList != null)
@@ -77,6 +81,10 @@ namespace Service.Export.Tool.CallHistoryExport
                     int index = 0;
                     foreach (SocialCallModel socialCallModel in socialCallGroupModel.CallList)
                     {
+                        if (socialCallModel.IsChecked == false)
+                        {
+                            continue;
+                        }
                         AddSocialCallList(socialCallModel, ref index);
 
                         //当前进度计算

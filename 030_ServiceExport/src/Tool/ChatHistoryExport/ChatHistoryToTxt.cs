@@ -40,13 +40,14 @@ namespace Service.Export.Tool.ChatHistoryExport
             {
                 Directory.CreateDirectory(_savePath);
             }
-            // Only checked chats are counted toward progress, yet the loop below writes every chat
-            // in the collection.
+            // Only checked chats are counted toward progress, and the loop below skips unchecked
+            // chats.
             _count = socialDetailModel.ChatCollection.Count(prop => prop.IsChecked == true);
             string HistroryAttachPath = Path.Combine(_savePath, "Attachment");
             #region Txt输出
             foreach (SocialChatModel socialChatModel in socialDetailModel.ChatCollection)
             {
+                if (socialChatModel.IsChecked == false) continue;
                 // Runs before the stop check, so a skip request is recorded per chat even when a
                 // stop is also pending.
                 CheckThread();
@@ -111,8 +112,7 @@ namespace Service.Export.Tool.ChatHistoryExport
                     Directory.CreateDirectory(HistroryAttachPath);
                 }
                 // The existence check uses the source file name, but the copy target uses
-                // AttachFileName, so the two can differ and File.Copy can still throw if the
-                // target already exists.
+                // AttachFileName, so the two can differ; the target is checked again before copying.
                 if (File.Exists(item.AttachUri) &&
                     !File.Exists(Path.Combine(HistroryAttachPath, Path.GetFileName(item.AttachUri))))
                 {
@@ -132,8 +132,11 @@ namespace Service.Export.Tool.ChatHistoryExport
                                 break;
                         }
                     }
-                    File.Copy(item.AttachUri,
-                        Path.Combine(HistroryAttachPath, Path.GetFileName(item.AttachFileName)));
+                    string attachTarget = Path.Combine(HistroryAttachPath, Path.GetFileName(item.AttachFileName));
+                    if (!File.Exists(attachTarget))
+                    {
+                        File.Copy(item.AttachUri, attachTarget);
+                    }
                 }
 
             }

@@ -73,6 +73,7 @@ namespace Service.Export.Tool
                     {
                         File.Delete(file);
                     }
+                    break;
                 }
                 AddSignleWhatsAppChat(chat);
                 _index++;
@@ -224,7 +225,7 @@ namespace Service.Export.Tool
                                 // The url is relative to the HTML page ("Attachment/name"),
                                 // because the page is written into _savePath, which is the parent
                                 // of that folder.
-                                chatModel.url = Directory.GetParent(availableFilePath).Name + @"/" + newFileName;
+                                chatModel.url = Directory.GetParent(availableFilePath).Name + @"/" + Path.GetFileName(availableFilePath);
                             }
                         }
                         // A message without a WAMessage (a deep scan's recovered record) is written with its type only.
@@ -322,7 +323,7 @@ namespace Service.Export.Tool
                                 File.WriteAllBytes(vcardFileName, Encoding.UTF8.GetBytes(((WAMessage)msg.OriginalData).Media.VCardString ?? string.Empty));
                                 if (vcardFileName.IsExistsFile())
                                 {
-                                    chatModel.url = Directory.GetParent(vcardFileName).Name + @"/" + contactFileName;
+                                    chatModel.url = Directory.GetParent(vcardFileName).Name + @"/" + Path.GetFileName(vcardFileName);
                                 }
                                 break;
                             case MsgTypeEnum.File:

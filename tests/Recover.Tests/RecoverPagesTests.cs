@@ -190,6 +190,9 @@ namespace Recover.Tests
             // Outside the extract flow the module's own parameter is used as it is.
             var own = new RecoverModuleParameter();
             Assert.Same(own, new RecoverParameterBuilder().Get(own));
+            // With no category checked in the extract flow the parameter is still built.
+            var none = new Module.Extract.Model.ExtractModuleParameter { ExtendParameter = new ExtendParameter { IsFromExtractModule = true, SelectedCategorys = new List<DataCategoryBase>() } };
+            Assert.Equal("", new RecoverParameterBuilder().Get(none).TrackingSelectedCategoryString);
         }
 
         [Fact]

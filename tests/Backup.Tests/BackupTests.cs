@@ -59,6 +59,34 @@ namespace Backup.Tests
         }
 
         [Fact]
+        public void PhotosWithoutSizesOrOfSeveralGigabytesAreReadWithTheRest()
+        {
+            using (var backup = new BackupFolder())
+            {
+                backup.WriteManifestPlist(false, null);
+                backup.WriteManifestDb((CameraRoll, PhotosDb, null), ("HomeDomain", "Library/SMS/sms.db", new byte[] { 1 }));
+                using (var photos = BackupFolder.Open(backup.StoredFile(BackupFolder.Key(CameraRoll, PhotosDb))))
+                {
+                    BackupFolder.Execute(photos, "CREATE TABLE ZASSET (Z_PK INTEGER PRIMARY KEY, ZHEIGHT INTEGER, ZWIDTH INTEGER, ZKIND INTEGER, ZSAVEDASSETTYPE INTEGER, ZDATECREATED REAL, ZMODIFICATIONDATE REAL, ZKINDSUBTYPE INTEGER, ZTRASHEDSTATE INTEGER, ZDIRECTORY TEXT, ZFILENAME TEXT)");
+                    BackupFolder.Execute(photos, "CREATE TABLE ZADDITIONALASSETATTRIBUTES (Z_PK INTEGER PRIMARY KEY, ZASSET INTEGER, ZORIGINALFILESIZE INTEGER, ZORIGINALFILENAME TEXT)");
+                    BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (1, NULL, NULL, 0, 3, 600000000, 600000000, 0, NULL, 'DCIM/100APPLE', 'IMG_0001.JPG')");
+                    BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (2, 1080, 1920, 1, 3, 600000100, 600000100, 0, 0, 'DCIM/100APPLE', 'IMG_0002.MOV')");
+                    BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (3, 10, 10, 0, 3, 600000200, 600000200, 0, 0, 'DCIM/100APPLE', 'IMG_0003.JPG')");
+                    BackupFolder.Execute(photos, "INSERT INTO ZADDITIONALASSETATTRIBUTES VALUES (1, 2, 3000000000, 'IMG_0002.MOV')");
+                }
+
+                var dal = new PhotoDataDAL(new Version(15, 0), backup.Path);
+                Assert.True(dal.InitNormalDataBase(backup.Path));
+                Assert.True(dal.QueryDataBaseData());
+
+                // A photo without its size and a long video do not end the scan.
+                Assert.Equal(new[] { 1, 2, 3 }, dal.PhotoItemList.Select(p => p.Zpk).OrderBy(p => p).ToArray());
+                Assert.Equal(0, dal.PhotoItemList.Single(p => p.Zpk == 1).Height);
+                Assert.True(dal.PhotoItemList.Single(p => p.Zpk == 2).IsVideo);
+            }
+        }
+
+        [Fact]
         public void MessagesAndCallsOfABackupAreRead()
         {
             using (var backup = new BackupFolder())

@@ -656,9 +656,8 @@ namespace SqliteDAO.DeviceData
                         iCloudCacheModel model = new iCloudCacheModel();
                         model.Domain = sqLite["Domain"] != DBNull.Value ? sqLite["Domain"].ToString() : "";
                         model.FileName = sqLite["FileName"] != DBNull.Value ? sqLite["FileName"].ToString() : "";
-                        // Convert.ToInt32 overflows for entries of 2 GB or larger. That exception
-                        // escapes this method.
-                        model.FileSize = sqLite["FileSize"] != DBNull.Value ? Convert.ToInt32(sqLite["FileSize"]) : 0;
+                        // Sizes beyond the Int32 range are capped at Int32.MaxValue.
+                        model.FileSize = sqLite["FileSize"] != DBNull.Value ? (int)Math.Min(Convert.ToInt64(sqLite["FileSize"]), int.MaxValue) : 0;
                         model.RelativePath = sqLite["RelativePath"] != DBNull.Value ? sqLite["RelativePath"].ToString() : "";
                         model.SavePath = sqLite["SavePath"] != DBNull.Value ? sqLite["SavePath"].ToString() : "";
                         iCloudCacheList.Add(model);

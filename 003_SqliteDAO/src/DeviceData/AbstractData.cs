@@ -891,6 +891,7 @@ namespace SqliteDAO.DeviceData
                             mySqlitecommand.CommandText = "select Count(*) from files where fileID=@fileID";
                             mySqlitecommand.Parameters.AddWithValue("@fileID", MBFile.key);
                             bool isIn = false;
+                            object existingFlags = DBNull.Value;
                             object objCount = Convert.IsDBNull(mySqlitecommand.ExecuteScalar()) ? null : mySqlitecommand.ExecuteScalar();
 
                             if (objCount == null)
@@ -906,6 +907,8 @@ namespace SqliteDAO.DeviceData
                                 }
                                 else if (Convert.ToInt32(objCount) == 1)//已经存在数据记录则先删除数据在插入
                                 {
+                                    mySqlitecommand.CommandText = "select flags from files where fileID=@fileID";
+                                    existingFlags = mySqlitecommand.ExecuteScalar() ?? DBNull.Value;
                                     mySqlitecommand.CommandText = "delete from files where fileID=@fileID";
                                     mySqlitecommand.Parameters.AddWithValue("@fileID", MBFile.key);
                                     if (mySqlitecommand.ExecuteNonQuery() == 1)
@@ -961,6 +964,10 @@ namespace SqliteDAO.DeviceData
                                     else if (ftype == 0x8000)
                                     {
                                         mySqlitecommand.Parameters.AddWithValue("@flags", 1);
+                                    }
+                                    else
+                                    {
+                                        mySqlitecommand.Parameters.AddWithValue("@flags", existingFlags);
                                     }
                                     mySqlitecommand.Parameters.AddWithValue("@file", fileByte);
                                     mySqlitecommand.ExecuteNonQuery();

@@ -1252,10 +1252,10 @@ namespace Core.Connection.Android.Monitor.USB
             process.StandardInput.WriteLine(cmd + "&exit");
             process.StandardInput.AutoFlush = true;
 
-            // Standard output is read to the end before standard error. A command that writes a
-            // great deal to standard error can fill that pipe while this read is still waiting.
+            // Standard error is drained in the background while standard output is read to the end.
+            var errTask = process.StandardError.ReadToEndAsync();
             var ret = process.StandardOutput.ReadToEnd();
-            var err = process.StandardError.ReadToEnd();
+            var err = errTask.Result;
             process.WaitForExit();
             process.Close();
 

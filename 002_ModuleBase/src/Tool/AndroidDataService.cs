@@ -2538,11 +2538,12 @@ namespace Module.Base.Tool
             // redirected input and ReadToEnd on its output never returns.
             process.StandardInput.WriteLine(cmd + "&exit");
             process.StandardInput.AutoFlush = true;
-            // Standard output is read to the end before standard error, and the two are returned
-            // joined. Callers that search the text therefore see both streams.
+            // Standard error is drained in the background while standard output is read, and the
+            // two are returned joined. Callers that search the text therefore see both streams.
+            var errTask = process.StandardError.ReadToEndAsync();
             var outputStr = process.StandardOutput.ReadToEnd();
             Trace.TraceInformation(outputStr);
-            var errorStr = process.StandardError.ReadToEnd();
+            var errorStr = errTask.Result;
             if (!string.IsNullOrEmpty(errorStr))
             {
                 Trace.TraceInformation(errorStr);

@@ -212,10 +212,10 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Guide
             proc.StandardInput.WriteLine(cmd + "&exit");
             proc.StandardInput.AutoFlush = true;
 
-            // Stdout is read fully before stderr, so a command that fills the stderr pipe first
-            // can stall both processes.
+            // Stderr is drained in the background while stdout is read to the end.
+            var errTask = proc.StandardError.ReadToEndAsync();
             string output = proc.StandardOutput.ReadToEnd();
-            string error = proc.StandardError.ReadToEnd();
+            string error = errTask.Result;
 
             if (!string.IsNullOrEmpty(error))
             {

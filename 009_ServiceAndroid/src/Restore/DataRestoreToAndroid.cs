@@ -337,8 +337,9 @@ namespace Service.Android.Restore
                 // "& exit" closes the shell whether or not the command succeeds.
                 p.StandardInput.WriteLine(cmd + " & exit");
                 p.StandardInput.AutoFlush = true;
+                var errTask = p.StandardError.ReadToEndAsync();
                 string output = p.StandardOutput.ReadToEnd();
-                string error = p.StandardError.ReadToEnd();
+                string error = errTask.Result;
             
                 p.WaitForExit();
                 p.Close();

@@ -530,8 +530,9 @@ namespace calriVio.Service.WhatsApp.Restore
             _process.Start();
             _process.StandardInput.WriteLine(cmd + @"&exit");
             _process.StandardInput.AutoFlush = true;
+            var errTask = _process.StandardError.ReadToEndAsync();
             var outstr = _process.StandardOutput.ReadToEnd();
-            var errorstr = _process.StandardError.ReadToEnd();
+            var errorstr = errTask.Result;
             if (!string.IsNullOrEmpty(errorstr))
                 Trace.TraceInformation("RestoreToAndroidUSB : " + errorstr);
             _process.WaitForExit();

@@ -1650,9 +1650,10 @@ namespace Service.Google
             _process.Start();
 
             // 读取输出结果
+            var errTask = _process.StandardError.ReadToEndAsync();
             string output = _process.StandardOutput.ReadToEnd();
             // 读取错误输出
-            string error = _process.StandardError.ReadToEnd();
+            string error = errTask.Result;
 
             // A missing PDF is the only failure signal used here. The exit code is not checked.
             if (!File.Exists(pdfPath))

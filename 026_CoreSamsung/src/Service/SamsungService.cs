@@ -322,9 +322,10 @@ namespace Core.Samsung.Service
             // "&exit" closes the shell after the command, so ReadToEnd on its output can finish.
             p.StandardInput.WriteLine(cmd + "&exit");
             p.StandardInput.AutoFlush = true;
+            var errTask = p.StandardError.ReadToEndAsync();
             string output = p.StandardOutput.ReadToEnd();
             // Standard error is drained but its text is discarded.
-            var error= p.StandardError.ReadToEnd();
+            var error= errTask.Result;
             p.WaitForExit();
             p.Close();
 
@@ -753,8 +754,9 @@ namespace Core.Samsung.Service
                 _cmd1.StartInfo.CreateNoWindow = true;
                 _cmd1.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 _cmd1.Start();
+                var errTask = _cmd1.StandardError.ReadToEndAsync();
                 output = _cmd1.StandardOutput.ReadToEnd();
-                var error = _cmd1.StandardError.ReadToEnd();
+                var error = errTask.Result;
                 _cmd1.WaitForExit();
                 _cmd1.Close();
             }

@@ -721,9 +721,10 @@ namespace Service.Export.ExportService.Android
             process.StandardInput.WriteLine(cmd + "&exit");
             process.StandardInput.AutoFlush = true;
 
+            var errTask = process.StandardError.ReadToEndAsync();
             string output = process.StandardOutput.ReadToEnd();
             Trace.TraceInformation(output);
-            string error = process.StandardError.ReadToEnd();
+            string error = errTask.Result;
             if (!string.IsNullOrEmpty(error))
             {
                 Trace.TraceInformation(error);

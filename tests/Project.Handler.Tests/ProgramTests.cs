@@ -69,6 +69,7 @@ namespace Project.Handler.Tests
         [InlineData(new[] { "-x", "{a}" }, "\"-x\" is not a available command")]
         [InlineData(new[] { "-log", "{logs}", "-d" }, "\"-d\" need a parameter")]
         [InlineData(new[] { "?", "-log", "{logs}" }, "delete the folders")]
+        [InlineData(new[] { "-h" }, "delete the folders")]
         public void PrintsItsMessageAndDeletesNothing(string[] args, string message)
         {
             string a = MakeFolder("a"), logs = Path.Combine(root, "logs");

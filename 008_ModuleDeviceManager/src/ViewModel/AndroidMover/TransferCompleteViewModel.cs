@@ -41,8 +41,8 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                 base.CompleteAnimation = new AnimationFinishedFailedView();
             }
             this.SetViewText();
-            // Runs after SetViewText, which clears IsTransferSkiped, so a stopped transfer is
-            // labelled here by its success flag instead of "Stop".
+            // Runs after SetViewText, which clears IsTransferSkiped; the flag kept before that
+            // labels a stopped transfer "Stop".
             Core.Tracing.TracingUserAction.Instance.SubmitAction(Core.Tracing.Enum.EventCategory.Module_DataMovingFunction, Core.Tracing.Enum.EventAction.Android_Mover_TransferComplete_Load, this._parameter.TracingTransferType + ";Select:" + this._parameter.TracingSelectCategorys + ";Status:" + this.ResultLable(), null, false);
         }
 
@@ -156,7 +156,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
         private string ResultLable()
         {
             string text = "";
-            if (this._parameter.IsTransferSkiped)
+            if (this._isSkiped)
             {
                 text = "Stop";
             }

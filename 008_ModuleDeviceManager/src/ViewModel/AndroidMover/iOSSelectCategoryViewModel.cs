@@ -227,9 +227,8 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
             List<DataItemBase> selectedList = CategoryRoot.Child
                     .Where(o => o.IsChecked == true)
                     .ToList();
-            // This sums the checked counts over every child, not only the categories added below.
-            // A Xiaomi SMS category that gets skipped still counts toward the total.
-            var nItemCount = CategoryRoot.Child.Sum(p => (p as DataCategoryBase).GetiOSCheckedCount());
+            // The count covers only the categories actually added to SelectedData below.
+            var nItemCount = 0;
 
             var isRequestSocialPermission = false;
             foreach (DataCategoryBase category in selectedList)
@@ -260,6 +259,7 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                     }
                 }
 
+                nItemCount += category.GetiOSCheckedCount();
                 _parameter.SelectedData.Add(category.ItemType, category.iOSOriginalData);
             }
 
@@ -283,13 +283,10 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                 }
             }
 
-            // The total is added before the empty check below, so it is recorded even when nothing
-            // ends up being moved.
-            ResultDataManager.Instance.AddTotalCount(nItemCount);
-
             // If every checked category was empty or skipped, nothing is traced and no navigation
             // happens.
             if (_parameter.SelectedData.Count == 0) return;
+            ResultDataManager.Instance.AddTotalCount(nItemCount);
 
             var selectCategorys = string.Empty;
             foreach (var item in _parameter.SelectedData)

@@ -524,10 +524,10 @@ namespace Module.Extract.ViewModel.GoogleBackup.WhatsApp
                                                        URL = msg.Link.Url,
                                                    };
                                                    // Only the host is shown as the domain, e.g. a link
-                                                   // to a page on example.org shows "example.org".
-                                                   if (!string.IsNullOrEmpty(msg.Link.Url))
+                                                   // to a page on example.org shows "example.org". A
+                                                   // relative or malformed URL leaves the domain unset.
+                                                   if (Uri.TryCreate(msg.Link.Url, UriKind.Absolute, out Uri uri))
                                                    {
-                                                       var uri = new Uri(msg.Link.Url);
                                                        detailitem.ShowInfo.Domain = uri.Host;
                                                    }
                                                    detailitem.IMGBytes = msg.MsgThumbnailBytes;

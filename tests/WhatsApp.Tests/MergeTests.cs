@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using calriVio.Service.WhatsApp;
 using calriVio.Service.WhatsApp.Merge;
 using Project.DB.WhatsApp;
@@ -168,6 +169,46 @@ namespace WhatsApp.Tests
                 Assert.Equal(1L, ChatDatabases.Scalar(dbs.MsgStore, "SELECT count(*) FROM sqlite_master WHERE type = 'trigger' AND name = 'message_bd'"));
                 Assert.Equal(1L, ChatDatabases.Scalar(dbs.IOSFile(ChatDatabases.ChatStorageKey), "SELECT count(*) FROM sqlite_master WHERE type = 'trigger'"));
             }
+        }
+
+        /// <summary>
+        /// West of UTC, an iPhone call database with a call that has no date (0) still gives its
+        /// calls. Mono reads the time zone from TZ; System.TimeZone keeps the one it read first.
+        /// </summary>
+        [Fact]
+        public void ACallWithoutADateIsReadWestOfUtc()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            using (var dbs = new ChatDatabases())
+            {
+                using (var calls = ChatDatabases.Open(dbs.IOSFile(ChatDatabases.CallHistoryKey)))
+                {
+                    ChatDatabases.CreateTable<ZWACDCALLEVENT>(calls, "Z_PK");
+                    ChatDatabases.CreateTable<ZWAAGGREGATECALLEVENT>(calls, "Z_PK");
+                    ChatDatabases.CreateTable<ZWACDCALLEVENTPARTICIPANT>(calls, "Z_PK");
+                    ChatDatabases.Execute(calls, "INSERT INTO ZWAAGGREGATECALLEVENT (Z_PK, ZINCOMING, ZMISSED, ZVIDEO) VALUES (1, 1, 0, 0)");
+                    ChatDatabases.Execute(calls, "INSERT INTO ZWACDCALLEVENT (Z_PK, Z1CALLEVENTS, ZDATE, ZDURATION, ZBYTESRECEIVED, ZGROUPJIDSTRING) VALUES (1, 1, 0, 30, 100, 'call-1')");
+                    ChatDatabases.Execute(calls, "INSERT INTO ZWACDCALLEVENTPARTICIPANT (Z_PK, Z1PARTICIPANTS, ZJIDSTRING) VALUES (1, 1, @p0)", Ben);
+                }
+                try
+                {
+                    SetTimeZone("America/New_York");
+                    WACall call = Assert.Single(new FromiOSCallLog(dbs.IOSBackup).GetWACalls());
+                    Assert.Equal(Ben, call.JidString);
+                    Assert.Equal(30, call.Duration);
+                }
+                finally
+                {
+                    SetTimeZone(zone);
+                }
+            }
+        }
+
+        private static void SetTimeZone(string zone)
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+            typeof(TimeZone).GetField("currentTimeZone", BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
         }
 
         [Fact]

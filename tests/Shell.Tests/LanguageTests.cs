@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Resource.Utilities;
 using Utilities.Config;
 using Xunit;
@@ -34,6 +36,32 @@ namespace Shell.Tests
             }
             finally
             {
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Root, CSecondNodeKey.UserInfo, before ?? "");
+            }
+        }
+
+        /// <summary>
+        /// On a first start on a Taiwan system the program takes Traditional Chinese.
+        /// </summary>
+        [Fact]
+        public void FirstStart_OnATaiwanSystemTakesTraditionalChinese()
+        {
+            string before = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Root, CSecondNodeKey.UserInfo);
+            string language = LanguageSwitchTool.Instance.Culture;
+            CultureInfo system = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Root, CSecondNodeKey.UserInfo, "");
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("zh-TW");
+
+                LanguageSwitchTool.Instance.SetLanguage("");
+
+                Assert.Equal("zh-TW", LanguageSwitchTool.Instance.Culture);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = system;
+                LanguageSwitchTool.Instance.Culture = language;
                 ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Root, CSecondNodeKey.UserInfo, before ?? "");
             }
         }

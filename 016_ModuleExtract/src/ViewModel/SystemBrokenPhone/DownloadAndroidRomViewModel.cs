@@ -150,8 +150,8 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 return;
             }
             // If progress ended below 99 and the firmware fails the completeness check, the folder
-            // is deleted and the download runs once more. The second result is not checked again
-            // and is stored as it is.
+            // is deleted and the download runs once more. The second result is not checked for
+            // completeness again; only a missing file counts as failure.
             if (TransmissionProgress < 99 && !_samsungService.CheckRomCompleteness(filePath))
             {
                 ModuleParameter.SubmitAction(EventAction.DownloadRom, TrackingLableType.FunResult,
@@ -160,6 +160,12 @@ namespace Module.Extract.ViewModel.SystemBrokenPhone
                 DirectoryTool.DeleteFolder((new FileInfo(filePath)).DirectoryName);
                 filePath = DownloadRom(romPathParent);
                 if (_isCancel)
+                {
+                    _romGetError = true;
+                    ModuleParameter.IsTransferSuccess = false;
+                    return;
+                }
+                if (filePath == null || !File.Exists(filePath))
                 {
                     _romGetError = true;
                     ModuleParameter.IsTransferSuccess = false;

@@ -100,6 +100,7 @@ namespace Module.Repair.ViewModel
                 {
                     return;
                 }
+                _isCancel = true;
                 _samsungService?.Stop();
                 _isDownloading = false;
             }

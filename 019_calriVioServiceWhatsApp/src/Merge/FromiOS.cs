@@ -31,9 +31,9 @@ namespace calriVio.Service.WhatsApp.Merge
         public FromiOS(string backupPath)
         {
             _backupPath = backupPath;
-            // A path ending in a backslash is used as the database path unchanged; any other value
-            // is treated as a backup root and gets the fixed file key appended.
-            string WAPath = backupPath.EndsWith("\\") ? backupPath : backupPath + "\\7c\\7c7fba66680ef796b916b067077cc246adacf01d";
+            // The path is treated as a backup root, with or without a trailing backslash, and gets
+            // the fixed file key appended.
+            string WAPath = backupPath.EndsWith("\\") ? backupPath + "7c\\7c7fba66680ef796b916b067077cc246adacf01d" : backupPath + "\\7c\\7c7fba66680ef796b916b067077cc246adacf01d";
             string waDbPath = Path.Combine(WAPath);
             this._whatsAppDb = new iOSWhatsAppDb(Path.Combine(WAPath));
 

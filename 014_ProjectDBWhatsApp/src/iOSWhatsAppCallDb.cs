@@ -83,9 +83,8 @@ namespace Project.DB.WhatsApp
 
         private double GetiOSTime(DateTime createTime)
         {
-            // The base is shifted by the whole hours of the current UTC offset, and the result is
-            // truncated to whole seconds.
-            DateTime dt2 = new DateTime(2001, 1, 1, 0, 0, 0).AddHours(System.TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours);
+            // The base is 2001-01-01 UTC, and the result is truncated to whole seconds.
+            DateTime dt2 = new DateTime(2001, 1, 1, 0, 0, 0);
 
             TimeSpan timedifference = createTime - dt2;
             return (int)timedifference.TotalSeconds;

@@ -566,13 +566,13 @@ namespace calriVio.Service.WhatsApp.Merge
         }
         /// <summary>
         /// Returns milliseconds since 1970, measured from an epoch shifted by the local UTC offset.
-        /// Only the whole-hour part of the offset is used, and it is taken for the current date
-        /// rather than createTime's date. For example, at UTC+8, 1970-01-01 08:00 gives 0.
+        /// The full offset in effect at createTime is used, including half hours. For example, at
+        /// UTC+8, 1970-01-01 08:00 gives 0.
         /// </summary>
         private long GetAndroidTime(DateTime createTime)
         {
             var stime = new DateTime(1970, 1, 1, 0, 0, 0);
-            stime = stime.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours);
+            stime = stime.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(createTime).TotalHours);
             var ns = createTime - stime;
             return (long)ns.TotalMilliseconds;
         }

@@ -138,5 +138,43 @@ namespace WhatsApp.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// The same backup in the older layout (its rows in "messages"): each message keeps its
+        /// sender, and a link without an address, a card without a name and a contact message
+        /// without data are read as they are.
+        /// </summary>
+        [Fact]
+        public void AnOlderLayoutMessageStoreKeepsEachSender()
+        {
+            using (var dbs = new ChatDatabases())
+            {
+                string backup = WriteAndroidBackup(dbs);
+                long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                using (var android = ChatDatabases.Open(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(backup, WhatsAppDataBaseType.Message))))
+                {
+                    ChatDatabases.Execute(android, "DELETE FROM message");
+                    ChatDatabases.Execute(android, "DELETE FROM message_media");
+                    const string row = "INSERT INTO messages (_id, key_remote_jid, key_from_me, key_id, status, timestamp, received_timestamp, receipt_server_timestamp, origin, media_wa_type, data, media_name, remote_resource) VALUES ";
+                    ChatDatabases.Execute(android, row + "(1, @p0, 0, 'O1', 0, @p1, @p1, @p1, 0, 0, 'Hi', NULL, NULL)", Carl, now - 6000);
+                    ChatDatabases.Execute(android, row + "(2, @p0, 1, 'O2', 13, @p1, @p1, @p1, 0, 0, 'Hello Carl', NULL, NULL)", Carl, now - 5000);
+                    ChatDatabases.Execute(android, row + "(3, @p0, 0, 'O3', 0, @p1, @p1, @p1, 0, 0, 'see the site', NULL, NULL)", Carl, now - 4000);
+                    ChatDatabases.Execute(android, "INSERT INTO message_link (_id, chat_row_id, message_row_id, link_index) VALUES (1, 1, 3, 0)");
+                    ChatDatabases.Execute(android, row + "(4, @p0, 0, 'O4', 0, @p1, @p1, @p1, 0, 4, 'BEGIN:VCARD', NULL, NULL)", Carl, now - 3000);
+                    ChatDatabases.Execute(android, row + "(5, @p0, 0, 'O5', 0, @p1, @p1, @p1, 0, 4, NULL, 'Eve', NULL)", Carl, now - 2000);
+                    ChatDatabases.Execute(android, row + "(6, @p0, 0, 'G1', 0, @p1, @p1, @p1, 0, 0, 'Hello club', NULL, @p2)", Group, now - 1000, Dora);
+                }
+
+                List<WAChat> chats = new FromAndroid2022(backup).GetWAChats();
+
+                WAChat carl = chats.Single(c => c.ChatAccount == Carl);
+                Assert.Equal(new[] { "O1", "O2", "O3", "O4", "O5" }, carl.Messages.Select(m => m.StanzaID).ToArray());
+                Assert.Equal(new[] { Carl, Me + "@s.whatsapp.net", Carl, Carl, Carl }, carl.Messages.Select(m => m.FromAccount).ToArray());
+                Assert.Equal(Carl, carl.Messages[1].ToAccount);
+                Assert.Equal("see the site", carl.Messages[2].Link.Url);
+                Assert.Equal("Eve", carl.Messages[4].Media.VCardName);
+                Assert.Equal(Dora, chats.Single(c => c.ChatAccount == Group).Messages.Single().FromAccount);
+            }
+        }
     }
 }

@@ -300,6 +300,8 @@ namespace WhatsApp.Tests
                 string msgstore = Path.Combine(phoneB.Folder, "data", "data", "com.whatsapp", "databases", "msgstore.db");
                 Assert.Equal("Club on B", ChatDatabases.Scalar(msgstore, "SELECT text_data FROM message WHERE key_id = 'G1'"));
                 Assert.Equal("Hi Carl", ChatDatabases.Scalar(msgstore, "SELECT text_data FROM message WHERE key_id = 'C1'"));
+                // Carl was already known to B's WhatsApp: his chat takes that account, not a second one.
+                Assert.Equal(1L, ChatDatabases.Scalar(msgstore, "SELECT count(*) FROM jid WHERE raw_string = '491703333333@s.whatsapp.net'"));
             }
         }
 

@@ -1035,8 +1035,8 @@ namespace GarviVo.Applications
                         try
                         {
                             // The versions must parse with System.Version. For a value such as
-                            // "1.0b" the constructor throws, the catch only logs, and
-                            // ConfirmResult keeps its previous value.
+                            // "1.0b" the constructor throws, and the catch logs and clears
+                            // ConfirmResult.
                             if (new Version(currAppInfo.Version) > new Version(aleardyExsitInfo.Version))
                             {
                                 if (configPlist.IsAppUpgrade)
@@ -1101,6 +1101,7 @@ namespace GarviVo.Applications
                         catch (Exception ex)
                         {
                             LogMessager.WriteInfo("Install Application Is Error. Exception:" + ex.Message);
+                            ConfirmResult = false;
                         }
                     }
                     else if (aleardyExsitInfo.AppKey != null)

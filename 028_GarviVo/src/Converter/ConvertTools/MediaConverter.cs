@@ -827,15 +827,15 @@ namespace GarviVo.Converter.ConvertTools
                                     width = Math.Floor(Media.Width * ((double)DeviceMediaDisc.ScreenHeight / (double)Media.Height));
                                 }
 
-                                // If one side still overflows, it is snapped down to a multiple of
-                                // 4 and the other side is derived from the DAR, also rounded down
-                                // to a multiple of 4.
-                                if (width > DeviceMediaDisc.ScreenWidth)
+                                // A side that reaches or overflows the screen is snapped down to a
+                                // multiple of 4 and the other side is derived from the DAR, also
+                                // rounded down to a multiple of 4.
+                                if (width >= DeviceMediaDisc.ScreenWidth)
                                 {
                                     width = Math.Floor(DeviceMediaDisc.ScreenWidth / 4.0) * 4;
                                     height = Math.Floor(width * ((double)heightAR / (double)widthAR) / 4.0) * 4;
                                 }
-                                if (height > DeviceMediaDisc.ScreenHeight)
+                                if (height >= DeviceMediaDisc.ScreenHeight)
                                 {
                                     height = Math.Floor(DeviceMediaDisc.ScreenHeight / 4.0) * 4;
                                     width = Math.Floor(height * ((double)widthAR / (double)heightAR) / 4.0) * 4;

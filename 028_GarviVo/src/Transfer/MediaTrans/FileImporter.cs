@@ -254,6 +254,10 @@ namespace GarviVo.Transfer.MediaTrans
                                     // the catch below skips this line.
                                     targetPod.FileSystem.FileCopyProgress -= OnFileCopyProgress;
                                 }
+                                else
+                                {
+                                    throw new FileNotFoundException("source file not exist", path);
+                                }
                             }
                             else
                             {
@@ -270,6 +274,7 @@ namespace GarviVo.Transfer.MediaTrans
                                 else
                                 {
                                     LogMessager.WriteInfo("between device error:source file not exist:" + item.SrcFilePath);
+                                    throw new FileNotFoundException("source file not exist", item.SrcFilePath);
                                 }
                             }
                             

@@ -466,7 +466,7 @@ namespace GarviVo.Transfer.Util.Photo
                         return null;
                     }
                     // ReadWrite sharing lets the file be read while another process has it open.
-                    FileStream fs = new FileStream(_sourceImgPath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+                    FileStream fs = new FileStream(_sourceImgPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     BinaryReader br = new BinaryReader(fs);
                     imgByte = br.ReadBytes((int)br.BaseStream.Length);
                     br.Close();

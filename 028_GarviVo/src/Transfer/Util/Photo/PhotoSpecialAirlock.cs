@@ -369,15 +369,15 @@ namespace GarviVo.Transfer.Util.Photo
                 return null;
             }
             System.Drawing.Image compressThumb = null;
-            // The size test uses the uncropped original, and when it fails the uncropped original
-            // is returned, not the square crop.
+            // The size test uses the uncropped original; when it fails the square crop is
+            // returned unscaled.
             if ((originalImage.Width > controlWidth) || (originalImage.Height > controlHeight))
             {
                 compressThumb = this.iPadSuchAsScalingImage(cutImage, controlWidth, controlHeight);
             }
             else
             {
-                compressThumb = originalImage;
+                compressThumb = cutImage;
             }
             return compressThumb;
         }

@@ -553,15 +553,15 @@ namespace GarviVo.Transfer.Util.Photo
                 return null;
             }
             Image clipImg = null;
-            // The size test uses the uncropped original. A small original is returned as it is,
-            // without the square crop.
+            // The size test uses the uncropped original. A small original gives the square crop,
+            // unscaled.
             if (originalImage.Height > controlHeight || originalImage.Width > controlWidth)
             {
                 clipImg = SuchAsScalingImage(img, controlWidth, controlHeight, false);
             }
             else
             {
-                clipImg = originalImage;
+                clipImg = img;
             }
             return clipImg;
         }

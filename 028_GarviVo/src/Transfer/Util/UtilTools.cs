@@ -155,7 +155,7 @@ namespace GarviVo.Transfer.Util
             if (string.IsNullOrEmpty(tempT.Title))
             {
                 var filename = new FileInfo(tempT.FilePath).Name;
-                tempT.Title = filename.Substring(0, filename.LastIndexOf('.'));
+                tempT.Title = Path.GetFileNameWithoutExtension(filename);
             }
             
             tempT.SampleRate = Convert.ToInt32(string.IsNullOrEmpty(mediatypedll.Get(StreamKind.Audio, 0, "SamplingRate")) ? "0" : mediatypedll.Get(StreamKind.Audio, 0, "SamplingRate"));
@@ -217,7 +217,7 @@ namespace GarviVo.Transfer.Util
             if (string.IsNullOrEmpty(tempT.Title))
             {
                 var filename = new FileInfo(tempT.FilePath).Name;
-                tempT.Title = filename.Substring(0, filename.LastIndexOf('.'));
+                tempT.Title = Path.GetFileNameWithoutExtension(filename);
             }
 
             tempT.SampleRate = Convert.ToInt32(string.IsNullOrEmpty(mediatypedll.Get(StreamKind.Audio, 0, "SamplingRate")) ? "0" : mediatypedll.Get(StreamKind.Audio, 0, "SamplingRate"));

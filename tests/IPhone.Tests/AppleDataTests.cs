@@ -152,6 +152,30 @@ namespace IPhone.Tests
         }
 
         [Fact]
+        public void BooksAreListedWhenTheSyncListHoldsNoBooks()
+        {
+            TempFolder device = new TempFolder();
+            try
+            {
+                device.File("Books/Books.plist", BooksPlist);
+                device.File("Books/a.epub/mimetype", "application/epub+zip");
+                device.File("Books/Sync/Books.plist", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict><key>Version</key><string>1</string></dict></plist>");
+                device.File("Books/Purchases/Purchases.plist", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict><key>Books</key><array><dict>"
+                    + "<key>Persistent ID</key><string>P1</string><key>Name</key><string>Bought</string><key>Path</key><string>p.pdf</string></dict></array></dict></plist>");
+                device.File("Books/Purchases/p.pdf", "%PDF-1.4");
+                AppleDevice apple = Connect(device);
+
+                apple.Data.LoadFromDeviceAsync(false).Wait();
+
+                Assert.Equal(new[] { "Book", "Bought" }, apple.Data.DBook.Select(t => t.Title).OrderBy(t => t, StringComparer.Ordinal));
+            }
+            finally
+            {
+                Detach(device);
+            }
+        }
+
+        [Fact]
         public void AnExportedBookKeepsTheNamesOfItsFiles()
         {
             TempFolder device = new TempFolder();
@@ -170,6 +194,33 @@ namespace IPhone.Tests
                     {
                         Assert.Equal(new[] { "META-INF/container.xml", "mimetype" },
                             archive.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
+                    }
+                }
+                finally
+                {
+                    Detach(device);
+                }
+            }
+        }
+
+        [Fact]
+        public void ABookExportedOverALargerFileGivesAWholeArchive()
+        {
+            TempFolder device = new TempFolder();
+            using (TempFolder pc = new TempFolder())
+            {
+                try
+                {
+                    device.File("Books/a.epub/mimetype", "application/epub+zip");
+                    AppleDevice apple = Connect(device);
+                    string zip = Path.Combine(pc.Path, "a.epub");
+                    File.WriteAllBytes(zip, new byte[200000]);
+
+                    apple.ExportBook("/Books/a.epub", zip, 20);
+
+                    using (var archive = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
+                    {
+                        Assert.Equal(new[] { "mimetype" }, archive.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name));
                     }
                 }
                 finally

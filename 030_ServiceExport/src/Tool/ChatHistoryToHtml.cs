@@ -285,7 +285,7 @@ namespace Service.Export.Tool
                             case MsgTypeEnum.Contact:
                             case MsgTypeEnum.Contacts:
                                 chatModel.type = WhatsAppMessageType.contact;
-                                if (waMessage == null) break;
+                                if (waMessage?.Media == null) break;
                                 chatModel.contactName = ((WAMessage)msg.OriginalData).Media.VCardName;
                                 if (((WAMessage)msg.OriginalData).Media.VCardString != null)
                                 {

@@ -80,6 +80,22 @@ namespace Export.Tests
         }
 
         [Fact]
+        public void NamesAndCompaniesOfWrittenVcardsParseBackIntoTheirParts()
+        {
+            var contacts = new List<EContactModel>
+            {
+                new EContactModel { FullName = "Ann M Lee", LastName = "Lee", FirstName = "Ann", MiddleName = "M", CompanyName = "Acme", CompanyDepartment = "Sales" },
+            };
+
+            var export = EFormatService.CreateExportService(ExportCategoryType.Contact, ExportFormatType.VCF);
+            export.StartExport(contacts, _folder);
+
+            var parsed = Assert.Single(new Service.Export.ExportService.Android.DataAnalysis.AnalysisVCF().AnalysisFile(Path.Combine(_folder, "Contact.vcf")));
+            Assert.Equal(new[] { "Lee", "Ann", "M" }, new[] { parsed.LastName, parsed.FirstName, parsed.MiddleName });
+            Assert.Equal(new[] { "Acme", "Sales" }, new[] { parsed.CompanyName, parsed.CompanyDepartment });
+        }
+
+        [Fact]
         public void UnwritableTargetReportsEveryItemFailed()
         {
             // A folder standing where Contact.csv would go makes the file impossible to create.

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using AndroidPhone;
 using Core.AndroidConnect.New;
 using Core.AndroidConnect.New.Info;
+using DB.AndroidDataBase.Model.InfomationModel;
 using Newtonsoft.Json.Linq;
 using Project.AndroidData.Connect;
 using Project.AndroidData.Connect.Enums;
@@ -86,6 +87,41 @@ namespace Export.Tests
                 string photo = Directory.GetFiles(Path.Combine(_folder, "sdcard"), "IMG_1.jpg", SearchOption.AllDirectories).Single();
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(photo));
                 Assert.Equal("Photos", Path.GetFileName(Path.GetDirectoryName(photo)));
+            }
+        }
+
+        [Fact]
+        public async Task RecoveredContactsAndCalendarEventsAreWrittenToThePhone()
+        {
+            File.WriteAllText(Path.Combine(_folder, "deviceinfo.json"), "{\"deviceName\":\"Target Pixel\"}");
+            // A recovered contact has no nickname or note; one event lasts all day, one has times.
+            var contact = new ContactDALModel { FirstName = "Ann", LastName = "Lee" };
+            contact.PhoneNumber.Add(new LabelValueDALModel { Lable = "mobile", Value = "+15550001" });
+            var data = new Dictionary<DataCategory, List<object>>
+            {
+                [DataCategory.Contact] = new List<object> { contact },
+                [DataCategory.Calendar] = new List<object>
+                {
+                    new CalendarDALModel { Summary = "Holiday", Description = "", Location = "", StartTime = 1700006400000, EndTime = 1700092800000, AllDay = 1 },
+                    new CalendarDALModel { Summary = "Meeting", Description = "", Location = "", StartTime = 1700046000000, EndTime = 1700049600000, AllDay = 0 },
+                },
+            };
+
+            using (var phone = new EmulatedPhone(_folder, "EMUTODEV2"))
+            {
+                phone.Start();
+                await PhoneOnUsb.Connect("EMUTODEV2");
+                bool? finished = null;
+                var export = new ExportToDeviceService("EMUTODEV2", data, EExportType.Recover);
+                export.ExportFinishedEvent += ok => finished = ok;
+                export.StartExport();
+
+                Assert.True(finished);
+                var saved = JArray.Parse(File.ReadAllText(Path.Combine(_folder, "contacts.json"))).Single();
+                Assert.Equal("+15550001", (string)saved["phoneData"].Single()["value"]);
+                var events = JArray.Parse(File.ReadAllText(Path.Combine(_folder, "calendar.json"))).SelectMany(c => c["events"]).ToList();
+                Assert.Equal(new[] { "Holiday", "Meeting" }, events.Select(e => (string)e["title"]));
+                Assert.Equal(new[] { true, false }, events.Select(e => (bool)e["allDay"]));
             }
         }
     }

@@ -6,6 +6,7 @@ using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using Project.DB.WhatsApp.Model;
 using Service.Export.Model.SocailModel;
+using Service.Export.Tool;
 using Service.Export.Tool.CallHistoryExport;
 using Service.Export.Tool.ChatHistoryExport;
 using Tests.Shared;
@@ -106,6 +107,39 @@ namespace Export.Tests
                     Assert.Equal(title, pdf.Info.Title);
                 }
             }
+        }
+
+        [Fact]
+        public void AWhatsAppChatWithACardlessContactAndSameNamedFilesIsWrittenAsTxtAndHtml()
+        {
+            // A contact message with no media record; two pictures and two voice notes, each pair
+            // named alike in two folders of the backup.
+            var media = new List<string>();
+            foreach (var name in new[] { "one/IMG_1.jpg", "two/IMG_1.jpg", "one/PTT", "two/PTT" })
+            {
+                string path = Path.Combine(_folder, "media", name);
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
+                File.WriteAllText(path, name);
+                media.Add(path);
+            }
+            var whatsApp = new WAChat { ChatAccount = "15550100@s.whatsapp.net", ChatName = "Ann Lee", LastMsgDate = new DateTime(2024, 5, 1, 9, 35, 0) };
+            whatsApp.Messages.Add(new WAMessage { MessageType = MessageType.Contact, MessageDate = new DateTime(2024, 5, 1, 9, 30, 0) });
+            for (int i = 0; i < media.Count; i++)
+            {
+                whatsApp.Messages.Add(new WAMessage { MessageType = i < 2 ? MessageType.Image : MessageType.VoiceMessage, MessageDate = new DateTime(2024, 5, 1, 9, 31 + i, 0), Media = new WAMedia { MediaLocalPath = media[i] } });
+            }
+
+            new ChatHistoryToTxt { socialDetailModel = new SocialDetailModel { ChatCollection = new List<SocialChatModel> { new SocialChatModel(whatsApp) } }, _savePath = _folder }.HistoryToExport();
+            Assert.Equal(8, File.ReadAllLines(Path.Combine(_folder, "Ann Lee.txt")).Length);
+
+            string html = Path.Combine(_folder, "html");
+            Directory.CreateDirectory(html);
+            new ChatHistoryToHtml { socialDetailModel = new SocialDetailModel { ChatCollection = new List<SocialChatModel> { new SocialChatModel(whatsApp) } }, _savePath = html }.HistoryToExport();
+            string page = File.ReadAllText(Path.Combine(html, "Ann Lee.html"));
+            Assert.Contains("\"type\":\"contact\"", page);
+            // Each picture links to its own copy.
+            Assert.Contains("IMG_1.jpg\"", page);
+            Assert.Contains("IMG_1(1).jpg\"", page);
         }
 
         [Fact]

@@ -268,87 +268,87 @@ namespace GarviVo.Parsers.Recordings
                     try
                     {
 
-                    // The keys are ints, so the IN list holds digits and commas only. An empty
-                    // dictionary gives "IN ()", which does not match the key list.
-                    string whereSql = CreateDeleteWhereSql(Dic_Z_PK);
-                    using (SQLiteConnection cnn = new SQLiteConnection("Data Source=" + DestinationPath + ";" + "Version=3;"))
-                    {
-                        cnn.Open();
-                        string strSql = "delete from ZRECORDING where Z_PK in (" + whereSql + ")";
-                        using (SQLiteCommand command = new SQLiteCommand(cnn))
+                        // The keys are ints, so the IN list holds digits and commas only. An empty
+                        // dictionary gives "IN ()", which does not match the key list.
+                        string whereSql = CreateDeleteWhereSql(Dic_Z_PK);
+                        using (SQLiteConnection cnn = new SQLiteConnection("Data Source=" + DestinationPath + ";" + "Version=3;"))
                         {
-                            command.CommandText = strSql;
-                            operate = command.ExecuteNonQuery();
-                            localRows = operate;
+                            cnn.Open();
+                            string strSql = "delete from ZRECORDING where Z_PK in (" + whereSql + ")";
+                            using (SQLiteCommand command = new SQLiteCommand(cnn))
+                            {
+                                command.CommandText = strSql;
+                                operate = command.ExecuteNonQuery();
+                                localRows = operate;
 
-                            command.CommandText = "update Z_PRIMARYKEY set Z_MAX=(select Max(Z_PK) FROM ZRECORDING) WHERE Z_NAME='Recording'";
-                            command.ExecuteNonQuery();
+                                command.CommandText = "update Z_PRIMARYKEY set Z_MAX=(select Max(Z_PK) FROM ZRECORDING) WHERE Z_NAME='Recording'";
+                                command.ExecuteNonQuery();
+
+                                if (isExistCloudRecordingsDB)
+                                {
+                                    command.CommandText = "delete from ZCLOUDRECORDING where Z_PK in (" + whereSql + ")";
+                                    operate = command.ExecuteNonQuery();
+
+                                    command.CommandText = "update Z_PRIMARYKEY set Z_MAX=(select Max(Z_PK) FROM ZCLOUDRECORDING) WHERE Z_NAME='CloudRecording'";
+                                    command.ExecuteNonQuery();
+                                }
+                                command.Dispose();
+                            }
+                            cnn.Close();
+                        }
+                        // The device is changed only after local rows were deleted. The old database
+                        // and its -shm/-wal are removed so that no stale journal is applied over the
+                        // new copy.
+                        if (operate > 0 || localRows > 0)
+                        {
+                            // Runs after the updates above and overwrites Z_MAX for the entity with
+                            // the lowest Z_ENT, using the max key of the table in use.
+                            QueryMax_Z_PK();
+                            DeleteFile(Dic_Z_PK);
+
+                            //清空Recordings目录
 
                             if (isExistCloudRecordingsDB)
                             {
-                                command.CommandText = "delete from ZCLOUDRECORDING where Z_PK in (" + whereSql + ")";
-                                operate = command.ExecuteNonQuery();
+                                string deleteTempFilePath = "/Recordings/CloudRecordings.db";
+                                _zentevan.FileSystem.DeleteFile(deleteTempFilePath);
 
-                                command.CommandText = "update Z_PRIMARYKEY set Z_MAX=(select Max(Z_PK) FROM ZCLOUDRECORDING) WHERE Z_NAME='CloudRecording'";
-                                command.ExecuteNonQuery();
+                                string deleteShmTempFilePath = "/Recordings/CloudRecordings.db-shm";
+                                string deleteWalTempFilePath = "/Recordings/CloudRecordings.db-wal";
+
+                                _zentevan.FileSystem.DeleteFile(deleteShmTempFilePath);
+                                _zentevan.FileSystem.DeleteFile(deleteWalTempFilePath);
                             }
-                            command.Dispose();
+                            else
+                            {
+                                string deleteTempFilePath = "/Recordings/Recordings.db";
+                                _zentevan.FileSystem.DeleteFile(deleteTempFilePath);
+
+                                string deleteShmTempFilePath = "/Recordings/Recordings.db-shm";
+                                string deleteWalTempFilePath = "/Recordings/Recordings.db-wal";
+
+                                _zentevan.FileSystem.DeleteFile(deleteShmTempFilePath);
+                                _zentevan.FileSystem.DeleteFile(deleteWalTempFilePath);
+                            }
+
+                            //更新Recordings.db 和 AssetManifest.plist文件到设备
+
+                            if (isExistCloudRecordingsDB)
+                            {
+                                string deleteApplyFile = _zentevan.FileSystem.DriveLetter + "Recordings/CloudRecordings.db";
+                                _zentevan.FileSystem.CopyFileToDevice(DestinationPath, deleteApplyFile);
+                            }
+                            else
+                            {
+                                string deleteApplyFile = _zentevan.FileSystem.DriveLetter + "Recordings/Recordings.db";
+                                _zentevan.FileSystem.CopyFileToDevice(DestinationPath, deleteApplyFile);
+                            }
+
+                            // The manifest is written back even when DeleteFile could not read it, in
+                            // which case the copied file is unchanged.
+                            _zentevan.FileSystem.CopyFileToDevice(AssetManifestTempPath, recordingPlistPath);
+
                         }
-                        cnn.Close();
-                    }
-                    // The device is changed only after local rows were deleted. The old database
-                    // and its -shm/-wal are removed so that no stale journal is applied over the
-                    // new copy.
-                    if (operate > 0 || localRows > 0)
-                    {
-                        // Runs after the updates above and overwrites Z_MAX for the entity with
-                        // the lowest Z_ENT, using the max key of the table in use.
-                        QueryMax_Z_PK();
-                        DeleteFile(Dic_Z_PK);
-
-                        //清空Recordings目录
-
-                        if (isExistCloudRecordingsDB)
-                        {
-                            string deleteTempFilePath = "/Recordings/CloudRecordings.db";
-                            _zentevan.FileSystem.DeleteFile(deleteTempFilePath);
-
-                            string deleteShmTempFilePath = "/Recordings/CloudRecordings.db-shm";
-                            string deleteWalTempFilePath = "/Recordings/CloudRecordings.db-wal";
-
-                            _zentevan.FileSystem.DeleteFile(deleteShmTempFilePath);
-                            _zentevan.FileSystem.DeleteFile(deleteWalTempFilePath);
-                        }
-                        else
-                        {
-                            string deleteTempFilePath = "/Recordings/Recordings.db";
-                            _zentevan.FileSystem.DeleteFile(deleteTempFilePath);
-
-                            string deleteShmTempFilePath = "/Recordings/Recordings.db-shm";
-                            string deleteWalTempFilePath = "/Recordings/Recordings.db-wal";
-
-                            _zentevan.FileSystem.DeleteFile(deleteShmTempFilePath);
-                            _zentevan.FileSystem.DeleteFile(deleteWalTempFilePath);
-                        }
-
-                        //更新Recordings.db 和 AssetManifest.plist文件到设备
-
-                        if (isExistCloudRecordingsDB)
-                        {
-                            string deleteApplyFile = _zentevan.FileSystem.DriveLetter + "Recordings/CloudRecordings.db";
-                            _zentevan.FileSystem.CopyFileToDevice(DestinationPath, deleteApplyFile);
-                        }
-                        else
-                        {
-                            string deleteApplyFile = _zentevan.FileSystem.DriveLetter + "Recordings/Recordings.db";
-                            _zentevan.FileSystem.CopyFileToDevice(DestinationPath, deleteApplyFile);
-                        }
-
-                        // The manifest is written back even when DeleteFile could not read it, in
-                        // which case the copied file is unchanged.
-                        _zentevan.FileSystem.CopyFileToDevice(AssetManifestTempPath, recordingPlistPath);
-
-                    }
                     }
                     finally
                     {

@@ -527,61 +527,61 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                     }
                     while (true)
                     {
-                    while (WaitLoadThumbnailList.TryPop(out pop))
-                    {
-                        // OnNavigatedFrom sets this flag. The worker then drops the whole pending
-                        // batch instead of starting more loads.
-                        if (_isStopLoadThunbnial)
+                        while (WaitLoadThumbnailList.TryPop(out pop))
                         {
-                            WaitLoadThumbnailList.Clear();
-                            break;
-                        }
-                        // IsLoadingThumbnail is set before the task is queued, so scroll and
-                        // auto-load scans skip this item while it waits.
-                        if (pop.IsCanLoadThumbnail && !pop.IsThumbnailLoaded)
-                        {
-                            pop.IsLoadingThumbnail = true;
-                            control.InvokeByTask((object pa) =>
+                            // OnNavigatedFrom sets this flag. The worker then drops the whole pending
+                            // batch instead of starting more loads.
+                            if (_isStopLoadThunbnial)
                             {
-                                var file = (DataItemBase)pa;
-                                // Checked again inside the task because the item may have been
-                                // loaded by an earlier task between being queued and being run.
-                                if (!file.IsCanLoadThumbnail || file.IsThumbnailLoaded)
+                                WaitLoadThumbnailList.Clear();
+                                break;
+                            }
+                            // IsLoadingThumbnail is set before the task is queued, so scroll and
+                            // auto-load scans skip this item while it waits.
+                            if (pop.IsCanLoadThumbnail && !pop.IsThumbnailLoaded)
+                            {
+                                pop.IsLoadingThumbnail = true;
+                                control.InvokeByTask((object pa) =>
                                 {
-                                    return;
-                                }
-                                try
-                                {
-                                    OnLoadAttachment(file);
-                                    // Set only after OnLoadAttachment returns without throwing. A
-                                    // failed item stays unloaded and can be queued again later.
-                                    file.IsThumbnailLoaded = true;
-                                }
-                                catch (Exception ex)
-                                {
-                                    WriteWarning("load thumbnial exception: " + ex.Message);
-                                }
-                                // Cleared on both success and failure, so a failed item does not
-                                // stay marked as loading.
-                                file.IsLoadingThumbnail = false;
-                            }, pop);
+                                    var file = (DataItemBase)pa;
+                                    // Checked again inside the task because the item may have been
+                                    // loaded by an earlier task between being queued and being run.
+                                    if (!file.IsCanLoadThumbnail || file.IsThumbnailLoaded)
+                                    {
+                                        return;
+                                    }
+                                    try
+                                    {
+                                        OnLoadAttachment(file);
+                                        // Set only after OnLoadAttachment returns without throwing. A
+                                        // failed item stays unloaded and can be queued again later.
+                                        file.IsThumbnailLoaded = true;
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        WriteWarning("load thumbnial exception: " + ex.Message);
+                                    }
+                                    // Cleared on both success and failure, so a failed item does not
+                                    // stay marked as loading.
+                                    file.IsLoadingThumbnail = false;
+                                }, pop);
+                            }
+                            
                         }
-                        
-                    }
-                    // Polls every 500 ms until all queued tasks finish, a new batch arrives or
-                    // navigation away stops the wait. Only then can a new worker start.
-                    while (!control.IsAllFinished && !_isStopLoadThunbnial && WaitLoadThumbnailList.IsEmpty)
-                    {
-                        Thread.Sleep(500);
-                    }
-                    lock (WaitLoadThumbnailList)
-                    {
-                        if (WaitLoadThumbnailList.IsEmpty || _isStopLoadThunbnial)
+                        // Polls every 500 ms until all queued tasks finish, a new batch arrives or
+                        // navigation away stops the wait. Only then can a new worker start.
+                        while (!control.IsAllFinished && !_isStopLoadThunbnial && WaitLoadThumbnailList.IsEmpty)
                         {
-                            isLoadingThumbnial = false;
-                            break;
+                            Thread.Sleep(500);
                         }
-                    }
+                        lock (WaitLoadThumbnailList)
+                        {
+                            if (WaitLoadThumbnailList.IsEmpty || _isStopLoadThunbnial)
+                            {
+                                isLoadingThumbnial = false;
+                                break;
+                            }
+                        }
                     }
                 }, "LoadThumbnial");
             }

@@ -85,15 +85,9 @@ namespace GarviVo.Transfer.Util.Photo
                             try
                             {
                                 MemoryStream ms = new MemoryStream(images);
-                                {
-                                    ms.Write(images, 0, images.Length);
-                                    ms.Seek(0, SeekOrigin.Begin);
-                                    CutImage = Image.FromStream(ms, true);
-                                    if (CutImage == null)
-                                    {
-                                        ms.Close();
-                                    }
-                                }
+                                ms.Write(images, 0, images.Length);
+                                ms.Seek(0, SeekOrigin.Begin);
+                                CutImage = Image.FromStream(ms, true);
                             }
                             catch (Exception)
                             {

@@ -135,8 +135,8 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
         }
 
         /// <summary>
-        /// Same chunked copy as FileExporter: the target is overwritten and IOExceptions are
-        /// swallowed after logging.
+        /// Chunked copy: the target is overwritten; an IOException is logged, the partly written
+        /// target deleted, and not passed on.
         /// </summary>
         private void CopyFilesOnPC(string sourcePath, string targetPath)
         {

@@ -569,7 +569,8 @@ namespace Module.Base.ViewModel.CommonControl.DataDisplayed
                             
                         }
                         // Polls every 500 ms until all queued tasks finish, a new batch arrives or
-                        // navigation away stops the wait. Only then can a new worker start.
+                        // navigation away stops the wait. The worker then takes up the new batch, or
+                        // ends so that a new worker can start.
                         while (!control.IsAllFinished && !_isStopLoadThunbnial && WaitLoadThumbnailList.IsEmpty)
                         {
                             Thread.Sleep(500);

@@ -529,8 +529,7 @@ namespace Module.Reinstall.ViewModel
             }
             try
             {
-                Version temp;
-                temp = GetRomVersion(_androidVersion);
+                Version temp = GetRomVersion(_androidVersion);
                 var romVersion = GetRomVersion(model.Version);
                 if (temp == null || romVersion == null)
                 {

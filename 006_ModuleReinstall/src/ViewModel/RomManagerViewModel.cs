@@ -529,13 +529,13 @@ namespace Module.Reinstall.ViewModel
             }
             try
             {
-                Version temp = GetRomVersion(_androidVersion);
+                Version deviceVersion = GetRomVersion(_androidVersion);
                 var romVersion = GetRomVersion(model.Version);
-                if (temp == null || romVersion == null)
+                if (deviceVersion == null || romVersion == null)
                 {
                     ((ReinstallModuleParameter)ModuleParameter).op = Operation.Reinstall;
                 }
-                else if (temp.Major == romVersion.Major && temp.Minor == romVersion.Minor && Math.Max(temp.Build, 0) == Math.Max(romVersion.Build, 0) && Math.Max(temp.Revision, 0) == Math.Max(romVersion.Revision, 0))
+                else if (deviceVersion.Major == romVersion.Major && deviceVersion.Minor == romVersion.Minor && Math.Max(deviceVersion.Build, 0) == Math.Max(romVersion.Build, 0) && Math.Max(deviceVersion.Revision, 0) == Math.Max(romVersion.Revision, 0))
                 {
                     (ModuleParameter as ReinstallModuleParameter).op = Operation.Reinstall;
                 }

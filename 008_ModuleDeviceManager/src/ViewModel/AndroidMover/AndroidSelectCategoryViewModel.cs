@@ -436,17 +436,17 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                         DataCategoryBase temp = obj as DataCategoryBase;
                         try
                         {
-                        // Only categories the cache marks invalid are queried again. While the
-                        // query runs, the item is shown as loading, unchecked and not checkable;
-                        // once loading finishes, EventLoadStatusChanged re-checks it from its
-                        // count.
-                        if (AndroidDataCacheService.Instance.IsCategoryInvalided(DeviceNumber, temp.CategoryType))
-                        {
-                            contentItem.IsLoadingData = true;
-                            contentItem.IsChecked = false;
-                            contentItem.IsCheckEnabled = false;
-                            await AndroidDataCacheService.Instance.QueryData(DeviceNumber, temp);
-                        }
+                            // Only categories the cache marks invalid are queried again. While the
+                            // query runs, the item is shown as loading, unchecked and not checkable;
+                            // once loading finishes, EventLoadStatusChanged re-checks it from its
+                            // count.
+                            if (AndroidDataCacheService.Instance.IsCategoryInvalided(DeviceNumber, temp.CategoryType))
+                            {
+                                contentItem.IsLoadingData = true;
+                                contentItem.IsChecked = false;
+                                contentItem.IsCheckEnabled = false;
+                                await AndroidDataCacheService.Instance.QueryData(DeviceNumber, temp);
+                            }
                         }
                         catch (Exception ex)
                         {
@@ -454,10 +454,10 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
                         }
                         finally
                         {
-                        // Interlocked is used because the tasks finish concurrently on pool
-                        // threads. A plain increment could lose counts and keep the wait loop from
-                        // ever matching categoryCount.
-                        Interlocked.Increment(ref fCount);
+                            // Interlocked is used because the tasks finish concurrently on pool
+                            // threads. A plain increment could lose counts and keep the wait loop from
+                            // ever matching categoryCount.
+                            Interlocked.Increment(ref fCount);
                         }
                     }, contentItem);
                 }

@@ -227,19 +227,19 @@ namespace Module.DeviceManager.ViewModel.DeviceManager.Guide
                         // disabled.
                         try
                         {
-                        if (AndroidDataCacheService.Instance.IsCategoryInvalided(this._deviceManagerModuleParameter.DeviceNumber, categoryBase1.CategoryType))
-                        {
-                            categoryBase.IsLoadingData = true;
-                            categoryBase.IsChecked = false;
-                            categoryBase.IsCheckEnabled = false;
-                            await AndroidDataCacheService.Instance.QueryData(this._deviceManagerModuleParameter.DeviceNumber, categoryBase1, false);
-                        }
+                            if (AndroidDataCacheService.Instance.IsCategoryInvalided(this._deviceManagerModuleParameter.DeviceNumber, categoryBase1.CategoryType))
+                            {
+                                categoryBase.IsLoadingData = true;
+                                categoryBase.IsChecked = false;
+                                categoryBase.IsCheckEnabled = false;
+                                await AndroidDataCacheService.Instance.QueryData(this._deviceManagerModuleParameter.DeviceNumber, categoryBase1, false);
+                            }
                         }
                         finally
                         {
-                        // Increments come from several pool threads, hence Interlocked; a plain ++
-                        // could lose counts and leave the wait loop spinning.
-                        Interlocked.Increment(ref fCount);
+                            // Increments come from several pool threads, hence Interlocked; a plain ++
+                            // could lose counts and leave the wait loop spinning.
+                            Interlocked.Increment(ref fCount);
                         }
                     }, categoryBase);
                 }

@@ -320,8 +320,8 @@ namespace Service.Android.Restore
         }
 
         /// <summary>
-        /// Runs the command through cmd.exe and blocks until it ends; stdout is read fully before
-        /// stderr, so a large stderr output could stall the process.
+        /// Runs the command through cmd.exe and blocks until it ends; stderr is drained while stdout
+        /// is read.
         /// </summary>
         public string ExecuteCmd( string cmd)
         {

@@ -176,7 +176,7 @@ namespace Module.DeviceManager.ViewModel.WhatsAppManager.Restore
                         this._Items.Add(new BackupItem
                         {
                             BackupName = string.Format("+{0}", GetDictionaryValue<string>(dc, "BackupName")),
-                            CreateDate = (GetDictionaryValue<string>(dc, "Date") ?? string.Empty).ToString(),
+                            CreateDate = GetDictionaryValue<string>(dc, "Date") ?? string.Empty,
                             Size = GetDictionaryValue<string>(dc, "Size"),
                             ItemPath = Path.Combine(backupPath, dic.FullName),
                             ViewCommand = new DelegateCommand<BackupItem>(OnView),

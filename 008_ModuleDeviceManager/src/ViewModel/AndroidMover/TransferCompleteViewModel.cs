@@ -121,21 +121,21 @@ namespace Module.DeviceManager.ViewModel.AndroidMover
             }
             else
             {
-                bool flag = false;
+                bool isSourceConnected = false;
                 // The source is looked up through the Apple service for iOS transfers and through
                 // ADB otherwise, while the target is always an Android device.
                 if (this._parameter.TransferType == EnumTransferType.IOS_TO_Android)
                 {
-                    flag = (Service.Apple.AppleDeviceManager.Instance.GetAppleDevice(this._parameter.SourceSerialNumber) != null);
+                    isSourceConnected = (Service.Apple.AppleDeviceManager.Instance.GetAppleDevice(this._parameter.SourceSerialNumber) != null);
                 }
                 else
                 {
-                    flag = (AndroidConnect.Instance.GetDeviceBySerialNumber(this._parameter.SourceSerialNumber) != null);
+                    isSourceConnected = (AndroidConnect.Instance.GetDeviceBySerialNumber(this._parameter.SourceSerialNumber) != null);
                 }
-                bool flag2 = AndroidConnect.Instance.GetDeviceBySerialNumber(this._parameter.TargetSerialNumber) != null;
+                bool isTargetConnected = AndroidConnect.Instance.GetDeviceBySerialNumber(this._parameter.TargetSerialNumber) != null;
                 // A retry goes straight back to the transfer page only when both phones are still
                 // connected; otherwise the user has to pair them again.
-                if (flag && flag2)
+                if (isSourceConnected && isTargetConnected)
                 {
                     if (this._parameter.TransferType == EnumTransferType.IOS_TO_Android)
                     {

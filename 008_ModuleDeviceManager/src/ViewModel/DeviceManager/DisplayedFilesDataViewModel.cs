@@ -339,10 +339,10 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 return;
             }
 
-            System.Windows.FrameworkElement obj1 = mouseArg.OriginalSource as System.Windows.FrameworkElement;
-            if (obj1 != null)
+            System.Windows.FrameworkElement element = mouseArg.OriginalSource as System.Windows.FrameworkElement;
+            if (element != null)
             {
-                DataFiles file = obj1.DataContext as DataFiles;
+                DataFiles file = element.DataContext as DataFiles;
                 if (file != null && file.IsFolder)
                 {
                     //只要点击文件夹，那么进入到下级文件夹时就将此设置为未选择

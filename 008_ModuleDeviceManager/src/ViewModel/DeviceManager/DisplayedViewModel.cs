@@ -557,15 +557,15 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                     }
                 }
 
-                bool flag = true;
+                bool isConfirmed = true;
                 if (SelectedCategory.CategoryType == DataCategory.App) {
                     BrandEnum brand = BrandTool.GetBrand(AndroidDeviceTool.Instance.GetDeviceFromSerialNumber(_parameter.DeviceNumber).Brand);
                     if (brand == BrandEnum.Oppo || brand == BrandEnum.Realme)
                     {
-                        flag = OpenDialogWindow(DialogWindowName.AppTipConfirmationView);
+                        isConfirmed = OpenDialogWindow(DialogWindowName.AppTipConfirmationView);
                     }
                 }
-                if (!flag)
+                if (!isConfirmed)
                 {
                     return;
                 }
@@ -1269,7 +1269,7 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 return;
             }
 
-            bool flag = true;
+            bool isConfirmed = true;
             if (SelectedCategory.CategoryType == DataCategory.App){
                 var device = AndroidDeviceTool.Instance.GetDeviceFromSerialNumber(_parameter.DeviceNumber);
                 BrandEnum brand = BrandTool.GetBrand(device.Brand);
@@ -1277,10 +1277,10 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 {
                     var paramswhatapp = new DialogParameters();
                     paramswhatapp.Add("Brand", device.DeviceInfo.deviceBrand.ToLower());
-                    flag = OpenDialogWindow(DialogWindowName.AppTipConfirmationView,paramswhatapp);
+                    isConfirmed = OpenDialogWindow(DialogWindowName.AppTipConfirmationView,paramswhatapp);
                 }
             }
-            if (!flag)
+            if (!isConfirmed)
             {
                 return;
             }
@@ -1421,15 +1421,15 @@ namespace Module.DeviceManager.ViewModel.DeviceManager
                 return;
             }
             bool isNoReminder = ConfigTool.Instance.GetValueOfSecondNode<bool>(CRootKey.Main, CSecondNodeKey.IsContactExprtNoReminder);
-            bool flag = true;
+            bool isConfirmed = true;
 
             // The bitwise & evaluates both operands; the tip is shown only for SMS, contacts, call
             // log and calendar, and only while the user has not switched it off.
             if (!isNoReminder & isContact)
             {
-                flag = OpenDialogWindow(DialogWindowName.ContactTransTip);
+                isConfirmed = OpenDialogWindow(DialogWindowName.ContactTransTip);
             }
-            if (!flag)
+            if (!isConfirmed)
             {
                 return;
             }

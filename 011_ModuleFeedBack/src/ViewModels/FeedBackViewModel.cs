@@ -847,9 +847,9 @@ namespace Module.FeedBack.ViewModels
                 // The caller's copy is replaced by one model that points at the zip. If anything
                 // above throws, the list keeps its original entries and they are sent one by one.
                 uploadList.Clear();
-                var item1 = new FeedBackModel();
-                item1.FilePath = zipFilePath;
-                uploadList.Add(item1);
+                var zipItem = new FeedBackModel();
+                zipItem.FilePath = zipFilePath;
+                uploadList.Add(zipItem);
             }
             catch (Exception ex)
             {

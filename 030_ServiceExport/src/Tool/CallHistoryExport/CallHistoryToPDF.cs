@@ -54,7 +54,7 @@ namespace Service.Export.Tool.CallHistoryExport
             if (_savePath == null)
             {
                 //创建导出文件夹
-                _savePath = _savePath = Service.Export.ExportService.ExportBase.GetExportPath(Project.Enums.Data.DataCategory.CallLog);
+                _savePath = Service.Export.ExportService.ExportBase.GetExportPath(Project.Enums.Data.DataCategory.CallLog);
             }
             // Counts only checked groups, like the text and HTML exporters, and unchecked calls
             // inside a group are skipped.

@@ -20,7 +20,7 @@ namespace Service.Export.Tool.CallHistoryExport
             if (_savePath == null)
             {
                 //创建导出文件夹
-                _savePath = _savePath = Service.Export.ExportService.ExportBase.GetExportPath(Project.Enums.Data.DataCategory.CallLog);
+                _savePath = Service.Export.ExportService.ExportBase.GetExportPath(Project.Enums.Data.DataCategory.CallLog);
             }
             _count = socialDetailModel.CallCollection.Count(prop => prop.IsChecked == true);
             #region Txt输出

@@ -240,8 +240,8 @@ namespace Service.Export.Tool
                             case MsgTypeEnum.ImageRemark:
                                 if (waMessage == null) { chatModel.type = WhatsAppMessageType.image; break; }
                                 // Stickers则为贴图
-                                if (((WAMessage)msg.OriginalData).MessageType == MessageType.Image_LotteryStickers
-                                    || ((WAMessage)msg.OriginalData).MessageType == MessageType.Sticker)
+                                if (waMessage.MessageType == MessageType.Image_LotteryStickers
+                                    || waMessage.MessageType == MessageType.Sticker)
                                     chatModel.type = WhatsAppMessageType.face;
                                 else
                                     chatModel.type = WhatsAppMessageType.image;
@@ -253,9 +253,9 @@ namespace Service.Export.Tool
                                 // Width and height come from the underlying message's Android
                                 // media data and are read with .Value, so both must be present for
                                 // a video message that carries one.
-                                chatModel.videoWidth = ((WAMessage)msg.OriginalData).Media.AndroidData.width.Value;
-                                chatModel.videoHeight = ((WAMessage)msg.OriginalData).Media.AndroidData.height.Value;
-                                var thumbnailAndroidData = ((WAMessage)msg.OriginalData).ThumbnailAndroidData;
+                                chatModel.videoWidth = waMessage.Media.AndroidData.width.Value;
+                                chatModel.videoHeight = waMessage.Media.AndroidData.height.Value;
+                                var thumbnailAndroidData = waMessage.ThumbnailAndroidData;
                                 if (thumbnailAndroidData != null && thumbnailAndroidData.thumbnail != null)
                                 {
                                     var thumbnailPath = Path.Combine(_savePath, "thumbnail");
@@ -279,20 +279,20 @@ namespace Service.Export.Tool
                             case MsgTypeEnum.Location:
                                 chatModel.type = WhatsAppMessageType.location;
                                 if (waMessage == null) break;
-                                chatModel.latitude = ((WAMessage)msg.OriginalData).Media.Latitude;
-                                chatModel.longtitude = ((WAMessage)msg.OriginalData).Media.Longitude;
+                                chatModel.latitude = waMessage.Media.Latitude;
+                                chatModel.longtitude = waMessage.Media.Longitude;
                                 break;
                             case MsgTypeEnum.Contact:
                             case MsgTypeEnum.Contacts:
                                 chatModel.type = WhatsAppMessageType.contact;
                                 if (waMessage?.Media == null) break;
-                                chatModel.contactName = ((WAMessage)msg.OriginalData).Media.VCardName;
-                                if (((WAMessage)msg.OriginalData).Media.VCardString != null)
+                                chatModel.contactName = waMessage.Media.VCardName;
+                                if (waMessage.Media.VCardString != null)
                                 {
                                     // The vCard is split on '\n'. The first line starting with
                                     // "FN:" supplies contactNumber with the 3-character prefix
                                     // removed, e.g. "FN:Alex" gives "Alex".
-                                    var vCardsplit = ((WAMessage)msg.OriginalData).Media.VCardString.Split('\n');
+                                    var vCardsplit = waMessage.Media.VCardString.Split('\n');
                                     if (vCardsplit.FirstOrDefault(v => v.StartsWith("FN:")) != null)
                                     {
                                         chatModel.contactNumber = vCardsplit.First(v => v.StartsWith("FN:")).Substring(3);
@@ -302,7 +302,7 @@ namespace Service.Export.Tool
                                 {
                                     // Reached only when VCardString is null, so contactNumber
                                     // becomes null.
-                                    chatModel.contactNumber = ((WAMessage)msg.OriginalData).Media.VCardString;
+                                    chatModel.contactNumber = waMessage.Media.VCardString;
                                 }
 
 
@@ -320,7 +320,7 @@ namespace Service.Export.Tool
                                 var vcardFileName = Utilities.FileOperation.FileTool.GetAvailableFilePath(newSavePath, contactFileName);
                                 // A null vCard string is written as an empty file so the entry
                                 // still has a target.
-                                File.WriteAllBytes(vcardFileName, Encoding.UTF8.GetBytes(((WAMessage)msg.OriginalData).Media.VCardString ?? string.Empty));
+                                File.WriteAllBytes(vcardFileName, Encoding.UTF8.GetBytes(waMessage.Media.VCardString ?? string.Empty));
                                 if (vcardFileName.IsExistsFile())
                                 {
                                     chatModel.url = Directory.GetParent(vcardFileName).Name + @"/" + Path.GetFileName(vcardFileName);
@@ -336,7 +336,7 @@ namespace Service.Export.Tool
                                 // MIME-based type come from Media.
                                 if (msg.Media == null)
                                 {
-                                    chatModel.docName = ((WAMessage)msg.OriginalData).Text;
+                                    chatModel.docName = waMessage.Text;
                                     chatModel.docSize = "0KB";
                                     chatModel.docType = GetWhatsAppMediaType(chatModel.docName);
                                 }

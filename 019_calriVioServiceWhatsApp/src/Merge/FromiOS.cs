@@ -34,7 +34,6 @@ namespace calriVio.Service.WhatsApp.Merge
             // The path is treated as a backup root, with or without a trailing backslash, and gets
             // the fixed file key appended.
             string WAPath = backupPath.EndsWith("\\") ? backupPath + "7c\\7c7fba66680ef796b916b067077cc246adacf01d" : backupPath + "\\7c\\7c7fba66680ef796b916b067077cc246adacf01d";
-            string waDbPath = Path.Combine(WAPath);
             this._whatsAppDb = new iOSWhatsAppDb(Path.Combine(WAPath));
 
         }

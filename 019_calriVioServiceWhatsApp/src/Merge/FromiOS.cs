@@ -33,7 +33,7 @@ namespace calriVio.Service.WhatsApp.Merge
             _backupPath = backupPath;
             // The path is treated as a backup root, with or without a trailing backslash, and gets
             // the fixed file key appended.
-            string WAPath = backupPath.EndsWith("\\") ? backupPath + "7c\\7c7fba66680ef796b916b067077cc246adacf01d" : backupPath + "\\7c\\7c7fba66680ef796b916b067077cc246adacf01d";
+            string WAPath = (backupPath.EndsWith("\\") ? backupPath : backupPath + "\\") + "7c\\7c7fba66680ef796b916b067077cc246adacf01d";
             this._whatsAppDb = new iOSWhatsAppDb(Path.Combine(WAPath));
 
         }

@@ -59,9 +59,8 @@ namespace calriVio.Service.WhatsApp.util {
                 });
 
             // Sets each entity's Z_MAX to its highest existing key; e.g. rows with keys 1,2,5
-            // give Z_MAX 5. Statements run
-            // in order through one ExecuteReader call, and if the count query failed all maxima
-            // are written as 0.
+            // give Z_MAX 5. Statements run in order through one ExecuteReader call, and if the
+            // max-key query failed all maxima are written as 0.
             SqliteUtil.qurey(dbPath,
                 "UPDATE Z_PRIMARYKEY SET Z_MAX="+ CHATSESSIONCOUNT + " WHERE Z_NAME='WAChatSession';"
                 + "UPDATE Z_PRIMARYKEY SET Z_MAX="+ GROUPINFOCOUNT + " WHERE Z_NAME='WAGroupInfo';"

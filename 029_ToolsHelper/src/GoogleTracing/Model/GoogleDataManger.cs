@@ -363,56 +363,56 @@ namespace ToolsHelper.GoogleTracing.Model
         public Dictionary<string, string> GetQueryString(string queryString)
         {
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
-            bool flag = false;
-            string text = "";
-            string text2 = "";
-            bool flag2 = true;
+            bool inQuery = false;
+            string key = "";
+            string value = "";
+            bool readingKey = true;
             for (int i = 0; i < queryString.Length; i++)
             {
                 char c = queryString[i];
-                if (flag)
+                if (inQuery)
                 {
                     if (c == '=')
                     {
-                        flag2 = false;
+                        readingKey = false;
                     }
                     else if (c == '&')
                     {
-                        if (!dictionary.ContainsKey(text))
+                        if (!dictionary.ContainsKey(key))
                         {
-                            dictionary.Add(text, text2);
+                            dictionary.Add(key, value);
                         }
-                        text = "";
-                        text2 = "";
-                        flag2 = true;
+                        key = "";
+                        value = "";
+                        readingKey = true;
                     }
                     else
                     {
-                        if (flag2)
+                        if (readingKey)
                         {
-                            text += c.ToString();
+                            key += c.ToString();
                         }
                         else
                         {
-                            text2 += c.ToString();
+                            value += c.ToString();
                         }
                         // On the last character the pending pair is stored here, since no trailing
                         // '&' triggers the store.
                         if (i == queryString.Length - 1)
                         {
                             //段长等于1的字符丢失问题
-                            if (!dictionary.ContainsKey(text))
+                            if (!dictionary.ContainsKey(key))
                             {
-                                dictionary.Add(text, text2);
+                                dictionary.Add(key, value);
                             }
-                            text = "";
-                            text2 = "";
+                            key = "";
+                            value = "";
                         }
                     }
                 }
                 else if (c == '?')
                 {
-                    flag = true;
+                    inQuery = true;
                 }
             }
             return dictionary;

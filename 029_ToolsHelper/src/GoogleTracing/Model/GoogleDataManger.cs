@@ -83,8 +83,8 @@ namespace ToolsHelper.GoogleTracing.Model
                             {
                                 break;
                             }
-                            Dictionary<string, string> disString = messageCache.Dequeue();
-                            msgQueue.Enqueue(disString);
+                            Dictionary<string, string> message = messageCache.Dequeue();
+                            msgQueue.Enqueue(message);
                         }
                     }
                     if (File.Exists(seriPath))
@@ -136,8 +136,8 @@ namespace ToolsHelper.GoogleTracing.Model
                     {
                         break;
                     }
-                    Dictionary<string, string> disString = msgQueue.Dequeue();
-                    messageCache.Enqueue(disString);
+                    Dictionary<string, string> message = msgQueue.Dequeue();
+                    messageCache.Enqueue(message);
                 }
             }
 
@@ -222,11 +222,11 @@ namespace ToolsHelper.GoogleTracing.Model
             builder.Append(CollectUrl);
             CommonInfo info = CommonInfo.GetInstance();
             string eventAlias = "event";
-            string time = "1";
+            string version = "1";
 
             // v=1 is the protocol version and t=event the hit type.
             string basicInfo = string.Format("v={0}&an={1}&tid={2}&av={3}&cid={4}&t={5}&ua={6}&ul={7}&cd={8}",
-                time, info.UA_APP_NAME, info.TID, info.UA_APP_VERSION, info.UA_APP_ID, eventAlias, info.UserAgent, ToolsHelper.RegisterInfo.SoftwareInfo.CurrentLang, info.ScreenName);
+                version, info.UA_APP_NAME, info.TID, info.UA_APP_VERSION, info.UA_APP_ID, eventAlias, info.UserAgent, ToolsHelper.RegisterInfo.SoftwareInfo.CurrentLang, info.ScreenName);
             builder.Append(basicInfo);
 
             if (!string.IsNullOrEmpty(info.DeviceVersion))

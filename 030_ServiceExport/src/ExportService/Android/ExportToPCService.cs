@@ -598,23 +598,23 @@ namespace Service.Export.ExportService.Android
     {
       this.OnExportCategoryEvent(category);
       string exportPath = GetExportPath(category);
-      double num1 = data.Count;
-      double num2 = 0.0;
+      double total = data.Count;
+      double done = 0.0;
       foreach (DownloadModel downloadModel in data)
       {
         this.CheckThread();
         if (!this.IsSkip)
         {
           this.OnExportItemNameEvent(downloadModel.FileName);
-          string str = exportPath.Combine(downloadModel.FileName.GetAvailableFileName()).GetAvailableFilePath();
-          bool insideFolder = IsInFolder(exportPath, str);
+          string targetPath = exportPath.Combine(downloadModel.FileName.GetAvailableFileName()).GetAvailableFilePath();
+          bool insideFolder = IsInFolder(exportPath, targetPath);
           if (insideFolder)
-            AndroidDeviceTool.Instance.DownloadFileByADB(this._deviceNumber, downloadModel.DownloadUrl, str, false);
-          ++num2;
+            AndroidDeviceTool.Instance.DownloadFileByADB(this._deviceNumber, downloadModel.DownloadUrl, targetPath, false);
+          ++done;
           // This progress runs 0-100 for this category alone, not within the overall file and
           // converted-data split.
-          this.OnExportProgressChangedEvent(num2 / num1 * 100.0);
-          if (insideFolder && str.IsExistsFile())
+          this.OnExportProgressChangedEvent(done / total * 100.0);
+          if (insideFolder && targetPath.IsExistsFile())
             ResultDataManager.Instance.AddSuccessCount(1.0);
           else
             ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Source, downloadModel.Data);

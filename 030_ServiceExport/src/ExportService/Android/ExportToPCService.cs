@@ -153,7 +153,7 @@ namespace Service.Export.ExportService.Android
         case DataCategory.Videos:
         case DataCategory.Audio:
         case DataCategory.Music:
-          data.Value.ForEach((Action<object>) (p =>
+          data.Value.ForEach(p =>
           {
             IMBMedia imbMedia = (IMBMedia) p;
             downloadModelList.Add(new DownloadModel()
@@ -164,14 +164,14 @@ namespace Service.Export.ExportService.Android
               FileSize = (long) imbMedia.MSize,
               Data = p
             });
-          }));
+          });
           break;
         case DataCategory.Books:
         case DataCategory.Documents:
         case DataCategory.SOCIAL_WhatsAppDocument:
         case DataCategory.SOCIAL_LineDocument:
         case DataCategory.SOCIAL_KakaoTalkDocument:
-          data.Value.ForEach((Action<object>) (p =>
+          data.Value.ForEach(p =>
           {
             IMBDocument imbDocument = (IMBDocument) p;
             downloadModelList.Add(new DownloadModel()
@@ -182,11 +182,11 @@ namespace Service.Export.ExportService.Android
               FileSize = (long) imbDocument.DFileSize,
               Data = p
             });
-          }));
+          });
           break;
         case DataCategory.App:
         case DataCategory.Apps:
-          data.Value.ForEach((Action<object>) (p =>
+          data.Value.ForEach(p =>
           {
             IMBApp imbApp = (IMBApp) p;
             downloadModelList.Add(new DownloadModel()
@@ -198,12 +198,12 @@ namespace Service.Export.ExportService.Android
               Data = p,
               IsApp = true
             });
-          }));
+          });
           break;
         case DataCategory.LocalPhoto:
         case DataCategory.Photo:
         case DataCategory.SOCIAL_WhatsAppPhotoVideo:
-          data.Value.ForEach((Action<object>) (p =>
+          data.Value.ForEach(p =>
           {
             IMBAlbum imbAlbum = (IMBAlbum) p;
             DownloadModel downloadModel = new DownloadModel()
@@ -220,12 +220,12 @@ namespace Service.Export.ExportService.Android
                 FileName = photo.PName,
                 DownloadUrl = photo.PDownloadUrl,
                 FileSize = (long) photo.PSize,
-                Data = (object) photo
+                Data = photo
               });
-          }));
+          });
           break;
         case DataCategory.SOCIAL_WhatsAppMessagePicture:
-          data.Value.ForEach((Action<object>) (p =>
+          data.Value.ForEach(p =>
           {
             IMBSMSChat.Types.Message message = (IMBSMSChat.Types.Message) p;
             // Each message contributes one entry per attachment, and a message with no attachments
@@ -254,15 +254,15 @@ namespace Service.Export.ExportService.Android
                 FileName = str,
                 DownloadUrl = attachment.AUrl,
                 FileSize = (long) attachment.ASize,
-                Data = (object) attachment
+                Data = attachment
               };
               downloadModelList.Add(downloadModel);
             }
-          }));
+          });
           break;
         case DataCategory.OtherFiles:
         case DataCategory.Files:
-          data.Value.ForEach((Action<object>) (p =>
+          data.Value.ForEach(p =>
           {
             // Once skipped, the remaining items are dropped without being recorded, unlike the
             // skip handling in ExportFile.
@@ -270,7 +270,7 @@ namespace Service.Export.ExportService.Android
               return;
             IMBFiles im = (IMBFiles) p;
             downloadModelList.Add(this.CreateFileDownloadModel(im));
-          }));
+          });
           break;
       }
       return downloadModelList;
@@ -293,7 +293,7 @@ namespace Service.Export.ExportService.Android
         DownloadUrl = im.FDownloadUrl,
         Category = DataCategory.OtherFiles,
         FileSize = (long) im.FSize,
-        Data = (object) im
+        Data = im
       };
       if (im.FFormat == 1)
         return downloadModel;
@@ -309,7 +309,7 @@ namespace Service.Export.ExportService.Android
         }
       }
       else
-        ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Source, (object) im);
+        ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Source, im);
       return downloadModel;
     }
 
@@ -339,7 +339,7 @@ namespace Service.Export.ExportService.Android
         foreach (DownloadModel file in files)
         {
           if (file.IsAlbum)
-            file.Child.ForEach((Action<DownloadModel>) (p => ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Source, p.Data)));
+            file.Child.ForEach(p => ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Source, p.Data));
           else
             ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Source, file.Data);
         }
@@ -357,7 +357,7 @@ namespace Service.Export.ExportService.Android
             // as skipped.
             downloader?.Stop();
             if (downloadModel.IsAlbum)
-              downloadModel.Child.ForEach((Action<DownloadModel>) (p => ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Skip, p.Data)));
+              downloadModel.Child.ForEach(p => ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Skip, p.Data));
             else
               ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Skip, downloadModel.Data);
           }
@@ -429,7 +429,7 @@ namespace Service.Export.ExportService.Android
               }
               catch (Exception ex)
               {
-                System.Diagnostics.Trace.TraceWarning(string.Format("export <{0}({1})> failed: {2}", (object) downloadModel.Category, (object) downloadModel.FileName, (object) ex.Message));
+                System.Diagnostics.Trace.TraceWarning(string.Format("export <{0}({1})> failed: {2}", downloadModel.Category, downloadModel.FileName, ex.Message));
                 ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.EnsureDirectory, downloadModel.Data, ex);
               }
               // The file's size is counted even when it failed, so byte progress keeps moving
@@ -474,16 +474,16 @@ namespace Service.Export.ExportService.Android
         {
           // On skip, a message model is recorded per chat in its social data rather than as one
           // item.
-          keyValuePair.Value.ForEach((Action<object>) (p =>
+          keyValuePair.Value.ForEach(p =>
           {
             EMessageModel emessageModel = p as EMessageModel;
             if (emessageModel != null)
             {
-              emessageModel.SocialData?.ChatCollection.ForEach((Action<Service.Export.Model.SocailModel.SocialChatModel>) (q => ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Skip, (object) q)));
+              emessageModel.SocialData?.ChatCollection.ForEach(q => ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Skip, q));
               return;
             }
             ResultDataManager.Instance.Record(TransmissionType.Export, EnumTransferResult.Skip, p);
-          }));
+          });
         }
         else
         {

@@ -232,8 +232,8 @@ namespace Service.Export.ExportService.Android
             // contributes nothing.
             foreach (IMBSMSChat.Types.Message.Types.Attachment attachment in message.Attachment)
             {
-              string str = attachment.APartName;
-              string extension = str.GetExtension();
+              string fileName = attachment.APartName;
+              string extension = fileName.GetExtension();
               // When a part name has no extension, one is derived from the content type so the
               // saved file opens. An unrecognised type leaves the name unchanged.
               if (extension.IsNullOrEmpty())
@@ -246,12 +246,12 @@ namespace Service.Export.ExportService.Android
                   extension = ".gif";
                 else if (attachment.ACt.Contains("png"))
                   extension = ".png";
-                str += extension;
+                fileName += extension;
               }
               DownloadModel downloadModel = new DownloadModel()
               {
                 Category = data.Key,
-                FileName = str,
+                FileName = fileName,
                 DownloadUrl = attachment.AUrl,
                 FileSize = (long) attachment.ASize,
                 Data = attachment

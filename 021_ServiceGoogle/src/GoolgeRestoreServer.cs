@@ -1732,26 +1732,25 @@ namespace Service.Google
                 socialCallGroupModel.CallList = socialCallModels;
                 socialCallGroupModel.CallTitle = group.Key;
                 socialCallGroupModel.Title = group.Key;
-                foreach (var temp in group)
+                foreach (var call in group)
                 {
-                    var ca = temp;
                     WACall wACall = new WACall();
-                    if(ca.type ==1)
+                    if(call.type ==1)
                     {
                         wACall.IsIncoming = true;
                     }
-                    if (ca.type == 2)
+                    if (call.type == 2)
                     {
                         wACall.IsIncoming = false;
                     }
-                    if (ca.type == 5)
+                    if (call.type == 5)
                     {
                         wACall.IsMissed = true;
                     }
-                    wACall.PhoneNumber = temp.number;
-                    wACall.Duration = temp.duration;
-                    wACall.FullName = temp.number;
-                    wACall.CallDate = temp.date;
+                    wACall.PhoneNumber = call.number;
+                    wACall.Duration = call.duration;
+                    wACall.FullName = call.number;
+                    wACall.CallDate = call.date;
 
                     socialCallModels.Add(new SocialCallModel(wACall));
                 }

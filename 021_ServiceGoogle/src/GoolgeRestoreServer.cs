@@ -907,7 +907,7 @@ namespace Service.Google
 
                     // Download percent is divided by the list size and halved, so one file maps to
                     // at most 50/count of the category's progress.
-                    double a = Math.Round((double)e.CurrentProgressInPercent, 2) / (double.Parse(Medias.Count.ToString()));
+                    double a = Math.Round(e.CurrentProgressInPercent, 2) / Medias.Count;
 
                     Calculateprogress(media.FileName, a / 2);
                 };

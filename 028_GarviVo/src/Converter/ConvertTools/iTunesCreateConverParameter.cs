@@ -13,21 +13,21 @@ namespace GarviVo.Converter.ConvertTools
 		{
 			MediaFile mediaInfo = this.GetMediaInfo(path);
 			string result = "";
-			string empty;
+			string thumbnailSize;
 			if (isRingtone)
 			{
 				// Ringtones always use low-quality AAC whatever the media type.
-				result = this.CreateConvertParms(MediaFormatEnum.AAC, true, MediaFormatEnum.AAC, QualityTypeEnum.LowQuality, mediaInfo, out empty, isRingtone);
+				result = this.CreateConvertParms(MediaFormatEnum.AAC, true, MediaFormatEnum.AAC, QualityTypeEnum.LowQuality, mediaInfo, out thumbnailSize, isRingtone);
 			}
 			else
 			{
 				switch (mediaType)
 				{
 				case MediaTypeEnum.Audio:
-					result = this.CreateConvertParms(MediaFormatEnum.AAC, true, MediaFormatEnum.AAC, QualityTypeEnum.HighQuality, mediaInfo, out empty, isRingtone);
+					result = this.CreateConvertParms(MediaFormatEnum.AAC, true, MediaFormatEnum.AAC, QualityTypeEnum.HighQuality, mediaInfo, out thumbnailSize, isRingtone);
 					break;
 				case MediaTypeEnum.Video:
-					result = this.CreateConvertParms(MediaFormatEnum.MPEG4, true, MediaFormatEnum.MPEG4, QualityTypeEnum.HighQuality, mediaInfo, out empty, isRingtone);
+					result = this.CreateConvertParms(MediaFormatEnum.MPEG4, true, MediaFormatEnum.MPEG4, QualityTypeEnum.HighQuality, mediaInfo, out thumbnailSize, isRingtone);
 					break;
 				default:
 					result = "";
@@ -43,7 +43,7 @@ namespace GarviVo.Converter.ConvertTools
 		private string CreateConvertParms(MediaFormatEnum ConvertFormat, bool AutoSize, MediaFormatEnum AudioFormat, QualityTypeEnum Quality, MediaFile Media, out string ThumbnailSize, bool isRingtone)
 		{
 			string result = "";
-			string empty = "";
+			string frameSize = "";
 			ThumbnailSize = "";
 			if (isRingtone)
 			{
@@ -55,29 +55,29 @@ namespace GarviVo.Converter.ConvertTools
 				// fits the device.
 				if (AutoSize)
 				{
-					empty = this.CalculateMediaSize(ref Media);
+					frameSize = this.CalculateMediaSize(ref Media);
 				}
 				else if (Media.Width > this.DeviceMediaDisc.VideoMaxWidth || Media.Height > this.DeviceMediaDisc.VideoMaxHeight)
 				{
-					empty = this.CalculateMediaSize(ref Media);
+					frameSize = this.CalculateMediaSize(ref Media);
 				}
 				else
 				{
-					empty = string.Format("{0}x{1}", Media.Width, Media.Height);
+					frameSize = string.Format("{0}x{1}", Media.Width, Media.Height);
 				}
 				if (ConvertFormat == MediaFormatEnum.H264)
 				{
 					// Device bitrate limits are in bits per second; dividing by 1000 gives the "k"
 					// form the encoder parameters use.
-					result = MediaEncoding.CreateParams(string.Format("{0}k", this.DeviceMediaDisc.H264VideoMaxBitrate / 1000L), empty, Media.ConvertStart, Media.ConvertLength, Quality, ConvertFormat, false);
+					result = MediaEncoding.CreateParams(string.Format("{0}k", this.DeviceMediaDisc.H264VideoMaxBitrate / 1000L), frameSize, Media.ConvertStart, Media.ConvertLength, Quality, ConvertFormat, false);
 				}
 				else if (ConvertFormat == MediaFormatEnum.MPEG4)
 				{
-					result = MediaEncoding.CreateParams(string.Format("{0}k", this.DeviceMediaDisc.MPEG4VideoMaxBitrate / 1000L), empty, Media.ConvertStart, Media.ConvertLength, Quality, ConvertFormat, false);
+					result = MediaEncoding.CreateParams(string.Format("{0}k", this.DeviceMediaDisc.MPEG4VideoMaxBitrate / 1000L), frameSize, Media.ConvertStart, Media.ConvertLength, Quality, ConvertFormat, false);
 				}
-				if (empty != "")
+				if (frameSize != "")
 				{
-					ThumbnailSize = empty;
+					ThumbnailSize = frameSize;
 				}
 			}
 			else
@@ -99,13 +99,13 @@ namespace GarviVo.Converter.ConvertTools
 
 		private string CalculateMediaSize(ref MediaFile Media)
 		{
-			string text = "";
-			double num = 0.0;
-			double num2 = 0.0;
-			double num3 = 0.0;
-			double num4 = 0.0;
-			bool flag = true;
-			bool flag2 = false;
+			string frameSize = "";
+			double width = 0.0;
+			double height = 0.0;
+			double widthAR = 0.0;
+			double heightAR = 0.0;
+			bool scaled = true;
+			bool quarterTurn = false;
 			if (!string.IsNullOrEmpty(Media.DAR))
 			{
 				// A displaymatrix entry that does not mention 180 is taken as a quarter turn, so
@@ -113,26 +113,26 @@ namespace GarviVo.Converter.ConvertTools
 				// shape.
 				if (!string.IsNullOrEmpty(Media.RawInfo) && Media.RawInfo.Contains("displaymatrix"))
 				{
-					string text2 = Media.RawInfo.Substring(Media.RawInfo.IndexOf("displaymatrix"));
-					int length = text2.IndexOf("\r\n");
+					string matrixInfo = Media.RawInfo.Substring(Media.RawInfo.IndexOf("displaymatrix"));
+					int length = matrixInfo.IndexOf("\r\n");
 					if (length < 0)
 					{
-						length = text2.Length;
+						length = matrixInfo.Length;
 					}
-					if (!text2.Substring(0, length).Contains("180"))
+					if (!matrixInfo.Substring(0, length).Contains("180"))
 					{
-						flag2 = true;
+						quarterTurn = true;
 					}
 				}
-				string[] array = Media.DAR.Trim().Split(new char[]
+				string[] ar = Media.DAR.Trim().Split(new char[]
 				{
 					':'
 				});
-				if (array.Length == 2)
+				if (ar.Length == 2)
 				{
-					num3 = ((!string.IsNullOrEmpty(array[0])) ? Convert.ToDouble(array[0]) : 0.0);
-					num4 = ((!string.IsNullOrEmpty(array[1])) ? Convert.ToDouble(array[1]) : 0.0);
-					if (num3 != 0.0 && num4 != 0.0)
+					widthAR = ((!string.IsNullOrEmpty(ar[0])) ? Convert.ToDouble(ar[0]) : 0.0);
+					heightAR = ((!string.IsNullOrEmpty(ar[1])) ? Convert.ToDouble(ar[1]) : 0.0);
+					if (widthAR != 0.0 && heightAR != 0.0)
 					{
 						if (Media.Width > this.DeviceMediaDisc.ScreenWidth || Media.Height > this.DeviceMediaDisc.ScreenHeight)
 						{
@@ -140,75 +140,75 @@ namespace GarviVo.Converter.ConvertTools
 							// keeping the source's width-to-height proportion.
 							if (this.DeviceMediaDisc.ScreenWidth < this.DeviceMediaDisc.ScreenHeight)
 							{
-								num = (double)this.DeviceMediaDisc.ScreenWidth;
-								num2 = Math.Floor((double)Media.Height * ((double)this.DeviceMediaDisc.ScreenWidth / (double)Media.Width));
+								width = (double)this.DeviceMediaDisc.ScreenWidth;
+								height = Math.Floor((double)Media.Height * ((double)this.DeviceMediaDisc.ScreenWidth / (double)Media.Width));
 							}
 							else
 							{
-								num2 = (double)this.DeviceMediaDisc.ScreenHeight;
-								num = Math.Floor((double)Media.Width * ((double)this.DeviceMediaDisc.ScreenHeight / (double)Media.Height));
+								height = (double)this.DeviceMediaDisc.ScreenHeight;
+								width = Math.Floor((double)Media.Width * ((double)this.DeviceMediaDisc.ScreenHeight / (double)Media.Height));
 							}
 							// Both bounds are rounded down to multiples of 4 and the other side is
 							// rebuilt from the display aspect ratio. Example: a 16:9 source fitted
 							// to a width of 750 gives 748 wide and floor(748*9/16/4)*4 = 420 high.
-							if (num >= this.DeviceMediaDisc.ScreenWidth)
+							if (width >= this.DeviceMediaDisc.ScreenWidth)
 							{
-								num = Math.Floor((double)this.DeviceMediaDisc.ScreenWidth / 4.0) * 4.0;
-								num2 = Math.Floor(num * (num4 / num3) / 4.0) * 4.0;
+								width = Math.Floor((double)this.DeviceMediaDisc.ScreenWidth / 4.0) * 4.0;
+								height = Math.Floor(width * (heightAR / widthAR) / 4.0) * 4.0;
 							}
-							if (num2 >= this.DeviceMediaDisc.ScreenHeight)
+							if (height >= this.DeviceMediaDisc.ScreenHeight)
 							{
-								num2 = Math.Floor((double)this.DeviceMediaDisc.ScreenHeight / 4.0) * 4.0;
-								num = Math.Floor(num2 * (num3 / num4) / 4.0) * 4.0;
+								height = Math.Floor((double)this.DeviceMediaDisc.ScreenHeight / 4.0) * 4.0;
+								width = Math.Floor(height * (widthAR / heightAR) / 4.0) * 4.0;
 							}
 						}
 						else
 						{
-							flag = false;
+							scaled = false;
 						}
 					}
 					else
 					{
-						flag = false;
+						scaled = false;
 					}
 				}
 				else
 				{
-					flag = false;
+					scaled = false;
 				}
 			}
 			else
 			{
-				flag = false;
+				scaled = false;
 			}
 			// Without a usable aspect ratio, or when the source already fits the screen, the
 			// source size is kept as is.
-			if (!flag)
+			if (!scaled)
 			{
-				num = (double)Media.Width;
-				num2 = (double)Media.Height;
+				width = (double)Media.Width;
+				height = (double)Media.Height;
 			}
 			// A zero side yields an empty size, which the caller then does not pass on as a
 			// thumbnail size.
-			if (num != 0.0 && num2 != 0.0)
+			if (width != 0.0 && height != 0.0)
 			{
-				if (flag2)
+				if (quarterTurn)
 				{
-					text = string.Format("{0}x{1}", num2, num);
+					frameSize = string.Format("{0}x{1}", height, width);
 				}
 				else
 				{
-					text = string.Format("{0}x{1}", num, num2);
+					frameSize = string.Format("{0}x{1}", width, height);
 				}
 			}
-			return text;
+			return frameSize;
 		}
 
 		private MediaFile GetMediaInfo(string mediapath)
 		{
 			MediaInfoTool mediaInfoTool = MediaInfoTool.getInstence();
 			MediaFile mediaFile = null;
-			bool flag = true;
+			bool complete = true;
 			string dAR = "";
 			string sAR = "";
 			MediaTypeEnum mediaTypeEnum = MediaTypeEnum.Unknown;
@@ -225,11 +225,11 @@ namespace GarviVo.Converter.ConvertTools
 			}
 			if (mediaFile == null)
 			{
-				flag = false;
+				complete = false;
 			}
 			else if (mediaFile.MediaType == MediaTypeEnum.Unknown)
 			{
-				flag = false;
+				complete = false;
 			}
 			else if (mediaFile.MediaType == MediaTypeEnum.Video)
 			{
@@ -237,16 +237,16 @@ namespace GarviVo.Converter.ConvertTools
 				// aspect ratio is missing; audio only if both bitrate and sampling rate are zero.
 				if (mediaFile.Width == 0 || mediaFile.Height == 0 || mediaFile.BitRate == 0.0 || mediaFile.SamplingRate == 0L || string.IsNullOrEmpty(dAR) || string.IsNullOrEmpty(sAR))
 				{
-					flag = false;
+					complete = false;
 				}
 			}
 			else if (mediaFile.BitRate == 0.0 && mediaFile.SamplingRate == 0L)
 			{
-				flag = false;
+				complete = false;
 			}
 			// The converter-based probe replaces the first result, but aspect ratios and media
 			// type from the first probe win over its values.
-			if (!flag)
+			if (!complete)
 			{
 				try
 				{

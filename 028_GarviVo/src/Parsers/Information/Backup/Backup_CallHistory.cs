@@ -237,49 +237,49 @@ namespace GarviVo.Parsers.Information.Backup
                         sb.Append("@phone");
 
                         if (!string.IsNullOrWhiteSpace(c.Address))
-                        using (SQLiteCommand command = new SQLiteCommand(sb.ToString(), contactdbConnection))
-                        {
-                            // The address is wrapped in % wildcards. For example, "5551234" also
-                            // matches a stored "+1 555 1234"... only if the characters appear
-                            // contiguously, and it can also match a longer number containing it.
-                            command.Parameters.AddWithValue("@phone", string.Format("%{0}%", c.Address.Trim()));
-                            SQLiteDataReader dr = null;
-                            // A failing query is treated as no match, so that record falls back to
-                            // its address.
-                            try
+                            using (SQLiteCommand command = new SQLiteCommand(sb.ToString(), contactdbConnection))
                             {
-                                dr = command.ExecuteReader();
-                            }
-                            catch
-                            {
-                                dr = null;
-                            }
-                            if (dr != null && dr.Read())
-                            {
-                                string first = (dr["c0First"] != null) ? dr["c0First"].ToString() : "";
-                                string last = (dr["c1last"] != null) ? dr["c1last"].ToString() : "";
-                                string middle = (dr["c2Middle"] != null) ? dr["c2Middle"].ToString() : "";
-
-                                string name = "";
-                                // If either first or last name is present, the name is "first
-                                // last", trimmed so that a single part leaves no stray space. The
-                                // middle name is used only when both are empty.
-                                if (!string.IsNullOrEmpty(first) || !string.IsNullOrEmpty(last))
+                                // The address is wrapped in % wildcards. For example, "5551234" also
+                                // matches a stored "+1 555 1234"... only if the characters appear
+                                // contiguously, and it can also match a longer number containing it.
+                                command.Parameters.AddWithValue("@phone", string.Format("%{0}%", c.Address.Trim()));
+                                SQLiteDataReader dr = null;
+                                // A failing query is treated as no match, so that record falls back to
+                                // its address.
+                                try
                                 {
-                                    name = first + " " + last;
+                                    dr = command.ExecuteReader();
                                 }
-                                else if (!string.IsNullOrEmpty(middle))
+                                catch
                                 {
-                                    name = middle;
+                                    dr = null;
                                 }
+                                if (dr != null && dr.Read())
+                                {
+                                    string first = (dr["c0First"] != null) ? dr["c0First"].ToString() : "";
+                                    string last = (dr["c1last"] != null) ? dr["c1last"].ToString() : "";
+                                    string middle = (dr["c2Middle"] != null) ? dr["c2Middle"].ToString() : "";
 
-                                c.Name = name.Trim();
+                                    string name = "";
+                                    // If either first or last name is present, the name is "first
+                                    // last", trimmed so that a single part leaves no stray space. The
+                                    // middle name is used only when both are empty.
+                                    if (!string.IsNullOrEmpty(first) || !string.IsNullOrEmpty(last))
+                                    {
+                                        name = first + " " + last;
+                                    }
+                                    else if (!string.IsNullOrEmpty(middle))
+                                    {
+                                        name = middle;
+                                    }
+
+                                    c.Name = name.Trim();
+                                }
+                                if (dr != null)
+                                {
+                                    dr.Close();
+                                }
                             }
-                            if (dr != null)
-                            {
-                                dr.Close();
-                            }
-                        }
                         if (string.IsNullOrEmpty(c.Name))
                         {
                             c.Name = c.Address;

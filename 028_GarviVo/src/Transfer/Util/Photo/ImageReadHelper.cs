@@ -28,7 +28,8 @@ namespace GarviVo.Transfer.Util.Photo
                 return CutImage;
             }
             // Only read access is asked for, so a read-only file opens normally; errors here are
-            // outside the try and go straight to the caller. FileShare.ReadWrite lets other handles stay open.
+            // outside the try and go straight to the caller. FileShare.ReadWrite lets other
+            // handles stay open.
             FileStream fs = new FileStream(ImagePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             if (fs != null)
             {

@@ -110,8 +110,7 @@ namespace GarviVo.Util
                     DBPaths.Add(@"/PhotoData/Photos.sqlite-shm", "");
                     DBPaths.Add(@"/PhotoData/Photos.sqlite-wal", "");
                     break;
-                // iTunesCDB adds no paths, so StartExtract returns early on the empty key
-                // list.
+                // iTunesCDB adds no paths, so StartExtract returns early on the empty key list.
                 case ExtractType.iTunesCDB:
                     break;
             }

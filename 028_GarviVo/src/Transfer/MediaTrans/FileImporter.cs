@@ -353,9 +353,8 @@ namespace GarviVo.Transfer.MediaTrans
                 success = false;
                 SysLog.LogMessager.Write(string.Format("StackTrace:{0}---Message:{1}", ex.StackTrace, ex.Message));
             }
-            // Any exception during verify or save deletes every copied
-            // file and reports it as failed. The database changes already made in memory are not
-            // rolled back here.
+            // Any exception during verify or save deletes every copied file and reports it as
+            // failed. The database changes already made in memory are not rolled back here.
             if (!success)
                 ResetImportData(false);
 

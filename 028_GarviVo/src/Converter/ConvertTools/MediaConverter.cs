@@ -833,12 +833,12 @@ namespace GarviVo.Converter.ConvertTools
                                 if (width >= DeviceMediaDisc.ScreenWidth)
                                 {
                                     width = Math.Floor(DeviceMediaDisc.ScreenWidth / 4.0) * 4;
-                                    height = Math.Floor(width * ((double)heightAR / (double)widthAR) / 4.0) * 4;
+                                    height = Math.Floor(width * (heightAR / widthAR) / 4.0) * 4;
                                 }
                                 if (height >= DeviceMediaDisc.ScreenHeight)
                                 {
                                     height = Math.Floor(DeviceMediaDisc.ScreenHeight / 4.0) * 4;
-                                    width = Math.Floor(height * ((double)widthAR / (double)heightAR) / 4.0) * 4;
+                                    width = Math.Floor(height * (widthAR / heightAR) / 4.0) * 4;
                                 }
                             }
                             else

@@ -140,25 +140,25 @@ namespace GarviVo.Converter.ConvertTools
 							// keeping the source's width-to-height proportion.
 							if (this.DeviceMediaDisc.ScreenWidth < this.DeviceMediaDisc.ScreenHeight)
 							{
-								width = (double)this.DeviceMediaDisc.ScreenWidth;
-								height = Math.Floor((double)Media.Height * ((double)this.DeviceMediaDisc.ScreenWidth / (double)Media.Width));
+								width = this.DeviceMediaDisc.ScreenWidth;
+								height = Math.Floor(Media.Height * ((double)this.DeviceMediaDisc.ScreenWidth / Media.Width));
 							}
 							else
 							{
-								height = (double)this.DeviceMediaDisc.ScreenHeight;
-								width = Math.Floor((double)Media.Width * ((double)this.DeviceMediaDisc.ScreenHeight / (double)Media.Height));
+								height = this.DeviceMediaDisc.ScreenHeight;
+								width = Math.Floor(Media.Width * ((double)this.DeviceMediaDisc.ScreenHeight / Media.Height));
 							}
 							// Both bounds are rounded down to multiples of 4 and the other side is
 							// rebuilt from the display aspect ratio. Example: a 16:9 source fitted
 							// to a width of 750 gives 748 wide and floor(748*9/16/4)*4 = 420 high.
 							if (width >= this.DeviceMediaDisc.ScreenWidth)
 							{
-								width = Math.Floor((double)this.DeviceMediaDisc.ScreenWidth / 4.0) * 4.0;
+								width = Math.Floor(this.DeviceMediaDisc.ScreenWidth / 4.0) * 4.0;
 								height = Math.Floor(width * (heightAR / widthAR) / 4.0) * 4.0;
 							}
 							if (height >= this.DeviceMediaDisc.ScreenHeight)
 							{
-								height = Math.Floor((double)this.DeviceMediaDisc.ScreenHeight / 4.0) * 4.0;
+								height = Math.Floor(this.DeviceMediaDisc.ScreenHeight / 4.0) * 4.0;
 								width = Math.Floor(height * (widthAR / heightAR) / 4.0) * 4.0;
 							}
 						}
@@ -185,8 +185,8 @@ namespace GarviVo.Converter.ConvertTools
 			// source size is kept as is.
 			if (!scaled)
 			{
-				width = (double)Media.Width;
-				height = (double)Media.Height;
+				width = Media.Width;
+				height = Media.Height;
 			}
 			// A zero side yields an empty size, which the caller then does not pass on as a
 			// thumbnail size.

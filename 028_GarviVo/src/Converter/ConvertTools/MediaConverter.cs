@@ -595,7 +595,7 @@ namespace GarviVo.Converter.ConvertTools
         private string CreateConvertParms(MediaFormatEnum ConvertFormat, bool AutoSize, MediaFormatEnum AudioFormat, QualityTypeEnum Quality, MediaFile Media, out string ThumbnailSize,bool isRingTone=false)
         {
             string ConvertParms = "";
-            string fileSize = "";
+            string frameSize = "";
             ThumbnailSize = "";
             if (isRingTone)
             {
@@ -604,27 +604,27 @@ namespace GarviVo.Converter.ConvertTools
             else if (Media.MediaType == MediaTypeEnum.Video)
             {
                 if (AutoSize)
-                    fileSize = CalculateMediaSize(ref Media);
+                    frameSize = CalculateMediaSize(ref Media);
                 else
                 {
                     // Without AutoSize, the video is scaled only when it exceeds the device
                     // maximum; otherwise it keeps its own size.
                     if (Media.Width > DeviceMediaDisc.VideoMaxWidth || Media.Height > DeviceMediaDisc.VideoMaxHeight)
                     {
-                        fileSize = CalculateMediaSize(ref Media);
+                        frameSize = CalculateMediaSize(ref Media);
                     }
                     else
                     {
-                        fileSize = string.Format("{0}x{1}", Media.Width, Media.Height);
+                        frameSize = string.Format("{0}x{1}", Media.Width, Media.Height);
                     }
                 }
                 // Bitrate is passed in kbit/s. For example, a maximum of 1500000 becomes "1500k".
                 if (ConvertFormat == MediaFormatEnum.H264)
-                    ConvertParms = MediaEncoding.CreateParams(string.Format("{0}k",DeviceMediaDisc.H264VideoMaxBitrate/1000), fileSize, Media.ConvertStart, Media.ConvertLength, Quality, ConvertFormat);
+                    ConvertParms = MediaEncoding.CreateParams(string.Format("{0}k",DeviceMediaDisc.H264VideoMaxBitrate/1000), frameSize, Media.ConvertStart, Media.ConvertLength, Quality, ConvertFormat);
                 else if (ConvertFormat == MediaFormatEnum.MPEG4)
-                    ConvertParms = MediaEncoding.CreateParams(string.Format("{0}k",DeviceMediaDisc.MPEG4VideoMaxBitrate/1000), fileSize, Media.ConvertStart, Media.ConvertLength, Quality, ConvertFormat);
-                if (fileSize != "")
-                    ThumbnailSize = fileSize;
+                    ConvertParms = MediaEncoding.CreateParams(string.Format("{0}k",DeviceMediaDisc.MPEG4VideoMaxBitrate/1000), frameSize, Media.ConvertStart, Media.ConvertLength, Quality, ConvertFormat);
+                if (frameSize != "")
+                    ThumbnailSize = frameSize;
             }
             else
             {
@@ -795,7 +795,7 @@ namespace GarviVo.Converter.ConvertTools
 
         private string CalculateMediaSize(ref MediaFile Media)
         {
-            string fileSize = "";
+            string frameSize = "";
             Double width = 0;
             Double height = 0;
             Double widthAR = 0;
@@ -870,10 +870,10 @@ namespace GarviVo.Converter.ConvertTools
                 // A zero side yields an empty string, which leaves ThumbnailSize empty in the
                 // caller.
                 if (width != 0 && height != 0)
-                    fileSize = string.Format("{0}x{1}", width, height);
+                    frameSize = string.Format("{0}x{1}", width, height);
 
             }
-            return fileSize;
+            return frameSize;
         }
 
         private long GetTotalDateTime()

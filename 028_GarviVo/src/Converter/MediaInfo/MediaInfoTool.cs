@@ -110,8 +110,8 @@ namespace GarviVo.Converter.MediaInfo
                     fn.MediaType = MediaTypeEnum.Unknown;
                 }
                 //时常
-                string duration = MediaType.Get(StreamKind.General, 0, "Duration");
-                if (!string.IsNullOrEmpty(duration))
+                string value = MediaType.Get(StreamKind.General, 0, "Duration");
+                if (!string.IsNullOrEmpty(value))
                 {
                     try
                     {
@@ -119,13 +119,13 @@ namespace GarviVo.Converter.MediaInfo
                         // and keeps it, so "12345.6" gives about 12.35 s. On a parse failure the
                         // exception is only logged and Duration keeps whatever MediaFile already
                         // held.
-                        if (duration.Contains("."))
+                        if (value.Contains("."))
                         {
-                            fn.Duration = TimeSpan.FromMilliseconds((double)Convert.ToDouble(duration));
+                            fn.Duration = TimeSpan.FromMilliseconds((double)Convert.ToDouble(value));
                         }
                         else
                         {
-                            fn.Duration = TimeSpan.FromMilliseconds((double)Convert.ToInt64(duration));
+                            fn.Duration = TimeSpan.FromMilliseconds((double)Convert.ToInt64(value));
                         }
                     }
                     catch (Exception ex)
@@ -138,22 +138,22 @@ namespace GarviVo.Converter.MediaInfo
                     fn.Duration = TimeSpan.FromMilliseconds(0.0);
                 }
                 //视频度
-                duration = MediaType.Get(StreamKind.Video, 0, "BitRate");
+                value = MediaType.Get(StreamKind.Video, 0, "BitRate");
                 // Video bit rate divided by 1024 with integer division, so "1500000" becomes 1464.
                 // Text that is not an integer throws out of this method.
-                fn.BitRate = Convert.ToInt64(string.IsNullOrEmpty(duration) ? "0" : duration) / 1024;
+                fn.BitRate = Convert.ToInt64(string.IsNullOrEmpty(value) ? "0" : value) / 1024;
                 //音频格式
                 fn.RawAudioFormat = "";
-                duration = MediaType.Get(StreamKind.Audio, 0, "Format").ToLower();
-                if (!string.IsNullOrEmpty(duration))
+                value = MediaType.Get(StreamKind.Audio, 0, "Format").ToLower();
+                if (!string.IsNullOrEmpty(value))
                 {
                     // The "mp" test runs first, so any format containing "mp" maps to MP before
                     // the AAC tests are reached.
-                    if (duration.Contains("mp"))
+                    if (value.Contains("mp"))
                     {
                         fn.AudioFormat = MediaFormatEnum.MP;
                     }
-                    else if (duration.Contains("acc") || duration.Contains("aac"))
+                    else if (value.Contains("acc") || value.Contains("aac"))
                     {
                         fn.AudioFormat = MediaFormatEnum.AAC;
                     }
@@ -170,16 +170,16 @@ namespace GarviVo.Converter.MediaInfo
                 //视频格式
 
                 fn.RawVideoFormat = "";
-                duration = MediaType.Get(StreamKind.Video, 0, "Format");
-                if (!string.IsNullOrEmpty(duration))
+                value = MediaType.Get(StreamKind.Video, 0, "Format");
+                if (!string.IsNullOrEmpty(value))
                 {
                     // Unlike the audio format, this text is not lower-cased, so these matches are
                     // case-sensitive.
-                    if (duration.Contains("h264"))
+                    if (value.Contains("h264"))
                     {
                         fn.VideoFormat = MediaFormatEnum.H264;
                     }
-                    else if (duration.Contains("mpeg4"))
+                    else if (value.Contains("mpeg4"))
                     {
                         fn.VideoFormat = MediaFormatEnum.MPEG4;
                     }
@@ -193,35 +193,35 @@ namespace GarviVo.Converter.MediaInfo
                     fn.VideoFormat = MediaFormatEnum.Unknown;
                 }
                 //视频宽度
-                duration = MediaType.Get(StreamKind.Video, 0, "Width");
-                fn.Width = Convert.ToInt32(string.IsNullOrEmpty(duration) ? "0" : duration);
+                value = MediaType.Get(StreamKind.Video, 0, "Width");
+                fn.Width = Convert.ToInt32(string.IsNullOrEmpty(value) ? "0" : value);
                 //视频高度
-                duration = MediaType.Get(StreamKind.Video, 0, "Height");
-                fn.Height = Convert.ToInt32(string.IsNullOrEmpty(duration) ? "0" : duration);
+                value = MediaType.Get(StreamKind.Video, 0, "Height");
+                fn.Height = Convert.ToInt32(string.IsNullOrEmpty(value) ? "0" : value);
                 //视频帧率
-                duration = MediaType.Get(StreamKind.Video, 0, "FrameRate");
-                fn.FrameRate = Convert.ToDouble(string.IsNullOrEmpty(duration) ? "0" : duration);
+                value = MediaType.Get(StreamKind.Video, 0, "FrameRate");
+                fn.FrameRate = Convert.ToDouble(string.IsNullOrEmpty(value) ? "0" : value);
                 //视频总帧数
-                duration = MediaType.Get(StreamKind.Video, 0, "FrameCount");
-                fn.TotalFrames = Convert.ToInt64(string.IsNullOrEmpty(duration) ? "0" : duration);
+                value = MediaType.Get(StreamKind.Video, 0, "FrameCount");
+                fn.TotalFrames = Convert.ToInt64(string.IsNullOrEmpty(value) ? "0" : value);
                 //音频比特率 audioBitrate
-                duration = MediaType.Get(StreamKind.Audio, 0, "BitRate");
-                fn.AudioBitRate = Convert.ToDouble(string.IsNullOrEmpty(duration) ? "0" : duration);
+                value = MediaType.Get(StreamKind.Audio, 0, "BitRate");
+                fn.AudioBitRate = Convert.ToDouble(string.IsNullOrEmpty(value) ? "0" : value);
                 //视频比特率 videoBitrate
-                duration = MediaType.Get(StreamKind.Video, 0, "BitRate");
-                fn.VideoBitRate = Convert.ToDouble(string.IsNullOrEmpty(duration) ? "0" : duration);
+                value = MediaType.Get(StreamKind.Video, 0, "BitRate");
+                fn.VideoBitRate = Convert.ToDouble(string.IsNullOrEmpty(value) ? "0" : value);
                 
                 //视频 Ratation
-                duration = MediaType.Get(StreamKind.Video, 0, "Rotation");
-                fn.VideoRatation = duration;//视频Ratation
-                duration = MediaType.Get(StreamKind.Audio, 0, "SamplingRate");
+                value = MediaType.Get(StreamKind.Video, 0, "Rotation");
+                fn.VideoRatation = value;//视频Ratation
+                value = MediaType.Get(StreamKind.Audio, 0, "SamplingRate");
                 //匹配并获得数字
 
                 Regex regex = new Regex(@"(\d)*", RegexOptions.Compiled);
                 // The pattern also yields empty matches between digit runs, so the first non-empty
                 // run of digits becomes the rate. For example, "48000" gives 48000 and "44.1"
                 // gives 44. A run too large for Int64 is skipped and the next run is tried.
-                MatchCollection mc = regex.Matches(duration);
+                MatchCollection mc = regex.Matches(value);
                 if (mc != null && mc.Count > 0)
                 {
                     foreach (Match m in mc)
@@ -246,20 +246,20 @@ namespace GarviVo.Converter.MediaInfo
                     fn.SamplingRate = 44100;
                 }
 
-                duration = MediaType.Get(StreamKind.Video, 0, "PixelAspectRatio");
-                if (!string.IsNullOrEmpty(duration))
+                value = MediaType.Get(StreamKind.Video, 0, "PixelAspectRatio");
+                if (!string.IsNullOrEmpty(value))
                 {
                     // The ratio text is written against 1, so "1.778" becomes "1.778:1".
-                    fn.SAR = string.Format("{0}:{1}", duration, 1);
+                    fn.SAR = string.Format("{0}:{1}", value, 1);
                 }
                 else
                 {
                     fn.SAR = "";
                 }
-                duration = MediaType.Get(StreamKind.Video, 0, "DisplayAspectRatio");
-                if (!string.IsNullOrEmpty(duration))
+                value = MediaType.Get(StreamKind.Video, 0, "DisplayAspectRatio");
+                if (!string.IsNullOrEmpty(value))
                 {
-                    fn.DAR = string.Format("{0}:{1}", duration, 1);
+                    fn.DAR = string.Format("{0}:{1}", value, 1);
                 }
                 else
                 {
@@ -268,10 +268,10 @@ namespace GarviVo.Converter.MediaInfo
 
                 if (string.IsNullOrEmpty(fn.DAR))
                 {
-                    duration = MediaType.Get(StreamKind.Image, 0, ":Height");
-                    if (!string.IsNullOrEmpty(duration))
+                    value = MediaType.Get(StreamKind.Image, 0, ":Height");
+                    if (!string.IsNullOrEmpty(value))
                     {
-                        fn.DAR = string.Format("{0}:{1}", duration, 1);
+                        fn.DAR = string.Format("{0}:{1}", value, 1);
                     }
                     else
                     {

@@ -121,7 +121,7 @@ namespace GarviVo.Converter.MediaInfo
                         // held.
                         if (value.Contains("."))
                         {
-                            fn.Duration = TimeSpan.FromMilliseconds((double)Convert.ToDouble(value));
+                            fn.Duration = TimeSpan.FromMilliseconds(Convert.ToDouble(value));
                         }
                         else
                         {

@@ -32,15 +32,19 @@ namespace Backup.Tests
                     BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (1, 3024, 4032, 0, 3, 600000000.5, 600000100, 0, 0, 'DCIM/100APPLE', 'IMG_0001.JPG')");
                     BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (2, 720, 1280, 1, 2, 600000200, 600000300, 0, 1, 'DCIM/100APPLE', 'IMG_0002.MOV')");
                     BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (3, 10, 10, 0, 7, 600000400, 600000400, 0, 0, 'DCIM/100APPLE', 'IMG_0003.PNG')");
+                    // A photo without its sizes and trash state, and a video of 3 GB.
+                    BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (4, NULL, NULL, 0, 3, 600000500, 600000500, 0, NULL, 'DCIM/100APPLE', 'IMG_0004.JPG')");
+                    BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (5, 1080, 1920, 1, 3, 600000600, 600000600, 0, 0, 'DCIM/100APPLE', 'IMG_0005.MOV')");
                     BackupFolder.Execute(photos, "INSERT INTO ZADDITIONALASSETATTRIBUTES VALUES (1, 1, 5, 'IMG_0001.JPG')");
                     BackupFolder.Execute(photos, "INSERT INTO ZADDITIONALASSETATTRIBUTES VALUES (2, 2, 900, 'IMG_0002.MOV')");
+                    BackupFolder.Execute(photos, "INSERT INTO ZADDITIONALASSETATTRIBUTES VALUES (3, 5, 3000000000, 'IMG_0005.MOV')");
                 }
 
                 var dal = new PhotoDataDAL(new Version(15, 0), backup.Path);
                 Assert.True(dal.InitNormalDataBase(backup.Path));
                 Assert.True(dal.QueryDataBaseData());
 
-                Assert.Equal(2, dal.PhotoItemList.Count);
+                Assert.Equal(4, dal.PhotoItemList.Count);
                 PhotoModel photo = dal.PhotoItemList.Single(p => p.Zpk == 1);
                 Assert.Equal("/DCIM/100APPLE/IMG_0001.JPG", photo.Path);
                 Assert.Equal(PhotoType.CameroRoll, photo.Type);
@@ -55,34 +59,8 @@ namespace Backup.Tests
                 Assert.True(video.IsVideo);
                 Assert.True(video.IsDeletedPhoto);
                 Assert.True(string.IsNullOrEmpty(video.BackupPath));
-            }
-        }
-
-        [Fact]
-        public void PhotosWithoutSizesOrOfSeveralGigabytesAreReadWithTheRest()
-        {
-            using (var backup = new BackupFolder())
-            {
-                backup.WriteManifestPlist(false, null);
-                backup.WriteManifestDb((CameraRoll, PhotosDb, null), ("HomeDomain", "Library/SMS/sms.db", new byte[] { 1 }));
-                using (var photos = BackupFolder.Open(backup.StoredFile(BackupFolder.Key(CameraRoll, PhotosDb))))
-                {
-                    BackupFolder.Execute(photos, "CREATE TABLE ZASSET (Z_PK INTEGER PRIMARY KEY, ZHEIGHT INTEGER, ZWIDTH INTEGER, ZKIND INTEGER, ZSAVEDASSETTYPE INTEGER, ZDATECREATED REAL, ZMODIFICATIONDATE REAL, ZKINDSUBTYPE INTEGER, ZTRASHEDSTATE INTEGER, ZDIRECTORY TEXT, ZFILENAME TEXT)");
-                    BackupFolder.Execute(photos, "CREATE TABLE ZADDITIONALASSETATTRIBUTES (Z_PK INTEGER PRIMARY KEY, ZASSET INTEGER, ZORIGINALFILESIZE INTEGER, ZORIGINALFILENAME TEXT)");
-                    BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (1, NULL, NULL, 0, 3, 600000000, 600000000, 0, NULL, 'DCIM/100APPLE', 'IMG_0001.JPG')");
-                    BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (2, 1080, 1920, 1, 3, 600000100, 600000100, 0, 0, 'DCIM/100APPLE', 'IMG_0002.MOV')");
-                    BackupFolder.Execute(photos, "INSERT INTO ZASSET VALUES (3, 10, 10, 0, 3, 600000200, 600000200, 0, 0, 'DCIM/100APPLE', 'IMG_0003.JPG')");
-                    BackupFolder.Execute(photos, "INSERT INTO ZADDITIONALASSETATTRIBUTES VALUES (1, 2, 3000000000, 'IMG_0002.MOV')");
-                }
-
-                var dal = new PhotoDataDAL(new Version(15, 0), backup.Path);
-                Assert.True(dal.InitNormalDataBase(backup.Path));
-                Assert.True(dal.QueryDataBaseData());
-
-                // A photo without its size and a long video do not end the scan.
-                Assert.Equal(new[] { 1, 2, 3 }, dal.PhotoItemList.Select(p => p.Zpk).OrderBy(p => p).ToArray());
-                Assert.Equal(0, dal.PhotoItemList.Single(p => p.Zpk == 1).Height);
-                Assert.True(dal.PhotoItemList.Single(p => p.Zpk == 2).IsVideo);
+                Assert.Equal(0, dal.PhotoItemList.Single(p => p.Zpk == 4).Height);
+                Assert.Equal(int.MaxValue, dal.PhotoItemList.Single(p => p.Zpk == 5).FileSize);
             }
         }
 

@@ -187,6 +187,8 @@ namespace IPhone.Tests
                     device.File("Books/a.epub/META-INF/container.xml", "<container/>");
                     AppleDevice apple = Connect(device);
                     string zip = Path.Combine(pc.Path, "a.epub");
+                    // A larger file of that name is already there.
+                    File.WriteAllBytes(zip, new byte[200000]);
 
                     apple.ExportBook("/Books/a.epub", zip, 32);
 
@@ -194,33 +196,6 @@ namespace IPhone.Tests
                     {
                         Assert.Equal(new[] { "META-INF/container.xml", "mimetype" },
                             archive.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
-                    }
-                }
-                finally
-                {
-                    Detach(device);
-                }
-            }
-        }
-
-        [Fact]
-        public void ABookExportedOverALargerFileGivesAWholeArchive()
-        {
-            TempFolder device = new TempFolder();
-            using (TempFolder pc = new TempFolder())
-            {
-                try
-                {
-                    device.File("Books/a.epub/mimetype", "application/epub+zip");
-                    AppleDevice apple = Connect(device);
-                    string zip = Path.Combine(pc.Path, "a.epub");
-                    File.WriteAllBytes(zip, new byte[200000]);
-
-                    apple.ExportBook("/Books/a.epub", zip, 20);
-
-                    using (var archive = new ICSharpCode.SharpZipLib.Zip.ZipFile(zip))
-                    {
-                        Assert.Equal(new[] { "mimetype" }, archive.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().Select(e => e.Name));
                     }
                 }
                 finally

@@ -150,44 +150,50 @@ namespace Service.Apple
             }
 
             this._isLoadingDeviceData = true;
-            this.tasks1.Clear();
-            // Cancels any earlier device load before a new token replaces it; the old token is
-            // still cancelled, so work started with it stops.
-            this.CancellationByDevice?.Cancel();
-            this.CancellationByDevice = new CancellationTokenSource();
+            try
+            {
+                this.tasks1.Clear();
+                // Cancels any earlier device load before a new token replaces it; the old token is
+                // still cancelled, so work started with it stops.
+                this.CancellationByDevice?.Cancel();
+                this.CancellationByDevice = new CancellationTokenSource();
 
-            t = this.LoadMedia();
-            this.tasks1.Add(DataCategory.Music, t);
-            this.tasks1.Add(DataCategory.Videos, t);
-            this.tasks1.Add(DataCategory.Podcast, t);
-            this.tasks1.Add(DataCategory.Audiobook, t);
-            this.tasks1.Add(DataCategory.TVShow, t);
-            this.tasks1.Add(DataCategory.ITUNESU, t);
-            // If the token is cancelled, Wait throws OperationCanceledException and
-            // _isLoadingDeviceData stays true, so later calls return early.
-            t.Wait(this.CancellationByDevice.Token);
+                t = this.LoadMedia();
+                this.tasks1.Add(DataCategory.Music, t);
+                this.tasks1.Add(DataCategory.Videos, t);
+                this.tasks1.Add(DataCategory.Podcast, t);
+                this.tasks1.Add(DataCategory.Audiobook, t);
+                this.tasks1.Add(DataCategory.TVShow, t);
+                this.tasks1.Add(DataCategory.ITUNESU, t);
+                // If the token is cancelled, Wait throws OperationCanceledException; the flag is
+                // still cleared below, so a later call loads again.
+                t.Wait(this.CancellationByDevice.Token);
 
-            t = this.LoadPhoto();
-            this.tasks1.Add(DataCategory.Photos, t);
-            t.Wait(this.CancellationByDevice.Token);
+                t = this.LoadPhoto();
+                this.tasks1.Add(DataCategory.Photos, t);
+                t.Wait(this.CancellationByDevice.Token);
 
-            t = this.LoadiBook();
-            this.tasks1.Add(DataCategory.Books, t);
-            t.Wait(this.CancellationByDevice.Token);
+                t = this.LoadiBook();
+                this.tasks1.Add(DataCategory.Books, t);
+                t.Wait(this.CancellationByDevice.Token);
 
-            t = this.LoadContact();
-            this.tasks1.Add(DataCategory.Contacts, t);
-            t.Wait(this.CancellationByDevice.Token);
+                t = this.LoadContact();
+                this.tasks1.Add(DataCategory.Contacts, t);
+                t.Wait(this.CancellationByDevice.Token);
 
-            t = this.LoadCalender();
-            this.tasks1.Add(DataCategory.Calender, t);
-            t.Wait(this.CancellationByDevice.Token);
+                t = this.LoadCalender();
+                this.tasks1.Add(DataCategory.Calender, t);
+                t.Wait(this.CancellationByDevice.Token);
 
-            // Runs only once all five Wait calls have returned.
-            await Task.Delay(10);
+                // Runs only once all five Wait calls have returned.
+                await Task.Delay(10);
 
-            this._isQuickDataLoaded = true;
-            this._isLoadingDeviceData = false;
+                this._isQuickDataLoaded = true;
+            }
+            finally
+            {
+                this._isLoadingDeviceData = false;
+            }
         }
 
         /// <summary>
@@ -258,22 +264,28 @@ namespace Service.Apple
             }
 
             this._isLoadingBackupData = true;
-            this.CancellationByBackup?.Cancel();
-            this.CancellationByBackup = new CancellationTokenSource();
+            try
+            {
+                this.CancellationByBackup?.Cancel();
+                this.CancellationByBackup = new CancellationTokenSource();
 
-            t = this.LoadCallHistory();
-            // The indexer replaces the entry, unlike Add in the device path, so a stale entry from
-            // an earlier load is overwritten.
-            this.tasks2[DataCategory.CallLogs] = t;
-            t.Wait(this.CancellationByBackup.Token);
+                t = this.LoadCallHistory();
+                // The indexer replaces the entry, unlike Add in the device path, so a stale entry from
+                // an earlier load is overwritten.
+                this.tasks2[DataCategory.CallLogs] = t;
+                t.Wait(this.CancellationByBackup.Token);
 
-            t = this.LoadMessage();
-            this.tasks2[DataCategory.SMS] = t;
-            t.Wait(this.CancellationByBackup.Token);
+                t = this.LoadMessage();
+                this.tasks2[DataCategory.SMS] = t;
+                t.Wait(this.CancellationByBackup.Token);
 
-            await Task.Delay(10);
-            _isBackupDataLoaded = true;
-            this._isLoadingBackupData = false;
+                await Task.Delay(10);
+                _isBackupDataLoaded = true;
+            }
+            finally
+            {
+                this._isLoadingBackupData = false;
+            }
         }
 
         private async Task LoadCalender()

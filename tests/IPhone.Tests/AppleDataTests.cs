@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using IPhoneConnector;
+using Project.Enums.Data;
 using Service.Apple;
 using Xunit;
 
@@ -141,7 +144,15 @@ namespace IPhone.Tests
                 device.File("Books/a.epub/mimetype", "application/epub+zip");
                 AppleDevice apple = Connect(device);
 
-                apple.Data.LoadFromDeviceAsync(false).Wait();
+                // The first load is stopped once the media are read; a refresh then loads again.
+                ManualResetEventSlim stopped = new ManualResetEventSlim();
+                Action<DataCategory> stop = c => { if (c == DataCategory.Music) { apple.Data.CancellationByDevice.Cancel(); stopped.Wait(5000); } };
+                apple.Data.EventSignleItemCompleted += stop;
+                Task first = apple.Data.LoadFromDeviceAsync(false);
+                apple.Data.EventSignleItemCompleted -= stop;
+                stopped.Set();
+                Assert.True(first.IsCanceled);
+                apple.Data.LoadFromDeviceAsync(true).Wait();
 
                 Assert.Equal(new[] { "Fiction" }, apple.Data.DBook.Select(t => t.Genre));
             }

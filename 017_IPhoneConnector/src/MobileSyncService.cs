@@ -290,6 +290,10 @@ namespace IPhoneConnector
                         }
                     }
                 }
+                else
+                {
+                    return null;
+                }
             } while (!endFlag);
 
             candidate = PListReadWrite.writeXml(new List<object>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using IPhoneConnector;
 using Xunit;
 
@@ -33,6 +34,22 @@ namespace IPhone.Tests
                 Assert.False(phone.CopyFileFromDevice("/Books/missing.epub", Path.Combine(pc.Path, "x")));
                 Assert.Null(phone.GetFileInfo("/Books/missing.epub"));
             }
+        }
+
+        [Fact]
+        public void AnInsertSessionEndsWhenTheIPhoneIsUnplugged()
+        {
+            MobileSyncService sync = new MobileSyncService();
+            using (TempFolder device = new TempFolder())
+            {
+                sync.InitSyncService(device.Attach("12.4"));
+                sync.StartMobileSyncService();
+                Assert.True(sync.MobileSyncStatus);
+            }
+
+            Task<List<object>> insert = Task.Run(() => sync.StartInsertSessionWithDomain("com.apple.Contacts", "anchor"));
+            Assert.True(insert.Wait(10000));
+            Assert.Null(insert.Result);
         }
     }
 }

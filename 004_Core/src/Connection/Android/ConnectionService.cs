@@ -262,17 +262,17 @@ namespace Core.Connection.Android
         }
 
         /// <summary>
-        /// Leaves port one past the first free value, because the increment happens after each
-        /// check; e.g. 8000 free ends with port 8001.
+        /// Leaves port at the first free value from port on; e.g. 8000 free leaves it at 8000.
         /// </summary>
         internal static void CheckPort(ref int port)
         {
             do
             {
-                if (IsPortAbailable(port++))
+                if (IsPortAbailable(port))
                 {
                     break;
                 }
+                port++;
             } while (true);
         }
 

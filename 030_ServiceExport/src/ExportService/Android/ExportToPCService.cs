@@ -441,8 +441,8 @@ namespace Service.Export.ExportService.Android
               this.OnExportProgressChangedEvent(this.downloadedCount / this.totalCount * 100.0 * (1.0 - this.otherDataProgressProportion));
           }
         }
-        // A category folder left empty after the export is removed.
-        if (!Directory.Exists(path1) || Directory.GetFiles(path1).Length != 0)
+        // A category folder left with no file, in it or in its subfolders, after the export is removed.
+        if (!Directory.Exists(path1) || Directory.GetFiles(path1, "*", SearchOption.AllDirectories).Length != 0)
           return;
         DirectoryTool.DeleteFolder(path1);
       }

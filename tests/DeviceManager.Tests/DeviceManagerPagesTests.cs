@@ -507,7 +507,9 @@ namespace DeviceManager.Tests
             File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Documents", "a.txt"), "alpha");
             File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Documents", "b.txt"), "beta");
             Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "Music", "Live"));
+            Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "Music", "Studio"));
             File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Music", "Live", "c.txt"), "live");
+            File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Music", "Studio", "d.txt"), "studio");
             File.WriteAllText(Path.Combine(_folder, "pc", "notes.txt"), "notes");
             using (await Connect("EMUDMFILES"))
             {
@@ -517,11 +519,12 @@ namespace DeviceManager.Tests
                 Assert.True(TransferFiles("EMUDMFILES", documents.Child[0].OriginalData, documents.Child[1].OriginalData, null));
                 Assert.Equal(new[] { "alpha", "beta" }, Directory.GetFiles(ExportBase.ExportPath, "*.txt", SearchOption.AllDirectories).OrderBy(f => f).Select(File.ReadAllText));
                 Assert.Equal("alpha", File.ReadAllText(Path.Combine(ExportBase.ExportPath, "Device_MainPage_Files_Title", "a.txt")));
-                // A folder that holds only a folder keeps it.
+                // A folder that holds only folders keeps each of them, side by side.
                 var top = new DataCategoryBase(DataCategory.Files, false, false);
                 new AndroidDataService("EMUDMFILES").FQuery(top, "/storage/emulated/0");
                 Assert.True(TransferFiles("EMUDMFILES", top.Child.Cast<DataFiles>().Single(f => f.FileName == "Music").OriginalData, null, null));
                 Assert.Equal("live", File.ReadAllText(Path.Combine(ExportBase.ExportPath, "Device_MainPage_Files_Title", "Music", "Live", "c.txt")));
+                Assert.Equal("studio", File.ReadAllText(Path.Combine(ExportBase.ExportPath, "Device_MainPage_Files_Title", "Music", "Studio", "d.txt")));
                 Assert.True(TransferFiles("EMUDMFILES", Path.Combine(_folder, "pc", "notes.txt"), null, "/storage/emulated/0/Download/"));
 
                 Assert.Equal("notes", File.ReadAllText(Path.Combine(_folder, "phone", "sdcard", "Download", "notes.txt")));

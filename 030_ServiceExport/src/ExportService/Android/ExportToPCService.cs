@@ -381,15 +381,16 @@ namespace Service.Export.ExportService.Android
             if (downloadModel.IsAlbum)
             {
               // The album subfolder is used only if it resolves inside the parent, so a name
-              // containing ".." or a rooted path cannot redirect output. path1 is reused by the
-              // following siblings in this call.
+              // containing ".." or a rooted path cannot redirect output. path1 stays the parent for
+              // the following siblings in this call.
+              string albumFolder = path1;
               if (!string.IsNullOrEmpty(downloadModel.AlbumName))
               {
                 string albumPath = System.IO.Path.Combine(path1, downloadModel.AlbumName);
                 if (IsInFolder(path1, albumPath))
-                  path1 = albumPath;
+                  albumFolder = albumPath;
               }
-              this.ExportFile(downloadModel.Child, path1);
+              this.ExportFile(downloadModel.Child, albumFolder);
             }
             else
             {

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using System.Xml;
 using Utilities.Plist;
 
 namespace Project.Shell.Utilities
@@ -420,7 +421,7 @@ namespace Project.Shell.Utilities
 
             tempPath = Path.Combine(this.tempPath, Guid.NewGuid().ToString("N")+".xaml");
             string svg = DownloadFile(activity.TitleURL,tempPath);
-            if (!string.IsNullOrEmpty(svg) && File.Exists(svg))
+            if (!string.IsNullOrEmpty(svg) && File.Exists(svg) && IsDrawingMarkup(svg))
             {
                 try
                 {
@@ -441,6 +442,38 @@ namespace Project.Shell.Utilities
                 {
                 }
             } 
+        }
+
+        // The title is loaded only when its markup is a resource dictionary of drawing types
+        // (System.Windows.Media) with plain values, so a downloaded file makes no other object.
+        private bool IsDrawingMarkup(string path)
+        {
+            try
+            {
+                bool root = true;
+                using (XmlReader reader = XmlReader.Create(path))
+                {
+                    while (reader.Read())
+                    {
+                        if (reader.NodeType != XmlNodeType.Element) { continue; }
+                        if (reader.NamespaceURI != "http://schemas.microsoft.com/winfx/2006/xaml/presentation") { return false; }
+                        string type = reader.LocalName.Split('.')[0];
+                        if (root ? reader.LocalName != "ResourceDictionary" : typeof(DrawingImage).Assembly.GetType("System.Windows.Media." + type) == null) { return false; }
+                        root = false;
+                        while (reader.MoveToNextAttribute())
+                        {
+                            if (reader.Value.TrimStart().StartsWith("{")) { return false; }
+                            if (reader.NamespaceURI == "" || reader.NamespaceURI == "http://www.w3.org/2000/xmlns/") { continue; }
+                            if (reader.NamespaceURI != "http://schemas.microsoft.com/winfx/2006/xaml" || reader.LocalName != "Key") { return false; }
+                        }
+                    }
+                }
+                return !root;
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
         }
 
         private string DownloadFile(string url,string savePath)

@@ -128,7 +128,11 @@ namespace DeviceManager.Tests
                 };
                 Assert.True(service.UpdateHeader(contact, new byte[] { 0xFF, 0xD8, 7 }, out _));
                 Assert.True(service.CreateData(new List<DataItemBase> { contact }, DataCategory.Contact));
-                var dentist = new DataCalendar { Title = "Dentist", CalendarId = 3, IsNewAdd = true, StartDateTime = new DateTime(2026, 5, 5, 14, 0, 0), EndDateTime = new DateTime(2026, 5, 5, 15, 0, 0) };
+                var dentist = new DataCalendar { Title = "Dentist", CalendarId = 3, IsNewAdd = true, StartDateTime = new DateTime(2026, 5, 5, 14, 0, 0), EndDateTime = new DateTime(2026, 5, 6, 15, 0, 0) };
+                // The end's date picked onto the start's day (at midnight) moves the end time up to
+                // the start's, which the page's save joins with that date.
+                dentist.EndDateTime = new DateTime(2026, 5, 5);
+                dentist.EndDateTime = dentist.EndTime;
                 Assert.True(service.CreateData(new List<DataItemBase> { dentist }, DataCategory.Calendar));
                 Assert.True(service.CreatePhotoAlbum("Trips"));
 
@@ -139,6 +143,7 @@ namespace DeviceManager.Tests
                 var saveEvent = JArray.Parse(File.ReadAllText(FolderFile("calendar.json"))).Single()["events"].Single();
                 Assert.Equal("Dentist", (string)saveEvent["title"]);
                 Assert.Equal(new DateTimeOffset(new DateTime(2026, 5, 5, 14, 0, 0)).ToUnixTimeMilliseconds(), (long)saveEvent["start"]);
+                Assert.Equal(new DateTimeOffset(new DateTime(2026, 5, 5, 14, 0, 0)).ToUnixTimeMilliseconds(), (long)saveEvent["end"]);
                 Assert.True(Directory.Exists(Path.Combine(_folder, "sdcard", "Trips")));
             }
         }

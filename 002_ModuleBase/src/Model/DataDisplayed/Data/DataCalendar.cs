@@ -78,10 +78,8 @@ namespace Module.Base.Model.DataDisplayed.Data
             set
             {
                 this.EndDateTimeString = value.HasValue ? value.Value.ToString("MM-dd-yyyy HH:mm:ss") : null;
-                // Same order as StartDateTime: the Compare this triggers reads the previous
-                // EndDateTime date.
-                this.EndTime = value;
                 SetProperty(ref this.endDateTime, value);
+                this.EndTime = value;
 
             }
         }

@@ -128,6 +128,9 @@ namespace DeviceManager.Tests
                 };
                 Assert.True(service.UpdateHeader(contact, new byte[] { 0xFF, 0xD8, 7 }, out _));
                 Assert.True(service.CreateData(new List<DataItemBase> { contact }, DataCategory.Contact));
+                // A start set onto the end's day, later than the end (the page sets a new event's end
+                // first), moves the end time to an hour after the start.
+                Assert.Equal(new DateTime(2026, 5, 5, 15, 0, 0), new DataCalendar { EndDateTime = new DateTime(2026, 5, 5, 13, 0, 0), StartDateTime = new DateTime(2026, 5, 5, 14, 0, 0) }.EndTime);
                 var dentist = new DataCalendar { Title = "Dentist", CalendarId = 3, IsNewAdd = true, StartDateTime = new DateTime(2026, 5, 5, 14, 0, 0), EndDateTime = new DateTime(2026, 5, 6, 15, 0, 0) };
                 // The end's date picked onto the start's day (at midnight) moves the end time up to
                 // the start's, which the page's save joins with that date.

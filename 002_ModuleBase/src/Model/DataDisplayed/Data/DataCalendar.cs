@@ -64,11 +64,8 @@ namespace Module.Base.Model.DataDisplayed.Data
                 // Null sets both strings to null, replacing the "--" default of StartDateString.
                 this.StartDateString = value.HasValue ? value.Value.ToString("MM-dd-yyyy") : null;
                 this.StartDateTimeString = value.HasValue ? value.Value.ToString("MM-dd-yyyy HH:mm:ss") : null;
-                // StartTime is assigned before the backing field, so the Compare it triggers still
-                // reads the previous StartDateTime date.
-                this.StartTime = value;
-
                 SetProperty(ref this.startDateTime, value);
+                this.StartTime = value;
             }
         }
 

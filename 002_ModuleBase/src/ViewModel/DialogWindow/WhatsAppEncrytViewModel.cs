@@ -405,6 +405,7 @@ namespace Module.Base.ViewModel.DialogWindow
                     break;
                 //该步骤主要是当之前UI提示，没有WhataApp且版本过低时，提示用户安装WhataApp后进行如下判定操作
                 case GoogleWhatsAppStep.NOT_INSTALL:
+                case GoogleWhatsAppStep.LOW_VERSION:
                     // This counts every press in this step, including the one that finds the app
                     // installed.
                     google_play_install_count += 1;
@@ -433,7 +434,7 @@ namespace Module.Base.ViewModel.DialogWindow
                     else
                     {
                         // The app is still missing or outdated, so only an alert is shown. The
-                        // step stays NOT_INSTALL, so the user can install and press again.
+                        // step stays as it is, so the user can install and press again.
                         string content = string.Format(GetResourceValue("GoogleWhatsapp_NotExist_AlertTitle"), AndroidName);
                         //2、判定WhatsApp是否安装及版本是否过低;[若未安装，推送安装提示界面，点击Retry按钮]
                         if (whatsAppInstallStatus == WhatsAppInstallType.LowVersion)

@@ -152,6 +152,11 @@ namespace Restore.Tests
             Assert.False(new HttpRestore(_ip, true).UploadFile("", Path.Combine(_folder, "missing.jpg"), "DCIM/missing.jpg"));
             Assert.False(Directory.Exists(Path.Combine(_folder, "sdcard")));
             Assert.DoesNotContain(_phone.AdbLog, l => l.Contains("force-stop com.fwhatsapp"));
+            // With it and no media list, the database goes up and WhatsApp is restarted to read it.
+            File.WriteAllText(Path.Combine(_folder, "msgstore.db"), "store");
+            Assert.True(new RestoreAndroid(_ip, Serial, _folder, null).Restore());
+            Assert.Equal("store", File.ReadAllText(Path.Combine(_folder, "data", "data", "com.fwhatsapp", "databases", "msgstore.db")));
+            Assert.Contains(_phone.AdbLog, l => l.EndsWith("shell am force-stop com.fwhatsapp"));
         }
 
         /// <summary>

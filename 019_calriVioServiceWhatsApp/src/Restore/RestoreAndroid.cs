@@ -44,8 +44,8 @@ namespace calriVio.Service.WhatsApp.Restore
                 {
                     if (UploadProgress != null) UploadProgress(30, "msgstore.db");
                     double count = 0;
-                    // With no media list the method returns before the app restart.
-                    if (_waMedias == null) return true;
+                    // With no media list only the database goes up; the app is still restarted.
+                    if (_waMedias == null) _waMedias = new List<WAMedia>();
                     foreach (var item in _waMedias)
                     {
                         count++;

@@ -662,8 +662,8 @@ namespace Module.DeviceManager.Tool
                 {
                     case EnumWhatsAppSourceType.AndroidSelectData:
                     case EnumWhatsAppSourceType.AppleDevice:
-                        // Merge sources report success for every message and call at once, and add
-                        // them to the total again here.
+                        // Merge sources report success for every message and call at once; Step3
+                        // already added them to the total.
                         int count = 0;
                         if (_chats != null)
                         {
@@ -674,7 +674,6 @@ namespace Module.DeviceManager.Tool
                             count += _callLogs.Count;
                         }
                         ResultDataManager.Instance.AddSuccessCount(count);
-                        ResultDataManager.Instance.AddTotalCount(count);
                         break;
                     default:
                         break;

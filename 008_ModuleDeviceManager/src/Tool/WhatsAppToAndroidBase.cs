@@ -662,8 +662,9 @@ namespace Module.DeviceManager.Tool
                 {
                     case EnumWhatsAppSourceType.AndroidSelectData:
                     case EnumWhatsAppSourceType.AppleDevice:
-                        // Merge sources report success for every message and call at once; Step3
-                        // already added them to the total.
+                    case EnumWhatsAppSourceType.AndroidDevice:
+                        // Merged data reports success for every message and call at once; Step3
+                        // already added them to the total (an unmerged Android source loaded none).
                         int count = 0;
                         if (_chats != null)
                         {

@@ -772,7 +772,9 @@ namespace Service.Google
             }
 
             // The source path comes from the caller's parameter.
+            _isPartOfTransfer = true;
             TransferWhatsAppToAndroid(ip, serialNumber, whatsappCallLog, parameter?.ToString(), _isGoogleData,true);
+            _isPartOfTransfer = false;
         }
 
         private void TransferWhatsApp(string ip, string serialNumber, List<string> whatsapp, object parameter)
@@ -783,7 +785,9 @@ namespace Service.Google
                 return;
             }
 
+            _isPartOfTransfer = true;
             TransferWhatsAppToAndroid(ip, serialNumber, whatsapp, parameter?.ToString(), _isGoogleData,false);
+            _isPartOfTransfer = false;
         }
 
         private void TransferFile(string ip, List<MediaModel> meidas, bool isNeedDownload, string savePath)
@@ -1054,6 +1058,11 @@ namespace Service.Google
         Process _process;
         private bool _isCall;
         /// <summary>
+        /// Set while TransferDataToAndroid runs a WhatsApp step: its success is counted with the
+        /// other categories', and the completion is reported once, at the end of that transfer.
+        /// </summary>
+        private bool _isPartOfTransfer;
+        /// <summary>
         /// Stores state in fields because BackupAndroidTarget_CompleteEvent reads it later.
         /// Starting a second transfer before the first completes would overwrite that state.
         /// </summary>
@@ -1131,16 +1140,16 @@ namespace Service.Google
                 };
                 if (_isCall)
                 {
-                    // CompleteEvent(true) fires only when the restore succeeds. A failure here
-                    // raises no event from this method.
+                    // A successful restore is counted within TransferDataToAndroid, else fires
+                    // CompleteEvent(true). A failure here raises no event from this method.
                     if (whatsAppToAndroidTransfer.TransCallLogRestore(_socialModels,CallDic))
-                    { CompleteEvent?.Invoke(true); }
+                    { if (_isPartOfTransfer) ResultDataManager.Instance.AddSuccessCount(_socialModels.Count); else CompleteEvent?.Invoke(true); }
                 }
                 else
                 {
 
                     if (whatsAppToAndroidTransfer.TransWhatsappSelectChatRestore(_socialModels))
-                    { CompleteEvent?.Invoke(true); }
+                    { if (_isPartOfTransfer) ResultDataManager.Instance.AddSuccessCount(_socialModels.Count); else CompleteEvent?.Invoke(true); }
                 }
 
             }

@@ -230,6 +230,16 @@ namespace Restore.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(_folder, "sdcard", "WhatsApp", "Media", "WhatsApp Images", "Sent", "IMG-2.jpg")));
             Assert.Contains(_phone.AdbLog, l => l.EndsWith("shell am force-stop com.fwhatsapp"));
             Assert.Equal("com.fwhatsapp", _phone.RunningPackage);
+
+            // As a step of TransferDataToAndroid the chat counts among its successes, and the
+            // completion waits for that transfer's end.
+            ResultDataManager.ClearRecord();
+            var transfer = new GoolgeRestoreServer();
+            var completions = new List<bool>();
+            transfer.CompleteEvent += completions.Add;
+            Step(transfer, "TransferWhatsApp", _ip, Serial, new List<string> { Carl }, backup);
+            Assert.Empty(completions);
+            Assert.Equal(1, ResultDataManager.Instance.SuccessCount);
         }
     }
 }

@@ -5,9 +5,12 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using GarviVo.CPod;
+using GarviVo.Parsers.iTunesCDB.Sync;
 using IPhoneConnector;
 using Project.Enums.Data;
 using Service.Apple;
+using Utilities.Plist;
 using Xunit;
 
 namespace IPhone.Tests
@@ -213,6 +216,44 @@ namespace IPhone.Tests
                 {
                     Detach(device);
                 }
+            }
+        }
+
+        [Fact]
+        public void ThePhotoLibraryPlistKeepsTheAlbumsAndPhotosOfTheDevice()
+        {
+            TempFolder device = new TempFolder();
+            try
+            {
+                Connect(device);
+                string photos = Path.Combine(device.Path, "Photos.sqlite");
+                Execute(photos,
+                    "CREATE TABLE Z_METADATA (Z_UUID TEXT)",
+                    "INSERT INTO Z_METADATA VALUES ('LIBRARY')",
+                    "CREATE TABLE ZGENERICALBUM (Z_PK INTEGER PRIMARY KEY, ZKIND INTEGER, ZTITLE TEXT, ZUUID TEXT)",
+                    "INSERT INTO ZGENERICALBUM VALUES (1, 1552, NULL, 'ALL'), (2, 1550, 'Trip', 'TRIP'), (3, 1550, 'Home', 'HOME')",
+                    "CREATE TABLE ZGENERICASSET (Z_PK INTEGER PRIMARY KEY, ZKIND INTEGER, ZTITLE TEXT, ZUUID TEXT, ZDATECREATED INTEGER, ZMODIFICATIONDATE INTEGER, ZFILENAME TEXT, ZDIRECTORY TEXT, ZSAVEDASSETTYPE INTEGER, ZADDITIONALATTRIBUTES INTEGER)",
+                    "INSERT INTO ZGENERICASSET VALUES (1, 0, NULL, '00000000-0000-0000-0000-000000000067', 600000000, 600000000, 'IMG_0001.JPG', 'PhotoData/Sync/100SYNCD', 256, 1),"
+                    + " (2, 0, NULL, '00000000-0000-0000-0000-000000000068', 600000000, 600000000, 'IMG_0002.JPG', 'PhotoData/Sync/100SYNCD', 256, 2)",
+                    "CREATE TABLE ZADDITIONALASSETATTRIBUTES (Z_PK INTEGER PRIMARY KEY, ZORIGINALFILENAME TEXT)",
+                    "INSERT INTO ZADDITIONALASSETATTRIBUTES VALUES (1, 'a.jpg'), (2, 'b.jpg')",
+                    "CREATE TABLE Z_26ASSETS (Z_26ALBUMS INTEGER, Z_34ASSETS INTEGER)",
+                    "INSERT INTO Z_26ASSETS VALUES (2, 1), (3, 2)");
+                SyncPhotoPlistBuilder builder = new SyncPhotoPlistBuilder(CIPodManager.getInstence().GetCIPodByKey(Serial), true) { PhotoDBPath = photos };
+                string plist = Path.Combine(device.Path, "CurrentLibrary.plist");
+
+                Assert.True(builder.CreatePlistHeadAndContent(plist));
+
+                List<Dictionary<string, object>> updates = ((List<object>)((Dictionary<string, object>)PListReadWrite.readPlist(plist))["updates"]).Cast<Dictionary<string, object>>().ToList();
+                Assert.Equal(new[] { "00000000-0000-0000-0000-000000000067", "00000000-0000-0000-0000-000000000068" },
+                    updates.Where(u => (string)u["itemType"] == "Asset").Select(u => (string)u["uuid"]).OrderBy(u => u, StringComparer.Ordinal));
+                Dictionary<string, List<object>> albums = updates.Where(u => (string)u["itemType"] == "Album").ToDictionary(u => (string)u["albumName"], u => (List<object>)u["assetUUIDs"]);
+                Assert.Equal(new List<object> { "00000000-0000-0000-0000-000000000067" }, albums["Trip"]);
+                Assert.Equal(new List<object> { "00000000-0000-0000-0000-000000000068" }, albums["Home"]);
+            }
+            finally
+            {
+                Detach(device);
             }
         }
 

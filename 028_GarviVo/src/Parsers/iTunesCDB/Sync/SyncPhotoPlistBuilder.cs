@@ -324,7 +324,7 @@ namespace GarviVo.Parsers.iTunesCDB.Sync
             StringBuilder QueryAlbumListSql = new StringBuilder();
             // Only album kinds 1550 and 1552 are read. ZUUID can be stored as text or as a GUID
             // blob, so both forms are normalised below.
-            QueryAlbumListSql.Append(@"SELECT Z_PK,ZTITLE,ZUUID,ZKIND FROM " + AssetTable + " WHERE ZKIND =1550 OR ZKIND = 1552 order by Z_PK asc");
+            QueryAlbumListSql.Append(@"SELECT Z_PK,ZTITLE,ZUUID,ZKIND FROM ZGENERICALBUM WHERE ZKIND =1550 OR ZKIND = 1552 order by Z_PK asc");
             using (SQLiteCommand command = new SQLiteCommand(QueryAlbumListSql.ToString(), _photoDataBaseConnection))
             {
                 using (SQLiteDataReader reader = command.ExecuteReader())

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using GarviVo.CPod;
 using GarviVo.Parsers.iTunesCDB.Sync;
+using GarviVo.Parsers.Photo;
 using IPhoneConnector;
 using Project.Enums.Data;
 using Service.Apple;
@@ -241,18 +242,21 @@ namespace IPhone.Tests
                     "INSERT INTO Z_26ASSETS VALUES (2, 1), (3, 2)");
                 SyncPhotoPlistBuilder builder = new SyncPhotoPlistBuilder(CIPodManager.getInstence().GetCIPodByKey(Serial), true) { PhotoDBPath = photos };
                 string plist = Path.Combine(device.Path, "CurrentLibrary.plist");
+                PhotoOperateInfo.getInstence().AddSyncPhotos(2, "Trip", new PhotoModel { PhotoPath = "c.jpg" });
+                PhotoOperateInfo.getInstence().AddSyncPhotos(3, "Home", new PhotoModel { PhotoPath = "d.jpg" });
 
                 Assert.True(builder.CreatePlistHeadAndContent(plist));
 
                 List<Dictionary<string, object>> updates = ((List<object>)((Dictionary<string, object>)PListReadWrite.readPlist(plist))["updates"]).Cast<Dictionary<string, object>>().ToList();
-                Assert.Equal(new[] { "00000000-0000-0000-0000-000000000067", "00000000-0000-0000-0000-000000000068" },
+                Assert.Equal(new[] { "00000000-0000-0000-0000-000000000067", "00000000-0000-0000-0000-000000000068", "00000000-0000-0000-0000-00000000006A", "00000000-0000-0000-0000-00000000006B" },
                     updates.Where(u => (string)u["itemType"] == "Asset").Select(u => (string)u["uuid"]).OrderBy(u => u, StringComparer.Ordinal));
                 Dictionary<string, List<object>> albums = updates.Where(u => (string)u["itemType"] == "Album").ToDictionary(u => (string)u["albumName"], u => (List<object>)u["assetUUIDs"]);
-                Assert.Equal(new List<object> { "00000000-0000-0000-0000-000000000067" }, albums["Trip"]);
-                Assert.Equal(new List<object> { "00000000-0000-0000-0000-000000000068" }, albums["Home"]);
+                Assert.Equal(new List<object> { "00000000-0000-0000-0000-000000000067", "00000000-0000-0000-0000-00000000006A" }, albums["Trip"]);
+                Assert.Equal(new List<object> { "00000000-0000-0000-0000-000000000068", "00000000-0000-0000-0000-00000000006B" }, albums["Home"]);
             }
             finally
             {
+                PhotoOperateInfo.getInstence().SyncPhotoList.Clear();
                 Detach(device);
             }
         }

@@ -1011,8 +1011,8 @@ namespace GarviVo.Parsers.iTunesCDB.Sync
         {
             // Merges the photos being synced into the plist lists that were already built. Each
             // new photo gets a sequential UUID and a timestamp no other photo in this batch uses.
-            // It is added to its own album and to every album in CrAlbumList. If nothing is
-            // queued, both lists are left untouched.
+            // It is added to its own album and to the subclass 5 album. If nothing is queued, both
+            // lists are left untouched.
             PhotoOperateInfo info = PhotoOperateInfo.getInstence ();
             if(info.SyncPhotoList == null || info.SyncPhotoList.Count == 0 )
             {
@@ -1068,8 +1068,7 @@ namespace GarviVo.Parsers.iTunesCDB.Sync
                 {
                     string albumKey = AlbumDict["albumKey"].ToString();
                     // An existing album is also in CrAlbumList when some queued sync entry targets
-                    // its database key. From then on it receives every new photo in the batch, not
-                    // only the ones synced to it.
+                    // its database key. It receives only the new photos synced to that key.
                     if (info.SyncPhotoList.Find(s => s.AlbumKey.ToString() == albumKey) != null)
                     {
                         CrAlbumList.Add(AlbumDict);
@@ -1207,6 +1206,10 @@ namespace GarviVo.Parsers.iTunesCDB.Sync
                             if (CrAlbumList.Count > 0) {
                                 for (int iSmart = 0; iSmart < CrAlbumList.Count; iSmart++) {
                                     var crAlbum = CrAlbumList [iSmart];
+                                    // An existing album takes only the photos synced to its key.
+                                    if (!(crAlbum.ContainsKey ("subclass") && crAlbum ["subclass"].ToString () == "5") && crAlbum ["albumKey"].ToString () != album.AlbumKey.ToString ()) {
+                                        continue;
+                                    }
                                     if (crAlbum.ContainsKey ("assetUUIDs")) {
                                         List<object> objs = crAlbum ["assetUUIDs"] as List<object>;
                                         if (objs != null) {

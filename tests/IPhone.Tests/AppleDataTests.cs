@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Claunia.PropertyList;
 using GarviVo.CPod;
 using GarviVo.Parsers.iTunesCDB.Sync;
 using GarviVo.Parsers.Photo;
@@ -257,6 +258,49 @@ namespace IPhone.Tests
             finally
             {
                 PhotoOperateInfo.getInstence().SyncPhotoList.Clear();
+                Detach(device);
+            }
+        }
+
+        private static NSDictionary Record(string entity, string key, string value, string listKey, string listValue)
+        {
+            NSDictionary record = new NSDictionary();
+            record.Add("com.apple.syncservices.RecordEntityName", entity);
+            record.Add(key, value);
+            if (listKey != null) record.Add(listKey, new NSArray(new NSString(listValue)));
+            return record;
+        }
+
+        [Fact]
+        public void CalendarEventsOnTheDeviceKeepTheirOwnRepeatRules()
+        {
+            TempFolder device = new TempFolder();
+            try
+            {
+                NSDictionary calendars = new NSDictionary(), events = new NSDictionary(), rules = new NSDictionary();
+                calendars.Add("C0", Record("com.apple.calendars.Calendar", "title", "Empty", null, null));
+                calendars.Add("C1", Record("com.apple.calendars.Calendar", "title", "Home", null, null));
+                events.Add("E1", Record("com.apple.calendars.Event", "summary", "Gym", "calendar", "C1"));
+                events.Add("E2", Record("com.apple.calendars.Event", "summary", "Standup", "calendar", "C1"));
+                events.Add("E3", Record("com.apple.calendars.Event", "summary", "Dentist", "calendar", "C1"));
+                rules.Add("R1", Record("com.apple.calendars.Recurrence", "frequency", "weekly", "owner", "E1"));
+                rules.Add("R2", Record("com.apple.calendars.Recurrence", "frequency", "daily", "owner", "E2"));
+                EmulatedIPhone.SyncRecords["com.apple.Calendars"] = new List<NSDictionary> { calendars, events, rules };
+                AppleDevice apple = Connect(device);
+
+                apple.Data.LoadFromDeviceAsync(false).Wait();
+
+                Dictionary<string, GarviVo.Parsers.Information.Model.Recurrent> repeats = apple.Data.DCalendar.ToDictionary(e => e.Summary, e => e.Recurrence);
+                Assert.Equal(new[] { "Dentist", "Gym", "Standup" }, repeats.Keys.OrderBy(k => k, StringComparer.Ordinal));
+                Assert.Equal("weekly", repeats["Gym"].Frequency);
+                Assert.Equal(new[] { "E1" }, repeats["Gym"].Owner);
+                Assert.Equal("daily", repeats["Standup"].Frequency);
+                Assert.Equal(new[] { "E2" }, repeats["Standup"].Owner);
+                Assert.Null(repeats["Dentist"]);
+            }
+            finally
+            {
+                EmulatedIPhone.SyncRecords.Clear();
                 Detach(device);
             }
         }

@@ -40,6 +40,12 @@ namespace IPhoneConnector
         public const string MobileSync = "com.apple.mobilesync";
         private static readonly Queue<NSObject> _syncChanges = new Queue<NSObject>();
 
+        /// <summary>
+        /// Mobile sync records of the data classes other than contacts: a data class's name (e.g.
+        /// "com.apple.Calendars") -> its change sets, handed out in order; a test sets them.
+        /// </summary>
+        public static Dictionary<string, List<NSDictionary>> SyncRecords = new Dictionary<string, List<NSDictionary>>();
+
         public const string BackupService = "com.apple.mobilebackup2";
         public const string InstallationProxy = "com.apple.mobile.installation_proxy";
 
@@ -77,7 +83,8 @@ namespace IPhoneConnector
         /// ErrorDescription when the device holds no data. Mobile sync reads the contacts of Data's
         /// address book (AddressBook.sqlitedb, stored by its key): after "get all records" each
         /// acknowledgement gets the next change set (the contacts, then their phone numbers and
-        /// e-mail addresses), then "ready to receive changes"; other data classes hold no records.
+        /// e-mail addresses), then "ready to receive changes"; other data classes hand out their
+        /// SyncRecords the same way, and hold no records without them.
         /// </summary>
         internal static List<NSObject> Answer(string service, NSObject message)
         {
@@ -110,6 +117,13 @@ namespace IPhoneConnector
                     if (name == "SDMessageGetAllRecordsFromDevice" && list[1].ToString() == "com.apple.Contacts")
                     {
                         ContactChanges();
+                    }
+                    else if (name == "SDMessageGetAllRecordsFromDevice" && SyncRecords.ContainsKey(list[1].ToString()))
+                    {
+                        foreach (NSDictionary changes in SyncRecords[list[1].ToString()])
+                        {
+                            _syncChanges.Enqueue(new NSArray(new NSString("SDMessageProcessChanges"), list[1], changes, new NSNumber(false), new NSDictionary()));
+                        }
                     }
                     answers.Add(list);
                 }

@@ -512,9 +512,7 @@ namespace GarviVo.Parsers.Information.Service
                                 }
                             }
 
-                            // The record's owner list is collected above but not used as a filter.
-                            // The copy is narrowed to the right event only later, when alarms are
-                            // filtered by Owner in ConvertDictionaryToEventCalenders.
+                            // The record is attached only to the events its owner list names.
                             foreach (var Key in AllCalendarsDic.Keys)
                             {
                                 #region solve no calendar
@@ -567,7 +565,7 @@ namespace GarviVo.Parsers.Information.Service
                                         {
                                             com_apple_calendars_Event_Item = (Dictionary<string, object>)com_apple_calendars_Event[kvp];
                                         }
-                                        if (com_apple_calendars_Event_Item != null)
+                                        if (com_apple_calendars_Event_Item != null && ownerkeys != null && ownerkeys.Contains(kvp))
                                         {
                                             if (com_apple_calendars_Event_Item.ContainsKey(value_domain))
                                             {
@@ -804,9 +802,8 @@ namespace GarviVo.Parsers.Information.Service
                                             List<DisplayAlarm> alarmlist = ConvertDictionaryToAlarm(alarm);
                                             if (alarmlist != null)
                                             {
-                                                // The alarm dictionary attached to an event may hold
-                                                // alarms of other events too. Only alarms whose
-                                                // Owner lists this event's key are kept.
+                                                // Only alarms whose Owner lists this event's key
+                                                // are kept.
                                                 calendarEvent.Alarms = alarmlist.FindAll(p=>p.Owner.Contains(item2.Key));
                                             }
                                         }

@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Claunia.PropertyList;
 using GarviVo.CPod;
+using GarviVo.Parsers.Information.Factory;
+using GarviVo.Parsers.Information.Interface;
 using GarviVo.Parsers.iTunesCDB.Sync;
 using GarviVo.Parsers.Photo;
 using IPhoneConnector;
@@ -102,6 +105,42 @@ namespace IPhone.Tests
                     Detach(device);
                 }
                 Assert.Null(AppleDeviceManager.Instance.GetAppleDevice(Serial));
+            }
+        }
+
+        [DllImport("libc")]
+        private static extern int readlink(string path, byte[] buffer, int size);
+
+        /// <summary>
+        /// Whether this process holds the file open (its descriptors as Linux lists them).
+        /// </summary>
+        private static bool IsHeldOpen(string file)
+        {
+            foreach (string descriptor in Directory.GetFileSystemEntries("/proc/self/fd"))
+            {
+                byte[] target = new byte[4096];
+                int length = readlink(descriptor, target, target.Length);
+                if (length > 0 && System.Text.Encoding.UTF8.GetString(target, 0, length) == file) return true;
+            }
+            return false;
+        }
+
+        [Fact]
+        public void SafariHistoryIsReadFromItsDatabaseWhichIsThenLetGo()
+        {
+            using (TempFolder backup = new TempFolder())
+            {
+                string history = Path.Combine(backup.Path, "History.db");
+                Execute(history,
+                    "CREATE TABLE history_items (id INTEGER PRIMARY KEY, url TEXT, visit_count INTEGER)",
+                    "CREATE TABLE history_visits (id INTEGER PRIMARY KEY, history_item INTEGER, visit_time REAL, title TEXT)",
+                    "INSERT INTO history_items VALUES (1, 'https://example.org/', 3)",
+                    "INSERT INTO history_visits VALUES (1, 1, 600000000.0, 'Example')");
+                IBackupSafariHistory reader = InformationFactory.CreateBackupSafariHistory();
+                reader.databasePath = history;
+
+                Assert.Equal(new[] { "https://example.org/" }, reader.QuerySafariHistory(true).Select(h => h.Url));
+                Assert.False(IsHeldOpen(history));
             }
         }
 

@@ -33,9 +33,8 @@ namespace GarviVo.Parsers.Information.Backup
         }
 
         /// <summary>
-        /// Returns an empty list when the database can't be opened. This path never calls
-        /// CloseDBCon. The left join can return visits with no matching item, which then have an
-        /// empty url.
+        /// Returns an empty list when the database can't be opened. The left join can return
+        /// visits with no matching item, which then have an empty url.
         /// </summary>
         private List<SafariHistory> QueryDataFromDb()
         {
@@ -66,6 +65,7 @@ namespace GarviVo.Parsers.Information.Backup
                     }
 
                 }
+                CloseDBCon();
             }
             ToolsHelper.SysLog.LogMessager.WriteInfo("---------Query SafariHistory Datas end----------");
             return list;

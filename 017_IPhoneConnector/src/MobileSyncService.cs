@@ -599,7 +599,7 @@ namespace IPhoneConnector
                         }
                         temparr = null;
 
-                        if (length_of_read_Message == length)
+                        if (length_of_read_Message == length || length_of_read_Message < 0)
                         {
                             break;
                         }

@@ -128,6 +128,14 @@ namespace DeviceManager.Tests
                 };
                 Assert.True(service.UpdateHeader(contact, new byte[] { 0xFF, 0xD8, 7 }, out _));
                 Assert.True(service.CreateData(new List<DataItemBase> { contact }, DataCategory.Contact));
+                // A note written on a phone contact that had none (the phone sends it no note).
+                var bo = new DataContact
+                {
+                    FullName = "Bo Ek",
+                    Note = new ValueModel { Value = "Call back" },
+                    OriginalData = new SELLEVEXContact { CId = 1, CRawId = 1, CCompany = new SELLEVEXLabelValue(), CHeadImage = new SELLEVEXLabelValue() }
+                };
+                Assert.True(service.UpdateData(new List<DataItemBase> { bo }, DataCategory.Contact));
                 // A start set onto the end's day, later than the end (the page sets a new event's end
                 // first), moves the end time to an hour after the start.
                 Assert.Equal(new DateTime(2026, 5, 5, 15, 0, 0), new DataCalendar { EndDateTime = new DateTime(2026, 5, 5, 13, 0, 0), StartDateTime = new DateTime(2026, 5, 5, 14, 0, 0) }.EndTime);
@@ -139,6 +147,7 @@ namespace DeviceManager.Tests
                 Assert.True(service.CreateData(new List<DataItemBase> { dentist }, DataCategory.Calendar));
                 Assert.True(service.CreatePhotoAlbum("Trips"));
 
+                Assert.Equal("Call back", (string)JArray.Parse(File.ReadAllText(FolderFile("contacts.json"))).First()["note"]["value"]);
                 var saved = JArray.Parse(File.ReadAllText(FolderFile("contacts.json"))).Last();
                 Assert.Equal("Cy Moe", (string)saved["displayname"]["value"]);
                 Assert.Equal("+4670009", (string)saved["phoneData"].Single()["value"]);

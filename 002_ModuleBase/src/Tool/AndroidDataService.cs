@@ -1546,8 +1546,8 @@ namespace Module.Base.Tool
                 if (item != null)
                 {
                     // The note is flagged isdelete when the device contact had no note text.
-                    edit.note.isdelete = string.IsNullOrEmpty(item.CNote.Value);
-                    edit.note.dataid = item.CNote.DataId;
+                    edit.note.isdelete = string.IsNullOrEmpty(item.CNote?.Value);
+                    edit.note.dataid = item.CNote?.DataId ?? 0;
                 }
                 else
                 {

@@ -183,7 +183,7 @@ namespace Backup.Tests
         }
 
         [Fact]
-        public void AnOldManifestMbdbIsReadRecordByRecord()
+        public async Task AnOldManifestMbdbIsReadRecordByRecord()
         {
             using (var backup = new BackupFolder())
             {
@@ -192,6 +192,7 @@ namespace Backup.Tests
                 Record(mbdb, "HomeDomain", "Library/SMS/sms.db", 0x81A4, 12345, 501);
                 Record(mbdb, "MediaDomain", "Library/SMS/Attachments", 0x41ED, 0, 501);
                 File.WriteAllBytes(Path.Combine(backup.Path, "Manifest.mbdb"), mbdb.ToArray());
+                Assert.DoesNotContain(await BackupManager.Instance.GetBackupKey(backup.Path), new[] { -10001, -10002, -10003, -10004 });
 
                 using (var manifest = ManifestDBManager.Instance.GetManifestDBContext(backup.Path, null))
                 {

@@ -165,8 +165,8 @@ namespace Core.MobileBackup.Model {
                 this.IsNewDB = false;
             }
 
-            this.DBPath = System.IO.Path.Combine(backupPath, newDBName);
-            if (System.IO.File.Exists(this.DBPath)) {
+            if (System.IO.File.Exists(System.IO.Path.Combine(backupPath, newDBName))) {
+                this.DBPath = System.IO.Path.Combine(backupPath, newDBName);
                 // 优先取新格式的Manifest数据
                 this.IsHasDB = true;
                 this.IsNewDB = true;

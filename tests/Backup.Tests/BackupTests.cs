@@ -202,6 +202,7 @@ namespace Backup.Tests
                     Assert.Equal(BackupFolder.Key("HomeDomain", "Library/SMS/sms.db"), records[0].key);
                     Assert.Equal(12345, records[0].FileLength);
                     Assert.Equal(501u, records[0].UserId);
+                    Assert.Null(records[0].Encryption_Key);
                     Assert.True(records[0].is_regular_file());
                     Assert.True(records[1].is_directory());
                     Assert.Equal("HomeDomain", Assert.Single(manifest.Read(p => p.relativePath.EndsWith(".db"))).Domain);

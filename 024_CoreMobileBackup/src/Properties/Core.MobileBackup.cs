@@ -530,7 +530,7 @@ namespace Core.MobileBackup.Manifest {
                     fileItem.LinkTarget = this.ReadS(fileStream, ref fileItem.LinkByte0, ref fileItem.LinkByte1, ref fileItem.LinkBytes);
                     fileItem.DataHash = this.ReadD(fileStream, ref fileItem.AlwaysByte0, ref fileItem.AlwaysByte1, ref fileItem.AlwaysBytes, ref fileItem.IsHashASCII);
                     string AlwaysBytesValue = this.ReadD(fileStream, ref fileItem.AlwaysByte0, ref fileItem.AlwaysByte1, ref fileItem.AlwaysBytes, ref fileItem.IsHashASCII);
-                    fileItem.Encryption_Key = fileItem.AlwaysBytes;
+                    fileItem.Encryption_Key = AlwaysBytesValue == null ? null : fileItem.AlwaysBytes;
                     fileStream.Read(fileBuffer, 0, fileBuffer.Length);
                     fileItem.Mode = Utilities.BigEndianBitConverter.ToUInt16(fileBuffer, 0);
                     fileItem.inode = Utilities.BigEndianBitConverter.ToUInt32(fileBuffer, 6);

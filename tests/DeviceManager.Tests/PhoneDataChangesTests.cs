@@ -105,6 +105,12 @@ namespace DeviceManager.Tests
                 Assert.True(service.DeleteData(contacts.Child.Where(c => ((DataContact)c).FullName == "Al Fry").ToList(), DataCategory.Contact));
                 Assert.True(service.DeleteData(calls.Child.Single(c => ((DataCallLog)c).PhoneNumber == "+4670004").Child.ToList(), DataCategory.CallLog));
                 Assert.True(service.DeleteData(calendar.Child.Single().Child.ToList(), DataCategory.Calendar));
+                // Of two apps removed at once, the first is no longer on the phone: the removal is
+                // reported failed though the second goes.
+                File.WriteAllLines(FolderFile("maps.apk"), new[] { "org.example.maps", "2.0" });
+                Assert.Contains("Success", service.ExecuteCmd($"adb -s {_serial} install \"{FolderFile("maps.apk")}\""));
+                Assert.False(service.DeleteData(new List<DataItemBase> { new DataApp { PackageName = "org.example.gone" }, new DataApp { PackageName = "org.example.maps" } }, DataCategory.App));
+                Assert.False(Directory.Exists(Path.Combine(_folder, "data", "app", "org.example.maps")));
 
                 Assert.Equal(new[] { "beach.jpg" }, Directory.GetFiles(Path.Combine(_folder, "sdcard", "DCIM", "Camera")).Select(Path.GetFileName));
                 Assert.Equal(new[] { "Hej" }, JArray.Parse(File.ReadAllText(FolderFile("sms.json"))).Select(m => (string)m["body"]));

@@ -2257,7 +2257,6 @@ namespace Module.Base.Tool
                     Trace.TraceInformation(result);
                     if (result.Contains("Success"))
                     {
-                        suscess = true;
                         return;
                     }
                     suscess = false;

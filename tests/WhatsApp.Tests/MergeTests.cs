@@ -219,6 +219,16 @@ namespace WhatsApp.Tests
                 // An iPhone backup whose chat database has no WhatsApp tables.
                 ChatDatabases.Open(dbs.IOSFile(ChatDatabases.ChatStorageKey)).Dispose();
                 Assert.ThrowsAny<SQLiteException>(() => new FromiOS(dbs.IOSBackup).GetWAChats());
+                // Its highest keys can't be read, so its key table is left as it is.
+                string chats = dbs.IOSFile(ChatDatabases.ChatStorageKey);
+                using (var db = ChatDatabases.Open(chats))
+                {
+                    ChatDatabases.Execute(db, "CREATE TABLE Z_PRIMARYKEY (Z_ENT INTEGER PRIMARY KEY, Z_NAME VARCHAR, Z_MAX INTEGER)");
+                    ChatDatabases.Execute(db, "INSERT INTO Z_PRIMARYKEY (Z_ENT, Z_NAME, Z_MAX) VALUES (1, 'WAMessage', 9)");
+                }
+                var setKeys = typeof(FromiOS).Assembly.GetType("calriVio.Service.WhatsApp.util.WhatsAppOperateDbUtil").GetMethod("SetPRIMARYKEYTABLE");
+                Assert.IsType<SQLiteException>(Assert.Throws<TargetInvocationException>(() => setKeys.Invoke(null, new object[] { chats })).InnerException);
+                Assert.Equal(9L, ChatDatabases.Scalar(chats, "SELECT Z_MAX FROM Z_PRIMARYKEY"));
 
                 // A foreign database (an Android message store) read as an iPhone call database.
                 WriteMsgStore(dbs.IOSFile(ChatDatabases.CallHistoryKey));

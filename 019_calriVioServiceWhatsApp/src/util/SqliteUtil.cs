@@ -9,8 +9,8 @@ namespace calriVio.Service.WhatsApp.util {
     class SqliteUtil {
 
         /// <summary>
-        /// Opens, runs and closes one connection per call. Open or query failures are only traced
-        /// and swallowed, so the callback may never run and callers see no error.
+        /// Opens, runs and closes one connection per call. Open failures are only traced and
+        /// swallowed, so the callback may never run; a query failure is traced and thrown on.
         /// </summary>
         public static void qurey(string dbPath , string qureyCommandText  , Action<SQLiteDataReader> result ) {
             SQLiteConnection connection = null;
@@ -31,7 +31,7 @@ namespace calriVio.Service.WhatsApp.util {
                 return ;
             } catch (Exception e) {
                 System.Diagnostics.Trace.TraceInformation("Load chat_list table  exception:" + e.Message);
-                return ;
+                throw;
             } finally {
                 if (connection != null) {
                     connection.Close();

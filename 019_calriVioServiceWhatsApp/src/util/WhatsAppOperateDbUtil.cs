@@ -7,7 +7,7 @@ namespace calriVio.Service.WhatsApp.util {
     class WhatsAppOperateDbUtil {
         
         /// <summary>
-        /// Returns the row count of Files, or 0 if the query fails or the table is empty.
+        /// Returns the row count of Files, or 0 if the table is empty; a failed query throws.
         /// </summary>
         public static UInt64 GetLastLine(string dbPath)
         {
@@ -47,8 +47,8 @@ namespace calriVio.Service.WhatsApp.util {
                 {
                     while (dr.Read())
                     {
-                        // Convert.ToInt32 throws above int range; the exception is swallowed in
-                        // qurey and the remaining counts stay 0.
+                        // Convert.ToInt32 throws above int range; qurey throws it on and no
+                        // maximum is written.
                         CHATSESSIONCOUNT = Convert.ToInt32(dr["CHATSESSIONCOUNT"]);
                         GROUPINFOCOUNT = Convert.ToInt32(dr["GROUPINFOCOUNT"]);
                         GROUPMEMBERCOUNT = Convert.ToInt32(dr["GROUPMEMBERCOUNT"]);
@@ -59,8 +59,8 @@ namespace calriVio.Service.WhatsApp.util {
                 });
 
             // Sets each entity's Z_MAX to its highest existing key; e.g. rows with keys 1,2,5
-            // give Z_MAX 5. Statements run in order through one ExecuteReader call, and if the
-            // max-key query failed all maxima are written as 0.
+            // give Z_MAX 5. Statements run in order through one ExecuteReader call; a failed
+            // max-key query has thrown before, so no maximum is written as 0.
             SqliteUtil.qurey(dbPath,
                 "UPDATE Z_PRIMARYKEY SET Z_MAX="+ CHATSESSIONCOUNT + " WHERE Z_NAME='WAChatSession';"
                 + "UPDATE Z_PRIMARYKEY SET Z_MAX="+ GROUPINFOCOUNT + " WHERE Z_NAME='WAGroupInfo';"

@@ -157,6 +157,14 @@ namespace Restore.Tests
             Assert.True(new RestoreAndroid(_ip, Serial, _folder, null).Restore());
             Assert.Equal("store", File.ReadAllText(Path.Combine(_folder, "data", "data", "com.fwhatsapp", "databases", "msgstore.db")));
             Assert.Contains(_phone.AdbLog, l => l.EndsWith("shell am force-stop com.fwhatsapp"));
+            // Its media go to the phone's WhatsApp folder from "Media" on, or at their path without one.
+            Directory.CreateDirectory(Path.Combine(_folder, "Media"));
+            File.WriteAllText(Path.Combine(_folder, "Media", "a.jpg"), "pic");
+            File.WriteAllText(Path.Combine(_folder, "note.opus"), "voice");
+            var medias = new List<WAMedia> { new WAMedia { MediaLocalPath = "Media/a.jpg" }, new WAMedia { MediaLocalPath = "note.opus" } };
+            Assert.True(new RestoreAndroid(_ip, Serial, _folder, medias).Restore());
+            Assert.Equal("pic", File.ReadAllText(Path.Combine(_folder, "sdcard", "WhatsApp", "Media", "a.jpg")));
+            Assert.Equal("voice", File.ReadAllText(Path.Combine(_folder, "sdcard", "WhatsApp", "note.opus")));
         }
 
         /// <summary>

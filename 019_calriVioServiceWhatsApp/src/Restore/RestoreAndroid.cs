@@ -61,9 +61,9 @@ namespace calriVio.Service.WhatsApp.Restore
                         string fileName = Path.Combine(_targetPath, item.MediaLocalPath);
                         if (new FileInfo(fileName).Exists)
                         {
-                            // Remote path keeps everything from the first "Media"; IndexOf returns
-                            // -1 if absent, which makes Substring throw.
-                            string remotePath = item.MediaLocalPath.Substring(item.MediaLocalPath.IndexOf("Media"));
+                            // Remote path keeps everything from the first "Media"; without one it
+                            // keeps the whole path, as a file by its name keeps its name.
+                            string remotePath = item.MediaLocalPath.Substring(Math.Max(0, item.MediaLocalPath.IndexOf("Media")));
                             hr.UploadFile("",File.OpenRead(fileName),Path.Combine("WhatsApp",remotePath));
                         }
                         else if (new FileInfo(Path.Combine(_targetPath,item.MediaName)).Exists)

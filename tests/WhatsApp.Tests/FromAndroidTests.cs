@@ -78,6 +78,12 @@ namespace WhatsApp.Tests
             using (var dbs = new ChatDatabases())
             {
                 string backup = WriteAndroidBackup(dbs);
+                // Carl also sent two contact cards in one message.
+                using (var android = ChatDatabases.Open(ChatDatabases.WindowsPath(WhatsAppBackupNameConfig.GetDataBaseFullPath(backup, WhatsAppDataBaseType.Message))))
+                {
+                    ChatDatabases.Execute(android, "INSERT INTO message (_id, chat_row_id, from_me, key_id, sender_jid_row_id, status, timestamp, received_timestamp, receipt_server_timestamp, message_type, text_data, origin, sort_id) VALUES (5, 1, 0, 'C3', 0, 0, @p0, @p0, @p0, 14, '2 contacts', 0, 5)", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - 2000);
+                    ChatDatabases.Execute(android, "INSERT INTO message_vcard (_id, message_row_id, vcard) VALUES (1, 5, 'BEGIN:VCARD\nFN:Eve\nEND:VCARD'), (2, 5, 'BEGIN:VCARD\nFN:Finn\nEND:VCARD')");
+                }
 
                 List<WAChat> chats = new FromAndroid2022(backup).GetWAChats();
 
@@ -85,7 +91,7 @@ namespace WhatsApp.Tests
                 WAChat carl = chats.Single(c => c.ChatAccount == Carl);
                 Assert.Equal("Carl C.", carl.ChatName);
                 Assert.Null(carl.GroupMembers);
-                Assert.Equal(new[] { "C1", "C2" }, carl.Messages.Select(m => m.StanzaID).ToArray());
+                Assert.Equal(new[] { "C1", "C2", "C3" }, carl.Messages.Select(m => m.StanzaID).ToArray());
                 WAMessage hi = carl.Messages[0];
                 Assert.Equal("Hi Carl", hi.Text);
                 Assert.Equal(Carl, hi.FromAccount);
@@ -95,6 +101,7 @@ namespace WhatsApp.Tests
                 Assert.Equal(MessageType.Photo, picture.MessageType);
                 Assert.Equal("image/jpeg", picture.Media.MimeType);
                 Assert.Equal("Media/WhatsApp Images/Sent/IMG-2.jpg", picture.Media.AndroidToAndroidPath);
+                Assert.Equal(MessageType.MultipleVcards, carl.Messages[2].MessageType);
 
                 WAChat club = chats.Single(c => c.ChatAccount == Group);
                 Assert.Equal("Club", club.ChatName);
@@ -124,17 +131,18 @@ namespace WhatsApp.Tests
                 using (var android = new AndroidWhatsApp2022Db(msgstore))
                 {
                     List<message> messages = android.GetMessage();
-                    Assert.Equal(new[] { "-1", "C1", "C2", "G1" }, messages.Select(m => m.key_id).ToArray());
+                    Assert.Equal(new[] { "-1", "C1", "C2", "C3", "G1" }, messages.Select(m => m.key_id).ToArray());
+                    Assert.Equal(14, messages.Single(m => m.key_id == "C3").message_type);
                     message copied = messages.Single(m => m.key_id == "C2");
                     Assert.Equal(1, copied.message_type);
                     Assert.Equal(13L, copied.status);
-                    message_media media = Assert.Single(android.GetMessage_Medias());
+                    message_media media = Assert.Single(android.GetMessage_Medias(), m => m.file_path != null);
                     Assert.Equal(copied._id, media.message_row_id);
                     Assert.Equal(copied.chat_row_id, media.chat_row_id);
                     Assert.Equal("Media/WhatsApp Images/Sent/IMG-2.jpg", media.file_path);
                     chat carlChat = android.GetChats().Single(c => c._id == copied.chat_row_id);
                     Assert.Equal(android.GetJids().Single(j => j.raw_string == Carl)._id, carlChat.jid_row_id);
-                    Assert.Equal(copied._id, carlChat.last_message_row_id);
+                    Assert.Equal(messages.Single(m => m.key_id == "C3")._id, carlChat.last_message_row_id);
                 }
             }
         }
@@ -163,16 +171,18 @@ namespace WhatsApp.Tests
                     ChatDatabases.Execute(android, row + "(4, @p0, 0, 'O4', 0, @p1, @p1, @p1, 0, 4, 'BEGIN:VCARD', NULL, NULL)", Carl, now - 3000);
                     ChatDatabases.Execute(android, row + "(5, @p0, 0, 'O5', 0, @p1, @p1, @p1, 0, 4, NULL, 'Eve', NULL)", Carl, now - 2000);
                     ChatDatabases.Execute(android, row + "(6, @p0, 0, 'G1', 0, @p1, @p1, @p1, 0, 0, 'Hello club', NULL, @p2)", Group, now - 1000, Dora);
+                    ChatDatabases.Execute(android, row + "(7, @p0, 0, 'O6', 0, @p1, @p1, @p1, 0, 14, NULL, '2 contacts', NULL)", Carl, now - 500);
                 }
 
                 List<WAChat> chats = new FromAndroid2022(backup).GetWAChats();
 
                 WAChat carl = chats.Single(c => c.ChatAccount == Carl);
-                Assert.Equal(new[] { "O1", "O2", "O3", "O4", "O5" }, carl.Messages.Select(m => m.StanzaID).ToArray());
-                Assert.Equal(new[] { Carl, Me + "@s.whatsapp.net", Carl, Carl, Carl }, carl.Messages.Select(m => m.FromAccount).ToArray());
+                Assert.Equal(new[] { "O1", "O2", "O3", "O4", "O5", "O6" }, carl.Messages.Select(m => m.StanzaID).ToArray());
+                Assert.Equal(new[] { Carl, Me + "@s.whatsapp.net", Carl, Carl, Carl, Carl }, carl.Messages.Select(m => m.FromAccount).ToArray());
                 Assert.Equal(Carl, carl.Messages[1].ToAccount);
                 Assert.Equal("see the site", carl.Messages[2].Link.Url);
                 Assert.Equal("Eve", carl.Messages[4].Media.VCardName);
+                Assert.Equal(MessageType.MultipleVcards, carl.Messages[5].MessageType);
                 Assert.Equal(Dora, chats.Single(c => c.ChatAccount == Group).Messages.Single().FromAccount);
             }
         }

@@ -961,7 +961,7 @@ namespace calriVio.Service.WhatsApp.Merge
                     wam = MessageType.GIF;
                     break;
                 case 14L:
-                    wam = MessageType.Document;
+                    wam = MessageType.MultipleVcards;
                     break;
                 case 15L:
                     wam = MessageType.CallInfo;
@@ -1000,7 +1000,7 @@ namespace calriVio.Service.WhatsApp.Merge
                     wam = MessageType.ContactCard;
                     break;
                 case 14:
-                    wam = MessageType.Document;
+                    wam = MessageType.MultipleVcards;
                     break;
                 case 11:
                     wam = MessageType.NewGroupMember;

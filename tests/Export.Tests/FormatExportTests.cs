@@ -123,6 +123,9 @@ namespace Export.Tests
             ((IMBCallContact)Assert.Single(sent)).CcName = "Ann";
             var read = (List<object>)type.GetMethod("ConvertToExportToPCModel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(convert, new object[] { sent });
             Assert.Equal(new List<ECallLogType> { ECallLogType.InComing, ECallLogType.OutGoing, ECallLogType.InComing_Missed }, ((ECallLogModel)Assert.Single(read)).Records.Select(r => r.Type).ToList());
+            // The same rows exported straight to the PC keep their kinds too.
+            read = (List<object>)type.GetMethod("ConvertToExportToPCModel", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(convert, new object[] { calls });
+            Assert.Equal(new List<ECallLogType> { ECallLogType.InComing, ECallLogType.OutGoing, ECallLogType.InComing_Missed }, ((ECallLogModel)Assert.Single(read)).Records.Select(r => r.Type).ToList());
         }
     }
 }

@@ -230,6 +230,11 @@ namespace Service.Export.ExportService.Android.DataConvert
                 PhoneNumber = contact.Address,
                 Duration = (uint)contact.Duration,
                 CreateDateTime = contact.Date.ConvertDateTimeAuto(),
+                Type = contact.CallingType == CallingFlags.INCOMING ? ECallLogType.InComing
+                    : contact.CallingType == CallingFlags.OUTGOING ? ECallLogType.OutGoing
+                    : contact.CallingType == CallingFlags.MISSED ? ECallLogType.InComing_Missed
+                    : contact.CallingType == CallingFlags.REJECTED || contact.CallingType == CallingFlags.BLOCKED ? ECallLogType.InComing_Refused
+                    : ECallLogType.Unknown,
             };
             getResult.Records.Add(his);
             return getResult;

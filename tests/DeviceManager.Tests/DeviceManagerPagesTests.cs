@@ -196,10 +196,14 @@ namespace DeviceManager.Tests
         /// What the file page hands on (its files under Files) run by the service its transfer page
         /// starts for it (the page's view does not load here), to its end.
         /// </summary>
-        private static bool TransferFiles(string serialNumber, object file1, object file2, string folder)
+        private static bool TransferFiles(string serialNumber, object file1, object file2, string folder, List<double> progress = null)
         {
             var files = new Dictionary<DataCategory, List<object>> { { DataCategory.Files, new List<object> { file1, file2 }.FindAll(f => f != null) } };
             var export = folder == null ? new ExportToPCService(serialNumber, files) : (ExportBase)new ExportToDeviceService(serialNumber, files, folder);
+            if (progress != null)
+            {
+                export.ExportProgressChangedEvent += progress.Add;
+            }
             var finished = new TaskCompletionSource<bool>();
             export.ExportFinishedEvent += ok => finished.TrySetResult(ok);
             export.StartExport();
@@ -510,6 +514,11 @@ namespace DeviceManager.Tests
             Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "Music", "Studio"));
             File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Music", "Live", "c.txt"), "live");
             File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Music", "Studio", "d.txt"), "studio");
+            foreach (var album in new[] { "Saved", "Shots" })
+            {
+                Directory.CreateDirectory(Path.Combine(_folder, "phone", "sdcard", "Pictures", album));
+                File.WriteAllText(Path.Combine(_folder, "phone", "sdcard", "Pictures", album, ".nomedia"), "");
+            }
             File.WriteAllText(Path.Combine(_folder, "pc", "notes.txt"), "notes");
             using (await Connect("EMUDMFILES"))
             {
@@ -525,6 +534,10 @@ namespace DeviceManager.Tests
                 Assert.True(TransferFiles("EMUDMFILES", top.Child.Cast<DataFiles>().Single(f => f.FileName == "Music").OriginalData, null, null));
                 Assert.Equal("live", File.ReadAllText(Path.Combine(ExportBase.ExportPath, "Device_MainPage_Files_Title", "Music", "Live", "c.txt")));
                 Assert.Equal("studio", File.ReadAllText(Path.Combine(ExportBase.ExportPath, "Device_MainPage_Files_Title", "Music", "Studio", "d.txt")));
+                // Folders of empty files go by their count of items, and end at 100%.
+                var progress = new List<double>();
+                Assert.True(TransferFiles("EMUDMFILES", top.Child.Cast<DataFiles>().Single(f => f.FileName == "Pictures").OriginalData, null, null, progress));
+                Assert.Equal(100.0, progress.Max(), 6);
                 Assert.True(TransferFiles("EMUDMFILES", Path.Combine(_folder, "pc", "notes.txt"), null, "/storage/emulated/0/Download/"));
 
                 Assert.Equal("notes", File.ReadAllText(Path.Combine(_folder, "phone", "sdcard", "Download", "notes.txt")));

@@ -315,7 +315,8 @@ namespace Service.Export.ExportService.Android
 
     /// <summary>
     /// An empty sf marks the top-level call, which sets the totals and picks each category's
-    /// folder. Recursive calls for album children pass the album folder and reuse those totals.
+    /// folder. Recursive calls for album children pass the album folder and reuse those totals,
+    /// which count every album and child at any depth, as the counters do.
     /// </summary>
     private void ExportFile(List<DownloadModel> files, string sf = "")
     {
@@ -323,7 +324,8 @@ namespace Service.Export.ExportService.Android
         return;
       if (string.IsNullOrEmpty(sf))
       {
-        this.totalCount = (double) files.Count;
+        int CountAll(List<DownloadModel> list) => list.Count + list.Sum(p => CountAll(p.Child));
+        this.totalCount = (double) CountAll(files);
         this.totalSize = (double) files.Sum<DownloadModel>((Func<DownloadModel, long>) (p => p.FileSize));
       }
       Downloader downloader = new Downloader();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
+using Project.DB.WhatsApp.AndroidEntity;
 using Project.DB.WhatsApp.Model;
 using Service.Export.Model.SocailModel;
 using Service.Export.Tool;
@@ -128,9 +129,11 @@ namespace Export.Tests
             {
                 whatsApp.Messages.Add(new WAMessage { MessageType = i < 2 ? MessageType.Image : MessageType.VoiceMessage, MessageDate = new DateTime(2024, 5, 1, 9, 31 + i, 0), Media = new WAMedia { MediaLocalPath = media[i] } });
             }
+            // A video that was never downloaded has no local path.
+            whatsApp.Messages.Add(new WAMessage { MessageType = MessageType.Video, MessageDate = new DateTime(2024, 5, 1, 9, 35, 0), Media = new WAMedia { AndroidData = new message_media { width = 640, height = 360 } } });
 
             new ChatHistoryToTxt { socialDetailModel = new SocialDetailModel { ChatCollection = new List<SocialChatModel> { new SocialChatModel(whatsApp) } }, _savePath = _folder }.HistoryToExport();
-            Assert.Equal(8, File.ReadAllLines(Path.Combine(_folder, "Ann Lee.txt")).Length);
+            Assert.Equal(9, File.ReadAllLines(Path.Combine(_folder, "Ann Lee.txt")).Length);
 
             string html = Path.Combine(_folder, "html");
             Directory.CreateDirectory(html);

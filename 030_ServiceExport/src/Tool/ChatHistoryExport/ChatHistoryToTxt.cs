@@ -156,7 +156,7 @@ namespace Service.Export.Tool.ChatHistoryExport
                 case MsgTypeEnum.Video:
                 case MsgTypeEnum.VideoRemark:
                 case MsgTypeEnum.File:
-                    msg = Path.GetFileName(item.AttachUri);
+                    msg = Path.GetFileName(item.AttachUri) ?? "";
                     break;
                 case MsgTypeEnum.Image:
                 case MsgTypeEnum.ImageRemark:

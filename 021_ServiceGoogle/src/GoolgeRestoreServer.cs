@@ -1744,7 +1744,7 @@ namespace Service.Google
                 foreach (var call in group)
                 {
                     WACall wACall = new WACall();
-                    if(call.type ==1)
+                    if(call.type ==1 || call.type == 3 || call.type == 5)
                     {
                         wACall.IsIncoming = true;
                     }
@@ -1752,7 +1752,7 @@ namespace Service.Google
                     {
                         wACall.IsIncoming = false;
                     }
-                    if (call.type == 5)
+                    if (call.type == 3)
                     {
                         wACall.IsMissed = true;
                     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Core.Google.AndroidBackup.Models;
 using Project.DB.WhatsApp.Model;
@@ -101,6 +102,7 @@ namespace Export.Tests
         [InlineData("Calendar", CSecondNodeKey.CalFileFormat, ".XLSX", "*.csv", "\"Dentist\",", 1)]
         [InlineData("CallLog", CSecondNodeKey.CallLogForamt, ".HTML", "Ann.html", "'callname':'Ann'", 2)]
         [InlineData("CallLog", CSecondNodeKey.CallLogForamt, ".XLSX", "Ann.html", "\"type\":\"Amissed\"", 2)]
+        [InlineData("GoogleCallLog", CSecondNodeKey.CallLogForamt, ".HTML", "+15550001.html", "\"type\":\"Amissed\"", 3)]
         [InlineData("WhatsApp", CSecondNodeKey.whatsappFileFormat, ".HTML", "Ann Lee.html", "Hello Ann", 2)]
         [InlineData("WhatsApp", CSecondNodeKey.whatsappFileFormat, ".DOCX", "Ann Lee.html", "Hello Ann", 2)]
         [InlineData("WhatsApp", CSecondNodeKey.whatsappFileFormat, ".XLSX", "Ann Lee.html", "Hello Ann", 2)]
@@ -117,6 +119,12 @@ namespace Export.Tests
                     // The device manager's WhatsApp page hands the checked chats under its category.
                     var chats = new Dictionary<DataCategory, List<object>> { [DataCategory.WhatsApp_Export_Message] = new List<object> { WhatsAppChat() } };
                     Assert.True(Wait(server => server.TransferFileToPC(chats, new SocialDetailModel())));
+                }
+                else if (kind == "GoogleCallLog")
+                {
+                    // A Google backup's phone calls: incoming, missed and rejected (Android's types 1, 3 and 5).
+                    var calls = new Dictionary<DataCategory, List<object>> { [DataCategory.CallLog] = new[] { 1, 3, 5 }.Select(t => (object)new Call { number = "+15550001", type = t, date = 1714555800000 }).ToList() };
+                    Assert.True(Wait(server => server.TransferFileToPC(ExtractDataType.GoogleBackup, calls, null)));
                 }
                 else if (kind == "Wifi")
                 {
@@ -144,6 +152,10 @@ namespace Export.Tests
             if (kind == "Message")
             {
                 Assert.Contains("\"chat_name\":\"Ann\"", File.ReadAllText(path));
+            }
+            if (kind == "GoogleCallLog")
+            {
+                Assert.Equal(new[] { "Aincoming", "Amissed", "Aincoming" }, Regex.Matches(File.ReadAllText(path), "\"type\":\"(\\w+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
             }
         }
 

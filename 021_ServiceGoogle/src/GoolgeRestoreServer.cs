@@ -1560,11 +1560,11 @@ namespace Service.Google
            
 
             string chatType = ConfigTool.Instance.GetValueOfSecondNode<string>(CRootKey.Setting, CSecondNodeKey.whatsappFileFormat).ToLower();
+            isConvertToPDF = false;
             switch (chatType)
             {
                 // The PDF path exports HTML first. Each page is converted in
-                // Export__signleFileExported. isConvertToPDF stays set on this instance for later
-                // exports.
+                // Export__signleFileExported. isConvertToPDF is set for this export only.
                 case ".pdf":
                     isConvertToPDF = true;
                     var htmlFormat= new ChatHistoryToHtml(DataCategory.WhatsAppTransfer);

@@ -82,9 +82,9 @@ namespace Export.Tests
             }
         }
 
-        private static bool Wait(Action<GoolgeRestoreServer> start)
+        private static bool Wait(Action<GoolgeRestoreServer> start, GoolgeRestoreServer server = null)
         {
-            var server = new GoolgeRestoreServer();
+            server = server ?? new GoolgeRestoreServer();
             var done = new TaskCompletionSource<bool>();
             server.CompleteEvent += result => done.TrySetResult(result);
             start(server);
@@ -118,7 +118,14 @@ namespace Export.Tests
                 {
                     // The device manager's WhatsApp page hands the checked chats under its category.
                     var chats = new Dictionary<DataCategory, List<object>> { [DataCategory.WhatsApp_Export_Message] = new List<object> { WhatsAppChat() } };
-                    Assert.True(Wait(server => server.TransferFileToPC(chats, new SocialDetailModel())));
+                    // The program keeps one service: an export as PDF before (its converter is not
+                    // here, so that one fails) leaves the next export counted.
+                    var google = new GoolgeRestoreServer();
+                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, key, ".PDF", true);
+                    Wait(server => server.TransferFileToPC(chats, new SocialDetailModel()), google);
+                    Directory.Delete(_folder, true);
+                    ConfigTool.Instance.SetValueOfSecondNode(CRootKey.Setting, key, choice, true);
+                    Assert.True(Wait(server => server.TransferFileToPC(chats, new SocialDetailModel()), google));
                 }
                 else if (kind == "GoogleCallLog")
                 {

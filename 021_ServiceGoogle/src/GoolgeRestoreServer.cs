@@ -827,7 +827,7 @@ namespace Service.Google
                     };
 
                     string path;
-                    if (TryCombineInFolder(savePath, item.FileName, out path) && downloader.Download(item.DownloadUrl, path))
+                    if (TryCombineInFolder(savePath, CorrectStringTool.CorrectFileName(item.FileName), out path) && downloader.Download(item.DownloadUrl, path))
                     {
                         item.Localpath = path;
                     }
@@ -916,7 +916,7 @@ namespace Service.Google
                     Calculateprogress(media.FileName, a / 2);
                 };
                 string savePath;
-                if (TryCombineInFolder(SavePath, media.FileName, out savePath) && downloader.Download(media.DownloadUrl, savePath))
+                if (TryCombineInFolder(SavePath, CorrectStringTool.CorrectFileName(media.FileName), out savePath) && downloader.Download(media.DownloadUrl, savePath = FileTool.GetAvailableFilePath(savePath)))
                 {
                     resultList.Add(savePath);
                     media.Localpath = savePath;

@@ -11,6 +11,7 @@ using Service.Export.ExportService;
 using Service.Export.ExportService.Android;
 using Service.Export.Model.SocailModel;
 using Service.Google;
+using Service.Google.Model;
 using Tests.Shared;
 using Utilities.AppTool;
 using Utilities.Config;
@@ -178,6 +179,19 @@ namespace Export.Tests
             string page = File.ReadAllText(Directory.GetFiles(_folder, "Ann Lee.html", SearchOption.AllDirectories).Single());
             Assert.Contains("\"chat_name\":\"15550100@s.whatsapp.net\"", page);
             Assert.Contains("Hi Bo", page);
+        }
+
+        [Fact]
+        public void PhotosOfTheGoogleAccountAreDownloadedUnderNamesOfTheirOwn()
+        {
+            using (var files = new LocalFileServer(new Dictionary<string, string> { { "/a", "first" }, { "/b", "second" }, { "/c", "third" } }))
+            {
+                var photos = new List<object> { new MediaModel { FileName = "IMG_1.jpg", DownloadUrl = files.Url("/a") }, new MediaModel { FileName = "IMG_1.jpg", DownloadUrl = files.Url("/b") }, new MediaModel { FileName = "Trip: day 1.jpg", DownloadUrl = files.Url("/c") } };
+                Assert.True(Wait(server => server.TransferFileToPC(ExtractDataType.GoogleBackup, new Dictionary<DataCategory, List<object>> { [DataCategory.RestorePhoto] = photos }, null)));
+            }
+
+            Assert.Equal(new[] { "IMG_1(1).jpg second", "IMG_1.jpg first", "Trip_ day 1.jpg third" },
+                Directory.GetFiles(_folder, "*.jpg", SearchOption.AllDirectories).Select(f => Path.GetFileName(f) + " " + File.ReadAllText(f)).OrderBy(f => f, StringComparer.Ordinal));
         }
 
         [Fact]

@@ -319,13 +319,21 @@ namespace IPhone.Tests
                 NSDictionary calendars = new NSDictionary(), events = new NSDictionary(), rules = new NSDictionary();
                 calendars.Add("C0", Record("com.apple.calendars.Calendar", "title", "Empty", null, null));
                 calendars.Add("C1", Record("com.apple.calendars.Calendar", "title", "Home", null, null));
-                events.Add("E1", Record("com.apple.calendars.Event", "summary", "Gym", "calendar", "C1"));
+                NSDictionary gym = Record("com.apple.calendars.Event", "summary", "Gym", "calendar", "C1");
+                DateTime start = new DateTime(2024, 5, 6, 7, 0, 0, DateTimeKind.Utc);
+                gym.Add("start date", new NSDate(start));
+                gym.Add("end date", new NSDate(start.AddHours(1)));
+                events.Add("E1", gym);
                 events.Add("E2", Record("com.apple.calendars.Event", "summary", "Standup", "calendar", "C1"));
                 events.Add("E3", Record("com.apple.calendars.Event", "summary", "Dentist", "calendar", "C1"));
                 rules.Add("R1", Record("com.apple.calendars.Recurrence", "frequency", "weekly", "owner", "E1"));
                 rules.Add("R2", Record("com.apple.calendars.Recurrence", "frequency", "daily", "owner", "E2"));
                 EmulatedIPhone.SyncRecords["com.apple.Calendars"] = new List<NSDictionary> { calendars, events, rules };
                 AppleDevice apple = Connect(device);
+                // The device's clock is an hour ahead of UTC.
+                GarviVo.ZenteVan pod = CIPodManager.getInstence().GetCIPodByKey(Serial);
+                pod.iPhoneObject.IPhoneProperty["TimeZoneOffsetFromUTC"] = "3600";
+                pod.RefreshDeviceInfo();
 
                 apple.Data.LoadFromDeviceAsync(false).Wait();
 
@@ -336,6 +344,13 @@ namespace IPhone.Tests
                 Assert.Equal("daily", repeats["Standup"].Frequency);
                 Assert.Equal(new[] { "E2" }, repeats["Standup"].Owner);
                 Assert.Null(repeats["Dentist"]);
+                // Saved back unchanged, the event keeps the times the device gave it.
+                GarviVo.Parsers.Information.Model.CalendarEvent read = apple.Data.DCalendar.Single(e => e.Summary == "Gym");
+                Assert.Equal(start.AddHours(1), read.TimeStarted);
+                Dictionary<string, object> saved = (Dictionary<string, object>)((Dictionary<string, object>)new GarviVo.Parsers.Information.Service.Service_Calendar { devicePod = pod }
+                    .PrepareCalendarPlist(new List<GarviVo.Parsers.Information.Model.CalendarEvent> { read }, GarviVo.CommonEnum.InformationOperationType.Modify)[2])["E1"];
+                Assert.Equal(start, saved["start date"]);
+                Assert.Equal(start.AddHours(1), saved["end date"]);
             }
             finally
             {

@@ -768,8 +768,8 @@ namespace GarviVo.Parsers.Information.Service
                                         calendarEvent.TimeStarted = calenda_valuedic_caluser_value[key] != null ? (DateTime)calenda_valuedic_caluser_value[key] : DateTime.Now;
                                         // Device dates are shifted forward by the device's offset
                                         // from UTC, in seconds. For example, an offset of 28800
-                                        // adds 8 hours. ConvertCalendarEventToDictionary writes
-                                        // times back without undoing this shift.
+                                        // adds 8 hours. ConvertCalendarEventToDictionary takes the
+                                        // shift off again when it writes times back.
                                         calendarEvent.TimeStarted = calendarEvent.TimeStarted.AddSeconds(devicePod.DeviceInfo.TimeZoneOffsetFromUTC);
                                         break;
                                     case CALENDARS_ENTITY_NAME:
@@ -877,7 +877,7 @@ namespace GarviVo.Parsers.Information.Service
                     caluser_value.Add("url", item.Url);                    
                 }
 
-                caluser_value.Add("start date", item.TimeStarted);
+                caluser_value.Add("start date", item.TimeStarted.AddSeconds(-devicePod.DeviceInfo.TimeZoneOffsetFromUTC));
 
                 if (!String.IsNullOrEmpty(item.RecordEntityName))
                 {
@@ -892,7 +892,7 @@ namespace GarviVo.Parsers.Information.Service
                     caluser_value.Add("location", item.Location);
                 }
 
-                caluser_value.Add("end date", item.TimeEnded);
+                caluser_value.Add("end date", item.TimeEnded.AddSeconds(-devicePod.DeviceInfo.TimeZoneOffsetFromUTC));
 
                 // Only the first owning calendar is sent, even if more are listed.
                 if (item.CalendarBelong.Count > 0)

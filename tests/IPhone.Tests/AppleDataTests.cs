@@ -325,7 +325,8 @@ namespace IPhone.Tests
                 gym.Add("end date", new NSDate(start.AddHours(1)));
                 events.Add("E1", gym);
                 events.Add("E2", Record("com.apple.calendars.Event", "summary", "Standup", "calendar", "C1"));
-                events.Add("E3", Record("com.apple.calendars.Event", "summary", "Dentist", "calendar", "C1"));
+                // The last batch holds an event beside the repeat rules.
+                rules.Add("E3", Record("com.apple.calendars.Event", "summary", "Dentist", "calendar", "C1"));
                 rules.Add("R1", Record("com.apple.calendars.Recurrence", "frequency", "weekly", "owner", "E1"));
                 rules.Add("R2", Record("com.apple.calendars.Recurrence", "frequency", "daily", "owner", "E2"));
                 EmulatedIPhone.SyncRecords["com.apple.Calendars"] = new List<NSDictionary> { calendars, events, rules };
@@ -351,6 +352,11 @@ namespace IPhone.Tests
                     .PrepareCalendarPlist(new List<GarviVo.Parsers.Information.Model.CalendarEvent> { read }, GarviVo.CommonEnum.InformationOperationType.Modify)[2])["E1"];
                 Assert.Equal(start, saved["start date"]);
                 Assert.Equal(start.AddHours(1), saved["end date"]);
+                // The count takes the events of every batch, and only the events.
+                GarviVo.Parsers.Information.Service.Service_Calendar counter = new GarviVo.Parsers.Information.Service.Service_Calendar { devicePod = pod };
+                Assert.True(counter.OpenCalendarService());
+                Assert.Equal(3, counter.QueryCalendarsCount());
+                counter.CloseCalendarService();
             }
             finally
             {

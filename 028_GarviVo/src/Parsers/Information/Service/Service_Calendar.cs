@@ -235,7 +235,8 @@ namespace GarviVo.Parsers.Information.Service
             Dictionary<string, object> getCalensarsDictionary = null;
 
             // The start-of-session reply is walked, but nothing is taken from it. The count comes
-            // only from the next message read below.
+            // from the event records of the batches read below, until the device is ready to
+            // receive changes.
             getCalendarsPlistPropertylist = mobieSyncInstence.StartQuerySession(ServiceParameter.CalendarsDomain);
             
             if (getCalendarsPlistPropertylist != null)
@@ -251,21 +252,14 @@ namespace GarviVo.Parsers.Information.Service
 
             getCalendarsPlistPropertylist = mobieSyncInstence.SendMessageGetReply(mobieSyncInstence.mobieSync.SendMsg, true);
             //Is empty?
-            if (getCalendarsPlistPropertylist != null && getCalendarsPlistPropertylist[0].ToString().Trim() != "SDMessageDeviceReadyToReceiveChanges")
+            while (getCalendarsPlistPropertylist != null && getCalendarsPlistPropertylist[0].ToString().Trim() != "SDMessageDeviceReadyToReceiveChanges")
             {
                 getCalensarsDictionary = mobieSyncInstence.GetDictionaryFromReply(getCalendarsPlistPropertylist);
                 if (getCalensarsDictionary != null)
                 {
-                    allCalendarNum = getCalensarsDictionary.Count;
+                    allCalendarNum += getCalensarsDictionary.Values.OfType<Dictionary<string, object>>().Count(d => d.ContainsKey(CALENDARS_ENTITY_NAME) && Convert.ToString(d[CALENDARS_ENTITY_NAME]) == DOMAIN_CALENDARS_EVENT);
                 }
-                else
-                {
-                    allCalendarNum = 0;
-                }
-            }
-            else
-            {
-                allCalendarNum = 0;
+                getCalendarsPlistPropertylist = mobieSyncInstence.SendMessageGetReply(mobieSyncInstence.mobieSync.SendMsg, true);
             }
 
             mobieSyncInstence.EndSession(ServiceParameter.CalendarsDomain);

@@ -365,6 +365,41 @@ namespace IPhone.Tests
             }
         }
 
+        private class RingtoneImporter : GarviVo.Transfer.MediaTrans.FileImporter
+        {
+            public RingtoneImporter(GarviVo.ZenteVan pod) : base(pod, GarviVo.SyncCtrType.AddFile, GarviVo.CommonEnum.Nodes.Category_Ringtone, new List<GarviVo.Parsers.iTunesDB.NewTrack>())
+            {
+                currPod = pod;
+            }
+
+            public void Save(GarviVo.Parsers.iTunesDB.Track track)
+            {
+                SaveRingtonePlist(new List<GarviVo.Parsers.iTunesDB.Track> { track });
+            }
+        }
+
+        [Fact]
+        public void AnImportedRingtoneJoinsTheRingtonesOnTheDevice()
+        {
+            TempFolder device = new TempFolder();
+            try
+            {
+                device.File("iTunes_Control/iTunes/Ringtones.plist", "<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict><key>Ringtones</key><dict>"
+                    + "<key>OLD1.m4r</key><dict><key>Name</key><string>Old</string></dict></dict></dict></plist>");
+                Connect(device);
+
+                new RingtoneImporter(CIPodManager.getInstence().GetCIPodByKey(Serial)).Save(new GarviVo.Parsers.iTunesDB.Track
+                    { DBId = 255, Title = "New", MediaType = GarviVo.Parsers.iTunesDB.MediaType.Ringtone, FilePath = @"iTunes_Control\Ringtones\NEW1.m4r" });
+
+                Dictionary<string, object> ringtones = (Dictionary<string, object>)((Dictionary<string, object>)PListReadWrite.readPlist(Path.Combine(device.Path, "iTunes_Control", "iTunes", "Ringtones.plist")))["Ringtones"];
+                Assert.Equal(new[] { "NEW1.m4r", "OLD1.m4r" }, ringtones.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            }
+            finally
+            {
+                Detach(device);
+            }
+        }
+
         [Fact]
         public void ADamagedMediaLibraryGivesEmptyMediaLists()
         {

@@ -439,12 +439,14 @@ namespace GarviVo.Transfer.MediaTrans
                 List<Track> rtTracks = completedTracks.FindAll(t => t.MediaType == MediaType.Ringtone);
                 if (rtTracks != null && rtTracks.Count > 0)
                 {
-                    // The plist is written to the session temp folder first and then copied over
-                    // the device's ringtone list. Only tracks from this import are written into
-                    // it.
+                    // The device's ringtone list is copied to the session temp folder, the tracks
+                    // from this import are added to it there, and it is copied back over the
+                    // device's list.
                     string plistPath = Path.Combine(currPod.Session.TempFilesPath, "Ringtones.plist");
+                    string devicePlistPath = currPod.FileSystem.DriveLetter + @"iTunes_Control/iTunes/Ringtones.plist";
+                    if (!currPod.FileSystem.FileExists(devicePlistPath) || !currPod.FileSystem.CopyFileFromDevice(devicePlistPath, plistPath)) File.Delete(plistPath);
                     WriteRingtongPlist(plistPath, rtTracks);
-                    currPod.FileSystem.CopyFileToDevice(plistPath, currPod.FileSystem.DriveLetter + @"iTunes_Control/iTunes/Ringtones.plist");
+                    currPod.FileSystem.CopyFileToDevice(plistPath, devicePlistPath);
                 }
             }
 
@@ -452,8 +454,9 @@ namespace GarviVo.Transfer.MediaTrans
 
         private void WriteRingtongPlist(string Path, List<Track> RtTracks)
         {
-            Dictionary<string, object> RootDict = new Dictionary<string, object>();
-            Dictionary<string, object> RingtonesDict = new Dictionary<string, object>();
+            // Ringtones already in the list at Path are kept.
+            Dictionary<string, object> RootDict = File.Exists(Path) ? (Dictionary<string, object>)PListReadWrite.readPlist(Path) : new Dictionary<string, object>();
+            Dictionary<string, object> RingtonesDict = RootDict.ContainsKey("Ringtones") ? (Dictionary<string, object>)RootDict["Ringtones"] : new Dictionary<string, object>();
             foreach (var item in RtTracks)
             {
                 Dictionary<string, object> RingDict = new Dictionary<string, object>();
@@ -487,11 +490,11 @@ namespace GarviVo.Transfer.MediaTrans
                     SysLog.LogMessager.WriteInfo("Get tong File Name Is Failed.");
                 }
             }
-            // If no ringtone gets a key, no file is written. The copy in SaveRingtonePlist then
-            // still runs against the temp path.
+            // If the list ends with no ringtone, no file is written. The copy in SaveRingtonePlist
+            // then still runs against the temp path.
             if (RingtonesDict.Count > 0)
             {
-                RootDict.Add("Ringtones", RingtonesDict);
+                RootDict["Ringtones"] = RingtonesDict;
                 try
                 {
                     PListReadWrite.writeXml(RootDict, Path);

@@ -37,6 +37,20 @@ namespace IPhone.Tests
         }
 
         [Fact]
+        public void AnEncoderThatCannotStartReportsItsJobFinishedAndFailed()
+        {
+            GarviVo.Converter.FFMPEGEncoderAsync.ConvertEncoder encoder = new GarviVo.Converter.FFMPEGEncoderAsync.ConvertEncoder { FFmpegPath = Path.Combine(Path.GetTempPath(), "no-such-encoder.exe") };
+            GarviVo.Converter.FFMPEGEncoderAsync.EncodedMedia finished = null;
+            encoder.OnEncodeFinished += (sender, e) => finished = e.EncodedMediaInfo;
+
+            encoder.ConvertVideoToGif("clip.mp4", "clip.gif", 0, 2);
+
+            Assert.NotNull(finished);
+            Assert.False(finished.Success);
+            Assert.Equal("clip.gif", finished.EncodedMediaPath);
+        }
+
+        [Fact]
         public void AnInsertSessionEndsWhenTheIPhoneIsUnplugged()
         {
             MobileSyncService sync = new MobileSyncService();

@@ -205,8 +205,8 @@ namespace GarviVo.Converter.FFMPEGEncoderAsync
         /// <summary>
         /// Only stderr is redirected because FFmpeg writes progress and stream info there.
         /// EnableRaisingEvents must be set before Start for Exited to fire, and BeginErrorReadLine
-        /// only works after Start. If Start fails, the error is only logged and no finished event
-        /// is raised.
+        /// only works after Start. If Start fails, the error is logged and the finished event is
+        /// raised with Success false.
         /// </summary>
         private void RunProcessAsync(string Parameters)
         {
@@ -233,6 +233,8 @@ namespace GarviVo.Converter.FFMPEGEncoderAsync
             catch(Exception ex)
             {
                 LogMessager.WriteInfo("Start ffmpeg exception:" + ex.Message); 
+                tempEncodedVideo.Success = false;
+                DoEncodeFinished(new EncodeFinishedEventArgs { EncodedMediaInfo = tempEncodedVideo });
             }
         }
 

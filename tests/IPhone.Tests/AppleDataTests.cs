@@ -261,6 +261,34 @@ namespace IPhone.Tests
         }
 
         [Fact]
+        public void AnItemThatFailsToExportLeavesTheOthersExportedAndTheExportFailed()
+        {
+            TempFolder device = new TempFolder();
+            using (TempFolder pc = new TempFolder())
+            {
+                try
+                {
+                    device.File("Books/a.epub/mimetype", "application/epub+zip");
+                    device.File("Books/b.pdf", "%PDF-1.4");
+                    Connect(device);
+                    List<GarviVo.Transfer.Entity.FileTransInfo> items = new List<GarviVo.Transfer.Entity.FileTransInfo>
+                    {
+                        // The folder's archive goes into a folder that is not there.
+                        new GarviVo.Transfer.Entity.FileTransInfo { SourcePath = "/Books/a.epub", TargetPath = Path.Combine(pc.Path, "gone", "a.epub") },
+                        new GarviVo.Transfer.Entity.FileTransInfo { SourcePath = "/Books/b.pdf", TargetPath = Path.Combine(pc.Path, "b.pdf") }
+                    };
+
+                    Assert.False(new GarviVo.Transfer.MediaTrans.ToPC.FileExportWorker(CIPodManager.getInstence().GetCIPodByKey(Serial), items).StartExport(GarviVo.Transfer.Entity.TransTypeEnum.ExportMedia));
+                    Assert.Equal("%PDF-1.4", File.ReadAllText(Path.Combine(pc.Path, "b.pdf")));
+                }
+                finally
+                {
+                    Detach(device);
+                }
+            }
+        }
+
+        [Fact]
         public void ThePhotoLibraryPlistKeepsTheAlbumsAndPhotosOfTheDevice()
         {
             TempFolder device = new TempFolder();

@@ -7,8 +7,8 @@ using System.IO;
 namespace GarviVo.Transfer.MediaTrans.ToPC
 {
     /// <summary>
-    /// Event-free version of the export: results show up only in the log and in the private return
-    /// values, which StartExport discards.
+    /// Event-free version of the export: results show up only in the log and in what StartExport
+    /// returns, which is false when a device media item failed to export.
     /// </summary>
     public class FileExportWorker
     {
@@ -29,14 +29,13 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
             this._fileExportInfoList = exportFileList;
         }
 
-        public void StartExport(TransTypeEnum transType)
+        public bool StartExport(TransTypeEnum transType)
         {
 
             switch (transType)
             {
                 case TransTypeEnum.ExportMedia:
-                    DeviceMediaToPC();
-                    break;
+                    return DeviceMediaToPC();
                 case TransTypeEnum.ExportApp:
                     DeviceAppToPC();
                     break;
@@ -44,6 +43,7 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
                     iTunesFileToPC();
                     break;
             }
+            return true;
         }
 
         private bool DeviceMediaToPC()
@@ -53,7 +53,9 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
                 LogMessager.WriteInfo("export zenteVan is null");
                 return false;
             }
-            // An empty or null list skips the loop and still returns true.
+            // An empty or null list skips the loop and still returns true. An item that fails is
+            // logged, the rest are still exported, and false is returned.
+            bool result = true;
             if (_fileExportInfoList != null && _fileExportInfoList.Count > 0)
             {
                 //iterator the item  exportfiletranInfo
@@ -69,7 +71,7 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
                         }
                         else if (_zenteVan.FileSystem.FileExists(exportItem.SourcePath))
                         {
-                            _zenteVan.FileSystem.CopyFileFromDevice(exportItem.SourcePath, exportItem.TargetPath);
+                            result &= _zenteVan.FileSystem.CopyFileFromDevice(exportItem.SourcePath, exportItem.TargetPath);
                         }
                         else
                         {
@@ -80,7 +82,7 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
                     {
 
                         LogMessager.WriteInfo("compress or copy device file exception" + ioEx.ToString());
-                        return false;
+                        result = false;
                     }
                 }
             }
@@ -88,7 +90,7 @@ namespace GarviVo.Transfer.MediaTrans.ToPC
             // The reference is dropped only after a full pass, so the same instance cannot export
             // twice without resetting FileExportInfoList.
             _fileExportInfoList = null;
-            return true;
+            return result;
 
         }
 

@@ -144,18 +144,21 @@ namespace Repair.Tests
         }
 
         /// <summary>
-        /// A package that fails the archive check is thrown away and fetched again; it is never
-        /// handed on.
+        /// A package that fails the archive check is thrown away and never handed on: one left by
+        /// an earlier run is fetched again, and a fetched one that fails too ends the download.
         /// </summary>
         [Fact]
         public void RepairDownload_BrokenPackage_IsFetchedAgainNotUsed()
         {
             _server.Put("/firmware/SM-G960F/BTU/G960FXXU2BRH1", "<a href=\"/files/broken.zip\">Download</a>");
             _server.Put("/files/broken.zip", new byte[] { 0x50, 0x4B, 3, 4, 1, 2, 3 });
+            string earlier = Path.Combine(_folder, ("SM-G960F" + "BTU" + "G960FXXU2BRH1").GetHashCode().ToString());
+            Directory.CreateDirectory(earlier);
+            File.WriteAllBytes(Path.Combine(earlier, "SAMFW.COM_SM-G960F_BTU_G960FXXU2BRH1_fac.zip"), new byte[] { 0x50, 0x4B, 3, 4 });
             var service = new SamsungService();
             service.ProgressEvent += (step, current, total) =>
             {
-                // The user stops the second download.
+                // The user stops a second download.
                 lock (_server.Hits)
                 {
                     if (_server.Hits["/files/broken.zip"] > 1) { service.Stop(); }
@@ -164,7 +167,8 @@ namespace Repair.Tests
             var info = new RomInfo { PDA = "G960FXXU2BRH1", Model = "SM-G960F", Region = "BTU" };
 
             Assert.Null(service.StartDownload(EventCategory.Work, info, _folder));
-            Assert.Equal(2, _server.Hits["/files/broken.zip"]);
+            Assert.Equal(1, _server.Hits["/files/broken.zip"]);
+            Assert.Empty(Directory.GetFiles(earlier));
         }
 
         /// <summary>

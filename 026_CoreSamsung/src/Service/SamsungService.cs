@@ -128,6 +128,7 @@ namespace Core.Samsung.Service
             // reuses the same folder within one run of the framework.
             string currentPath = Path.Combine(ROMPath, (currentRom.Model + currentRom.Region + currentRom.PDA).GetHashCode().ToString());
             Trace.TraceInformation("rom save folder path: " + currentPath);
+            bool reused = false;
 
 
             if (string.IsNullOrEmpty(_tempRomName))
@@ -149,6 +150,7 @@ namespace Core.Samsung.Service
                             if (info.Name.Contains(".zip.enc"))
                             {
                                 _tempRomName = info.Name;
+                                reused = true;
                                 break;
                             }
 
@@ -199,8 +201,8 @@ namespace Core.Samsung.Service
                     return null;
                 }
 
-                // A failed integrity check empties the folder and retries with a clean state.
-                // There is no retry limit, so an archive that always fails recurses without end.
+                // A failed integrity check empties the folder; an archive left by an earlier run is
+                // downloaded again with a clean state, one this call downloaded is a failure.
                 if (decryptRom == null)
                 {
                     if (new DirectoryInfo(currentPath).GetFiles().Length != 0)
@@ -224,7 +226,7 @@ namespace Core.Samsung.Service
                     }
                     _tempRomName = null;
                     _currentPrepareRomStep = PrepareRomStep.download;
-                    return DownloadCurrentVersion(ROMPath);
+                    return reused ? DownloadCurrentVersion(ROMPath) : null;
                 }
 
                 return decryptRom;
@@ -530,6 +532,7 @@ namespace Core.Samsung.Service
             Trace.TraceInformation("download rom, info: model<" + currentRom.Model + ">, region<" + currentRom.Region + ">, pda<" + currentRom.PDA + ">");
             string currentPath = Path.Combine(ROMPath, (currentRom.Model +currentRom.Region + currentRom.PDA).GetHashCode().ToString());
             Trace.TraceInformation("rom save folder path: " + currentPath);
+            bool reused = false;
 
 
             if (string.IsNullOrEmpty(_tempRomName))
@@ -551,6 +554,7 @@ namespace Core.Samsung.Service
                             if (info.Name.Contains("fac.zip"))
                             {
                                 _tempRomName = info.Name;
+                                reused = true;
                                 break;
                             }
                         }
@@ -634,8 +638,9 @@ namespace Core.Samsung.Service
                     }
                     _tempRomName = null;
                     _currentPrepareRomStep = PrepareRomStep.download;
-                    // Clearing the name forces a new download; there is no retry limit.
-                    return DownloadRom(ec, ROMPath);
+                    // Clearing the name forces a new download of a package left by an earlier run;
+                    // a package this call downloaded that fails the check is a failure.
+                    return reused ? DownloadRom(ec, ROMPath) : null;
                 }
 
                 return decryptRom;

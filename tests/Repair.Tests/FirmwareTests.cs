@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using AndroidPhone;
 using Core.Samsung;
 using Core.Samsung.Enums;
@@ -318,6 +319,23 @@ namespace Repair.Tests
                 Assert.Equal(new[] { true }, results);
                 Assert.Equal(new[] { "AP_G960FXXU2BRH1.tar.md5", "BL_G960FXXU2BRH1.tar.md5", "CP_G960FXXU2BRH1.tar.md5", "CSC_G960FOXM2BRH1.tar.md5" },
                     phone.FlashedFiles.Select(p => p.Split(' ')[0]));
+
+                // Once more through a shell whose flash tool writes much to their error output: the flash still ends.
+                string shell = Path.Combine(_folder, "shell");
+                Directory.CreateDirectory(shell);
+                File.WriteAllText(Path.Combine(shell, "cmd.exe"), "#!/bin/sh\nwhile read line && [ \"$line\" != exit ]; do yes \"Flash error\" | head -c 1000000 >&2; done\n");
+                System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(shell, "cmd.exe") + "\"").WaitForExit();
+                string path = Environment.GetEnvironmentVariable("PATH");
+                Environment.SetEnvironmentVariable("PATH", shell + Path.PathSeparator + path);
+                try
+                {
+                    Assert.True(Task.Run(() => flash.StartFlash(flash.ExtractRom(zip), false)).Wait(TimeSpan.FromSeconds(30)));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("PATH", path);
+                }
+                Assert.Equal(new[] { true, true }, results);
             }
         }
     }

@@ -345,6 +345,7 @@ namespace Core.Samsung.Service
             process.StandardInput.WriteLine(cmd);
             process.StandardInput.WriteLine("exit");
             process.BeginOutputReadLine();//开始异步读取
+            process.BeginErrorReadLine();
             process.WaitForExit();
             process.Close();
         }

@@ -24,6 +24,7 @@ namespace Export.Tests
     /// folder: the device manager's and recover's transfer page (ExportToPCService), the device
     /// manager's WhatsApp page and the Google backup's pages (GoolgeRestoreServer.TransferFileToPC).
     /// </summary>
+    [Collection("ResultDataManager")]
     public class ExportToPCTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "to-pc-" + Guid.NewGuid().ToString("N"));

@@ -7,6 +7,7 @@ using System.Threading;
 using Service.Export;
 using Service.Export.Model;
 using Utilities.AppTool;
+using Tests.Shared;
 using Xunit;
 
 namespace Export.Tests
@@ -14,9 +15,15 @@ namespace Export.Tests
     /// <summary>
     /// FileExportService copying recovered files from the phone's file service into a folder.
     /// </summary>
+    [Collection("ResultDataManager")]
     public class FileExportTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "file-export-" + Guid.NewGuid().ToString("N"));
+
+        static FileExportTests()
+        {
+            WpfTypesForMono.Install();
+        }
 
         public void Dispose()
         {

@@ -20,6 +20,7 @@ namespace Export.Tests
     /// writers, as the program hands them the chats and calls the user checked, and read back (the
     /// HTML pages: ExportToPCTests).
     /// </summary>
+    [Collection("ResultDataManager")]
     public class HistoryExportTests : IClassFixture<HistoryExportTests.FontBesideProgram>, IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "history-export-" + Guid.NewGuid().ToString("N"));

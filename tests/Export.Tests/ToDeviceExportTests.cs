@@ -25,12 +25,18 @@ namespace Export.Tests
     /// The "to device" job: ExportToDeviceService writes the data, under the categories the pages
     /// hand it (the SIM card's contacts, SMS, Photo), to the emulated phone.
     /// </summary>
+    [Collection("ResultDataManager")]
     public class ToDeviceExportTests : IDisposable
     {
         private const string Serial = "EMUTODEV1";
 
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "to-device-" + Guid.NewGuid().ToString("N"));
         private readonly string _apk = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, DeviceConfig.appPath);
+
+        static ToDeviceExportTests()
+        {
+            WpfTypesForMono.Install();
+        }
 
         public ToDeviceExportTests()
         {
@@ -97,9 +103,12 @@ namespace Export.Tests
             // A recovered contact has no nickname or note; one event lasts all day, one has times.
             var contact = new ContactDALModel { FirstName = "Ann", LastName = "Lee" };
             contact.PhoneNumber.Add(new LabelValueDALModel { Lable = "mobile", Value = "+15550001" });
+            // A vCard file's contact carries an IM address.
+            string card = Path.Combine(_folder, "Bo.vcf");
+            File.WriteAllText(card, "BEGIN:VCARD\r\nVERSION:3.0\r\nFN:Bo\r\nX-IMADDRESS:bo.skype\r\nEND:VCARD\r\n");
             var data = new Dictionary<DataCategory, List<object>>
             {
-                [DataCategory.Contact] = new List<object> { contact },
+                [DataCategory.Contact] = new List<object> { contact, card },
                 [DataCategory.Calendar] = new List<object>
                 {
                     new CalendarDALModel { Summary = "Holiday", Description = "", Location = "", StartTime = 1700006400000, EndTime = 1700092800000, AllDay = 1 },
@@ -117,8 +126,11 @@ namespace Export.Tests
                 export.StartExport();
 
                 Assert.True(finished);
-                var saved = JArray.Parse(File.ReadAllText(Path.Combine(_folder, "contacts.json"))).Single();
-                Assert.Equal("+15550001", (string)saved["phoneData"].Single()["value"]);
+                var saved = JArray.Parse(File.ReadAllText(Path.Combine(_folder, "contacts.json")));
+                Assert.Equal(2, saved.Count);
+                Assert.Equal("+15550001", (string)saved[0]["phoneData"].Single()["value"]);
+                var sent = IMBDevice.Parser.ParseFrom(phone.RestoredData.Single(p => p.Key == DataCategory.ART_ADDRESS.ToString()).Value).Contact;
+                Assert.Equal("bo.skype", sent.SelectMany(c => c.CIM).Single().Value);
                 var events = JArray.Parse(File.ReadAllText(Path.Combine(_folder, "calendar.json"))).SelectMany(c => c["events"]).ToList();
                 Assert.Equal(new[] { "Holiday", "Meeting" }, events.Select(e => (string)e["title"]));
                 Assert.Equal(new[] { true, false }, events.Select(e => (bool)e["allDay"]));

@@ -148,7 +148,7 @@ namespace Service.Export.ExportService.Android.DataConvert
                 // parser must return non-null lists.
                 item.Email.ForEach(p => contact.CEmail.Add(new SELLEVEXLabelValue { Label = p.Key ?? "", Value = p.Value }));
                 item.FullAddresses.ForEach(p => contact.CAddress.Add(new SELLEVEXContact.Types.Address { AllAddress = p.Value }));
-                item.InstantMessaging.ForEach(p => contact.CIMs.Add(new SELLEVEXLabelValue { Label = p.Key, Value = p.Value }));
+                item.InstantMessaging.ForEach(p => contact.CIM.Add(new SELLEVEXLabelValue { Label = p.Key, Value = p.Value }));
                 item.PhoneNumber.ForEach(p => contact.CPhoneNumber.Add(new SELLEVEXLabelValue { Label = p.Key, Value = p.Value }));
                 item.RelatedPerson.ForEach(p => contact.CRelation.Add(new SELLEVEXLabelValue { Label = p.Key, Value = p.Value }));
                 item.Website.ForEach(p => contact.CWebsite.Add(new SELLEVEXLabelValue { Label = p.Key, Value = p.Value }));
